@@ -1,0 +1,8 @@
+/// <summary>
+/// Script text kind; only tips are listed.
+/// </summary>
+public enum EScriptType
+{
+    None, 
+    Tip,    //팁
+}

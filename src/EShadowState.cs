@@ -1,0 +1,8 @@
+/// <summary>
+/// Shadow animation state.
+/// </summary>
+public enum EShadowState
+{
+	Stand = 0,
+	Walk
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Does nothing at runtime.
+/// </summary>
+public class FocusCamera : MonoBehaviour 
+{
+	void Start () 
+	{
+	}
+}

@@ -1,0 +1,3 @@
+namespace LitJson {
+	public delegate IJsonWrapper WrapperFactory ();
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Result of a native dialog.
+/// </summary>
+public enum MNDialogResult
+{
+	YES,
+	NO,
+	RATED,
+	REMIND,
+	DECLINED,
+	CLOSED
+}

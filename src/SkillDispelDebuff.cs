@@ -1,0 +1,39 @@
+using UnityEngine;
+
+// 스킬이 적용될때만 refresh. 빠른 계산처리가 필요 할 때 사용.
+public class SkillDispelDebuff : ActiveSkill
+{
+	public SkillDispelDebuff( BattleActor owner, BattleActor sender, DataSkill data, int skillLevel )
+		: base( owner, sender, data, skillLevel )
+	{
+	}
+
+	public override bool IsApplySkill()
+	{
+		return true;
+	}
+
+	public override bool Apply()
+	{
+		if( IsApplySkill() == false )
+			return false;
+
+		base.Apply();
+
+		// A count of 0 still dispels one debuff. A count of n dispels up to n debuffs.
+		int releaseBuffCount = (int)data.GetADD_VALUE_DEFAULT( 0 );
+		if( releaseBuffCount == 0 )
+		{
+			owner.skillController.RemoveDebuff();
+		}
+		else
+		{
+			for( int i=0; i<releaseBuffCount; ++i )
+			{
+				owner.skillController.RemoveDebuff();
+			}
+		}
+
+		return true;
+	}
+}

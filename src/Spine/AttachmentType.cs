@@ -1,0 +1,3 @@
+namespace Spine {
+	public enum AttachmentType { region, boundingbox, mesh, skinnedmesh };
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+
+/// <summary>
+/// The circle stores the remaining fraction, the inverse of UICharacterHealth: 300 of 400 HP gives
+/// 0.75.
+/// </summary>
+public class UICircleHealth : MonoBehaviour {
+	// Sliders
+	public	UISlider		sliderHealth;
+	
+	private BattleActor		battleActor;
+	
+	public void Setup(BattleActor ba)
+	{
+		battleActor = ba;
+		
+		sliderHealth.sliderValue	= (float)battleActor.hp / (float)battleActor.maxHp;
+	}
+
+	public void Reset()
+	{
+		battleActor					= null;		
+		sliderHealth.sliderValue 	= 0;		
+	}
+	
+	/// <summary>
+	/// The target is computed but never written back, so the slider keeps the value from Setup.
+	/// </summary>
+	private void Update()
+	{
+		float	targetValue			= sliderHealth.sliderValue;
+		
+	    if (battleActor != null)
+		{
+			targetValue			= (float)battleActor.hp / (float)battleActor.maxHp;
+		}
+	}
+
+}

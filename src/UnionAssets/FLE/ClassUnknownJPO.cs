@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace UnionAssets.FLE {
+		public delegate void DataEventHandlerFunction(CEvent e);
+		public delegate void EventHandlerFunction();
+}
