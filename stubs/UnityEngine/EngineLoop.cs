@@ -1,0 +1,455 @@
+// Stand-in for Unity's player loop: the scene, script messages in Unity's order, and the frame (the engine is not available here).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+	public static class EngineLoop
+	{
+		// Seconds per frame.
+		public static float FrameTime = 1f / 30f;
+
+		// Scene name -> builds that scene's objects; Application.LoadLevel clears the scene, then calls it.
+		public static Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
+
+		internal static readonly List<GameObject> objects = new List<GameObject>();
+		private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+		private static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
+		private static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+		private static readonly List<KeyValuePair<string, AsyncOperation>> pendingLevels = new List<KeyValuePair<string, AsyncOperation>>();
+		private static readonly List<bool> pendingAdditive = new List<bool>();
+		private static float fixedTimeLeft;
+		private static readonly Stopwatch clock = Stopwatch.StartNew();
+		private static long lastFrameTicks;
+		// Set by Application.Quit: no more frames run.
+		internal static bool quitRequested;
+
+		public static void RunFrame()
+		{
+			if (quitRequested)
+			{
+				return;
+			}
+			// While a download is awaited, frames keep to real time so that time-outs mean seconds.
+			if (WWW.inFlight > 0 || Coroutines.AnyWaitingForDownload())
+			{
+				long wait = lastFrameTicks + (long)(FrameTime * Stopwatch.Frequency) - clock.ElapsedTicks;
+				if (wait > 0)
+				{
+					System.Threading.Thread.Sleep((int)(wait * 1000 / Stopwatch.Frequency));
+				}
+			}
+			lastFrameTicks = clock.ElapsedTicks;
+
+			Time.BeginFrame(FrameTime);
+			RunStarts();
+
+			fixedTimeLeft += Time.deltaTime;
+			int steps = 0;
+			while (Time.fixedDeltaTime > 0f && fixedTimeLeft >= Time.fixedDeltaTime && steps < 10)
+			{
+				fixedTimeLeft -= Time.fixedDeltaTime;
+				steps++;
+				foreach (MonoBehaviour mb in Live())
+				{
+					Call(mb, mb.fixedUpdateCall);
+				}
+				Coroutines.RunFixed();
+			}
+
+			foreach (GameObject go in objects.ToArray())
+			{
+				if (go.activeState)
+				{
+					foreach (Component c in go.components.ToArray())
+					{
+						if (!c.destroyed)
+						{
+							c.Tick(Time.deltaTime);
+						}
+					}
+				}
+			}
+
+			foreach (MonoBehaviour mb in Live())
+			{
+				Call(mb, mb.updateCall);
+			}
+			Coroutines.RunFrame();
+			Invokes.RunFrame();
+			foreach (MonoBehaviour mb in Live())
+			{
+				Call(mb, mb.lateUpdateCall);
+			}
+			Coroutines.RunEndOfFrame();
+
+			foreach (KeyValuePair<Object, float> d in pendingDestroy.ToArray())
+			{
+				if (d.Value <= Time.time)
+				{
+					pendingDestroy.Remove(d);
+					DestroyNow(d.Key);
+				}
+			}
+			while (pendingLevels.Count > 0)
+			{
+				KeyValuePair<string, AsyncOperation> level = pendingLevels[0];
+				bool additive = pendingAdditive[0];
+				pendingLevels.RemoveAt(0);
+				pendingAdditive.RemoveAt(0);
+				LoadLevelNow(level.Key, additive);
+				if (level.Value != null)
+				{
+					level.Value.m_IsDone = true;
+				}
+			}
+			behaviours.RemoveAll(mb => mb.destroyed);
+			objects.RemoveAll(go => go.destroyed);
+			Input.EndFrame();
+		}
+
+		public static int RunFrames(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				RunFrame();
+			}
+			return count;
+		}
+
+		public static bool RunUntil(Func<bool> done, int maxFrames)
+		{
+			for (int i = 0; i < maxFrames && !quitRequested; i++)
+			{
+				if (done())
+				{
+					return true;
+				}
+				RunFrame();
+			}
+			return done();
+		}
+
+		// For tests: destroys every object and drops all pending work; time goes back to 0.
+		public static void Reset()
+		{
+			foreach (GameObject go in objects.ToArray())
+			{
+				if (!go.destroyed && go.transform.parent == null)
+				{
+					DestroyNow(go);
+				}
+			}
+			objects.Clear();
+			behaviours.Clear();
+			pendingStart.Clear();
+			pendingDestroy.Clear();
+			pendingLevels.Clear();
+			pendingAdditive.Clear();
+			Coroutines.all.Clear();
+			Invokes.Clear();
+			fixedTimeLeft = 0f;
+			quitRequested = false;
+			Time.Reset();
+			Input.Reset();
+			Application.loadedLevelName = "";
+			PlayerPrefs.Unload();
+		}
+
+		private static List<MonoBehaviour> Live()
+		{
+			List<MonoBehaviour> live = new List<MonoBehaviour>();
+			foreach (MonoBehaviour mb in behaviours)
+			{
+				if (!mb.destroyed && mb.enabledState && mb.started)
+				{
+					live.Add(mb);
+				}
+			}
+			return live;
+		}
+
+		private static void Call(MonoBehaviour mb, Action call)
+		{
+			if (call == null || mb.destroyed || !mb.enabledState)
+			{
+				return;
+			}
+			try
+			{
+				call();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
+		}
+
+		private static void RunStarts()
+		{
+			while (pendingStart.Count > 0)
+			{
+				MonoBehaviour[] batch = pendingStart.ToArray();
+				pendingStart.Clear();
+				foreach (MonoBehaviour mb in batch)
+				{
+					mb.startPending = false;
+					if (mb.destroyed || mb.started || !mb.enabledState)
+					{
+						continue;
+					}
+					mb.started = true;
+					Messages.Message(mb, "Start");
+				}
+			}
+		}
+
+		internal static Component CreateComponent(Type type, GameObject go)
+		{
+			Component.constructingFor = go;
+			Component c;
+			try
+			{
+				c = (Component)Activator.CreateInstance(type, true);
+			}
+			finally
+			{
+				Component.constructingFor = null;
+			}
+			c.m_GameObject = go;
+			return c;
+		}
+
+		// Awake (once) and OnEnable for a component whose object is active.
+		internal static void Activate(Component c)
+		{
+			if (c.destroyed)
+			{
+				return;
+			}
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (!c.awoken)
+			{
+				c.awoken = true;
+				if (mb != null)
+				{
+					mb.updateCall = Messages.Bind(mb, "Update");
+					mb.lateUpdateCall = Messages.Bind(mb, "LateUpdate");
+					mb.fixedUpdateCall = Messages.Bind(mb, "FixedUpdate");
+					behaviours.Add(mb);
+					Messages.Message(mb, "Awake");
+				}
+				else
+				{
+					c.EngineAwake();
+				}
+				if (c.destroyed || !c.m_GameObject.activeState)
+				{
+					return;
+				}
+			}
+			Behaviour b = c as Behaviour;
+			if (b != null && b.enabled && !b.enabledState)
+			{
+				b.enabledState = true;
+				if (mb != null)
+				{
+					Messages.Message(mb, "OnEnable");
+					if (!mb.started && !mb.startPending && !mb.destroyed)
+					{
+						mb.startPending = true;
+						pendingStart.Add(mb);
+					}
+				}
+			}
+		}
+
+		// OnDisable; when the object itself goes inactive its coroutines stop, as in Unity.
+		internal static void Deactivate(Component c, bool objectInactive)
+		{
+			Behaviour b = c as Behaviour;
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (b != null && b.enabledState)
+			{
+				b.enabledState = false;
+				if (mb != null)
+				{
+					Messages.Message(mb, "OnDisable");
+				}
+			}
+			if (objectInactive && mb != null)
+			{
+				mb.StopAllCoroutines();
+			}
+		}
+
+		// Brings the object and its children to the state their active flags give.
+		internal static void Propagate(GameObject go)
+		{
+			if (go.isAsset || go.destroyed)
+			{
+				return;
+			}
+			Transform parent = go.transform.parent;
+			bool now = go.m_ActiveSelf && (parent == null || parent.gameObject.activeState);
+			if (now == go.activeState)
+			{
+				return;
+			}
+			go.activeState = now;
+			foreach (Component c in go.components.ToArray())
+			{
+				if (go.activeState != now)
+				{
+					break;
+				}
+				if (now)
+				{
+					Activate(c);
+				}
+				else
+				{
+					Deactivate(c, true);
+				}
+			}
+			foreach (Transform child in go.transform.children.ToArray())
+			{
+				Propagate(child.gameObject);
+			}
+		}
+
+		internal static void QueueDestroy(Object obj, float t)
+		{
+			pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+		}
+
+		internal static void DestroyNow(Object obj)
+		{
+			if (Object.IsNull(obj))
+			{
+				return;
+			}
+			GameObject go = obj as GameObject;
+			Component comp = obj as Component;
+			if (go != null)
+			{
+				List<Transform> all = new List<Transform>(go.transform.SelfAndDescendants());
+				foreach (Transform t in all)
+				{
+					GameObject g = t.gameObject;
+					if (g.activeState)
+					{
+						g.activeState = false;
+						foreach (Component c in g.components.ToArray())
+						{
+							Deactivate(c, true);
+						}
+					}
+				}
+				foreach (Transform t in all)
+				{
+					foreach (Component c in t.gameObject.components.ToArray())
+					{
+						DestroyComponent(c);
+					}
+					t.gameObject.destroyed = true;
+				}
+				Transform p = go.transform.parent;
+				if (p != null)
+				{
+					p.children.Remove(go.transform);
+					go.transform.m_Parent = null;
+				}
+			}
+			else if (comp != null)
+			{
+				if (comp is Transform)
+				{
+					Debug.LogError("Destroying the transform component is not permitted. Destroy the game object instead.");
+					return;
+				}
+				Deactivate(comp, true);
+				DestroyComponent(comp);
+				comp.m_GameObject.components.Remove(comp);
+			}
+			else
+			{
+				obj.destroyed = true;
+			}
+		}
+
+		private static void DestroyComponent(Component c)
+		{
+			if (c.destroyed)
+			{
+				return;
+			}
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (mb != null && c.awoken)
+			{
+				Messages.Message(mb, "OnDestroy");
+			}
+			c.destroyed = true;
+		}
+
+		internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
+		{
+			foreach (GameObject go in objects.ToArray())
+			{
+				if (go.destroyed || (!includeInactive && !go.activeState))
+				{
+					continue;
+				}
+				if (type.IsInstanceOfType(go))
+				{
+					yield return go;
+				}
+				foreach (Component c in go.components.ToArray())
+				{
+					if (!c.destroyed && type.IsInstanceOfType(c))
+					{
+						yield return c;
+					}
+				}
+			}
+		}
+
+		internal static void QueueLevel(string name, bool additive, AsyncOperation op)
+		{
+			pendingLevels.Add(new KeyValuePair<string, AsyncOperation>(name, op));
+			pendingAdditive.Add(additive);
+		}
+
+		private static void LoadLevelNow(string name, bool additive)
+		{
+			Action build;
+			if (name == null || !Scenes.TryGetValue(name, out build))
+			{
+				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+				return;
+			}
+			if (!additive)
+			{
+				foreach (GameObject go in objects.ToArray())
+				{
+					if (!go.destroyed && go.transform.parent == null && !go.dontDestroyOnLoad)
+					{
+						DestroyNow(go);
+					}
+				}
+				objects.RemoveAll(go => go.destroyed);
+				Application.loadedLevelName = name;
+				Time.LevelLoaded();
+			}
+			try
+			{
+				build();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
+		}
+	}
+}
