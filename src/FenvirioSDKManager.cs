@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Events;
-using GooglePlayGames.BasicApi.SavedGame;
-using GooglePlayGames.BasicApi.Multiplayer;
 using GooglePlayGames.BasicApi.Quests;
 
 public class FenvirioSDKManager : MonoBehaviour

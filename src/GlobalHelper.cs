@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System.Collections.Generic;
 using System.IO;
-using SimpleJSON;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
 

@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
-using FENTEVEL.Data;
-using Cafe.Spec;
-using MiniJSON;
 
 using UnityEngine;
 using LitJson;

@@ -1,10 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using ICSharpCode.SharpZipLib.Zip;
-using Fenvirio.FenvirioSDK;
-using AxesSDK;
-using AxesSDK.Model;
-using Fenvirio.Utilities;
 
 [AddComponentMenu("Renvanix/Manager/SceneManager")]
 public class SceneManager : MonoBehaviour

@@ -2,14 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Colorful;
 
 using GameAssetTable;
 using GameDataTable;
 using GameDefine;
 using GuildDef;
 
-using MiniJSON;
 using GTuple;
 using UnityEngine;
 
