@@ -1,0 +1,4 @@
+/// <summary>
+/// A piece of work TaskExecutor runs on the main thread.
+/// </summary>
+public delegate void Task();
