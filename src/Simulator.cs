@@ -105,7 +105,7 @@ public class Simulator : MonoBehaviour
         dataFileName = "data_v" + NetworkManager.Instance.ServerProperty.ClientDataVersion + ".bytes";
 
         // Both branches end in OnNetworkCallback_GetGameExtraInfos, which shows the simulator UI.
-        if (Root.Instance.buildSettings.gameDataFrom == BuildSettings.GameDataFrom.LOCAL)
+        if (Root.Instance.buildSettings.gameDataFrom == BuildSettings.GameDataDownloadType.Local)
         {
             // Data
             GameHelper.LoadLocalDatabase();
