@@ -526,7 +526,7 @@ public partial class UIGuild : FSM<UIGuild.State>
             // A checkbox whose name contains "Free" chooses open sign-up, and any other checked
             // box chooses confirmed sign-up. Unchecking sends nothing, so only the box being
             // checked drives the change.
-            EGuildSignUpType signUpType = checkbox.name.Contains(EGuildSignUpType.Free.ToString()) ? EGuildSignUpType.Free : EGuildSignUpType.Confirm;
+            EGuildSignUpType signUpType = checkbox.name.Contains(EGuildSignUpType.Free.ToString()) ? EGuildSignUpType.Free : EGuildSignUpType.Permit;
             // The server is called only when the chosen type differs from the current one, which
             // avoids a request when the box is checked again on the same type.
             if (GuildDef.Guild.instance.signUpType != signUpType)

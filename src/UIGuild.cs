@@ -3,14 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using EGuildRank = GuildDef.Ranking.ERanking;
-using EGuildPerm = GuildDef.Permission.EPermission;
-using EGuildSignUpType = GuildDef.Guild.ESignUpType;
-using EGuildSkillType = GuildDef.Skill.EType;
-using EGuildSkillRank = GuildDef.Skill.ERank;
-using EController = GuildDef.Skill.EController;
-using EMonsterType = GuildDef.Skill.EMonsterType;
-using ERaidGrade = GuildDef.Raid.EGrade;
 
 using View = GuildDef.View;
 using OfficeTab = GuildDef.OfficeTab;

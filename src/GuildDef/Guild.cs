@@ -455,7 +455,7 @@ namespace GuildDef {
             intro = data["desc"].ToString();
             emblem = data["emblem"].ToString();
             // Only "0" means Free; any other value means Approval.
-            signUpType = (data["signUpType"].ToString() == "0") ? EGuildSignUpType.Free : EGuildSignUpType.Approval;
+            signUpType = (data["signUpType"].ToString() == "0") ? EGuildSignUpType.Free : EGuildSignUpType.Permit;
             masterKey = uint.Parse(data["masterUserKey"].ToString());
             masterName = data["masterNickName"].ToString();
             memberCount = int.Parse(data["memberCount"].ToString());

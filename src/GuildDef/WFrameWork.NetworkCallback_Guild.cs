@@ -397,7 +397,7 @@ internal class NetworkCallback : CallBackBase
         if ( data["signUpType"] != null )
         {
             // The sign-up type is "0" for Refuse; any other value counts as Accept.
-            Guild.instance.changeSignUpType = data["signUpType"].ToString() == "0" ? EGuildSignUpType.Refuse : EGuildSignUpType.Accept;
+            Guild.instance.changeSignUpType = data["signUpType"].ToString() == "0" ? EGuildSignUpType.Free : EGuildSignUpType.Permit;
             MessageBoxHelper.ShowMessageBoxKey_OneButton( "CONFIRM"
                                                         , "UI_LABEL_GUILD_MANAGE_SAVE_SUCCESS_DESC"
                                                         , "CONFIRM");
