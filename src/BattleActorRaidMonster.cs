@@ -57,7 +57,7 @@ public class BattleActorRaidMonster : BattleActor
 		{
 			// The boss reports its first raid socket as its position, so anything aiming at it
 			// aims there rather than at the transform.
-			return sockets[ ( int ) ESocketId.RaidSocket1 ].position;
+			return sockets[ ( int ) ESocketId.RaidLow1 ].position;
 		}
 
 		set
@@ -152,7 +152,7 @@ public class BattleActorRaidMonster : BattleActor
 		int nIndex = BattleSystemRaid.Instance.GetRaidPartyIndex( actor );
 		// Whether an actor can be attacked depends on whether the socket matching its raid party
 		// index is active.
-		return sockets[ ( int ) ESocketId.RaidSocket1 + nIndex ].gameObject.activeSelf;
+		return sockets[ ( int ) ESocketId.RaidLow1 + nIndex ].gameObject.activeSelf;
 	}
 
 	public override void AdjustPosition()
@@ -192,9 +192,9 @@ public class BattleActorRaidMonster : BattleActor
 		// three Mid sockets, and the Low sockets fill the raid sockets used for targeting.
 		for( int i = 0; i < 3; ++i )
 		{
-			sockets[( int ) ESocketId.DummyRaidSocket1 + i] = transform.Search( "Socket High" + ( i + 1 ) );
-			sockets[( int ) ESocketId.DummyRaidSocket1 + 3 + i]	= transform.Search( "Socket Mid" + ( i + 1 ) );
-			sockets[( int ) ESocketId.RaidSocket1 + i]		= transform.Search( "Socket Low" + ( i + 1 ) );
+			sockets[( int ) ESocketId.RaidHigh1 + i] = transform.Search( "Socket High" + ( i + 1 ) );
+			sockets[( int ) ESocketId.RaidHigh1 + 3 + i]	= transform.Search( "Socket Mid" + ( i + 1 ) );
+			sockets[( int ) ESocketId.RaidLow1 + i]		= transform.Search( "Socket Low" + ( i + 1 ) );
 		}
 
 		// 광폭화 적용을 받지 않음
@@ -796,7 +796,7 @@ public class BattleActorRaidMonster : BattleActor
 				var targets = owner.skillTargets;
 				
 				// Area skills highlight the area targets instead of the direct ones.
-				if ( dataSkill.GetAPPLY_TYPE() == EAPPLY_TYPE.TARGET_AREA )
+				if ( dataSkill.GetAPPLY_TYPE() == (uint)ESkillApplyType.SAT_AreaDamage )
 				{
 					targets			= owner.areaSkillTargets;
 				}

@@ -305,7 +305,7 @@ public class CharInfo: IRenvanixSaveData
         if (characterData.GetSKILL_IDCount() <= 0)
             return 0;
         // Skills of the warrior trigger type fire on their own, so they always report no cooldown.
-        if(characterData.GetSKILL_ID(index).GetOCCUR_TRIGGER() == (uint)EConditionFromSkillOccurrence.CFSO_Warrior)//전사 자동발동
+        if(characterData.GetSKILL_ID(index).GetOCCUR_TRIGGER() == (uint)EBattleTrigger.BTR_BattleStart)//전사 자동발동
         {
              return 0;
         }

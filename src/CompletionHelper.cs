@@ -64,7 +64,7 @@ public class CompletionHelper
 
 		// Tutorial-category entries come from the player's own list rather than the data table,
 		// and they report a literal 0 as the condition field.
-		List<CompletionInfo> completions = Root.Instance.UserInfo.GetCompletionByCategory(ECompletionCategory.Tutorial);
+		List<CompletionInfo> completions = Root.Instance.UserInfo.GetCompletionByCategory((int)ECompletionCategory.Mission);
 		if (completions != null)
 		{
 			for (int i = 0; i < completions.Count; ++i)
@@ -168,7 +168,7 @@ public class CompletionHelper
 			if (info.count >= data.GetCOUNT())
 				return temp;
 
-			if (data.GetTERM_TYPE() == (uint)ECompletionTermType.Duplicatable)
+			if (data.GetTERM_TYPE() == (uint)ECompletionTermType.Once)
 			{
 				Dictionary<uint, DataCompletion> dic = DataCompletion.GetDicDataCompletion();
 				// A duplicatable entry with an opening achievement is held back until that
@@ -234,7 +234,7 @@ public class CompletionHelper
 				}
 			}
 
-			if (data.GetTERM_TYPE() == (uint)ECompletionTermType.Duplicatable)
+			if (data.GetTERM_TYPE() == (uint)ECompletionTermType.Once)
 			{
 				Dictionary<uint, DataCompletion> dic = DataCompletion.GetDicDataCompletion();
 
@@ -578,11 +578,11 @@ public class CompletionHelper
 
 		// Normal dungeons and event dungeons report under different completion types; other event
 		// types report only the progress below.
-		if (dungeon.GetBATTLEAREA_ID().GetEVENT_TYPE() == (uint)EEventType.Normal)
+		if (dungeon.GetBATTLEAREA_ID().GetEVENT_TYPE() == (uint)EBattleAreaEventType.Normal)
 		{
 			results = checkCompletion(ECompletionType.ClearDungeon, recordInfo.clearDungeonID.ToString(), recordInfo.ClearCount);
 		}
-		else if (dungeon.GetBATTLEAREA_ID().GetEVENT_TYPE() == (uint)EEventType.Event)
+		else if (dungeon.GetBATTLEAREA_ID().GetEVENT_TYPE() == (uint)EBattleAreaEventType.Days)
 		{
 			results = checkCompletion(ECompletionType.ClearDaysDungeon, recordInfo.clearDungeonID.ToString(), recordInfo.ClearCount);
 		}
@@ -612,7 +612,7 @@ public class CompletionHelper
 		DataDungeon.GetDicDataDungeon().TryGetValue(recordInfo.clearDungeonID, out dungeon_self);
 		// The projected level adds the dungeon's stamina cost to the current Exp, so the level-up
 		// can be reported before the server answers.
-		int cur_level = GameHelper.CalculateLevel((uint)EUserPowerType.EXP, (int)(Root.Instance.UserInfo.Exp + dungeon_self.GetCOST_STAMINA()));
+		int cur_level = GameHelper.CalculateLevel((uint)DataBalance.eBalanceID.USER_EXP, (int)(Root.Instance.UserInfo.Exp + dungeon_self.GetCOST_STAMINA()));
 		string completions3 = checkCompletion(ECompletionType.UserLevel, cur_level.ToString(), 1);
 		if (completions3 != string.Empty)
 		{
@@ -786,7 +786,7 @@ public class CompletionHelper
 			case ECompletionType.CombineCharacter:
 				// Matches the enum member name and returns its numeric value; a name that is not
 				// found falls through to default, which logs an error and returns 0.
-				for (EGrade grade = EGrade.D; grade < EGrade.LevelMax; ++grade)
+				for (EGrade grade = EGrade.D; grade < EGrade.MAX; ++grade)
 				{
 					if (grade.ToString().Equals(enumID))
 						return (uint)grade;
@@ -828,7 +828,7 @@ public class CompletionHelper
 				goto default;
 
 			case ECompletionType.SendPresent:
-				for (EGoodsType currency = EGoodsType.Gold; currency <= EGoodsType.Ticket; ++currency)
+				for (EGoodsType currency = EGoodsType.Gold; currency <= EGoodsType.Silver; ++currency)
 				{
 					if (currency.ToString().Equals(enumID))
 						return (uint)currency;
@@ -910,7 +910,7 @@ public class CompletionHelper
 
 				// 멀티튜토리얼 완료는 팝업을 출력하지 않는다.
 				if (completionInfo.dataCompletion != null &&
-					completionInfo.dataCompletion.GetTYPE() == (uint)ECompletionType.TutorialDone)
+					completionInfo.dataCompletion.GetTYPE() == (uint)ECompletionType.Tutorial)
 					continue;
 
 				AddCompletionPopup(completionID);
@@ -968,9 +968,9 @@ public class CompletionHelper
 		}
 
 		// 튜토리얼 인트로 끝나는 조건이면 true!
-		if (data.GetCATEGORY() == (uint)ECompletionCategory.Guide &&
-			data.GetTYPE() == (uint)ECompletionType.DungeonStart &&
-			data.GetREWARD_TYPE() == (uint)EGoodsType.Actor)
+		if (data.GetCATEGORY() == (uint)ECompletionCategory.Mission &&
+			data.GetTYPE() == (uint)ECompletionType.ClearDungeon &&
+			data.GetREWARD_TYPE() == (uint)EGoodsType.Character)
 		{
 			return true;
 		}

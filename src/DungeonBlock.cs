@@ -1157,9 +1157,9 @@ public class DungeonBlock : BaseObject {
 				if (isEntered == false) {
 					DataActor companion = DataActor.GetByID(blockDropInfo.dropCharacterID);
 
-					if (companion.GetGRADE() == (uint)ECharacterGrade.ECG_Common) {
+					if (companion.GetGRADE() == (uint)EGrade.D) {
 						PlayActiveTrigger(EBlockActiveTrigger.GetCompanionLow);
-					} else if (companion.GetGRADE() == (uint)ECharacterGrade.ECG_Rare) {
+					} else if (companion.GetGRADE() == (uint)EGrade.C) {
 						PlayActiveTrigger(EBlockActiveTrigger.GetCompanionMid);
 					} else {
 						PlayActiveTrigger(EBlockActiveTrigger.GetCompanionHigh);

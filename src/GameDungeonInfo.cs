@@ -116,19 +116,19 @@ public class GameDungeonInfo
 		get
 		{
 			// 스페셜 일때.
-			if( this.battleAreaData.GetEVENT_TYPE() == (uint)EDungeonGroupTabType.Special )
+			if( this.battleAreaData.GetEVENT_TYPE() == (uint)EBattleAreaEventType.Special )
 			{
 				int ret = 0;
 				ret = GameDataManager.Instance.isClearedDungeonByEventTime( this.battleAreaID, this.startDateTime )? 0: 1;
 				return ret;
 			}
 			// 게릴라 일때.
-			else if( this.battleAreaData.GetEVENT_TYPE() == (uint)EDungeonGroupTabType.Guerrilla )
+			else if( this.battleAreaData.GetEVENT_TYPE() == (uint)EBattleAreaEventType.Guerrilla )
 			{
 				return 1;
 			}
 			// 한정 이벤트 일때
-			else if( this.battleAreaData.GetEVENT_TYPE() == (uint)EDungeonGroupTabType.Event )
+			else if( this.battleAreaData.GetEVENT_TYPE() == (uint)EBattleAreaEventType.Event )
 			{
 				if( this.dungeons.Count > 0 )
 					return this.dungeons[0].GetENTER_COUNT() - Root.Instance.UserInfo.GetDungeonEnterCount( (int)this.battleAreaID );
@@ -147,18 +147,18 @@ public class GameDungeonInfo
 		get
 		{
 			// 스페셜 일때.
-			if( this.battleAreaData.GetEVENT_TYPE() == (uint)EDungeonGroupTabType.Special )
+			if( this.battleAreaData.GetEVENT_TYPE() == (uint)EBattleAreaEventType.Special )
 			{
 				if( GameDataManager.Instance.isClearedDungeonByEventTime( this.battleAreaID, this.startDateTime ) ) return Localization.instance.Get( "UI_LABEL_DUNGEON_EVENT_Special_CLEAR" );
 				else return Localization.instance.Get( "UI_LABEL_DUNGEON_EVENT_Special_REMAIN_DESC" );
 			}
 			// 게릴라 일때.
-			else if( this.battleAreaData.GetEVENT_TYPE() == (uint)EDungeonGroupTabType.Guerrilla )
+			else if( this.battleAreaData.GetEVENT_TYPE() == (uint)EBattleAreaEventType.Guerrilla )
 			{
 				return Localization.instance.Get( "UI_LABEL_DUNGEON_EVENT_Guerrilla_REMAIN_DESC" );
 			}
 			// 한정 이벤트 일때
-			else if( this.battleAreaData.GetEVENT_TYPE() == (uint)EDungeonGroupTabType.Event )
+			else if( this.battleAreaData.GetEVENT_TYPE() == (uint)EBattleAreaEventType.Event )
 			{
 				if( this.dungeons.Count > 0 )
 					return string.Format( Localization.instance.Get( "UI_LABEL_DUNGEON_EVENT_Event_REMAIN_DESC" ), this.dungeons[0].GetENTER_COUNT() - Root.Instance.UserInfo.GetDungeonEnterCount( (int)this.battleAreaID ), this.dungeons[0].GetENTER_COUNT() );

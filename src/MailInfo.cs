@@ -62,14 +62,14 @@ public class MailInfo
 		this.subType = int.Parse( data[ "subType" ].ToString() );
 		this.title = data[ "mailTitle" ].ToString();
 		// 추천 이벤트 전달 우편. 
-		if( this.mainType == (int)MAIL_MAIN_TYPE.RECOMMENDATION_EVENT_SEND ) this.message = string.Format( DatabaseHelper.OnLocalization( Localization.instance.Get( "RECOMMENDATION_EVENT_MESSAGE" ) ), data[ "message" ].ToString() );
+		if( this.mainType == (int)EMailType.Recommendation ) this.message = string.Format( DatabaseHelper.OnLocalization( Localization.instance.Get( "RECOMMENDATION_EVENT_MESSAGE" ) ), data[ "message" ].ToString() );
 		// 추천 이벤트 수령 보상 우편.
-		else if( this.mainType == (int)MAIL_MAIN_TYPE.RECOMMENDATION_EVENT_REWARD ) this.message = string.Format( DatabaseHelper.OnLocalization( Localization.instance.Get( "GET_RECOMMENDATION_EVENT_MESSAGE" ) ), data[ "message" ].ToString() );
+		else if( this.mainType == (int)EMailType.GetRecommendation ) this.message = string.Format( DatabaseHelper.OnLocalization( Localization.instance.Get( "GET_RECOMMENDATION_EVENT_MESSAGE" ) ), data[ "message" ].ToString() );
 		else this.message = data[ "message" ].ToString();
 		this.receiveDate = DateTime.Parse( data[ "sendDateTime" ].ToString() );
 		// For GOODS_BACK, value holds "id,count" and needs at least two parts. For other subtypes,
 		// count stays 0.
-		if( this.subType == (int)MAIL_REWARD_TYPE.GOODS_BACK )
+		if( this.subType == (int)EGoodsType.Material )
 		{
 			string[] graveCard = ( (string)data[ "value" ] ).Split( new char[]{','} );
 			this.value = int.Parse( graveCard[0] );

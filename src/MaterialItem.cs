@@ -190,12 +190,12 @@ public class MaterialItem : InvenItem
 		{
 			// Potions and equipment potions appear in the consumable tab; all other materials go
 			// to the etc tab.
-			return data.GetTYPE() == (uint)EMaterialType.Potion ||
+			return data.GetTYPE() == (uint)EMaterialType.CharacterPotion ||
 			data.GetTYPE() == (uint)EMaterialType.EquipmentPotion
 				? UIItemInventory.Tab.Consume : UIItemInventory.Tab.Etc;
 		}
 	}
-	public override bool isConsumable { get { return GetTYPE() == ( uint )EMaterialType.Potion || GetTYPE() == ( uint )EMaterialType.AbilityPotion; } }
+	public override bool isConsumable { get { return GetTYPE() == ( uint )EMaterialType.CharacterPotion || GetTYPE() == ( uint )EMaterialType.EquipmentPotion; } }
 	public override bool isMaterial { get { return true; } }
 
 	public override int priceOfSale { get { return GameHelper.GetSellItemPrice( id , EGoodsType.Gold ); } }

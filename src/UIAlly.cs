@@ -202,7 +202,7 @@ public class UIAlly  : FSM<UIAlly.State>
 						labelMessage.text = info.Nickname + " .....";
 					}
 					
-					string completionData = CompletionHelper.checkCompletion(ECompletionType.SendPresent, ((int)EPresentType.SendAllyPoint).ToString(), 1);
+					string completionData = CompletionHelper.checkCompletion(ECompletionType.SendPresent, ((int)EGoodsType.AllyPoint).ToString(), 1);
 					if (completionData != string.Empty)
 					{
 						completionData = CompletionHelper.Distinct(completionData);
@@ -212,7 +212,7 @@ public class UIAlly  : FSM<UIAlly.State>
 					NetworkManager.Instance.Call(
 						OnNetworkCallback_SendPresentToAlly,
 						"MailService.sendPresentToAlly",
-						info.Key, 1, (int)EPresentType.SendAllyPoint, string.Empty, string.Empty
+						info.Key, 1, (int)EGoodsType.AllyPoint, string.Empty, string.Empty
 						);
 
 
@@ -492,7 +492,7 @@ public class UIAlly  : FSM<UIAlly.State>
 		AllyInfo info = Root.Instance.UserInfo.GetAllyByNickName(id);
 		if (info == null)
 		{
-			NetworkManager.Instance.Call(OnNetworkCallback_FindAlly, "UserService.findUser", (int)EFindUserSearchType.NICKNAME, id);
+			NetworkManager.Instance.Call(OnNetworkCallback_FindAlly, "UserService.findUser", (int)EFindUserType.NickName, id);
 		}
 		else
 		{
@@ -582,7 +582,7 @@ public class UIAlly  : FSM<UIAlly.State>
 			return;
 		}
 
-		string completionData = CompletionHelper.checkCompletion(ECompletionType.SendPresent, ((int)EPresentType.SendAllyPoint).ToString(), 1);
+		string completionData = CompletionHelper.checkCompletion(ECompletionType.SendPresent, ((int)EGoodsType.AllyPoint).ToString(), 1);
 		if (completionData != string.Empty)
 		{
 			completionData = CompletionHelper.Distinct(completionData);
@@ -590,7 +590,7 @@ public class UIAlly  : FSM<UIAlly.State>
 		}
 
 		NetworkManager.Instance.Call(OnNetworkCallback_SendPresentToAlly,
-			"MailService.sendPresentToAlly", key, 1, (int)EPresentType.SendAllyPoint, string.Empty, string.Empty);
+			"MailService.sendPresentToAlly", key, 1, (int)EGoodsType.AllyPoint, string.Empty, string.Empty);
 	}
 
 	void OnClickSendAllyPointToAll(GameObject go)

@@ -26,7 +26,7 @@ public class UIAuth : MonoBehaviour
 
 			// Guest login is offered only for server types ordered at or below Dev in
 			// ENetworkServerType.
-			if( Root.Instance.buildSettings.serverType <= ENetworkServerType.Dev )
+			if( Root.Instance.buildSettings.serverType <= BuildSettings.ServerType.Dev )
 				authButton[ (int)eState.Guest ].SetActive( true );
 			else
 				authButton[ (int)eState.Guest ].SetActive( false );
@@ -42,7 +42,7 @@ public class UIAuth : MonoBehaviour
 		{
 			// This repeats the Android and Dev check, so guest login cannot start elsewhere even
 			// if the button is visible.
-			if( Application.platform == RuntimePlatform.Android && Root.Instance.buildSettings.serverType <= ENetworkServerType.Dev )
+			if( Application.platform == RuntimePlatform.Android && Root.Instance.buildSettings.serverType <= BuildSettings.ServerType.Dev )
 				FenvirioSDKManager.ShowGuestLoginView();
 		}	
 	}

@@ -55,7 +55,7 @@ public class UIBattleActorHP : MonoBehaviour
 		healthFront.sliderValue = 1.0f - (float)battleActor.hp / (float)battleActor.maxHp;
 		healthBack.sliderValue = healthFront.sliderValue;
 
-		followTransform = ba.sockets[(int)EHardpoint.Over];
+		followTransform = ba.sockets[(int)ESocketId.High];
 
 		// Each call turns the widget a further 270 degrees, so calling Setup twice on one instance
 		// keeps rotating it.

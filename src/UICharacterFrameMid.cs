@@ -507,13 +507,13 @@ public class UICharacterFrameMid : MonoBehaviour {
 		itemFrame[EXTENSION_SLOT+1].gameObject.SetActive(false);
 		itemFrame[EXTENSION_SLOT+2].gameObject.SetActive(false);
 		
-		if (info.GetGrade() >= EGrade.E)
+		if (info.GetGrade() >= EGrade.S)
 		{
 			itemFrame[EXTENSION_SLOT].gameObject.SetActive(true);
-			if (info.GetGrade() >= EGrade.F)
+			if (info.GetGrade() >= EGrade.SS)
 			{
 				itemFrame[EXTENSION_SLOT+1].gameObject.SetActive(true);
-				if (info.GetGrade() >= EGrade.G)
+				if (info.GetGrade() >= EGrade.SSS)
 				{
 					itemFrame[EXTENSION_SLOT+2].gameObject.SetActive(true);
 				}

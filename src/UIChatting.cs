@@ -586,7 +586,7 @@ public class UIChatting : UIManager
         {
             // Unknown players are looked up on the server; the result opens the request popup in
             // OnNetworkCallback_FindAlly.
-            NetworkManager.Instance.Call(OnNetworkCallback_FindAlly, "UserService.findUser", new object[] { (int)UserOnlineStatus.AllOnly, key});
+            NetworkManager.Instance.Call(OnNetworkCallback_FindAlly, "UserService.findUser", new object[] { (int)EFindUserType.UserKey, key});
         }
         else
         {

@@ -287,7 +287,7 @@ public class UIDailyDungeon : UIManager
 																"ERROR_GAME_NOTENOUGH_CASH",
 																"CONFIRM",
 																"UI_LABEL_SHOP",
-																GameHelper.OnMessageBoxCallback_Recharge, ((int)UIWindow.UINAME.Shop).ToString());
+																GameHelper.OnMessageBoxCallback_Recharge, ((int)UIShop.Tab.Cash).ToString());
 			}
 			else
 			{

@@ -277,7 +277,7 @@ public class UIDungeonEvent : FSM<UIDungeonEvent.State>
             else {
                 // Out of entries: special hot-time events report "cleared", all others report the
                 // daily entry limit.
-                if (info.battleAreaData.GetEVENT_TYPE() == (uint)BA_EVENT_TYPE.HOTTIME_SPECIAL) {
+                if (info.battleAreaData.GetEVENT_TYPE() == (uint)EBattleAreaEventType.Special) {
                     MessageBoxHelper.ShowMessageBoxKey_OneButton("CONFIRM", "UI_LABEL_DUNGEON_EVENT_Special_CLEAR_DESC", "CONFIRM");
                 }
                 else {

@@ -471,7 +471,7 @@ public class UIFormation : UIManager
 			return;
 		}
 		
-		if (selectedCharacterInfo.GetGrade() < ECharacterGrade.GradeS)
+		if (selectedCharacterInfo.GetGrade() < EGrade.S)
 		{
 			MessageBoxHelper.ShowMessageBoxKey_OneButton("ALERT", "MSG_ERROR_SUPERENCHANT_MATERIAL_NOTSGRADE", "CONFIRM");
 			return;
@@ -481,7 +481,7 @@ public class UIFormation : UIManager
 		// enchant is complete.
 		if (selectedCharacterInfo.GetPossibleOpenSlotCount() <= 0)
 		{
-			if (selectedCharacterInfo.CharacterData.GetGRADE() < (uint)ECharacterGrade.GradeSS)
+			if (selectedCharacterInfo.CharacterData.GetGRADE() < (uint)EGrade.SS)
 			{
 				MessageBoxHelper.ShowMessageBoxKey_OneButton("ALERT", "MSG_ERROR_SUPERENCHANT_LIMIT_BY_GRADE", "CONFIRM");
 				return;

@@ -264,15 +264,15 @@ public class UIInventorySelectCharacter : MonoBehaviour
         itemFrame[4].gameObject.SetActive(false);
         itemFrame[5].gameObject.SetActive(false);
 
-        if (info.GetGrade() >= ECharacterGrade.Five)
+        if (info.GetGrade() >= EGrade.S)
         {
             itemFrame[3].gameObject.SetActive(true);
 
-            if (info.GetGrade() >= ECharacterGrade.Six)
+            if (info.GetGrade() >= EGrade.SS)
             {
                 itemFrame[4].gameObject.SetActive(true);
 
-                if (info.GetGrade() >= ECharacterGrade.Seven)
+                if (info.GetGrade() >= EGrade.SSS)
                 {
                     itemFrame[5].gameObject.SetActive(true);
                 }

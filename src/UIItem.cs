@@ -227,7 +227,7 @@ public class UIItem : UIManager
 				}
 				else
 				{
-					MessageBoxHelper.ShowMessageBoxKey_TwoButton("CONFIRM", "ERROR_GAME_NOTENOUGH_CASH", "CONFIRM", "UI_LABEL_SHOP", GameHelper.OnMessageBoxCallback_Recharge, ((int)GameHelper.eShopTab.Cash).ToString());
+					MessageBoxHelper.ShowMessageBoxKey_TwoButton("CONFIRM", "ERROR_GAME_NOTENOUGH_CASH", "CONFIRM", "UI_LABEL_SHOP", GameHelper.OnMessageBoxCallback_Recharge, ((int)UIShop.Tab.Cash).ToString());
 				}
 			}
 		}

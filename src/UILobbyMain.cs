@@ -109,7 +109,7 @@ public class UILobbyMain : UIManager
 		// Android and the build targets the Google Play store. Any other case hides them.
 		if (goGooglePlayGameButtons != null)
 		{
-			if(GameDataManager.Instance.IsLoginKind()==EAccountType.Google && Application.platform == RuntimePlatform.Android && Root.Instance.buildSettings.storeType == BuildSettings.StoreType.GooglePlay)
+			if(GameDataManager.Instance.IsLoginKind()==(int)UIAuth.eState.Google && Application.platform == RuntimePlatform.Android && Root.Instance.buildSettings.storeType == BuildSettings.StoreType.GooglePlay)
 			{
 				Debug.Log("userName : " + Social.localUser.userName + "  userID" + Social.localUser.id);
 				goGooglePlayGameButtons.SetActive(true);
@@ -734,7 +734,7 @@ public class UILobbyMain : UIManager
 				Dictionary<uint, DataCompletion> datas = DataCompletion.GetDicDataCompletion();
 				foreach (KeyValuePair<uint, DataCompletion> item in datas)
 				{
-					if (item.Value.GetCATEGORY() != (uint)ECompletionCategory.Boss) continue;
+					if (item.Value.GetCATEGORY() != (uint)ECompletionCategory.Quest) continue;
 
 					if (item.Value.GetCONDITION()== dungeons.GetID().ToString())
 					{

@@ -89,7 +89,7 @@ public class UIMission : FSM<ECompletionTermType>
 	// 퀘스트 데이터를 리셋한다.
 	public void ReSetMissionList(){
 		// Rebuilds all lists, so stale entries from earlier calls are dropped.
-		listCompletionInfo = Root.Instance.UserInfo.GetCompletionByCategory((int)EQuestCompletionCategory.Mission);
+		listCompletionInfo = Root.Instance.UserInfo.GetCompletionByCategory((int)ECompletionCategory.Mission);
 		
 		for(int i=0; i<listMissionInfo.Length; i++){
 			listMissionInfo[i] = new List<CompletionInfo>();
@@ -100,7 +100,7 @@ public class UIMission : FSM<ECompletionTermType>
 			if(Root.Instance.UserInfo.isCompleteTutorial && CompletionInfo.IsTutorial(listCompletionInfo[i].id)){
 				continue;
 			}
-			if(listCompletionInfo[i].category!=(int)(int)EQuestCompletionCategory.Mission){
+			if(listCompletionInfo[i].category!=(int)(int)ECompletionCategory.Mission){
 				continue;
 			}
 			
@@ -109,14 +109,14 @@ public class UIMission : FSM<ECompletionTermType>
 				continue;
 			}
 			
-			if(listCompletionInfo[i].termType == (int)ECompletionTermType.forever){ //계속 달성해야되는 quest
+			if(listCompletionInfo[i].termType == (int)ECompletionTermType.Once){ //계속 달성해야되는 quest
                 // Forever-type entries go to Achievement (0) or CompletedAchievement (1); this
                 // relies on ECompletionRewardState none and completed equalling those indices.
-                int state = (listCompletionInfo[i].rewardState==(int)ECompletionRewardState.completed) ? (int)ECompletionRewardState.completed : (int)ECompletionRewardState.none;
+                int state = (listCompletionInfo[i].rewardState==(int)ECompletionRewardState.즉시실행) ? (int)ECompletionRewardState.즉시실행 : (int)ECompletionRewardState.불가;
 				listMissionInfo[state].Add(listCompletionInfo[i]);				
-			}else if(listCompletionInfo[i].termType == (int)ECompletionTermType.week){ // 주간
+			}else if(listCompletionInfo[i].termType == (int)ECompletionTermType.Weekly){ // 주간
 				listMissionInfo[(int)Tab.Weekly].Add(listCompletionInfo[i]);
-			}else if(listCompletionInfo[i].termType == (int)ECompletionTermType.day){ //일일
+			}else if(listCompletionInfo[i].termType == (int)ECompletionTermType.Daily){ //일일
 				listMissionInfo[(int)Tab.Daily].Add(listCompletionInfo[i]);
 			}
 		}

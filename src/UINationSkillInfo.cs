@@ -252,7 +252,7 @@ public class UINationSkillInfo : UIManager
 			{
 				MessageBoxHelper.ShowMessageBoxKey_TwoButton("CONFIRM", "ERROR_GAME_NOTENOUGH_CASH",
 				                                             "CONFIRM", "UI_LABEL_SHOP",
-				                                             new MessageBox.buttonDelegate(GameHelper.OnMessageBoxCallback_Recharge), ((int)EChargePopup.NationSkill).ToString());
+				                                             new MessageBox.buttonDelegate(GameHelper.OnMessageBoxCallback_Recharge), ((int)UIShop.Tab.Cash).ToString());
 			}
 			else
 			{

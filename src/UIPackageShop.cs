@@ -481,7 +481,7 @@ public class UIPackageShop : FSM<UIPackageShop.State>
             selectedItemID = uint.Parse( data);
 
             // Guest accounts get an extra warning before the purchase check is sent to the server.
-            if( GameDataManager.Instance.IsLoginKind() == (int)ELoginType.Guest)
+            if( GameDataManager.Instance.IsLoginKind() == (int)UIAuth.eState.Guest)
             {
                 MessageBoxHelper.ShowMessageBoxKey_TwoButton("ALERT", "MSG_WARNING_BUY_XES_AS_A_GUEST", "NO", "YES", OnMessageBoxCallback_BuyGeustWarning, data);
             }

@@ -658,7 +658,7 @@ public class UISelectBattleArea : UIManager
                 var completionDict = DataCompletion.GetDicDataCompletion();
                 foreach (var item in completionDict)
                 {
-                    if (item.Value.GetCATEGORY() != (uint)EMissionType.DUNGEON )
+                    if (item.Value.GetCATEGORY() != (uint)ECompletionCategory.Quest )
                     {
                         continue;
                     }

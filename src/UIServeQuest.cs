@@ -121,7 +121,7 @@ public class UIServeQuest : UIManager
 		}
 
 		DataCompletion dataCom = DataCompletion.GetByID(id);
-		if( (ECompletionCategory)dataCom.GetCATEGORY() != ECompletionCategory.ECC_Quest )
+		if( (ECompletionCategory)dataCom.GetCATEGORY() != ECompletionCategory.Quest )
 		{
 			Debug.LogError( "OnClickGoQuest Category is not Quest! " + (ECompletionCategory)dataCom.GetCATEGORY() );
 			return;
@@ -129,7 +129,7 @@ public class UIServeQuest : UIManager
 
 		// Only normal-dungeon quests open a screen; their CONDITION string holds the dungeon id,
 		// and uint.Parse throws if it is not a number.
-		if( dataCom.GetTYPE() == (uint)ECompletionType.ECT_Dungeon_Normal )
+		if( dataCom.GetTYPE() == (uint)ECompletionType.ClearDungeon )
 		{
 			DataDungeon data = DataDungeon.GetByID(uint.Parse( dataCom.GetCONDITION() ));
 			UISelectDungeonNew ui = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>(string.Empty);

@@ -143,10 +143,10 @@ public class UIShop : FSM<UIShop.Tab>
 
 	void RefreshEvent()
 	{
-		listCompletionInfo = Root.Instance.UserInfo.GetCompletionByCategory((int)ECompletionCategory.ECC_Shop);
+		listCompletionInfo = Root.Instance.UserInfo.GetCompletionByCategory((int)ECompletionCategory.Event);
 		// Only unclaimed cash-charge rewards count; the notice shows the reward value of the first
 		// one.
-		listCompletionInfo = listCompletionInfo.FindAll(c => { return c.rewardState == 0 && c.type == (uint)ECompletionType.ECT_Cash_Charge; } );
+		listCompletionInfo = listCompletionInfo.FindAll(c => { return c.rewardState == 0 && c.type == (uint)ECompletionType.PurchaseAdd; } );
 
 		btnNoticeFlag.SetActive(listCompletionInfo.Count > 0);
 		if(listCompletionInfo.Count > 0)

@@ -705,7 +705,7 @@ public class UIShopItem : MonoBehaviour
 					NetworkManager.Instance.Call(OnNetworkCallback_BuyGold, "ShopService.buyGold", uint.Parse(this.name));
                     break;
                 case EShopCategory.Cash:                                
-                    if(GameDataManager.Instance.IsLoginKind() == (int)EGameLoginKind.GUEST)
+                    if(GameDataManager.Instance.IsLoginKind() == (int)UIAuth.eState.Guest)
                     {
                         MessageBoxHelper.ShowMessageBoxKey_TwoButton("ALERT", "MSG_WARNING_BUY_XES_AS_A_GUEST", "NO"
                             , "YES", OnMessageBoxCallback_BuyGeustWarning, string.Empty);

@@ -910,7 +910,7 @@ public class UITreasureIsland : UIManager
         int instantPrice = NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("prices", "treasureIslandDungeonTicket");
         if (Root.Instance.UserInfo.GetDungeonTicketCount() < instantPrice)
         {
-            MessageBoxHelper.ShowMessageBoxKey_TwoButton("CONFIRM", "ERROR_GAME_NOTENOUGH_DUNGEONTICKET", "CONFIRM", "UI_LABEL_SHOP", GameHelper.OnMessageBoxCallback_Recharge, ((int)GameDataManager.ED_GAMEMONEYTYPE.DUNGEON_TICKET).ToString());
+            MessageBoxHelper.ShowMessageBoxKey_TwoButton("CONFIRM", "ERROR_GAME_NOTENOUGH_DUNGEONTICKET", "CONFIRM", "UI_LABEL_SHOP", GameHelper.OnMessageBoxCallback_Recharge, ((int)UIShop.Tab.Item).ToString());
         }
         else
         {

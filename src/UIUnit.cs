@@ -244,7 +244,7 @@ public class UIUnit : FSM<UIUnit.State>
                 if (charInfo.Key == SelectedCharacterInfo.Key)
                     continue;
 
-                if (charInfo.GetGrade() < EGrade.GRADE_SERIAL_FIVE || (charInfo.GetGrade() > SelectedCharacterInfo.GetGrade()))
+                if (charInfo.GetGrade() < EGrade.S || (charInfo.GetGrade() > SelectedCharacterInfo.GetGrade()))
                     continue;
 
                 if (charInfo.CharacterData.GetROOT_CHARACTER().GetID() != SelectedCharacterInfo.CharacterData.GetROOT_CHARACTER().GetID())

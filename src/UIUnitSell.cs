@@ -72,7 +72,7 @@ public class UIUnitSell : MonoBehaviour
 		{
 			CharInfo info = Root.Instance.UserInfo.GetCharInfoByKey(iter.Current);
 			// Any grade of R or above asks for confirmation before selling.
-			if (info.GetGrade() >= EGrade.R)
+			if (info.GetGrade() >= EGrade.A)
 				highGradeExist = true;
 
 			if (keyValues.Length > 0)

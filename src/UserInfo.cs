@@ -1171,7 +1171,7 @@ public class UserInfo
   {
     foreach (MaterialItem materialItem in listMaterialItemInfo)
     {
-      if (materialItem.data != null && materialItem.data.GetTYPE() == (uint)EMaterialItemType.DungeonTicket)
+      if (materialItem.data != null && materialItem.data.GetTYPE() == (uint)EMaterialType.DungeonTicket)
       {
         return materialItem.bundleCount;
       }
@@ -1185,7 +1185,7 @@ public class UserInfo
     {
       // There is no null check on data here, unlike GetDungeonTicketCount. A material with missing
       // data throws.
-      if (materialItem.data.GetTYPE() == (uint)EMaterialItemType.DungeonTicket)
+      if (materialItem.data.GetTYPE() == (uint)EMaterialType.DungeonTicket)
       {
         return materialItem.key;
       }
@@ -1469,7 +1469,7 @@ public class UserInfo
       }
 
     }
-    if (ci.dataCompletion != null && ci.dataCompletion.GetGOOGLE_ACHIEVEMENT_ID() != null && ci.dataCompletion.GetTERM_TYPE() == (uint)ETermType.Unlimited)
+    if (ci.dataCompletion != null && ci.dataCompletion.GetGOOGLE_ACHIEVEMENT_ID() != null && ci.dataCompletion.GetTERM_TYPE() == (uint)ECompletionTermType.Once)
     {
       FenvirioSDKManager.PostingAchievement(ci.dataCompletion.GetGOOGLE_ACHIEVEMENT_ID());
     }
@@ -1617,7 +1617,7 @@ public class UserInfo
       // with count 0. This happens only after their opener's count is reached.
       if (order == 0)
       {
-        if (category != (int)ECompletionCategory.Normal || keyValue != 0)
+        if (category != (int)ECompletionCategory.Mission || keyValue != 0)
         {
 
           CompletionInfo info = GetCompletion(pair.Value.GetID());
@@ -1647,7 +1647,7 @@ public class UserInfo
 
       // Normal completions with no start time and no keyed condition are counted by type. All
       // others are counted by their own id.
-      if (category == (int)ECompletionCategory.Normal && pair.Value.GetSTART_TIME() == null && keyValue == 0)
+      if (category == (int)ECompletionCategory.Mission && pair.Value.GetSTART_TIME() == null && keyValue == 0)
       {
         count = GetCompletionCount(order, pair.Value.GetTYPE());
 
@@ -1992,7 +1992,7 @@ public class UserInfo
 
       // remain tutorial message
       // completeTutorial == false 라면 MAIL TYPE_TUTORIAL 이 아니면 저장하지 않는다.
-      if (!isCompleteTutorial && mailInfo.mainType != (int)EMailMainType.TYPE_TUTORIAL)
+      if (!isCompleteTutorial && mailInfo.mainType != (int)EMailType.Tutorial)
       {
         continue;
       }
@@ -3136,8 +3136,8 @@ public class UserInfo
                     // Monthly items are also kept in myMonthlyItems. That list is never cleared
                     // here, so setting Rebuy twice appends duplicates. Only GetMonthlyInfo's first
                     // match is used.
-                    if (uint.Parse(id.ToString()) == (uint)EMonthlyItemID.Monthly ||
-                        uint.Parse(id.ToString()) == (uint)EMonthlyItemID.MonthlyPremium)
+                    if (uint.Parse(id.ToString()) == (uint)DataShop.eShopID.MONTHLY ||
+                        uint.Parse(id.ToString()) == (uint)DataShop.eShopID.MONTHLY_PREMIUM)
                     {
                         MonthlyInfo monthly = new MonthlyInfo();
                         monthly.id = uint.Parse(id.ToString());
@@ -3164,8 +3164,8 @@ public class UserInfo
         else
             rebuyInfoList[id] = rebuyInfo;
 
-        if (id == (uint)EMonthlyItemID.Monthly ||
-            id == (uint)EMonthlyItemID.MonthlyPremium)
+        if (id == (uint)DataShop.eShopID.MONTHLY ||
+            id == (uint)DataShop.eShopID.MONTHLY_PREMIUM)
         {
 
             //Monthly Item Prev Data
@@ -3199,20 +3199,20 @@ public class UserInfo
         if (rebuyInfoList.ContainsKey(id) == false)
             rebuyInfoList.Add(id, new RebuyInfo());
 
-        if (id == (uint)EMonthlyItemID.Monthly ||
-            id == (uint)EMonthlyItemID.MonthlyPremium)
+        if (id == (uint)DataShop.eShopID.MONTHLY ||
+            id == (uint)DataShop.eShopID.MONTHLY_PREMIUM)
         {
             // Monthly Premium과 Monthly 가 Update Info가 다른다.
-            if (rebuyInfoList.ContainsKey((uint)EMonthlyItemID.Monthly) &&
-                rebuyInfoList.ContainsKey((uint)EMonthlyItemID.MonthlyPremium))
+            if (rebuyInfoList.ContainsKey((uint)DataShop.eShopID.MONTHLY) &&
+                rebuyInfoList.ContainsKey((uint)DataShop.eShopID.MONTHLY_PREMIUM))
             {
                 // Despite the names, premiumInfo holds the Monthly entry and monthlyInfo the
                 // MonthlyPremium entry. When both expiry strings are equal, the entry for id is
                 // returned unchanged.
                 RebuyInfo premiumInfo =
-                      rebuyInfoList[(uint)EMonthlyItemID.Monthly];
+                      rebuyInfoList[(uint)DataShop.eShopID.MONTHLY];
                 RebuyInfo monthlyInfo =
-                       rebuyInfoList[(uint)EMonthlyItemID.MonthlyPremium];
+                       rebuyInfoList[(uint)DataShop.eShopID.MONTHLY_PREMIUM];
                 if (premiumInfo.expiredTime ==
                     monthlyInfo.expiredTime)
                 {
@@ -3221,15 +3221,15 @@ public class UserInfo
             }
 
             // Monthly Premium의 Expired된 Data
-            if (rebuyInfoList.ContainsKey((uint)EMonthlyItemID.Monthly))
+            if (rebuyInfoList.ContainsKey((uint)DataShop.eShopID.MONTHLY))
             {
                 RebuyInfo monthlyInfo =
-                    rebuyInfoList[(uint)EMonthlyItemID.Monthly];
+                    rebuyInfoList[(uint)DataShop.eShopID.MONTHLY];
                 if (monthlyInfo.expiredTime != null)
                 {
                     TimeSpan remainTime =
                        System.DateTime.Parse(
-                            this.rebuyInfoList[(uint)EMonthlyItemID.Monthly].expiredTime)
+                            this.rebuyInfoList[(uint)DataShop.eShopID.MONTHLY].expiredTime)
                        - TimeHelper.GetServerCurrentTime();
                     // The copy happens while Monthly's expiry is still in the future. It makes
                     // both ids share one RebuyInfo value, so later reads of either id see the same
@@ -3238,24 +3238,24 @@ public class UserInfo
                     {
                         Debug.LogError("MONTHLY expiredTime");
 
-                        if (rebuyInfoList.ContainsKey((uint)EMonthlyItemID.MonthlyPremium) == false)
-                            rebuyInfoList.Add((uint)EMonthlyItemID.MonthlyPremium, new RebuyInfo());
-                        rebuyInfoList[(uint)EMonthlyItemID.MonthlyPremium] =
-                            rebuyInfoList[(uint)EMonthlyItemID.Monthly];
+                        if (rebuyInfoList.ContainsKey((uint)DataShop.eShopID.MONTHLY_PREMIUM) == false)
+                            rebuyInfoList.Add((uint)DataShop.eShopID.MONTHLY_PREMIUM, new RebuyInfo());
+                        rebuyInfoList[(uint)DataShop.eShopID.MONTHLY_PREMIUM] =
+                            rebuyInfoList[(uint)DataShop.eShopID.MONTHLY];
                     }
                 }
             }
 
             //Monthly Item Expired되었을 경우
-            if (rebuyInfoList.ContainsKey((uint)EMonthlyItemID.MonthlyPremium))
+            if (rebuyInfoList.ContainsKey((uint)DataShop.eShopID.MONTHLY_PREMIUM))
             {
                 RebuyInfo mothlyPreInfo =
-                   rebuyInfoList[(uint)EMonthlyItemID.MonthlyPremium];
+                   rebuyInfoList[(uint)DataShop.eShopID.MONTHLY_PREMIUM];
                 if (mothlyPreInfo.expiredTime != null)
                 {
                     TimeSpan remainTime =
                         System.DateTime.Parse(
-                             this.rebuyInfoList[(uint)EMonthlyItemID.MonthlyPremium].expiredTime)
+                             this.rebuyInfoList[(uint)DataShop.eShopID.MONTHLY_PREMIUM].expiredTime)
                         - TimeHelper.GetServerCurrentTime();
                     // This runs after the Monthly copy. If both are still active, the Premium
                     // entry (possibly just copied from Monthly) is copied back to Monthly, so the
@@ -3264,10 +3264,10 @@ public class UserInfo
                     {
                         Debug.LogError("MONTHLY_PREMIUM expiredTime");
 
-                        if (rebuyInfoList.ContainsKey((uint)EMonthlyItemID.Monthly) == false)
-                            rebuyInfoList.Add((uint)EMonthlyItemID.Monthly, new RebuyInfo());
-                        rebuyInfoList[(uint)EMonthlyItemID.Monthly] =
-                            rebuyInfoList[(uint)EMonthlyItemID.MonthlyPremium];
+                        if (rebuyInfoList.ContainsKey((uint)DataShop.eShopID.MONTHLY) == false)
+                            rebuyInfoList.Add((uint)DataShop.eShopID.MONTHLY, new RebuyInfo());
+                        rebuyInfoList[(uint)DataShop.eShopID.MONTHLY] =
+                            rebuyInfoList[(uint)DataShop.eShopID.MONTHLY_PREMIUM];
                     }
                 }
             }
