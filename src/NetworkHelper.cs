@@ -107,7 +107,7 @@ public class NetworkHelper
 		if (maintenance != null && maintenance.ContainsKey("maintenance") && (string)maintenance["maintenance"] == "1") 
 		{
 			// GM and higher accounts skip maintenance and every check after it.
-			if ((int)Root.Instance.UserInfo.UserType >= (int)UserType.GM)
+			if ((int)Root.Instance.UserInfo.UserType >= (int)EUserType.Manager)
 			{				
 				return;
 			}

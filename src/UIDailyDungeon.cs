@@ -209,11 +209,11 @@ public class UIDailyDungeon : UIManager
 	void DailyTutorial()
 	{
 		// The tutorial shows only once: the flag is cleared and saved right after.
-		if (GameDataManager.Instance.IsOpenContents(INDEX_CONTENTS.DAILYDICE))
+		if (GameDataManager.Instance.IsOpenContents((int)EContentsByLastDungeon.Daily))
 		{
 			UIWindowManager.Instance.OnShowUIWindow("UIScriptPortrait", true);
 			scriptPortrait.Set("TUTORIAL_OPEN_DAYWK_01", true);
-			GameDataManager.Instance.SetOpenContents(INDEX_CONTENTS.DAILYDICE, false);
+			GameDataManager.Instance.SetOpenContents((int)EContentsByLastDungeon.Daily, false);
 			GameDataManager.Instance.Save();
 		}
 	}

@@ -618,29 +618,29 @@ public class UIRewardShellGame : FSM<UIRewardShellGame.State>
 
 				string text_ = Localization.instance.Get("UI_LABEL_OPEN_NOTICE_" + ((EContentsByLastDungeon)i).ToString());
 				
-				if (i == (int)EContentsByLastDungeon.ARENA) {
+				if (i == (int)EContentsByLastDungeon.Arena) {
 					text_ += ";Arena";
 					
 					GameDataManager.Instance.SetOpenContents(1, true);
-				} else if (i == (int)EContentsByLastDungeon.RAID_DROP_BOSS_1
-						|| i == (int)EContentsByLastDungeon.RAID_DROP_BOSS_2
-						|| i == (int)EContentsByLastDungeon.RAID_DROP_BOSS_3
-						|| i == (int)EContentsByLastDungeon.RAID_SUMMON_BOSS
-						|| i == (int)EContentsByLastDungeon.RAID_HERO_BOSS
-						|| i == (int)EContentsByLastDungeon.RAID_SNIPING_BOSS
-						|| i == (int)EContentsByLastDungeon.EVENT_TAKER
-						|| i == (int)EContentsByLastDungeon.EVENT_SNEAKERS
-						|| i == (int)EContentsByLastDungeon.EVENT_VIKINGS) {
+				} else if (i == (int)EContentsByLastDungeon.MultiRaidNormal
+						|| i == (int)EContentsByLastDungeon.MultiRaidHard
+						|| i == (int)EContentsByLastDungeon.SingleRaidEasy
+						|| i == (int)EContentsByLastDungeon.MultiRaidEasy
+						|| i == (int)EContentsByLastDungeon.SingleRaidNormal
+						|| i == (int)EContentsByLastDungeon.SingleRaidHard
+						|| i == (int)EContentsByLastDungeon.MultiRaidSpiderQueenEasy
+						|| i == (int)EContentsByLastDungeon.SingleRaidSpiderQueenEasy
+						|| i == (int)EContentsByLastDungeon.MultiRaidSpiderQueenNormal || i == (int)EContentsByLastDungeon.SingleRaidSpiderQueenNoraml) {
 					text_ += ";Raid";
 					
-					if (i == (int)EContentsByLastDungeon.RAID_SUMMON_BOSS) {
+					if (i == (int)EContentsByLastDungeon.MultiRaidEasy) {
 						GameDataManager.Instance.SetOpenContents(2, true);
 					}
-				} else if (i == (int)EContentsByLastDungeon.TREASURE) {
+				} else if (i == (int)EContentsByLastDungeon.Treasure) {
 					text_ += ";TreasureIsland";
 					
 					GameDataManager.Instance.SetOpenContents(0, true);
-				} else if (i == (int)EContentsByLastDungeon.DAILY_EVENT) {
+				} else if (i == (int)EContentsByLastDungeon.Daily) {
 					text_ += ";DailyDungeon";
 					
 					GameDataManager.Instance.SetOpenContents(5, true);

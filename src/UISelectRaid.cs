@@ -179,16 +179,16 @@ public class UISelectRaid : UIManager
             case Monster.Cyclop:
                 switch (level)
                 {
-                    case eLevelState.Easy: return mode == eMode.Multi ? DataDungeon.eDungeonID.BossTest : DataDungeon.eDungeonID.SingleRaid_Alpha_Easy;
-                    case eLevelState.Normal: return mode == eMode.Multi ? DataDungeon.eDungeonID.BossTest02 : DataDungeon.eDungeonID.SingleRaid_Alpha_Normal;
-                    case eLevelState.Hard: return mode == eMode.Multi ? DataDungeon.eDungeonID.BossTest03 : DataDungeon.eDungeonID.SingleRaid_Alpha_Hard;
+                    case eLevelState.Easy: return mode == eMode.Multi ? DataDungeon.eDungeonID.E_MULTI_RAID : DataDungeon.eDungeonID.E_SINGLE_RAID;
+                    case eLevelState.Normal: return mode == eMode.Multi ? DataDungeon.eDungeonID.N_MULTI_RAID : DataDungeon.eDungeonID.N_SINGLE_RAID;
+                    case eLevelState.Hard: return mode == eMode.Multi ? DataDungeon.eDungeonID.H_MULTI_RAID : DataDungeon.eDungeonID.H_SINGLE_RAID;
                 }
                 break;
             case Monster.SpiderQueen:
                 switch (level)
                 {
-                    case eLevelState.Easy: return mode == eMode.Multi ? DataDungeon.eDungeonID.SpiderQueen_Solo_Easy : DataDungeon.eDungeonID.SpiderQueen_Multi_Easy;
-                    case eLevelState.Normal: return mode == eMode.Multi ? DataDungeon.eDungeonID.SpiderQueen_Solo_Normal : DataDungeon.eDungeonID.Invasion_Spider_Queen_Normal;
+                    case eLevelState.Easy: return mode == eMode.Multi ? DataDungeon.eDungeonID.E_SWN_RAID_MULTI : DataDungeon.eDungeonID.E_SWN_RAID_SINGLE;
+                    case eLevelState.Normal: return mode == eMode.Multi ? DataDungeon.eDungeonID.N_SWN_RAID_MULTI : DataDungeon.eDungeonID.N_SWN_RAID_SINGLE;
                 }
                 break;
         }
@@ -206,16 +206,16 @@ public class UISelectRaid : UIManager
             case Monster.Cyclop:
                 switch (level)
                 {
-                    case eLevelState.Easy: return mode == eMode.Multi ? EContentsByLastDungeon.Boss_Test : EContentsByLastDungeon.Single_Raid_Alpha_Easy;
-                    case eLevelState.Normal: return mode == eMode.Multi ? EContentsByLastDungeon.Raid_Hard : EContentsByLastDungeon.Single_Raid_Alpha_Normal;
-                    case eLevelState.Hard: return mode == eMode.Multi ? EContentsByLastDungeon.Raid_VeryHard : EContentsByLastDungeon.Single_Raid_Alpha_Hard;
+                    case eLevelState.Easy: return mode == eMode.Multi ? EContentsByLastDungeon.MultiRaidEasy : EContentsByLastDungeon.SingleRaidEasy;
+                    case eLevelState.Normal: return mode == eMode.Multi ? EContentsByLastDungeon.MultiRaidNormal : EContentsByLastDungeon.SingleRaidNormal;
+                    case eLevelState.Hard: return mode == eMode.Multi ? EContentsByLastDungeon.MultiRaidHard : EContentsByLastDungeon.SingleRaidHard;
                 }
                 break;
             case Monster.SpiderQueen:
                 switch (level)
                 {
-                    case eLevelState.Easy: return mode == eMode.Multi ? EContentsByLastDungeon.Spider_Queen_Easy : EContentsByLastDungeon.Spider_Queen_Multi_Easy;
-                    case eLevelState.Normal: return mode == eMode.Multi ? EContentsByLastDungeon.Spider_Queen_Multi_Normal : EContentsByLastDungeon.Spider_Queen_Hard;
+                    case eLevelState.Easy: return mode == eMode.Multi ? EContentsByLastDungeon.MultiRaidSpiderQueenEasy : EContentsByLastDungeon.SingleRaidSpiderQueenEasy;
+                    case eLevelState.Normal: return mode == eMode.Multi ? EContentsByLastDungeon.MultiRaidSpiderQueenNormal : EContentsByLastDungeon.SingleRaidSpiderQueenNoraml;
                 }
                 break;
         }

@@ -383,11 +383,11 @@ public class UITreasureIsland : UIManager
 
 	void TreasureTutorial()
 	{
-		if (GameDataManager.Instance.IsOpenContents(GameDataManager.ED_OPENCONTENTS.TREASURE) == true)
+		if (GameDataManager.Instance.IsOpenContents((int)EContentsByLastDungeon.Treasure) == true)
 		{
 			scriptPortrait.gameObject.SetActive(true);
 			scriptPortrait.Set("TUTORIAL_OPEN_TREASURE_01", true);
-			GameDataManager.Instance.SetOpenContents(GameDataManager.ED_OPENCONTENTS.TREASURE, false);
+			GameDataManager.Instance.SetOpenContents((int)EContentsByLastDungeon.Treasure, false);
 			GameDataManager.Instance.Save();
 		}
 	}

@@ -669,12 +669,12 @@ public class UserInfo
       return true;
 
     bool isOpen = false;
-    if (contents == EContentsByUserLevel.Special)
+    if (contents == EContentsByUserLevel.NormalShop)
     {
       List<DataSpecialShop> shopDataList = GameHelper.GetSpecialShopListByType(ESpecialShopType.Normal);
       isOpen = (shopDataList.Count > 0 && shopDataList[0].GetLIMIT_USER_LEVEL() <= Level);
     }
-    else if (contents >= EContentsByUserLevel.Nation_Skill_1 && contents <= EContentsByUserLevel.Nation_Skill_15)
+    else if (contents >= EContentsByUserLevel.NationSkill_0 && contents <= EContentsByUserLevel.NationSkill_14)
     {
       int min = NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("etc", "nationSkillMinUserLevel");
       int step = NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("etc", "nationSkillUserLevelStep");
@@ -707,17 +707,17 @@ public class UserInfo
         if (IsOpenContentByUserLevel((EContentsByUserLevel)i))
         {
           UserLevelContentsOpenFlag |= (1 << (i & 31));
-          if ((EContentsByUserLevel)i == EContentsByUserLevel.Special)
+          if ((EContentsByUserLevel)i == EContentsByUserLevel.NormalShop)
           {
             Messenger<string>.Broadcast("OnPushNotice", Localization.instance.Get("UI_LABEL_OPEN_NOTICE_" + ((EContentsByUserLevel)i).ToString()) + ";Magi", MessengerMode.DONT_REQUIRE_LISTENER);
           }
-          else if ((EContentsByUserLevel)i >= EContentsByUserLevel.Nation_Skill_1 && (EContentsByUserLevel)i <= EContentsByUserLevel.Nation_Skill_15)
+          else if ((EContentsByUserLevel)i >= EContentsByUserLevel.NationSkill_0 && (EContentsByUserLevel)i <= EContentsByUserLevel.NationSkill_14)
           {
             DataNation nationData = DataNation.GetByEnumID(((ENation)SelectedNation).ToString().ToUpper());
             if (nationData != null)
             {
               // Enum distance from Nation_Skill_1 gives the nation's zero-based skill index.
-              DataSkill skillData = nationData.GetSKILL_ID(i - (int)EContentsByUserLevel.Nation_Skill_1);
+              DataSkill skillData = nationData.GetSKILL_ID(i - (int)EContentsByUserLevel.NationSkill_0);
               if (skillData != null)
               {
                 string str = string.Format(Localization.instance.Get("UI_LABEL_OPEN_NOTICE_NATION_SKILL"), skillData.GetNAME());
@@ -725,7 +725,7 @@ public class UserInfo
               }
             }
           }
-          else if ((EContentsByUserLevel)i == EContentsByUserLevel.Arena)
+          else if ((EContentsByUserLevel)i == EContentsByUserLevel.HeroTournament)
           {
             Messenger<string>.Broadcast("OnPushNotice", Localization.instance.Get("UI_LABEL_OPEN_NOTICE_" + ((EContentsByUserLevel)i).ToString()) + ";Arena", MessengerMode.DONT_REQUIRE_LISTENER);
           }
