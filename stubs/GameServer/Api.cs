@@ -1,0 +1,264 @@
+// Stand-in for the game server's API services: answers each call of the start path with the fields its client callback reads.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace GameServerStandIn
+{
+	/// <summary>
+	/// Dispatches "Service.method" calls. Calls other than GlobalService and LoginService carry
+	/// accountKey, sessionKey and sequence as their first three params (NetworkManager.CallRpc);
+	/// their replies echo the sequence. Numbers the client unboxes as long go out as JSON numbers,
+	/// fields it parses from strings go out as strings.
+	/// </summary>
+	public class Api
+	{
+		public const int ERROR_SESSION_INVALID = 1502;
+		public const int ERROR_SYSTEM_UNKNOWN_API = 1;
+		public const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
+
+		private readonly GameServer server;
+		private readonly Dictionary<string, Func<Call, Dictionary<string, object>>> handlers = new Dictionary<string, Func<Call, Dictionary<string, object>>>();
+
+		public class Call
+		{
+			public Packet Packet;
+			public Account Account;
+			/// <summary>The call's own arguments, after the session params.</summary>
+			public List<string> Args;
+			public string Arg(int index) { return index < Args.Count ? Args[index] : string.Empty; }
+		}
+
+		public Api(GameServer server)
+		{
+			this.server = server;
+
+			handlers["GlobalService.getEnvironmentInfos"] = GetEnvironmentInfos;
+			handlers["LoginService.login"] = Login;
+			handlers["GlobalService.getGameExtraInfos"] = c => ReadJson("gameExtraInfos.json");
+			handlers["UserService.loginUser"] = LoginUser;
+			handlers["CharacterService.getMyCharacters"] = GetMyCharacters;
+			handlers["ItemService.getMyItems"] = c => Reply("equipItems", new List<object>(), "materials", new List<object>());
+			handlers["DeckService.getMyDecks"] = GetMyDecks;
+			handlers["UserService.getNationSkill"] = GetNationSkill;
+			handlers["AllyService.getMyAllies"] = c => Reply("allies", new List<object>());
+			handlers["CompletionService.getMyCompletions"] = c => Reply("completions", new List<object>());
+			handlers["CollectionBookService.getMyCollectionBook"] = c => Reply("collectionBook", new List<object>());
+			handlers["ShopService.getPackageShop"] = c => Reply("packageShop", new List<object>());
+			handlers["GlobalService.getWheelOfDestinyRank"] = c => Reply("totalUser", 1, "buyCharacterCount", 0, "rank", 0);
+			handlers["UserService.attendance"] = Attendance;
+			handlers["DungeonService.getMyClearedDungeonIDs"] = c => Reply("clearedDungeonIDs", new List<object>());
+			handlers["GlobalService.getNotices"] = c => Reply("notices", new List<object>());
+			handlers["UserService.getBadgeCount"] = c => Reply("badgeCount", Reply("mailCount", 0, "allyCount", 0, "receiveAllyCount", 0));
+			handlers["CompletionService.getMyCompetionsByJson"] = c => Reply("completions", string.Empty, "rebuy", string.Empty);
+			handlers["UserService.keepalive"] = c => Reply();
+		}
+
+		public void Add(string api, Func<Call, Dictionary<string, object>> handler)
+		{
+			handlers[api] = handler;
+		}
+
+		public byte[] Handle(byte[] body)
+		{
+			Packet packet = Packet.Decode(body, GameServer.PacketKey);
+			Call call = new Call { Packet = packet, Args = packet.Params };
+			Dictionary<string, object> reply;
+
+			lock (server.Calls)
+				server.Calls.Add(packet.Api);
+
+			bool sessionCall = !packet.Api.StartsWith("GlobalService.") && !packet.Api.StartsWith("LoginService.");
+			if (sessionCall)
+			{
+				call.Account = server.Accounts.BySession(packet.Param(0), packet.Param(1));
+				call.Args = packet.Params.GetRange(Math.Min(3, packet.Params.Count), Math.Max(0, packet.Params.Count - 3));
+			}
+
+			Func<Call, Dictionary<string, object>> handler;
+			if (sessionCall && call.Account == null)
+				reply = Error(ERROR_SESSION_INVALID, "session invalid");
+			else if (!handlers.TryGetValue(packet.Api, out handler))
+				reply = Error(ERROR_SYSTEM_UNKNOWN_API, "unknown api " + packet.Api);
+			else
+				reply = handler(call);
+
+			if (sessionCall && !reply.ContainsKey("errorCode"))
+				reply["sequence"] = long.Parse(packet.Param(2));
+
+			server.Log(string.Format("[GameServer] {0}({1}){2} -> {3}", packet.Api, string.Join(", ", call.Args),
+				packet.Encrypted ? " encrypted" : string.Empty, JsonSerializer.Serialize(reply)));
+			return Packet.EncodeReply(reply, packet.Encrypted, GameServer.PacketKey);
+		}
+
+		public static Dictionary<string, object> Reply(params object[] namesAndValues)
+		{
+			Dictionary<string, object> reply = new Dictionary<string, object>();
+			for (int i = 0; i + 1 < namesAndValues.Length; i += 2)
+				reply[(string)namesAndValues[i]] = namesAndValues[i + 1];
+			return reply;
+		}
+
+		public static Dictionary<string, object> Error(int code, string message)
+		{
+			return Reply("errorCode", code, "errorMessage", message);
+		}
+
+		private Dictionary<string, object> ReadJson(string name)
+		{
+			string json = File.ReadAllText(Path.Combine(server.DataDirectory, name));
+			return JsonSerializer.Deserialize<Dictionary<string, object>>(json);
+		}
+
+		private static string Now()
+		{
+			return DateTime.Now.ToString(TimeFormat);
+		}
+
+		// Intro_Packet.OnNetworkCallback_GetEnvironmentInfos and ServerProperty.SettingEnvironmentInfos.
+		private Dictionary<string, object> GetEnvironmentInfos(Call c)
+		{
+			return Reply(
+				"gameServerIP", server.ApiUrl,
+				"patchDungeonUrl", server.BaseUrl + "/patch/dungeon",
+				"patchGameDataUrl", server.PatchGameDataUrl,
+				"patchAssetBundleUrl", server.BaseUrl + "/patch/assetbundle",
+				"patchClientUrl", server.BaseUrl + "/patch/client",
+				// No chat or battle server runs beside this one: an empty address keeps the
+				// client's chat and battle interfaces from connecting.
+				"chatManagerServerIP", server.ChatManagerServerIP,
+				"chatManagerServerPort", server.ChatManagerServerPort,
+				"battleManagerServerIP", server.BattleManagerServerIP,
+				"battleManagerServerPort", server.BattleManagerServerPort,
+				"serverTime", Now(),
+				"isStoreSubmission", false,
+				"clientDataVersion", server.DataFile.Version,
+				"globalSessionID", 1,
+				"patchType", "none");
+		}
+
+		// Intro_Packet.OnNetworkCallback_Login: params globalSessionID, channelUserID, storeType,
+		// language, bundleVersion, dataVersion, ...
+		private Dictionary<string, object> Login(Call c)
+		{
+			bool created;
+			Account account = server.Accounts.Login(c.Arg(1), out created);
+			server.Log(string.Format("[GameServer] {0} account {1} for channel user {2}", created ? "created" : "found", account.AccountKey, c.Arg(1)));
+			return Reply("accountKey", account.AccountKey, "sessionKey", account.SessionKey);
+		}
+
+		// UserInfo(Hashtable) and Intro.OnNetworkCallback_LoginUser.
+		private Dictionary<string, object> LoginUser(Call c)
+		{
+			User u = c.Account.User;
+			string now = Now();
+			return Reply(
+				"userKey", u.Key,
+				"nickName", u.Nickname,
+				"gold", u.Gold,
+				"cash", u.Cash,
+				"exp", u.Exp,
+				"gem", 0,
+				"skullRing", 0,
+				"vipExp", 0,
+				"profile", string.Empty,
+				"allyPoint", 0,
+				"selectedNation", u.SelectedNation,
+				"nations", 1 << u.SelectedNation,
+				"stamina", u.Stamina,
+				"pstamina", u.PStamina,
+				"arenaTitle", 0,
+				"lastDungeonID", 0,
+				"staminaUpdatedTime", now,
+				"pstaminaUpdatedTime", now,
+				"selectedDeckKey", u.SelectedDeckKey,
+				"leaderCharacterKey", u.Characters.Count > 0 ? u.Characters[0].Key : 0u,
+				"maxCharacterInventoryCount", 25,
+				"maxItemInventoryCount", 50,
+				"maxDeckCount", u.Decks.Count,
+				"receiveAllyPointWithPlay", 0,
+				"receiveAllyPointCountWithPlay", 0,
+				"userType", 0,
+				"dungeonRating", string.Empty,
+				"dungeonRetry", "{}",
+				"specialShop", "{}",
+				"gameDBServerID", 1,
+				"countryCode", "KR",
+				"countryCodeIndex", 0,
+				"rebuy", string.Empty,
+				"completions", string.Empty,
+				"tutorialPoint", u.TutorialPoint,
+				"gameEvents", new List<object>(),
+				"totalMatchCount", 0);
+		}
+
+		// UserInfo.SettingCharacterInfos and GameHelper.SetCharInfoByHashtable: all strings.
+		private Dictionary<string, object> GetMyCharacters(Call c)
+		{
+			List<object> list = new List<object>();
+			foreach (Character ch in c.Account.User.Characters)
+			{
+				list.Add(Reply(
+					"characterKey", ch.Key.ToString(),
+					"characterID", ch.ID.ToString(),
+					"exp", ch.Exp.ToString(),
+					"enchantCount", "0",
+					"enchantPoint", "0",
+					"skillLevel", "01000000",
+					"openEquipmentSlot", "000",
+					"ultimateCount", "0",
+					"createDate", ch.CreateDate.ToString(TimeFormat)));
+			}
+			return Reply("characters", list);
+		}
+
+		// DeckInfo.UpdateDeckSlot: deckKey and slot1..slot5 as strings.
+		private Dictionary<string, object> GetMyDecks(Call c)
+		{
+			List<object> list = new List<object>();
+			foreach (Deck d in c.Account.User.Decks)
+			{
+				Dictionary<string, object> deck = Reply("deckKey", d.Key.ToString());
+				for (int i = 0; i < d.Slots.Length; i++)
+					deck["slot" + (i + 1)] = d.Slots[i].ToString();
+				list.Add(deck);
+			}
+			return Reply("decks", list);
+		}
+
+		// UserInfo.NationSkill: skillNo1..skillNoN, N = (max - min) / step + 1 from the extra infos.
+		private Dictionary<string, object> GetNationSkill(Call c)
+		{
+			JsonElement etc = (JsonElement)ReadJson("gameExtraInfos.json")["etc"];
+			int min = etc.GetProperty("nationSkillMinUserLevel").GetInt32();
+			int max = etc.GetProperty("nationSkillMaxUserLevel").GetInt32();
+			int step = etc.GetProperty("nationSkillUserLevelStep").GetInt32();
+			Dictionary<string, object> skills = new Dictionary<string, object>();
+			for (int i = 0; i < (max - min) / step + 1; i++)
+				skills["skillNo" + (i + 1)] = "0";
+			return Reply("nationSkill", skills);
+		}
+
+		// Intro.OnNetworkCallback_Attendance and Lobby.OnNetworkCallback_Attendance: the first call
+		// of a day counts one more attendance and answers isUpdate 1.
+		private Dictionary<string, object> Attendance(Call c)
+		{
+			User u = c.Account.User;
+			int isUpdate = 0;
+			if (u.LastAttendance.Date != DateTime.Now.Date)
+			{
+				u.LastAttendance = DateTime.Now;
+				u.AttendanceCount++;
+				isUpdate = 1;
+			}
+			return Reply(
+				"isUpdate", isUpdate,
+				"attendanceCount", u.AttendanceCount,
+				"heroEventID", 0,
+				"nextHeroEventID", 0,
+				"heroEventCount", 0,
+				"returnCount", 0);
+		}
+	}
+}
