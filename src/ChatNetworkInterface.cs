@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
 using Protocol;
-using CommonLibrary;
 using System.Text.RegularExpressions;
 using System.Globalization;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using galraro.heroexplore.share.entities;
 
 /// <summary>
 /// One row of the special-shop table, read from the shared data file by Read and held in a static

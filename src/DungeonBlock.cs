@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PathologicalGames;
 
-using StateMachinePattern;
 
 [System.Serializable]
 [AddComponentMenu("Renvanix/Game/DungeonBlock")]

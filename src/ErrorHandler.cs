@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Network.ServerConfig;
 
 public class ErrorHandler
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Dorledex;
 
 /// <summary>
 /// Client-side store of timed bonus events, rebuilt by Sync from the server's event list and read

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Dorledex;
 
 /// <summary>
 /// Holds event dungeons plus the guild raid reward dungeon. The list must be set through Sync(ref)

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using XSNet;
 
 /// <summary>
 /// Inventory checks that decide whether gear, materials, skills, characters and nation skills can

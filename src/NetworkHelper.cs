@@ -1,6 +1,5 @@
 using System.Collections;
 
-using XSNet;
 
 /// <summary>
 /// Reacts to server game-status pushes with forced exits and data refreshes, and replays the last

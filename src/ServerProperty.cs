@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Network.ServerConfig;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Mult;
 
 /// <summary>
 /// Lists the returning-player rewards from one attendance row and marks today's slot with the

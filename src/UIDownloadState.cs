@@ -1,4 +1,3 @@
-using TABLE;
 using UnityEngine;
 
 public class UIDownloadState : MonoBehaviour 

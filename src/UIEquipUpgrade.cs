@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using GameDefine;
 
 /// <summary>
 /// Upgrade screen: shows the target item's upgrade path, required materials and gold cost, and

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Network;
 using UnityEngine;
 
 public partial class UIGuild : FSM<UIGuild.State>

@@ -3,12 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using GameAssetTable;
-using GameDataTable;
-using GameDefine;
 using GuildDef;
 
-using GTuple;
 using UnityEngine;
 
 public partial class UIGuild : FSM<UIGuild.State>

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Common;
 
 /// <summary>
 /// Lobby backdrop: hides content for visiting users, points arrows at newly opened content and

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Network;
 
 using UI_Message_Box = UIMessage;
 

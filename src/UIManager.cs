@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using abyss.App.Monster;
-using abyss.App.Monster.User;
-using abyss.Constant;
 
 /// <summary>
 /// Base for screens. On Awake it announces itself and wires child controls to handler methods on

@@ -1,4 +1,3 @@
-using gaia;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

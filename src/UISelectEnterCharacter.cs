@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using ReadyToFire;
-using XMNetwork;
 
 /// <summary>
 /// Lists the player's level-40-and-up characters and adds the tapped one to the selected offence or

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using ReadyToFire;
 
 /// <summary>
 /// Raid menu: first pick multi or single mode, then a monster and a difficulty, which map to a

@@ -1,6 +1,4 @@
 using UnityEngine;
-using ReadyToFire;
-using XMNetwork;
 
 /// <summary>
 /// World map of regions: marks each region as open or closed, shows the tapped one on the globe and

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityUtil;
 
 public class UISkillDetailInfo : MonoBehaviour {
 

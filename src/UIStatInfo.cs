@@ -1,4 +1,3 @@
-using gaia;
 using System;
 using UnityEngine;
 

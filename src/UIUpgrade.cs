@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TorlaNiaFramework;
 
 /// <summary>
 /// Upgrade screen: shows a maxed character, the result of its upgrade and the needed materials, and

@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets.Script.Common;
 
 namespace GuildDef
 {

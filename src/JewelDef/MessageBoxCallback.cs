@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using XNetwork;
 
 using JewelDef;
 

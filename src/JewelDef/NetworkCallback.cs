@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using XNetwork;
 
 using System.Collections;
 

@@ -1,4 +1,3 @@
-using GameStructure;
 
 namespace Tip
 {

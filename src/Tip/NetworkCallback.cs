@@ -1,4 +1,3 @@
-using GameStructure;
 using System;
 using System.Collections;
 using System.Collections.Generic;
