@@ -31,6 +31,11 @@ namespace UnityEngine
 		public WrapMode wrapMode { get; set; }
 		public AnimationBlendMode blendMode { get; set; }
 
+		public static implicit operator bool(AnimationState exists)
+		{
+			return exists != null;
+		}
+
 		public float length
 		{
 			get { return clip == null ? 0f : clip.length; }
@@ -213,6 +218,16 @@ namespace UnityEngine
 				s.enabled = true;
 				s.weight = targetWeight;
 			}
+		}
+
+		public AnimationState CrossFadeQueued(string animation)
+		{
+			return PlayQueued(animation, QueueMode.CompleteOthers);
+		}
+
+		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue)
+		{
+			return PlayQueued(animation, queue);
 		}
 
 		public AnimationState PlayQueued(string animation)

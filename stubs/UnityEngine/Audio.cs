@@ -5,6 +5,7 @@ namespace UnityEngine
 	{
 		public float length { get; set; }
 		public int frequency { get; set; } = 44100;
+		public bool isReadyToPlay { get { return true; } }
 		public int channels { get; set; } = 2;
 
 		public int samples
@@ -38,6 +39,7 @@ namespace UnityEngine
 		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 		public bool ignoreListenerVolume { get; set; }
+		public float panLevel { get; set; } = 1f;
 		public float time { get; set; }
 
 		public bool isPlaying

@@ -37,6 +37,7 @@ namespace UnityEngine
 		public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
 		public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
 		public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
+		public float[] layerCullDistances { get; set; } = new float[32];
 		public DepthTextureMode depthTextureMode { get; set; }
 		public TransparencySortMode transparencySortMode { get; set; }
 

@@ -154,7 +154,6 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Application.loadedLevelName = "";
-			PlayerPrefs.Unload();
 		}
 
 		private static List<MonoBehaviour> Live()

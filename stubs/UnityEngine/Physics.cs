@@ -111,11 +111,23 @@ namespace UnityEngine
 		public float mass { get; set; } = 1f;
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
+
+		// No simulation: the body's object goes straight there.
+		public void MovePosition(Vector3 position)
+		{
+			transform.position = position;
+		}
+
+		public void MoveRotation(Quaternion rot)
+		{
+			transform.rotation = rot;
+		}
 	}
 
 	public class Joint : Component
 	{
 		public Rigidbody connectedBody { get; set; }
+		public Vector3 connectedAnchor { get; set; }
 	}
 
 	public static class Physics

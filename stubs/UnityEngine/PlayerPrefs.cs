@@ -14,6 +14,13 @@ namespace UnityEngine
 
 		private static Dictionary<string, object> values;
 		private static string loadedFrom;
+		private static bool dirty;
+
+		// As Unity writes them when the application ends.
+		static PlayerPrefs()
+		{
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => Save();
+		}
 
 		private static string CurrentPath
 		{
@@ -27,6 +34,7 @@ namespace UnityEngine
 				string path = CurrentPath;
 				if (values == null || loadedFrom != path)
 				{
+					Save();
 					values = Read(path);
 					loadedFrom = path;
 				}
@@ -69,7 +77,7 @@ namespace UnityEngine
 		private static void Set(string key, object value)
 		{
 			Values[key] = value;
-			Save();
+			dirty = true;
 		}
 
 		private static T Get<T>(string key, T defaultValue)
@@ -101,22 +109,24 @@ namespace UnityEngine
 		{
 			if (Values.Remove(key))
 			{
-				Save();
+				dirty = true;
 			}
 		}
 
 		public static void DeleteAll()
 		{
 			Values.Clear();
-			Save();
+			dirty = true;
 		}
 
+		// Writes the preferences to the file (also done on Application.Quit and when the process ends).
 		public static void Save()
 		{
-			if (values == null)
+			if (values == null || !dirty)
 			{
 				return;
 			}
+			dirty = false;
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, object> pair in values)
 			{
@@ -130,13 +140,6 @@ namespace UnityEngine
 				Directory.CreateDirectory(dir);
 			}
 			File.WriteAllText(loadedFrom, sb.ToString(), Encoding.UTF8);
-		}
-
-		// Drops what is held in memory; the file is read again on next use.
-		internal static void Unload()
-		{
-			values = null;
-			loadedFrom = null;
 		}
 	}
 }

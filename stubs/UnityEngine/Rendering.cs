@@ -220,6 +220,11 @@ namespace UnityEngine
 
 		public int renderQueue { get; internal set; } = 2000;
 
+		public bool isSupported
+		{
+			get { return true; }
+		}
+
 		// Shaders are named, not compiled: each name gives one shader.
 		public static Shader Find(string name)
 		{
