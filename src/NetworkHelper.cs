@@ -1,6 +1,5 @@
 using System.Collections;
 
-using XSNet;
 
 /// <summary>
 /// Reacts to server game-status pushes with forced exits and data refreshes, and replays the last
@@ -107,7 +106,7 @@ public class NetworkHelper
 		if (maintenance != null && maintenance.ContainsKey("maintenance") && (string)maintenance["maintenance"] == "1") 
 		{
 			// GM and higher accounts skip maintenance and every check after it.
-			if ((int)Root.Instance.UserInfo.UserType >= (int)UserType.GM)
+			if ((int)Root.Instance.UserInfo.UserType >= (int)EUserType.Manager)
 			{				
 				return;
 			}

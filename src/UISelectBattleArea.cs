@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClientService;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -658,7 +657,7 @@ public class UISelectBattleArea : UIManager
                 var completionDict = DataCompletion.GetDicDataCompletion();
                 foreach (var item in completionDict)
                 {
-                    if (item.Value.GetCATEGORY() != (uint)EMissionType.DUNGEON )
+                    if (item.Value.GetCATEGORY() != (uint)ECompletionCategory.Quest )
                     {
                         continue;
                     }
