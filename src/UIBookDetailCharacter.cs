@@ -315,7 +315,7 @@ public class UIBookDetailCharacter : UnityEngine.MonoBehaviour {
 							}
 							// Gray when no grade variant of this hero is in the player's book,
 							// white otherwise.
-							item.frameCharacter.ResetColor(!bLocked ? Color.gray : Color.white);
+							item.frameCharacter.ResetColor(!bLocked ? UnityEngine.Color.gray : UnityEngine.Color.white);
 						}	
 						else
 						{
