@@ -136,6 +136,10 @@ namespace UnityEngine
 			{
 				return true;
 			}
+			if (t == typeof(object))
+			{
+				return false;
+			}
 			return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t);
 		}
 

@@ -71,7 +71,7 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			if (Object.IsNull(owner) || !owner.gameObject.activeState)
+			if (Object.IsNull(owner) || Object.IsNull(owner.gameObject) || !owner.gameObject.activeState)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + (Object.IsNull(owner) ? "" : owner.name) + "' is inactive!");
 				return null;

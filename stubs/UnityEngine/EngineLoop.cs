@@ -109,13 +109,16 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
+		// Returns how many frames ran (fewer when the application quits).
 		public static int RunFrames(int count)
 		{
-			for (int i = 0; i < count; i++)
+			int ran = 0;
+			while (ran < count && !quitRequested)
 			{
 				RunFrame();
+				ran++;
 			}
-			return count;
+			return ran;
 		}
 
 		public static bool RunUntil(Func<bool> done, int maxFrames)

@@ -109,6 +109,11 @@ namespace UnityEngine
 		private readonly Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
 		private int m_RenderQueue = -1;
 
+		// For Resources' blank placeholder.
+		private Material()
+		{
+		}
+
 		public Material(Shader shader)
 		{
 			this.shader = shader;
@@ -248,6 +253,11 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
+		// For Resources' blank placeholder.
+		private Texture2D()
+		{
+		}
+
 		public Texture2D(int width, int height)
 		{
 			this.width = width;
