@@ -812,7 +812,7 @@ public class CompletionHelper
 			case ECompletionType.EnterArena:
 			case ECompletionType.VictoryArena:
 			case ECompletionType.DefeatArena:
-				for (EArenaResultType type1 = EArenaResultType.Win; type1 <= EArenaResultType.EnterArena; ++type1)
+				for (EArenaResultType type1 = EArenaResultType.Win; type1 <= EArenaResultType.Timeout; ++type1)
 				{
 					if (type1.ToString().Equals(enumID))
 						return (uint)type1;
@@ -820,7 +820,7 @@ public class CompletionHelper
 				goto default;
 
 			case ECompletionType.ArenaTitle:
-				for (EArenaTitle title = EArenaTitle.Novice; title <= EArenaTitle.Legend; ++title)
+				for (EArenaTitle title = EArenaTitle.Novice; title <= EArenaTitle.Emperor; ++title)
 				{
 					if (title.ToString().Equals(enumID))
 						return (uint)title;

@@ -15,7 +15,7 @@ using System.Security.Cryptography;
 /// Static loader for the whole data file; it holds the two hooks the table classes call and tracks
 /// whether the data is loaded.
 /// </summary>
-public class DatabaseHelper
+public partial class DatabaseHelper
 {
 	#region Definition
 	public delegate string Localization( string localizationKey );

@@ -2336,7 +2336,7 @@ public class GameHelper
 		string pathName = "Sound/" + ResourceHelper.Language2SoundDirectoryName(Localization.instance.currentLanguage);
 		int index = 1;
 		string fileName = string.Empty;
-		if (type == ECharacterSoundType.Victory || type == ECharacterSoundType.Damaged)
+		if (type == ECharacterSoundType.Idle || type == ECharacterSoundType.Damaged)
 		{
 			// Victory and Damaged pick variant 1-3, since the int Range upper bound is exclusive.
 			// Other types use 1.

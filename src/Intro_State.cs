@@ -327,7 +327,7 @@ public partial class Intro : FSM<Intro.State>
             // Waits for auth init in steps of about 0.1 seconds; after the sixth step checkLoading
             // passes 5 and init is marked failed. The counter is a field and is never reset here,
             // so a later visit gives up sooner.
-            while(FenvirioSDKManager.authInitState == FenvirioSDKManager.eAuthInitState.Wait)
+            while(FenvirioSDKManager.authInitState == FenvirioSDKManager.eAuthInitState.Loading)
             {
                 yield return new WaitForSeconds(.1f);
 

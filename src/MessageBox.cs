@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// A reusable pop-up; each Show replaces the previous text, buttons, callback and data.
 /// </summary>
-public class MessageBox : MonoBehaviour
+public partial class MessageBox : MonoBehaviour
 {
 	public enum Mode : int
 	{

@@ -6,7 +6,7 @@ using System.Text;
 using Protocol;
 using UnityEngine;
 
-public class NetworkManager : MonoBehaviour
+public partial class NetworkManager : MonoBehaviour
 {
 	static public string keyString = "YOUR_PACKET_KEY";
 	static public int sendKeepAlivePeriod = 600;
@@ -474,7 +474,7 @@ public class NetworkManager : MonoBehaviour
 			
 						if( Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer )
 						{
-							if( FenvirioSDKManager.authInitState != FenvirioSDKManager.eAuthInitState.NotInited)
+							if( FenvirioSDKManager.authInitState != FenvirioSDKManager.eAuthInitState.Loading)
 							{
 								FenvirioSDKManager.authInitState = FenvirioSDKManager.eAuthInitState.Loading;
 								FenvirioSDKManager.authComplete = false;

@@ -440,7 +440,7 @@ public class ScenarioActor : MonoBehaviour
     /// SpawnEffect then falls back to the world origin.
     /// </summary>
     public Transform[] sockets = new Transform[(int)ESocketId.Max];
-    public EActorSide side = EActorSide.NONE;
+    public EActorSide side = EActorSide.MaxSide;
     public int idx;
     public AnimationPlayer anim = null;
     public ScenarioActor[] targets = null;

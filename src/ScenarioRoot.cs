@@ -151,7 +151,7 @@ public partial class ScenarioRoot : MonoBehaviour
 
         actor.cachedTransform.localPosition = GameObjectHelper.Search(posTable, startPos).localPosition;
         // Allies face -Z and enemies face +Z, so the two sides face each other.
-        actor.cachedTransform.localRotation = side == EActorSide.AllySide ? Quaternion.LookRotation(-Vector3.forward) : Quaternion.LookRotation(Vector3.forward);
+        actor.cachedTransform.localRotation = side == EActorSide.Ally ? Quaternion.LookRotation(-Vector3.forward) : Quaternion.LookRotation(Vector3.forward);
 
         actor.dataActor = dataActor;
         actor.side = side;

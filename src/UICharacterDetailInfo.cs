@@ -825,7 +825,7 @@ public class UICharacterDetailInfo : UIManager
                             // A skill at level 0 or below shows as learnable only if the current
                             // form already owns that index. Everything else shows Locked.
                             if (i < info.CharacterData.GetSKILL_IDCount() && NavigateHelper.SkillUpgradeIsPossible(dataSkill.GetID(), info.GetSkillLevel(i)) && currentSideTab != ESideInfo.Enchant)
-                                skill[i].Set(dataSkill.GetID(), info, SettingPrefs.Instance.GameAlarm ? UISkillFrame.ECurrentState.Normal : UISkillFrame.ECurrentState.SkillPoint, false);
+                                skill[i].Set(dataSkill.GetID(), info, SettingPrefs.Instance.GameAlarm ? UISkillFrame.ECurrentState.Normal : UISkillFrame.ECurrentState.Upgradable, false);
                             else
                                 skill[i].Set(dataSkill.GetID(), null, UISkillFrame.ECurrentState.Locked, false);
                         }
@@ -897,7 +897,7 @@ public class UICharacterDetailInfo : UIManager
                         if (!Root.IsVisitUser)
                         {
                             if (i < info.CharacterData.GetSKILL_IDCount() && NavigateHelper.SkillUpgradeIsPossible(dataSkill.GetID(), info.GetSkillLevel(i)) && currentSideTab != ESideInfo.Enchant)
-                                skill[i].Set(dataSkill.GetID(), info, SettingPrefs.Instance.GameAlarm ? UISkillFrame.ECurrentState.Normal : UISkillFrame.ECurrentState.SkillPoint, false);
+                                skill[i].Set(dataSkill.GetID(), info, SettingPrefs.Instance.GameAlarm ? UISkillFrame.ECurrentState.Normal : UISkillFrame.ECurrentState.Upgradable, false);
                             else
                                 skill[i].Set(dataSkill.GetID(), null, UISkillFrame.ECurrentState.Locked, false);
                         }

@@ -550,7 +550,7 @@ public class UICommon : UIManager
 		for (int i = 0; i < byID.GetAPPLY_STATCount(); i++)
 		{
 			EAppliableStat value = (EAppliableStat)byID.GetAPPLY_STAT(i);
-			if (value == EAppliableStat.None)
+			if (value == EAppliableStat.AS_None)
 			{
 				break;
 			}

@@ -60,7 +60,7 @@ public class UIDungeonEvent : FSM<UIDungeonEvent.State>
     uint dungeonID = 0;
     public uint CurrentDungeonID { get { return dungeonID; } }
 
-    protected override void Awake()
+    public override void Awake()
     {
         base.Awake();
 

@@ -45,7 +45,7 @@ public class UIEquipUpgrade : MonoBehaviour
 		// upgrade state; the inventory lookup passes 0U as the character key.
 		switch(uiItem.currentUpgradeState)
 		{
-		case UIItem.EUpgradeState.Equipment:
+		case UIItem.EUpgradeState.Equiped:
 			targetEquip = Root.Instance.UserInfo.GetEquipItem(uiEquip.selectedEquipKey, uiEquip.uiCharDetailInfo.GetCharInfo().Key);
 			break;
 		case UIItem.EUpgradeState.Inventory:

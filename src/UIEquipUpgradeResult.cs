@@ -20,7 +20,7 @@ public class UIEquipUpgradeResult : MonoBehaviour
 		{
 			uiItem.ChangeState(UIItem.State.Normal);
 			
-			if (uiItem.currentUpgradeState == UIItem.EUpgradeState.Equipment)
+			if (uiItem.currentUpgradeState == UIItem.EUpgradeState.Equiped)
 			{			
 				Messenger<CharInfo>.Broadcast("OnRefreshEquipSlot", chrInfo, MessengerMode.DONT_REQUIRE_LISTENER);
 				return;
@@ -37,7 +37,7 @@ public class UIEquipUpgradeResult : MonoBehaviour
 		Messenger<EquipItem>.Broadcast("OnRefreshUpgradeTree", targetEquip, MessengerMode.DONT_REQUIRE_LISTENER);
 		Messenger.Broadcast("OnRefreshMaterial", MessengerMode.DONT_REQUIRE_LISTENER);
 		
-		if (uiItem.currentUpgradeState == UIItem.EUpgradeState.Equipment)
+		if (uiItem.currentUpgradeState == UIItem.EUpgradeState.Equiped)
 		{
 			Messenger<int>.Broadcast("OnRefreshSelectedItemSlot", targetEquip.SlotNo, MessengerMode.DONT_REQUIRE_LISTENER);
 
@@ -80,7 +80,7 @@ public class UIEquipUpgradeResult : MonoBehaviour
 		// value.
 		switch(uiItem.currentUpgradeState)
 		{
-		case UIItem.EUpgradeState.Equipment:
+		case UIItem.EUpgradeState.Equiped:
 			targetEquip = Root.Instance.UserInfo.GetEquipItem(uiUpgrade.uiEquip.selectedEquipKey, uiUpgrade.uiEquip.uiCharDetailInfo.GetCharInfo().Key);
 			break;
 		case UIItem.EUpgradeState.Inventory:

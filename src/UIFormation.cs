@@ -680,7 +680,7 @@ public class UIFormation : UIManager
 	
 	private void OnMessageBoxCallback_BuyDeck(int buttonIndex, string data)
 	{
-		if (buttonIndex == (int)MessageBox.Response.YES)
+		if (buttonIndex == (int)MessageBox.Button.Right)
 		{
 			NetworkManager.Instance.Call( OnNetworkCallback_BuyUserDeck, 
 				"ShopService.buyUserDeck");

@@ -435,7 +435,7 @@ public partial class UIGuild : FSM<UIGuild.State>
 						object param = null;
 						// The && stops before the cast when GetDataRef finds no int. The alarm
 						// shows only for a positive count.
-						alarm.SetActive( GetDataRef( (int)State.Manage_Guild, ref param, typeof( int ) ) && (int)param > 0 );
+						alarm.SetActive( GetDataRef( (int)GuildDef.View.Manage, ref param, typeof( int ) ) && (int)param > 0 );
 					}
 				}
 

@@ -90,7 +90,7 @@ public class UIHeroEvent : UIManager
 					}
 
 					XSUIState reward_type = GetControlComponent<XSUIState>("RewardType", child.gameObject);
-					if (event_data.GetREWARD_TYPE(i) == (uint)DataHeroEvent.eRewardType.Character)
+					if (event_data.GetREWARD_TYPE(i) == (uint)EGoodsType.Character)
 					{
 						if (reward_type != null)
 						{
@@ -109,7 +109,7 @@ public class UIHeroEvent : UIManager
 							}
 						}
 					}
-					else if (event_data.GetREWARD_TYPE(i) == (uint)DataHeroEvent.eRewardType.Equipment)
+					else if (event_data.GetREWARD_TYPE(i) == (uint)EGoodsType.Equipment)
 					{
 						if (reward_type != null)
 						{
@@ -126,7 +126,7 @@ public class UIHeroEvent : UIManager
 							}
 						}
 					}
-					else if (event_data.GetREWARD_TYPE(i) == (uint)DataHeroEvent.eRewardType.Material)
+					else if (event_data.GetREWARD_TYPE(i) == (uint)EGoodsType.Material)
 					{
 						if (reward_type != null)
 						{
@@ -146,7 +146,7 @@ public class UIHeroEvent : UIManager
 							}
 						}
 					}
-					else if (event_data.GetREWARD_TYPE(i) == (uint)DataHeroEvent.eRewardType.None)
+					else if (event_data.GetREWARD_TYPE(i) == (uint)EGoodsType.None)
 					{
 						if (reward_type != null)
 						{
@@ -235,7 +235,7 @@ public class UIHeroEvent : UIManager
 		{
 			for (int i = 0; i < event_data.GetREWARD_TYPECount(); ++i)
 			{
-				if (event_data.GetREWARD_TYPE(i) == (uint)DataHeroEvent.eRewardType.Character)
+				if (event_data.GetREWARD_TYPE(i) == (uint)EGoodsType.Character)
 				{
 					uint actor_id = 0;
 					if (uint.TryParse(event_data.GetREWARD_VALUE(i), out actor_id))
@@ -303,7 +303,7 @@ public class UIHeroEvent : UIManager
 					DataHeroEvent event_data = DataHeroEvent.GetByID((uint)Root.Instance.UserInfo.heroEventID);
 					// Uses reward slot 1, the second day, as the featured hero for the intro
 					// description.
-					if (event_data != null && event_data.GetREWARD_TYPECount() > 1 && event_data.GetREWARD_TYPE(1) == (uint) DataHeroEvent.eRewardType.Character)
+					if (event_data != null && event_data.GetREWARD_TYPECount() > 1 && event_data.GetREWARD_TYPE(1) == (uint) EGoodsType.Character)
 					{
 						uint actor_id = 0;
 						if (uint.TryParse(event_data.GetREWARD_VALUE(1), out actor_id))

@@ -756,7 +756,7 @@ public class UIHeroTournament : UIManager
 
         TournamentInfo.PartyInfo[] partyInfos = this.myTournamentInfo.defensePartyInfos;
         // In Formation mode the removal applies to offense parties instead of defense ones.
-        if (this.SelectEnterCharacter.popupType == UISelectEnterCharacter.PopupType.Formation)
+        if (this.SelectEnterCharacter.popupType == UISelectEnterCharacter.PopupType.OffecseDeck)
         {
             Debug.LogError("$$$#@#@#@@@@");
             partyInfos = this.myTournamentInfo.offensePartyInfos;

@@ -65,7 +65,7 @@ public class UIItemDetail : UIManager
 				obj.SetActive(true);
 				EAppliableStat stat = (EAppliableStat)(int)data.GetAPPLY_STAT(i);
 
-				if (stat == EAppliableStat.NONE)
+				if (stat == EAppliableStat.AS_None)
 				{
 					obj.SetActive(false);
 				}

@@ -338,7 +338,7 @@ public class UIItemInventory : MonoBehaviour {
                 // Equipment whose type differs from the highlighted slot type is locked.
                 // EEquipItemType.ALL disables the filter.
                 if (data.isEquipment)
-                    itemFrame[0].Lock(selectedEquipType != EEquipItemType.ALL && (uint)selectedEquipType != data.GetTYPE());
+                    itemFrame[0].Lock(selectedEquipType != EEquipItemType.All && (uint)selectedEquipType != data.GetTYPE());
                 else
                     itemFrame[0].Lock(false);
 

@@ -294,7 +294,7 @@ public class UIJewel : FSM<UIJewel.State>
 									{
 										// Only Extension slots can show as locked; an empty Basic
 										// slot is always shown as normal.
-										_frame.Reset((strType[i] == "Extension" ? (character.IsOpenEquipmentSlot(reqIdx) == false ? UIItemFrame.EStateCurrent.Lock : UIItemFrame.EStateCurrent.Normal) : UIItemFrame.EStateCurrent.Normal));
+										_frame.Reset((strType[i] == "Extension" ? (character.IsOpenEquipmentSlot(reqIdx) == false ? UIItemFrame.EStateCurrent.Locked : UIItemFrame.EStateCurrent.Normal) : UIItemFrame.EStateCurrent.Normal));
 									}
 
 									// 선택여부

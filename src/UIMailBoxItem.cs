@@ -181,7 +181,7 @@ public class UIMailBoxItem : MonoBehaviour {
 		// carries a reward (subType not 0).
 		btnGet.SetActive((int)info.confirm < 10 || info.subType != 0);
 
-		if (state == UIMailBox.Tab.Normal)
+		if (state == UIMailBox.Tab.Message)
 			labelGet.text = Localization.instance.Get("UI_LABEL_MESSAGE_DELETE");
 		else
 			labelGet.text = Localization.instance.Get("UI_LABEL_MESSAGE_GET");

@@ -19,7 +19,7 @@ public class UIRatingBoard : FSM<UIRatingBoard.State>
 
     readonly Dictionary<uint, RatingBoard.Posting> postings = new Dictionary<uint, RatingBoard.Posting>();
     readonly Dictionary<uint, float> ratings = new Dictionary<uint, float>();
-    RatingBoard.Order order = RatingBoard.Order.Date;
+    RatingBoard.Order order = RatingBoard.Order.Recent;
     List<KeyValuePair<uint, RatingBoard.Posting>> sortedList = null;
     DataActor root = null;
     int postingCountPerPage = 0;
@@ -343,7 +343,7 @@ public class UIRatingBoard : FSM<UIRatingBoard.State>
                 var posting = new RatingBoard.Posting();
                 // In date order a new posting joins batch 0, so it sorts to the top with the
                 // newest date. In like order it joins the current batch.
-                posting.requestPage = (RatingBoard.Order.Date == order) ? 0 : requestPage;
+                posting.requestPage = (RatingBoard.Order.Recent == order) ? 0 : requestPage;
                 posting.userKey = Root.Instance.UserInfo.Key;
                 posting.level = Root.Instance.UserInfo.Level;
                 posting.nickName = Root.Instance.UserInfo.Nickname;
@@ -710,7 +710,7 @@ public class UIRatingBoard : FSM<UIRatingBoard.State>
 
                 switch (order)
                 {
-                    case RatingBoard.Order.Date:
+                    case RatingBoard.Order.Recent:
                     {
                         if (r.Value.requestPage != l.Value.requestPage)
                         {

@@ -80,7 +80,7 @@ public class UIScenario : UIManager
 		// 일반 던전(카오스 던전 빼고).
 		foreach (var v in dic)
 		{
-			if (v.Value.GetID() < (uint)DataRegion.eRegionID.CHAOS_START &&
+			if (v.Value.GetID() < (uint)DataRegion.eRegionID.SPECIAL_REGION001 &&
 				v.Value.GetDIFFICULTY() == 0)
 			{
 				regionList.Add(v.Value);
@@ -112,7 +112,7 @@ public class UIScenario : UIManager
 
 				// Matches the nation name inside the region's enum name; "Rose2" stays when none
 				// matches, and a later match overrides an earlier one.
-				for (int j = 0; j <= (int)ENation.Max; ++j)
+				for (int j = 0; j <= (int)ENation.Phedas; ++j)
 				{
 					string text = ((ENation)j).ToString().ToUpper();
 					if (((DataRegion.eRegionID)regionList[idx].GetID()).ToString().Contains(text))
@@ -160,7 +160,7 @@ public class UIScenario : UIManager
 			foreach (var v in dic)
 			{
 				DataDungeon dungeon = v.Value;
-				if (dungeon.GetTYPE() == (uint)DataDungeon.DUNGEON_TYPE.Boss)
+				if (dungeon.GetTYPE() == (uint)EDungeonType.BattleBoss)
 				{
 					uint id = (uint)dungeon.GetID();
 					// Only open boss dungeons of the selected region whose enum name contains "E_"

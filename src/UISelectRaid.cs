@@ -478,7 +478,7 @@ public class UISelectRaid : UIManager
 
     void OnMessageBoxCallback_RefreshEnterCount(int buttonIndex, string data)
     {
-        if (buttonIndex == (int)MessageBox.eBUTTON.RIGHT)
+        if (buttonIndex == (int)MessageBox.Button.Right)
         {
             // Parsing
             string[] token = data.Split(new string[] { ";" }, System.StringSplitOptions.RemoveEmptyEntries);
@@ -507,7 +507,7 @@ public class UISelectRaid : UIManager
 
     void OnMessageBoxCallback_ShowVip(int buttonIndex, string data)
     {
-        if (buttonIndex == (int)MessageBox.eBUTTON.RIGHT)
+        if (buttonIndex == (int)MessageBox.Button.Right)
         {
             DataBalance db = DataBalance.GetByEnumID("USER_VIP_SINGLE_RAID_LIMITED_COUNT");
             int nextVipLevel = GameHelper.GetNextVIPBenefitLevel(Root.Instance.UserInfo.VipLevel, db);

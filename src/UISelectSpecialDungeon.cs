@@ -20,7 +20,7 @@ public class UISelectSpecialDungeon : UISelectDungeon
 		labelName.text = dd.GetNAME();
 		labelDesc.text = dd.GetDESC();
 
-        if (dd.GetTYPE() == (int)DataDungeon.eType.Item)
+        if (dd.GetTYPE() == (int)EDungeonType.BattleItem)
         {
             // The script text key is chosen by dungeon type and nation, e.g. "UI_LABEL_DUNGEON_"
             // plus the nation name.

@@ -502,7 +502,7 @@ public class UIShop : FSM<UIShop.Tab>
 	{
 		bool bIsShowPackage = Root.Instance.IsShowPackageItem( data.GetID() );
 
-		item.state = (uint)EShopCategory.PackageEvent;
+		item.state = (uint)EShopCategory.Package;
 		
 		item.labelName.text = data.GetNAME();
 
@@ -573,7 +573,7 @@ public class UIShop : FSM<UIShop.Tab>
 
 	void OnRefreshPackage()
 	{
-		if( null != selectedItem && selectedItem.state == (uint)EShopCategory.PackageEvent )
+		if( null != selectedItem && selectedItem.state == (uint)EShopCategory.Package )
 		{
 			DataPackageShop data = DataPackageShop.GetByID( selectedItem.shopItemID );
 			RefreshPackageShopItem(selectedItem, data);

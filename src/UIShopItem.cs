@@ -45,7 +45,7 @@ public class UIShopItem : MonoBehaviour
 				{
 					dataShop = data;
 					dataShopDesc = data.GetDESC();
-					if(data.GetCATEGORY() == (uint)EShopCategory.Gacha)
+					if(data.GetCATEGORY() == (uint)EShopCategory.Character)
 					{
 						if(data.GetBONUS() != null)
 						{
@@ -205,7 +205,7 @@ public class UIShopItem : MonoBehaviour
     public void SetRebuy()
     {
         // Event rows are driven by the package popup and keep their rebuy UI hidden as it is.
-        if(state != (uint)EShopCategory.Event)
+        if(state != (uint)EShopCategory.Package)
         {
             labelRebuy.SetActive(false);
             progressbarRebuy.SetActive(false);
@@ -609,7 +609,7 @@ public class UIShopItem : MonoBehaviour
 			resultMsg += string.Format(Localization.instance.Get("MSG_SHOP_DAILY_REBUY_VIP_WARNNING"), count, vipCount - count);
 		}
 
-		if(data.GetCOST_TYPE() == (uint)EGoodsType.Owl)
+		if(data.GetCOST_TYPE() == (uint)EGoodsType.Dollar)
 		{
 			resultMsg += string.Format("\n\n{0}", Localization.instance.Get("UI_LABEL_SHOPITEM_BUYXES_REFUND_POLICY"));
 		}
@@ -792,7 +792,7 @@ public class UIShopItem : MonoBehaviour
 				cost = orignalCost.ToString();
 			}
 		}
-		else if(data.GetCATEGORY() == (uint)EShopCategory.EquipItem || data.GetCATEGORY() == (uint)EShopCategory.Gacha)
+		else if(data.GetCATEGORY() == (uint)EShopCategory.EquipItem || data.GetCATEGORY() == (uint)EShopCategory.Character)
 		{
 			int dataCost = 0;
 			if(int.TryParse(data.GetCOST(), out dataCost))
@@ -806,7 +806,7 @@ public class UIShopItem : MonoBehaviour
 				}
 			}
 		}
-		else if(data.GetCOST_TYPE() == (uint)EGoodsType.Owl)
+		else if(data.GetCOST_TYPE() == (uint)EGoodsType.Dollar)
 		{
 			//구글 스토어인경우
 			if(Root.Instance.buildSettings.storeType == BuildSettings.StoreType.GooglePlay)
@@ -1172,7 +1172,7 @@ public class UIShopItem : MonoBehaviour
 
         // Event items never reach the rebuy or cost logic; they open the package popup or show a
         // message that the item cannot be bought.
-        if (state == (uint)EShopCategory.Event)
+        if (state == (uint)EShopCategory.Package)
         {
             if(Root.Instance.IsShowPackageItem(uint.Parse(this.gameObject.name)))
             {

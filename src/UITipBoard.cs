@@ -45,7 +45,7 @@ public class UITipBoard : FSM<UITipBoard.State>
                     DataBattleArea battleArea = dungeon.GetBATTLEAREA_ID();
                     if (battleArea != null)
                     {
-                        if (battleType == Battle.Main)
+                        if (battleType == Battle.Wave)
                         {
                             // GetDistrict is zero-based, so district 0 gives the key suffix "01"
                             // and district 4 gives "05".
@@ -699,7 +699,7 @@ public class UITipBoard : FSM<UITipBoard.State>
                 GameObject goTarget = GetControlGameObject("btnTab" + ((LODTab)i).ToString(), null);
                 if (goTarget != null)
                 {
-                    if(dungeonValue == Battle.Main)
+                    if(dungeonValue == Battle.Wave)
                     {
                         DataDungeon tmpDataDungeon = Helper.GetDungeonByLOD(currentDungeonID, (LODTab)i);
                         // Main tabs show only once the player's last dungeon has reached that

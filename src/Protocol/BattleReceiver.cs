@@ -699,7 +699,7 @@ namespace Protocol {
 			stream.PacketOpen( ( int )ECommandType.SendMessage, this.GetPacketSequence() );
 			// The message type is always Channel; the receiver reads the type first, then key,
 			// nickname and message in this same order.
-			stream.Write( ( int )ChatMessageType.Channel );
+			stream.Write( ( int )ChatMessageType.Normal );
 			stream.Write( userKey );
 			stream.Write( nickName );
 			stream.Write( message );

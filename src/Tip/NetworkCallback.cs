@@ -86,7 +86,7 @@ namespace Tip
                 {
                     if (l.Value.highRank == r.Value.highRank)
                     {
-                        if (refData.order == RatingBoard.Order.Date)
+                        if (refData.order == RatingBoard.Order.Recent)
                         {
                             if (r.Value.requestPage == l.Value.requestPage)
                             {
@@ -150,7 +150,7 @@ namespace Tip
                     var posting = new RatingBoard.Posting();
                     // In date order the post joins page 0 so it sorts with the first page; in like
                     // order it joins the page being requested.
-                    posting.requestPage = (refData.order == RatingBoard.Order.Date) ? 0 : refData.requestIndex;
+                    posting.requestPage = (refData.order == RatingBoard.Order.Recent) ? 0 : refData.requestIndex;
                     posting.userKey = Root.Instance.UserInfo.Key;
                     posting.level = Root.Instance.UserInfo.Level;
                     posting.nickName = Root.Instance.UserInfo.Nickname;
@@ -167,7 +167,7 @@ namespace Tip
                     {
                         if (l.Value.highRank == r.Value.highRank)
                         {
-                            if (refData.order == RatingBoard.Order.Date)
+                            if (refData.order == RatingBoard.Order.Recent)
                             {
                                 if (r.Value.requestPage == l.Value.requestPage)
                                 {
@@ -227,7 +227,7 @@ namespace Tip
                         {
                             if (l.Value.highRank == r.Value.highRank)
                             {
-                                if (refData.order == RatingBoard.Order.Date)
+                                if (refData.order == RatingBoard.Order.Recent)
                                 {
                                     if (r.Value.requestPage == l.Value.requestPage)
                                     {
