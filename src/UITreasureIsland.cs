@@ -383,11 +383,11 @@ public class UITreasureIsland : UIManager
 
 	void TreasureTutorial()
 	{
-		if (GameDataManager.Instance.IsOpenContents(GameDataManager.ED_OPENCONTENTS.TREASURE) == true)
+		if (GameDataManager.Instance.IsOpenContents((int)EContentsByLastDungeon.Treasure) == true)
 		{
 			scriptPortrait.gameObject.SetActive(true);
 			scriptPortrait.Set("TUTORIAL_OPEN_TREASURE_01", true);
-			GameDataManager.Instance.SetOpenContents(GameDataManager.ED_OPENCONTENTS.TREASURE, false);
+			GameDataManager.Instance.SetOpenContents((int)EContentsByLastDungeon.Treasure, false);
 			GameDataManager.Instance.Save();
 		}
 	}
@@ -910,7 +910,7 @@ public class UITreasureIsland : UIManager
         int instantPrice = NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("prices", "treasureIslandDungeonTicket");
         if (Root.Instance.UserInfo.GetDungeonTicketCount() < instantPrice)
         {
-            MessageBoxHelper.ShowMessageBoxKey_TwoButton("CONFIRM", "ERROR_GAME_NOTENOUGH_DUNGEONTICKET", "CONFIRM", "UI_LABEL_SHOP", GameHelper.OnMessageBoxCallback_Recharge, ((int)GameDataManager.ED_GAMEMONEYTYPE.DUNGEON_TICKET).ToString());
+            MessageBoxHelper.ShowMessageBoxKey_TwoButton("CONFIRM", "ERROR_GAME_NOTENOUGH_DUNGEONTICKET", "CONFIRM", "UI_LABEL_SHOP", GameHelper.OnMessageBoxCallback_Recharge, ((int)UIShop.Tab.Item).ToString());
         }
         else
         {
