@@ -70,7 +70,7 @@ public class ActiveSkill
 				ESkillApplyType applyType 		= (ESkillApplyType)data.GetAPPLY_TYPE();
 				// Heal and resurrection values are not scaled by the actor's stats; they only get
 				// the flat level growth below.
-				if(applyType == ESkillApplyType.SAT_Heal || applyType == ESkillApplyType.SAT_Reserrection)
+				if(applyType == ESkillApplyType.SAT_Healing || applyType == ESkillApplyType.SAT_Reserrection)
 				{
 					isDamageSkill = false;
 				}
@@ -143,7 +143,7 @@ public class ActiveSkill
     {
         get
         {
-            if(data.GetSKILL_TYPE() == (uint)ESkillType.ST_DeBuff)
+            if(data.GetSKILL_TYPE() == (uint)ESkillType.ST_Debuff)
             {
                 return true;
             }
@@ -396,7 +396,7 @@ public class ActiveSkill
         // from someone other than its own sender. A skill with no sender is never released this
         // way.
         if (triggerTarget == owner &&
-            releaseTrigger != EBattleTrigger.BTR_NONE && releaseTrigger == trigger &&
+            releaseTrigger != EBattleTrigger.BTR_None && releaseTrigger == trigger &&
             sender != null                            && triggerSender != sender)
         {
             if (triggerSender != null)

@@ -2814,7 +2814,7 @@ public class BattleActor : MonoBehaviour
 		return null;
 	}
 
-	public virtual Transform SpawnEffect(string name, ESocketId id, bool followSocket, bool ignoreRotaion, bool ignoreScale, bool isUI = false)
+	public virtual Transform SpawnEffect(string name, ESocketId id, bool followSocket = false, bool ignoreRotaion = false, bool ignoreScale = false, bool isUI = false)
 	{
 		if(String.IsNullOrEmpty(name)) return null;
 

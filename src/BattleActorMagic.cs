@@ -277,12 +277,12 @@ public class BattleActorMagic : BattleActor
 				
 				// Splash applies only to BASIC attacks with a positive area. Otherwise only the
 				// main target is hit, with splitCount 0.
-				if(EAttackEventType.BASIC == attackEventType && 0f < actorData.GetSPLASH_ATK_AREA())
+				if(EAttackEventType.Normal == attackEventType && 0f < actorData.GetSPLASH_ATK_AREA())
 				{
 					// The search is centred on targetActor and covers the side opposite this
 					// actor.
 					List<BattleActor>			splashTarget	= BattleSystem.Instance.FindAllyByDistance(targetActor, 
-																			actorSide == EActorSide.SIDE_0 ? EActorSide.SIDE_1 : EActorSide.SIDE_0,
+																			actorSide == EActorSide.Ally ? EActorSide.Enemy : EActorSide.Ally,
 																			actorData.GetSPLASH_ATK_AREA());
 					
 					foreach(BattleActor loop in splashTarget)

@@ -102,7 +102,7 @@ public class BattleActorMelee : BattleActor
 					owner.currentAtkCount++;
 				break;
 				case STATE.RUN:
-					owner.animPlayer.PlayAnimaion(ECharAnimation.Run, false, true);
+					owner.animPlayer.PlayAnimaion(ECharAnimation.Run, false, true, true, true);
 					// From here on the chase speed stays at 2.5 for this state object. Enter does
 					// not restore 1.5.
 					moveSpeedRate = 2.5f;
@@ -157,7 +157,7 @@ public class BattleActorMelee : BattleActor
 		public StateBlockBounce(BattleActor owner) : base(owner)	{}
 		public override void Enter(string prevState)			{ 
 			owner.RotateFrontDirection();
-			owner.animPlayer.PlayAnimaion(ECharAnimation.BlockBounce);
+			owner.animPlayer.PlayAnimaion(ECharAnimation.BlockBounce, false, false, true, true);
 			owner.ignoreDamageState = true;
 		}
 		public override void Exit(string nextState) 			{
@@ -380,10 +380,10 @@ public class BattleActorMelee : BattleActor
 				
 				// Blast splash needs a BASIC attack and a positive area. Otherwise only the main
 				// target is hit, with splitCount 0.
-				if(EAttackEventType.BASIC == attackEventType && 0 < actorData.GetSPLASH_ATK_AREA())
+				if(EAttackEventType.Normal == attackEventType && 0 < actorData.GetSPLASH_ATK_AREA())
 				{
 					List<BattleActor>			splashTarget	= BattleSystem.Instance.FindAllyByDistance(targetActor, 
-																		actorSide == EActorSide.SIDE_0 ? EActorSide.SIDE_1 : EActorSide.SIDE_0,
+																		actorSide == EActorSide.Ally ? EActorSide.Enemy : EActorSide.Ally,
 																		actorData.GetSPLASH_ATK_AREA());
 					
 					foreach(BattleActor loop in splashTarget)
@@ -435,10 +435,10 @@ public class BattleActorMelee : BattleActor
 			// A plain melee hit also splashes under the same rule, but without blast VFX.
 			int				splitCount = 0;
 			
-			if(EAttackEventType.BASIC == attackEventType && 0f < actorData.GetSPLASH_ATK_AREA())
+			if(EAttackEventType.Normal == attackEventType && 0f < actorData.GetSPLASH_ATK_AREA())
 			{
 				List<BattleActor>			splashTarget	= BattleSystem.Instance.FindAllyByDistance(targetActor, 
-					actorSide == EActorSide.SIDE_0 ? EActorSide.SIDE_1 : EActorSide.SIDE_0,
+					actorSide == EActorSide.Ally ? EActorSide.Enemy : EActorSide.Ally,
 					actorData.GetSPLASH_ATK_AREA());
 				
 				foreach(BattleActor loop in splashTarget)

@@ -192,11 +192,11 @@ public class BattleActorRange : BattleActor
 		// Splash only applies to plain attacks with a positive splash area; the main target is hit
 		// separately below.
 		int splashCount = 0;
-		if (this.attackEventType == EAttackEventType.Attack && this.actorData.GetSPLASH_ATK_AREA() > 0f)
+		if (this.attackEventType == EAttackEventType.Normal && this.actorData.GetSPLASH_ATK_AREA() > 0f)
 		{
 			// Looks up allies of the main target, that is, the side opposite this actor, within
 			// the splash area around it.
-			List<BattleActor> splashTargets = BattleSystem.Instance.FindAllyByDistance(this.targetActor, (this.actorSide != EActorSide.Attacker) ? EActorSide.Attacker : EActorSide.Defenser, this.actorData.GetSPLASH_ATK_AREA());
+			List<BattleActor> splashTargets = BattleSystem.Instance.FindAllyByDistance(this.targetActor, (this.actorSide != EActorSide.Ally) ? EActorSide.Ally : EActorSide.Enemy, this.actorData.GetSPLASH_ATK_AREA());
 			using (List<BattleActor>.Enumerator enumerator2 = splashTargets.GetEnumerator())
 			{
 				while (enumerator2.MoveNext())

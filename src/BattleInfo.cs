@@ -180,7 +180,7 @@ public partial class BattleInfo
 		{
 			uint reward = GetBattleResultRewardIDByIndex(i);
 			EBattleRewardType rewardType = GameHelper.GetBattleRewardTypeByID(reward);
-			if (rewardType == EBattleRewardType.None)
+			if (rewardType == EBattleRewardType.Gold)
 			{
 				gold += (int)reward;
 			}
@@ -225,7 +225,7 @@ public partial class BattleInfo
 		if (serverRewards == null) serverRewards = new List<DropMonsterReward>();
 
 		EBattleRewardType type = GameHelper.GetBattleRewardTypeByID(id);
-		if (type != EBattleRewardType.None)
+		if (type != EBattleRewardType.Gold)
 		{
 			// Character rewards are never merged: each drop stays a separate entry. All other
 			// types stack by itemID.
@@ -403,7 +403,7 @@ public partial class BattleInfo
 
 	public void AddCurrentDropMonsterReward(DropMonsterReward reward)
 	{
-		if (reward.type != EBattleRewardType.None)
+		if (reward.type != EBattleRewardType.Gold)
 		{
 			if (reward.type == EBattleRewardType.Character)
 			{

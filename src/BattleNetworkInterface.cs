@@ -416,7 +416,7 @@ public class BattleNetworkInterface : BaseNetworkInterface
         // info may be null for a user key not in the local party. It is still passed to listeners.
         UIRaid.RaidPartyInfo info = GameDataManager.Instance.GetRaidInfo().GetRaidPartyInfo(userKey);
 
-        if (packetType == (int)BattleP2PPacketType.Status)
+        if (packetType == (int)BattleP2PPacketType.RaidStatus)
         {
             List<int> listStatus = null;
             int bossHP = 0;
@@ -430,7 +430,7 @@ public class BattleNetworkInterface : BaseNetworkInterface
 
             Messenger<UIRaid.RaidPartyInfo, List<int>, int, int>.Broadcast("OnRecvPacketRaidStatus", info, listStatus, bossSequence, bossHP, MessengerMode.DONT_REQUIRE_LISTENER);
         }
-        else if (packetType == (int)BattleP2PPacketType.UseSkill)
+        else if (packetType == (int)BattleP2PPacketType.RaidUseSkill)
         {
             int charKey = 0;
             int bossHP = 0;
@@ -442,7 +442,7 @@ public class BattleNetworkInterface : BaseNetworkInterface
 
             Messenger<UIRaid.RaidPartyInfo, int, int, uint>.Broadcast("OnRecvPacketRaidUseSkill", info, charKey, bossHP, skillID, MessengerMode.DONT_REQUIRE_LISTENER);
         }
-        else if (packetType == (int)BattleP2PPacketType.KilledRaidMonster)
+        else if (packetType == (int)BattleP2PPacketType.RaidKilledRaidMonster)
         {
             Messenger<UIRaid.RaidPartyInfo>.Broadcast("OnRecvPacketKilledRaidMonster", info, MessengerMode.DONT_REQUIRE_LISTENER);
         }

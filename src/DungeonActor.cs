@@ -562,7 +562,7 @@ public class DungeonActor : BaseActor
 
 		// Up and Right face one way (-45 degrees yaw); every other direction, including no match,
 		// faces the other (135).
-		if (dir == (int)EDirection.Up || dir == (int)EDirection.Right)
+		if (dir == (int)EDirection.North || dir == (int)EDirection.East)
 		{
 			OnRotationDir(false);
 		}

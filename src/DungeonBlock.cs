@@ -871,7 +871,7 @@ public class DungeonBlock : BaseObject {
 
 			owner.PlayStateTrigger(EBlockTrigger.Show);
 
-			if (owner.BlockShape != EBlockShape.BlockShape_None) {
+			if (owner.BlockShape != EBlockShape.Tile_None) {
 				var effect = owner.SpawnEffect("EffBoomFog_Brown", false, false);
 				if (owner.ShowBlockEffect != null) {
 					effect.position = owner.ShowBlockEffect.transform.position;
@@ -885,7 +885,7 @@ public class DungeonBlock : BaseObject {
 		public override void Update() {
 			// Blocks with no shape have no show animation to finish, so they move to Active on the
 			// next Update. The same holds for Hide, which moves to Inactive.
-			if (owner.BlockShape == EBlockShape.BlockShape_None) {
+			if (owner.BlockShape == EBlockShape.Tile_None) {
 				owner.ChangeState(EBlockState.Active);
 			}
 		}
@@ -906,7 +906,7 @@ public class DungeonBlock : BaseObject {
 		}
 
 		public override void Update() {
-			if (owner.BlockShape == EBlockShape.BlockShape_None) {
+			if (owner.BlockShape == EBlockShape.Tile_None) {
 				owner.ChangeState(EBlockState.Inactive);
 			}
 		}
@@ -1131,7 +1131,7 @@ public class DungeonBlock : BaseObject {
 
 			case EBlockType.Random:
 				if (isEntered == false) {
-					if (randomBlockType == ERandomBlockType.ERBT_Normal) {
+					if (randomBlockType == ERandomBlockType.Monster) {
 						actor.ChangeState(DungeonActor.EDungeonActorState.Idle, true);
 					}
 				}
@@ -1729,7 +1729,7 @@ public class DungeonBlock : BaseObject {
 	void OnDrawGizmos() {
 		var arrayBoxCollider = this.gameObject.GetComponentsInChildren<BoxCollider>(true);
 		if (arrayBoxCollider != null && arrayBoxCollider.Length > 0) {
-			if (BlockShape == EBlockShape.BlockShape_None) {
+			if (BlockShape == EBlockShape.Tile_None) {
 				Gizmos.color = Color.yellow;
 				Gizmos.DrawCube(arrayBoxCollider[0].center + this.gameObject.transform.position, arrayBoxCollider[0].size);
 			}
@@ -1819,7 +1819,7 @@ public class DungeonBlock : BaseObject {
 		}
 
 		// find prop object
-		if (BlockProp != EBlockProp.EBlockProp_None) {
+		if (BlockProp != EBlockProp.None) {
 			prefabProp = ResourceHelper.Load("Prefab/Dungeon/Prop/" + BlockProp.ToString(), true) as GameObject;
 			prefabProp.gameObject.transform.parent = gameObject.transform;
 			prefabProp.gameObject.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);

@@ -27,7 +27,7 @@ public class EquipSkill
 		// The initial delay is taken off the first cooldown. For example, cooldown 10 and delay 4
 		// make the first use available after 6.
 		CooldownTimer -= data.GetOCCUR_DELAY();
-		if(CooldownTimer <= 0.0f && this.occurTrigger != EBattleTrigger.BTR_NONE)
+		if(CooldownTimer <= 0.0f && this.occurTrigger != EBattleTrigger.BTR_None)
 		{
 			isReady = true;
 		}
@@ -66,7 +66,7 @@ public class EquipSkill
 
 				// Only this branch marks the skill ready when the cooldown runs out; the
 				// local-field branch leaves isReady unchanged.
-				if(CooldownTimer <= 0.0f && this.occurTrigger != EBattleTrigger.BTR_NONE)
+				if(CooldownTimer <= 0.0f && this.occurTrigger != EBattleTrigger.BTR_None)
 				{
 					isReady = true;
 				}
@@ -148,7 +148,7 @@ public class EquipSkill
     {
         get
         {
-            if(data.GetSKILL_TYPE() == (uint)ESkillType.ST_DeBuff)
+            if(data.GetSKILL_TYPE() == (uint)ESkillType.ST_Debuff)
             {
                 return true;
             }
@@ -253,7 +253,7 @@ public class EquipSkill
     {
         if (!isReady) return;
 
-        if (occurTrigger == EBattleTrigger.BTR_NONE) return;
+        if (occurTrigger == EBattleTrigger.BTR_None) return;
 
         if (occurTrigger != trigger) return;
 
@@ -369,7 +369,7 @@ public class EquipSkill
 
             int index = owner.GetEquipSkillIndex(this.data.GetID());
             // Only the player's first skill slot reports an empty target.
-            if(index == 0 && owner.actorSide == EActorSide.AS_Player)
+            if(index == 0 && owner.actorSide == EActorSide.Ally)
             {
                 Messenger<EquipSkill>.Broadcast("OnEmptySkillTarget", this, MessengerMode.DONT_REQUIRE_LISTENER);
             }

@@ -10,8 +10,18 @@ public static class Extensions
 		return GameObjectHelper.Search(target, name);
 	}
 
-	public static void ChangeLayersRecursively(Transform target, string layerName)
+	public static void ChangeLayersRecursively(this Transform target, string layerName)
 	{
 		GameObjectHelper.ChangeLayersRecursively(target.gameObject, layerName);
+	}
+
+	public static void ChangeLayersRecursively(this GameObject target, string layerName)
+	{
+		GameObjectHelper.ChangeLayersRecursively(target, layerName);
+	}
+
+	public static void SetIgnoreTimeScaleParticle(this Transform target, bool ignore)
+	{
+		GameObjectHelper.SetIgnoreTimeScaleParticle(target, ignore);
 	}
 }

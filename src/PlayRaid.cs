@@ -230,7 +230,7 @@ public class PlayRaid : MonoBehaviour
 				// wParam must hold the integer value of an EBattleResultType; anything else makes
 				// int.Parse throw.
 				EBattleResultType battleResult = (EBattleResultType)int.Parse(wParam);
-				if(this.raidInfo.mode == RaidInfo.Mode.Quick)
+				if(this.raidInfo.mode == RaidInfo.Mode.Multi)
 				{
 					// Quick raids leave the outcome to the battle server; Guild raids end at once;
 					// other modes branch on the result here.
@@ -282,7 +282,7 @@ public class PlayRaid : MonoBehaviour
 					var raidMode = GameDataManager.Instance.GetRaidInfo().mode;
 					if(UIMaterialNavigate.navigatedDungeonID != 0)
 					{
-						if (raidMode == RaidInfo.Mode.Quick && AutomaticDef.Option.instance.raid.active && wParam == "defeat")
+						if (raidMode == RaidInfo.Mode.Multi && AutomaticDef.Option.instance.raid.active && wParam == "defeat")
 						{
 							UIWindowManager.Instance.AddReservedDisableUIWindow(new string[] { "SelectRaid" });
 							// attempt is true only when bit 0 of ignore is clear, e.g. ignore 2
@@ -295,7 +295,7 @@ public class PlayRaid : MonoBehaviour
 						}
 						UIWindowManager.Instance.RestoreSceneWindow = true;
 					}
-					else if (raidMode == RaidInfo.Mode.Quick)
+					else if (raidMode == RaidInfo.Mode.Multi)
 					{
 						UIWindowManager.Instance.AddReservedDisableUIWindow(new string[] { "SelectRaid" });
 

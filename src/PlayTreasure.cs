@@ -131,12 +131,12 @@ public class PlayTreasure : MonoBehaviour
 			int length = (int)BattleSystem.Instance.BattlePlayTime;
 			
 			// 완료 조건 체크
-			string ccompletion = CompletionHelper.checkCompletion(ECompletionType.EnterTreasureIsland);
+			string ccompletion = CompletionHelper.checkCompletion(ECompletionType.EnterTreasureIsland, "0", 1);
 			
 			// 승리
 			if ( int.Parse(wParam) == 1 )
 			{
-				string ccompletion2 = CompletionHelper.checkCompletion(ECompletionType.VictoryTreasureIsland);
+				string ccompletion2 = CompletionHelper.checkCompletion(ECompletionType.VictoryTreasureIsland, "0", 1);
 				if ( ccompletion2 != string.Empty )
 				{
 					if ( ccompletion != string.Empty )
@@ -149,7 +149,7 @@ public class PlayTreasure : MonoBehaviour
 			}
 			else
 			{
-				string ccompletion3 = CompletionHelper.checkCompletion(ECompletionType.DefeatTreasureIsland);
+				string ccompletion3 = CompletionHelper.checkCompletion(ECompletionType.DefeatTreasureIsland, "0", 1);
 				if ( ccompletion3 != string.Empty )
 				{
 					if ( ccompletion != string.Empty )

@@ -170,10 +170,10 @@ public class Projectile : MonoBehaviour
 				// Splash applies only to plain attacks without a skill, when the sender has a
 				// positive splash area. It hits every opposite-side actor near the target except
 				// the target itself.
-				if (castedSkill == null && eventType == EAttackEventType.Attack && sender.actorData.GetSPLASH_ATK_AREA() > 0f)
+				if (castedSkill == null && eventType == EAttackEventType.Normal && sender.actorData.GetSPLASH_ATK_AREA() > 0f)
 				{
 					List<BattleActor> splashEnemies = BattleSystem.Instance.FindAllyByDistance (target,
-					                                                                           sender.actorSide == EActorSide.Enemy ? EActorSide.Player : EActorSide.Enemy,
+					                                                                           sender.actorSide == EActorSide.Enemy ? EActorSide.Ally : EActorSide.Enemy,
 					                                                                           sender.actorData.GetSPLASH_ATK_AREA());
 	
 					foreach (BattleActor splashEnemy in splashEnemies)

@@ -189,10 +189,10 @@ public class Simulator : MonoBehaviour
             List<DataSkill> away_skills = listVS[currentVS].away.applySkills;
             for (int i = 0; i < actorList.Count; i++)
             {
-                actorList[i].OnBattleTrigger(EBattleTrigger.BTR_BattleStart);
+                actorList[i].OnBattleTrigger(EBattleTrigger.BTR_BattleStart, null, null);
                 // Any side other than HOME takes the away group's skills and levels.
-                List<DataSkill> skills = actorList[i].actorSide != EActorSide.HOME ? away_skills : home_skills;
-                simulator.Group group = actorList[i].actorSide != EActorSide.HOME ? listVS[currentVS].away : listVS[currentVS].home;
+                List<DataSkill> skills = actorList[i].actorSide != EActorSide.Ally ? away_skills : home_skills;
+                simulator.Group group = actorList[i].actorSide != EActorSide.Ally ? listVS[currentVS].away : listVS[currentVS].home;
                 foreach (DataSkill data in skills)
                 {
                     // bufskill은 추가되지 않도록 체크
@@ -266,7 +266,7 @@ public class Simulator : MonoBehaviour
             // and AWAY matching 0 and 1.
             for (int i = 0; i < 2; ++i)
             {
-                simulator.Group group = i == (int)EActorSide.HOME? listVS[currentVS].home : listVS[currentVS].away;
+                simulator.Group group = i == (int)EActorSide.Ally? listVS[currentVS].home : listVS[currentVS].away;
                 group.battleCount++;
 
                 for (int j = 0; j < group.list.Count; ++j )
@@ -466,7 +466,7 @@ public class Simulator : MonoBehaviour
     void OnChangeAutoSkill(string team, uint key, bool isAuto)
     {
         // Any team string other than "Home" is treated as away.
-        EActorSide side = team == "Home" ? EActorSide.HOME : EActorSide.AWAY;
+        EActorSide side = team == "Home" ? EActorSide.Ally : EActorSide.Enemy;
         List<BattleActor> actorList = BattleSystem.Instance.actorList;
         for (int i = 0; i < actorList.Count; i++)
         {

@@ -236,10 +236,10 @@ public class UIBattleMain : UIManager
         {
 			DataBattleArea dDataBattleArea = battleInfo.DataDungeon.GetBATTLEAREA_ID();
 			ELimitDays DayTyme = (ELimitDays)dDataBattleArea.GetLIMIT_DAYS();
-			if (DayTyme == ELimitDays.NONE)
+			if (DayTyme == ELimitDays.Unlimit)
 			{
 				EBattleAreaEventType dEctBattleAreaEventType = (EBattleAreaEventType)dDataBattleArea.GetEVENT_TYPE();
-				if (dEctBattleAreaEventType == EBattleAreaEventType.NONE)
+				if (dEctBattleAreaEventType == EBattleAreaEventType.Normal)
 				{
 					labelDifficulty.gameObject.SetActive(true);
 					labelDifficulty.text = Localization.instance.Get(((ERegionDifficulty)DataDungeon.GetByID(battleInfo.ID).GetBATTLEAREA_ID().GetREGION_ID().GetDIFFICULTY()).ToString());
@@ -536,7 +536,7 @@ public class UIBattleMain : UIManager
 	void OnSpawnDropItem(Camera camera, Vector3 dropPos, uint id, EBattleRewardType type)
 	{
 		string prefab = "Eff_DropItem";
-		if (type == EBattleRewardType.GOLD)
+		if (type == EBattleRewardType.Gold)
 			prefab = "Eff_DropGold";
 
 		GameObject prefabDropItem = ResourceHelper.Load("Prefab/Effect/Play/" + prefab) as GameObject;

@@ -347,7 +347,7 @@ public class UISiegeMain : UIManager
             {
                 // On the last wave, a win may play a boss event script. A script ID of 0 means
                 // there is no event.
-                uint scriptID = GameHelper.GetShowBossEventScriptID(battleInfo.DataDungeon.GetID(), isPostEvent: false);
+                uint scriptID = GameHelper.GetShowBossEventScriptID(battleInfo.DataDungeon.GetID(), isStartScript: false);
                 if (scriptID > 0)
                 {
                     portraitScript.gameObject.SetActive(true);
@@ -445,7 +445,7 @@ public class UISiegeMain : UIManager
 		// ScriptEndEventFunction instead of here.
 		if (battleInfo.IsLastWave())
 		{
-			uint scriptID = GameHelper.GetShowBossEventScriptID(battleInfo.DataDungeon.GetID(), isPostEvent: true);
+			uint scriptID = GameHelper.GetShowBossEventScriptID(battleInfo.DataDungeon.GetID(), isStartScript: true);
 			if (scriptID > 0)
 			{
 				portraitScript.gameObject.SetActive(true);
