@@ -102,7 +102,7 @@ public class BattleActorMelee : BattleActor
 					owner.currentAtkCount++;
 				break;
 				case STATE.RUN:
-					owner.animPlayer.PlayAnimaion(ECharAnimation.Run, false, true);
+					owner.animPlayer.PlayAnimaion(ECharAnimation.Run, false, true, true, true);
 					// From here on the chase speed stays at 2.5 for this state object. Enter does
 					// not restore 1.5.
 					moveSpeedRate = 2.5f;
@@ -157,7 +157,7 @@ public class BattleActorMelee : BattleActor
 		public StateBlockBounce(BattleActor owner) : base(owner)	{}
 		public override void Enter(string prevState)			{ 
 			owner.RotateFrontDirection();
-			owner.animPlayer.PlayAnimaion(ECharAnimation.BlockBounce);
+			owner.animPlayer.PlayAnimaion(ECharAnimation.BlockBounce, false, false, true, true);
 			owner.ignoreDamageState = true;
 		}
 		public override void Exit(string nextState) 			{

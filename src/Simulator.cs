@@ -189,7 +189,7 @@ public class Simulator : MonoBehaviour
             List<DataSkill> away_skills = listVS[currentVS].away.applySkills;
             for (int i = 0; i < actorList.Count; i++)
             {
-                actorList[i].OnBattleTrigger(EBattleTrigger.BTR_BattleStart);
+                actorList[i].OnBattleTrigger(EBattleTrigger.BTR_BattleStart, null, null);
                 // Any side other than HOME takes the away group's skills and levels.
                 List<DataSkill> skills = actorList[i].actorSide != EActorSide.Ally ? away_skills : home_skills;
                 simulator.Group group = actorList[i].actorSide != EActorSide.Ally ? listVS[currentVS].away : listVS[currentVS].home;
