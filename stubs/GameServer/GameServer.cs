@@ -177,7 +177,8 @@ namespace GameServerStandIn
 
 		/// <summary>
 		/// The game data file data_v{version}.bytes and its .txt sibling holding the file's MD5 in
-		/// hex; other names are looked up in the data directory's patch folder.
+		/// hex; other paths (Localization/Kor.txt, ...) are looked up in the data directory's patch
+		/// folder.
 		/// </summary>
 		private byte[] PatchFile(string name)
 		{
@@ -187,8 +188,9 @@ namespace GameServerStandIn
 			if (name == dataName + ".txt")
 				return Encoding.ASCII.GetBytes(Convert.ToHexString(MD5.HashData(DataFile.Bytes)).ToLowerInvariant());
 
-			string file = Path.Combine(DataDirectory, "patch", Path.GetFileName(name));
-			return File.Exists(file) ? File.ReadAllBytes(file) : null;
+			string root = Path.GetFullPath(Path.Combine(DataDirectory, "patch"));
+			string file = Path.GetFullPath(Path.Combine(root, name));
+			return file.StartsWith(root + Path.DirectorySeparatorChar) && File.Exists(file) ? File.ReadAllBytes(file) : null;
 		}
 	}
 }
