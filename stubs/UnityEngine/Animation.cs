@@ -7,7 +7,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public float frameRate { get; set; } = 30f;
 		public WrapMode wrapMode { get; set; }
 	}
 
@@ -21,20 +20,11 @@ namespace UnityEngine
 			this.name = name;
 		}
 
-		public AnimationClip clip { get; private set; }
+		internal AnimationClip clip { get; private set; }
 		public string name { get; set; }
-		public bool enabled { get; set; }
 		public float time { get; set; }
 		public float speed { get; set; } = 1f;
-		public float weight { get; set; }
-		public int layer { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public AnimationBlendMode blendMode { get; set; }
-
-		public static implicit operator bool(AnimationState exists)
-		{
-			return exists != null;
-		}
 
 		public float length
 		{
@@ -45,6 +35,11 @@ namespace UnityEngine
 		{
 			get { return length > 0f ? time / length : 1f; }
 			set { time = value * length; }
+		}
+
+		public static implicit operator bool(AnimationState exists)
+		{
+			return exists != null;
 		}
 	}
 
@@ -62,9 +57,9 @@ namespace UnityEngine
 		private readonly List<string> queued = new List<string>();
 
 		public AnimationClip clip { get { return m_Clip; } set { m_Clip = value; } }
-		public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
 		public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 
+		// One state per clip, named after it, as the prefab gives them.
 		private List<AnimationState> States
 		{
 			get
@@ -79,50 +74,28 @@ namespace UnityEngine
 							states.Add(new AnimationState(c, c.name));
 						}
 					}
-					if (m_Clip != null && Find(m_Clip.name) == null)
-					{
-						states.Add(new AnimationState(m_Clip, m_Clip.name));
-					}
+				}
+				if (m_Clip != null && !states.Exists(s => s.name == m_Clip.name))
+				{
+					states.Add(new AnimationState(m_Clip, m_Clip.name));
 				}
 				return states;
 			}
 		}
 
-		private AnimationState Find(string name)
-		{
-			foreach (AnimationState s in States)
-			{
-				if (s.name == name)
-				{
-					return s;
-				}
-			}
-			return null;
-		}
-
 		public AnimationState this[string name]
 		{
-			get { return Find(name); }
+			get { return States.Find(s => s.name == name); }
 		}
 
 		public bool isPlaying
 		{
-			get
-			{
-				foreach (AnimationState s in States)
-				{
-					if (s.playing)
-					{
-						return true;
-					}
-				}
-				return false;
-			}
+			get { return States.Exists(s => s.playing); }
 		}
 
 		public bool IsPlaying(string name)
 		{
-			AnimationState s = Find(name);
+			AnimationState s = this[name];
 			return s != null && s.playing;
 		}
 
@@ -133,19 +106,15 @@ namespace UnityEngine
 
 		public AnimationClip GetClip(string name)
 		{
-			AnimationState s = Find(name);
+			AnimationState s = this[name];
 			return s == null ? null : s.clip;
 		}
 
+		// For the start program: gives the animation a state named newName.
 		public void AddClip(AnimationClip clip, string newName)
 		{
-			RemoveClip(newName);
+			States.RemoveAll(s => s.name == newName);
 			States.Add(new AnimationState(clip, newName));
-		}
-
-		public void RemoveClip(string clipName)
-		{
-			States.RemoveAll(s => s.name == clipName);
 		}
 
 		public bool Play()
@@ -153,20 +122,10 @@ namespace UnityEngine
 			return m_Clip != null && Play(m_Clip.name);
 		}
 
-		public bool Play(PlayMode mode)
-		{
-			return Play();
-		}
-
+		// Starts the state from its beginning; the others stop.
 		public bool Play(string animation)
 		{
-			return Play(animation, PlayMode.StopSameLayer);
-		}
-
-		// Starts the state from its beginning; the others stop.
-		public bool Play(string animation, PlayMode mode)
-		{
-			AnimationState state = Find(animation);
+			AnimationState state = this[animation];
 			if (state == null)
 			{
 				Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!");
@@ -174,7 +133,7 @@ namespace UnityEngine
 			}
 			foreach (AnimationState s in States)
 			{
-				if (s != state && (mode == PlayMode.StopAll || s.layer == state.layer))
+				if (s != state)
 				{
 					Halt(s);
 				}
@@ -184,60 +143,13 @@ namespace UnityEngine
 				state.time = 0f;
 			}
 			state.playing = true;
-			state.enabled = true;
-			state.weight = 1f;
 			return true;
 		}
 
-		public void CrossFade(string animation)
-		{
-			Play(animation);
-		}
-
-		public void CrossFade(string animation, float fadeLength)
-		{
-			Play(animation);
-		}
-
-		public void CrossFade(string animation, float fadeLength, PlayMode mode)
-		{
-			Play(animation, mode);
-		}
-
-		public void Blend(string animation)
-		{
-			Blend(animation, 1f);
-		}
-
-		public void Blend(string animation, float targetWeight)
-		{
-			AnimationState s = Find(animation);
-			if (s != null)
-			{
-				s.playing = true;
-				s.enabled = true;
-				s.weight = targetWeight;
-			}
-		}
-
-		public AnimationState CrossFadeQueued(string animation)
-		{
-			return PlayQueued(animation, QueueMode.CompleteOthers);
-		}
-
+		// Plays now, or once the playing states end.
 		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue)
 		{
-			return PlayQueued(animation, queue);
-		}
-
-		public AnimationState PlayQueued(string animation)
-		{
-			return PlayQueued(animation, QueueMode.CompleteOthers);
-		}
-
-		public AnimationState PlayQueued(string animation, QueueMode queue)
-		{
-			AnimationState s = Find(animation);
+			AnimationState s = this[animation];
 			if (s == null)
 			{
 				return null;
@@ -264,7 +176,7 @@ namespace UnityEngine
 
 		public void Stop(string name)
 		{
-			AnimationState s = Find(name);
+			AnimationState s = this[name];
 			if (s != null)
 			{
 				Halt(s);
@@ -274,16 +186,7 @@ namespace UnityEngine
 		private static void Halt(AnimationState s)
 		{
 			s.playing = false;
-			s.enabled = false;
 			s.time = 0f;
-		}
-
-		public void Rewind()
-		{
-			foreach (AnimationState s in States)
-			{
-				s.time = 0f;
-			}
 		}
 
 		public void Sample()
@@ -320,7 +223,7 @@ namespace UnityEngine
 				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : (m_WrapMode != WrapMode.Default ? m_WrapMode : (s.clip != null ? s.clip.wrapMode : WrapMode.Default));
 				if (s.time >= s.length)
 				{
-					if (mode == WrapMode.Loop || mode == WrapMode.PingPong)
+					if (mode == WrapMode.Loop)
 					{
 						s.time = s.length > 0f ? Mathf.Repeat(s.time, s.length) : 0f;
 					}

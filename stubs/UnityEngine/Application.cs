@@ -72,11 +72,6 @@ namespace UnityEngine
 			return op;
 		}
 
-		public static void LoadLevelAdditive(string name)
-		{
-			EngineLoop.QueueLevel(name, true, null);
-		}
-
 		public static void OpenURL(string url)
 		{
 			Debug.Log("Application.OpenURL: " + url);

@@ -38,7 +38,6 @@ namespace UnityEngine
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
 		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-		public bool ignoreListenerVolume { get; set; }
 		public float panLevel { get; set; } = 1f;
 		public float time { get; set; }
 
@@ -62,19 +61,6 @@ namespace UnityEngine
 		{
 			Play();
 			this.delay = delay / 44100f;
-		}
-
-		public void PlayOneShot(AudioClip clip)
-		{
-			PlayOneShot(clip, 1f);
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			if (clip != null)
-			{
-				oneShotLeft = Mathf.Max(oneShotLeft, clip.length);
-			}
 		}
 
 		public void Stop()

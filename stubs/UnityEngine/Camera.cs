@@ -14,29 +14,20 @@ namespace UnityEngine
 		[SerializeField]
 		private float m_NearClipPlane = 0.3f;
 		[SerializeField]
-		private float m_FarClipPlane = 1000f;
-		[SerializeField]
 		private float m_Depth;
 		[SerializeField]
 		private int m_CullingMask = -1;
 		[SerializeField]
 		private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
-		[SerializeField]
-		private Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		[SerializeField]
-		private CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
 
 		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 		public float fov { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-		public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
 		public float depth { get { return m_Depth; } set { m_Depth = value; } }
 		public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
 		public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
-		public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
-		public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
 		public float[] layerCullDistances { get; set; } = new float[32];
 		public DepthTextureMode depthTextureMode { get; set; }
 		public TransparencySortMode transparencySortMode { get; set; }
@@ -46,9 +37,6 @@ namespace UnityEngine
 			get { return new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height); }
 			set { m_Rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
 		}
-
-		public float pixelWidth { get { return pixelRect.width; } }
-		public float pixelHeight { get { return pixelRect.height; } }
 
 		public float aspect
 		{
@@ -73,22 +61,6 @@ namespace UnityEngine
 					}
 				}
 				return null;
-			}
-		}
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> all = new List<Camera>();
-				foreach (Object o in EngineLoop.FindObjects(typeof(Camera), false))
-				{
-					if (((Camera)o).enabled)
-					{
-						all.Add((Camera)o);
-					}
-				}
-				return all.ToArray();
 			}
 		}
 

@@ -57,7 +57,6 @@ namespace UnityEngine
 
 		public int priority { get; set; }
 
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	internal static class Coroutines

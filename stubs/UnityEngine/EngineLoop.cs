@@ -442,7 +442,6 @@ namespace UnityEngine
 				}
 				objects.RemoveAll(go => go.destroyed);
 				Application.loadedLevelName = name;
-				Time.LevelLoaded();
 			}
 			try
 			{

@@ -107,15 +107,6 @@ namespace UnityEngine
 			EngineLoop.Propagate(this);
 		}
 
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in m_Transform.SelfAndDescendants())
-			{
-				t.gameObject.m_ActiveSelf = state;
-			}
-			EngineLoop.Propagate(this);
-		}
-
 		public bool CompareTag(string tag)
 		{
 			return this.tag == tag;
@@ -388,9 +379,7 @@ namespace UnityEngine
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
 		// By name, or by path "a/b" (a leading "/" asks for a root); active objects only.
 		public static GameObject Find(string name)
@@ -424,11 +413,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag)

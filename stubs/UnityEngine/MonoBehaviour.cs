@@ -12,19 +12,12 @@ namespace UnityEngine
 		internal Action lateUpdateCall;
 		internal Action fixedUpdateCall;
 
-		public bool useGUILayout { get; set; } = true;
-
 		public static void print(object message)
 		{
 			Debug.Log(message);
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine)
-		{
-			return Coroutines.Start(this, routine, null);
-		}
-
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
 		{
 			return Coroutines.Start(this, routine, null);
 		}

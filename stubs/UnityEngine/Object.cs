@@ -27,11 +27,6 @@ namespace UnityEngine
 			return copy;
 		}
 
-		public int GetInstanceID()
-		{
-			return instanceId;
-		}
-
 		// A destroyed object compares equal to null, as in Unity.
 		internal static bool IsNull(Object o)
 		{
@@ -152,24 +147,10 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(EngineLoop.FindObjects(type, false)).ToArray();
-		}
-
 		public static T FindObjectOfType<T>() where T : Object
 		{
 			return (T)FindObjectOfType(typeof(T));
 		}
 
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			List<T> found = new List<T>();
-			foreach (Object o in EngineLoop.FindObjects(typeof(T), false))
-			{
-				found.Add((T)o);
-			}
-			return found.ToArray();
-		}
 	}
 }

@@ -10,10 +10,6 @@ namespace UnityEngine
 		[SerializeField]
 		private bool m_PlayOnAwake = true;
 		[SerializeField]
-		private float m_StartDelay;
-		[SerializeField]
-		private float m_PlaybackSpeed = 1f;
-		[SerializeField]
 		private bool m_EnableEmission = true;
 		private bool playing;
 		private bool paused;
@@ -21,14 +17,9 @@ namespace UnityEngine
 		public float duration { get { return m_Duration; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-		public float startDelay { get { return m_StartDelay; } set { m_StartDelay = value; } }
-		public float playbackSpeed { get { return m_PlaybackSpeed; } set { m_PlaybackSpeed = value; } }
 		public bool enableEmission { get { return m_EnableEmission; } set { m_EnableEmission = value; } }
 		public float time { get; set; }
-		public int particleCount { get { return 0; } }
 		public bool isPlaying { get { return playing && !paused; } }
-		public bool isPaused { get { return paused; } }
-		public bool isStopped { get { return !playing && !paused; } }
 
 		private ParticleSystem[] Systems(bool withChildren)
 		{
@@ -115,27 +106,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool IsAlive()
-		{
-			return IsAlive(true);
-		}
-
-		public bool IsAlive(bool withChildren)
-		{
-			foreach (ParticleSystem ps in Systems(withChildren))
-			{
-				if (ps.playing)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		public void Emit(int count)
-		{
-		}
-
 		internal override void EngineAwake()
 		{
 			if (m_PlayOnAwake)
@@ -150,12 +120,12 @@ namespace UnityEngine
 			{
 				return;
 			}
-			time += deltaTime * m_PlaybackSpeed;
-			if (time >= m_StartDelay + m_Duration)
+			time += deltaTime;
+			if (time >= m_Duration)
 			{
 				if (m_Loop)
 				{
-					time = m_StartDelay + Mathf.Repeat(time - m_StartDelay, m_Duration);
+					time = Mathf.Repeat(time, m_Duration);
 				}
 				else
 				{
@@ -174,14 +144,6 @@ namespace UnityEngine
 
 		public bool emit { get { return m_Emit; } set { m_Emit = value; } }
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public int particleCount { get { return 0; } }
 
-		public void Emit()
-		{
-		}
-
-		public void ClearParticles()
-		{
-		}
 	}
 }

@@ -105,12 +105,6 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
-		public bool detectCollisions { get; set; } = true;
-		public float mass { get; set; } = 1f;
-		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
 
 		// No simulation: the body's object goes straight there.
 		public void MovePosition(Vector3 position)
@@ -126,7 +120,6 @@ namespace UnityEngine
 
 	public class Joint : Component
 	{
-		public Rigidbody connectedBody { get; set; }
 		public Vector3 connectedAnchor { get; set; }
 	}
 
@@ -167,19 +160,5 @@ namespace UnityEngine
 			return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
-		{
-			List<RaycastHit> hits = new List<RaycastHit>();
-			foreach (Object o in EngineLoop.FindObjects(typeof(Collider), false))
-			{
-				Collider c = (Collider)o;
-				RaycastHit hit;
-				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, out hit, distance))
-				{
-					hits.Add(hit);
-				}
-			}
-			return hits.ToArray();
-		}
 	}
 }

@@ -5,7 +5,7 @@ using UnityEngine.SocialPlatforms;
 namespace UnityEngine
 {
 	// There is no Java machine here: calls do nothing and answer the type's default.
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		public AndroidJavaObject(string className, params object[] args)
 		{
@@ -17,15 +17,6 @@ namespace UnityEngine
 		}
 
 		public ReturnType Call<ReturnType>(string methodName, params object[] args)
-		{
-			return default(ReturnType);
-		}
-
-		public void CallStatic(string methodName, params object[] args)
-		{
-		}
-
-		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
 		{
 			return default(ReturnType);
 		}
@@ -48,9 +39,6 @@ namespace UnityEngine
 		{
 		}
 
-		public void Dispose()
-		{
-		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

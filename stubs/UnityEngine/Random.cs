@@ -5,11 +5,6 @@ namespace UnityEngine
 	{
 		private static System.Random rng = new System.Random();
 
-		public static int seed
-		{
-			set { rng = new System.Random(value); }
-		}
-
 		// A float in [0, 1], both ends included.
 		public static float value
 		{
@@ -62,19 +57,5 @@ namespace UnityEngine
 			}
 		}
 
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 v = insideUnitSphere;
-					if (v.sqrMagnitude > 1E-06f)
-					{
-						return v.normalized;
-					}
-				}
-			}
-		}
 	}
 }

@@ -22,11 +22,6 @@ namespace UnityEngine
 			get { return m_Enabled && gameObject.activeInHierarchy; }
 		}
 
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool castShadows { get; set; }
-		public bool receiveShadows { get; set; }
-
 		public Material sharedMaterial
 		{
 			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
@@ -103,10 +98,7 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-		private readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
-		private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		private readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-		private readonly Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
 		private int m_RenderQueue = -1;
 
 		// For Resources' blank placeholder.
@@ -114,42 +106,42 @@ namespace UnityEngine
 		{
 		}
 
-		public Material(Shader shader)
-		{
-			this.shader = shader;
-		}
-
-		public Material(Material source)
+		// The renderer's own copy.
+		internal Material(Material source)
 		{
 			name = source.name;
 			shader = source.shader;
-			CopyPropertiesFromMaterial(source);
+			m_RenderQueue = source.m_RenderQueue;
+			foreach (KeyValuePair<string, Color> p in source.colors)
+			{
+				colors[p.Key] = p.Value;
+			}
+			foreach (KeyValuePair<string, float> p in source.floats)
+			{
+				floats[p.Key] = p.Value;
+			}
+			foreach (KeyValuePair<string, Vector2> p in source.offsets)
+			{
+				offsets[p.Key] = p.Value;
+			}
 		}
 
 		public Shader shader { get; set; }
+
+		public Vector2 mainTextureOffset
+		{
+			get
+			{
+				Vector2 v;
+				return offsets.TryGetValue("_MainTex", out v) ? v : Vector2.zero;
+			}
+			set { SetTextureOffset("_MainTex", value); }
+		}
 
 		public Color color
 		{
 			get { return GetColor("_Color"); }
 			set { SetColor("_Color", value); }
-		}
-
-		public Texture mainTexture
-		{
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
-		}
-
-		public Vector2 mainTextureOffset
-		{
-			get { return GetTextureOffset("_MainTex"); }
-			set { SetTextureOffset("_MainTex", value); }
-		}
-
-		public Vector2 mainTextureScale
-		{
-			get { return GetTextureScale("_MainTex"); }
-			set { SetTextureScale("_MainTex", value); }
 		}
 
 		// -1 means the shader's queue, as in Unity.
@@ -159,17 +151,20 @@ namespace UnityEngine
 			set { m_RenderQueue = value; }
 		}
 
-		public bool HasProperty(string propertyName)
+		public void SetColor(string propertyName, Color color)
 		{
-			return colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName) || vectors.ContainsKey(propertyName) || textures.ContainsKey(propertyName);
+			colors[propertyName] = color;
 		}
 
-		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
-		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-		public void SetVector(string propertyName, Vector4 vector) { vectors[propertyName] = vector; }
-		public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
-		public void SetTextureOffset(string propertyName, Vector2 offset) { offsets[propertyName] = offset; }
-		public void SetTextureScale(string propertyName, Vector2 scale) { scales[propertyName] = scale; }
+		public void SetFloat(string propertyName, float value)
+		{
+			floats[propertyName] = value;
+		}
+
+		public void SetTextureOffset(string propertyName, Vector2 offset)
+		{
+			offsets[propertyName] = offset;
+		}
 
 		public Color GetColor(string propertyName)
 		{
@@ -181,41 +176,6 @@ namespace UnityEngine
 		{
 			float f;
 			return floats.TryGetValue(propertyName, out f) ? f : 0f;
-		}
-
-		public Vector4 GetVector(string propertyName)
-		{
-			Vector4 v;
-			return vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero;
-		}
-
-		public Texture GetTexture(string propertyName)
-		{
-			Texture t;
-			return textures.TryGetValue(propertyName, out t) ? t : null;
-		}
-
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 v;
-			return offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero;
-		}
-
-		public Vector2 GetTextureScale(string propertyName)
-		{
-			Vector2 v;
-			return scales.TryGetValue(propertyName, out v) ? v : Vector2.one;
-		}
-
-		public void CopyPropertiesFromMaterial(Material mat)
-		{
-			foreach (KeyValuePair<string, Color> p in mat.colors) colors[p.Key] = p.Value;
-			foreach (KeyValuePair<string, float> p in mat.floats) floats[p.Key] = p.Value;
-			foreach (KeyValuePair<string, Vector4> p in mat.vectors) vectors[p.Key] = p.Value;
-			foreach (KeyValuePair<string, Texture> p in mat.textures) textures[p.Key] = p.Value;
-			foreach (KeyValuePair<string, Vector2> p in mat.offsets) offsets[p.Key] = p.Value;
-			foreach (KeyValuePair<string, Vector2> p in mat.scales) scales[p.Key] = p.Value;
-			m_RenderQueue = mat.m_RenderQueue;
 		}
 	}
 

@@ -8,15 +8,12 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get; set; } = 160f;
 	}
 
 	public static class SystemInfo
 	{
 		public static string deviceUniqueIdentifier { get; set; } = "local-" + ((uint)Environment.MachineName.GetHashCode()).ToString("x8");
 		public static string deviceModel { get; set; } = "PC";
-		public static string deviceName { get; set; } = Environment.MachineName;
-		public static string operatingSystem { get; set; } = RuntimeInformation.OSDescription;
 	}
 
 	public static class Handheld
@@ -54,16 +51,5 @@ namespace UnityEngine
 		{
 		}
 
-		public static void DrawWireCube(Vector3 center, Vector3 size)
-		{
-		}
-
-		public static void DrawSphere(Vector3 center, float radius)
-		{
-		}
-
-		public static void DrawWireSphere(Vector3 center, float radius)
-		{
-		}
 	}
 }

@@ -7,17 +7,9 @@ namespace UnityEngine
 
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-
-		public static float smoothDeltaTime
-		{
-			get { return deltaTime; }
-		}
 
 		public static float timeScale
 		{
@@ -25,30 +17,20 @@ namespace UnityEngine
 			set { m_TimeScale = value < 0f ? 0f : value; }
 		}
 
+		// Scaled time moves by the frame time times the time scale; real time by the frame time.
 		internal static void BeginFrame(float frameTime)
 		{
 			frameCount++;
-			unscaledDeltaTime = frameTime;
-			unscaledTime += frameTime;
 			realtimeSinceStartup += frameTime;
 			deltaTime = frameTime * m_TimeScale;
 			time += deltaTime;
-			timeSinceLevelLoad += deltaTime;
-		}
-
-		internal static void LevelLoaded()
-		{
-			timeSinceLevelLoad = 0f;
 		}
 
 		internal static void Reset()
 		{
 			time = 0f;
 			deltaTime = 0f;
-			unscaledTime = 0f;
-			unscaledDeltaTime = 0f;
 			realtimeSinceStartup = 0f;
-			timeSinceLevelLoad = 0f;
 			frameCount = 0;
 			m_TimeScale = 1f;
 			fixedDeltaTime = 0.02f;

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : IDisposable
+	public class WWW
 	{
 		private static readonly HttpClient client = new HttpClient();
 		// Downloads not yet finished; the frame loop keeps to real time while there are any.
@@ -155,10 +155,6 @@ namespace UnityEngine
 			get { return isDone ? m_ResponseHeaders : new Dictionary<string, string>(); }
 		}
 
-		public void Dispose()
-		{
-		}
-
 		public static string EscapeURL(string s)
 		{
 			return WebUtility.UrlEncode(s);
@@ -169,10 +165,6 @@ namespace UnityEngine
 			return WebUtility.UrlEncode(s);
 		}
 
-		public static string UnEscapeURL(string s)
-		{
-			return WebUtility.UrlDecode(s);
-		}
 	}
 
 	public sealed class WWWForm
