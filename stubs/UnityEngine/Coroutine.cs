@@ -56,7 +56,6 @@ namespace UnityEngine
 		}
 
 		public int priority { get; set; }
-
 	}
 
 	internal static class Coroutines

@@ -66,6 +66,5 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
 		{
 		}
-
 	}
 }

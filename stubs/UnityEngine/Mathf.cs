@@ -168,6 +168,5 @@ namespace UnityEngine
 		{
 			return t - Floor(t / length) * length;
 		}
-
 	}
 }

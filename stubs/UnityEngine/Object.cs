@@ -151,6 +151,5 @@ namespace UnityEngine
 		{
 			return (T)FindObjectOfType(typeof(T));
 		}
-
 	}
 }

@@ -144,6 +144,5 @@ namespace UnityEngine
 
 		public bool emit { get { return m_Emit; } set { m_Emit = value; } }
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-
 	}
 }

@@ -159,6 +159,5 @@ namespace UnityEngine
 		{
 			return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
 		}
-
 	}
 }

@@ -38,7 +38,6 @@ namespace UnityEngine
 		public void SetStatic<FieldType>(string fieldName, FieldType val)
 		{
 		}
-
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

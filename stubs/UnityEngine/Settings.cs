@@ -50,6 +50,5 @@ namespace UnityEngine
 		public static void DrawCube(Vector3 center, Vector3 size)
 		{
 		}
-
 	}
 }

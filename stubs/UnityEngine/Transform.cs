@@ -328,6 +328,5 @@ namespace UnityEngine
 		{
 			return rotation * direction;
 		}
-
 	}
 }

@@ -164,7 +164,6 @@ namespace UnityEngine
 		{
 			return WebUtility.UrlEncode(s);
 		}
-
 	}
 
 	public sealed class WWWForm
