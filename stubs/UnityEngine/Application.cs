@@ -13,8 +13,21 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Data");
-		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "GamePlayer", "persistent");
-		public static string temporaryCachePath { get; set; } = Path.Combine(Path.GetTempPath(), "GamePlayer", "cache");
+		private static string m_PersistentDataPath = Path.Combine(Path.GetTempPath(), "GamePlayer", "persistent");
+		private static string m_TemporaryCachePath = Path.Combine(Path.GetTempPath(), "GamePlayer", "cache");
+
+		// Folders the game writes to; they exist once asked for, as on a device.
+		public static string persistentDataPath
+		{
+			get { return Directory.CreateDirectory(m_PersistentDataPath).FullName; }
+			set { m_PersistentDataPath = value; }
+		}
+
+		public static string temporaryCachePath
+		{
+			get { return Directory.CreateDirectory(m_TemporaryCachePath).FullName; }
+			set { m_TemporaryCachePath = value; }
+		}
 		public static string loadedLevelName { get; internal set; } = "";
 
 		public static int loadedLevel
