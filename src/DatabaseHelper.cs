@@ -15,9 +15,10 @@ using System.Security.Cryptography;
 /// Static loader for the whole data file; it holds the two hooks the table classes call and tracks
 /// whether the data is loaded.
 /// </summary>
-public class DatabaseHelper
+public partial class DatabaseHelper
 {
 	#region Definition
+	public const int MAX_SWITCH_NUMBER = CommonDefine.DEF_SWITCH_COUNT;
 	public delegate string Localization( string localizationKey );
 	public delegate bool CheckAvailableState( uint state );
 	#endregion
