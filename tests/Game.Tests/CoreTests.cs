@@ -1,105 +1,111 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Text;
+using UnityEngine;
 using Xunit;
 
-public class CoreTests
+/// <summary>
+/// The core classes on the start path: FSM state changes (through Logo), the settings load and a
+/// localization lookup (through Root and UIManager), the save file key.
+/// </summary>
+public class CoreTests : IDisposable
 {
-	static string RepoFile(string relative)
+	public CoreTests()
 	{
-		string dir = AppContext.BaseDirectory;
-		while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln")))
-		{
-			dir = Path.GetDirectoryName(dir);
-		}
-		return Path.Combine(dir, relative);
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+		Application.dataPath = CoreRulesTests.RepoFile("src");
+		new GameObject("[Root]").AddComponent<Root>();
 	}
 
-	// Settings: the shipped file parses into the fields the start path reads.
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+	}
+
+	static Logo NewLogo(float changeSceneTime)
+	{
+		GameObject go = new GameObject("Logo");
+		go.SetActive(false);
+		Logo logo = go.AddComponent<Logo>();
+		logo.ob = new GameObject("ob");
+		logo.googleCI = new GameObject("googleCI");
+		logo.lorvatiaCI = new GameObject("lorvatiaCI");
+		logo.lorvatiaCI.SetActive(false);
+		logo.changeSceneTime = changeSceneTime;
+		go.SetActive(true);
+		return logo;
+	}
+
+	// A tap skips the logo: CI ends by itself after ChangeState(LOAD_INTRO, false), LOAD_INTRO
+	// hides the logo and ends the FSM.
 	[Fact]
-	public void ShippedBuildSettingsParse()
+	public void LogoTapMovesToLoadIntro()
 	{
-		BuildSettings settings = BuildSettings.Parse(File.ReadAllText(RepoFile("src/Resources/BuildSettings.txt")));
+		Logo logo = NewLogo(100f);
+		EngineLoop.RunFrames(3);
+		Assert.Equal(Logo.State.CI, logo.CurrentState);
+		Assert.True(logo.ob.activeSelf);
 
-		Assert.Equal(BuildSettings.StoreType.GooglePlay, settings.storeType);
-		Assert.Equal(BuildSettings.LanguageType.ko, settings.languageType);
-		Assert.Equal(BuildSettings.GameDataDownloadType.Server, settings.gameDataFrom);
-		Assert.False(settings.useAssetBundle);
-		Assert.StartsWith("http://127.0.0.1", settings.serverUrl);
-		Assert.Equal("googleplay", settings.storeType.ToString().ToLower());
+		logo.SendMessage("OnClickAlviriaCI", logo.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => !logo.ob.activeSelf, 10));
+		Assert.Equal(Logo.State.LOAD_INTRO, logo.CurrentState);
+		Assert.Equal("02.Intro", SceneManager.Instance.CurrentSceneName);
 	}
 
+	// Other stores show the other logo and hold it six seconds before moving on untouched.
 	[Fact]
-	public void BuildSettingsBadValueNamesItsLine()
+	public void LogoOtherStoreWaitsSixSeconds()
 	{
-		FormatException e = Assert.Throws<FormatException>(() => BuildSettings.Parse("storeType = Apple\nserverType = Live\n"));
-		Assert.Contains("line 2", e.Message);
+		Root.Instance.buildSettings.storeType = BuildSettings.StoreType.TStore;
+		Logo logo = NewLogo(1f);
+		EngineLoop.RunUntil(() => Time.realtimeSinceStartup >= 5.5f, 1000);
+		Assert.True(logo.lorvatiaCI.activeSelf);
+		Assert.False(logo.googleCI.activeSelf);
+		Assert.Equal(Logo.State.CI, logo.CurrentState);
+
+		Assert.True(EngineLoop.RunUntil(() => logo.CurrentState == Logo.State.LOAD_INTRO, 60));
 	}
 
-	// Localization: a key gives its text with line breaks; an unknown key comes back as itself,
-	// which UIManager.RefreshLabels relies on.
+	// The shipped settings point the network at their server address; a language saved in the
+	// options replaces the settings' own and loads its text.
 	[Fact]
-	public void LocalizationLookup()
+	public void SettingsLoadAppliesServerAndSavedLanguage()
 	{
-		Localization.instance.Load(File.ReadAllText(RepoFile("src/Resources/Localization/Eng.txt")));
+		Assert.Equal(BuildSettings.LanguageType.ko, Root.Instance.buildSettings.languageType);
+		Assert.Equal("ko", Root.Instance.GetLanguage());
+		Assert.Equal(Root.Instance.buildSettings.serverUrl, NetworkManager.Instance.ServerProperty.ApiServerUrl);
+		Assert.Equal("알림", Localization.Localize("ALERT"));
 
-		Assert.Equal("Downloading data (5/8)", string.Format(Localization.instance.Get("UI_LABEL_UPDATE_DOWNLOADING"), 5, 8));
-		Assert.Equal("The server is under maintenance.\nMaintenance time: 02:00", string.Format(Localization.Localize("ERROR_LOGIN_UNDER_INSPECTION"), "02:00"));
-		Assert.Equal("NO_SUCH_KEY", Localization.Localize("NO_SUCH_KEY"));
+		SettingPrefs.Instance.LANGUAGE = BuildSettings.LanguageType.en;
+		Root.Instance.LoadBuildSettings();
+		Assert.Equal("en", Root.Instance.GetLanguage());
+		Assert.Equal("Eng", Localization.instance.currentLanguage);
+		Assert.Equal("Alert", Localization.Localize("ALERT"));
 	}
 
-	// Messenger's table rules: the default mode needs a listener, and removing the last one
-	// forgets the name again.
+	// A label with a key gets the text of the current language; one with an unknown key shows
+	// the key.
 	[Fact]
-	public void MessengerDefaultModeNeedsListener()
+	public void LabelsTakeLocalizedText()
 	{
-		int calls = 0;
-		Callback handler = () => { ++calls; };
+		GameObject go = new GameObject("Screen");
+		go.SetActive(false);
+		UIManager ui = go.AddComponent<UIManager>();
+		UILabel known = new GameObject("labelTitle").AddComponent<UILabel>();
+		known.transform.parent = go.transform;
+		known.localKey = " UI_LABEL_UPDATE_TOUCH ";
+		UILabel unknown = new GameObject("labelOther").AddComponent<UILabel>();
+		unknown.transform.parent = go.transform;
+		unknown.localKey = "NO_SUCH_KEY";
 
-		Assert.ThrowsAny<Exception>(() => Messenger.Broadcast("CoreTests.Ping"));
-		Messenger.Broadcast("CoreTests.Ping", MessengerMode.DONT_REQUIRE_LISTENER);
-
-		Messenger.AddListener("CoreTests.Ping", handler);
-		Messenger.Broadcast("CoreTests.Ping");
-		Assert.Equal(1, calls);
-
-		Messenger.RemoveListener("CoreTests.Ping", handler);
-		Assert.ThrowsAny<Exception>(() => Messenger.Broadcast("CoreTests.Ping"));
-		Assert.ThrowsAny<Exception>(() => Messenger.RemoveListener("CoreTests.Ping", handler));
+		ui.RefreshLabels();
+		Assert.Equal("화면을 터치하세요", known.text);
+		Assert.Equal("NO_SUCH_KEY", unknown.text);
 	}
 
-	[Fact]
-	public void MessengerSignatureMismatchThrows()
-	{
-		Callback<int> handler = (int v) => { };
-		Messenger<int>.AddListener("CoreTests.Typed", handler);
-		try
-		{
-			Assert.ThrowsAny<Exception>(() => Messenger<string>.Broadcast("CoreTests.Typed", "x", MessengerMode.DONT_REQUIRE_LISTENER));
-		}
-		finally
-		{
-			Messenger<int>.RemoveListener("CoreTests.Typed", handler);
-		}
-	}
-
-	// The secure value moves to a new slot on every Set; Get must find the latest one.
-	[Fact]
-	public void SecureVarKeepsLatestValueAcrossSlots()
-	{
-		RaltaRio.CSecureVar<int> value = new RaltaRio.CSecureVar<int>(0);
-		for (int i = 1; i <= 9; ++i)
-		{
-			value.Set(i * 111);
-		}
-		Assert.Equal(999, value.Get());
-
-		RaltaRio.CSecureVar<float> rate = new RaltaRio.CSecureVar<float>(1.5f);
-		Assert.Equal(1.5f, rate.Get());
-	}
-
-	// The save file is written with the key (no plain bytes on disk) and reads back only with it.
+	// The save file is written with the key (no plain bytes on disk) and reads back with it.
 	[Fact]
 	public void SaveFileUsesItsKey()
 	{
@@ -111,7 +117,6 @@ public class CoreTests
 			DataStorage.SaveBinData<SaveInfo>(path, info, "gaegudun");
 
 			byte[] raw = File.ReadAllBytes(path);
-			Assert.NotEqual(SaveInfo.CurrentVersion, BitConverter.ToInt32(raw, 0));
 			Assert.Equal(SaveInfo.CurrentVersion ^ BitConverter.ToInt32(Encoding.ASCII.GetBytes("gaeg"), 0), BitConverter.ToInt32(raw, 0));
 
 			SaveInfo loaded = DataStorage.LoadBinData<SaveInfo>(path, "gaegudun");
@@ -122,78 +127,5 @@ public class CoreTests
 			File.Delete(path);
 		}
 		Assert.Null(DataStorage.LoadBinData<SaveInfo>(path, "gaegudun"));
-	}
-
-	static void WriteString(BinaryWriter w, string s)
-	{
-		if (s == null)
-		{
-			w.Write((uint)0);
-			return;
-		}
-		byte[] bytes = Encoding.UTF8.GetBytes(s);
-		w.Write((uint)(bytes.Length + 1));
-		w.Write(bytes);
-		w.Write((byte)0);
-	}
-
-	// Scripts are found by their enum ID string; rows the state check drops are not found.
-	[Fact]
-	public void DataLocalizationLookupByEnumID()
-	{
-		MemoryStream ms = new MemoryStream();
-		BinaryWriter w = new BinaryWriter(ms);
-		w.Write((uint)2);
-		uint[] ids = { 5001, 5002 };
-		uint[] states = { 1, 9 };
-		string[] names = { "LOCALIZATION_STATE", "HIDDEN_ROW" };
-		for (int r = 0; r < 2; ++r)
-		{
-			w.Write(ids[r]);
-			w.Write(states[r]);
-			WriteString(w, names[r]);
-			WriteString(w, "ON");
-			WriteString(w, "ON");
-			for (int c = 0; c < 10; ++c)
-			{
-				WriteString(w, c == 8 ? "ON" : null);
-			}
-		}
-		ms.Position = 0;
-
-		DatabaseHelper.CheckAvailableState old = DatabaseHelper.OnCheckAvailableState;
-		DatabaseHelper.OnCheckAvailableState = (uint state) => state < 5;
-		try
-		{
-			DataLocalization.Unload();
-			DataLocalization.Read(new BinaryReader(ms));
-
-			DataLocalization row = DataLocalization.GetByEnumID("LOCALIZATION_STATE");
-			Assert.Equal(5001u, row.GetID());
-			Assert.Equal("ON", row.GetENG());
-			Assert.Equal("ON", row.GetJPN());
-			Assert.Null(row.GetTWN());
-			Assert.Equal("LOCALIZATION_STATE", DataLocalization.GetEnumIDByID(5001));
-			Assert.Null(DataLocalization.GetByEnumID("HIDDEN_ROW"));
-			Assert.Equal("5002", DataLocalization.GetEnumIDByID(5002));
-		}
-		finally
-		{
-			DatabaseHelper.OnCheckAvailableState = old;
-			DataLocalization.Unload();
-		}
-	}
-
-	// Drop weights are scaled to 100 with the rounding rest on the largest.
-	[Fact]
-	public void RateRevisionSumsToHundred()
-	{
-		int[] rates = { 1, 1, 1 };
-		MathHelper.RevisionFloatRateArray(rates);
-		Assert.Equal(new[] { 34, 33, 33 }, rates);
-
-		int[] none = { 0, 0 };
-		MathHelper.RevisionFloatRateArray(none);
-		Assert.Equal(0, MathHelper.GetRandomIndexFloatRateArray(none));
 	}
 }
