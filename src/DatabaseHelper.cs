@@ -15,7 +15,7 @@ using System.Security.Cryptography;
 /// Static loader for the whole data file; it holds the two hooks the table classes call and tracks
 /// whether the data is loaded.
 /// </summary>
-public partial class DatabaseHelper
+public class DatabaseHelper
 {
 	#region Definition
 	public const int MAX_SWITCH_NUMBER = CommonDefine.DEF_SWITCH_COUNT;

@@ -301,7 +301,7 @@ public class EquipSkill
 
                     // A siege skill also casts its sub-skill on allies of the first target within
                     // ADD_VALUE_DEFAULT(1) of it, so targets must not be empty here.
-                    if(skill.dataSkill.GetAPPLY_TYPE() == (uint)ESkillApplyType.SAT_AreaStatus)
+                    if(skill.dataSkill.GetAPPLY_TYPE() == (uint)ESkillApplyType.SAT_Siege)
                     {
 						float fDistance = skill.dataSkill.GetADD_VALUE_DEFAULT(1);
 						List<BattleActor> targetList = BattleSystem.Instance.FindAllyByDistance(targets[0], targets[0].actorSide, fDistance);

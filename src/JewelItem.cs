@@ -4,7 +4,6 @@ using JewelDef;
 
 //================================================
 //	EquipItem(X)
-using UIListActionType = UIListControlItemForEquip.ActionType;
 //------------------------------------------------
 public class JewelItem : EquipItem
 {

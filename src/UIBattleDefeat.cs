@@ -6,6 +6,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
+using Option = AutomaticDef.Option;
 
 public class UIBattleDefeat : FSM<UIBattleDefeat.State>
 {

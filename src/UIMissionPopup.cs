@@ -132,7 +132,7 @@ public class UIMissionPopup : MonoBehaviour
         }
 
         // The cash-back amount comes from a server table keyed by the user's VIP level.
-        if (completion.type == (uint)abyss.Enum.CompletionEvent.Daily_Rewards_Back)
+        if (completion.type == (uint)ECompletionType.VipCashBack)
         {
             int rewardValue = NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("rewards", "vipCashBackValue", Root.Instance.UserInfo.VipLevel.ToString());
             GameHelper.RefreshRewardList(listReward, completion.rewardType, rewardValue.ToString(), gameObject);

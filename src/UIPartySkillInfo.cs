@@ -61,7 +61,7 @@ public class UIPartySkillInfo : UIManager
 		partySkillList[(int)Tab.Incomplete].Clear();
         this.currentPartySkillID = Root.Instance.UserInfo.GetCurrentDeckInfo().PartySkillID;
 
-		List<CompletionInfo> completionPartySkillList = Root.Instance.UserInfo.GetCompletionByCategory(DataCOMPLETION.Category.PARTYSKILL);
+		List<CompletionInfo> completionPartySkillList = Root.Instance.UserInfo.GetCompletionByCategory((int)ECompletionCategory.PartySystem);
         
 		foreach(KeyValuePair<uint, DataPartySkillGroup> pair in DataPartySkillGroup.GetDicDataPartySkillGroup())
 		{

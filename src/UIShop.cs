@@ -130,7 +130,7 @@ public class UIShop : FSM<UIShop.Tab>
 		Dictionary<uint, DataPackageShop> dicDataPackageShop = DataPackageShop.GetDicDataPackageShop();
 		foreach(KeyValuePair<uint, DataPackageShop> iter in dicDataPackageShop)
 		{
-			if( iter.Value.GetSTATE() == (uint)EShopState.Disply )
+			if( iter.Value.GetSTATE() == (uint)EVisibleState.Live )
 			{
 				bool check = Root.Instance.CheckPackageCondition( iter.Value.GetID() );
 				if(check == true)
