@@ -18,7 +18,6 @@ using System.Security.Cryptography;
 public partial class DatabaseHelper
 {
 	#region Definition
-	public const int MAX_SWITCH_NUMBER = CommonDefine.DEF_SWITCH_COUNT;
 	public delegate string Localization( string localizationKey );
 	public delegate bool CheckAvailableState( uint state );
 	#endregion

@@ -27,5 +27,4 @@ public enum ESkillApplyType
 	SAT_Sleep,
 	SAT_Stun,
 	SAT_AreaStatus,
-	SAT_Siege,
 }
