@@ -18,6 +18,7 @@ using System.Security.Cryptography;
 public class DatabaseHelper
 {
 	#region Definition
+	public const int MAX_SWITCH_NUMBER = CommonDefine.DEF_SWITCH_COUNT;
 	public delegate string Localization( string localizationKey );
 	public delegate bool CheckAvailableState( uint state );
 	#endregion

@@ -27,4 +27,5 @@ public enum ESkillApplyType
 	SAT_Sleep,
 	SAT_Stun,
 	SAT_AreaStatus,
+	SAT_Siege,
 }
