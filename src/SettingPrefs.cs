@@ -2,15 +2,6 @@ using UnityEngine;
 
 using System;
 
-public enum ECharacterListAlign
-{
-    None,
-    Earned,
-    Level,
-    GradeUp,
-    GradeDown
-}
-
 /// <summary>
 /// Every setting is read from PlayerPrefs on each get, so a stored value wins over the field
 /// default. The default only applies while the key is absent. Setters write only when the value
