@@ -29,6 +29,7 @@ namespace GameServerStandIn
 		public int Stamina = 30;
 		public int PStamina = 10;
 		public int TutorialPoint;
+		public int LastDungeonID;
 		public List<Character> Characters = new List<Character>();
 		public List<Deck> Decks = new List<Deck>();
 		public int SelectedDeckKey;
@@ -55,6 +56,8 @@ namespace GameServerStandIn
 		public uint[] StartHeroes = { 100017, 100009 };
 		/// <summary>Tutorial point a new user starts with; GameExtraInfos' maxes.tutorialPoint ends it.</summary>
 		public int StartTutorialPoint = 6;
+		/// <summary>The dungeon a new user stands at: the first stage of the shipped DataDungeon records.</summary>
+		public int StartLastDungeonID = 800001;
 
 		private readonly Dictionary<string, Account> byChannelUser = new Dictionary<string, Account>();
 		private readonly Dictionary<uint, Account> byKey = new Dictionary<uint, Account>();
@@ -100,6 +103,7 @@ namespace GameServerStandIn
 			user.Nickname = "Player" + user.Key;
 			user.SelectedNation = StartNation;
 			user.TutorialPoint = StartTutorialPoint;
+			user.LastDungeonID = StartLastDungeonID;
 			Deck deck = new Deck { Key = nextItemKey++ };
 			for (int i = 0; i < StartHeroes.Length; i++)
 			{

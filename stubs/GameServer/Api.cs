@@ -169,7 +169,7 @@ namespace GameServerStandIn
 				"stamina", u.Stamina,
 				"pstamina", u.PStamina,
 				"arenaTitle", 0,
-				"lastDungeonID", 0,
+				"lastDungeonID", u.LastDungeonID,
 				"staminaUpdatedTime", now,
 				"pstaminaUpdatedTime", now,
 				"selectedDeckKey", u.SelectedDeckKey,

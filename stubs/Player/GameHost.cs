@@ -1,6 +1,8 @@
 // Stand-in for the Unity player that hosts the game (the engine is not available here): sets up this machine and runs the frames.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 
@@ -50,9 +52,46 @@ namespace GamePlayer
 		{
 			return EngineLoop.RunUntil(() =>
 			{
+				LogChanges();
 				Scenes.TapWaitingScreen();
 				return InLobby();
 			}, maxFrames);
+		}
+
+		private string lastScene = string.Empty;
+		private readonly Dictionary<MonoBehaviour, string> lastStates = new Dictionary<MonoBehaviour, string>();
+
+		/// <summary>
+		/// Prints each scene load and each state change of the game's state machines (FSM).
+		/// </summary>
+		private void LogChanges()
+		{
+			if (Application.loadedLevelName != lastScene)
+			{
+				lastScene = Application.loadedLevelName;
+				Console.WriteLine("Player: scene " + lastScene);
+			}
+			foreach (MonoBehaviour mb in Resources.FindObjectsOfTypeAll(typeof(MonoBehaviour)))
+			{
+				PropertyInfo state = IsFSM(mb.GetType()) ? mb.GetType().GetProperty("CurrentState") : null;
+				if (state == null)
+					continue;
+				string now = state.GetValue(mb).ToString();
+				string before;
+				if (!lastStates.TryGetValue(mb, out before) || before != now)
+				{
+					lastStates[mb] = now;
+					Console.WriteLine(string.Format("Player: {0} state {1}", mb.GetType().Name, now));
+				}
+			}
+		}
+
+		private static bool IsFSM(Type type)
+		{
+			for (; type != null; type = type.BaseType)
+				if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(FSM<>))
+					return true;
+			return false;
 		}
 
 		public static bool InLobby()

@@ -1,0 +1,161 @@
+// Stand-in for Unity's scene loading (the scene files are not available here): builds a scene from a plain text description of its objects and the game's components on them.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+namespace GamePlayer
+{
+	/// <summary>
+	/// One object a line: its path (parent/child, the parent declared before), "-" when it starts
+	/// inactive, "+" for a root kept across scene loads (DontDestroyOnLoad, as the common UI's
+	/// objects are kept), then the components to add, each a type name followed by its field=value settings.
+	/// A value "@path" names an object of the scene (a GameObject field gets it, a component field
+	/// gets that object's component of the field's type), "@./path" one below the line's object;
+	/// "@a,@b" fills an array; other values are
+	/// numbers, true/false, enum member names or text. '#' starts a comment line. The roots are
+	/// switched on after the whole scene is built, so Awake and OnEnable see it complete.
+	/// </summary>
+	public static class SceneFile
+	{
+		private static readonly string[] TypeAssemblies = { "Assembly-CSharp", "Plugins", "UnityEngine" };
+
+		public static void Load(string file)
+		{
+			Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
+			List<GameObject> roots = new List<GameObject>();
+			List<bool> rootsActive = new List<bool>();
+			List<KeyValuePair<Component, List<string>>> settings = new List<KeyValuePair<Component, List<string>>>();
+
+			int lineNo = 0;
+			foreach (string raw in File.ReadAllLines(file))
+			{
+				lineNo++;
+				string line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("#"))
+					continue;
+
+				string[] tokens = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				string path = tokens[0];
+				int next = 1;
+				bool active = true;
+				bool keep = false;
+				for (; next < tokens.Length && (tokens[next] == "-" || tokens[next] == "+"); next++)
+				{
+					active &= tokens[next] != "-";
+					keep |= tokens[next] == "+";
+				}
+
+				int slash = path.LastIndexOf('/');
+				GameObject go = new GameObject(path.Substring(slash + 1));
+				if (slash < 0)
+				{
+					go.SetActive(false);
+					roots.Add(go);
+					rootsActive.Add(active);
+					if (keep)
+						UnityEngine.Object.DontDestroyOnLoad(go);
+				}
+				else
+				{
+					GameObject parent;
+					if (!objects.TryGetValue(path.Substring(0, slash), out parent))
+						throw new InvalidDataException(string.Format("{0}:{1}: no parent for {2}", file, lineNo, path));
+					go.SetActive(active);
+					go.transform.parent = parent.transform;
+				}
+				objects[path] = go;
+
+				List<string> fields = null;
+				for (; next < tokens.Length; next++)
+				{
+					if (tokens[next].IndexOf('=') > 0)
+					{
+						if (fields == null)
+							throw new InvalidDataException(string.Format("{0}:{1}: {2} before any component", file, lineNo, tokens[next]));
+						fields.Add(tokens[next].Replace("@./", "@" + path + "/"));
+						continue;
+					}
+					Type type = FindType(tokens[next]);
+					if (type == null)
+						throw new InvalidDataException(string.Format("{0}:{1}: no component type {2}", file, lineNo, tokens[next]));
+					fields = new List<string>();
+					settings.Add(new KeyValuePair<Component, List<string>>(go.GetComponent(type) ?? go.AddComponent(type), fields));
+				}
+			}
+
+			foreach (KeyValuePair<Component, List<string>> setting in settings)
+				foreach (string field in setting.Value)
+					Set(setting.Key, field, objects, file);
+
+			for (int i = 0; i < roots.Count; i++)
+				roots[i].SetActive(rootsActive[i]);
+		}
+
+		private static Type FindType(string name)
+		{
+			foreach (string assembly in TypeAssemblies)
+			{
+				Type type = Type.GetType(name + ", " + assembly) ?? Type.GetType("UnityEngine." + name + ", " + assembly);
+				if (type != null && typeof(Component).IsAssignableFrom(type))
+					return type;
+			}
+			return null;
+		}
+
+		private static void Set(Component component, string setting, Dictionary<string, GameObject> objects, string file)
+		{
+			int eq = setting.IndexOf('=');
+			string name = setting.Substring(0, eq);
+			string value = setting.Substring(eq + 1);
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+			for (Type type = component.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo field = type.GetField(name, flags | BindingFlags.DeclaredOnly);
+				if (field != null)
+				{
+					field.SetValue(component, Parse(field.FieldType, value, objects, file));
+					return;
+				}
+				PropertyInfo property = type.GetProperty(name, flags | BindingFlags.DeclaredOnly);
+				if (property != null && property.CanWrite)
+				{
+					property.SetValue(component, Parse(property.PropertyType, value, objects, file));
+					return;
+				}
+			}
+			throw new InvalidDataException(string.Format("{0}: {1} has no field {2}", file, component.GetType().Name, name));
+		}
+
+		private static object Parse(Type type, string value, Dictionary<string, GameObject> objects, string file)
+		{
+			if (type.IsArray)
+			{
+				string[] items = value.Length == 0 ? new string[0] : value.Split(',');
+				Array array = Array.CreateInstance(type.GetElementType(), items.Length);
+				for (int i = 0; i < items.Length; i++)
+					array.SetValue(Parse(type.GetElementType(), items[i], objects, file), i);
+				return array;
+			}
+			if (value.StartsWith("@"))
+			{
+				GameObject go;
+				if (!objects.TryGetValue(value.Substring(1), out go))
+					throw new InvalidDataException(string.Format("{0}: no object {1}", file, value));
+				if (type == typeof(GameObject))
+					return go;
+				if (type == typeof(Transform))
+					return go.transform;
+				return go.GetComponent(type);
+			}
+			if (type.IsEnum)
+				return Enum.Parse(type, value);
+			if (type == typeof(string))
+				return value;
+			return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+		}
+	}
+}
