@@ -65,6 +65,11 @@ namespace GameServerStandIn
 		private uint nextUserKey = 5000;
 		private uint nextItemKey = 1;
 
+		public int Count
+		{
+			get { lock (this) return byKey.Count; }
+		}
+
 		public Account Login(string channelUserID, out bool created)
 		{
 			lock (this)

@@ -67,7 +67,11 @@ namespace GameServerStandIn
 			Dictionary<string, object> reply;
 
 			lock (server.Calls)
+			{
 				server.Calls.Add(packet.Api);
+				if (packet.Encrypted)
+					server.EncryptedCalls++;
+			}
 
 			bool sessionCall = !packet.Api.StartsWith("GlobalService.") && !packet.Api.StartsWith("LoginService.");
 			if (sessionCall)

@@ -41,8 +41,14 @@ namespace GameServerStandIn
 		public Api Api { get; private set; }
 		public DataFile DataFile { get; private set; }
 
-		/// <summary>Every API name served, in order, for the log and the tests.</summary>
+		/// <summary>The config's maintenance flag (0 open, 1 under inspection) and its period.</summary>
+		public int Maintenance = 0;
+		public string MaintenanceTime = "00:00~00:00";
+
+		/// <summary>Every API name served, in order, and every file asked for, for the log and the tests.</summary>
 		public List<string> Calls = new List<string>();
+		public List<string> Files = new List<string>();
+		public int EncryptedCalls;
 		public Action<string> Log = line => Console.WriteLine(line);
 
 		/// <summary>Starts a server on the given loopback port, or on a free one when port is 0.</summary>
@@ -151,10 +157,13 @@ namespace GameServerStandIn
 			}
 			else if (path == "/config.xml")
 			{
-				body = Encoding.UTF8.GetBytes(File.ReadAllText(Path.Combine(DataDirectory, "config.xml")).Replace("$API_URL$", ApiUrl));
+				body = Encoding.UTF8.GetBytes(File.ReadAllText(Path.Combine(DataDirectory, "config.xml"))
+					.Replace("$API_URL$", ApiUrl).Replace("$MAINTENANCE$", Maintenance.ToString()).Replace("$TIME$", MaintenanceTime));
 			}
 			else if (path.StartsWith("/patch/data/"))
 			{
+				lock (Files)
+					Files.Add(path);
 				body = PatchFile(path.Substring("/patch/data/".Length));
 				if (body == null)
 					status = 404;

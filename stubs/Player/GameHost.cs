@@ -21,7 +21,10 @@ namespace GamePlayer
 		public GameServer Server { get; private set; }
 		public string WorkDirectory { get; private set; }
 
-		public static GameHost Start()
+		/// <summary>
+		/// settings are build settings lines ("encrypt = true") that replace the shipped ones.
+		/// </summary>
+		public static GameHost Start(params string[] settings)
 		{
 			GameHost host = new GameHost();
 			host.Server = GameServer.Start();
@@ -29,13 +32,18 @@ namespace GamePlayer
 
 			string data = Path.Combine(host.WorkDirectory, "Data");
 			CopyDirectory(Path.Combine(AppContext.BaseDirectory, "Data", "Resources"), Path.Combine(data, "Resources"));
-			string settings = Path.Combine(data, "Resources", "BuildSettings.txt");
-			File.WriteAllLines(settings, Array.ConvertAll(File.ReadAllLines(settings),
-				line => line.TrimStart().StartsWith("serverUrl") ? "serverUrl = " + host.Server.ConfigUrl : line));
+			string file = Path.Combine(data, "Resources", "BuildSettings.txt");
+			List<string> lines = new List<string>(File.ReadAllLines(file));
+			lines.Add("serverUrl = " + host.Server.ConfigUrl);
+			lines.AddRange(settings);
+			File.WriteAllLines(file, lines);
 
+			host.saved = new object[] { Application.platform, Application.dataPath, Application.persistentDataPath };
 			// A phone: the game signs in through the publisher's SDK only on a mobile platform.
 			Application.platform = RuntimePlatform.Android;
 			Application.dataPath = data;
+			// A settings asset an earlier run in this process loaded is dropped, so this run's is read.
+			UnityEngine.Object.DestroyImmediate(Resources.Load(BuildSettings.RESOURCE_NAME), true);
 			Application.persistentDataPath = Path.Combine(host.WorkDirectory, "persistent");
 			Directory.CreateDirectory(Application.persistentDataPath);
 
@@ -102,9 +110,17 @@ namespace GamePlayer
 			return lobby != null && lobby.CurrentState == Lobby.State.LOBBY;
 		}
 
+		private object[] saved;
+
+		/// <summary>
+		/// Stops the server, deletes the run's folder and gives the platform settings back.
+		/// </summary>
 		public void Stop()
 		{
 			Server.Stop();
+			Application.platform = (RuntimePlatform)saved[0];
+			Application.dataPath = (string)saved[1];
+			Application.persistentDataPath = (string)saved[2];
 			try
 			{
 				Directory.Delete(WorkDirectory, true);
