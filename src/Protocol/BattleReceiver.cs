@@ -1,4 +1,5 @@
 using System;
+using ECommandType = Protocol.Packet;
 using System.Collections.Generic;
 
 namespace Protocol {
@@ -540,7 +541,7 @@ namespace Protocol {
 			stream.Write( Root.Instance.UserInfo.Key );
 			// Game-play packets share one outer command; the int written after the user key
 			// selects the inner sub-command the receiver dispatches on.
-			stream.Write( ( int )PlayBattleP2PPacket.ECommandType.Status );
+			stream.Write( ( int )BattleP2PPacketType.RaidStatus );
 			// The list's encoding, such as whether a count comes first, is decided by
 			// PacketWriteStream.Write; the boss fields come after it and depend on that encoding.
 			stream.Write( listStatus );
@@ -565,7 +566,7 @@ namespace Protocol {
 			PacketWriteStream stream = new PacketWriteStream();
 			stream.PacketOpen( ( int )ECommandType.PlayBattleP2PPacket, this.GetPacketSequence() );
 			stream.Write( Root.Instance.UserInfo.Key );
-			stream.Write( ( int )PlayBattleP2PPacket.ECommandType.KilledRaidMonster );
+			stream.Write( ( int )BattleP2PPacketType.RaidKilledRaidMonster );
 
 			byte[] bytes = stream.PacketClose();
 			if( this.Send( bytes ) == true ) {
@@ -584,7 +585,7 @@ namespace Protocol {
 			PacketWriteStream stream = new PacketWriteStream();
 			stream.PacketOpen( ( int )ECommandType.PlayBattleP2PPacket, this.GetPacketSequence() );
 			stream.Write( Root.Instance.UserInfo.Key );
-			stream.Write( ( int )PlayBattleP2PPacket.ECommandType.UseSkill );
+			stream.Write( ( int )BattleP2PPacketType.RaidUseSkill );
 			stream.Write(charKey);
 			stream.Write(bossHP);
 			stream.Write( skillID );
