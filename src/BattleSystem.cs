@@ -82,6 +82,7 @@ public class BattleSystem : MonoBehaviour
 	public BATTLE_BOUND battleBound = new BATTLE_BOUND();
 
 	protected BattleMessenger battleMessenger = new BattleMessenger();
+	protected HashSet<BattleActor> deadActors = new HashSet<BattleActor>();
 	protected BattleActor[] commonTargets = new BattleActor[(int)EActorSide.MaxSide];
 	protected BattleActor skillLockActor;
 	protected BattleActor bulletTimeActor;
@@ -159,6 +160,7 @@ public class BattleSystem : MonoBehaviour
 	protected virtual void Update()
 	{
 		battleMessenger.Process();
+		CheckDeadActors();
 
 		if (!IsPlayableBattle || isEndBattle)
 		{
@@ -167,15 +169,30 @@ public class BattleSystem : MonoBehaviour
 
 		battlePlayTime += Time.deltaTime;
 
-		if (IsCompletedDeadSide(enemyList))
+		if (IsDeadSide(enemyList))
 		{
 			isEndBattle = true;
 			OnEndBattle(true);
 		}
-		else if (IsCompletedDeadSide(allyList))
+		else if (IsDeadSide(allyList))
 		{
 			isEndBattle = true;
 			OnEndBattle(false);
+		}
+	}
+
+	/// <summary>
+	/// Each fighter's fall is handled once, the frame its hp reaches 0.
+	/// </summary>
+	protected void CheckDeadActors()
+	{
+		BattleActor[] actors = actorList.ToArray();
+		for (int i = 0; i < actors.Length; i++)
+		{
+			if (actors[i] != null && !actors[i].isAlive && deadActors.Add(actors[i]))
+			{
+				OnActorDead(actors[i]);
+			}
 		}
 	}
 
@@ -184,10 +201,10 @@ public class BattleSystem : MonoBehaviour
 	#region End
 
 	/// <summary>
-	/// A side is beaten once every actor on it has finished dying; an unsummoned ally does not
-	/// count. An empty side is not beaten.
+	/// A side is beaten once every fighter on it is down; an unsummoned ally does not count. An
+	/// empty side is not beaten.
 	/// </summary>
-	protected bool IsCompletedDeadSide(List<BattleActor> side)
+	protected bool IsDeadSide(List<BattleActor> side)
 	{
 		int counted = 0;
 		for (int i = 0; i < side.Count; i++)
@@ -198,7 +215,7 @@ public class BattleSystem : MonoBehaviour
 				continue;
 			}
 			counted++;
-			if (!actor.IsCompletedDead())
+			if (actor.isAlive)
 			{
 				return false;
 			}
@@ -250,16 +267,10 @@ public class BattleSystem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Tells every actor on the field about a trigger. A finished death also records the monster
-	/// and takes down its health bar.
+	/// Tells every fighter on the field about a trigger.
 	/// </summary>
-	public virtual void BroadcastBattleTrigger(EBattleTrigger trigger, BattleActor triggerTarget, BattleActor triggerSender = null)
+	public void BroadcastBattleTrigger(EBattleTrigger trigger, BattleActor triggerTarget, BattleActor triggerSender = null)
 	{
-		if (trigger == EBattleTrigger.BTR_Dead && triggerTarget != null)
-		{
-			OnActorDead(triggerTarget);
-		}
-
 		BattleActor[] actors = actorList.ToArray();
 		for (int i = 0; i < actors.Length; i++)
 		{
@@ -271,8 +282,8 @@ public class BattleSystem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Killed monsters are remembered by data id for the clear record; the side loses it as its
-	/// common target.
+	/// Killed monsters are remembered by data id for the clear record; a fallen fighter's skill
+	/// no longer locks the others.
 	/// </summary>
 	protected virtual void OnActorDead(BattleActor actor)
 	{
@@ -527,6 +538,7 @@ public class BattleSystem : MonoBehaviour
 		actorList.Clear();
 		allyList.Clear();
 		enemyList.Clear();
+		deadActors.Clear();
 		summonAlly = null;
 		commonTargets = new BattleActor[(int)EActorSide.MaxSide];
 		skillLockActor = null;

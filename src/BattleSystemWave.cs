@@ -169,6 +169,7 @@ public class BattleSystemWave : BattleSystem
 	protected override void Update()
 	{
 		battleMessenger.Process();
+		CheckDeadActors();
 
 		if (!IsPlayableBattle || isEndBattle || battleInfo == null)
 		{
@@ -179,7 +180,7 @@ public class BattleSystemWave : BattleSystem
 
 		List<BattleActor> enemies;
 		waveEnemies.TryGetValue(battleInfo.CurrentWave, out enemies);
-		if (enemies != null && IsCompletedDeadSide(enemies))
+		if (enemies != null && IsDeadSide(enemies))
 		{
 			if (battleInfo.IsLastWave())
 			{
@@ -191,7 +192,7 @@ public class BattleSystemWave : BattleSystem
 				OnClearWave();
 			}
 		}
-		else if (IsCompletedDeadSide(allyList))
+		else if (IsDeadSide(allyList))
 		{
 			isEndBattle = true;
 			OnEndBattle(false);

@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Battles run through the game's battle system: fighters from a small actor table, their art
+/// built as prefabs, and the engine stand-in's frame loop driving the fight to its end.
+/// </summary>
+public class BattleTests : IDisposable
+{
+	const string HERO = "PROLOGUE_BATHORY";
+	const string FOE = "PROLOGUE_BARAKA";
+	const string FOE2 = "PROLOGUE_RACHEL";
+	const string PREFAB = "TestFighter";
+
+	// One clip whose name holds every animation name, so each animation finds it; it lasts 0.5 s.
+	const string CLIP = "IdleAttackIdleRunWalkAttack1DamageNormalDeadWinStandupDodgeBlockKnockback";
+
+	readonly List<bool> battleEnds = new List<bool>();
+
+	public BattleTests()
+	{
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+		Application.dataPath = RepoFile("src");
+		new GameObject("[Root]").AddComponent<Root>();
+		new GameObject("[GameDataManager]").AddComponent<GameDataManager>();
+		GameDataManager.Instance.GetPlayRecordInfo().Reset();
+		new GameObject("GUI").AddComponent<PathologicalGames.SpawnPool>();
+		new GameObject("Battle").AddComponent<PathologicalGames.SpawnPool>();
+		BuildPrefabs();
+		Messenger<bool>.AddListener("OnBattleEnd", OnBattleEnd);
+	}
+
+	public void Dispose()
+	{
+		Messenger<bool>.RemoveListener("OnBattleEnd", OnBattleEnd);
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+	}
+
+	void OnBattleEnd(bool isWin)
+	{
+		battleEnds.Add(isWin);
+	}
+
+	static string RepoFile(string relative)
+	{
+		string dir = AppContext.BaseDirectory;
+		while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln")))
+		{
+			dir = Path.GetDirectoryName(dir);
+		}
+		return Path.Combine(dir, relative);
+	}
+
+	#region Data
+
+	class ActorRow
+	{
+		public string id;
+		public int hp = 100;
+		public int damage = 10;
+		public int defence;
+		public float range = 5f;
+		public float cooltime = 1f;
+	}
+
+	static void WriteString(BinaryWriter w, string s)
+	{
+		if (s == null)
+		{
+			w.Write(0u);
+			return;
+		}
+		byte[] bytes = Encoding.UTF8.GetBytes(s);
+		w.Write((uint)(bytes.Length + 1));
+		w.Write(bytes);
+		w.Write((byte)0);
+	}
+
+	// One row in DataActor.Read's layout: a melee human fighter that never misses, blocks or
+	// crits, so each hit takes exactly damage minus the target's defence.
+	static void WriteActor(BinaryWriter w, ActorRow row)
+	{
+		w.Write(DataActor.GetIDByEnumID(row.id));
+		w.Write(1);                 // LEVEL
+		w.Write(1);                 // MAX_LEVEL
+		w.Write(1);                 // MAX_ATK_COUNT
+		w.Write(0);                 // ADD_TARGET_COUNT
+		w.Write(100000000);         // HIT_VALUE
+		w.Write(row.damage);        // MIN_DAMAGE
+		w.Write(row.damage);        // MAX_DAMAGE
+		w.Write(row.damage);
+		w.Write(row.damage);
+		w.Write(row.defence);       // DEFENCE
+		w.Write(row.hp);            // MAX_HP
+		w.Write(row.defence);
+		w.Write(row.hp);
+		w.Write(0);                 // DODGE_VALUE
+		w.Write(0);
+		w.Write(1f);                // MOVE_SPEED
+		w.Write(row.cooltime);      // ATK_COOLTIME
+		w.Write(1f);                // ATK_SPEED
+		w.Write(row.range);         // ATK_RANGE
+		for (int i = 0; i < 12; i++)
+		{
+			w.Write(0f);            // splash, crits, knockback, combo, stun, block, reduce, projectile, strong
+		}
+		w.Write(1u);                // STATE
+		w.Write(0u);                // NATION
+		w.Write(0u);                // ELEMENT
+		w.Write((uint)ERole.Dealer);
+		w.Write(0u);                // RACE
+		w.Write(0u);                // GRADE
+		w.Write((uint)EAttackType.Slash);
+		for (int i = 0; i < 8 + 11; i++)
+		{
+			w.Write(0u);            // sockets, graphs, types and the unused columns
+		}
+		WriteString(w, PREFAB);
+		for (int i = 0; i < 5; i++)
+		{
+			WriteString(w, null);   // icon, projectile effects, projectile
+		}
+		w.Write(0u);                // ANIMATION_SOUND count
+		WriteString(w, null);       // FEVER_EFFECT
+		WriteString(w, null);       // PORTRAIT_NAME
+		WriteString(w, "000000000000");
+		w.Write(0u);                // SKILL_ID count
+		for (int i = 0; i < 5; i++)
+		{
+			w.Write(0u);            // linked rows
+		}
+		WriteString(w, row.id);     // DESC
+		WriteString(w, row.id);     // NAME
+	}
+
+	static void LoadActors(params ActorRow[] rows)
+	{
+		MemoryStream stream = new MemoryStream();
+		BinaryWriter w = new BinaryWriter(stream);
+		w.Write((uint)rows.Length);
+		foreach (ActorRow row in rows)
+		{
+			WriteActor(w, row);
+		}
+		stream.Position = 0;
+		DataActor.Unload();
+		Assert.True(DataActor.Read(new BinaryReader(stream)));
+		Assert.Equal(stream.Length, stream.Position);
+		DataActor.ResolveDependances();
+	}
+
+	#endregion
+
+	#region Art
+
+	// Resources hands out one template per path; filling it makes it the prefab the game loads.
+	static GameObject Asset(string path)
+	{
+		return (GameObject)Resources.Load(path);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = Asset("BattleTests/" + parent.name + "/" + name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+
+	static void BuildPrefabs()
+	{
+		GameObject wrapper = Asset(PathDefine.BATTLE + "BattleActor");
+		if (wrapper.transform.childCount > 0)
+		{
+			return;
+		}
+		Child(wrapper, "Scale Factor");
+		Child(wrapper, "Resize");
+
+		GameObject model = Asset("Prefab/Character/" + (ERace)0 + "/" + PREFAB);
+		foreach (string socket in new string[] { "Low", "Mid", "High", "Attack", "WeaponL", "WeaponR" })
+		{
+			Child(model, "Socket " + socket);
+		}
+		GameObject moveBox = Child(model, "MoveBox");
+		moveBox.AddComponent<Animation>();
+		AnimationClip clip = new AnimationClip();
+		clip.name = CLIP;
+		clip.length = 0.5f;
+		model.AddComponent<Animation>().clip = clip;
+		AnimationPlayer player = model.AddComponent<AnimationPlayer>();
+		player.activeSkillAnimations = new AnimationClip[0];
+		player.jumpAnimations = new AnimationClip[0];
+		player.enableGameObjectOnPlay = new GameObject[0];
+		player.disableGameObjectOnPlay = new GameObject[0];
+		player.moveBox = moveBox.AddComponent<MoveBox>();
+		XSAnimationEvent hit = model.AddComponent<XSAnimationEvent>();
+		hit.eventName = ECharAnimation.Attack1;
+		hit.type = EventFrameType.Hit;
+		hit.time = 0.1f;
+		hit.value = string.Empty;
+		model.AddComponent<UIFaceAnimation>();
+
+		// The damage number the hit shows.
+		GameObject number = Asset("Prefab/Effect/UI/Eff_DamageAmountUI");
+		GameObject label = Child(number, "Label");
+		PrintNumber print = number.AddComponent<PrintNumber>();
+		print.label = label.AddComponent<UILabel>();
+		print.label.font = Child(number, "Font").AddComponent<UIFont>();
+		number.AddComponent<SetWorldToScreenPoint>();
+	}
+
+	// The battle system with its cameras, as the battle scene holds them.
+	static T NewBattleSystem<T>() where T : BattleSystem
+	{
+		GameObject cameraRoot = new GameObject("BattleCamera");
+		cameraRoot.SetActive(false);
+		GameObject ground = new GameObject("Camera Ground");
+		ground.transform.parent = cameraRoot.transform;
+		ground.AddComponent<Camera>();
+		BattleCamera battleCamera = cameraRoot.AddComponent<BattleCamera>();
+		battleCamera.groundCamera = ground.AddComponent<OrthographicCamera>();
+		GameObject skill = new GameObject("Camera Skill");
+		skill.transform.parent = cameraRoot.transform;
+		skill.AddComponent<Camera>();
+		battleCamera.skillOnCamera = skill.AddComponent<OrthographicCamera>();
+		BattleCameraController controller = cameraRoot.AddComponent<BattleCameraController>();
+		cameraRoot.SetActive(true);
+
+		T battleSystem = new GameObject("BattleSystem").AddComponent<T>();
+		battleSystem.cameraController = controller;
+		battleSystem.uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+		return battleSystem;
+	}
+
+	static TestPlayBattle.ActorInfo Info(string id)
+	{
+		TestPlayBattle.ActorInfo info = new TestPlayBattle.ActorInfo();
+		info.id = id;
+		return info;
+	}
+
+	static TestPlayBattle.ActorInfo[] Infos(params string[] ids)
+	{
+		return Array.ConvertAll(ids, Info);
+	}
+
+	#endregion
+
+	// The hero strikes every second for 40 against a foe of 100 hp; the foe strikes every 2.5 s
+	// for 15 against the hero's defence of 5. The foe falls to the hero's third blow (40, 40,
+	// then the last 20 of its hp) after landing one blow of 10.
+	[Fact]
+	public void ShortBattleEndsWithTheRulesWinner()
+	{
+		LoadActors(new ActorRow { id = HERO, hp = 100, damage = 40, defence = 5, cooltime = 1f },
+			new ActorRow { id = FOE, hp = 100, damage = 15, cooltime = 2.5f });
+		BattleSystem battle = NewBattleSystem<BattleSystem>();
+		battle.InitForTest(null, Infos(HERO), Infos(FOE), null);
+		Assert.Single(battle.allyList);
+		Assert.Single(battle.enemyList);
+		Assert.True(battle.CheckStartBattle());
+
+		battle.OnStartBattleActors();
+		Assert.True(EngineLoop.RunUntil(() => battleEnds.Count > 0, 30 * 20));
+
+		Assert.Equal(new List<bool> { true }, battleEnds);
+		Assert.False(battle.IsPlayableBattle);
+		// Three blows a second apart, each held back a little by the hit pauses.
+		Assert.InRange(battle.BattlePlayTime, 3f, 4f);
+		BattleActor hero = battle.allyList[0];
+		BattleActor foe = battle.enemyList[0];
+		Assert.Equal(0, foe.hp);
+		Assert.Equal(40, foe.lastAttackedDamage);
+		Assert.Equal(90, hero.hp);
+		Assert.Equal(10, hero.lastAttackedDamage);
+		Assert.Equal(new List<uint> { DataActor.GetIDByEnumID(FOE) }, battle.monsterIDList);
+
+		PlayRecordInfo record = GameDataManager.Instance.GetPlayRecordInfo();
+		Assert.Equal(100, record.GetTotalAttackedAmount());
+		Assert.Equal(10, record.GetTotalDamagedAmount());
+	}
+}
