@@ -88,7 +88,7 @@ public class BattleTests : IDisposable
 	{
 		w.Write(DataActor.GetIDByEnumID(row.id));
 		w.Write(1);                 // LEVEL
-		w.Write(1);                 // MAX_LEVEL
+		w.Write(10);                // MAX_LEVEL
 		w.Write(1);                 // MAX_ATK_COUNT
 		w.Write(0);                 // ADD_TARGET_COUNT
 		w.Write(100000000);         // HIT_VALUE
@@ -223,8 +223,11 @@ public class BattleTests : IDisposable
 		GameObject ground = new GameObject("Camera Ground");
 		ground.transform.parent = cameraRoot.transform;
 		ground.AddComponent<Camera>();
+		cameraRoot.AddComponent<FollowTargetX>();
 		BattleCamera battleCamera = cameraRoot.AddComponent<BattleCamera>();
 		battleCamera.groundCamera = ground.AddComponent<OrthographicCamera>();
+		battleCamera.backCamera = new GameObject("Camera Back").AddComponent<PerspectiveCamera>();
+		battleCamera.frontCamera = new GameObject("Camera Front").AddComponent<PerspectiveCamera>();
 		GameObject skill = new GameObject("Camera Skill");
 		skill.transform.parent = cameraRoot.transform;
 		skill.AddComponent<Camera>();
@@ -284,5 +287,164 @@ public class BattleTests : IDisposable
 		PlayRecordInfo record = GameDataManager.Instance.GetPlayRecordInfo();
 		Assert.Equal(100, record.GetTotalAttackedAmount());
 		Assert.Equal(10, record.GetTotalDamagedAmount());
+	}
+
+	// Damage below the target's defence still takes 1 hp per blow: a hero of 1 damage against a
+	// foe with 10 defence chips 1 off each time and loses the fight.
+	[Fact]
+	public void BlowBelowDefenceTakesOneAndTheWeakSideLoses()
+	{
+		LoadActors(new ActorRow { id = HERO, hp = 30, damage = 1 },
+			new ActorRow { id = FOE, hp = 100, damage = 10, defence = 10 });
+		BattleSystem battle = NewBattleSystem<BattleSystem>();
+		battle.InitForTest(null, Infos(HERO), Infos(FOE), null);
+
+		battle.OnStartBattleActors();
+		Assert.True(EngineLoop.RunUntil(() => battleEnds.Count > 0, 30 * 20));
+
+		Assert.Equal(new List<bool> { false }, battleEnds);
+		BattleActor hero = battle.allyList[0];
+		BattleActor foe = battle.enemyList[0];
+		Assert.Equal(0, hero.hp);
+		Assert.Equal(1, foe.lastAttackedDamage);
+		PlayRecordInfo record = GameDataManager.Instance.GetPlayRecordInfo();
+		Assert.Equal(foe.maxHp - foe.hp, record.GetTotalAttackedAmount());
+		Assert.Equal(30, record.GetTotalDamagedAmount());
+		Assert.Empty(battle.monsterIDList);
+	}
+
+	// The allies fight the front-most enemy first, and the battle is won only when the last
+	// enemy is down.
+	[Fact]
+	public void FrontEnemyFallsFirstAndTheBattleLastsUntilTheLast()
+	{
+		LoadActors(new ActorRow { id = HERO, hp = 1000, damage = 50 },
+			new ActorRow { id = FOE, hp = 50, damage = 1 },
+			new ActorRow { id = FOE2, hp = 50, damage = 1 });
+		BattleSystem battle = NewBattleSystem<BattleSystem>();
+		battle.InitForTest(null, Infos(HERO), Infos(FOE, FOE2), null);
+		BattleActor front = battle.enemyList[0];
+		Assert.True(front.position.x < battle.enemyList[1].position.x);
+
+		battle.OnStartBattleActors();
+		Assert.Same(front, battle.GetCommonTargetBySide(EActorSide.Ally));
+		Assert.True(EngineLoop.RunUntil(() => !front.isAlive, 30 * 10));
+		EngineLoop.RunFrame();
+		Assert.Empty(battleEnds);
+		Assert.True(battle.IsPlayableBattle);
+
+		Assert.True(EngineLoop.RunUntil(() => battleEnds.Count > 0, 30 * 10));
+		Assert.Equal(new List<bool> { true }, battleEnds);
+		Assert.Equal(new List<uint> { DataActor.GetIDByEnumID(FOE), DataActor.GetIDByEnumID(FOE2) }, battle.monsterIDList);
+	}
+
+	// Each raid party aims at its own column of the boss: a plain low, mid or high socket becomes
+	// that party's raid socket, other sockets stay, and a party index past the last column uses the
+	// last one.
+	[Fact]
+	public void RaidSocketsFollowThePartyColumn()
+	{
+		BattleSystemRaid raid = NewBattleSystem<BattleSystemRaid>();
+		Assert.Same(raid, BattleSystemRaid.Instance);
+		GameObject go = new GameObject("PartyMember");
+		go.SetActive(false);
+		BattleActor member = go.AddComponent<BattleActorMelee>();
+
+		member.partyIndex = 1;
+		Assert.Equal(ESocketId.RaidLow2, raid.GetTargetRaidSocket(member, ESocketId.Low));
+		Assert.Equal(ESocketId.RaidMid2, raid.GetTargetRaidSocket(member, ESocketId.Mid));
+		Assert.Equal(ESocketId.RaidHigh2, raid.GetTargetRaidSocket(member, ESocketId.High));
+		Assert.Equal(ESocketId.WeaponL, raid.GetTargetRaidSocket(member, ESocketId.WeaponL));
+
+		member.partyIndex = 7;
+		Assert.Equal(ESocketId.RaidHigh3, raid.GetTargetRaidSocket(member, ESocketId.High));
+	}
+
+	// A monster group row in DataMonsterGroup.Read's layout.
+	static void LoadMonsterGroups(params KeyValuePair<uint, string>[] groups)
+	{
+		MemoryStream stream = new MemoryStream();
+		BinaryWriter w = new BinaryWriter(stream);
+		w.Write((uint)groups.Length);
+		foreach (KeyValuePair<uint, string> group in groups)
+		{
+			w.Write(group.Key);
+			w.Write(0);             // MIN_COIN_COUNT
+			w.Write(0);             // MAX_COIN_COUNT
+			w.Write(0f);            // DROP_CHARACTER_RATE
+			w.Write(1u);            // STATE
+			w.Write(0u);            // DROP_COIN_TYPE
+			w.Write(0u);
+			w.Write(0u);            // DROP_RATIO count
+			WriteString(w, "group" + group.Key);
+			w.Write(1u);            // MONSTER_ID count
+			w.Write(DataActor.GetIDByEnumID(group.Value));
+		}
+		stream.Position = 0;
+		DataMonsterGroup.Unload();
+		Assert.True(DataMonsterGroup.Read(new BinaryReader(stream)));
+		DataMonsterGroup.ResolveDependances();
+	}
+
+	// Clearing the first of two waves moves the battle on: the next wave's monster waits hidden
+	// at the next battle point until the allies have walked there; clearing the last wave is the
+	// win PlayWave hears.
+	[Fact]
+	public void ClearedWaveLeadsToTheNextAndTheLastWaveWins()
+	{
+		LoadActors(new ActorRow { id = HERO, hp = 1000, damage = 100 },
+			new ActorRow { id = FOE, hp = 50, damage = 1 },
+			new ActorRow { id = FOE2, hp = 50, damage = 1 });
+		LoadMonsterGroups(new KeyValuePair<uint, string>(900000u, FOE), new KeyValuePair<uint, string>(900001u, FOE2));
+
+		BattleInfo info = GameDataManager.Instance.GetBattleInfo();
+		info.Reset();
+		info.battleDropInfoList.Clear();
+		info.battleDropInfoList.Add(new BattleInfo.BattleDropInfo { index = 0, dropMonsterGroupID = 900000u });
+		info.battleDropInfoList.Add(new BattleInfo.BattleDropInfo { index = 1, dropMonsterGroupID = 900001u });
+		info.TotalWave = 2;
+		info.DeckInfo = new DeckInfo(0);
+		info.DeckInfo.SetCharInfo(0, new CharInfo(1u, DataActor.GetIDByEnumID(HERO)));
+
+		List<string> heard = new List<string>();
+		Callback onMoveNextWave = () => heard.Add("OnMoveNextWave");
+		Callback<PlayWave.EPlayState, string, string> onPlayChangeState = (state, w, l) => heard.Add(state.ToString());
+		Messenger.AddListener("OnMoveNextWave", onMoveNextWave);
+		Messenger<PlayWave.EPlayState, string, string>.AddListener("OnPlayChangeState", onPlayChangeState);
+		try
+		{
+			BattleSystemWave wave = NewBattleSystem<BattleSystemWave>();
+			wave.InitForTest("NO_SUCH_DUNGEON");
+			BattleActor hero = wave.allyList[0];
+			BattleActor first = wave.enemyList[0];
+
+			wave.OnStartBattleActors();
+			Assert.True(EngineLoop.RunUntil(() => heard.Count > 0, 30 * 10));
+			Assert.Equal(new List<string> { "OnMoveNextWave" }, heard);
+			Assert.Equal(2, (int)info.CurrentWave);
+			Assert.False(wave.IsPlayableBattle);
+			Assert.False(first.isAlive);
+			BattleActor second = wave.enemyList[1];
+			Assert.False(second.gameObject.activeSelf);
+			Assert.Equal(wave.GetWavePointX(2), second.startPoint.x - 2f, 3);
+
+			Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", wave.GetWavePointX(2));
+			Assert.False(wave.CheckStartBattle());
+			Assert.True(EngineLoop.RunUntil(() => wave.CheckStartBattle(), 30 * 3));
+			Assert.Equal(wave.GetWavePointX(2) - 2f, hero.position.x, 3);
+			Messenger<int>.Broadcast("OnActiveWaveEnemy", 2);
+			Assert.True(second.gameObject.activeSelf);
+
+			wave.OnStartBattleActors();
+			Assert.True(EngineLoop.RunUntil(() => heard.Count > 1, 30 * 10));
+			Assert.Equal(new List<string> { "OnMoveNextWave", "Win" }, heard);
+			Assert.False(second.isAlive);
+			Assert.True(hero.isAlive);
+		}
+		finally
+		{
+			Messenger.RemoveListener("OnMoveNextWave", onMoveNextWave);
+			Messenger<PlayWave.EPlayState, string, string>.RemoveListener("OnPlayChangeState", onPlayChangeState);
+		}
 	}
 }
