@@ -383,6 +383,7 @@ public class BattleTests : IDisposable
 		stream.Position = 0;
 		DataMonsterGroup.Unload();
 		Assert.True(DataMonsterGroup.Read(new BinaryReader(stream)));
+		Assert.Equal(stream.Length, stream.Position);
 		DataMonsterGroup.ResolveDependances();
 	}
 
@@ -446,5 +447,155 @@ public class BattleTests : IDisposable
 			Messenger.RemoveListener("OnMoveNextWave", onMoveNextWave);
 			Messenger<PlayWave.EPlayState, string, string>.RemoveListener("OnPlayChangeState", onPlayChangeState);
 		}
+	}
+
+	// Battle areas, dungeons (id and battle area) and drop rows (id, type, repeat, ratio, dungeon
+	// and value) in their tables' layouts.
+	static void LoadDungeons(uint[] areas, uint[][] dungeons, object[][] drops)
+	{
+		MemoryStream stream = new MemoryStream();
+		BinaryWriter w = new BinaryWriter(stream);
+		w.Write((uint)areas.Length);
+		foreach (uint area in areas)
+		{
+			w.Write(area);
+			w.Write(0);             // LIMIT_USER_LEVEL
+			w.Write(1u);            // OPEN_FLAG
+			w.Write(1u);            // STATE
+			w.Write(0u);            // TYPE
+			w.Write(0u);            // EVENT_TYPE
+			w.Write(0u);            // LIMIT_DAYS
+			w.Write(0u);
+			w.Write(0u);
+			w.Write(0u);            // REGION_ID
+			WriteString(w, "area" + area);
+			WriteString(w, null);
+		}
+		stream.Position = 0;
+		DataBattleArea.Unload();
+		Assert.True(DataBattleArea.Read(new BinaryReader(stream)));
+		Assert.Equal(stream.Length, stream.Position);
+
+		stream = new MemoryStream();
+		w = new BinaryWriter(stream);
+		w.Write((uint)dungeons.Length);
+		foreach (uint[] dungeon in dungeons)
+		{
+			w.Write(dungeon[0]);
+			for (int i = 0; i < 9; i++)
+			{
+				w.Write(0);         // exp, stamina, block counts, coin values, enter count
+			}
+			for (int i = 0; i < 4; i++)
+			{
+				w.Write(0f);        // heal and trap rates
+			}
+			w.Write(1u);            // STATE
+			w.Write(0u);            // TYPE
+			for (int i = 0; i < 6; i++)
+			{
+				w.Write(0u);
+			}
+			for (int i = 0; i < 4; i++)
+			{
+				WriteString(w, null);   // names of the file, skybox and ground
+			}
+			w.Write(dungeon[1]);    // BATTLEAREA_ID
+			for (int i = 0; i < 4; i++)
+			{
+				w.Write(0u);        // next dungeon, drop group, boss, open trigger
+			}
+			WriteString(w, "dungeon" + dungeon[0]);
+			WriteString(w, null);
+		}
+		stream.Position = 0;
+		DataDungeon.Unload();
+		Assert.True(DataDungeon.Read(new BinaryReader(stream)));
+		Assert.Equal(stream.Length, stream.Position);
+
+		stream = new MemoryStream();
+		w = new BinaryWriter(stream);
+		w.Write((uint)drops.Length);
+		foreach (object[] drop in drops)
+		{
+			w.Write((uint)drop[0]);
+			w.Write((int)drop[2]);  // REPEAT_COUNT
+			w.Write(1u);            // STATE
+			w.Write((uint)(EDropInfoType)drop[1]);
+			w.Write(0u);
+			w.Write(0u);
+			w.Write(0u);
+			WriteString(w, "drop" + drop[0]);
+			WriteString(w, (string)drop[3]);
+			w.Write((uint)drop[4]);
+			WriteString(w, (string)drop[5]);
+		}
+		stream.Position = 0;
+		DataDropInfo.Unload();
+		Assert.True(DataDropInfo.Read(new BinaryReader(stream)));
+		Assert.Equal(stream.Length, stream.Position);
+
+		DataDungeon.ResolveDependances();
+		DataDropInfo.ResolveDependances();
+	}
+
+	// Entering a wave dungeon rolls its drops from its own drop rows: the BattleMonster row gives
+	// two waves of its group, the Gold row the clear gold, the result rewards one entry per
+	// repeat, and the monster reward gold lands on one monster of one wave; another dungeon's row
+	// is not used.
+	[Fact]
+	public void EnteringAWaveDungeonRollsItsDrops()
+	{
+		LoadActors(new ActorRow { id = FOE });
+		LoadMonsterGroups(new KeyValuePair<uint, string>(900000u, FOE));
+		LoadDungeons(new uint[] { 700000u }, new uint[][] { new uint[] { 800001u, 700000u }, new uint[] { 800002u, 700000u } },
+			new object[][]
+			{
+				new object[] { 1u, EDropInfoType.BattleMonster, 2, "1000", 800001u, "AG_E_N_01_01_01" },
+				new object[] { 2u, EDropInfoType.Gold, 1, "1000", 800001u, "300" },
+				new object[] { 3u, EDropInfoType.BattleResultReward, 3, "1000", 800001u, "500" },
+				new object[] { 4u, EDropInfoType.BattleMonsterReward, 1, "1000", 800001u, "120" },
+				new object[] { 5u, EDropInfoType.BattleMonster, 1, "1000", 800002u, "AG_E_N_01_01_01" },
+			});
+
+		BattleInfo info = new BattleInfo();
+		info.Enter(800001u, new DeckInfo(0), null, null);
+
+		Assert.Equal(2, (int)info.TotalWave);
+		Assert.Equal(900000u, info.GetMonsterGroupID(1));
+		Assert.Equal(900000u, info.GetMonsterGroupID(2));
+		Assert.Equal(3, info.BattleResultReward.Count);
+		Assert.Equal(500u, info.GetBattleResultRewardIDByIndex(2));
+		// Clear gold, plus the first result reward, which is gold.
+		Assert.Equal(300 + 500, info.GetTotalClearGold());
+		Assert.Equal(150, info.WaveClearGold);
+		Assert.Equal(1, info.GetBattleMonsterRewardCount());
+		BattleInfo.BattleDropInfo goldWave = info.GetDropInfo(1).dropGold > 0 ? info.GetDropInfo(1) : info.GetDropInfo(2);
+		Assert.Equal(120, goldWave.dropGold);
+		Assert.Equal(EDropCoinType.Silver, goldWave.coinType);
+		Assert.Equal(0, goldWave.dropMonsterIndex);
+	}
+
+	// The clear sequence starts only when the last dungeon moves into another battle area, and
+	// Reset forgets it.
+	[Fact]
+	public void AreaClearSequenceStartsOnlyOnANewBattleArea()
+	{
+		LoadDungeons(new uint[] { 700000u, 700001u },
+			new uint[][] { new uint[] { 800001u, 700000u }, new uint[] { 800002u, 700000u }, new uint[] { 800003u, 700001u } },
+			new object[0][]);
+		AreaClearSequence.Reset();
+
+		AreaClearSequence.ClearDungeon(800001u, 800002u);
+		Assert.False(AreaClearSequence.isShow);
+
+		AreaClearSequence.ClearDungeon(800002u, 800003u);
+		Assert.True(AreaClearSequence.isShow);
+		Assert.Equal(700000u, AreaClearSequence.currentID);
+		Assert.Equal(700001u, AreaClearSequence.nextID);
+
+		AreaClearSequence.Reset();
+		Assert.False(AreaClearSequence.isShow);
+		Assert.Equal(0u, AreaClearSequence.nextID);
 	}
 }
