@@ -481,7 +481,7 @@ public class UIDailyDungeon : UIManager
 
 		Debug.Log("OnNetworkCallback_EnterDungeon()");
 
-		GameDataManager.Instance.GetBattleInfo().Enter((uint)(long)result["dungeonID"], Root.Instance.UserInfo.GetCurrentDeckInfo());
+		GameDataManager.Instance.GetBattleInfo().Enter((uint)(long)result["dungeonID"], Root.Instance.UserInfo.GetCurrentDeckInfo(), null, null);
 
 		SceneManager.Instance.ChangeScene("10.PlayWaveBattle", true);
 	}
