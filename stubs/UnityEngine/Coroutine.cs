@@ -56,8 +56,6 @@ namespace UnityEngine
 		}
 
 		public int priority { get; set; }
-
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	internal static class Coroutines
