@@ -2,6 +2,8 @@ using UnityEngine;
 
 using System;
 
+// The fuller ECharacterListAlign of Defines.cs is the one built; this older copy stays out.
+#if false
 public enum ECharacterListAlign
 {
     None,
@@ -10,6 +12,7 @@ public enum ECharacterListAlign
     GradeUp,
     GradeDown
 }
+#endif
 
 /// <summary>
 /// Every setting is read from PlayerPrefs on each get, so a stored value wins over the field
