@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Transform lookups of the battle actors; the work is GameObjectHelper's.
+/// Transform lookups of the battle actors (the work is GameObjectHelper's) and array shuffling.
 /// </summary>
 public static class Extensions
 {
@@ -23,5 +23,19 @@ public static class Extensions
 	public static void SetIgnoreTimeScaleParticle(this Transform target, bool ignore)
 	{
 		GameObjectHelper.SetIgnoreTimeScaleParticle(target, ignore);
+	}
+
+	/// <summary>
+	/// Puts the elements in a random order in place, every order equally likely.
+	/// </summary>
+	public static void Shuffle<T>(this T[] array)
+	{
+		for (int i = array.Length - 1; i > 0; --i)
+		{
+			int j = Random.Range(0, i + 1);
+			T tmp = array[i];
+			array[i] = array[j];
+			array[j] = tmp;
+		}
 	}
 }

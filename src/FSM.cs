@@ -65,6 +65,19 @@ public class FSM<T> : UIManager where T : struct
 		isStopCurrentState = stopCurrentState;
 	}
 
+	/// <summary>
+	/// Changes to the member declared after the current one; at the last member nothing changes.
+	/// </summary>
+	public void NextState()
+	{
+		T[] states = (T[])Enum.GetValues(typeof(T));
+		int index = Array.IndexOf(states, currentState);
+		if (index >= 0 && index < states.Length - 1)
+		{
+			ChangeState(states[index + 1]);
+		}
+	}
+
 	private IEnumerator RunFSM(int myGeneration)
 	{
 		while (myGeneration == generation)
