@@ -2,6 +2,18 @@ using UnityEngine;
 
 using System;
 
+// The fuller ECharacterListAlign of Defines.cs is the one built; this older copy stays out.
+#if false
+public enum ECharacterListAlign
+{
+    None,
+    Earned,
+    Level,
+    GradeUp,
+    GradeDown
+}
+#endif
+
 /// <summary>
 /// Every setting is read from PlayerPrefs on each get, so a stored value wins over the field
 /// default. The default only applies while the key is absent. Setters write only when the value
