@@ -261,7 +261,7 @@ public partial class BattleInfo
 
 	#region  Logic
 
-	public void Enter(uint id, DeckInfo deckInfo, AllyInfo allyInfo, GameDungeonInfo eventDungeon)
+	public void Enter(uint id, DeckInfo deckInfo, AllyInfo allyInfo = null, GameDungeonInfo eventDungeon = null)
 	{
 		// Clears the previous battle's items, rewards and wave count before the new dungeon is
 		// set.

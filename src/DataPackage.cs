@@ -406,7 +406,7 @@ public class DataPackage
     /// this list can be shorter than GetREWARD_VALUECount and indexes may not line up with reward
     /// types.
     /// </summary>
-    public string GetREWARD_VALUE(int index)
+    public string GetREWARD_VALUE(int index = 0)
     {
         return _REWARD_VALUE[index];
     }

@@ -34,7 +34,7 @@ public class EquipItem : InvenItem
 	/// Jewels and stat lists stay empty here unless id is above zero, because only the id setter
 	/// fills the stat lists.
 	/// </summary>
-	public EquipItem(uint _key, uint _id, int _count)
+	public EquipItem(uint _key, uint _id, int _count = 1)
 	{
 		key = _key;
 		id = _id;

@@ -716,7 +716,7 @@ public class FenvirioSDKManager : MonoBehaviour
         handleQuestsClaimed.ClaimMilestone(toClaim, claimDelegate);
     }
 
-    public static void PostingAchievement(string pID, float proccessPercentage)
+    public static void PostingAchievement(string pID, float proccessPercentage = 100.0f)
     {
         if(Application.platform != RuntimePlatform.Android)
         {

@@ -270,7 +270,7 @@ public class GameDataManager : MonoBehaviour
         Save();
     }
 
-    public bool IsLike(uint key, bool isAlly)
+    public bool IsLike(uint key, bool isAlly = false)
     {
         if (isAlly)
         {

@@ -1101,7 +1101,7 @@ public class GameHelper
 		return "cool_time_desc";
 	}
 
-	public static uint GetShowBossEventScriptID(uint dungeonID, bool isStartScript, bool isReplay = false)
+	public static uint GetShowBossEventScriptID(uint dungeonID, bool isStartScript = true, bool isReplay = false)
 	{
 		DataDungeon lastDungeon = DataDungeon.GetByID((uint)Root.Instance.UserInfo.LastDungeonID);
 		// Returns 0 unless a last dungeon is recorded and dungeonID is at or past it (or this is a

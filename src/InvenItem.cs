@@ -30,7 +30,7 @@ public class InvenItem
 	/// newCount is shared by all items, so it only changes when the flag actually flips and
 	/// changeStaticCount is true.
 	/// </summary>
-	public void SetNewFlag(bool isNew, bool changeStaticCount)
+	public void SetNewFlag(bool isNew, bool changeStaticCount = true)
 	{
 		if (newLabel != isNew)
 		{

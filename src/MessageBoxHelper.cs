@@ -80,7 +80,7 @@ public class MessageBoxHelper
             OnMessageBoxButton.Invoke(0, messageData); //0 : left
     }
 
-    public static void ShowMessageBoxKey_OneButton(string titleKey, string textKey, string btnTextKey, MessageBox.buttonDelegate callback = null, string data = "")
+    public static void ShowMessageBoxKey_OneButton(string titleKey, string textKey, string btnTextKey = "CONFIRM", MessageBox.buttonDelegate callback = null, string data = "")
     {
         ShowMessageBoxKey(titleKey, textKey, MessageBox.Mode.OneButton, btnTextKey, string.Empty, callback, data);
     }

@@ -78,7 +78,7 @@ public class UICharacterFrameLow : MonoBehaviour
 	{
 	}
 
-	public void Setup(uint id, int level, int enchant, int ultimate = 0, UIAtlas icon = null, bool showSimpleInfo = false)
+	public void Setup(uint id, int level = 1, int enchant = 0, int ultimate = 0, UIAtlas icon = null, bool showSimpleInfo = false)
 	{
 		data = DataActor.GetByID(id);
 		if(data != null)

@@ -200,7 +200,7 @@ public static class UIManagerHelper
 	/// Only the first frame component found is filled, including inactive ones. A null charInfo
 	/// resets it. showLeader is not read.
 	/// </summary>
-	public static void SetCharacterFrameLow(GameObject charFrame, CharInfo charInfo, bool showLevel, bool showLeader, bool showEnchant = true)
+	public static void SetCharacterFrameLow(GameObject charFrame, CharInfo charInfo, bool showLevel = true, bool showLeader = false, bool showEnchant = true)
 	{
 		UICharacterFrameLow[] comps = charFrame.GetComponentsInChildren<UICharacterFrameLow>(true);
 		if(comps.Length > 0)
@@ -222,7 +222,7 @@ public static class UIManagerHelper
 	/// <summary>
 	/// showLevel and showLeader are not read. The body matches SetCharacterFrameMidUseKey.
 	/// </summary>
-	public static void SetCharacterFrameMid(GameObject charFrame, CharInfo charInfo, bool showLevel, bool showLeader)
+	public static void SetCharacterFrameMid(GameObject charFrame, CharInfo charInfo, bool showLevel = true, bool showLeader = false)
 	{
 		UICharacterFrameMid[] comps = charFrame.GetComponentsInChildren<UICharacterFrameMid>(true);
 		if(comps.Length > 0)

@@ -1245,7 +1245,7 @@ public class UserInfo
 
     return null;
   }
-  public EquipItem GetEquipItem(uint itemKey, uint characterKey)
+  public EquipItem GetEquipItem(uint itemKey, uint characterKey = 0)
   {
     for (int i = 0; i < listEquipItemInfo.Count; ++i)
     {

@@ -423,7 +423,7 @@ public class XSUIDraggablePanelInventory : UIDraggablePanel {
 
     }
 
-    public int GetLastIndex(bool adjustItemCenter) {
+    public int GetLastIndex(bool adjustItemCenter = false) {
         int idx = 0;
         if (scale.x > 0) {
             Vector3 offset = mTrans.localPosition - originLocalPosition;

@@ -114,7 +114,7 @@ namespace simulator
 		#endregion
 
 		#region function
-		public void Reset(bool includeMember)
+		public void Reset(bool includeMember = false)
 		{
 			this.battleCount = 0;
 			this.winCount = 0;
