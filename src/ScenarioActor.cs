@@ -32,7 +32,7 @@ public class ScenarioActor : MonoBehaviour
 
         public override void Enter(object value)
         {
-            owner.anim.PlayAnimaion(ECharAnimation.AttackIdle, isNextAnimIdle: false, isIdleLoop: true, isLayer3Mode: true, isCollected: false);
+            owner.anim.PlayAnimaion(ECharAnimation.AttackIdle, isRandomAnim: false, isLoop: true, isPlayImmediate: true, isPlayNow: false);
         }
     }
 
@@ -59,7 +59,7 @@ public class ScenarioActor : MonoBehaviour
             if(Vector3.Distance(current, dest) > 1f)
             {
                 realTimeStartup = Time.realtimeSinceStartup;
-                owner.anim.PlayAnimaion(ECharAnimation.Run, isNextAnimIdle: false, isIdleLoop: true, isLayer3Mode: true, isCollected: false);
+                owner.anim.PlayAnimaion(ECharAnimation.Run, isRandomAnim: false, isLoop: true, isPlayImmediate: true, isPlayNow: false);
             }
             else
             {
@@ -125,7 +125,7 @@ public class ScenarioActor : MonoBehaviour
             // DamageNormal via the default passed to EnumHelper.
             anim = (value == null) ? ECharAnimation.DamageNormal : (ECharAnimation)EnumHelper.EnumValue(typeof(ECharAnimation), (string)value, ECharAnimation.DamageNormal.ToString());
 
-            owner.anim.PlayAnimaion(anim, isNextAnimIdle: false, isIdleLoop: false, isLayer3Mode: true, isCollected: true);
+            owner.anim.PlayAnimaion(anim, isRandomAnim: false, isLoop: false, isPlayImmediate: true, isPlayNow: true);
         }
 
         public override void Update()
@@ -145,7 +145,7 @@ public class ScenarioActor : MonoBehaviour
                     {
                         if (owner.anim.animation.isPlaying == false)
                         {
-                            owner.anim.PlayAnimaion(ECharAnimation.Standup, isNextAnimIdle: false, isIdleLoop: false, isLayer3Mode: true, isCollected: true);
+                            owner.anim.PlayAnimaion(ECharAnimation.Standup, isRandomAnim: false, isLoop: false, isPlayImmediate: true, isPlayNow: true);
                             anim = ECharAnimation.Standup;
                         }
                     }
@@ -236,7 +236,7 @@ public class ScenarioActor : MonoBehaviour
             {
                 state = State.Approach;
                 realTimeStartup = Time.realtimeSinceStartup;
-                owner.anim.PlayAnimaion(ECharAnimation.Run, isNextAnimIdle: false, isIdleLoop: true, isLayer3Mode: true, isCollected: false);
+                owner.anim.PlayAnimaion(ECharAnimation.Run, isRandomAnim: false, isLoop: true, isPlayImmediate: true, isPlayNow: false);
             }
             else
             {
@@ -278,7 +278,7 @@ public class ScenarioActor : MonoBehaviour
                     {
                         // The attack clip starts on the frame after Attack is reached and Idle is
                         // then entered once it finishes playing.
-                        owner.anim.PlayAnimaion(anim, isNextAnimIdle: false, isIdleLoop: false, isLayer3Mode: true, isCollected: false);
+                        owner.anim.PlayAnimaion(anim, isRandomAnim: false, isLoop: false, isPlayImmediate: true, isPlayNow: false);
                         state = State.Idle;
                     }
                     break;
@@ -333,11 +333,11 @@ public class ScenarioActor : MonoBehaviour
                 if (isCastSkill)
                 {
                     state = State.CastStart;
-                    owner.anim.PlayAnimaion(ECharAnimation.CastStart, isNextAnimIdle: false, isIdleLoop: false, isLayer3Mode: true, isCollected: true, isBlending: true);
+                    owner.anim.PlayAnimaion(ECharAnimation.CastStart, isRandomAnim: false, isLoop: false, isPlayImmediate: true, isPlayNow: true, bBlend: true);
                 }
                 else
                 {
-                    owner.anim.PlayAnimaion(ECharAnimation.Skill01, isNextAnimIdle: false, isIdleLoop: false, isLayer3Mode: true, isCollected: false);
+                    owner.anim.PlayAnimaion(ECharAnimation.Skill01, isRandomAnim: false, isLoop: false, isPlayImmediate: true, isPlayNow: false);
                 }
             }
             else
@@ -354,7 +354,7 @@ public class ScenarioActor : MonoBehaviour
                     {
                         if(owner.anim.animation.isPlaying == false)
                         {
-                            owner.anim.PlayAnimaion(ECharAnimation.CastLoop, isNextAnimIdle: false, isIdleLoop: true, isLayer3Mode: true, isCollected: true);
+                            owner.anim.PlayAnimaion(ECharAnimation.CastLoop, isRandomAnim: false, isLoop: true, isPlayImmediate: true, isPlayNow: true);
                             state = State.CastLoop;
                             currentCastTime = 0;
                         }
@@ -365,7 +365,7 @@ public class ScenarioActor : MonoBehaviour
                         currentCastTime += Time.deltaTime;
                         if(currentCastTime >= owner.dataSkill.GetCAST_TIME())
                         {
-                            owner.anim.PlayAnimaion(ECharAnimation.CastEnd, isNextAnimIdle: false, isIdleLoop: false, isLayer3Mode: true, isCollected: true, isBlending: true);
+                            owner.anim.PlayAnimaion(ECharAnimation.CastEnd, isRandomAnim: false, isLoop: false, isPlayImmediate: true, isPlayNow: true, bBlend: true);
                             state = State.CastEnd;
                         }
                     }
@@ -403,7 +403,7 @@ public class ScenarioActor : MonoBehaviour
 
         public override void Enter(object value)
         {
-            owner.anim.PlayAnimaion(ECharAnimation.Dead, isNextAnimIdle: false, isIdleLoop: false, isLayer3Mode: true, isCollected: false);
+            owner.anim.PlayAnimaion(ECharAnimation.Dead, isRandomAnim: false, isLoop: false, isPlayImmediate: true, isPlayNow: false);
         }
 
         /// <summary>
@@ -495,7 +495,7 @@ public class ScenarioActor : MonoBehaviour
         anim.CallbackShakeCameraEnableEvent += CallbackShakeCameraEnableEvent;
         anim.CallbackPlaySoundEvent += CallbackPlaySoundEvent;
         anim.moveBox.CallbackUpdateMoveBox += CallbackUpdateMoveBox;
-        anim.Init(isDropFrame: false);
+        anim.Init(false);
         anim.effectPoolName = effectPoolName;
 
         this.transform.ChangeLayersRecursively("BattleActor");
