@@ -742,7 +742,7 @@ public class UITipBoard : FSM<UITipBoard.State>
                         // Raid tabs never include VeryHard, and each of the others needs its
                         // matching raid content to be open.
                         goTarget.SetActive(i != (int)LODTab.VeryHard &&
-                                            Root.Instance.UserInfo.IsEnterContentByLastDungeon(multiRaidType, notify: false));
+                                            Root.Instance.UserInfo.IsEnterContentByLastDungeon(multiRaidType, showMessageBox: false));
                     }
                     else if (dungeonValue == Battle.Single)
                     {
@@ -761,7 +761,7 @@ public class UITipBoard : FSM<UITipBoard.State>
                         }
                                                 
                         goTarget.SetActive(i != (int)LODTab.VeryHard &&
-                                            Root.Instance.UserInfo.IsEnterContentByLastDungeon(singleRaidType, notify: false));
+                                            Root.Instance.UserInfo.IsEnterContentByLastDungeon(singleRaidType, showMessageBox: false));
                     }
                     else
                     {

@@ -32,7 +32,7 @@ internal class NetworkCallback : CallBackBase
             Root.Instance.UserInfo.Gold = (int)(long)data["gold"];
             Messenger.Broadcast("OnRefreshTopMenu", MessengerMode.DONT_REQUIRE_LISTENER);
 
-            ui.SetView( View.Main , isHistoryBack:true );
+            ui.SetView( View.Main , force:true );
         }
     }
 
@@ -46,7 +46,7 @@ internal class NetworkCallback : CallBackBase
             // Clearing the instance makes the guild count as missing before the office view is
             // shown.
             Guild.instance = null;
-            ui.SetView( View.Office , isHistoryBack:true );
+            ui.SetView( View.Office , force:true );
         }
     }
 
@@ -58,7 +58,7 @@ internal class NetworkCallback : CallBackBase
                 return;
 
             Guild.instance = null;
-            ui.SetView( View.Office , isHistoryBack:true );
+            ui.SetView( View.Office , force:true );
         }
     }
 
@@ -88,7 +88,7 @@ internal class NetworkCallback : CallBackBase
                 // While the search screen is open, the view switches to the main screen without a
                 // further network call, so this reply does not trigger itself again.
                 if ( ui.CurrentState == UIGuild.State.Find )
-                    ui.SetViewWithoutNetworkCall( View.Main , isHistoryBack:true );
+                    ui.SetViewWithoutNetworkCall( View.Main , force:true );
 
                 // The alert flag is recomputed after the guild is rebuilt, because Guild.Alarm
                 // reads the new state.
@@ -101,7 +101,7 @@ internal class NetworkCallback : CallBackBase
                 MessageBoxHelper.ShowMessageBoxKey_OneButton( "CONFIRM"
                                                             , "UI_LABEL_GUILD_WAS_KICKED_DESC"
                                                             , "CONFIRM");
-            ui.SetView( View.Office , isHistoryBack:true );
+            ui.SetView( View.Office , force:true );
         }
 
         // Both branches end in the idle state, including the no-guild path.
@@ -121,7 +121,7 @@ internal class NetworkCallback : CallBackBase
             MessageBoxHelper.ShowMessageBoxKey_OneButton( "CONFIRM"
                                                         , "UI_LABEL_GUILD_WAS_PERMITTED_DESC"
                                                         , "CONFIRM");
-            ui.SetView( View.Main , isHistoryBack:true );
+            ui.SetView( View.Main , force:true );
         }
         else if ( Guild.isExist == true && (int)(long)data["guildKey"] == 0 )
         {
@@ -130,7 +130,7 @@ internal class NetworkCallback : CallBackBase
             MessageBoxHelper.ShowMessageBoxKey_OneButton( "CONFIRM"
                                                         , "UI_LABEL_GUILD_WAS_KICKED_DESC"
                                                         , "CONFIRM");
-            ui.SetView( View.Office , isHistoryBack:true );
+            ui.SetView( View.Office , force:true );
         }
         else
         {
@@ -212,7 +212,7 @@ internal class NetworkCallback : CallBackBase
                 }                
             }
             else
-                ui.SetView( View.Main , isHistoryBack:true );
+                ui.SetView( View.Main , force:true );
         }
     }
 
@@ -357,7 +357,7 @@ internal class NetworkCallback : CallBackBase
                 // with it for display.
                 Guild.instance.changeMasterKey = masterKey;
                 Guild.instance.changeMasterName = data["newMasterUserNickName"].ToString();
-                ui.SetView(View.Main , isHistoryBack:true );
+                ui.SetView(View.Main , force:true );
             }
         }
     }
@@ -663,7 +663,7 @@ internal class NetworkCallback : CallBackBase
             MessageBoxHelper.ShowMessageBoxKey_OneButton( "CONFIRM"
                                                         , "UI_LABEL_GUILD_MANAGE_SAVE_SUCCESS_DESC"
                                                         , "CONFIRM");
-            ui.SetView( View.Manage , isHistoryBack:true );
+            ui.SetView( View.Manage , force:true );
         }
     }
 #endregion
@@ -830,7 +830,7 @@ internal class NetworkCallback : CallBackBase
                     MessageBoxHelper.ShowMessageBoxKey_OneButton( "CONFIRM"
                                                                 , "UI_LABEL_GUILD_RAID_CLEAR_ERROR"
                                                                 , "CONFIRM" );
-                    ui.SetView( View.Raid , isHistoryBack:true );
+                    ui.SetView( View.Raid , force:true );
                 }
             }
             else
@@ -838,7 +838,7 @@ internal class NetworkCallback : CallBackBase
                 MessageBoxHelper.ShowMessageBoxKey_OneButton( "CONFIRM"
                                                             , "UI_LABEL_GUILD_SIEGE_ENTER_COUNT_ERROR"
                                                             , "CONFIRM" );
-                ui.SetView( View.Raid , isHistoryBack:true );
+                ui.SetView( View.Raid , force:true );
             }
         }
     }
@@ -938,7 +938,7 @@ internal class NetworkCallback : CallBackBase
                 MessageBoxHelper.ShowMessageBoxKey_OneButton( "CONFIRM"
                                                             , "UI_LABEL_GUILD_SIEGE_ENTER_COUNT_ERROR"
                                                             , "CONFIRM" );
-                ui.SetView( View.Siege , isHistoryBack:true );
+                ui.SetView( View.Siege , force:true );
             }
         }
     }
