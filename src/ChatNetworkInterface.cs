@@ -384,7 +384,7 @@ public class ChatNetworkInterface : BaseNetworkInterface
 		// 업데이트 완료 시점에 아레나 보상을 체크해준다.
 		if(beforeResetArenaRank && !isUpdatingArenaRank)
 		{
-			NetworkManager.Instance.CallNoRetry<Hashtable>(OnNetworkCallback_GetMyArenaReward, "ArenaService.getMyArenaReward");
+			NetworkManager.Instance.CallNoRetry(OnNetworkCallback_GetMyArenaReward, "ArenaService.getMyArenaReward");
 		}
 		
 		bool beforeResetHeroTournamentRank = UIHeroTournament.IsResetHeroTournamentRank;
@@ -397,7 +397,7 @@ public class ChatNetworkInterface : BaseNetworkInterface
 		else if(!beforeResetHeroTournamentRank && IsHeroTournamentUpdating)
 		{
 			IsHeroTournamentUpdating = false;	
-			NetworkManager.Instance.CallNoRetry<Hashtable>(OnNetworkCallback_GetMyHeroTournamentReward, "HeroTournamentService.getMyHeroTournamentReward");	
+			NetworkManager.Instance.CallNoRetry(OnNetworkCallback_GetMyHeroTournamentReward, "HeroTournamentService.getMyHeroTournamentReward");	
 		}
 
 		// Each keep-alive reply refreshes this time stamp; disconnect handlers zero it.

@@ -11,7 +11,7 @@ public partial class UIGuild : FSM<UIGuild.State>
         // The row's GameObject name holds the member key as a number, two levels above the button.
         // If the name does not parse, nothing is sent.
         if (uint.TryParse(go.transform.parent.parent.name, out key))
-            NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.CancelSignUp,
+            NetworkManager.Instance.Call(GuildDef.NetworkCallback.CancelSignUp,
                                                             "GuildService.cancelSignUp", key);
     }
 
@@ -40,7 +40,7 @@ public partial class UIGuild : FSM<UIGuild.State>
             if (GuildDef.Guild.isExist)
             {
                 if (GuildDef.Guild.instance.emblem != guildEmblem)
-                    NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.UpdateGuildEmblem,
+                    NetworkManager.Instance.Call(GuildDef.NetworkCallback.UpdateGuildEmblem,
                                                                     "GuildService.updateGuildEmblem",
                                                                     GuildDef.Guild.instance.key, guildEmblem);
             }
@@ -195,7 +195,7 @@ public partial class UIGuild : FSM<UIGuild.State>
                 return;
             }
             
-            NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.ChangeGuildName,
+            NetworkManager.Instance.Call(GuildDef.NetworkCallback.ChangeGuildName,
                                                             "GuildService.changeGuildName", 
                                                             GuildDef.Guild.instance.key, 
                                                             inputManageNameString);
@@ -246,7 +246,7 @@ public partial class UIGuild : FSM<UIGuild.State>
                 return;
             }
 
-            NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.CheckGuildName,
+            NetworkManager.Instance.Call(GuildDef.NetworkCallback.CheckGuildName,
                                                             "GuildService.checkValidateGuildName", guildName);
         }
         else
@@ -316,7 +316,7 @@ public partial class UIGuild : FSM<UIGuild.State>
                 return;
             }
 
-            NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.CreateGuild,
+            NetworkManager.Instance.Call(GuildDef.NetworkCallback.CreateGuild,
                                                             "GuildService.createGuild",
                                                             inputCreateGuildNameString,
                                                             GuildDef.Guild.editingEmblem,
@@ -342,7 +342,7 @@ public partial class UIGuild : FSM<UIGuild.State>
             {
                 if (members[i].key == key)
                 {
-                    NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.PermitSignUp,
+                    NetworkManager.Instance.Call(GuildDef.NetworkCallback.PermitSignUp,
                                                                     "GuildService.permitSignUp",
                                                                     members[i].key, members[i].name);
                     break;
@@ -490,7 +490,7 @@ public partial class UIGuild : FSM<UIGuild.State>
                 return;
             }
 
-            NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.UpdateGuildNotice,
+            NetworkManager.Instance.Call(GuildDef.NetworkCallback.UpdateGuildNotice,
                                                             "GuildService.updateGuildNotice",
                                                             GuildDef.Guild.instance.key, inputString);
         }
@@ -512,7 +512,7 @@ public partial class UIGuild : FSM<UIGuild.State>
                 return;
             }
 
-            NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.UpdateGuildDesc,
+            NetworkManager.Instance.Call(GuildDef.NetworkCallback.UpdateGuildDesc,
                                                             "GuildService.updateGuildDesc",
                                                             GuildDef.Guild.instance.key, inputString);
         }
@@ -530,7 +530,7 @@ public partial class UIGuild : FSM<UIGuild.State>
             // avoids a request when the box is checked again on the same type.
             if (GuildDef.Guild.instance.signUpType != signUpType)
             {
-                NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.UpdateGuildSignUpType, "GuildService.updateGuildSignUpType", GuildDef.Guild.instance.key, (int)signUpType);
+                NetworkManager.Instance.Call(GuildDef.NetworkCallback.UpdateGuildSignUpType, "GuildService.updateGuildSignUpType", GuildDef.Guild.instance.key, (int)signUpType);
             }
         }
     }
@@ -546,13 +546,13 @@ public partial class UIGuild : FSM<UIGuild.State>
             // guilds. That request goes out at most once per second for each view, based on the
             // time of that view's last response.
             if (TimeHelper.GetDiffTimeFromCurrentTime(receiveTime_view[(int)currentView]).TotalSeconds > 1d)
-                NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.GetRecommendedGuilds, 
+                NetworkManager.Instance.Call(GuildDef.NetworkCallback.GetRecommendedGuilds, 
                                                                 "GuildService.getRecommendedGuilds",
                                                                 Root.Instance.buildSettings.languageType.ToString());
         }
         else
         {
-            NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.FindGuildByName,
+            NetworkManager.Instance.Call(GuildDef.NetworkCallback.FindGuildByName,
                                                             "GuildService.findGuildByName", guildName);
         }
     }
@@ -568,7 +568,7 @@ public partial class UIGuild : FSM<UIGuild.State>
                 return;
             }
 
-            NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.RefreshPosting, "GuildService.posting",
+            NetworkManager.Instance.Call(GuildDef.NetworkCallback.RefreshPosting, "GuildService.posting",
                                                            GuildDef.Guild.instance.key, inputString);
         }
     }
@@ -603,7 +603,7 @@ public partial class UIGuild : FSM<UIGuild.State>
             // posts already loaded divided by ten, rounded down. With 25 posts loaded this gives
             // 2; with 9 it gives 0.
             GuildDef.Posting.changeRequestIndex = pageCount <= 0 ? 0 : postingDicList.Count / pageCount;
-            NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.GetGuildBoardByGuildKey,
+            NetworkManager.Instance.Call(GuildDef.NetworkCallback.GetGuildBoardByGuildKey,
                                                             "GuildService.getGuildBoardByGuildKey",
                                                             GuildDef.Guild.instance.key, GuildDef.Posting.requestIndex);
         }
@@ -673,7 +673,7 @@ public partial class UIGuild : FSM<UIGuild.State>
                 // changed. The popup closes in every case where text was entered.
                 if (postingDicList.ContainsKey(GuildDef.Posting.editingKey) && postingDicList[GuildDef.Posting.editingKey].text != inputEditBoxString)
                 {
-                    NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.RefreshPosting,
+                    NetworkManager.Instance.Call(GuildDef.NetworkCallback.RefreshPosting,
                                                                     "GuildService.updateGuildBoard",
                                                                     GuildDef.Posting.editingKey, inputEditBoxString);
                 }
@@ -691,7 +691,7 @@ public partial class UIGuild : FSM<UIGuild.State>
             // Attendance resets at the hour set by guildAttendanceResetHour. If the reset has not
             // happened since the last check-in, the player is told they have already attended.
             if (TimeHelper.IsChangeDay(GuildDef.Member.instance.attendanceDateTime, "guildAttendanceResetHour"))
-                NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.CheckAttendance,
+                NetworkManager.Instance.Call(GuildDef.NetworkCallback.CheckAttendance,
                                                                 "GuildService.checkAttendance",
                                                                 GuildDef.Guild.instance.key);
             else
@@ -707,7 +707,7 @@ public partial class UIGuild : FSM<UIGuild.State>
             // at guildAttendanceRewardResetHour since the last claim. Otherwise the "already
             // received" message is shown.
             if (GuildDef.Guild.instance.lastAttendanceCount > 0 && TimeHelper.IsChangeDay(GuildDef.Member.instance.rewardDateTime, "guildAttendanceRewardResetHour"))
-                NetworkManager.Instance.Call<Action<Hashtable>>(GuildDef.NetworkCallback.ReceiveAttendanceReward,
+                NetworkManager.Instance.Call(GuildDef.NetworkCallback.ReceiveAttendanceReward,
                                                                 "GuildService.receiveAttendanceReward",
                                                                 GuildDef.Guild.instance.key);
             else

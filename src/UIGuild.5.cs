@@ -603,7 +603,7 @@ public partial class UIGuild : FSM<UIGuild.State> {
                         // changeRequestIndex records the page being asked for; requestIndex itself
                         // is left as it is here.
                         guildLevelRank.changeRequestIndex = guildLevelRank.requestIndex + 1;
-                        NetworkManager.Instance.Call<System.Collections.Hashtable>(
+                        NetworkManager.Instance.Call(
                             GuildDef.NetworkCallback.GetGuildRank, "GuildService.getGuildRank", new object[] { guildLevelRank.requestIndex });
                     }
 

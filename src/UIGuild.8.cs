@@ -288,7 +288,7 @@ public partial class UIGuild : FSM<UIGuild.State>
                         // The change index is recorded here, but the call still passes the current
                         // requestIndex.
                         guildSiegeRank.changeRequestIndex = guildSiegeRank.requestIndex + 1;
-                        NetworkManager.Instance.Call<System.Collections.Hashtable>(
+                        NetworkManager.Instance.Call(
                             GuildDef.NetworkCallback.GetGuildBeforeSiegeWarfareRank,
                             "GuildService.getGuildBeforeSiegeWarfareRank",
                             guildSiegeRank.requestIndex);

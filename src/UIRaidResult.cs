@@ -105,7 +105,7 @@ public class UIRaidResult : FSM<UIRaidResult.State>
         {
             // The result is sent only when raid info exists. Otherwise the screen still moves to
             // Idle.
-            NetworkManager.Instance.Call<System.Collections.Hashtable>(
+            NetworkManager.Instance.Call(
                 GuildDef.NetworkCallback.FinishRaid,
                 "GuildService.finishRaid",
                 GuildDef.Guild.instance.key, score, time, info.dungeonID, GuildDef.Member.instance.raid.deck.GetAttackPower());

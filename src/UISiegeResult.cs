@@ -105,7 +105,7 @@ public class UISiegeResult : FSM<UISiegeResult.State>
         {
             // The result is sent only when battle info exists. Otherwise the screen still moves to
             // Idle.
-            NetworkManager.Instance.Call<System.Collections.Hashtable>(
+            NetworkManager.Instance.Call(
                 GuildDef.NetworkCallback.FinishSiegeWarfare,
                 "GuildService.finishSiegeWarfare",
                 GuildDef.Guild.instance.key, score, time, info.ID, GuildDef.Member.instance.siege.deck.GetAttackPower());

@@ -321,7 +321,7 @@ public class UITipBoard : FSM<UITipBoard.State>
                     board.changeRequestIndex = 0;
                     board.postings.Clear();
 
-                    NetworkManager.Instance.Call<Hashtable>(NetworkCallback.GetDungeonBoards,
+                    NetworkManager.Instance.Call(NetworkCallback.GetDungeonBoards,
                         "DungeonBoardService.getDungeonBoards",
                         currentDungeonID,
                         Root.Instance.buildSettings.languageType.ToString(),
@@ -460,7 +460,7 @@ public class UITipBoard : FSM<UITipBoard.State>
                 if (inputString.Length <= 150)
                 {
                     filteredString = Root.Instance.FilterChat(inputString);
-                    NetworkManager.Instance.Call<Hashtable>(NetworkCallback.Posting,
+                    NetworkManager.Instance.Call(NetworkCallback.Posting,
                                 "DungeonBoardService.posting",
                                 currentDungeonID,
                                 Root.Instance.buildSettings.languageType.ToString(),
@@ -509,7 +509,7 @@ public class UITipBoard : FSM<UITipBoard.State>
                 Board board = (Board)data;
                 if (board.postings.ContainsKey(id))
                 {
-                    NetworkManager.Instance.Call<Hashtable>(NetworkCallback.LikeDungeonBoard,
+                    NetworkManager.Instance.Call(NetworkCallback.LikeDungeonBoard,
                         "DungeonBoardService.likeDungeonBoard",
                         id);
                 }
@@ -562,7 +562,7 @@ public class UITipBoard : FSM<UITipBoard.State>
             // back to 0.
             board.changeRequestIndex = (count <= 0) ? 0 : board.postings.Count / count;
 
-            NetworkManager.Instance.Call<Hashtable>(NetworkCallback.GetDungeonBoards,
+            NetworkManager.Instance.Call(NetworkCallback.GetDungeonBoards,
                 "DungeonBoardService.getDungeonBoards",
                 currentDungeonID,
                 Root.Instance.buildSettings.languageType.ToString(),
