@@ -121,13 +121,13 @@ public partial class ScenarioRoot : MonoBehaviour
         Transform posTable = GameObjectHelper.Search(systemRoot, "Positions");
 
         DataActor dataActor = DataActor.GetByEnumID(id);
-        GameObject prefab = ResourceHelper.Load<GameObject>("Prefab/Battle/BattleActor");
+        GameObject prefab = ResourceHelper.Load("Prefab/Battle/BattleActor", true) as GameObject;
         prefab.name = string.Concat(dataActor.GetNAME(), "[", side.ToString(), "]");
         prefab.transform.parent = GameObjectHelper.Search(systemRoot, spawnRoot[(int)side]);
         prefab.transform.localScale = Vector3.one	;
 
         string path = string.Concat("Prefab/Character/", (ERace)(int)dataActor.GetRACE(), "/", dataActor.GetPREFAB_NAME());
-        GameObject model = ResourceHelper.Load<GameObject>(path);
+        GameObject model = ResourceHelper.Load(path, true) as GameObject;
         model.transform.parent = prefab.transform.FindChild("Resize");
         model.transform.localScale = CommonDefine.BATTLE_ACTOR_SCALE;
         model.AddComponent<ShakeTransform>();
