@@ -169,7 +169,7 @@ public class UIArenaRank : FSM<UIArenaRank.State>
         item.labelSocre.text = info.arenaPoint != 0 ? info.arenaPoint.ToString() : "-";
         item.labelTitle.text = Localization.instance.Get("ARENA_" + ((EArenaTitle)info.ally.arenaTitle).ToString());
         CharInfo charInfo = info.ally.GetDeck().GetCharInfo(0);
-        item.characterFrame.Setup(charInfo.ID, charInfo.Level, charInfo.LvEnchant, (uint)charInfo.ultimate);
+        item.characterFrame.Setup(charInfo.ID, charInfo.Level, charInfo.LvEnchant, charInfo.ultimate);
 
         GameObject btn = GetButton("VisitAlly", item.gameObject);
         // The visit button is hidden on the player's own row.

@@ -231,7 +231,7 @@ public class UIBattleDefeat : FSM<UIBattleDefeat.State>
 		}
 		this.listGetItem.OnReposition();
 		// Counts the gold label up from 0 to the wave clear gold over 1.5 seconds.
-		this.labelGold.Setup(0L, (long)battleInfo.WaveClearGold, 1.5f, "##");
+		this.labelGold.Setup(0, battleInfo.WaveClearGold, 1.5f, "##");
 		this.labelContinue.text = NetworkManager.Instance.ServerProperty.GameExtraInfos<int>(new object[]
 		{
 			"prices",

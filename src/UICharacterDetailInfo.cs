@@ -774,13 +774,13 @@ public class UICharacterDetailInfo : UIManager
         // Extension slots appear in steps by grade: grade 5 shows slot 3, grade 6 adds slot 4 and
         // grade 7 adds slot 5. All three are hidden first, so a lower grade never keeps a slot
         // shown from an earlier character.
-        if (info.GetGrade() >= 5)
+        if (info.GetGrade() >= EGrade.S)
         {
             itemSlot[3].gameObject.SetActive(true);
-            if( info.GetGrade() >= 6 )
+            if( info.GetGrade() >= EGrade.SS )
             {
                 itemSlot[4].gameObject.SetActive(true);
-                if (info.GetGrade() >= 7)
+                if (info.GetGrade() >= EGrade.SSS)
                 {
                     itemSlot[5].gameObject.SetActive(true);
                 }

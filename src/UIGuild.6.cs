@@ -710,7 +710,7 @@ public partial class UIGuild : FSM<UIGuild.State>
 			}
 			else
 			{
-				return (uint)(DebugSiegeDungeonID > 0 ? DebugSiegeDungeonID :
+				return (uint)(DebugSiegeDungeonID > 0 ? (uint)DebugSiegeDungeonID :
 					DataDungeon.GetIDByEnumID("GUILD_" + TimeHelper.DayOfWeek("guildSiegeWarfareResetHour").ToString().ToUpper() + "_01"));
 			}
 		}

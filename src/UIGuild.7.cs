@@ -625,7 +625,7 @@ public partial class UIGuild : FSM<UIGuild.State>
 					GuildDef.Siege siege = (this.currentView != GuildDef.View.Siege) ? GuildDef.Member.instance.raid : GuildDef.Member.instance.siege;
 					bool flag = siege.deck.IsExistCharInfo(charInfo);
 					// Units already in the deck are drawn with level 0 and the InDeck state.
-					controlComponent.Setup(charInfo.ID, flag ? 0u : charInfo.Level, charInfo.LvEnchant, charInfo.ultimate, null, false);
+					controlComponent.Setup(charInfo.ID, flag ? 0 : charInfo.Level, charInfo.LvEnchant, charInfo.ultimate, null, false);
 					XSUIState controlComponent2 = base.GetControlComponent<XSUIState>("Position", controlComponent.gameObject);
 					if (controlComponent2 != null)
 					{

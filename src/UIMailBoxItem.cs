@@ -195,7 +195,7 @@ public class UIMailBoxItem : MonoBehaviour {
 
 		// Throws if the last dungeon, its battle area or its region is missing; the guide arrow
 		// shows only on the Gacha tab while the player is in region 600000.
-		uint LASTDUNGEON_ID = Root.Instance.UserInfo.LastDungeonID;
+		uint LASTDUNGEON_ID = (uint)Root.Instance.UserInfo.LastDungeonID;
 		DataDungeon pDungeonData = DataDungeon.GetByID(LASTDUNGEON_ID);
 		DataBattleArea pBattleAreaData = pDungeonData.GetBATTLEAREA_ID();		
 		uint REGION_ID = pBattleAreaData.GetREGION_ID().GetID();

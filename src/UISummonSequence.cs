@@ -122,11 +122,11 @@ public class UISummonSequence : UIManager
 		// Grade 3 and above uses Summon03 and grade 2 uses Summon02. Anything lower, including 0,
 		// uses Summon01. For example, grade 5 plays Summon03.
 		LobbyActor.Action state = LobbyActor.Action.None;
-		if (info.GetGrade() >= 3)
+		if (info.GetGrade() >= EGrade.B)
 		{
 			state = LobbyActor.Action.Summon03;
 		}
-		else if (info.GetGrade() >= 2)
+		else if (info.GetGrade() >= EGrade.C)
 		{
 			state = LobbyActor.Action.Summon02;
 		}
