@@ -24,4 +24,18 @@ public static class Extensions
 	{
 		GameObjectHelper.SetIgnoreTimeScaleParticle(target, ignore);
 	}
+
+	/// <summary>
+	/// Puts the elements in a random order in place (Fisher-Yates).
+	/// </summary>
+	public static void Shuffle<T>(this T[] array)
+	{
+		for (int i = array.Length - 1; i > 0; i--)
+		{
+			int j = Random.Range(0, i + 1);
+			T temp = array[i];
+			array[i] = array[j];
+			array[j] = temp;
+		}
+	}
 }

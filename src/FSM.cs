@@ -65,6 +65,14 @@ public class FSM<T> : UIManager where T : struct
 		isStopCurrentState = stopCurrentState;
 	}
 
+	/// <summary>
+	/// Changes to the member of T that follows the current one in value order.
+	/// </summary>
+	public void NextState()
+	{
+		ChangeState((T)Enum.ToObject(typeof(T), Convert.ToInt64(currentState) + 1));
+	}
+
 	private IEnumerator RunFSM(int myGeneration)
 	{
 		while (myGeneration == generation)
