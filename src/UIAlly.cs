@@ -437,7 +437,7 @@ public class UIAlly  : FSM<UIAlly.State>
 		UISprite imgNation = GetControlComponent<UISprite>("imgNation", item.gameObject);
 		if (imgNation != null)
 		{
-			imgNation.spriteName = GuildDef.Helper.EmblemValue(imgNation.atlas, allyInfo.CountryCode.ToUpper());
+			imgNation.spriteName = GuildDef.Helper.EmblemValue(imgNation.atlas, allyInfo.CountryCode.ToUpper(), "XX");
 		}
 	}
 
