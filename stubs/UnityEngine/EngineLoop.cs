@@ -197,7 +197,8 @@ namespace UnityEngine
 				foreach (MonoBehaviour mb in batch)
 				{
 					mb.startPending = false;
-					if (mb.destroyed || mb.started || !mb.enabledState)
+					// A component already given to Destroy this frame gets no Start, as in Unity.
+					if (mb.destroyed || mb.started || !mb.enabledState || pendingDestroy.Exists(d => d.Key == mb && d.Value <= Time.time))
 					{
 						continue;
 					}
