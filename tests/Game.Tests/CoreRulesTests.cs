@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 /// <summary>
@@ -161,5 +165,57 @@ public class CoreRulesTests
 		int[] none = { 0, 0 };
 		MathHelper.RevisionFloatRateArray(none);
 		Assert.Equal(0, MathHelper.GetRandomIndexFloatRateArray(none));
+	}
+
+	static List<SocketAsyncEventArgs> PumpUntil(SynchronizedSocketClient client, List<SocketAsyncEventArgs> seen, int count)
+	{
+		for (int i = 0; i < 500 && seen.Count < count; ++i)
+		{
+			client.Update();
+			Thread.Sleep(10);
+		}
+		return seen;
+	}
+
+	// Socket completions reach the chat and battle servers only from Update, in order; the other
+	// side closing shows as a receive error, not as an empty read.
+	[Fact]
+	public void SocketCompletionsComeThroughUpdate()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		try
+		{
+			SynchronizedSocketClient client = new SynchronizedSocketClient();
+			List<SocketAsyncEventArgs> seen = new List<SocketAsyncEventArgs>();
+			client.OnSynchronizedComplete += (SocketAsyncEventArgs e) => { seen.Add(e); };
+
+			Assert.True(client.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+			Socket server = listener.AcceptSocket();
+			Thread.Sleep(50);
+			Assert.Empty(seen);
+
+			PumpUntil(client, seen, 1);
+			Assert.Equal(SocketAsyncOperation.Connect, seen[0].LastOperation);
+			Assert.True(client.IsConnected());
+
+			client.RecvPending(new byte[64]);
+			server.Send(Encoding.ASCII.GetBytes("hi"));
+			PumpUntil(client, seen, 2);
+			Assert.Equal(SocketAsyncOperation.Receive, seen[1].LastOperation);
+			Assert.Equal("hi", Encoding.ASCII.GetString(seen[1].Buffer, 0, seen[1].BytesTransferred));
+
+			server.Close();
+			client.RecvPending(new byte[64]);
+			PumpUntil(client, seen, 3);
+			Assert.NotEqual(SocketError.Success, seen[2].SocketError);
+
+			Assert.True(client.Shutdown() || !client.IsConnected());
+			Assert.False(client.Shutdown());
+		}
+		finally
+		{
+			listener.Stop();
+		}
 	}
 }
