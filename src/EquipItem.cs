@@ -34,7 +34,7 @@ public class EquipItem : InvenItem
 	/// Jewels and stat lists stay empty here unless id is above zero, because only the id setter
 	/// fills the stat lists.
 	/// </summary>
-	public EquipItem(uint _key, uint _id, int _count)
+	public EquipItem(uint _key, uint _id, int _count = 1)
 	{
 		key = _key;
 		id = _id;
@@ -697,7 +697,7 @@ public class EquipItem : InvenItem
         DataEquipment currentEquipData = data;
 
         // Takes one from the inventory bundle the item was equipped from.
-        Root.Instance.UserInfo.GetEquipItem(key).bundleCount -= 1;
+        Root.Instance.UserInfo.GetEquipItem(key, 0U).bundleCount -= 1;
 
         Messenger<UIItemInventory.Tab, bool>.Broadcast("OnBuildInventory", inventoryTab, true, MessengerMode.DONT_REQUIRE_LISTENER);
         Messenger<CharInfo>.Broadcast("OnRefreshEquipSlot", ci, MessengerMode.DONT_REQUIRE_LISTENER);

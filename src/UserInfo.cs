@@ -1245,7 +1245,7 @@ public class UserInfo
 
     return null;
   }
-  public EquipItem GetEquipItem(uint itemKey, uint characterKey)
+  public EquipItem GetEquipItem(uint itemKey, uint characterKey = 0)
   {
     for (int i = 0; i < listEquipItemInfo.Count; ++i)
     {
@@ -1471,7 +1471,7 @@ public class UserInfo
     }
     if (ci.dataCompletion != null && ci.dataCompletion.GetGOOGLE_ACHIEVEMENT_ID() != null && ci.dataCompletion.GetTERM_TYPE() == (uint)ECompletionTermType.Once)
     {
-      FenvirioSDKManager.PostingAchievement(ci.dataCompletion.GetGOOGLE_ACHIEVEMENT_ID());
+      FenvirioSDKManager.PostingAchievement(ci.dataCompletion.GetGOOGLE_ACHIEVEMENT_ID(), 100f);
     }
   }
 
