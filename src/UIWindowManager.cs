@@ -67,7 +67,14 @@ public class UIWindowManager : MonoBehaviour
 
 	public string topWindowName
 	{
-		get { return stack.Count > 0 ? stack[stack.Count - 1].name : string.Empty; }
+		get
+		{
+			if (stack.Count == 0)
+			{
+				FindWindows();
+			}
+			return stack.Count > 0 ? stack[stack.Count - 1].name : string.Empty;
+		}
 	}
 
 	private void Awake()
@@ -94,11 +101,14 @@ public class UIWindowManager : MonoBehaviour
 
 	#region Lookup
 	/// <summary>
-	/// Collects every window of the loaded scenes, open or not.
+	/// Collects every window of the loaded scenes, open or not. Open windows that were enabled
+	/// before this manager listened go under the known stack.
 	/// </summary>
 	private void FindWindows()
 	{
 		windows.Clear();
+		stack.RemoveAll(w => w == null);
+		int bottom = 0;
 		Object[] gos = Resources.FindObjectsOfTypeAll(typeof(GameObject));
 		foreach (Object o in gos)
 		{
@@ -111,7 +121,15 @@ public class UIWindowManager : MonoBehaviour
 			if (window != null)
 			{
 				windows[go.name] = window;
+				if (go.activeInHierarchy && !stack.Contains(window))
+				{
+					stack.Insert(bottom++, window);
+				}
 			}
+		}
+		if (bottom > 0)
+		{
+			RefreshDepth();
 		}
 	}
 

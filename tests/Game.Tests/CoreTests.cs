@@ -128,4 +128,86 @@ public class CoreTests : IDisposable
 		}
 		Assert.Null(DataStorage.LoadBinData<SaveInfo>(path, "gaegudun"));
 	}
+
+	// Saves what it is asked to save and keeps what it gets back, and counts coming to the top.
+	public class WindowProbe : MonoBehaviour
+	{
+		public object restored;
+		public int topCount;
+
+		void OnSaveWindow(UIWindowManager.saveUIWindow w)
+		{
+			w.data = "state of " + name;
+		}
+
+		void OnRestoreWindow(UIWindowManager.saveUIWindow w)
+		{
+			restored = w.data;
+		}
+
+		void OnTopPosition()
+		{
+			++topCount;
+		}
+	}
+
+	static void BuildLobby()
+	{
+		GameObject ui = new GameObject("[UI] Lobby");
+		foreach (string name in new[] { "LobbyMain", "SelectDungeon", "SelectAlly" })
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = ui.transform;
+			go.SetActive(false);
+			go.AddComponent<UIWindow>();
+			go.AddComponent<WindowProbe>();
+		}
+	}
+
+	static void LoadScene(string scene)
+	{
+		SceneManager.Instance.ChangeScene(scene);
+		EngineLoop.RunUntil(() => Application.loadedLevelName == scene, 20);
+		EngineLoop.RunFrames(2);
+		UIWindowManager.Instance.SendMessage("OnLevelWasLoaded", 0, SendMessageOptions.DontRequireReceiver);
+	}
+
+	// Windows stack in the order opened; closing the top one brings the one below back on top.
+	// Leaving the lobby saves the open windows, and coming back with RestoreSceneWindow reopens
+	// them with their saved state, except the ones reserved to stay closed.
+	[Fact]
+	public void WindowsStackAndComeBackAfterBattle()
+	{
+		EngineLoop.Scenes["04.Lobby"] = BuildLobby;
+		EngineLoop.Scenes["10.PlayWave"] = () => new GameObject("[Scene] Play");
+		LoadScene("04.Lobby");
+
+		UIWindowManager windows = UIWindowManager.Instance;
+		windows.OnShowUIWindow("LobbyMain");
+		windows.OnShowUIWindow("SelectDungeon");
+		windows.OnShowUIWindow("SelectAlly");
+		Assert.Equal("SelectAlly", windows.topWindowName);
+		Assert.Equal(-300f, windows.GetUIWindow("SelectAlly").transform.localPosition.z);
+
+		windows.OnShowUIWindow("SelectAlly", false);
+		Assert.Equal("SelectDungeon", windows.topWindowName);
+		Assert.Equal(1, windows.GetUIWindowComponent<WindowProbe>("SelectDungeon").topCount);
+		windows.OnShowUIWindow("SelectAlly");
+
+		LoadScene("10.PlayWave");
+		Assert.Null(windows.GetUIWindow("LobbyMain"));
+
+		windows.RestoreSceneWindow = true;
+		windows.AddReservedDisableUIWindow("SelectAlly");
+		LoadScene("04.Lobby");
+		Assert.True(windows.IsShow("LobbyMain"));
+		Assert.True(windows.IsShow("SelectDungeon"));
+		Assert.False(windows.IsShow("SelectAlly"));
+		Assert.Equal("SelectDungeon", windows.topWindowName);
+		Assert.Equal("state of SelectDungeon", windows.GetUIWindowComponent<WindowProbe>("SelectDungeon").restored);
+
+		LoadScene("10.PlayWave");
+		LoadScene("04.Lobby");
+		Assert.False(windows.IsShow("LobbyMain"));
+	}
 }
