@@ -42,7 +42,19 @@ public class PrefabGenerator_OnActive : MonoBehaviour
 	object Wait(float seconds)
 	{
 		if (ignoreTimeScale)
-			return StartCoroutine(TimeHelper.WaitForRealSeconds(seconds));
+			return StartCoroutine(WaitForRealSeconds(seconds));
 		return new WaitForSeconds(seconds);
+	}
+
+	/// <summary>
+	/// Real time, so the wait ends even while the time scale is 0.
+	/// </summary>
+	IEnumerator WaitForRealSeconds(float seconds)
+	{
+		float start = Time.realtimeSinceStartup;
+		while (Time.realtimeSinceStartup - start < seconds)
+		{
+			yield return null;
+		}
 	}
 }

@@ -1,4 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -104,6 +110,120 @@ public class XsuiTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => receiver.arrivals == 2, 60));
 		Assert.Equal(0.3f, slider.slider.sliderValue, 3);
 	}
+
+	// A tiny bundle server on 127.0.0.1: path -> body (null answers 404); counts the requests.
+	sealed class BundleServer : IDisposable
+	{
+		public readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
+		public readonly Dictionary<string, int> hits = new Dictionary<string, int>();
+		readonly HttpListener listener = new HttpListener();
+		public readonly string url;
+
+		public BundleServer()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			url = "http://127.0.0.1:" + port + "/patch/assetbundle";
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			new Thread(Serve) { IsBackground = true }.Start();
+		}
+
+		void Serve()
+		{
+			while (listener.IsListening)
+			{
+				HttpListenerContext context;
+				try { context = listener.GetContext(); } catch (Exception) { return; }
+				string path = context.Request.Url.AbsolutePath;
+				byte[] body;
+				lock (files)
+				{
+					hits[path] = (hits.ContainsKey(path) ? hits[path] : 0) + 1;
+					files.TryGetValue(path, out body);
+				}
+				context.Response.StatusCode = body != null ? 200 : 404;
+				if (body != null)
+					context.Response.OutputStream.Write(body, 0, body.Length);
+				context.Response.Close();
+			}
+		}
+
+		public void Put(string name, string body)
+		{
+			lock (files) files["/patch/assetbundle/" + name] = body == null ? null : Encoding.UTF8.GetBytes(body);
+		}
+
+		public int Hits(string name)
+		{
+			lock (files) return hits.ContainsKey("/patch/assetbundle/" + name) ? hits["/patch/assetbundle/" + name] : 0;
+		}
+
+		public void Dispose()
+		{
+			listener.Stop();
+		}
+	}
+
+	static XSAssetBundle.Patch.State RunPatch(string url)
+	{
+		XSAssetBundleManager.Instance.StartPatch(url);
+		EngineLoop.RunUntil(() => XSAssetBundleManager.Instance.isCompletePatch
+			|| XSAssetBundleManager.Instance.currentPatchState == XSAssetBundle.Patch.State.FailToPatch, 600);
+		return XSAssetBundleManager.Instance.currentPatchState;
+	}
+
+	// The patch downloads every listed bundle into the cache, then on a later start only the
+	// bundle whose version changed; a bundle the server cannot give fails the patch and is
+	// reported, while what was fetched before stays in the cache list.
+	[Fact]
+	public void PatchFetchesChangedBundlesOnly()
+	{
+		string cache = Path.Combine(Path.GetTempPath(), "XsuiTests_" + Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = cache;
+		List<string> failed = new List<string>();
+		Callback<string> onFailed = (string path) => failed.Add(path);
+		Messenger<string>.AddListener("OnFailedDownload", onFailed);
+		try
+		{
+			using (BundleServer server = new BundleServer())
+			{
+				server.Put("XSUI.unity3d", "ui-1");
+				server.Put("XSScene_Arena.unity3d", "arena-1");
+				server.Put("bundlelist.json", "{\"bundles\":[{\"name\":\"XSUI\",\"version\":1,\"type\":\"Prefab\",\"assets\":[\"Shop\"]},"
+					+ "{\"name\":\"XSScene_Arena\",\"version\":1,\"type\":\"Scene\",\"assets\":[\"05.Arena\"]}]}");
+
+				Assert.Equal(XSAssetBundle.Patch.State.Completed, RunPatch(server.url));
+				Assert.Equal("ui-1", File.ReadAllText(Path.Combine(cache, "AssetBundles", "XSUI.unity3d")));
+				Assert.True(XSAssetBundleData.isAssetBundleSceneByName("05.Arena"));
+				Assert.Equal(1f, XSAssetBundleManager.Instance.totalProgressOfDownloadBundles);
+
+				server.Put("XSUI.unity3d", "ui-2");
+				server.Put("bundlelist.json", "{\"bundles\":[{\"name\":\"XSUI\",\"version\":2,\"type\":\"Prefab\",\"assets\":[\"Shop\"]},"
+					+ "{\"name\":\"XSScene_Arena\",\"version\":1,\"type\":\"Scene\",\"assets\":[\"05.Arena\"]},"
+					+ "{\"name\":\"XSEffect\",\"version\":1,\"type\":\"Prefab\"}]}");
+				Assert.Equal(XSAssetBundle.Patch.State.FailToPatch, RunPatch(server.url));
+				Assert.Equal(2, server.Hits("XSUI.unity3d"));
+				Assert.Equal(1, server.Hits("XSScene_Arena.unity3d"));
+				Assert.Equal(new[] { server.url + "/XSEffect.unity3d" }, failed.ToArray());
+				Assert.Equal("ui-2", File.ReadAllText(Path.Combine(cache, "AssetBundles", "XSUI.unity3d")));
+
+				server.Put("XSEffect.unity3d", "fx-1");
+				Assert.Equal(XSAssetBundle.Patch.State.Completed, RunPatch(server.url));
+				Assert.Equal(2, server.Hits("XSUI.unity3d"));
+				Assert.Equal(2, server.Hits("XSEffect.unity3d"));
+			}
+		}
+		finally
+		{
+			Messenger<string>.RemoveListener("OnFailedDownload", onFailed);
+			XSAssetBundleData.SetBundles(new XSAssetBundleData[0]);
+			Directory.Delete(cache, true);
+		}
+	}
+
 }
 
 public class SliderReceiver : MonoBehaviour
