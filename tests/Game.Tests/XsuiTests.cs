@@ -182,6 +182,7 @@ public class XsuiTests : IDisposable
 	public void PatchFetchesChangedBundlesOnly()
 	{
 		string cache = Path.Combine(Path.GetTempPath(), "XsuiTests_" + Guid.NewGuid().ToString("N"));
+		string oldPath = Application.persistentDataPath;
 		Application.persistentDataPath = cache;
 		List<string> failed = new List<string>();
 		Callback<string> onFailed = (string path) => failed.Add(path);
@@ -220,6 +221,7 @@ public class XsuiTests : IDisposable
 		{
 			Messenger<string>.RemoveListener("OnFailedDownload", onFailed);
 			XSAssetBundleData.SetBundles(new XSAssetBundleData[0]);
+			Application.persistentDataPath = oldPath;
 			Directory.Delete(cache, true);
 		}
 	}
