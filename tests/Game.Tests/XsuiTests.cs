@@ -226,6 +226,38 @@ public class XsuiTests : IDisposable
 		}
 	}
 
+
+	// After a drag the panel springs to the child nearest the clip centre; when it stops, that
+	// child is the centered object and the receiver hears the panel's index.
+	[Fact]
+	public void CenterOnChildReportsIndexAfterDrag()
+	{
+		GameObject panelObject = new GameObject("panelDeck");
+		panelObject.AddComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 100f, 100f);
+		UIDraggablePanel drag = panelObject.AddComponent<UIDraggablePanel>();
+		GameObject list = Child(panelObject, "listDeck");
+		list.AddComponent<UIGrid>().cellWidth = 100f;
+		for (int i = 0; i < 4; i++)
+		{
+			Child(list, "deck" + i).transform.localPosition = new Vector3(100f * i, 0f, 0f);
+		}
+		XSUICenterOnChild center = list.AddComponent<XSUICenterOnChild>();
+		IndexReceiver receiver = new GameObject("receiver").AddComponent<IndexReceiver>();
+		center.target = receiver.gameObject;
+		center.functionName = "OnFinishedDragDeck";
+		// Enabling centers on the first child already.
+		Assert.True(EngineLoop.RunUntil(() => receiver.index == 0, 30));
+		receiver.index = -1;
+
+		drag.Press(true);
+		drag.Drag(new Vector2(-230f, 0f));
+		drag.Press(false);
+		Assert.True(EngineLoop.RunUntil(() => receiver.index >= 0, 300));
+
+		Assert.Equal(2, receiver.index);
+		Assert.Equal("deck2", center.centeredObject.name);
+		Assert.Equal(-200f, panelObject.transform.localPosition.x, 1);
+	}
 }
 
 public class SliderReceiver : MonoBehaviour
@@ -235,5 +267,15 @@ public class SliderReceiver : MonoBehaviour
 	void OnArrived(XSUIAnimatedSlider slider)
 	{
 		arrivals++;
+	}
+}
+
+public class IndexReceiver : MonoBehaviour
+{
+	public int index = -1;
+
+	void OnFinishedDragDeck(int index)
+	{
+		this.index = index;
 	}
 }
