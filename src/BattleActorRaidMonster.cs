@@ -796,7 +796,7 @@ public class BattleActorRaidMonster : BattleActor
 				var targets = owner.skillTargets;
 				
 				// Area skills highlight the area targets instead of the direct ones.
-				if ( dataSkill.GetAPPLY_TYPE() == (uint)ESkillApplyType.SAT_AreaDamage )
+				if ( dataSkill.GetAPPLY_TYPE() == EAPPLY_TYPE.TARGET_AREA )
 				{
 					targets			= owner.areaSkillTargets;
 				}
