@@ -697,7 +697,7 @@ public class EquipItem : InvenItem
         DataEquipment currentEquipData = data;
 
         // Takes one from the inventory bundle the item was equipped from.
-        Root.Instance.UserInfo.GetEquipItem(key, 0U).bundleCount -= 1;
+        Root.Instance.UserInfo.GetEquipItem(key).bundleCount -= 1;
 
         Messenger<UIItemInventory.Tab, bool>.Broadcast("OnBuildInventory", inventoryTab, true, MessengerMode.DONT_REQUIRE_LISTENER);
         Messenger<CharInfo>.Broadcast("OnRefreshEquipSlot", ci, MessengerMode.DONT_REQUIRE_LISTENER);

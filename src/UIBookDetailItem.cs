@@ -50,7 +50,7 @@ public class UIBookDetailItem : MonoBehaviour
         {
             // Only the id is kept; a new EquipItem starts from enchant state set by the
             // constructor, so the current enchant level is lost on every assignment.
-            target = new EquipItem(0, value, 1);
+            target = new EquipItem(0, value);
         }
     }
 

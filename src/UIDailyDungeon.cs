@@ -481,7 +481,7 @@ public class UIDailyDungeon : UIManager
 
 		Debug.Log("OnNetworkCallback_EnterDungeon()");
 
-		GameDataManager.Instance.GetBattleInfo().Enter((uint)(long)result["dungeonID"], Root.Instance.UserInfo.GetCurrentDeckInfo(), null, null);
+		GameDataManager.Instance.GetBattleInfo().Enter((uint)(long)result["dungeonID"], Root.Instance.UserInfo.GetCurrentDeckInfo());
 
 		SceneManager.Instance.ChangeScene("10.PlayWaveBattle", true);
 	}

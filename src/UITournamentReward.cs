@@ -58,7 +58,7 @@ public class UITournamentReward : MonoBehaviour
         {
             var obj = listReward.AddItem(data.Key.ToString());
             GameObjectHelper.Search(obj.transform, "labelTitle").GetComponent<UILabel>().text         = data.Value.GetNAME();
-            GameObjectHelper.Search(obj.transform, "labelTrophyValue").GetComponent<UILabel>().text   = data.Value.GetREWARD_VALUE(0);
+            GameObjectHelper.Search(obj.transform, "labelTrophyValue").GetComponent<UILabel>().text   = data.Value.GetREWARD_VALUE();
             obj.SetActive(true);
         }
 

@@ -1471,7 +1471,7 @@ public class UserInfo
     }
     if (ci.dataCompletion != null && ci.dataCompletion.GetGOOGLE_ACHIEVEMENT_ID() != null && ci.dataCompletion.GetTERM_TYPE() == (uint)ECompletionTermType.Once)
     {
-      FenvirioSDKManager.PostingAchievement(ci.dataCompletion.GetGOOGLE_ACHIEVEMENT_ID(), 100f);
+      FenvirioSDKManager.PostingAchievement(ci.dataCompletion.GetGOOGLE_ACHIEVEMENT_ID());
     }
   }
 
