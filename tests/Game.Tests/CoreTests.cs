@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -209,5 +210,56 @@ public class CoreTests : IDisposable
 		LoadScene("10.PlayWave");
 		LoadScene("04.Lobby");
 		Assert.False(windows.IsShow("LobbyMain"));
+	}
+
+	static void SetServerTime(DateTime now)
+	{
+		NetworkManager.Instance.ServerProperty.ServerTime = now.AddSeconds(-Time.realtimeSinceStartup);
+	}
+
+	// Purchase limits: Once never comes back, Monthly in another month, Period after its days.
+	[Fact]
+	public void PackageLimitsFollowRebuyType()
+	{
+		SetServerTime(new DateTime(2026, 3, 10, 12, 0, 0));
+		Root root = Root.Instance;
+		root.AddPackageItem(1, 100, 0, new DateTime(2026, 1, 1), EPackageShopRebuyType.Once, 0);
+		root.AddPackageItem(2, 200, 0, new DateTime(2026, 2, 28), EPackageShopRebuyType.Monthly, 0);
+		root.AddPackageItem(3, 201, 0, new DateTime(2026, 3, 1), EPackageShopRebuyType.Monthly, 0);
+		root.AddPackageItem(4, 300, 0, new DateTime(2026, 3, 3, 12, 0, 0), EPackageShopRebuyType.Period, 7);
+		root.AddPackageItem(5, 301, 0, new DateTime(2026, 3, 5), EPackageShopRebuyType.Period, 7);
+
+		Assert.False(root.IsShowPackageItem(100));
+		Assert.True(root.IsShowPackageItem(200));
+		Assert.False(root.IsShowPackageItem(201));
+		Assert.True(root.IsShowPackageItem(300));
+		Assert.False(root.IsShowPackageItem(301));
+		Assert.True(root.IsShowPackageItem(999));
+
+		root.ClearPackageItem();
+		Assert.True(root.IsShowPackageItem(100));
+	}
+
+	// A reset day begins at the server's reset hour, not at midnight.
+	[Fact]
+	public void DayChangesAtResetHour()
+	{
+		Hashtable extra = new Hashtable();
+		Hashtable events = new Hashtable();
+		events["dungeons"] = new ArrayList();
+		extra["events"] = events;
+		Hashtable times = new Hashtable();
+		times["rebuyDailyResetHour"] = 5L;
+		extra["times"] = times;
+		NetworkManager.Instance.ServerProperty.SettingGameExtraInfos(extra);
+
+		SetServerTime(new DateTime(2026, 3, 10, 5, 30, 0));
+		Assert.True(TimeHelper.IsChangeDay(new DateTime(2026, 3, 10, 4, 0, 0), "rebuyDailyResetHour"));
+		Assert.False(TimeHelper.IsChangeDay(new DateTime(2026, 3, 10, 5, 10, 0), "rebuyDailyResetHour"));
+		Assert.False(TimeHelper.IsChangeDay(new DateTime(2026, 3, 10, 4, 0, 0)));
+		Assert.Equal("Tuesday", TimeHelper.DayOfWeek("rebuyDailyResetHour"));
+
+		SetServerTime(new DateTime(2026, 3, 10, 4, 59, 0));
+		Assert.Equal("Monday", TimeHelper.DayOfWeek("rebuyDailyResetHour"));
 	}
 }
