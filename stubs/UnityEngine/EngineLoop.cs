@@ -452,6 +452,18 @@ namespace UnityEngine
 			{
 				Debug.LogException(e);
 			}
+			if (!additive)
+			{
+				int level = Application.loadedLevel;
+				foreach (MonoBehaviour mb in behaviours.ToArray())
+				{
+					object result;
+					if (!mb.destroyed && mb.gameObject.activeInHierarchy)
+					{
+						Messages.Call(mb, "OnLevelWasLoaded", level, true, out result);
+					}
+				}
+			}
 		}
 	}
 }
