@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Transform lookups of the battle actors; the work is GameObjectHelper's.
+/// Transform lookups of the battle actors (the work is GameObjectHelper's) and array shuffling.
 /// </summary>
 public static class Extensions
 {
@@ -26,16 +26,16 @@ public static class Extensions
 	}
 
 	/// <summary>
-	/// Puts the array in a random order in place (Fisher-Yates).
+	/// Puts the elements in a random order in place, every order equally likely.
 	/// </summary>
 	public static void Shuffle<T>(this T[] array)
 	{
-		for (int i = array.Length - 1; i > 0; i--)
+		for (int i = array.Length - 1; i > 0; --i)
 		{
-			int j = UnityEngine.Random.Range(0, i + 1);
-			T temp = array[i];
+			int j = Random.Range(0, i + 1);
+			T tmp = array[i];
 			array[i] = array[j];
-			array[j] = temp;
+			array[j] = tmp;
 		}
 	}
 }
