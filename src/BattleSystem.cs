@@ -134,6 +134,8 @@ public class BattleSystem : MonoBehaviour
 
 	protected virtual void OnEnable()
 	{
+		// The battle system the scene switches on is the one the fighters ask.
+		Instance = this;
 		Messenger<float>.AddListener("OnAllyMoveToBattlePoint", OnAllyMoveToBattlePoint);
 		Messenger.AddListener("OnBuffAlly", OnBuffAlly);
 		Messenger.AddListener("OnBuffEnemy", OnBuffEnemy);
@@ -552,6 +554,16 @@ public class BattleSystem : MonoBehaviour
 	public virtual void InitAllyActor()
 	{
 		SpawnParty(GetAllyCharInfos(), EActorSide.Ally, battleBound.center);
+
+		// In a dungeon the hired ally fights from the start; in other battles it waits to be
+		// summoned.
+		AllyInfo dungeonAlly = DungeonSystem.Instance != null ? GameDataManager.Instance.GetDungeonInfo().AllyInfo : null;
+		if (dungeonAlly != null && dungeonAlly.GetMainCharInfo() != null && !dungeonAlly.GetMainCharInfo().IsDie())
+		{
+			CharInfo charInfo = dungeonAlly.GetMainCharInfo();
+			SpawnActor(charInfo.CharacterData, charInfo, EActorSide.Ally, CommonDefine.ALLY_SLOTNO, battleBound.center);
+			return;
+		}
 
 		AllyInfo allyInfo = GameDataManager.Instance.GetBattleInfo().AllyInfo;
 		if (allyInfo != null && allyInfo.GetMainCharInfo() != null)
