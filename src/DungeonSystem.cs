@@ -749,11 +749,7 @@ public class DungeonSystem : MonoBehaviour
 			return path;
 		}
 
-		foreach (DungeonBlock block in dicBlockList.Values)
-		{
-			block.PathNode.parent = null;
-			block.PathNode.isVisited = false;
-		}
+		ResetPathNodes(from);
 
 		Queue<DungeonBlock> open = new Queue<DungeonBlock>();
 		from.PathNode.isVisited = true;
@@ -786,6 +782,30 @@ public class DungeonSystem : MonoBehaviour
 			path.Push(node.block);
 		}
 		return path;
+	}
+
+	/// <summary>
+	/// Clears the search marks of every block linked, however far, to the given one.
+	/// </summary>
+	protected void ResetPathNodes(DungeonBlock from)
+	{
+		HashSet<DungeonBlock> seen = new HashSet<DungeonBlock>();
+		Stack<DungeonBlock> todo = new Stack<DungeonBlock>();
+		todo.Push(from);
+		while (todo.Count > 0)
+		{
+			DungeonBlock block = todo.Pop();
+			if (block == null || !seen.Add(block))
+			{
+				continue;
+			}
+			block.PathNode.parent = null;
+			block.PathNode.isVisited = false;
+			foreach (DungeonBlock linked in block.linkedBlock)
+			{
+				todo.Push(linked);
+			}
+		}
 	}
 
 	/// <summary>

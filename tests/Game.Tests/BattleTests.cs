@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -597,5 +598,50 @@ public class BattleTests : IDisposable
 		AreaClearSequence.Reset();
 		Assert.False(AreaClearSequence.isShow);
 		Assert.Equal(0u, AreaClearSequence.nextID);
+	}
+
+	// A walk on the dungeon map takes the shortest way over shown blocks but never passes through
+	// a monster block not yet fought; hidden blocks are not walked at all.
+	[Fact]
+	public void DungeonWalkGoesAroundAnUnfoughtMonster()
+	{
+		DungeonSystem dungeon = new GameObject("DungeonSystem").AddComponent<DungeonSystem>();
+		Dictionary<string, DungeonBlock> blocks = new Dictionary<string, DungeonBlock>();
+		string[] names = { "A", "B", "C", "D", "E", "F", "G", "H" };
+		for (int i = 0; i < names.Length; i++)
+		{
+			GameObject go = new GameObject(names[i]);
+			go.transform.parent = dungeon.transform;
+			DungeonBlock block = go.AddComponent<DungeonBlock>();
+			block.ID = i + 1;
+			block.BlockType = EBlockType.Blank;
+			blocks[names[i]] = block;
+		}
+		blocks["A"].BlockType = EBlockType.Start;
+		blocks["C"].BlockType = EBlockType.Monster;
+		// A-B-C-D is the short way, A-E-F-G-D the long one; H, hidden, would shorten the long way.
+		string[] links = { "AB", "BC", "CD", "AE", "EF", "FG", "GD", "EH", "HD" };
+		foreach (string link in links)
+		{
+			DungeonBlock from = blocks[link.Substring(0, 1)];
+			DungeonBlock to = blocks[link.Substring(1, 1)];
+			from.linkedBlock[Array.IndexOf(from.linkedBlock, null)] = to;
+			to.linkedBlock[Array.IndexOf(to.linkedBlock, null)] = from;
+		}
+		foreach (DungeonBlock block in blocks.Values)
+		{
+			block.Init(dungeon);
+			block.ChangeState(block.name == "H" ? EBlockState.Inactive : EBlockState.Active);
+		}
+
+		Stack<DungeonBlock> path = dungeon.FindPath(blocks["A"], blocks["D"]);
+		Assert.Equal(new string[] { "E", "F", "G", "D" }, path.ToArray().Select(b => b.name));
+
+		// Once fought, the monster block is on the way like any other.
+		blocks["C"].IsEntered = true;
+		Assert.Equal(new string[] { "B", "C", "D" }, dungeon.FindPath(blocks["A"], blocks["D"]).ToArray().Select(b => b.name));
+		// The monster block itself can be walked to.
+		blocks["C"].IsEntered = false;
+		Assert.Equal(new string[] { "B", "C" }, dungeon.FindPath(blocks["A"], blocks["C"]).ToArray().Select(b => b.name));
 	}
 }
