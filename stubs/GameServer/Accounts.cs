@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace GameServerStandIn
 {
-	public class Character
+	public partial class Character
 	{
 		public uint Key;
 		public uint ID;
@@ -18,7 +18,7 @@ namespace GameServerStandIn
 		public uint[] Slots = new uint[5];
 	}
 
-	public class User
+	public partial class User
 	{
 		public uint Key;
 		public string Nickname;
