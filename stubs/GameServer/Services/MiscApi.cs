@@ -1,0 +1,364 @@
+// Stand-in for the game server's lobby, story, mini-game and board services: answers from the request and the in-memory accounts.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace GameServerStandIn
+{
+	public partial class User
+	{
+		/// <summary>Days counted in the current hero event (UserInfo.haveHeroEvent ends it at 15).</summary>
+		public int HeroEventCount;
+		/// <summary>Characters the user bought; the wheel of destiny ranks users by it.</summary>
+		public int BuyCharacterCount;
+		public string Profile = string.Empty;
+		public int LastDungeonID;
+		public int ArenaTitle;
+	}
+
+	public partial class Accounts
+	{
+		/// <summary>Every account, in the order they were made.</summary>
+		public List<Account> All()
+		{
+			lock (this)
+				return byKey.Values.OrderBy(a => a.AccountKey).ToList();
+		}
+
+		/// <summary>The account whose user has the given key, or null.</summary>
+		public Account ByUserKey(uint userKey)
+		{
+			lock (this)
+				return byKey.Values.FirstOrDefault(a => a.User.Key == userKey);
+		}
+	}
+
+	public partial class Api
+	{
+		// The game's error codes (ErrorCode.cs) these services answer.
+		public const int ERROR_NOT_FOUND_USER_BY_USERKEY = 230;
+		public const int ERROR_GAME_NOT_FOUND_CHARACTER_BOARD = 327;
+		public const int ERROR_GAME_CAN_NOT_LIKE_BOARD_MINE = 328;
+		public const int ERROR_GAME_ALREADY_LIKE_BOARD = 329;
+		public const int ERROR_SYSTEM_WRONG_PACKET_PARAMETER = 1402;
+
+		/// <summary>Days a hero event runs (UserInfo.haveHeroEvent).</summary>
+		public const int HeroEventDays = 15;
+
+		/// <summary>One posting of a character or dungeon board.</summary>
+		private class Posting
+		{
+			public uint Key;
+			public uint TargetID;
+			public uint UserKey;
+			public string Nickname;
+			public int Level;
+			public string Language;
+			public string Desc;
+			public DateTime UpdateTime;
+			public HashSet<uint> Likes = new HashSet<uint>();
+		}
+
+		private readonly Dictionary<string, List<Posting>> boards = new Dictionary<string, List<Posting>>();
+		private readonly Dictionary<uint, Dictionary<uint, int>> characterRatings = new Dictionary<uint, Dictionary<uint, int>>();
+		private uint nextPostingKey = 1;
+
+		private void RegisterMisc()
+		{
+			// Lobby: another user's lobby (Lobby.OnVisitUser -> UserInfo.SettingVisitUserInfos).
+			Add("UserService.getVisitUserInfos", GetVisitUserInfos);
+
+			// Attendance also names the user's hero event (Lobby.OnNetworkCallback_Attendance).
+			Func<Call, Dictionary<string, object>> attendance = handlers["UserService.attendance"];
+			Add("UserService.attendance", c => HeroEvent(c, attendance(c)));
+
+			// Wheel of destiny: the caller's rank among all users by characters bought.
+			Add("GlobalService.getWheelOfDestinyRank", GetWheelOfDestinyRank);
+
+			// Tutorial: UserInfo.SaveTutorial / RestoreTutorial / SkipTutorial.
+			Add("UserService.saveTutorial", SaveTutorial);
+
+			// Rating board (UIRatingBoard) and tip board (UITipBoard, Tip.NetworkCallback).
+			Add("CharacterBoardService.getCharacterBoards", c => GetBoards(c, "character", "characterBoards", "characterBoardKey"));
+			Add("CharacterBoardService.posting", c => Post(c, "character", "characterBoardKey", "characterID"));
+			Add("CharacterBoardService.deletePosting", c => DeletePosting(c, "character", "characterBoardKey"));
+			Add("CharacterBoardService.likeCharacterBoard", c => Like(c, "character", "characterBoardKey"));
+			Add("CharacterBoardService.characterRating", CharacterRating);
+			Add("DungeonBoardService.getDungeonBoards", c => GetBoards(c, "dungeon", "dungeonBoards", "dungeonBoardKey"));
+			Add("DungeonBoardService.posting", c => Post(c, "dungeon", "dungeonBoardKey", "dungeonID"));
+			Add("DungeonBoardService.deletePosting", c => DeletePosting(c, "dungeon", "dungeonBoardKey"));
+			Add("DungeonBoardService.likeDungeonBoard", c => Like(c, "dungeon", "dungeonBoardKey"));
+		}
+
+		private static uint UInt(string s)
+		{
+			uint value;
+			uint.TryParse(s, out value);
+			return value;
+		}
+
+		private static int Int(string s)
+		{
+			int value;
+			int.TryParse(s, out value);
+			return value;
+		}
+
+		/// <summary>The records of a shipped table (Data/tables/NAME.txt), field name to text, in file order.</summary>
+		private List<Dictionary<string, string>> TableRecords(string table)
+		{
+			List<Dictionary<string, string>> records = new List<Dictionary<string, string>>();
+			string path = Path.Combine(server.DataDirectory, "tables", table + ".txt");
+			if (!File.Exists(path))
+				return records;
+			Dictionary<string, string> record = null;
+			foreach (string raw in File.ReadAllLines(path))
+			{
+				string line = raw.Trim();
+				if (line.StartsWith("["))
+				{
+					record = null;
+					if (line == "[record]")
+						records.Add(record = new Dictionary<string, string>());
+				}
+				else if (record != null && line.Length > 0 && !line.StartsWith("#"))
+				{
+					int space = line.IndexOf(' ');
+					record[space < 0 ? line : line.Substring(0, space)] = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+				}
+			}
+			return records;
+		}
+
+		// UserInfo.SettingVisitUserInfos: userInfo fields as strings, the nation skill table, the
+		// visited user's characters and decks as the user's own load reads them.
+		private Dictionary<string, object> GetVisitUserInfos(Call c)
+		{
+			Account other = server.Accounts.ByUserKey(UInt(c.Arg(0)));
+			if (other == null)
+				return Error(ERROR_NOT_FOUND_USER_BY_USERKEY, "no user " + c.Arg(0));
+			User u = other.User;
+			Call visit = new Call { Packet = c.Packet, Account = other, Args = new List<string>() };
+			return Reply(
+				"userInfo", Reply(
+					"selectedDeckKey", u.SelectedDeckKey.ToString(),
+					"arenaTitle", u.ArenaTitle.ToString(),
+					"lastDungeonID", u.LastDungeonID.ToString(),
+					"nickName", u.Nickname,
+					"profile", u.Profile,
+					"selectedNation", u.SelectedNation.ToString(),
+					"exp", u.Exp.ToString()),
+				"nationSkill", GetNationSkill(visit)["nationSkill"],
+				"characters", GetMyCharacters(visit)["characters"],
+				"decks", GetMyDecks(visit)["decks"],
+				"equipItems", new List<object>());
+		}
+
+		// The user's hero event is the first shipped DataHeroEvent record; each new attendance day
+		// counts one day of it, up to its last day.
+		private Dictionary<string, object> HeroEvent(Call c, Dictionary<string, object> reply)
+		{
+			if (reply.ContainsKey("errorCode"))
+				return reply;
+			User u = c.Account.User;
+			List<uint> events = TableRecords("DataHeroEvent").Select(r => UInt(r["ID"])).ToList();
+			if (events.Count == 0)
+				return reply;
+			if (Convert.ToInt32(reply["isUpdate"]) == 1 && u.HeroEventCount < HeroEventDays)
+				u.HeroEventCount++;
+			reply["heroEventID"] = events[0];
+			reply["nextHeroEventID"] = events.Count > 1 ? events[1] : 0u;
+			reply["heroEventCount"] = u.HeroEventCount;
+			return reply;
+		}
+
+		// WheelOfDestiny.SetRank: users counted, the caller's characters bought and its place
+		// among all users by that count (1 = most).
+		private Dictionary<string, object> GetWheelOfDestinyRank(Call c)
+		{
+			List<Account> all = server.Accounts.All();
+			Account me = server.Accounts.ByUserKey(UInt(c.Arg(0)));
+			int bought = me != null ? me.User.BuyCharacterCount : 0;
+			int rank = me != null ? all.Count(a => a.User.BuyCharacterCount > bought) + 1 : 0;
+			return Reply("totalUser", all.Count, "buyCharacterCount", bought, "rank", rank);
+		}
+
+		// UserInfo's tutorial calls: the point reached (and the seconds it took).
+		private Dictionary<string, object> SaveTutorial(Call c)
+		{
+			User u = c.Account.User;
+			u.TutorialPoint = Int(c.Arg(0));
+			return Reply("tutorialPoint", u.TutorialPoint);
+		}
+
+		private List<Posting> Board(string kind, uint target)
+		{
+			string name = kind + ":" + target;
+			List<Posting> board;
+			if (!boards.TryGetValue(name, out board))
+				boards[name] = board = new List<Posting>();
+			return board;
+		}
+
+		private Posting FindPosting(string kind, uint key)
+		{
+			foreach (KeyValuePair<string, List<Posting>> board in boards)
+			{
+				if (!board.Key.StartsWith(kind + ":"))
+					continue;
+				Posting p = board.Value.Find(x => x.Key == key);
+				if (p != null)
+					return p;
+			}
+			return null;
+		}
+
+		// params: target id, language, order (RatingBoard.Order: 0 newest first, 1 most liked
+		// first), page. A page holds maxes.characterBoardPageCount postings.
+		private Dictionary<string, object> GetBoards(Call c, string kind, string listName, string keyName)
+		{
+			uint target = UInt(c.Arg(0));
+			string language = c.Arg(1);
+			int order = Int(c.Arg(2));
+			int page = Int(c.Arg(3));
+			int perPage = ExtraInt("maxes", "characterBoardPageCount", 20);
+
+			lock (boards)
+			{
+				IEnumerable<Posting> postings = Board(kind, target).Where(p => p.Language == language);
+				postings = order == 1
+					? postings.OrderByDescending(p => p.Likes.Count).ThenBy(p => p.UpdateTime)
+					: postings.OrderByDescending(p => p.UpdateTime);
+				List<object> list = new List<object>();
+				foreach (Posting p in postings.Skip(page * perPage).Take(perPage))
+				{
+					list.Add(Reply(
+						keyName, p.Key.ToString(),
+						"userKey", p.UserKey.ToString(),
+						"userNickName", p.Nickname,
+						"userLevel", p.Level.ToString(),
+						"likeCount", p.Likes.Count.ToString(),
+						"updateTime", p.UpdateTime.ToString(TimeFormat),
+						"language", p.Language,
+						"desc", p.Desc));
+				}
+				Dictionary<string, object> reply = Reply(listName, list);
+				if (kind == "character")
+				{
+					Dictionary<uint, int> scores = Ratings(target);
+					reply["userCount"] = scores.Count;
+					reply["score"] = scores.Values.Sum();
+				}
+				return reply;
+			}
+		}
+
+		// params: target id, language, text.
+		private Dictionary<string, object> Post(Call c, string kind, string keyName, string targetName)
+		{
+			User u = c.Account.User;
+			lock (boards)
+			{
+				Posting p = new Posting
+				{
+					Key = nextPostingKey++,
+					TargetID = UInt(c.Arg(0)),
+					UserKey = u.Key,
+					Nickname = u.Nickname,
+					Level = UserLevel(u.Exp),
+					Language = c.Arg(1),
+					Desc = c.Arg(2),
+					UpdateTime = DateTime.Now,
+				};
+				Board(kind, p.TargetID).Add(p);
+				return Reply(keyName, p.Key.ToString(), targetName, p.TargetID.ToString());
+			}
+		}
+
+		// Only the writer may delete a posting.
+		private Dictionary<string, object> DeletePosting(Call c, string kind, string keyName)
+		{
+			lock (boards)
+			{
+				Posting p = FindPosting(kind, UInt(c.Arg(0)));
+				if (p == null || p.UserKey != c.Account.User.Key)
+					return Error(ERROR_GAME_NOT_FOUND_CHARACTER_BOARD, "no posting " + c.Arg(0) + " of this user");
+				Board(kind, p.TargetID).Remove(p);
+				return Reply(keyName, p.Key.ToString());
+			}
+		}
+
+		// A user likes another's posting once.
+		private Dictionary<string, object> Like(Call c, string kind, string keyName)
+		{
+			lock (boards)
+			{
+				Posting p = FindPosting(kind, UInt(c.Arg(0)));
+				uint me = c.Account.User.Key;
+				if (p == null)
+					return Error(ERROR_GAME_NOT_FOUND_CHARACTER_BOARD, "no posting " + c.Arg(0));
+				if (p.UserKey == me)
+					return Error(ERROR_GAME_CAN_NOT_LIKE_BOARD_MINE, "own posting " + c.Arg(0));
+				if (!p.Likes.Add(me))
+					return Error(ERROR_GAME_ALREADY_LIKE_BOARD, "already liked " + c.Arg(0));
+				return Reply(keyName, p.Key.ToString(), "likeCount", p.Likes.Count);
+			}
+		}
+
+		private Dictionary<uint, int> Ratings(uint characterID)
+		{
+			Dictionary<uint, int> scores;
+			if (!characterRatings.TryGetValue(characterID, out scores))
+				characterRatings[characterID] = scores = new Dictionary<uint, int>();
+			return scores;
+		}
+
+		// params: character id, stars 1..5. A user's later rating replaces the earlier one.
+		private Dictionary<string, object> CharacterRating(Call c)
+		{
+			int stars = Int(c.Arg(1));
+			if (stars < 1 || stars > 5)
+				return Error(ERROR_SYSTEM_WRONG_PACKET_PARAMETER, "rating out of range " + c.Arg(1));
+			lock (boards)
+			{
+				Dictionary<uint, int> scores = Ratings(UInt(c.Arg(0)));
+				scores[c.Account.User.Key] = stars;
+				return Reply("userCount", scores.Count, "score", scores.Values.Sum());
+			}
+		}
+
+		/// <summary>A number of the game extra infos, or the fallback when it has none.</summary>
+		private int ExtraInt(string group, string name, int fallback)
+		{
+			System.Text.Json.JsonElement g, v;
+			Dictionary<string, object> extra = ReadJson("gameExtraInfos.json");
+			object o;
+			if (extra.TryGetValue(group, out o) && o is System.Text.Json.JsonElement)
+			{
+				g = (System.Text.Json.JsonElement)o;
+				if (g.TryGetProperty(name, out v) && v.ValueKind == System.Text.Json.JsonValueKind.Number)
+					return v.GetInt32();
+			}
+			return fallback;
+		}
+
+		/// <summary>
+		/// The user level of an exp total as GameHelper.GetUserLevel counts it: the highest level
+		/// whose DataBalance USER_EXP threshold the exp reached, 1 when none.
+		/// </summary>
+		private int UserLevel(int exp)
+		{
+			Dictionary<string, string> balance = TableRecords("DataBalance").Find(r => r["ID"] == "1100000");
+			if (balance == null)
+				return 1;
+			int[] levels = balance["LEVEL"].Split(',').Select(Int).ToArray();
+			for (int i = levels.Length - 1; i >= 0; i--)
+			{
+				if (exp >= levels[i])
+					return i + 1;
+			}
+			return 1;
+		}
+	}
+}
