@@ -54,6 +54,7 @@ namespace GameServerStandIn
 			handlers["CompletionService.getMyCompetionsByJson"] = c => Reply("completions", string.Empty, "rebuy", string.Empty);
 			handlers["UserService.keepalive"] = c => Reply();
 			RegisterHeroes();
+			RegisterMisc();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)
