@@ -18,7 +18,7 @@ namespace GameServerStandIn
 		public uint[] Slots = new uint[5];
 	}
 
-	public class User
+	public partial class User
 	{
 		public uint Key;
 		public string Nickname;
