@@ -21,26 +21,30 @@ namespace GameServerStandIn
 	/// </summary>
 	public partial class Api
 	{
-		public const int ERROR_GAME_NOTENOUGH_CASH = 260;
-		public const int ERROR_GAME_NOTENOUGH_GOLD = 261;
-		public const int ERROR_GAME_NOT_FOUND_GUILD = 312;
-		public const int ERROR_GAME_NOT_FOUND_GUILD_USERKEY = 313;
-		public const int ERROR_GAME_EXIST_GUILD_NAME = 314;
-		public const int ERROR_GAME_GUILD_SIGN_UP_MAX_APPLY_COUNT = 315;
-		public const int ERROR_GAME_DELETE_GUILD_NOT_ALONE_MEMBER = 316;
-		public const int ERROR_GAME_GUILD_ALREADY_MAX_MEMBER = 317;
-		public const int ERROR_GAME_NOT_FOUND_GUILD_SIGN_UP_LIST = 318;
-		public const int ERROR_GAME_NOT_EXPIRED_TIME_DELEGATE_GUILD_MASTER = 319;
-		public const int ERROR_GAME_DONT_RECIEVE_GUILD_ATTENDANCE_REWARD = 320;
-		public const int ERROR_GAME_NOT_FOUND_GUILD_BY_GUILD_NAME = 321;
-		public const int ERROR_GAME_UPDATE_GUILDBOARD_FIALED = 322;
-		public const int ERROR_GAME_DELETE_GUILDBOARD_FIALED = 323;
-		public const int ERROR_GAME_NOTENOUGH_GP = 330;
-		public const int ERROR_GAME_DO_NOT_DEACTIVATE_GUILD_MASTER = 332;
-		public const int ERROR_GAME_GUILD_ALREADY_SUBMASTER = 334;
-		public const int ERROR_GAME_GUILD_MAX_SUBMASTER = 335;
-		public const int ERROR_GAME_GUILD_CAN_NOT_BAN_SUBMASTER = 336;
-		public const int ERROR_GAME_GUILD_DO_NOT_HAVE_ENOUGH_PERMISSIONS = 337;
+		/// <summary>The game's error codes (ErrorCode.cs) the guild service answers.</summary>
+		public static class GuildError
+		{
+			public const int ERROR_GAME_NOTENOUGH_CASH = 260;
+			public const int ERROR_GAME_NOTENOUGH_GOLD = 261;
+			public const int ERROR_GAME_NOT_FOUND_GUILD = 312;
+			public const int ERROR_GAME_NOT_FOUND_GUILD_USERKEY = 313;
+			public const int ERROR_GAME_EXIST_GUILD_NAME = 314;
+			public const int ERROR_GAME_GUILD_SIGN_UP_MAX_APPLY_COUNT = 315;
+			public const int ERROR_GAME_DELETE_GUILD_NOT_ALONE_MEMBER = 316;
+			public const int ERROR_GAME_GUILD_ALREADY_MAX_MEMBER = 317;
+			public const int ERROR_GAME_NOT_FOUND_GUILD_SIGN_UP_LIST = 318;
+			public const int ERROR_GAME_NOT_EXPIRED_TIME_DELEGATE_GUILD_MASTER = 319;
+			public const int ERROR_GAME_DONT_RECIEVE_GUILD_ATTENDANCE_REWARD = 320;
+			public const int ERROR_GAME_NOT_FOUND_GUILD_BY_GUILD_NAME = 321;
+			public const int ERROR_GAME_UPDATE_GUILDBOARD_FIALED = 322;
+			public const int ERROR_GAME_DELETE_GUILDBOARD_FIALED = 323;
+			public const int ERROR_GAME_NOTENOUGH_GP = 330;
+			public const int ERROR_GAME_DO_NOT_DEACTIVATE_GUILD_MASTER = 332;
+			public const int ERROR_GAME_GUILD_ALREADY_SUBMASTER = 334;
+			public const int ERROR_GAME_GUILD_MAX_SUBMASTER = 335;
+			public const int ERROR_GAME_GUILD_CAN_NOT_BAN_SUBMASTER = 336;
+			public const int ERROR_GAME_GUILD_DO_NOT_HAVE_ENOUGH_PERMISSIONS = 337;
+		}
 
 		/// <summary>Rows per page of the board and of the rank lists (GuildDef.Posting, GuildDef.Rank).</summary>
 		public const int GuildBoardPageSize = 10;
@@ -75,40 +79,40 @@ namespace GameServerStandIn
 			AddGuild("GuildService.rejectSignUp", RejectSignUp);
 			AddGuild("GuildService.banGuildMember", BanGuildMember);
 			AddGuild("GuildService.delegateGuildMaster", DelegateGuildMaster);
-			AddGuild("GuildService.assignSubMaster", c => SetSubMaster(c, true));
-			AddGuild("GuildService.dismissSubMaster", c => SetSubMaster(c, false));
+			AddGuild("GuildService.assignSubMaster", c => SetGuildSubMaster(c, true));
+			AddGuild("GuildService.dismissSubMaster", c => SetGuildSubMaster(c, false));
 			AddGuild("GuildService.updateGuildSignUpType", UpdateGuildSignUpType);
 			AddGuild("GuildService.updateGuildNotice", c => UpdateGuildText(c, false));
 			AddGuild("GuildService.updateGuildDesc", c => UpdateGuildText(c, true));
 			AddGuild("GuildService.changeGuildName", ChangeGuildName);
 			AddGuild("GuildService.updateGuildEmblem", UpdateGuildEmblem);
 			AddGuild("GuildService.getGuildLog", GetGuildLog);
-			AddGuild("GuildService.checkAttendance", CheckAttendance);
-			AddGuild("GuildService.receiveAttendanceReward", ReceiveAttendanceReward);
+			AddGuild("GuildService.checkAttendance", GuildCheckAttendance);
+			AddGuild("GuildService.receiveAttendanceReward", GuildReceiveAttendanceReward);
 
 			AddGuild("GuildService.getGuildBoardByGuildKey", GetGuildBoard);
-			AddGuild("GuildService.posting", Posting);
+			AddGuild("GuildService.posting", GuildPosting);
 			AddGuild("GuildService.updateGuildBoard", UpdateGuildBoard);
 			AddGuild("GuildService.deleteGuildBoard", DeleteGuildBoard);
 
-			AddGuild("GuildService.getGuildSKill", c => WithMyGuild(c, g => Reply("guildSkill", SkillRow(g))));
+			AddGuild("GuildService.getGuildSKill", c => WithMyGuild(c, g => Reply("guildSkill", GuildSkillRow(g))));
 			AddGuild("GuildService.openGuildSkill", OpenGuildSkill);
 			AddGuild("GuildService.resetGuildSkill", ResetGuildSkill);
 
 			AddGuild("GuildService.getGuildRank", GetGuildRank);
 			AddGuild("GuildService.getMyGuildRank", GetMyGuildRank);
 
-			AddGuild("GuildService.enterRaid", EnterRaid);
-			AddGuild("GuildService.finishRaid", FinishRaid);
+			AddGuild("GuildService.enterRaid", GuildEnterRaid);
+			AddGuild("GuildService.finishRaid", GuildFinishRaid);
 			AddGuild("GuildService.updateRaidDeck", c => WithMyMember(c, (g, m) => Reply("raidDeck", m.RaidDeck = c.Arg(0))));
-			AddGuild("GuildService.receiveRaidReward", ReceiveRaidReward);
-			AddGuild("GuildService.getGuildBeforeRaidRank", c => BeforeRank(c, g => g.BeforeRaidScore));
+			AddGuild("GuildService.receiveRaidReward", GuildReceiveRaidReward);
+			AddGuild("GuildService.getGuildBeforeRaidRank", c => GuildBeforeRank(c, g => g.BeforeRaidScore));
 
 			AddGuild("GuildService.enterSiegeWarfare", EnterSiegeWarfare);
 			AddGuild("GuildService.finishSiegeWarfare", FinishSiegeWarfare);
 			AddGuild("GuildService.updateSiegeWarfareDeck", c => WithMyMember(c, (g, m) => Reply("siegeWarfareDeck", m.SiegeWarfareDeck = c.Arg(0))));
 			AddGuild("GuildService.receiveSiegeWarfareReward", ReceiveSiegeWarfareReward);
-			AddGuild("GuildService.getGuildBeforeSiegeWarfareRank", c => BeforeRank(c, g => g.BeforeSiegeWarfareScore));
+			AddGuild("GuildService.getGuildBeforeSiegeWarfareRank", c => GuildBeforeRank(c, g => g.BeforeSiegeWarfareScore));
 		}
 
 		/// <summary>Every guild call records its user (for member rows) and rolls the guilds over to the current day.</summary>
@@ -119,24 +123,24 @@ namespace GameServerStandIn
 				guildUsers[c.Account.User.Key] = c.Account;
 				guildUserSeen[c.Account.User.Key] = DateTime.Now;
 				foreach (Guild g in Guilds.ByKey.Values)
-					RollOver(g);
+					GuildRollOver(g);
 				return handler(c);
 			});
 		}
 
 		#region Settings and rows
 
-		private JsonElement Extra(string section, string name)
+		private JsonElement GuildExtra(string section, string name)
 		{
 			return ((JsonElement)ReadJson("gameExtraInfos.json")[section]).GetProperty(name);
 		}
 
-		private int ExtraInt(string section, string name)
+		private int GuildExtraInt(string section, string name)
 		{
-			return Extra(section, name).GetInt32();
+			return GuildExtra(section, name).GetInt32();
 		}
 
-		private static DateTime ResetDay(DateTime time, int resetHour)
+		private static DateTime GuildResetDay(DateTime time, int resetHour)
 		{
 			return time.AddHours(-resetHour).Date;
 		}
@@ -145,9 +149,9 @@ namespace GameServerStandIn
 		/// A new attendance day moves today's count to the last count; a new siege day keeps the
 		/// guild's siege and raid totals as the "before" scores and starts the members' over.
 		/// </summary>
-		private void RollOver(Guild g)
+		private void GuildRollOver(Guild g)
 		{
-			DateTime day = ResetDay(DateTime.Now, ExtraInt("times", "guildAttendanceResetHour"));
+			DateTime day = GuildResetDay(DateTime.Now, GuildExtraInt("times", "guildAttendanceResetHour"));
 			if (g.AttendanceDay != day)
 			{
 				g.LastAttendanceCount = g.AttendanceDay == day.AddDays(-1) ? g.AttendanceCount : 0;
@@ -155,7 +159,7 @@ namespace GameServerStandIn
 				g.AttendanceDay = day;
 			}
 
-			day = ResetDay(DateTime.Now, ExtraInt("times", "guildSiegeWarfareResetHour"));
+			day = GuildResetDay(DateTime.Now, GuildExtraInt("times", "guildSiegeWarfareResetHour"));
 			if (g.SiegeDay != day)
 			{
 				bool yesterday = g.SiegeDay == day.AddDays(-1);
@@ -172,12 +176,12 @@ namespace GameServerStandIn
 			}
 		}
 
-		private static string Time(DateTime time)
+		private static string GuildTime(DateTime time)
 		{
 			return time.ToString(TimeFormat);
 		}
 
-		private static uint ArgKey(Call c, int index)
+		private static uint GuildArg(Call c, int index)
 		{
 			uint key;
 			uint.TryParse(c.Arg(index), out key);
@@ -190,15 +194,15 @@ namespace GameServerStandIn
 			return g == null ? 0 : g.Key;
 		}
 
-		private User UserOf(uint userKey)
+		private User GuildUserOf(uint userKey)
 		{
 			Account account;
 			return guildUsers.TryGetValue(userKey, out account) ? account.User : null;
 		}
 
-		private string NickName(uint userKey)
+		private string GuildNickName(uint userKey)
 		{
-			User u = UserOf(userKey);
+			User u = GuildUserOf(userKey);
 			return u == null ? string.Empty : u.Nickname;
 		}
 
@@ -212,15 +216,15 @@ namespace GameServerStandIn
 				"emblem", g.Emblem,
 				"signUpType", g.SignUpType.ToString(),
 				"masterUserKey", g.MasterKey.ToString(),
-				"masterNickName", NickName(g.MasterKey),
+				"masterNickName", GuildNickName(g.MasterKey),
 				"memberCount", g.Members.Count.ToString(),
 				"maxMemberCount", g.MaxMemberCount.ToString(),
 				"exp", g.Exp.ToString(),
 				"level", GuildLevel(g.Exp).ToString(),
 				"gp", g.Gp.ToString(),
 				"notice", g.Notice,
-				"delegateMasterDateTime", Time(g.DelegateMasterDateTime),
-				"siegeWarfareDateTime", Time(g.SiegeDay),
+				"delegateMasterDateTime", GuildTime(g.DelegateMasterDateTime),
+				"siegeWarfareDateTime", GuildTime(g.SiegeDay),
 				"lastAttendanceCount", g.LastAttendanceCount.ToString(),
 				"attendanceCount", g.AttendanceCount.ToString(),
 				"rank", Guilds.RankOf(g).ToString(),
@@ -228,8 +232,8 @@ namespace GameServerStandIn
 				"beforeRaidScore", g.BeforeRaidScore.ToString(),
 				"raidScore", g.RaidScore.ToString(),
 				"raidRewardID", g.RaidRewardID.ToString(),
-				"raidRewardStartDateTime", Time(g.RaidRewardStartDateTime),
-				"raidRewardEndDateTime", Time(g.RaidRewardEndDateTime));
+				"raidRewardStartDateTime", GuildTime(g.RaidRewardStartDateTime),
+				"raidRewardEndDateTime", GuildTime(g.RaidRewardEndDateTime));
 		}
 
 		/// <summary>The highest level whose total experience (balance.guildExp) the guild has, as GuildDef.Balance counts it.</summary>
@@ -243,9 +247,9 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>GuildDef.Member(Hashtable): the user and the first of their heroes.</summary>
-		private Dictionary<string, object> UserInfoRow(uint userKey)
+		private Dictionary<string, object> GuildUserInfoRow(uint userKey)
 		{
-			User u = UserOf(userKey);
+			User u = GuildUserOf(userKey);
 			Character leader = u != null && u.Characters.Count > 0 ? u.Characters[0] : null;
 			DateTime seen;
 			guildUserSeen.TryGetValue(userKey, out seen);
@@ -256,7 +260,7 @@ namespace GameServerStandIn
 				"countryCode", "KR",
 				"arenaTitle", "0",
 				"lastDungeonID", "0",
-				"loginDate", Time(seen == default(DateTime) ? Guilds.Never : seen),
+				"loginDate", GuildTime(seen == default(DateTime) ? Guilds.Never : seen),
 				"characterID", (leader == null ? 0 : leader.ID).ToString(),
 				"characterExp", (leader == null ? 0 : leader.Exp).ToString(),
 				"enchantCount", "0",
@@ -264,24 +268,24 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>GuildDef.Member.AddMemberTable, Siege(Hashtable) and Raid(Hashtable).</summary>
-		private static Dictionary<string, object> MemberRow(GuildMember m)
+		private static Dictionary<string, object> GuildMemberRow(GuildMember m)
 		{
 			return Reply(
 				"userKey", m.UserKey.ToString(),
 				"position", m.Position.ToString(),
-				"attendanceDateTime", Time(m.AttendanceDateTime),
-				"rewardDateTime", Time(m.RewardDateTime),
+				"attendanceDateTime", GuildTime(m.AttendanceDateTime),
+				"rewardDateTime", GuildTime(m.RewardDateTime),
 				"siegeWarfareScore", m.SiegeWarfareScore.ToString(),
 				"siegeWarfareCount", m.SiegeWarfareCount.ToString(),
 				"siegeWarfareDeck", m.SiegeWarfareDeck,
-				"siegeWarfareRewardDateTime", Time(m.SiegeWarfareRewardDateTime),
+				"siegeWarfareRewardDateTime", GuildTime(m.SiegeWarfareRewardDateTime),
 				"raidScore", m.RaidScore.ToString(),
 				"raidCount", m.RaidCount.ToString(),
 				"raidDeck", m.RaidDeck);
 		}
 
 		/// <summary>GuildDef.Skill(Hashtable): skillNo1..skillNo5.</summary>
-		private static Dictionary<string, object> SkillRow(Guild g)
+		private static Dictionary<string, object> GuildSkillRow(Guild g)
 		{
 			Dictionary<string, object> skills = new Dictionary<string, object>();
 			for (int i = 0; i < g.Skills.Length; i++)
@@ -289,24 +293,24 @@ namespace GameServerStandIn
 			return skills;
 		}
 
-		private Dictionary<string, object> MembersReply(Guild g, Dictionary<string, object> reply)
+		private Dictionary<string, object> GuildMembersReply(Guild g, Dictionary<string, object> reply)
 		{
-			reply["userInfos"] = g.Members.Select(m => (object)UserInfoRow(m.UserKey)).ToList();
-			reply["guildMembers"] = g.Members.Select(m => (object)MemberRow(m)).ToList();
+			reply["userInfos"] = g.Members.Select(m => (object)GuildUserInfoRow(m.UserKey)).ToList();
+			reply["guildMembers"] = g.Members.Select(m => (object)GuildMemberRow(m)).ToList();
 			return reply;
 		}
 
 		/// <summary>The maximum member count at the AddMember skill's level (rewards.guildSkillValue[0]).</summary>
-		private int MaxMemberCount(Guild g)
+		private int GuildMaxMemberCount(Guild g)
 		{
-			JsonElement values = Extra("rewards", "guildSkillValue")[0];
+			JsonElement values = GuildExtra("rewards", "guildSkillValue")[0];
 			return values[Math.Min(g.Skills[0], values.GetArrayLength() - 1)].GetInt32();
 		}
 
 		private Dictionary<string, object> WithMyGuild(Call c, Func<Guild, Dictionary<string, object>> action)
 		{
 			Guild g = Guilds.OfUser(c.Account.User.Key);
-			return g == null ? Error(ERROR_GAME_NOT_FOUND_GUILD_USERKEY, "no guild") : action(g);
+			return g == null ? Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD_USERKEY, "no guild") : action(g);
 		}
 
 		private Dictionary<string, object> WithMyMember(Call c, Func<Guild, GuildMember, Dictionary<string, object>> action)
@@ -315,23 +319,23 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>The caller's guild when it is the guild the call names and the caller may manage it.</summary>
-		private Dictionary<string, object> AsManager(Call c, bool masterOnly, Func<Guild, Dictionary<string, object>> action)
+		private Dictionary<string, object> AsGuildManager(Call c, bool masterOnly, Func<Guild, Dictionary<string, object>> action)
 		{
 			return WithMyGuild(c, g =>
 			{
 				uint userKey = c.Account.User.Key;
 				if (masterOnly ? g.MasterKey != userKey : !g.IsManager(userKey))
-					return Error(ERROR_GAME_GUILD_DO_NOT_HAVE_ENOUGH_PERMISSIONS, "no permission");
+					return Error(GuildError.ERROR_GAME_GUILD_DO_NOT_HAVE_ENOUGH_PERMISSIONS, "no permission");
 				return action(g);
 			});
 		}
 
-		private void Join(Guild g, uint userKey)
+		private void GuildJoin(Guild g, uint userKey)
 		{
 			g.Members.Add(new GuildMember { UserKey = userKey });
 			foreach (Guild other in Guilds.ByKey.Values)
 				other.SignUps.RemoveAll(s => s.UserKey == userKey);
-			Guilds.Log(g, 2, NickName(userKey));
+			Guilds.Log(g, 2, GuildNickName(userKey));
 		}
 
 		#endregion
@@ -344,10 +348,10 @@ namespace GameServerStandIn
 			Guild g = Guilds.OfUser(c.Account.User.Key);
 			if (g == null)
 				return Reply("guildKey", 0);
-			Dictionary<string, object> reply = MembersReply(g, Reply(
+			Dictionary<string, object> reply = GuildMembersReply(g, Reply(
 				"guildKey", g.Key,
 				"guild", GuildRow(g),
-				"guildSkill", SkillRow(g)));
+				"guildSkill", GuildSkillRow(g)));
 			if (g.MasterKey == c.Account.User.Key)
 				reply["applySignUpListCount"] = g.SignUps.Count;
 			return reply;
@@ -357,13 +361,13 @@ namespace GameServerStandIn
 		private Dictionary<string, object> CreateGuild(Call c)
 		{
 			User u = c.Account.User;
-			int cost = ExtraInt("prices", "createGuild");
+			int cost = GuildExtraInt("prices", "createGuild");
 			if (Guilds.OfUser(u.Key) != null)
-				return Error(ERROR_GAME_GUILD_DO_NOT_HAVE_ENOUGH_PERMISSIONS, "already in a guild");
+				return Error(GuildError.ERROR_GAME_GUILD_DO_NOT_HAVE_ENOUGH_PERMISSIONS, "already in a guild");
 			if (Guilds.ByName(c.Arg(0)) != null)
-				return Error(ERROR_GAME_EXIST_GUILD_NAME, "guild name exists");
+				return Error(GuildError.ERROR_GAME_EXIST_GUILD_NAME, "guild name exists");
 			if (u.Gold < cost)
-				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
+				return Error(GuildError.ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 
 			u.Gold -= cost;
 			Guild g = Guilds.Create(c.Arg(0));
@@ -372,9 +376,9 @@ namespace GameServerStandIn
 			g.Language = c.Arg(3);
 			g.MasterKey = u.Key;
 			g.CreateDateTime = DateTime.Now;
-			RollOver(g);
-			g.MaxMemberCount = MaxMemberCount(g);
-			Join(g, u.Key);
+			GuildRollOver(g);
+			g.MaxMemberCount = GuildMaxMemberCount(g);
+			GuildJoin(g, u.Key);
 			g.Logs.Clear();
 			Guilds.Log(g, 1, u.Nickname);
 			return Reply("guildKey", g.Key, "gold", u.Gold);
@@ -383,10 +387,10 @@ namespace GameServerStandIn
 		// MessageBoxCallback.DeleteGuildWarning: the master disbands a guild left with no one else.
 		private Dictionary<string, object> DeleteGuild(Call c)
 		{
-			return AsManager(c, true, g =>
+			return AsGuildManager(c, true, g =>
 			{
 				if (g.Members.Count > 1)
-					return Error(ERROR_GAME_DELETE_GUILD_NOT_ALONE_MEMBER, "guild has members");
+					return Error(GuildError.ERROR_GAME_DELETE_GUILD_NOT_ALONE_MEMBER, "guild has members");
 				Guilds.ByKey.Remove(g.Key);
 				return Reply("guildKey", g.Key);
 			});
@@ -398,7 +402,7 @@ namespace GameServerStandIn
 			return WithMyGuild(c, g =>
 			{
 				if (g.MasterKey == c.Account.User.Key)
-					return Error(ERROR_GAME_DO_NOT_DEACTIVATE_GUILD_MASTER, "master cannot leave");
+					return Error(GuildError.ERROR_GAME_DO_NOT_DEACTIVATE_GUILD_MASTER, "master cannot leave");
 				g.Members.RemoveAll(m => m.UserKey == c.Account.User.Key);
 				Guilds.Log(g, 3, c.Account.User.Nickname);
 				return Reply("guildKey", g.Key);
@@ -421,7 +425,7 @@ namespace GameServerStandIn
 		private Dictionary<string, object> FindGuildByName(Call c)
 		{
 			Guild g = Guilds.ByName(c.Arg(0));
-			return g == null ? Error(ERROR_GAME_NOT_FOUND_GUILD_BY_GUILD_NAME, "no guild of that name") : Reply("guild", GuildRow(g));
+			return g == null ? Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD_BY_GUILD_NAME, "no guild of that name") : Reply("guild", GuildRow(g));
 		}
 
 		// UIGuild.OnClickRequest: a free guild takes the user in at once (sign-up key 0), a permit
@@ -429,25 +433,25 @@ namespace GameServerStandIn
 		private Dictionary<string, object> ApplySignUp(Call c)
 		{
 			uint userKey = c.Account.User.Key;
-			Guild g = Guilds.Get(ArgKey(c, 0));
+			Guild g = Guilds.Get(GuildArg(c, 0));
 			if (g == null)
-				return Error(ERROR_GAME_NOT_FOUND_GUILD, "no guild");
+				return Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD, "no guild");
 			if (Guilds.OfUser(userKey) != null)
-				return Error(ERROR_GAME_GUILD_DO_NOT_HAVE_ENOUGH_PERMISSIONS, "already in a guild");
+				return Error(GuildError.ERROR_GAME_GUILD_DO_NOT_HAVE_ENOUGH_PERMISSIONS, "already in a guild");
 			if (g.Members.Count >= g.MaxMemberCount)
-				return Error(ERROR_GAME_GUILD_ALREADY_MAX_MEMBER, "guild is full");
+				return Error(GuildError.ERROR_GAME_GUILD_ALREADY_MAX_MEMBER, "guild is full");
 
 			if (g.SignUpType == 0)
 			{
-				Join(g, userKey);
+				GuildJoin(g, userKey);
 				return Reply("guildSignUpKey", 0, "guildKey", g.Key);
 			}
 
 			GuildSignUp signUp = g.SignUps.Find(s => s.UserKey == userKey);
 			if (signUp == null)
 			{
-				if (Guilds.AppliedBy(userKey).Count >= ExtraInt("maxes", "guildSignUp"))
-					return Error(ERROR_GAME_GUILD_SIGN_UP_MAX_APPLY_COUNT, "too many sign-ups");
+				if (Guilds.AppliedBy(userKey).Count >= GuildExtraInt("maxes", "guildSignUp"))
+					return Error(GuildError.ERROR_GAME_GUILD_SIGN_UP_MAX_APPLY_COUNT, "too many sign-ups");
 				signUp = new GuildSignUp { Key = Guilds.NextKey(), UserKey = userKey };
 				g.SignUps.Add(signUp);
 			}
@@ -457,23 +461,23 @@ namespace GameServerStandIn
 
 		private Dictionary<string, object> CancelSignUp(Call c)
 		{
-			Guild g = Guilds.Get(ArgKey(c, 0));
+			Guild g = Guilds.Get(GuildArg(c, 0));
 			if (g == null || g.SignUps.RemoveAll(s => s.UserKey == c.Account.User.Key) == 0)
-				return Error(ERROR_GAME_NOT_FOUND_GUILD_SIGN_UP_LIST, "no sign-up");
+				return Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD_SIGN_UP_LIST, "no sign-up");
 			return Reply("guildKey", g.Key);
 		}
 
 		// UIBottomMenu.OnClickGuild while visiting: the visited user's guild, none when they have none.
 		private Dictionary<string, object> GetGuildByUserKey(Call c)
 		{
-			Guild g = Guilds.OfUser(ArgKey(c, 0));
+			Guild g = Guilds.OfUser(GuildArg(c, 0));
 			return g == null ? Reply() : Reply("guild", GuildRow(g));
 		}
 
 		private Dictionary<string, object> GetGuildMembers(Call c)
 		{
-			Guild g = Guilds.Get(ArgKey(c, 0));
-			return g == null ? Error(ERROR_GAME_NOT_FOUND_GUILD, "no guild") : MembersReply(g, Reply());
+			Guild g = Guilds.Get(GuildArg(c, 0));
+			return g == null ? Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD, "no guild") : GuildMembersReply(g, Reply());
 		}
 
 		#endregion
@@ -482,27 +486,27 @@ namespace GameServerStandIn
 
 		private Dictionary<string, object> GetApplySignUpUsers(Call c)
 		{
-			return AsManager(c, false, g => Reply(
-				"userInfos", g.SignUps.Select(s => (object)UserInfoRow(s.UserKey)).ToList(),
-				"applySignUpUsers", g.SignUps.Select(s => (object)Reply("userKey", s.UserKey.ToString(), "updateDateTime", Time(s.UpdateDateTime))).ToList()));
+			return AsGuildManager(c, false, g => Reply(
+				"userInfos", g.SignUps.Select(s => (object)GuildUserInfoRow(s.UserKey)).ToList(),
+				"applySignUpUsers", g.SignUps.Select(s => (object)Reply("userKey", s.UserKey.ToString(), "updateDateTime", GuildTime(s.UpdateDateTime))).ToList()));
 		}
 
 		// UIGuild.OnClickPermit: user key and name.
 		private Dictionary<string, object> PermitSignUp(Call c)
 		{
-			uint userKey = ArgKey(c, 0);
-			return AsManager(c, false, g =>
+			uint userKey = GuildArg(c, 0);
+			return AsGuildManager(c, false, g =>
 			{
 				if (!g.SignUps.Exists(s => s.UserKey == userKey))
-					return Error(ERROR_GAME_NOT_FOUND_GUILD_SIGN_UP_LIST, "no sign-up");
+					return Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD_SIGN_UP_LIST, "no sign-up");
 				if (g.Members.Count >= g.MaxMemberCount)
-					return Error(ERROR_GAME_GUILD_ALREADY_MAX_MEMBER, "guild is full");
+					return Error(GuildError.ERROR_GAME_GUILD_ALREADY_MAX_MEMBER, "guild is full");
 				if (Guilds.OfUser(userKey) != null)
 				{
 					g.SignUps.RemoveAll(s => s.UserKey == userKey);
-					return Error(ERROR_GAME_NOT_FOUND_GUILD_SIGN_UP_LIST, "already in a guild");
+					return Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD_SIGN_UP_LIST, "already in a guild");
 				}
-				Join(g, userKey);
+				GuildJoin(g, userKey);
 				return Reply("permitUserKey", userKey.ToString());
 			});
 		}
@@ -510,11 +514,11 @@ namespace GameServerStandIn
 		// MessageBoxCallback.RejectWarning: guild key, user key.
 		private Dictionary<string, object> RejectSignUp(Call c)
 		{
-			uint userKey = ArgKey(c, 1);
-			return AsManager(c, false, g =>
+			uint userKey = GuildArg(c, 1);
+			return AsGuildManager(c, false, g =>
 			{
 				if (g.SignUps.RemoveAll(s => s.UserKey == userKey) == 0)
-					return Error(ERROR_GAME_NOT_FOUND_GUILD_SIGN_UP_LIST, "no sign-up");
+					return Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD_SIGN_UP_LIST, "no sign-up");
 				return Reply("rejectUserKey", userKey.ToString());
 			});
 		}
@@ -522,16 +526,16 @@ namespace GameServerStandIn
 		// MessageBoxCallback.KickWarning: user key and name; the master bans plain members.
 		private Dictionary<string, object> BanGuildMember(Call c)
 		{
-			uint userKey = ArgKey(c, 0);
-			return AsManager(c, true, g =>
+			uint userKey = GuildArg(c, 0);
+			return AsGuildManager(c, true, g =>
 			{
 				GuildMember m = g.Member(userKey);
 				if (m == null || userKey == g.MasterKey)
-					return Error(ERROR_GAME_NOT_FOUND_GUILD_USERKEY, "not a member");
+					return Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD_USERKEY, "not a member");
 				if (m.Position == 1)
-					return Error(ERROR_GAME_GUILD_CAN_NOT_BAN_SUBMASTER, "sub master");
+					return Error(GuildError.ERROR_GAME_GUILD_CAN_NOT_BAN_SUBMASTER, "sub master");
 				g.Members.Remove(m);
-				Guilds.Log(g, 4, NickName(userKey));
+				Guilds.Log(g, 4, GuildNickName(userKey));
 				return Reply("banUserKey", userKey.ToString());
 			});
 		}
@@ -539,44 +543,44 @@ namespace GameServerStandIn
 		// MessageBoxCallback.DelegateWarning: guild key, user key, name; once per times.guildDelegateTermTime hours.
 		private Dictionary<string, object> DelegateGuildMaster(Call c)
 		{
-			uint userKey = ArgKey(c, 1);
-			return AsManager(c, true, g =>
+			uint userKey = GuildArg(c, 1);
+			return AsGuildManager(c, true, g =>
 			{
 				GuildMember m = g.Member(userKey);
 				if (m == null || userKey == g.MasterKey)
-					return Error(ERROR_GAME_NOT_FOUND_GUILD_USERKEY, "not a member");
-				if (DateTime.Now < g.DelegateMasterDateTime.AddHours(ExtraInt("times", "guildDelegateTermTime")))
-					return Error(ERROR_GAME_NOT_EXPIRED_TIME_DELEGATE_GUILD_MASTER, "too soon");
+					return Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD_USERKEY, "not a member");
+				if (DateTime.Now < g.DelegateMasterDateTime.AddHours(GuildExtraInt("times", "guildDelegateTermTime")))
+					return Error(GuildError.ERROR_GAME_NOT_EXPIRED_TIME_DELEGATE_GUILD_MASTER, "too soon");
 				g.MasterKey = userKey;
 				m.Position = 0;
 				g.DelegateMasterDateTime = DateTime.Now;
-				Guilds.Log(g, 5, NickName(userKey));
-				return Reply("guildKey", g.Key, "newMasterUserKey", userKey, "newMasterUserNickName", NickName(userKey));
+				Guilds.Log(g, 5, GuildNickName(userKey));
+				return Reply("guildKey", g.Key, "newMasterUserKey", userKey, "newMasterUserNickName", GuildNickName(userKey));
 			});
 		}
 
 		// MessageBoxCallback.AssignWarning and DismissWarning: guild key, user key, name.
-		private Dictionary<string, object> SetSubMaster(Call c, bool assign)
+		private Dictionary<string, object> SetGuildSubMaster(Call c, bool assign)
 		{
-			uint userKey = ArgKey(c, 1);
-			return AsManager(c, true, g =>
+			uint userKey = GuildArg(c, 1);
+			return AsGuildManager(c, true, g =>
 			{
 				GuildMember m = g.Member(userKey);
 				if (m == null || userKey == g.MasterKey)
-					return Error(ERROR_GAME_NOT_FOUND_GUILD_USERKEY, "not a member");
+					return Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD_USERKEY, "not a member");
 				if (assign && m.Position == 1)
-					return Error(ERROR_GAME_GUILD_ALREADY_SUBMASTER, "already sub master");
-				if (assign && g.SubMasterCount >= ExtraInt("maxes", "subMasterCount"))
-					return Error(ERROR_GAME_GUILD_MAX_SUBMASTER, "too many sub masters");
+					return Error(GuildError.ERROR_GAME_GUILD_ALREADY_SUBMASTER, "already sub master");
+				if (assign && g.SubMasterCount >= GuildExtraInt("maxes", "subMasterCount"))
+					return Error(GuildError.ERROR_GAME_GUILD_MAX_SUBMASTER, "too many sub masters");
 				m.Position = assign ? 1 : 0;
-				Guilds.Log(g, assign ? 12 : 13, NickName(userKey));
+				Guilds.Log(g, assign ? 12 : 13, GuildNickName(userKey));
 				return Reply("subMasterCount", g.SubMasterCount, "subMasterUserKey", userKey);
 			});
 		}
 
 		private Dictionary<string, object> UpdateGuildSignUpType(Call c)
 		{
-			return AsManager(c, true, g =>
+			return AsGuildManager(c, true, g =>
 			{
 				g.SignUpType = c.Arg(1) == "0" ? 0 : 1;
 				Guilds.Log(g, g.SignUpType == 0 ? 6 : 7, c.Account.User.Nickname);
@@ -586,7 +590,7 @@ namespace GameServerStandIn
 
 		private Dictionary<string, object> UpdateGuildText(Call c, bool desc)
 		{
-			return AsManager(c, false, g =>
+			return AsGuildManager(c, false, g =>
 			{
 				if (desc)
 					g.Desc = c.Arg(1);
@@ -601,13 +605,13 @@ namespace GameServerStandIn
 		private Dictionary<string, object> ChangeGuildName(Call c)
 		{
 			User u = c.Account.User;
-			return AsManager(c, false, g =>
+			return AsGuildManager(c, false, g =>
 			{
-				int price = ExtraInt("prices", "changeGuildName");
+				int price = GuildExtraInt("prices", "changeGuildName");
 				if (Guilds.ByName(c.Arg(1)) != null)
-					return Error(ERROR_GAME_EXIST_GUILD_NAME, "guild name exists");
+					return Error(GuildError.ERROR_GAME_EXIST_GUILD_NAME, "guild name exists");
 				if (u.Cash < price)
-					return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
+					return Error(GuildError.ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
 				u.Cash -= price;
 				g.Name = c.Arg(1);
 				return Reply("name", g.Name, "cash", u.Cash);
@@ -616,7 +620,7 @@ namespace GameServerStandIn
 
 		private Dictionary<string, object> UpdateGuildEmblem(Call c)
 		{
-			return AsManager(c, false, g =>
+			return AsGuildManager(c, false, g =>
 			{
 				g.Emblem = c.Arg(1);
 				Guilds.Log(g, 10, c.Account.User.Nickname);
@@ -626,20 +630,20 @@ namespace GameServerStandIn
 
 		private Dictionary<string, object> GetGuildLog(Call c)
 		{
-			Guild g = Guilds.Get(ArgKey(c, 0));
+			Guild g = Guilds.Get(GuildArg(c, 0));
 			if (g == null)
-				return Error(ERROR_GAME_NOT_FOUND_GUILD, "no guild");
+				return Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD, "no guild");
 			return Reply("guildLogs", g.Logs.OrderByDescending(l => l.Date).ThenByDescending(l => l.Key)
-				.Select(l => (object)Reply("guildLogKey", l.Key.ToString(), "logType", l.Type.ToString(), "nickName", l.NickName, "logDateTime", Time(l.Date))).ToList());
+				.Select(l => (object)Reply("guildLogKey", l.Key.ToString(), "logType", l.Type.ToString(), "nickName", l.NickName, "logDateTime", GuildTime(l.Date))).ToList());
 		}
 
 		// UIGuild.OnClickAttendance: once per attendance day; brings the guild experience and GP.
-		private Dictionary<string, object> CheckAttendance(Call c)
+		private Dictionary<string, object> GuildCheckAttendance(Call c)
 		{
 			return WithMyMember(c, (g, m) =>
 			{
-				int resetHour = ExtraInt("times", "guildAttendanceResetHour");
-				if (ResetDay(m.AttendanceDateTime, resetHour) < ResetDay(DateTime.Now, resetHour))
+				int resetHour = GuildExtraInt("times", "guildAttendanceResetHour");
+				if (GuildResetDay(m.AttendanceDateTime, resetHour) < GuildResetDay(DateTime.Now, resetHour))
 				{
 					m.AttendanceDateTime = DateTime.Now;
 					g.AttendanceCount++;
@@ -652,17 +656,17 @@ namespace GameServerStandIn
 
 		// UIGuild.OnClickReceiveReward: the AttendanceReward skill's rewards for the last day's
 		// attendance, once per reward day. The rewards go by mail; the reply names the mails.
-		private Dictionary<string, object> ReceiveAttendanceReward(Call c)
+		private Dictionary<string, object> GuildReceiveAttendanceReward(Call c)
 		{
 			return WithMyMember(c, (g, m) =>
 			{
-				int resetHour = ExtraInt("times", "guildAttendanceRewardResetHour");
-				if (g.LastAttendanceCount <= 0 || ResetDay(m.RewardDateTime, resetHour) >= ResetDay(DateTime.Now, resetHour))
-					return Error(ERROR_GAME_DONT_RECIEVE_GUILD_ATTENDANCE_REWARD, "no reward");
+				int resetHour = GuildExtraInt("times", "guildAttendanceRewardResetHour");
+				if (g.LastAttendanceCount <= 0 || GuildResetDay(m.RewardDateTime, resetHour) >= GuildResetDay(DateTime.Now, resetHour))
+					return Error(GuildError.ERROR_GAME_DONT_RECIEVE_GUILD_ATTENDANCE_REWARD, "no reward");
 
 				// The reward of the highest attendance step (count of members) the last day reached.
 				List<object> mailKeys = new List<object>();
-				JsonElement steps = Extra("rewards", "guildSkillValue")[4][g.Skills[4]];
+				JsonElement steps = GuildExtra("rewards", "guildSkillValue")[4][g.Skills[4]];
 				string rewards = null;
 				int best = 0;
 				foreach (JsonProperty step in steps.EnumerateObject())
@@ -675,7 +679,7 @@ namespace GameServerStandIn
 					}
 				}
 				if (rewards == null)
-					return Error(ERROR_GAME_DONT_RECIEVE_GUILD_ATTENDANCE_REWARD, "no reward");
+					return Error(GuildError.ERROR_GAME_DONT_RECIEVE_GUILD_ATTENDANCE_REWARD, "no reward");
 				foreach (string reward in rewards.Split(';', StringSplitOptions.RemoveEmptyEntries))
 					mailKeys.Add(GuildRewardMail(c.Account.User, reward));
 				m.RewardDateTime = DateTime.Now;
@@ -694,9 +698,9 @@ namespace GameServerStandIn
 
 		#region Board
 
-		private Dictionary<string, object> BoardRow(GuildBoard b)
+		private Dictionary<string, object> GuildBoardRow(GuildBoard b)
 		{
-			return Reply("guildBoardKey", b.Key.ToString(), "userKey", b.UserKey.ToString(), "message", b.Message, "createDateTime", Time(b.CreateDateTime));
+			return Reply("guildBoardKey", b.Key.ToString(), "userKey", b.UserKey.ToString(), "message", b.Message, "createDateTime", GuildTime(b.CreateDateTime));
 		}
 
 		// Guild key and page: ten posts a page, newest first.
@@ -707,10 +711,10 @@ namespace GameServerStandIn
 			return WithMyGuild(c, g => Reply(
 				"page", page,
 				"guildBoards", g.Boards.OrderByDescending(b => b.CreateDateTime).ThenByDescending(b => b.Key)
-					.Skip(page * GuildBoardPageSize).Take(GuildBoardPageSize).Select(b => (object)BoardRow(b)).ToList()));
+					.Skip(page * GuildBoardPageSize).Take(GuildBoardPageSize).Select(b => (object)GuildBoardRow(b)).ToList()));
 		}
 
-		private Dictionary<string, object> Posting(Call c)
+		private Dictionary<string, object> GuildPosting(Call c)
 		{
 			return WithMyGuild(c, g =>
 			{
@@ -723,12 +727,12 @@ namespace GameServerStandIn
 		// UIGuild.OnClickSavePosting: board key and text; only the author edits.
 		private Dictionary<string, object> UpdateGuildBoard(Call c)
 		{
-			uint key = ArgKey(c, 0);
+			uint key = GuildArg(c, 0);
 			return WithMyGuild(c, g =>
 			{
 				GuildBoard b = g.Boards.Find(x => x.Key == key);
 				if (b == null || b.UserKey != c.Account.User.Key)
-					return Error(ERROR_GAME_UPDATE_GUILDBOARD_FIALED, "cannot update");
+					return Error(GuildError.ERROR_GAME_UPDATE_GUILDBOARD_FIALED, "cannot update");
 				b.Message = c.Arg(1);
 				return Reply("guildBoardKey", b.Key);
 			});
@@ -737,12 +741,12 @@ namespace GameServerStandIn
 		// MessageBoxCallback.DeletePostingWarning: the author, the master and sub masters delete.
 		private Dictionary<string, object> DeleteGuildBoard(Call c)
 		{
-			uint key = ArgKey(c, 1);
+			uint key = GuildArg(c, 1);
 			return WithMyGuild(c, g =>
 			{
 				GuildBoard b = g.Boards.Find(x => x.Key == key);
 				if (b == null || (b.UserKey != c.Account.User.Key && !g.IsManager(c.Account.User.Key)))
-					return Error(ERROR_GAME_DELETE_GUILDBOARD_FIALED, "cannot delete");
+					return Error(GuildError.ERROR_GAME_DELETE_GUILDBOARD_FIALED, "cannot delete");
 				g.Boards.Remove(b);
 				return Reply("guildBoardKey", b.Key);
 			});
@@ -758,18 +762,18 @@ namespace GameServerStandIn
 		{
 			int skillNo;
 			int.TryParse(c.Arg(1), out skillNo);
-			return AsManager(c, true, g =>
+			return AsGuildManager(c, true, g =>
 			{
-				JsonElement prices = Extra("prices", "guildSkillByIndex");
+				JsonElement prices = GuildExtra("prices", "guildSkillByIndex");
 				if (skillNo < 0 || skillNo >= g.Skills.Length || g.Skills[skillNo] >= prices.GetArrayLength())
-					return Error(ERROR_GAME_NOTENOUGH_GP, "no such level");
+					return Error(GuildError.ERROR_GAME_NOTENOUGH_GP, "no such level");
 				int level = g.Skills[skillNo] + 1;
 				int point = prices[level - 1].GetInt32();
 				if (g.Gp < point)
-					return Error(ERROR_GAME_NOTENOUGH_GP, "not enough gp");
+					return Error(GuildError.ERROR_GAME_NOTENOUGH_GP, "not enough gp");
 				g.Gp -= point;
 				g.Skills[skillNo] = level;
-				g.MaxMemberCount = MaxMemberCount(g);
+				g.MaxMemberCount = GuildMaxMemberCount(g);
 				return Reply("skillNo", skillNo, "skillLevel", level, "gp", g.Gp, "maxMemberCount", g.MaxMemberCount);
 			});
 		}
@@ -779,13 +783,13 @@ namespace GameServerStandIn
 		private Dictionary<string, object> ResetGuildSkill(Call c)
 		{
 			User u = c.Account.User;
-			return AsManager(c, true, g =>
+			return AsGuildManager(c, true, g =>
 			{
-				int price = ExtraInt("prices", "resetGuildSkill");
+				int price = GuildExtraInt("prices", "resetGuildSkill");
 				if (u.Cash < price)
-					return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
+					return Error(GuildError.ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
 				u.Cash -= price;
-				JsonElement prices = Extra("prices", "guildSkillByIndex");
+				JsonElement prices = GuildExtra("prices", "guildSkillByIndex");
 				for (int i = 1; i < g.Skills.Length; i++)
 				{
 					for (int level = 1; level <= g.Skills[i]; level++)
@@ -793,7 +797,7 @@ namespace GameServerStandIn
 					g.Skills[i] = 0;
 				}
 				Guilds.Log(g, 11, u.Nickname);
-				return Reply("cash", u.Cash, "gp", g.Gp, "guildSkill", SkillRow(g));
+				return Reply("cash", u.Cash, "gp", g.Gp, "guildSkill", GuildSkillRow(g));
 			});
 		}
 
@@ -813,16 +817,16 @@ namespace GameServerStandIn
 		private Dictionary<string, object> GetMyGuildRank(Call c)
 		{
 			List<Guild> ranked = Guilds.Ranked();
-			int index = ranked.FindIndex(g => g.Key == ArgKey(c, 0));
+			int index = ranked.FindIndex(g => g.Key == GuildArg(c, 0));
 			if (index < 0)
-				return Error(ERROR_GAME_NOT_FOUND_GUILD, "no guild");
+				return Error(GuildError.ERROR_GAME_NOT_FOUND_GUILD, "no guild");
 			int first = Math.Max(0, index - 2);
 			return Reply("guilds", ranked.Skip(first).Take(index + 3 - first).Select(g => (object)GuildRow(g)).ToList());
 		}
 
 		// The last day's siege or raid totals, highest first, twenty a page; guilds without a
 		// score are left out.
-		private Dictionary<string, object> BeforeRank(Call c, Func<Guild, uint> score)
+		private Dictionary<string, object> GuildBeforeRank(Call c, Func<Guild, uint> score)
 		{
 			int page;
 			int.TryParse(c.Arg(0), out page);
@@ -836,7 +840,7 @@ namespace GameServerStandIn
 
 		// UIGuild.OnClickEnterSiege on the raid view: guild key and deck. The count is the
 		// member's entries so far today.
-		private Dictionary<string, object> EnterRaid(Call c)
+		private Dictionary<string, object> GuildEnterRaid(Call c)
 		{
 			return WithMyMember(c, (g, m) =>
 			{
@@ -847,9 +851,9 @@ namespace GameServerStandIn
 
 		// UIRaidResult: guild key, damage, time, dungeon, attack power. The damage adds to the
 		// member's score against the day's boss.
-		private Dictionary<string, object> FinishRaid(Call c)
+		private Dictionary<string, object> GuildFinishRaid(Call c)
 		{
-			uint damage = ArgKey(c, 1);
+			uint damage = GuildArg(c, 1);
 			return WithMyMember(c, (g, m) =>
 			{
 				m.RaidScore += damage;
@@ -861,24 +865,24 @@ namespace GameServerStandIn
 		// UIGuild.OnClickOpenDungeon: the master or a sub master opens the day's reward dungeon
 		// (rewards.guildRaidRewardID by weekday) for rewards.guildRaidRewardTime[grade] minutes,
 		// once a day, when the last day's raid score reached a grade.
-		private Dictionary<string, object> ReceiveRaidReward(Call c)
+		private Dictionary<string, object> GuildReceiveRaidReward(Call c)
 		{
-			return AsManager(c, false, g =>
+			return AsGuildManager(c, false, g =>
 			{
-				int grade = Grade(Extra("etc", "guildRaidRank"), g.BeforeRaidScore);
-				int resetHour = ExtraInt("times", "guildAttendanceRewardResetHour");
-				if (grade <= 0 || ResetDay(g.RaidRewardStartDateTime, resetHour) >= ResetDay(DateTime.Now, resetHour))
-					return Error(ERROR_GAME_DONT_RECIEVE_GUILD_ATTENDANCE_REWARD, "no reward");
-				JsonElement times = Extra("rewards", "guildRaidRewardTime");
-				g.RaidRewardID = Extra("rewards", "guildRaidRewardID")[(int)ResetDay(DateTime.Now, resetHour).DayOfWeek].GetInt32();
+				int grade = GuildGrade(GuildExtra("etc", "guildRaidRank"), g.BeforeRaidScore);
+				int resetHour = GuildExtraInt("times", "guildAttendanceRewardResetHour");
+				if (grade <= 0 || GuildResetDay(g.RaidRewardStartDateTime, resetHour) >= GuildResetDay(DateTime.Now, resetHour))
+					return Error(GuildError.ERROR_GAME_DONT_RECIEVE_GUILD_ATTENDANCE_REWARD, "no reward");
+				JsonElement times = GuildExtra("rewards", "guildRaidRewardTime");
+				g.RaidRewardID = GuildExtra("rewards", "guildRaidRewardID")[(int)GuildResetDay(DateTime.Now, resetHour).DayOfWeek].GetInt32();
 				g.RaidRewardStartDateTime = DateTime.Now;
 				g.RaidRewardEndDateTime = DateTime.Now.AddMinutes(times[Math.Min(grade, times.GetArrayLength() - 1)].GetInt32());
-				return Reply("battleAreaID", g.RaidRewardID, "raidRewardStartDateTime", Time(g.RaidRewardStartDateTime), "raidRewardEndDateTime", Time(g.RaidRewardEndDateTime));
+				return Reply("battleAreaID", g.RaidRewardID, "raidRewardStartDateTime", GuildTime(g.RaidRewardStartDateTime), "raidRewardEndDateTime", GuildTime(g.RaidRewardEndDateTime));
 			});
 		}
 
 		/// <summary>The grade (index into the thresholds) a score reaches, 0 for none.</summary>
-		private static int Grade(JsonElement thresholds, uint score)
+		private static int GuildGrade(JsonElement thresholds, uint score)
 		{
 			int grade = 0;
 			for (int i = 0; i < thresholds.GetArrayLength(); i++)
@@ -900,7 +904,7 @@ namespace GameServerStandIn
 		// score of the day.
 		private Dictionary<string, object> FinishSiegeWarfare(Call c)
 		{
-			uint score = ArgKey(c, 1);
+			uint score = GuildArg(c, 1);
 			return WithMyMember(c, (g, m) =>
 			{
 				m.SiegeWarfareScore = Math.Max(m.SiegeWarfareScore, score);
@@ -916,12 +920,12 @@ namespace GameServerStandIn
 			User u = c.Account.User;
 			return WithMyMember(c, (g, m) =>
 			{
-				int grade = Grade(Extra("etc", "guildSiegeWarfareRank"), g.BeforeSiegeWarfareScore);
-				int resetHour = ExtraInt("times", "guildAttendanceRewardResetHour");
-				if (grade <= 0 || ResetDay(m.SiegeWarfareRewardDateTime, resetHour) >= ResetDay(DateTime.Now, resetHour))
-					return Error(ERROR_GAME_DONT_RECIEVE_GUILD_ATTENDANCE_REWARD, "no reward");
-				JsonElement multiply = Extra("rewards", "guildSiegeWarfareSilverMultiplyOfRank");
-				u.Silver += (int)(ExtraInt("rewards", "guildSiegeWarfareSilverBase") * multiply[Math.Min(grade, multiply.GetArrayLength() - 1)].GetDouble());
+				int grade = GuildGrade(GuildExtra("etc", "guildSiegeWarfareRank"), g.BeforeSiegeWarfareScore);
+				int resetHour = GuildExtraInt("times", "guildAttendanceRewardResetHour");
+				if (grade <= 0 || GuildResetDay(m.SiegeWarfareRewardDateTime, resetHour) >= GuildResetDay(DateTime.Now, resetHour))
+					return Error(GuildError.ERROR_GAME_DONT_RECIEVE_GUILD_ATTENDANCE_REWARD, "no reward");
+				JsonElement multiply = GuildExtra("rewards", "guildSiegeWarfareSilverMultiplyOfRank");
+				u.Silver += (int)(GuildExtraInt("rewards", "guildSiegeWarfareSilverBase") * multiply[Math.Min(grade, multiply.GetArrayLength() - 1)].GetDouble());
 				m.SiegeWarfareRewardDateTime = DateTime.Now;
 				return Reply("silver", u.Silver, "characterID", 0, "materialID", 0);
 			});
