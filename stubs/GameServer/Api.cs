@@ -55,6 +55,7 @@ namespace GameServerStandIn
 			handlers["UserService.keepalive"] = c => Reply();
 			RegisterHeroes();
 			RegisterMisc();
+			RegisterGuild();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)
