@@ -197,7 +197,8 @@ namespace UnityEngine
 				foreach (MonoBehaviour mb in batch)
 				{
 					mb.startPending = false;
-					if (mb.destroyed || mb.started || !mb.enabledState)
+					// A component already given to Destroy this frame gets no Start, as in Unity.
+					if (mb.destroyed || mb.started || !mb.enabledState || pendingDestroy.Exists(d => d.Key == mb && d.Value <= Time.time))
 					{
 						continue;
 					}
@@ -450,6 +451,18 @@ namespace UnityEngine
 			catch (Exception e)
 			{
 				Debug.LogException(e);
+			}
+			if (!additive)
+			{
+				int level = Application.loadedLevel;
+				foreach (MonoBehaviour mb in behaviours.ToArray())
+				{
+					object result;
+					if (!mb.destroyed && mb.gameObject.activeInHierarchy)
+					{
+						Messages.Call(mb, "OnLevelWasLoaded", level, true, out result);
+					}
+				}
 			}
 		}
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -127,5 +128,138 @@ public class CoreTests : IDisposable
 			File.Delete(path);
 		}
 		Assert.Null(DataStorage.LoadBinData<SaveInfo>(path, "gaegudun"));
+	}
+
+	// Saves what it is asked to save and keeps what it gets back, and counts coming to the top.
+	public class WindowProbe : MonoBehaviour
+	{
+		public object restored;
+		public int topCount;
+
+		void OnSaveWindow(UIWindowManager.saveUIWindow w)
+		{
+			w.data = "state of " + name;
+		}
+
+		void OnRestoreWindow(UIWindowManager.saveUIWindow w)
+		{
+			restored = w.data;
+		}
+
+		void OnTopPosition()
+		{
+			++topCount;
+		}
+	}
+
+	static void BuildLobby()
+	{
+		GameObject ui = new GameObject("[UI] Lobby");
+		foreach (string name in new[] { "LobbyMain", "SelectDungeon", "SelectAlly" })
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = ui.transform;
+			go.SetActive(false);
+			go.AddComponent<UIWindow>();
+			go.AddComponent<WindowProbe>();
+		}
+	}
+
+	static void LoadScene(string scene)
+	{
+		SceneManager.Instance.ChangeScene(scene);
+		EngineLoop.RunUntil(() => Application.loadedLevelName == scene, 20);
+		EngineLoop.RunFrames(2);
+		UIWindowManager.Instance.SendMessage("OnLevelWasLoaded", 0, SendMessageOptions.DontRequireReceiver);
+	}
+
+	// Windows stack in the order opened; closing the top one brings the one below back on top.
+	// Leaving the lobby saves the open windows, and coming back with RestoreSceneWindow reopens
+	// them with their saved state, except the ones reserved to stay closed.
+	[Fact]
+	public void WindowsStackAndComeBackAfterBattle()
+	{
+		EngineLoop.Scenes["04.Lobby"] = BuildLobby;
+		EngineLoop.Scenes["10.PlayWave"] = () => new GameObject("[Scene] Play");
+		LoadScene("04.Lobby");
+
+		UIWindowManager windows = UIWindowManager.Instance;
+		windows.OnShowUIWindow("LobbyMain");
+		windows.OnShowUIWindow("SelectDungeon");
+		windows.OnShowUIWindow("SelectAlly");
+		Assert.Equal("SelectAlly", windows.topWindowName);
+		Assert.Equal(-300f, windows.GetUIWindow("SelectAlly").transform.localPosition.z);
+
+		windows.OnShowUIWindow("SelectAlly", false);
+		Assert.Equal("SelectDungeon", windows.topWindowName);
+		Assert.Equal(1, windows.GetUIWindowComponent<WindowProbe>("SelectDungeon").topCount);
+		windows.OnShowUIWindow("SelectAlly");
+
+		LoadScene("10.PlayWave");
+		Assert.Null(windows.GetUIWindow("LobbyMain"));
+
+		windows.RestoreSceneWindow = true;
+		windows.AddReservedDisableUIWindow("SelectAlly");
+		LoadScene("04.Lobby");
+		Assert.True(windows.IsShow("LobbyMain"));
+		Assert.True(windows.IsShow("SelectDungeon"));
+		Assert.False(windows.IsShow("SelectAlly"));
+		Assert.Equal("SelectDungeon", windows.topWindowName);
+		Assert.Equal("state of SelectDungeon", windows.GetUIWindowComponent<WindowProbe>("SelectDungeon").restored);
+
+		LoadScene("10.PlayWave");
+		LoadScene("04.Lobby");
+		Assert.False(windows.IsShow("LobbyMain"));
+	}
+
+	static void SetServerTime(DateTime now)
+	{
+		NetworkManager.Instance.ServerProperty.ServerTime = now.AddSeconds(-Time.realtimeSinceStartup);
+	}
+
+	// Purchase limits: Once never comes back, Monthly in another month, Period after its days.
+	[Fact]
+	public void PackageLimitsFollowRebuyType()
+	{
+		SetServerTime(new DateTime(2026, 3, 10, 12, 0, 0));
+		Root root = Root.Instance;
+		root.AddPackageItem(1, 100, 0, new DateTime(2026, 1, 1), EPackageShopRebuyType.Once, 0);
+		root.AddPackageItem(2, 200, 0, new DateTime(2026, 2, 28), EPackageShopRebuyType.Monthly, 0);
+		root.AddPackageItem(3, 201, 0, new DateTime(2026, 3, 1), EPackageShopRebuyType.Monthly, 0);
+		root.AddPackageItem(4, 300, 0, new DateTime(2026, 3, 3, 12, 0, 0), EPackageShopRebuyType.Period, 7);
+		root.AddPackageItem(5, 301, 0, new DateTime(2026, 3, 5), EPackageShopRebuyType.Period, 7);
+
+		Assert.False(root.IsShowPackageItem(100));
+		Assert.True(root.IsShowPackageItem(200));
+		Assert.False(root.IsShowPackageItem(201));
+		Assert.True(root.IsShowPackageItem(300));
+		Assert.False(root.IsShowPackageItem(301));
+		Assert.True(root.IsShowPackageItem(999));
+
+		root.ClearPackageItem();
+		Assert.True(root.IsShowPackageItem(100));
+	}
+
+	// A reset day begins at the server's reset hour, not at midnight.
+	[Fact]
+	public void DayChangesAtResetHour()
+	{
+		Hashtable extra = new Hashtable();
+		Hashtable events = new Hashtable();
+		events["dungeons"] = new ArrayList();
+		extra["events"] = events;
+		Hashtable times = new Hashtable();
+		times["rebuyDailyResetHour"] = 5L;
+		extra["times"] = times;
+		NetworkManager.Instance.ServerProperty.SettingGameExtraInfos(extra);
+
+		SetServerTime(new DateTime(2026, 3, 10, 5, 30, 0));
+		Assert.True(TimeHelper.IsChangeDay(new DateTime(2026, 3, 10, 4, 0, 0), "rebuyDailyResetHour"));
+		Assert.False(TimeHelper.IsChangeDay(new DateTime(2026, 3, 10, 5, 10, 0), "rebuyDailyResetHour"));
+		Assert.False(TimeHelper.IsChangeDay(new DateTime(2026, 3, 10, 4, 0, 0)));
+		Assert.Equal("Tuesday", TimeHelper.DayOfWeek("rebuyDailyResetHour"));
+
+		SetServerTime(new DateTime(2026, 3, 10, 4, 59, 0));
+		Assert.Equal("Monday", TimeHelper.DayOfWeek("rebuyDailyResetHour"));
 	}
 }
