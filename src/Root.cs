@@ -51,7 +51,7 @@ public class Root : MonoBehaviour
 	public DisableSystemUI disableSystemUI = null;
 
 	public string ChannelUserID { get; set; }
-	public string FenvirioUserID { get; set; }
+	public string FenvirioUserID { get; set; } = string.Empty;
 	public int FenvirioUserNo { get; set; }
 	public int ServerID { get; set; }
 	public int BranchCode { get; set; }
