@@ -81,6 +81,8 @@ public class HeroesJobsTests : IDisposable
 	{
 		UICharacterFrameLow frame = Part<UICharacterFrameLow>(name, parent);
 		frame.element = Part<XSUIState>("Element", frame.gameObject);
+		frame.labelLevel = Part<UILabel>("labelLevel", frame.gameObject);
+		frame.labelEnchant = Part<UILabel>("labelEnchant", frame.gameObject);
 		return frame;
 	}
 
@@ -94,6 +96,22 @@ public class HeroesJobsTests : IDisposable
 		frame.itemFrame = new UIItemFrame[0];
 		frame.skillFrame = new UISkillFrame[0];
 		return frame;
+	}
+
+	/// <summary>An item frame with the frame and icon sprites and the state part its Setup draws on.</summary>
+	static UIItemFrame ItemFrame(string name, GameObject parent)
+	{
+		UIItemFrame frame = Part<UIItemFrame>(name, parent);
+		frame.spriteFrame = Part<UISprite>("spriteFrame", frame.gameObject);
+		frame.spriteIcon = Part<UISprite>("spriteIcon", frame.gameObject);
+		frame.stateCurrent = Part<XSUIState>("stateCurrent", frame.gameObject);
+		return frame;
+	}
+
+	/// <summary>Runs a screen's handler on a screen whose prefab parts are not built (SendMessage reaches active objects only).</summary>
+	static void Call(object target, string method, params object[] args)
+	{
+		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
 	}
 
 	static void Set(object target, string field, object value)
@@ -208,6 +226,159 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(100018u, u.Characters[0].ID);
 		EngineLoop.RunFrames(2);
 		Assert.Equal(new[] { UIUnit.State.UPGRADE_RESULT }, unitStates);
+	}
+
+	// Super enchant: a second S-grade copy of the hero opens its first extra equipment slot.
+	[Fact]
+	public void SuperEnchantOpensAnEquipmentSlot()
+	{
+		Character target = null, material = null;
+		LogIn(user => { target = user.AddHero(100021); material = user.AddHero(100021); });
+		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		Messenger.AddListener("OnRefreshTopMenu", () => { });
+		UIUnit unit = Part<UIUnit>("Unit", null, false);
+		unit.SelectedCharacterInfo = Hero(target);
+		UISuperEnchant superEnchant = Part<UISuperEnchant>("SuperEnchant", null, false);
+		superEnchant.uiUnit = unit;
+		superEnchant.labelDoEnchant = Part<UILabel>("labelDoEnchant", superEnchant.gameObject);
+		superEnchant.uiTargetCharacterFrame = Frame("Target", superEnchant.gameObject);
+		superEnchant.uiMaterialCharacterFrame = Frame("Material", superEnchant.gameObject);
+		superEnchant.state = Part<XSUIState>("State", superEnchant.gameObject);
+		superEnchant.sequence = new GameObject("Sequence");
+		superEnchant.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
+		superEnchant.gameObject.SetActive(true);
+		EngineLoop.RunFrames(2);
+
+		Assert.True(superEnchant.CanBeMaterial(Hero(material)));
+		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Hero(material));
+		Assert.Equal("2000", superEnchant.labelDoEnchant.text);
+		superEnchant.SendMessage("OnClickSuperEnchant", superEnchant.gameObject);
+		RunUntilIdle();
+
+		Assert.Equal("100", Hero(target).OpenEquipmentSlot);
+		Assert.Null(Hero(material));
+		Assert.Equal(8000, Root.Instance.UserInfo.Gold);
+	}
+
+	// Combining: two fully enchanted heroes of one grade make a hero of the next grade.
+	[Fact]
+	public void CombineMakesAHeroOfTheNextGrade()
+	{
+		Character target = null, material = null;
+		LogIn(user =>
+		{
+			target = user.AddHero(100009);
+			material = user.AddHero(100009);
+			target.EnchantCount = material.EnchantCount = 5;
+		});
+		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		UIUnit unit = Part<UIUnit>("Unit", null, false);
+		unit.SelectedCharacterInfo = Hero(target);
+		Assert.True(UICombine.CanBeMaterialFirst(Hero(target)));
+		UICombine combine = Part<UICombine>("Combine", null, false);
+		combine.uiUnit = unit;
+		combine.labelDoCombine = Part<UILabel>("labelDoCombine", combine.gameObject);
+		combine.labelDesc1Value = Part<UILabel>("labelDesc1Value", combine.gameObject);
+		combine.labelDesc2Value = Part<UILabel>("labelDesc2Value", combine.gameObject);
+		combine.uiTargetCharacterFrame = Frame("Target", combine.gameObject);
+		combine.uiMaterialCharacterFrame = Frame("Material", combine.gameObject);
+		combine.sequence = new GameObject("Sequence");
+		combine.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
+		combine.gameObject.SetActive(true);
+		EngineLoop.RunFrames(2);
+
+		Assert.True(combine.CanBeMaterialSecond(Hero(material)));
+		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Hero(material));
+		combine.SendMessage("OnClickCombine", combine.gameObject);
+		RunUntilIdle();
+
+		Assert.Null(Hero(target));
+		Assert.Null(Hero(material));
+		CharInfo result = unit.SelectedCharacterInfo;
+		Assert.Equal(EGrade.C, result.GetGrade());
+		Assert.Same(result, Root.Instance.UserInfo.GetCharInfoByKey(result.Key));
+		Assert.Equal(9500, Root.Instance.UserInfo.Gold);
+	}
+
+	// Memorize combine: three hero memories of one tier make the memory the upgrade asks for.
+	[Fact]
+	public void MemorizeCombineMakesTheUpgradeMemory()
+	{
+		LogIn(user => { user.AddItem(2200223, 2); user.AddItem(2200220, 1); });
+		UIUnitMemofizeCombine memorize = Part<UIUnitMemofizeCombine>("UnitMemorizeCombine", null, false);
+		memorize.listTargetItem = EmptyList(memorize.gameObject);
+		memorize.listMaterialItem = EmptyList(memorize.gameObject);
+		memorize.materialSelectState = Part<XSUIState>("MaterialSelectState", memorize.gameObject);
+		memorize.TargetItemFrame = ItemFrame("Target", memorize.gameObject);
+		for (int i = 0; i < 3; i++)
+			memorize.MaterialItemFrame[i] = ItemFrame("Material" + i, memorize.gameObject);
+		memorize.btnCombine = new GameObject("btnCombine");
+		memorize.labelCost = Part<UILabel>("labelCost", memorize.gameObject);
+		memorize.selectTargetID = 2200226;
+		memorize.gameObject.SetActive(true);
+
+		foreach (uint id in new uint[] { 2200223, 2200223, 2200220 })
+			memorize.SendMessage("OnClickSelectMaterial", Cell(id).transform.parent.gameObject);
+		Assert.Equal("300", memorize.labelCost.text);
+		memorize.SendMessage("OnClickCraft", memorize.btnCombine);
+		RunUntilIdle();
+
+		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200226));
+		Assert.Null(Root.Instance.UserInfo.GetMaterialItemByID(2200223));
+		Assert.Null(Root.Instance.UserInfo.GetMaterialItemByID(2200220));
+		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
+	}
+
+	// Skills: the skill panel raises the chosen skill one level for gold and the level's material;
+	// the hero's skill levels come from the server's answer.
+	[Fact]
+	public void SkillUpgradeRaisesTheSkillLevel()
+	{
+		User u = LogIn(user => user.AddItem(2200129, 1));
+		CharInfo hero = Hero(u.Characters[0]);
+		UISkillUpgradeInfo skills = Part<UISkillUpgradeInfo>("SkillUpgradeInfo", null, false);
+		skills.selectState = Part<XSUIState>("SelectState", skills.gameObject);
+		skills.skipBox = new GameObject("SkipBox");
+		skills.sequence = new GameObject("Sequence");
+		new GameObject("Seq_Skillup1").transform.parent = skills.sequence.transform;
+		skills.gameObject.SetActive(true);
+		// The skill the player picked: RefreshDetailSkill leaves these set for the upgrade button.
+		Set(skills, "currentCharInfo", hero);
+		Set(skills, "currentSkillID", 310001u);
+		Set(skills, "skillSlotNo", 0);
+
+		skills.SendMessage("OnClickUpgradeSkill", skills.gameObject);
+		RunUntilIdle();
+
+		Assert.Equal(2, hero.GetSkillLevel(0));
+		Assert.Equal(9717, Root.Instance.UserInfo.Gold);
+		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemByID(2200129).bundleCount);
+		Assert.Equal("02000000", u.Characters[0].SkillLevel);
+	}
+
+	// Nation skills: the first skill is learned for cash once the player confirms, then raised a
+	// level for gold. (The panel's redraw after each answer needs its prefab's skill frames; the
+	// state it draws from is checked.)
+	[Fact]
+	public void NationSkillIsLearnedThenRaised()
+	{
+		User u = LogIn(user => user.Exp = 4000);
+		UINationSkillInfo nation = Part<UINationSkillInfo>("NationSkillInfo", null, false);
+		Set(nation, "selectedSkillLevelIndex", 0);
+		nation.Awake();
+
+		Call(nation, "OnClickLevelUp", nation.gameObject);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+		Assert.Equal(10, Root.Instance.UserInfo.NationSkillUserLevel);
+		Assert.Equal(1, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
+		Assert.Equal(90, Root.Instance.UserInfo.Cash);
+
+		Call(nation, "OnClickLevelUp", nation.gameObject);
+		RunUntilIdle();
+		Assert.Equal(2, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
+		Assert.Equal(9991, Root.Instance.UserInfo.Gold);
+		Assert.Equal(new[] { 2, 0, 0, 0, 0, 0, 0, 0 }, u.NationSkillLevels);
 	}
 
 	// Selling: the sell screen totals the picked heroes and the server pays their price by grade;

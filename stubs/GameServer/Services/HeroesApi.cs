@@ -600,15 +600,15 @@ namespace GameServerStandIn
 			return Reply("nationSkill", skills);
 		}
 
-		/// <summary>The user's level: the number of thresholds of the USER_EXP table its exp has passed, plus one.</summary>
+		/// <summary>The user's level by the USER_EXP table: LEVEL[i] is the exp of level i + 1 (GameHelper.CalculateLevel).</summary>
 		private int UserLevel(User u)
 		{
 			Tables.Record balance = tables.Get("DataBalance", 1100000);
 			List<string> levels = balance == null ? new List<string>() : balance.List("LEVEL");
-			int level = 1;
-			while (level < levels.Count && u.Exp >= int.Parse(levels[level - 1]))
-				level++;
-			return level;
+			for (int i = levels.Count - 1; i >= 0; i--)
+				if (u.Exp >= int.Parse(levels[i]))
+					return i + 1;
+			return 1;
 		}
 
 		// UINationSkillInfo: requiredLevel. Learning the slot that opens at requiredLevel costs
@@ -633,7 +633,8 @@ namespace GameServerStandIn
 		}
 
 		// UINationSkillInfo.OnClickLevelUp: skill index. A learned skill gains a level, up to the
-		// user's level, for enchantNationSkillValue1 * (level + 1)^enchantNationSkillValue2 gold.
+		// user's level, for enchantNationSkillValue1 * (level^enchantNationSkillValue2 / 17600 + 0.0088)
+		// gold (UINationSkillInfo.GetCostForNationSkill).
 		private Dictionary<string, object> EnchantNationSkill(Call c)
 		{
 			User u = c.Account.User;
@@ -641,7 +642,7 @@ namespace GameServerStandIn
 			int index = int.Parse(c.Arg(0));
 			if (index < 0 || index >= levels.Length || levels[index] <= 0 || levels[index] >= UserLevel(u))
 				return Error(ERROR_GAME_ENCHANT_FAILED, "nation skill not enchantable");
-			int price = (int)Math.Round(ExtraInt("prices", "enchantNationSkillValue1") * Math.Pow(levels[index] + 1, ExtraDouble("prices", "enchantNationSkillValue2")));
+			int price = (int)Math.Round(ExtraInt("prices", "enchantNationSkillValue1") * (Math.Pow(levels[index], ExtraDouble("prices", "enchantNationSkillValue2")) / 17600 + 0.0088f), MidpointRounding.AwayFromZero);
 			if (!Spend(u, price))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 			levels[index]++;
