@@ -260,7 +260,8 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(8000, Root.Instance.UserInfo.Gold);
 	}
 
-	// Combining: two fully enchanted heroes of one grade make a hero of the next grade.
+	// Combining: two fully enchanted heroes of one grade make a hero of the next grade, once the
+	// player confirms combining main heroes.
 	[Fact]
 	public void CombineMakesAHeroOfTheNextGrade()
 	{
@@ -290,6 +291,7 @@ public class HeroesJobsTests : IDisposable
 		Assert.True(combine.CanBeMaterialSecond(Hero(material)));
 		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Hero(material));
 		combine.SendMessage("OnClickCombine", combine.gameObject);
+		MobileNativePopup.Showing.Tap(1);
 		RunUntilIdle();
 
 		Assert.Null(Hero(target));
@@ -379,6 +381,78 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(2, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
 		Assert.Equal(9991, Root.Instance.UserInfo.Gold);
 		Assert.Equal(new[] { 2, 0, 0, 0, 0, 0, 0, 0 }, u.NationSkillLevels);
+	}
+
+	// The hero list: the heroes of the shown deck first, in slot order, then the others by grade.
+	[Fact]
+	public void HeroListPutsTheDeckFirstThenSortsByGrade()
+	{
+		Character low = null, high = null;
+		User u = LogIn(user => { low = user.AddHero(100010); high = user.AddHero(100021); });
+		UIFormation formation = Part<UIFormation>("Formation", null, false);
+		formation.ResetSaveDeckInfo();
+		UIUnit unit = Part<UIUnit>("Unit", null, false);
+		unit.uiFormation = formation;
+		unit.panelInventory = EmptyList(unit.gameObject);
+		unit.labelInvenInfo = Part<UILabel>("labelInvenInfo", unit.gameObject);
+
+		Call(unit, "BuildInventoryList", ECharacterListAlign.GradeDown);
+
+		List<CharInfo> list = (List<CharInfo>)typeof(UIUnit).GetField("listCharInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(unit);
+		Assert.Equal(new[] { u.Characters[0].Key, u.Characters[1].Key, high.Key, low.Key }, list.ConvertAll(c => c.Key));
+	}
+
+	// The hero detail: the random exp button spends cash and the hero gains the exp the server
+	// drew.
+	[Fact]
+	public void DetailRandomExpRaisesTheHero()
+	{
+		User u = LogIn();
+		CharInfo hero = Hero(u.Characters[0]);
+		UICharacterDetailInfo detail = Part<UICharacterDetailInfo>("CharacterDetailInfo", null, false);
+		Set(detail, "current_info", hero);
+		detail.uiSelectChar = new GameObject("SelectChar");
+		detail.btnRandomExpUp = new GameObject("btnRandomExpUp");
+		detail.btnRandomExpUp.AddComponent<BoxCollider>();
+		detail.randomExpUpSeq = new GameObject("RandomExpUpSeq");
+		detail.characterFrame = MidFrame("CharacterFrame", detail.gameObject);
+
+		Call(detail, "OnRandomExpUp", detail.btnRandomExpUp);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+
+		Assert.Equal(90, Root.Instance.UserInfo.Cash);
+		Assert.Contains(hero.Exp, new[] { 100, 200, 400 });
+		Assert.Equal(u.Characters[0].Exp, hero.Exp);
+		Assert.True(detail.btnRandomExpUp.GetComponent<BoxCollider>().enabled);
+	}
+
+	// The book: each main hero is listed once, at its highest grade; heroes the player has
+	// collected (any grade) are drawn in full colour, the others greyed.
+	[Fact]
+	public void BookShowsCollectedHeroesInColour()
+	{
+		LogIn();
+		UIBookDetailCharacter book = Part<UIBookDetailCharacter>("Character", null, false);
+		book.panelGrid = Part<UIGrid>("Grid", book.gameObject);
+		book.panelGrid.maxPerLine = 3;
+		Call(book, "Awake");
+		XSUIDraggablePanelInventory.Line line = new XSUIDraggablePanelInventory.Line { idx = 1, go = new GameObject[3] };
+		for (int i = 0; i < 3; i++)
+		{
+			UIBookItem item = Part<UIBookItem>("Item" + i, book.gameObject);
+			item.frameCharacter = Frame("Character", item.gameObject);
+			item.frameCharacter.gradeFrame = Part<UISprite>("gradeFrame", item.frameCharacter.gameObject);
+			item.frameEquipment = ItemFrame("Equipment", item.gameObject);
+			item.goTitle = new GameObject("Title");
+			line.go[i] = item.gameObject;
+		}
+
+		Call(book, "OnRefreshCharacter", line);
+
+		UICharacterFrameLow[] frames = Array.ConvertAll(line.go, go => go.GetComponent<UIBookItem>().frameCharacter);
+		Assert.Equal(new[] { "100021", "100010", "100001" }, Array.ConvertAll(frames, f => f.name));
+		Assert.Equal(new[] { Color.white, Color.white, Color.gray }, Array.ConvertAll(frames, f => f.gradeFrame.color));
 	}
 
 	// Selling: the sell screen totals the picked heroes and the server pays their price by grade;
