@@ -104,7 +104,10 @@ public class HeroesJobsTests : IDisposable
 		UIItemFrame frame = Part<UIItemFrame>(name, parent);
 		frame.spriteFrame = Part<UISprite>("spriteFrame", frame.gameObject);
 		frame.spriteIcon = Part<UISprite>("spriteIcon", frame.gameObject);
+		frame.spriteNew = Part<UISprite>("spriteNew", frame.gameObject);
 		frame.stateCurrent = Part<XSUIState>("stateCurrent", frame.gameObject);
+		frame.stateLevel = Part<XSUIState>("stateLevel", frame.gameObject);
+		frame.listStar = Part<XSUIList>("listStar", frame.gameObject);
 		return frame;
 	}
 
@@ -472,5 +475,143 @@ public class HeroesJobsTests : IDisposable
 		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(extra.Key));
 		Assert.Equal(10050, Root.Instance.UserInfo.Gold);
 		Assert.Equal(u.Gold, Root.Instance.UserInfo.Gold);
+	}
+
+	/// <summary>The hero detail screen showing a hero, as the item screens read their hero from it.</summary>
+	static UICharacterDetailInfo DetailOf(CharInfo hero)
+	{
+		UICharacterDetailInfo detail = Part<UICharacterDetailInfo>("CharacterDetailInfo", null, false);
+		Set(detail, "current_info", hero);
+		return detail;
+	}
+
+	/// <summary>A sword worn in the hero's first slot, on the server account.</summary>
+	static WornItem WearSword(User user, int enchantExp = 0)
+	{
+		WornItem sword = new WornItem { Key = user.NewKey(), ID = 400001, CharacterKey = user.Characters[0].Key, SlotNo = 0, EnchantExp = enchantExp };
+		user.Worn.Add(sword);
+		return sword;
+	}
+
+	/// <summary>The item screen's equip panel with the worn item of a slot type selected.</summary>
+	static UIItemEquip EquipPanel(UICharacterDetailInfo detail, EEquipItemType type, EquipItem worn)
+	{
+		UIItemEquip equip = Part<UIItemEquip>("ItemEquip", null, false);
+		equip.uiCharDetailInfo = detail;
+		equip.selectedEquipType = type;
+		EquipItem[] slots = new EquipItem[3];
+		slots[(int)type - 1] = worn;
+		Set(equip, "equipItem", slots);
+		return equip;
+	}
+
+	// The inventory: stacks are listed in bundles of 99 on their tabs and counted against the slots;
+	// buying slots spends cash and raises the count.
+	[Fact]
+	public void InventoryCountsBundlesAndBuysSlots()
+	{
+		LogIn(user => { user.AddItem(2200001, 250); user.AddItem(400001, 2); user.AddItem(2200106, 3); });
+		UIItemInventory inventory = Part<UIItemInventory>("ItemInventory", null, false);
+		inventory.charDetailInfo = DetailOf(Hero(account.User.Characters[0]));
+		inventory.charDetailInfo.uiItemEquip = Part<UIItemEquip>("ItemEquip", null, false);
+		inventory.charDetailInfo.uiItemEquip.invenInfo = Part<UIItemDetailInfo>("InvenInfo", null, false);
+		inventory.charDetailInfo.uiItemEquip.invenInfo.selectState = Part<XSUIState>("SelectState", null, false);
+		inventory.invenList = new[] { EmptyList(inventory.gameObject), EmptyList(inventory.gameObject), EmptyList(inventory.gameObject) };
+		inventory.labelInventoryCount = Part<UILabel>("labelInventoryCount", inventory.gameObject);
+		Call(inventory, "Awake");
+
+		Call(inventory, "BuildInventoryAll");
+		Assert.Equal("(5/50)", inventory.labelInventoryCount.text);
+		Assert.Equal(new[] { 99, 99, 52 }, Array.ConvertAll(new[] { 0, 1, 2 }, i => inventory.GetInvenItem(UIItemInventory.Tab.Etc, i).bundleCount));
+
+		Call(inventory, "OnClickExtensionInventory", inventory.gameObject);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+		Assert.Equal("(5/60)", inventory.labelInventoryCount.text);
+		Assert.Equal(80, Root.Instance.UserInfo.Cash);
+	}
+
+	// Equipping: the sword picked in the inventory goes into the hero's weapon slot once the player
+	// confirms; one sword leaves the stack.
+	[Fact]
+	public void EquipPutsTheSwordInTheWeaponSlot()
+	{
+		User u = LogIn(user => user.AddItem(400001, 2));
+		CharInfo hero = Hero(u.Characters[0]);
+		UIItemEquip equip = EquipPanel(DetailOf(hero), EEquipItemType.Weapon, null);
+		equip.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
+		equip.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetDontEquipedItemByID(400001))[0];
+
+		Call(equip, "OnClickEquip", equip.gameObject);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+
+		Assert.Equal(400001u, hero.GetEquipItemBySlotNo(0).id);
+		Assert.Equal(1, Root.Instance.UserInfo.GetDontEquipedItemByID(400001).bundleCount);
+		Assert.Equal(hero.Key, u.Worn[0].CharacterKey);
+	}
+
+	// Equipment enchant: two weapon materials and an enchant potion feed the worn sword 100 exp,
+	// one enchant; the price is the sword's enchant price per material.
+	[Fact]
+	public void EquipEnchantFeedsMaterialsToTheWornSword()
+	{
+		User u = LogIn(user => { WearSword(user); user.AddItem(2200001, 2); user.AddItem(2200112, 1); });
+		CharInfo hero = Hero(u.Characters[0]);
+		EquipItem sword = hero.GetEquipItemBySlotNo(0);
+		UIEquipEnchant enchant = Part<UIEquipEnchant>("EquipEnchant", null, false);
+		enchant.uiCharDetailInfo = DetailOf(hero);
+		enchant.uiEquip = EquipPanel(enchant.uiCharDetailInfo, EEquipItemType.Weapon, sword);
+		enchant.invenList = EmptyList(enchant.gameObject);
+		enchant.materialFrame = Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => ItemFrame("Material" + i, enchant.gameObject));
+		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
+		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
+		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
+		enchant.labelEnchantCount = Part<UILabel>("labelEnchantCount", enchant.gameObject);
+		enchant.labelGold = Part<UILabel>("labelGold", enchant.gameObject);
+		Set(enchant, "targetEquip", sword);
+		enchant.ClearMaterial();
+		Call(enchant, "BuildMaterialList", true);
+
+		foreach (int index in new[] { 0, 1, 1 })
+			Call(enchant, "OnClickItemList", Cell((uint)index).transform.parent.gameObject);
+		Assert.Equal("+1", enchant.labelEnchantCount.text);
+		Assert.Equal("300", enchant.labelGold.text);
+		Call(enchant, "OnClickEnchant", enchant.gameObject);
+		RunUntilIdle();
+
+		Assert.Equal(100, sword.EnchantExp);
+		Assert.Equal(1, sword.EnchantCount);
+		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
+		Assert.Null(Root.Instance.UserInfo.GetMaterialItemByID(2200001));
+		Assert.Equal(100, u.Worn[0].EnchantExp);
+	}
+
+	// Equipment upgrade: the fully enchanted sword becomes its next level for gold and its upgrade
+	// materials.
+	[Fact]
+	public void EquipUpgradeRaisesTheWornSword()
+	{
+		User u = LogIn(user => { WearSword(user, 200); user.AddItem(2200001, 2); });
+		CharInfo hero = Hero(u.Characters[0]);
+		EquipItem sword = hero.GetEquipItemBySlotNo(0);
+		UIEquipUpgrade upgrade = Part<UIEquipUpgrade>("EquipUpgrade", null, false);
+		upgrade.uiTargetFrame = ItemFrame("Target", upgrade.gameObject);
+		upgrade.uiResultFrame = ItemFrame("Result", upgrade.gameObject);
+		upgrade.labelGold = Part<UILabel>("labelGold", upgrade.gameObject);
+		upgrade.material = new[] { new UIEquipUpgrade.Material { go = new GameObject("Material0"), frame = ItemFrame("Frame", null), label = Part<UILabel>("label") } };
+		Set(upgrade, "targetEquip", sword);
+		Call(upgrade, "RefreshUpgradeInfo", sword);
+		Call(upgrade, "RefreshMaterial");
+		Assert.Equal("300", upgrade.labelGold.text);
+		Assert.Equal("2 / 2", upgrade.material[0].label.text);
+
+		Call(upgrade, "OnClickUpgrade", upgrade.gameObject);
+		RunUntilIdle();
+
+		Assert.Equal(400002u, sword.id);
+		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemCountByID(2200001));
+		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
+		Assert.Equal(400002u, u.Worn[0].ID);
 	}
 }
