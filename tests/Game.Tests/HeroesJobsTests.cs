@@ -614,4 +614,100 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
 		Assert.Equal(400002u, u.Worn[0].ID);
 	}
+
+	// Material craft: three weapon materials of the lower step make one of the next step for its
+	// gold price.
+	[Fact]
+	public void CraftMakesTheNextStepMaterial()
+	{
+		LogIn(user => user.AddItem(2200001, 3));
+		UIMaterialCraft craft = Part<UIMaterialCraft>("MaterialCraft", null, false);
+		craft.targetFrame = ItemFrame("2200002", craft.gameObject);
+		craft.btnCraft = new GameObject("btnCraft");
+		craft.btnCraft.AddComponent<BoxCollider>();
+		// What RefreshMaterialUpgrade leaves for the chosen step: its ingredient and price.
+		object ingredient = Activator.CreateInstance(typeof(UIMaterialCraft).GetNestedType("matarialData", BindingFlags.NonPublic), true);
+		Set(ingredient, "id", 2200001u);
+		((IList)typeof(UIMaterialCraft).GetField("materialIDList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(craft)).Add(ingredient);
+		Set(craft, "costGold", 100);
+
+		Call(craft, "OnClickCraft", craft.btnCraft);
+		RunUntilIdle();
+
+		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200002));
+		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemCountByID(2200001));
+		Assert.Equal(9900, Root.Instance.UserInfo.Gold);
+	}
+
+	// Material sale: two of three potions sell for their price each; the stack keeps one.
+	[Fact]
+	public void MaterialSellPaysPerItem()
+	{
+		LogIn(user => user.AddItem(2200106, 3));
+		UIMaterialSell sell = Part<UIMaterialSell>("MaterialSell", null, false);
+		sell.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
+		sell.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetMaterialItemByID(2200106))[0];
+		sell.btnSell = new GameObject("btnSell");
+		Set(sell, "maxCount", 3);
+		Set(sell, "count", 2);
+
+		Call(sell, "OnClickSell", sell.btnSell);
+		RunUntilIdle();
+
+		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200106));
+		Assert.Equal(1, sell.uiInven.selectedItem.bundleCount);
+		Assert.Equal(10020, Root.Instance.UserInfo.Gold);
+	}
+
+	// Consuming: a hero potion from the inventory gives the shown hero its exp.
+	[Fact]
+	public void ConsumePotionGivesTheHeroExp()
+	{
+		User u = LogIn(user => user.AddItem(2200106, 3));
+		CharInfo hero = Hero(u.Characters[0]);
+		UIMaterialConsume consume = Part<UIMaterialConsume>("MaterialConsume", null, false);
+		consume.uiCharDetailInfo = DetailOf(hero);
+		consume.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
+		consume.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetMaterialItemByID(2200106))[0];
+		consume.btnConsume = new GameObject("btnConsume");
+
+		Call(consume, "OnClickConsume", consume.btnConsume);
+		RunUntilIdle();
+
+		Assert.Equal(100, hero.Exp);
+		Assert.Equal(2, Root.Instance.UserInfo.GetMaterialItemCountByID(2200106));
+		Assert.Equal(100, u.Characters[0].Exp);
+	}
+
+	// Jewels: a ruby goes into the worn sword's first socket once confirmed, and comes out again
+	// for gold.
+	[Fact]
+	public void JewelSocketsIntoTheSwordAndComesOut()
+	{
+		User u = LogIn(user => { WearSword(user); user.AddItem(430000, 1); });
+		CharInfo hero = Hero(u.Characters[0]);
+		UIJewel jewel = Part<UIJewel>("Jewel", null, false);
+		typeof(UIJewel).GetProperty("character").SetValue(jewel, hero);
+		typeof(UIJewel).Assembly.GetType("JewelDef.CallBackBase").GetField("ui").SetValue(null, jewel);
+		Set(jewel, "jewels", Root.Instance.UserInfo.GetJewelItemList());
+		GameObject socketButton = Cell(0);
+		GameObject cell = socketButton.transform.parent.gameObject;
+		socketButton = new GameObject("btnSocket");
+		socketButton.transform.parent = new GameObject("Button").transform;
+		socketButton.transform.parent.parent = cell.transform;
+
+		Call(jewel, "OnClickSocket", socketButton);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+		EquipItem sword = hero.GetEquipItemBySlotNo(0);
+		Assert.Equal(430000u, sword.GetJewel(0).id);
+		Assert.Equal(0, Root.Instance.UserInfo.GetEquipItemCountByID(430000));
+
+		Call(jewel, "OnClickUnSocket", socketButton);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+		Assert.Null(sword.GetJewel(0));
+		Assert.Equal(9900, Root.Instance.UserInfo.Gold);
+		Assert.Equal(new uint[] { 0, 0 }, u.Worn[0].Sockets);
+	}
 }
