@@ -18,7 +18,7 @@ namespace GameServerStandIn
 		public uint[] Slots = new uint[5];
 	}
 
-	public class User
+	public partial class User
 	{
 		public uint Key;
 		public string Nickname;
@@ -48,7 +48,7 @@ namespace GameServerStandIn
 	/// Accounts by channel user id. The first login of a channel user creates its account and a new
 	/// user with the starting heroes in one deck.
 	/// </summary>
-	public class Accounts
+	public partial class Accounts
 	{
 		/// <summary>The new user's nation and heroes (ids of the shipped DataActor records).</summary>
 		public int StartNation = 2;

@@ -12,7 +12,7 @@ namespace GameServerStandIn
 	/// their replies echo the sequence. Numbers the client unboxes as long go out as JSON numbers,
 	/// fields it parses from strings go out as strings.
 	/// </summary>
-	public class Api
+	public partial class Api
 	{
 		public const int ERROR_SESSION_INVALID = 1502;
 		public const int ERROR_SYSTEM_UNKNOWN_API = 1;
@@ -53,6 +53,7 @@ namespace GameServerStandIn
 			handlers["UserService.getBadgeCount"] = c => Reply("badgeCount", Reply("mailCount", 0, "allyCount", 0, "receiveAllyCount", 0));
 			handlers["CompletionService.getMyCompetionsByJson"] = c => Reply("completions", string.Empty, "rebuy", string.Empty);
 			handlers["UserService.keepalive"] = c => Reply();
+			RegisterSocial();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)
@@ -83,6 +84,7 @@ namespace GameServerStandIn
 				reply = Error(ERROR_SYSTEM_UNKNOWN_API, "unknown api " + packet.Api);
 			else
 				reply = handler(call);
+			AddPayloads(call, reply);
 
 			if (sessionCall && !reply.ContainsKey("errorCode"))
 				reply["sequence"] = long.Parse(packet.Param(2));

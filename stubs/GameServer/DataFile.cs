@@ -17,7 +17,8 @@ namespace GameServerStandIn
 	/// Data/tables/NAME.txt describes a table: a [fields] section, one "NAME TYPE" a line in Read's
 	/// order (TYPE u32, i32, f32 or str; a trailing * for a list written as a count and the items;
 	/// xN for N values in a row), then [record] sections of "NAME value" lines (lists comma
-	/// separated). Fields a record leaves out are 0 or the empty string. A table with no file is
+	/// separated). Fields a record leaves out are 0 or the empty string; a string given as (null)
+	/// is written with length 0, which the tables read as null. A table with no file is
 	/// written with no records.
 	/// </summary>
 	public class DataFile
@@ -169,7 +170,12 @@ namespace GameServerStandIn
 				case "u32": writer.Write(empty ? 0u : uint.Parse(value, CultureInfo.InvariantCulture)); break;
 				case "i32": writer.Write(empty ? 0 : int.Parse(value, CultureInfo.InvariantCulture)); break;
 				case "f32": writer.Write(empty ? 0f : float.Parse(value, CultureInfo.InvariantCulture)); break;
-				default: WriteString(writer, value ?? string.Empty); break;
+				default:
+					if (value == "(null)")
+						writer.Write(0u);
+					else
+						WriteString(writer, value ?? string.Empty);
+					break;
 			}
 		}
 

@@ -97,6 +97,7 @@ namespace GameServerStandIn
 
 		public void Stop()
 		{
+			Api.StopSocial();
 			try
 			{
 				listener.Stop();
