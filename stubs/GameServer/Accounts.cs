@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace GameServerStandIn
 {
-	public class Character
+	public partial class Character
 	{
 		public uint Key;
 		public uint ID;
@@ -36,7 +36,7 @@ namespace GameServerStandIn
 		public int AttendanceCount;
 	}
 
-	public class Account
+	public partial class Account
 	{
 		public uint AccountKey;
 		public string ChannelUserID;

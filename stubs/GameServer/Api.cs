@@ -53,6 +53,9 @@ namespace GameServerStandIn
 			handlers["UserService.getBadgeCount"] = c => Reply("badgeCount", Reply("mailCount", 0, "allyCount", 0, "receiveAllyCount", 0));
 			handlers["CompletionService.getMyCompetionsByJson"] = c => Reply("completions", string.Empty, "rebuy", string.Empty);
 			handlers["UserService.keepalive"] = c => Reply();
+			RegisterHeroes();
+			RegisterMisc();
+			RegisterGuild();
 			RegisterSocial();
 		}
 

@@ -33,15 +33,15 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>The user with the key, or null.</summary>
-		public User UserByKey(uint userKey)
+		private User UserByKey(uint userKey)
 		{
-			Account account = server.Accounts.Everyone().FirstOrDefault(a => a.User.Key == userKey);
+			Account account = server.Accounts.ByUserKey(userKey);
 			return account == null ? null : account.User;
 		}
 
 		private Account AccountOf(User u)
 		{
-			return server.Accounts.Everyone().FirstOrDefault(a => a.User == u);
+			return server.Accounts.All().FirstOrDefault(a => a.User == u);
 		}
 
 		/// <summary>
@@ -57,6 +57,9 @@ namespace GameServerStandIn
 				"userKey", other.Key.ToString(),
 				"accountKey", account == null ? "0" : account.AccountKey.ToString(),
 				"nickName", other.Nickname,
+				"profile", other.Profile,
+				"arenaTitle", other.ArenaTitle.ToString(),
+				"lastDungeonID", other.LastDungeonID.ToString(),
 				"countryCode", other.CountryCode,
 				"exp", other.Exp.ToString(),
 				"loginDate", SocialTime(other.LoginDate));
@@ -98,7 +101,7 @@ namespace GameServerStandIn
 		{
 			User u = c.Account.User;
 			List<object> rows = new List<object>();
-			foreach (Account other in server.Accounts.Everyone().OrderByDescending(a => a.User.LoginDate))
+			foreach (Account other in server.Accounts.All().OrderByDescending(a => a.User.LoginDate))
 			{
 				if (other.User == u || u.Allies.Any(a => a.UserKey == other.User.Key))
 					continue;
@@ -201,7 +204,7 @@ namespace GameServerStandIn
 			int type = ArgInt(c, 0);
 			string value = c.Arg(1);
 			Account found = null;
-			foreach (Account a in server.Accounts.Everyone())
+			foreach (Account a in server.Accounts.All())
 			{
 				bool match = type == FindAccountKey ? a.AccountKey.ToString() == value
 					: type == FindUserKey ? a.User.Key.ToString() == value

@@ -72,7 +72,6 @@ namespace GameServerStandIn
 		public int AllyPoint;
 		public int SkullRing;
 		public int Trophy;
-		public int Silver;
 		public int VipExp;
 		/// <summary>Nations bought in the shop, as bits by ENation (the selected one is owned too).</summary>
 		public int BoughtNations;
@@ -88,28 +87,9 @@ namespace GameServerStandIn
 		/// <summary>Users this user recommended (UIFriendRecommend), and whether it recommended someone.</summary>
 		public HashSet<uint> Recommended = new HashSet<uint>();
 		public bool HasRecommended;
-		/// <summary>Items won from mails and the shop, by id: an equipment or material stack each.</summary>
-		public Dictionary<uint, SocialItem> SocialItems = new Dictionary<uint, SocialItem>();
 		public DateTime LastAttendanceRewardDay = DateTime.MinValue;
 		/// <summary>Days of the comeback a returning user is on (UIComeback), 0 when none.</summary>
 		public int ReturnCount;
-	}
-
-	public class SocialItem
-	{
-		public uint Key;
-		public uint ID;
-		public int Count;
-	}
-
-	public partial class Accounts
-	{
-		/// <summary>Every account with a user, in the order they were made.</summary>
-		public List<Account> Everyone()
-		{
-			lock (this)
-				return byKey.Values.Where(a => a.User != null).OrderBy(a => a.AccountKey).ToList();
-		}
 	}
 
 	/// <summary>The game's error codes (ErrorCode.cs) the shop, mail, completion and ally services answer.</summary>
@@ -156,7 +136,7 @@ namespace GameServerStandIn
 
 		// EMailType
 		public const int MailMessage = 0, MailPresent = 1, MailMission = 2, MailEvent = 5, MailAttendance = 6, MailMonthly = 9,
-			MailPartySystem = 10, MailPackageShop = 13, MailQuest = 14, MailReturnAttendance = 20;
+			MailPartySystem = 10, MailPackageShop = 13, MailQuest = 14, MailGuildAttendance = 18, MailReturnAttendance = 20;
 
 		/// <summary>The localization key a system mail names as its sender.</summary>
 		public const string SystemSender = "MAIL_SENDER_SYSTEM";
@@ -311,28 +291,7 @@ namespace GameServerStandIn
 
 		#endregion
 
-		#region Heroes and items
-
-		/// <summary>A new hero of the id in the user's list.</summary>
-		public Character GiveHero(User u, uint id)
-		{
-			Character c = new Character { Key = NewSocialKey(), ID = id, CreateDate = DateTime.Now };
-			u.Characters.Add(c);
-			return c;
-		}
-
-		/// <summary>Adds count of the equipment or material id to its stack; returns the stack.</summary>
-		public SocialItem GiveItem(User u, uint id, int count)
-		{
-			SocialItem item;
-			if (!u.SocialItems.TryGetValue(id, out item))
-			{
-				item = new SocialItem { Key = NewSocialKey(), ID = id };
-				u.SocialItems[id] = item;
-			}
-			item.Count += count;
-			return item;
-		}
+		#region Gacha
 
 		/// <summary>One draw of a gacha: a random entry of its PITS list (ids, ';' or ',' separated).</summary>
 		private uint DrawGacha(uint gachaID)

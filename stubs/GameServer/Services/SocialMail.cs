@@ -61,14 +61,26 @@ namespace GameServerStandIn
 			return mail;
 		}
 
-		/// <summary>Mails not yet received, deleted or out of date.</summary>
-		private static List<Mail> OpenMails(User u)
+		/// <summary>
+		/// Mails not yet received, deleted or out of date. The guild attendance rewards the guild
+		/// service keeps ("goodsType,amount" by mail key) join the mailbox here.
+		/// </summary>
+		private List<Mail> OpenMails(User u)
 		{
 			lock (u.Mails)
+			{
+				foreach (KeyValuePair<uint, string> reward in u.GuildRewardMails.ToList())
+				{
+					string[] parts = reward.Value.Split(',');
+					u.Mails.Add(new Mail { Key = reward.Key, SendNickName = SystemSender, MainType = MailGuildAttendance,
+						SubType = int.Parse(parts[0]), Value = parts.Length > 1 ? parts[1] : "0", SendDate = DateTime.Now });
+					u.GuildRewardMails.Remove(reward.Key);
+				}
 				return u.Mails.Where(m => m.Confirm < MailConfirmGift && m.SendDate.AddDays(m.ValidDays) > DateTime.Now).ToList();
+			}
 		}
 
-		private static Mail OpenMail(User u, uint key)
+		private Mail OpenMail(User u, uint key)
 		{
 			return OpenMails(u).FirstOrDefault(m => m.Key == key);
 		}
@@ -156,7 +168,7 @@ namespace GameServerStandIn
 			uint id = mail.SubType == GoodsCharacterGacha ? DrawGacha(value) : mail.SubType == GoodsCharacter ? value : 0;
 			if (socialTables.Get("DataActor", id) == null)
 				return Error(SocialError.ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no such hero");
-			Character hero = GiveHero(u, id);
+			Character hero = u.AddHero(id);
 			mail.Confirm = MailConfirmGift;
 			return Reply("characterKey", hero.Key, "characterID", hero.ID);
 		}
@@ -181,7 +193,7 @@ namespace GameServerStandIn
 				return Error(SocialError.ERROR_GAME_MAIL_NOT_EXIST_SUBTYPE, "not an item mail");
 			if (id == 0)
 				return Error(SocialError.ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no such item");
-			SocialItem item = GiveItem(u, id, count);
+			ItemStack item = u.AddItem(id, count);
 			mail.Confirm = MailConfirmGift;
 			return Reply("itemKey", item.Key.ToString(), "itemID", item.ID.ToString(), "count", item.Count.ToString());
 		}
@@ -247,17 +259,17 @@ namespace GameServerStandIn
 				}
 				else if (type == GoodsCharacter && id != 0)
 				{
-					Character hero = GiveHero(u, id);
+					Character hero = u.AddHero(id);
 					characters.Add(Reply("characterKey", hero.Key.ToString(), "characterID", hero.ID.ToString()));
 				}
 				else if (type == GoodsEquipment && id != 0)
 				{
-					SocialItem item = GiveItem(u, id, count);
+					ItemStack item = u.AddItem(id, count);
 					equipments.Add(Reply("equipmentKey", item.Key.ToString(), "equipmentID", item.ID.ToString(), "count", item.Count.ToString()));
 				}
 				else if (type == GoodsMaterial && id != 0)
 				{
-					SocialItem item = GiveItem(u, id, count);
+					ItemStack item = u.AddItem(id, count);
 					materials.Add(Reply("materialKey", item.Key.ToString(), "materialID", item.ID.ToString(), "count", item.Count.ToString()));
 				}
 			}

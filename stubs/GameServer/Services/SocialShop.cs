@@ -207,7 +207,7 @@ namespace GameServerStandIn
 			List<string> ids = new List<string>();
 			for (int i = 0; i < draws; i++)
 			{
-				Character hero = GiveHero(u, DrawGacha(gachaID));
+				Character hero = u.AddHero(DrawGacha(gachaID));
 				keys.Add(hero.Key.ToString());
 				ids.Add(hero.ID.ToString());
 			}
@@ -245,7 +245,7 @@ namespace GameServerStandIn
 			List<string> items = new List<string>();
 			foreach (KeyValuePair<uint, int> w in won)
 			{
-				SocialItem item = GiveItem(u, w.Key, w.Value);
+				ItemStack item = u.AddItem(w.Key, w.Value);
 				items.Add(string.Format("{0},{1},{2},{3}", item.Key, item.ID, w.Value, item.Count));
 			}
 			Bought(shop, p);
@@ -313,7 +313,7 @@ namespace GameServerStandIn
 			u.BoughtNations |= 1 << nation;
 			List<object> keys = new List<object>();
 			foreach (string id in nationData.List("ACTOR_ID"))
-				keys.Add(GiveHero(u, uint.Parse(id)).Key.ToString());
+				keys.Add(u.AddHero(uint.Parse(id)).Key.ToString());
 			return Reply("nations", Nations(u), "nation", nation, "cash", u.Cash, "characterKeys", keys);
 		}
 
