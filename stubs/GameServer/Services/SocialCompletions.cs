@@ -48,7 +48,7 @@ namespace GameServerStandIn
 		{
 			uint condition;
 			bool keyed = !uint.TryParse(data.Str("CONDITION"), out condition) || condition != 0;
-			byType = data.Int("CATEGORY") == CategoryMission && !data.Fields.ContainsKey("START_TIME") && !keyed;
+			byType = data.Int("CATEGORY") == CategoryMission && data.Str("START_TIME").Length == 0 && !keyed;
 			return byType ? data.UInt("TYPE") : data.UInt("ID");
 		}
 
