@@ -17,6 +17,7 @@ namespace GamePlayer
 			EngineLoop.Scenes["02.Intro"] = Intro;
 			EngineLoop.Scenes["77.CommonUI"] = CommonUI;
 			EngineLoop.Scenes["04.Lobby"] = Lobby;
+			MiscScenes.Register();
 		}
 
 		/// <summary>
