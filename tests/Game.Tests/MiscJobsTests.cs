@@ -160,4 +160,44 @@ public class MiscJobsTests : IDisposable
 	}
 
 	#endregion
+
+	#region Mini-game rules
+
+	// The wheel of destiny shows the chat server's count: the first count after the screen opens
+	// sets the wheel at once, later ones turn it on from where it stands, always the same way
+	// round, past the top as the count restarts.
+	[Fact]
+	public void WheelSnapsToTheFirstCountThenTurnsOnOneWay()
+	{
+		new GameObject("[Root]").AddComponent<Root>();
+		GameObject go = new GameObject("WheelOfDestiny");
+		go.SetActive(false);
+		UIWheelOfDestiny wheel = go.AddComponent<UIWheelOfDestiny>();
+		wheel.tw = Child("Wheel", go).AddComponent<TweenRotation>();
+		wheel.tw.duration = 0.5f;
+		go.SetActive(true);
+		Transform t = wheel.tw.transform;
+
+		NetworkManager.ChatInterface.OnKeepAlive(120, 30, string.Empty, string.Empty, false);
+		Assert.True(t.gameObject.activeSelf);
+		Assert.Equal(270f, t.localEulerAngles.z, 2);
+
+		NetworkManager.ChatInterface.OnKeepAlive(120, 60, string.Empty, string.Empty, false);
+		Assert.Equal(270f, wheel.tw.from.z, 2);
+		Assert.Equal(180f, wheel.tw.toForRotation.z, 2);
+		EngineLoop.RunFrames(30);
+		Assert.Equal(180f, t.localEulerAngles.z, 2);
+
+		NetworkManager.ChatInterface.OnKeepAlive(120, 90, string.Empty, string.Empty, false);
+		EngineLoop.RunFrames(30);
+		NetworkManager.ChatInterface.OnKeepAlive(120, 12, string.Empty, string.Empty, false);
+		Assert.Equal(90f, wheel.tw.from.z, 2);
+		Assert.Equal(-36f, wheel.tw.toForRotation.z, 2);
+
+		// No count from the server yet (a total of 0) leaves the wheel at the top.
+		NetworkManager.ChatInterface.OnKeepAlive(0, 0, string.Empty, string.Empty, false);
+		Assert.Equal(0f, Root.Instance.Destiny.ratio);
+	}
+
+	#endregion
 }
