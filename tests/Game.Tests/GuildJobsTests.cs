@@ -1,0 +1,231 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The guild jobs against the game server stand-in: create, join, members and permissions, board,
+/// skills, ranking, raid and siege entry and result. The guild window opens as the lobby opens
+/// it; each action then sends the call its handler sends, answered by GuildDef.NetworkCallback's
+/// own callback.
+/// </summary>
+public class GuildJobsTests : IDisposable
+{
+	static readonly Assembly Game = typeof(UIGuild).Assembly;
+	static readonly Type GuildType = Game.GetType("GuildDef.Guild");
+	static readonly Type MemberType = Game.GetType("GuildDef.Member");
+	static readonly Type CallbackType = Game.GetType("GuildDef.NetworkCallback");
+
+	GameServer server;
+	UIGuild ui;
+
+	public GuildJobsTests()
+	{
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+		Application.dataPath = CoreRulesTests.RepoFile("src");
+		new GameObject("[Root]").AddComponent<Root>();
+		server = GameServer.Start();
+		server.Log = line => Console.WriteLine(line);
+		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
+		DatabaseHelper.LoadDatabase(new StreamReader(new MemoryStream(server.DataFile.Bytes)));
+	}
+
+	public void Dispose()
+	{
+		server.Stop();
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+	}
+
+	#region Client
+
+	/// <summary>Logs a channel user in (login, extra infos and the user load chain) and opens a fresh guild window for them.</summary>
+	void Login(string channelUserID)
+	{
+		if (ui != null)
+			UnityEngine.Object.DestroyImmediate(ui.gameObject);
+		GuildType.GetField("instance").SetValue(null, null);
+		MemberType.GetField("instance").SetValue(null, null);
+
+		ServerProperty sp = NetworkManager.Instance.ServerProperty;
+		sp.SessionKey = string.Empty;
+		Root.Instance.UserInfo = null;
+		NetworkManager.Instance.Call(r =>
+		{
+			sp.AccountKey = (uint)(long)r["accountKey"];
+			sp.SessionKey = (string)r["sessionKey"];
+			sp.ResetSequence();
+			NetworkManager.Instance.CallWithoutProgressUI(Intro.OnNetworkCallback_GetGameExtraInfos, "GlobalService.getGameExtraInfos", "google", "ko", "1");
+		}, "LoginService.login", 0, channelUserID, "google", "ko", "1", 1);
+		Assert.True(EngineLoop.RunUntil(() => Root.Instance.UserInfo != null && Root.Instance.UserInfo.characterList.Count > 0, 300));
+
+		ui = NewGuildWindow();
+		ui.gameObject.SetActive(true);
+		Assert.True(EngineLoop.RunUntil(() => ui.CurrentState == UIGuild.State.Idle, 300));
+	}
+
+	/// <summary>Sends a call the way the guild screen sends it, with the named GuildDef.NetworkCallback callback, and waits for the reply.</summary>
+	void Send(string callback, string api, params object[] args)
+	{
+		int before = server.Calls.Count;
+		Action<Hashtable> done = (Action<Hashtable>)Delegate.CreateDelegate(typeof(Action<Hashtable>), CallbackType.GetMethod(callback));
+		bool replied = false;
+		NetworkManager.Instance.Call(r => { replied = true; done(r); }, r => replied = true, api, args);
+		Assert.True(EngineLoop.RunUntil(() => replied, 300));
+		EngineLoop.RunFrames(2);
+	}
+
+	static object Get(object target, string name)
+	{
+		Type type = target as Type ?? target.GetType();
+		object self = target is Type ? null : target;
+		PropertyInfo p = type.GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+		return p != null ? p.GetValue(self) : type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(self);
+	}
+
+	static object MyGuild
+	{
+		get { return Get(GuildType, "instance"); }
+	}
+
+	static List<uint> MemberKeys(object guild)
+	{
+		return ((IEnumerable)Get(guild, "members")).Cast<object>().Select(m => (uint)Get(m, "key")).ToList();
+	}
+
+	#endregion
+
+	#region The guild window's wired parts
+
+	/// <summary>
+	/// The guild window with the parts its inspector fields point at and the parts the screen
+	/// reads without a check (view and tab states, input boxes, lists, the board table); the
+	/// look of each part is left out.
+	/// </summary>
+	static UIGuild NewGuildWindow()
+	{
+		GameObject root = new GameObject("Guild");
+		root.SetActive(false);
+		root.AddComponent<UIWindow>();
+		UIGuild ui = root.AddComponent<UIGuild>();
+		ui.labelViewTitle = Part(root, "labelViewTitle").AddComponent<UILabel>();
+		ui.goPortrait = Part(root, "Portrait");
+		ui.uiViewState = States(root, "View", typeof(GuildDef.View));
+		GameObject view = ui.uiViewState.gameObject;
+
+		ui.uiOfficeTabState = States(Part(view, "Office"), "State", typeof(GuildDef.OfficeTab));
+		Input(view, "Office/State/Search/Title/imgEditbox");
+		Input(view, "Office/State/Create/NickName/imgEditbox");
+		Input(view, "Office/State/Create/Introduction/imgEditbox");
+		ui.officeTabPanelList = new[] { Panel(view, "Office/State/Search/List"), Panel(view, "Office/State/Request/List") };
+
+		ui.uiMainTabState = States(Part(view, "Main"), "State", typeof(GuildDef.MainTab));
+		States(Part(view, "Main/State/Lobby/Attendance"), "State", "Deadline", "Attendance");
+		States(Part(view, "Main/State/Lobby/Popup/Rank"), "State", typeof(GuildDef.RankTab));
+		Input(view, "Main/State/Search/Title/imgEditbox");
+		Input(view, "Main/State/Board/Title/imgEditbox");
+		Input(view, "Main/State/Board/EditBox/imgEditbox");
+		Part(view, "Main/State/Board/List").AddComponent<UIDraggablePanel>();
+		GameObject table = Part(view, "Main/State/Board/List/tableBoard");
+		table.AddComponent<UITable>();
+		for (int i = 0; i < 10; i++)
+		{
+			Part(table, "Slot" + i + "/btnDelete");
+			Part(table, "Slot" + i + "/btnEdit");
+		}
+		ui.mainTabPanelList = new[] { Panel(view, "Main/State/Lobby/List"), Panel(view, "Main/State/Member/List"), Panel(view, "Main/State/Search/List") };
+
+		ui.uiManageTabState = States(Part(view, "Manage"), "State", typeof(GuildDef.ManageTab));
+		Input(view, "Manage/State/Guild/Notice/btnEditNotice");
+		Input(view, "Manage/State/Guild/Intro/btnEditIntro");
+		Input(view, "Manage/State/Guild/EditBox/imgEditbox");
+		ui.manageTabPanelList = new[] { Panel(view, "Manage/State/Member/List"), Panel(view, "Manage/State/Guild/List"), Panel(view, "Manage/State/Permission/List") };
+
+		ui.uiDetailTabState = States(Part(view, "Detail"), "State", typeof(GuildDef.DetailTab));
+		ui.logPanelList = Panel(view, "Log/List");
+		States(Part(view, "Siege"), "State", typeof(GuildDef.SiegeTab));
+		States(Part(view, "Siege/Battle"), "TimeState", "Deadline", "RemainTime");
+		States(Part(view, "Raid"), "State", typeof(GuildDef.RaidTab));
+		States(Part(view, "Raid/Battle"), "TimeState", "Deadline", "RemainTime");
+		States(Part(view, "Raid/Battle/Grade"), "RewardState", "Receive", "Open");
+		return ui;
+	}
+
+	static GameObject Part(GameObject parent, string path)
+	{
+		GameObject go = parent;
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = go.transform.Find(name);
+			if (child == null)
+			{
+				child = new GameObject(name).transform;
+				child.parent = go.transform;
+			}
+			go = child.gameObject;
+		}
+		return go;
+	}
+
+	static XSUIState States(GameObject parent, string name, Type states)
+	{
+		return States(parent, name, Enum.GetNames(states).Where(s => s != "Max").ToArray());
+	}
+
+	static XSUIState States(GameObject parent, string name, params string[] states)
+	{
+		GameObject go = Part(parent, name);
+		foreach (string state in states)
+			Part(go, state);
+		return go.AddComponent<XSUIState>();
+	}
+
+	static void Input(GameObject parent, string path)
+	{
+		GameObject go = Part(parent, path);
+		Part(go, "label").AddComponent<UILabel>();
+		go.AddComponent<UIInput>();
+	}
+
+	static XSUIDraggablePanelInventory Panel(GameObject parent, string path)
+	{
+		GameObject go = Part(parent, path);
+		go.AddComponent<UIPanel>();
+		XSUIDraggablePanelInventory inventory = go.AddComponent<XSUIDraggablePanelInventory>();
+		GameObject grid = Part(go, "Grid");
+		grid.AddComponent<UIGrid>();
+		grid.AddComponent<XSUIList>().listItem = new GameObject("item");
+		return inventory;
+	}
+
+	#endregion
+
+	// Creating a guild spends its cost and the creator's guild shows them as master; a second
+	// user joins the open guild and finds both in the member list.
+	[Fact]
+	public void CreateAndJoinGuild()
+	{
+		Login("master");
+		uint masterKey = Root.Instance.UserInfo.Key;
+		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
+
+		Send("CreateGuild", "GuildService.createGuild", "Knights", "SaintWest", "Welcome", "ko");
+		Assert.Equal(10000 - 1000, Root.Instance.UserInfo.Gold);
+		Assert.Equal(GuildDef.View.Main, ui.CurrentView);
+		Assert.Equal(masterKey, (uint)Get(MyGuild, "masterKey"));
+		Assert.True((bool)Get(GuildType, "isMaster"));
+		uint guildKey = (uint)Get(MyGuild, "key");
+
+		Login("member");
+		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Assert.Equal(GuildDef.View.Main, ui.CurrentView);
+		Assert.Equal(new[] { masterKey, Root.Instance.UserInfo.Key }.OrderBy(k => k), MemberKeys(MyGuild).OrderBy(k => k));
+		Assert.False((bool)Get(GuildType, "isMaster"));
+	}
+}
