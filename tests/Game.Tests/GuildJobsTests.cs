@@ -31,7 +31,7 @@ public class GuildJobsTests : IDisposable
 		Application.dataPath = CoreRulesTests.RepoFile("src");
 		new GameObject("[Root]").AddComponent<Root>();
 		server = GameServer.Start();
-		server.Log = line => Console.WriteLine(line);
+		server.Log = line => { };
 		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
 		DatabaseHelper.LoadDatabase(new StreamReader(new MemoryStream(server.DataFile.Bytes)));
 	}
@@ -227,5 +227,58 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(GuildDef.View.Main, ui.CurrentView);
 		Assert.Equal(new[] { masterKey, Root.Instance.UserInfo.Key }.OrderBy(k => k), MemberKeys(MyGuild).OrderBy(k => k));
 		Assert.False((bool)Get(GuildType, "isMaster"));
+	}
+
+	/// <summary>Creates a guild for the user logged in and returns its key.</summary>
+	uint CreateGuild(string name)
+	{
+		Send("CreateGuild", "GuildService.createGuild", name, "SaintWest", "Welcome", "ko");
+		return (uint)Get(MyGuild, "key");
+	}
+
+	object DataRef(int view, int tab, Type type)
+	{
+		object data = null;
+		return ui.GetDataRef(view, tab, ref data, type) ? data : null;
+	}
+
+	// A guild that asks for permission keeps a request pending: the applicant sees it among their
+	// requests, the master sees the count and the applicant, permits them and makes them sub
+	// master; the sub master may not ban the master.
+	[Fact]
+	public void PermitSignUpAndAssignSubMaster()
+	{
+		Login("master");
+		uint guildKey = CreateGuild("Knights");
+		uint masterKey = Root.Instance.UserInfo.Key;
+		Send("UpdateGuildSignUpType", "GuildService.updateGuildSignUpType", guildKey, (int)EGuildSignUpType.Permit);
+		Assert.Equal(EGuildSignUpType.Permit, (EGuildSignUpType)Get(MyGuild, "signUpType"));
+
+		Login("applicant");
+		uint applicantKey = Root.Instance.UserInfo.Key;
+		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Assert.False((bool)Get(GuildType, "isExist"));
+		IList requests = (IList)DataRef((int)GuildDef.View.Office, (int)GuildDef.OfficeTab.Request, typeof(List<>).MakeGenericType(GuildType));
+		Assert.Equal(guildKey, (uint)Get(requests.Cast<object>().Single(), "key"));
+
+		Login("master");
+		Assert.Equal(1, (int)DataRef((int)GuildDef.View.Manage, -1, typeof(int)));
+		ui.SetView(GuildDef.View.Manage, true);
+		ui.SendMessage("OnClickTabPermission", ui.gameObject);
+		EngineLoop.RunFrames(10);
+		IList applicants = (IList)Get(MyGuild, "permissionMembers");
+		Assert.Equal(applicantKey, (uint)Get(applicants.Cast<object>().Single(), "key"));
+
+		Send("PermitSignUp", "GuildService.permitSignUp", applicantKey, "applicant");
+		Assert.Empty(applicants);
+		Assert.Contains(applicantKey, MemberKeys(MyGuild));
+		Send("AssignSubMaster", "GuildService.assignSubMaster", guildKey, applicantKey, "applicant");
+		Assert.Contains(applicantKey, (HashSet<uint>)Get(MyGuild, "subMasterKeys"));
+
+		Login("applicant");
+		Assert.True((bool)Get(GuildType, "isSubMaster"));
+		Send("BanGuildMember", "GuildService.banGuildMember", masterKey, "master");
+		Assert.Contains(masterKey, MemberKeys(MyGuild));
+		Assert.Equal(2, server.Api.Guilds.Get(guildKey).Members.Count);
 	}
 }
