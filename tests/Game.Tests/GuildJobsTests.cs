@@ -281,4 +281,54 @@ public class GuildJobsTests : IDisposable
 		Assert.Contains(masterKey, MemberKeys(MyGuild));
 		Assert.Equal(2, server.Api.Guilds.Get(guildKey).Members.Count);
 	}
+
+	/// <summary>Opens the board tab, writes a post as the board's input box submits it, and loads the first page again.</summary>
+	void Post(string text)
+	{
+		EngineLoop.RunFrames(40);
+		ui.SendMessage("OnClickTabBoard", ui.gameObject);
+		EngineLoop.RunFrames(10);
+		UIInput input = Part(ui.uiMainTabState.gameObject, "Board/Title/imgEditbox").GetComponent<UIInput>();
+		input.text = text;
+		input.onSubmit(input.text);
+		EngineLoop.RunFrames(10);
+		ui.SendMessage("OnClickMore", ui.gameObject);
+		EngineLoop.RunFrames(10);
+	}
+
+	/// <summary>The board table's shown slots: post text, and whether delete and edit show.</summary>
+	List<string> BoardSlots()
+	{
+		Transform table = Part(ui.uiMainTabState.gameObject, "Board/List/tableBoard").transform;
+		List<string> slots = new List<string>();
+		for (int i = 0; i < table.childCount; i++)
+		{
+			GameObject slot = table.GetChild(i).gameObject;
+			if (slot.activeSelf)
+				slots.Add(server.Api.Guilds.ByKey.Values.SelectMany(g => g.Boards).Single(b => b.Key.ToString() == slot.name).Message
+					+ (Part(slot, "btnDelete").activeSelf ? " delete" : string.Empty) + (Part(slot, "btnEdit").activeSelf ? " edit" : string.Empty));
+		}
+		return slots;
+	}
+
+	// The board lists posts newest first; the author edits and deletes their post, the master
+	// deletes any post, a member only their own.
+	[Fact]
+	public void BoardPostsNewestFirstWithAuthorRights()
+	{
+		Login("master");
+		uint guildKey = CreateGuild("Knights");
+		Login("member");
+		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Post("hello from a member");
+		System.Threading.Thread.Sleep(1100);
+
+		Login("master");
+		Post("welcome");
+		Assert.Equal(new[] { "welcome delete edit", "hello from a member delete" }, BoardSlots());
+
+		Login("member");
+		Post("thanks");
+		Assert.Equal(new[] { "thanks delete edit", "welcome", "hello from a member delete edit" }, BoardSlots());
+	}
 }
