@@ -331,4 +331,60 @@ public class GuildJobsTests : IDisposable
 		Post("thanks");
 		Assert.Equal(new[] { "thanks delete edit", "welcome", "hello from a member delete edit" }, BoardSlots());
 	}
+
+	void Click(string handler)
+	{
+		ui.SendMessage(handler, ui.gameObject);
+		EngineLoop.RunFrames(10);
+	}
+
+	// Attendance brings the guild GP once a day; the master spends it on the AddMember skill,
+	// which raises the member limit.
+	[Fact]
+	public void AttendanceGpOpensGuildSkill()
+	{
+		Login("master");
+		uint guildKey = CreateGuild("Knights");
+		Click("OnClickAttendance");
+		Click("OnClickAttendance");
+		Assert.Equal(1, (int)Get(MyGuild, "attendanceCount"));
+
+		ui.SetView(GuildDef.View.Skill);
+		EngineLoop.RunFrames(10);
+		Game.GetType("GuildDef.MessageBoxCallback").GetMethod("SkillLevelUp").Invoke(null, new object[] { 1, "AddMember" });
+		EngineLoop.RunFrames(10);
+		object skill = Get(MyGuild, "skill");
+		Assert.Equal(1, skill.GetType().GetMethod("GetLevel").Invoke(skill, new object[] { EGuildSkill.AddMember }));
+		Assert.Equal(0, (int)Get(MyGuild, "gp"));
+		Assert.Equal(22, (int)Get(MyGuild, "maxMemberCount"));
+		Assert.Equal(22, server.Api.Guilds.Get(guildKey).MaxMemberCount);
+	}
+
+	// The rank popup lists guilds by rank, the one with the most experience (attendance) first.
+	[Fact]
+	public void RankListsGuildsByExperience()
+	{
+		Login("a");
+		uint a = CreateGuild("A");
+		Click("OnClickAttendance");
+		Login("b");
+		uint b = CreateGuild("B");
+		Login("c");
+		uint c = CreateGuild("C");
+		Click("OnClickAttendance");
+		Login("c2");
+		Send("ApplySignUp", "GuildService.applySignUp", c);
+		Click("OnClickAttendance");
+
+		Login("b");
+		GameObject popup = Part(ui.uiMainTabState.gameObject, "Lobby/Popup/Rank");
+		GameObject button = Part(ui.gameObject, "btnRank");
+		button.AddComponent<UIButtonActivate>().target = popup;
+		popup.SetActive(true);
+		ui.SendMessage("OnClickRank", button);
+		EngineLoop.RunFrames(10);
+		IList top = (IList)DataRef((int)GuildDef.View.Main, (int)GuildDef.RankTab.Top, typeof(List<>).MakeGenericType(GuildType));
+		Assert.Equal(new[] { c, a, b }, top.Cast<object>().Select(g => (uint)Get(g, "key")));
+		Assert.Equal(new[] { 1, 2, 3 }, top.Cast<object>().Select(g => (int)Get(g, "rank")));
+	}
 }
