@@ -387,4 +387,44 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(new[] { c, a, b }, top.Cast<object>().Select(g => (uint)Get(g, "key")));
 		Assert.Equal(new[] { 1, 2, 3 }, top.Cast<object>().Select(g => (int)Get(g, "rank")));
 	}
+
+	/// <summary>The siege result as UISiegeResult sends it: guild key, score, play time, battle and attack power.</summary>
+	void FinishSiege(uint guildKey, int score)
+	{
+		Send("FinishSiegeWarfare", "GuildService.finishSiegeWarfare", guildKey, score, 60, 831001u, 100);
+	}
+
+	// Siege results rank the members who fought by their best score (those who did not get no
+	// rank) and grade the guild by its total; the next day's reward pays silver by the grade the
+	// day before reached, once.
+	[Fact]
+	public void SiegeScoresRankMembersAndGradeTheReward()
+	{
+		Login("master");
+		uint guildKey = CreateGuild("Knights");
+		uint master = Root.Instance.UserInfo.Key;
+		Login("fighter");
+		uint fighter = Root.Instance.UserInfo.Key;
+		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		FinishSiege(guildKey, 2500);
+		FinishSiege(guildKey, 900);
+		Login("idle");
+		uint idle = Root.Instance.UserInfo.Key;
+		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+
+		Login("master");
+		FinishSiege(guildKey, 1500);
+		ui.SetView(GuildDef.View.Siege);
+		EngineLoop.RunFrames(10);
+		Dictionary<uint, int> ranks = ((IEnumerable)Get(MyGuild, "members")).Cast<object>().ToDictionary(m => (uint)Get(m, "key"), m => (int)Get(Get(m, "siege"), "rank"));
+		Assert.Equal(new Dictionary<uint, int> { { fighter, 1 }, { master, 2 }, { idle, 0 } }, ranks);
+		Assert.Equal(4000u, (uint)Get(MyGuild, "currentSiegeScore"));
+		Assert.Equal(EGrade.C, (EGrade)Get(MyGuild, "currentSiegeGrade"));
+
+		server.Api.Guilds.Get(guildKey).BeforeSiegeWarfareScore = 3500;
+		Login("master");
+		Click("OnClickSiegeReward");
+		Click("OnClickSiegeReward");
+		Assert.Equal(150, Root.Instance.UserInfo.Silver);
+	}
 }
