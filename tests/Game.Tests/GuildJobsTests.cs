@@ -427,4 +427,33 @@ public class GuildJobsTests : IDisposable
 		Click("OnClickSiegeReward");
 		Assert.Equal(150, Root.Instance.UserInfo.Silver);
 	}
+
+	// Raid damage adds up per member against the day's boss and grades the guild; the next day
+	// the master opens the reward dungeon for the time the last day's grade gives.
+	[Fact]
+	public void RaidDamageAddsUpAndOpensTheRewardDungeon()
+	{
+		Login("master");
+		uint guildKey = CreateGuild("Knights");
+		Send("FinishRaid", "GuildService.finishRaid", guildKey, 1200, 60, 831008u, 100);
+		Send("FinishRaid", "GuildService.finishRaid", guildKey, 1300, 60, 831008u, 100);
+		Assert.Equal(2500u, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));
+		Login("fighter");
+		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Send("FinishRaid", "GuildService.finishRaid", guildKey, 800, 60, 831008u, 100);
+
+		Login("master");
+		Assert.Equal(3300u, (uint)Get(MyGuild, "currentRaidScore"));
+		Assert.Equal(EGrade.C, (EGrade)Get(MyGuild, "currentRaidGrade"));
+
+		server.Api.Guilds.Get(guildKey).BeforeRaidScore = 3300;
+		Login("master");
+		ui.SetView(GuildDef.View.Raid);
+		EngineLoop.RunFrames(10);
+		Click("OnClickOpenDungeon");
+		Game.GetType("GuildDef.MessageBoxCallback").GetMethod("ReceiveRaidRewardWarning").Invoke(null, new object[] { 1, string.Empty });
+		EngineLoop.RunFrames(10);
+		Assert.True((bool)Get(GuildType, "isExistRaidRewardDungeon"));
+		Assert.Equal(TimeSpan.FromMinutes(40), (DateTime)Get(MyGuild, "raidRewardEndDateTime") - (DateTime)Get(MyGuild, "raidRewardDateTime"));
+	}
 }
