@@ -89,7 +89,8 @@ public class PacketReadStream
         this.header.command = command;
         this.header.seq = seq;
 
-        if (this.size < this.Length)
+        // A header cut short by the read is as incomplete as a body cut short.
+        if (this.size < r || this.size < this.Length)
         {
             this.cursor -= r;
             return false;

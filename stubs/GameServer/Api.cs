@@ -56,6 +56,7 @@ namespace GameServerStandIn
 			RegisterHeroes();
 			RegisterMisc();
 			RegisterGuild();
+			RegisterSocial();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)
@@ -90,6 +91,7 @@ namespace GameServerStandIn
 				reply = Error(ERROR_SYSTEM_UNKNOWN_API, "unknown api " + packet.Api);
 			else
 				reply = handler(call);
+			AddPayloads(call, reply);
 
 			if (sessionCall && !reply.ContainsKey("errorCode"))
 				reply["sequence"] = long.Parse(packet.Param(2));

@@ -103,6 +103,7 @@ namespace GameServerStandIn
 
 		public void Stop()
 		{
+			Api.StopSocial();
 			try
 			{
 				listener.Stop();
