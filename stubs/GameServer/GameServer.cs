@@ -134,8 +134,15 @@ namespace GameServerStandIn
 				catch (Exception e)
 				{
 					Log("[GameServer] " + e);
-					context.Response.StatusCode = 500;
-					context.Response.Close();
+					try
+					{
+						context.Response.StatusCode = 500;
+						context.Response.Close();
+					}
+					catch (Exception)
+					{
+						// The server was stopped, or the client left, while the request was served.
+					}
 				}
 			}
 		}
