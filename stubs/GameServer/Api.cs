@@ -56,6 +56,7 @@ namespace GameServerStandIn
 			RegisterHeroes();
 			RegisterMisc();
 			RegisterGuild();
+			RegisterPvp();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)

@@ -97,6 +97,7 @@ namespace GameServerStandIn
 
 		public void Stop()
 		{
+			Api.StopPvp();
 			try
 			{
 				listener.Stop();
