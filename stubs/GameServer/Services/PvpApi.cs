@@ -28,9 +28,56 @@ namespace GameServerStandIn
 		public int ArenaMatchAddPoint;
 	}
 
+	public partial class User
+	{
+		/// <summary>The raid entered (dungeon, battle channel; 0 for a single raid), 0 when none.</summary>
+		public uint RaidDungeonID;
+		public int RaidChannelID;
+	}
+
+	/// <summary>One hero tournament match of a user, as its history lists it.</summary>
+	public class HeroTournamentMatch
+	{
+		public User Target;
+		public int MyRank;
+		public int TargetRank;
+		public bool IsWin;
+		public DateTime EndPlayTime;
+	}
+
+	public partial class User
+	{
+		/// <summary>The hero tournament place (1 the top), 0 before the first defense deck.</summary>
+		public int HeroTournamentRank;
+		public int HeroTournamentBeforeRank;
+		public int HeroTournamentMatchCount;
+		public int HeroTournamentWinCount;
+		public int HeroTournamentAccumTrophy;
+		public DateTime HeroTournamentStartPlayTime = DateTime.MinValue;
+		public DateTime HeroTournamentEndPlayTime = DateTime.MinValue;
+		public DateTime HeroTournamentLastAccumTrophyUpdateTime = DateTime.Now;
+		public DateTime HeroTournamentLastRankUpdateTime = DateTime.Now;
+		/// <summary>The three defense parties, five character keys each (0 empty), and their powers.</summary>
+		public uint[][] HeroTournamentDefense = { new uint[5], new uint[5], new uint[5] };
+		public int[] HeroTournamentDefensePowers = new int[3];
+		public string HeroTournamentOffense = string.Empty;
+		/// <summary>The user entered against (0 none) and the entries made today.</summary>
+		public uint HeroTournamentTargetKey;
+		public int HeroTournamentEnterCount;
+		public DateTime HeroTournamentEnterDay = DateTime.MinValue;
+		public List<HeroTournamentMatch> HeroTournamentHistory = new List<HeroTournamentMatch>();
+	}
+
 	public partial class Api
 	{
 		public const int ERROR_NOT_FOUND_ARENA_USERKEY = 245;
+		public const int ERROR_GAME_HEROTOURNAMENT_NOT_FOUND_MATCHING_USER = 350;
+		public const int ERROR_GAME_HEROTOURNAMENT_NO_PLAY_COUNT = 354;
+		public const int ERROR_GAME_HEROTOURNAMENT_RETRY_COOL_TIME = 355;
+		/// <summary>Targets listed for a challenge.</summary>
+		public const int HeroTournamentTargets = 3;
+		public const int ERROR_GAME_NOTENOUGH_STAMINA = 256;
+		public const int ERROR_NOT_FOUND_RAID_USERKEY = 301;
 		public const int ERROR_GAME_NOTENOUGH_PSTAMINA = 295;
 
 		/// <summary>Arena points lost by a defeat (never below zero).</summary>
@@ -60,6 +107,27 @@ namespace GameServerStandIn
 			Add("ArenaService.getMyRankings", GetArenaMyRankings);
 			Add("ArenaService.getMyRecord", GetArenaMyRecord);
 			Add("ArenaService.getMyArenaReward", c => Reply());
+
+			// Raids: UIRaid and UISingleRaid (entry), PlayRaid (defeat), UISelectRewardRaid (clear).
+			Add("CharacterService.getCharactersSimpleInfo", GetCharactersSimpleInfo);
+			Add("RaidService.getRaidCharacterInfos", GetRaidCharacterInfos);
+			Add("RaidService.enterRaid", EnterRaid);
+			Add("RaidService.exitRaid", ExitRaid);
+			Add("RaidService.finishRaid", FinishRaid);
+
+			// Hero tournament: UIHeroTournament, UIHeroTournamentBattleReady, PlayTournament,
+			// UITournamentRank.
+			Add("HeroTournamentService.getMyHeroTournament", GetMyHeroTournament);
+			Add("HeroTournamentService.updateHeroTournamentDefenseDeck", UpdateHeroTournamentDefenseDeck);
+			Add("HeroTournamentService.getEnemyInfos", GetHeroTournamentEnemyInfos);
+			Add("HeroTournamentService.enterHeroTournament", EnterHeroTournament);
+			Add("HeroTournamentService.playHeroTournament", PlayHeroTournament);
+			Add("HeroTournamentService.finishHeroTournament", FinishHeroTournament);
+			Add("HeroTournamentService.getMyHeroTournamentHistory", GetMyHeroTournamentHistory);
+			Add("HeroTournamentService.refreshRetryCoolTime", RefreshHeroTournamentRetryCoolTime);
+			Add("HeroTournamentService.getTopRankings", GetHeroTournamentTopRankings);
+			Add("HeroTournamentService.getMyRankings", GetHeroTournamentMyRankings);
+			Add("HeroTournamentService.getAlliesRanks", GetHeroTournamentAlliesRanks);
 		}
 
 		public void StopPvp()
@@ -327,6 +395,528 @@ namespace GameServerStandIn
 				"bestConsecutiveWin", u.BestConsecutiveWin.ToString(),
 				"bestConsecutiveLose", u.BestConsecutiveLose.ToString(),
 				"bestArenaTitle", u.ArenaTitle.ToString()));
+		}
+
+		#endregion
+
+		#region Hero tournament
+
+		private static string TimeText(DateTime time)
+		{
+			return (time == DateTime.MinValue ? new DateTime(1900, 1, 1) : time).ToString(TimeFormat);
+		}
+
+		/// <summary>
+		/// The ranked users by place. The generated arena users hold the first places with their
+		/// heroes spread over the three parties.
+		/// </summary>
+		private List<User> HeroTournamentRanking()
+		{
+			List<User> bots = ArenaBots();
+			for (int i = 0; i < bots.Count; i++)
+				if (bots[i].HeroTournamentRank == 0 && !ArenaUsers().Exists(u => u.HeroTournamentRank == bots.Count - i))
+				{
+					bots[i].HeroTournamentRank = bots.Count - i;
+					for (int p = 0; p < 3; p++)
+						bots[i].HeroTournamentDefense[p][0] = bots[i].Characters[p % bots[i].Characters.Count].Key;
+				}
+			return ArenaUsers().Where(u => u.HeroTournamentRank > 0).OrderBy(u => u.HeroTournamentRank).ToList();
+		}
+
+		/// <summary>The trophies an hour at a place: the rate of the smallest place bound at or past it.</summary>
+		private int HeroTournamentTrophyRate(int rank)
+		{
+			if (rank <= 0)
+				return 0;
+			int rate = 0, bound = int.MaxValue;
+			foreach (System.Text.Json.JsonProperty p in Extra("etc", "heroTournamentAccumTrophyAmountPerHourByRank").EnumerateObject())
+			{
+				int b = int.Parse(p.Name);
+				if (rank <= b && b < bound)
+				{
+					bound = b;
+					rate = p.Value.GetInt32();
+				}
+			}
+			return rate;
+		}
+
+		/// <summary>Adds the trophies earned at the current place since the last update, as whole minutes.</summary>
+		private void AccrueTrophies(User u, DateTime now)
+		{
+			int minutes = (int)(now - u.HeroTournamentLastAccumTrophyUpdateTime).TotalMinutes;
+			u.HeroTournamentAccumTrophy += (int)(minutes * (HeroTournamentTrophyRate(u.HeroTournamentRank) / 60f));
+			u.HeroTournamentLastAccumTrophyUpdateTime = now;
+		}
+
+		/// <summary>
+		/// A user's tournament row as TournamentInfo.SetTournamentInfoByHashtable reads it (all
+		/// strings), with the first defense party's characters by key.
+		/// </summary>
+		private Dictionary<string, object> HeroTournamentRow(User u)
+		{
+			Character leader = DeckCharacters(u).FirstOrDefault() ?? u.Characters.FirstOrDefault();
+			Dictionary<string, object> row = Reply(
+				"userKey", u.Key.ToString(),
+				"rank", u.HeroTournamentRank.ToString(),
+				"beforeRank", u.HeroTournamentBeforeRank.ToString(),
+				"matchCount", u.HeroTournamentMatchCount.ToString(),
+				"winCount", u.HeroTournamentWinCount.ToString(),
+				"nickName", u.Nickname,
+				"arenaTitle", u.ArenaTitle.ToString(),
+				"exp", u.Exp.ToString(),
+				"accumTrophy", u.HeroTournamentAccumTrophy.ToString(),
+				"startPlayTime", TimeText(u.HeroTournamentStartPlayTime),
+				"endPlayTime", TimeText(u.HeroTournamentEndPlayTime),
+				"lastAccumTrophyUpdateTime", TimeText(u.HeroTournamentLastAccumTrophyUpdateTime),
+				"lastRankUpdateTime", TimeText(u.HeroTournamentLastRankUpdateTime),
+				"characterKey", leader == null ? "0" : leader.Key.ToString(),
+				"characterID", leader == null ? "0" : leader.ID.ToString(),
+				"characterExp", leader == null ? "0" : leader.Exp.ToString(),
+				"characterEnchantCount", leader == null ? "0" : leader.EnchantCount.ToString(),
+				"defenseDeckPowers", string.Join(",", u.HeroTournamentDefensePowers));
+			Dictionary<string, object> characters = new Dictionary<string, object>();
+			for (int p = 0; p < 3; p++)
+			{
+				row["defenseDeck" + (p + 1)] = string.Join(",", u.HeroTournamentDefense[p]);
+				foreach (uint key in u.HeroTournamentDefense[p])
+				{
+					Character ch = key == 0 ? null : u.Hero(key);
+					if (ch != null && p == 0)
+						characters[key.ToString()] = Reply(
+							"characterID", ch.ID.ToString(),
+							"exp", ch.Exp.ToString(),
+							"enchantCount", ch.EnchantCount.ToString(),
+							"ultimateCount", ch.UltimateCount.ToString());
+				}
+			}
+			row["characters"] = characters;
+			return row;
+		}
+
+		/// <summary>Entries made today (the count starts again at times.dungeonRetryDailyResetHour).</summary>
+		private int HeroTournamentEntries(User u, DateTime now)
+		{
+			DateTime day = now.AddHours(-ExtraInt("times", "dungeonRetryDailyResetHour")).Date;
+			if (u.HeroTournamentEnterDay != day)
+			{
+				u.HeroTournamentEnterDay = day;
+				u.HeroTournamentEnterCount = 0;
+			}
+			return u.HeroTournamentEnterCount;
+		}
+
+		private Tables.Record HeroTournamentDungeon()
+		{
+			return tables.Table("DataDungeon").Values.FirstOrDefault(d => d.EnumID == "HERO_TOURNAMENT");
+		}
+
+		/// <summary>UserInfo.DungeonRetry: the tournament's entries today under its battle area.</summary>
+		private Dictionary<string, object> HeroTournamentRetry(User u, DateTime now)
+		{
+			Tables.Record dungeon = HeroTournamentDungeon();
+			string day = TimeText(now);
+			Dictionary<string, object> dungeons = new Dictionary<string, object>();
+			if (dungeon != null)
+				dungeons[dungeon.Num("BATTLEAREA_ID").ToString()] = Reply("enterCount", HeroTournamentEntries(u, now), "lastUpdateDateTime", day);
+			return Reply("dungeons", dungeons, "lastUpdateDateTime", day);
+		}
+
+		// UIHeroTournament.OnNetworkCallback_GetMyHeroTournament.
+		private Dictionary<string, object> GetMyHeroTournament(Call c)
+		{
+			User u = c.Account.User;
+			HeroTournamentRanking();
+			AccrueTrophies(u, DateTime.Now);
+			return Reply("myHeroTournamentInfo", HeroTournamentRow(u));
+		}
+
+		// UIHeroTournament.OnClickClosePopup: the three defense parties' keys and "power,power,power".
+		// The first defense deck enters the user at the last place.
+		private Dictionary<string, object> UpdateHeroTournamentDefenseDeck(Call c)
+		{
+			User u = c.Account.User;
+			uint[][] decks = new uint[3][];
+			for (int p = 0; p < 3; p++)
+			{
+				decks[p] = new uint[5];
+				List<uint> keys = KeyList(c.Arg(p), true);
+				if (keys.Count == 0 || keys.Count > 5 || keys.Exists(k => u.Hero(k) == null))
+					return Error(ERROR_SYSTEM_WRONG_PACKET_PARAMETER, "defense party " + (p + 1) + " not valid");
+				keys.CopyTo(decks[p]);
+			}
+			u.HeroTournamentDefense = decks;
+			string[] powers = c.Arg(3).Split(',');
+			for (int p = 0; p < 3; p++)
+				u.HeroTournamentDefensePowers[p] = p < powers.Length ? Int(powers[p]) : 0;
+			if (u.HeroTournamentRank == 0)
+			{
+				u.HeroTournamentRank = HeroTournamentRanking().Count + 1;
+				u.HeroTournamentLastAccumTrophyUpdateTime = DateTime.Now;
+			}
+			return Reply();
+		}
+
+		// UIHeroTournament.OnNetworkCallback_GetEnemyInfos: my rank. The nearest ranked users
+		// above (or, for the first place, below) are the targets.
+		private Dictionary<string, object> GetHeroTournamentEnemyInfos(Call c)
+		{
+			User u = c.Account.User;
+			List<User> ranking = HeroTournamentRanking().Where(o => o != u).ToList();
+			List<User> above = ranking.Where(o => u.HeroTournamentRank == 0 || o.HeroTournamentRank < u.HeroTournamentRank).ToList();
+			List<User> targets = above.Count > 0
+				? above.Skip(Math.Max(0, above.Count - HeroTournamentTargets)).ToList()
+				: ranking.Take(HeroTournamentTargets).ToList();
+			return Reply("enemyInfos", targets.Select(o => (object)HeroTournamentRow(o)).ToList());
+		}
+
+		// UIHeroTournament.OnClickChallengeTarget: target, my three parties and powers, leader
+		// strings. An entry needs a defense deck, an entry left today (the dungeon's ENTER_COUNT)
+		// and the retry cool time (times.heroTouranmentRetryCoolTime minutes) passed.
+		private Dictionary<string, object> EnterHeroTournament(Call c)
+		{
+			User u = c.Account.User;
+			DateTime now = DateTime.Now;
+			User target = ArenaUser(UInt(c.Arg(0)));
+			Tables.Record dungeon = HeroTournamentDungeon();
+			if (u.HeroTournamentRank == 0)
+				return Error(ERROR_SYSTEM_WRONG_PACKET_PARAMETER, "no defense deck");
+			if (target == null || target == u || target.HeroTournamentRank == 0)
+				return Error(ERROR_GAME_HEROTOURNAMENT_NOT_FOUND_MATCHING_USER, "no target " + c.Arg(0));
+			if (dungeon == null || HeroTournamentEntries(u, now) >= dungeon.Num("ENTER_COUNT"))
+				return Error(ERROR_GAME_HEROTOURNAMENT_NO_PLAY_COUNT, "no entry left");
+			if ((now - u.HeroTournamentEndPlayTime).TotalMinutes < ExtraInt("times", "heroTouranmentRetryCoolTime"))
+				return Error(ERROR_GAME_HEROTOURNAMENT_RETRY_COOL_TIME, "retry cool time");
+			u.HeroTournamentEnterCount++;
+			u.HeroTournamentTargetKey = target.Key;
+			u.HeroTournamentStartPlayTime = now;
+
+			List<Character> defense = target.HeroTournamentDefense.SelectMany(p => p).Distinct()
+				.Select(k => k == 0 ? null : target.Hero(k)).Where(ch => ch != null).ToList();
+			return Reply(
+				"dungeonRetry", HeroTournamentRetry(u, now),
+				"characters", defense.Select(ch => (object)CharacterRow(ch)).ToList(),
+				"equipItems", EquipRows(target, defense),
+				"nationSkill", NationSkillRow(target));
+		}
+
+		// UIHeroTournamentBattleReady.OnClickChallenge: the offense parties' keys in party order.
+		private Dictionary<string, object> PlayHeroTournament(Call c)
+		{
+			User u = c.Account.User;
+			if (u.HeroTournamentTargetKey == 0)
+				return Error(ERROR_GAME_HEROTOURNAMENT_NOT_FOUND_MATCHING_USER, "not entered");
+			u.HeroTournamentOffense = c.Arg(0);
+			return Reply();
+		}
+
+		// PlayTournament.OnNetworkCallback_FinishTournament: target, result (1 win), play time, end
+		// time. Beating a target placed above takes its place and gives it the user's; both
+		// collect the trophies of their old places first. A finish against another than the
+		// target entered against answers "error" with the retry counts.
+		private Dictionary<string, object> FinishHeroTournament(Call c)
+		{
+			User u = c.Account.User;
+			DateTime now = DateTime.Now;
+			User target = ArenaUser(UInt(c.Arg(0)));
+			if (target == null || target.Key != u.HeroTournamentTargetKey)
+				return Reply(
+					"error", ERROR_GAME_HEROTOURNAMENT_NOT_FOUND_MATCHING_USER,
+					"dungeonRetry", HeroTournamentRetry(u, now),
+					"endPlayTime", TimeText(u.HeroTournamentEndPlayTime),
+					"accumTrophy", u.HeroTournamentAccumTrophy,
+					"lastAccumTrophyUpdateTime", TimeText(u.HeroTournamentLastAccumTrophyUpdateTime));
+
+			bool win = Int(c.Arg(1)) == 1;
+			int myRank = u.HeroTournamentRank;
+			int targetRank = target.HeroTournamentRank;
+			AccrueTrophies(u, now);
+			AccrueTrophies(target, now);
+			if (win && targetRank < myRank)
+			{
+				u.HeroTournamentBeforeRank = myRank;
+				target.HeroTournamentBeforeRank = targetRank;
+				u.HeroTournamentRank = targetRank;
+				target.HeroTournamentRank = myRank;
+				u.HeroTournamentLastRankUpdateTime = target.HeroTournamentLastRankUpdateTime = now;
+			}
+			u.HeroTournamentMatchCount++;
+			if (win)
+				u.HeroTournamentWinCount++;
+			u.HeroTournamentEndPlayTime = now;
+			u.HeroTournamentTargetKey = 0;
+			u.HeroTournamentHistory.Insert(0, new HeroTournamentMatch { Target = target, MyRank = myRank, TargetRank = targetRank, IsWin = win, EndPlayTime = now });
+			target.HeroTournamentHistory.Insert(0, new HeroTournamentMatch { Target = u, MyRank = targetRank, TargetRank = myRank, IsWin = !win, EndPlayTime = now });
+
+			return Reply(
+				"endPlayTime", TimeText(now),
+				"accumTrophy", u.HeroTournamentAccumTrophy,
+				"lastAccumTrophyUpdateTime", TimeText(u.HeroTournamentLastAccumTrophyUpdateTime),
+				"targetRank", u.HeroTournamentRank,
+				"rank", target.HeroTournamentRank);
+		}
+
+		// TournamentInfo.SetArrayHistory: the user's matches, latest first, all strings.
+		private Dictionary<string, object> GetMyHeroTournamentHistory(Call c)
+		{
+			List<object> list = new List<object>();
+			foreach (HeroTournamentMatch m in c.Account.User.HeroTournamentHistory)
+			{
+				Character leader = DeckCharacters(m.Target).FirstOrDefault() ?? m.Target.Characters.FirstOrDefault();
+				list.Add(Reply(
+					"targetUserKey", m.Target.Key.ToString(),
+					"targetUserExp", m.Target.Exp.ToString(),
+					"myRank", m.MyRank.ToString(),
+					"targetRank", m.TargetRank.ToString(),
+					"isWin", m.IsWin ? "1" : "0",
+					"targetLeaderCharacterInfo", leader == null ? "0,1,0,0" : leader.ID + "," + CharacterLevel(leader) + "," + leader.EnchantCount + "," + m.Target.ArenaTitle,
+					"targetNickName", m.Target.Nickname,
+					"endPlayTime", TimeText(m.EndPlayTime)));
+			}
+			return Reply("myHeroTournamentHistory", list);
+		}
+
+		/// <summary>A character's level: the thresholds of its exp table its exp has passed, plus one.</summary>
+		private int CharacterLevel(Character ch)
+		{
+			Tables.Record actor = tables.Get("DataActor", ch.ID);
+			Tables.Record balance = actor == null ? null : tables.Get("DataBalance", (uint)actor.Num("EXP_TABLE"));
+			List<string> levels = balance == null ? new List<string>() : balance.List("LEVEL");
+			int level = 1;
+			while (level < levels.Count && ch.Exp >= int.Parse(levels[level - 1]))
+				level++;
+			return level;
+		}
+
+		// UIHeroTournament.OnNetworkCallback_RefreshRetryCoolTime (GameHelper.SetMyGoods): ends the
+		// cool time for prices.refreshHeroTournamentRetryCoolTime cash.
+		private Dictionary<string, object> RefreshHeroTournamentRetryCoolTime(Call c)
+		{
+			User u = c.Account.User;
+			int price = ExtraInt("prices", "refreshHeroTournamentRetryCoolTime");
+			if (u.Cash < price)
+				return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
+			u.Cash -= price;
+			u.HeroTournamentEndPlayTime = DateTime.MinValue;
+			return Reply("goodsType", 2, "goods", u.Cash);
+		}
+
+		// UITournamentRank: a page of 20 of the ranking, the rows around the user, the allies' places.
+		private Dictionary<string, object> GetHeroTournamentTopRankings(Call c)
+		{
+			int page = Math.Max(0, Int(c.Arg(0)));
+			return Reply("rankUsers", HeroTournamentRanking().Skip(page * ArenaRankPage).Take(ArenaRankPage).Select(u => (object)HeroTournamentRow(u)).ToList());
+		}
+
+		private Dictionary<string, object> GetHeroTournamentMyRankings(Call c)
+		{
+			List<User> ranking = HeroTournamentRanking();
+			int index = Math.Max(0, ranking.IndexOf(c.Account.User));
+			return Reply("rankUsers", ranking.Skip(Math.Max(0, index - 5)).Take(11).Select(u => (object)HeroTournamentRow(u)).ToList());
+		}
+
+		private Dictionary<string, object> GetHeroTournamentAlliesRanks(Call c)
+		{
+			List<object> list = new List<object>();
+			foreach (uint key in KeyList(c.Arg(0), true))
+			{
+				User ally = ArenaUser(key);
+				if (ally != null)
+					list.Add(Reply("userKey", key.ToString(), "rank", ally.HeroTournamentRank.ToString()));
+			}
+			return Reply("alliesRanks", list);
+		}
+
+		#endregion
+
+		#region Raid
+
+		/// <summary>The chests of each raid's users once drawn, by "dungeon:channel:user" (channel 0 for a single raid).</summary>
+		private readonly Dictionary<string, string> raidChests = new Dictionary<string, string>();
+		private readonly Random pvpRandom = new Random();
+
+		/// <summary>"a,b;c" or "k,s;k,s": the first number of each entry (or every number with all).</summary>
+		private static List<uint> KeyList(string list, bool all)
+		{
+			List<uint> keys = new List<uint>();
+			foreach (string entry in list.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+				foreach (string key in all ? entry.Split(',') : new[] { entry.Split(',')[0] })
+				{
+					uint k = UInt(key.Trim());
+					if (k != 0)
+						keys.Add(k);
+				}
+			return keys;
+		}
+
+		// DeckInfo / UISingleRaid.RaidPartyInfo / TournamentInfo.PartyInfo.SetCharactersSimpleInfo:
+		// the listed characters of the user (key 0 is an empty slot) and its nation skills.
+		private Dictionary<string, object> GetCharactersSimpleInfo(Call c)
+		{
+			User u = c.Account.User;
+			List<object> list = new List<object>();
+			foreach (uint key in KeyList(c.Arg(0), true))
+			{
+				Character ch = u.Hero(key);
+				if (ch != null)
+					list.Add(Reply(
+						"characterKey", ch.Key.ToString(),
+						"exp", ch.Exp.ToString(),
+						"enchantCount", ch.EnchantCount.ToString(),
+						"ultimateCount", ch.UltimateCount.ToString()));
+			}
+			return Reply("charactersSimpleInfo", list, "nationSkill", NationSkillRow(u));
+		}
+
+		/// <summary>
+		/// The other raid members' characters (UIRaid.SettingRaidPartyCharacterInfos): each a
+		/// character row with its user key, their worn equipment and each user's nation skills.
+		/// </summary>
+		private Dictionary<string, object> RaidParty(string characterKeys, string userKeys)
+		{
+			List<object> characters = new List<object>();
+			List<object> equipItems = new List<object>();
+			List<object> nationSkills = new List<object>();
+			HashSet<uint> wanted = new HashSet<uint>(KeyList(characterKeys, true));
+			foreach (uint userKey in KeyList(userKeys, false))
+			{
+				Account other = server.Accounts.ByUserKey(userKey);
+				if (other == null)
+					continue;
+				List<Character> party = other.User.Characters.Where(ch => wanted.Contains(ch.Key)).ToList();
+				foreach (Character ch in party)
+				{
+					Dictionary<string, object> row = CharacterRow(ch);
+					row["userKey"] = userKey.ToString();
+					characters.Add(row);
+				}
+				equipItems.AddRange(EquipRows(other.User, party));
+				Dictionary<string, object> skills = NationSkillRow(other.User);
+				skills["userKey"] = userKey.ToString();
+				nationSkills.Add(skills);
+			}
+			return Reply("characters", characters, "equipItems", equipItems, "nationSkills", nationSkills);
+		}
+
+		// UIRaid.OnNetworkCallback_GetRaidCharacterInfos: characterKeys, userKeys of members.
+		private Dictionary<string, object> GetRaidCharacterInfos(Call c)
+		{
+			return RaidParty(c.Arg(0), c.Arg(1));
+		}
+
+		// UIRaid / UISingleRaid.OnNetworkCallback_EnterRaid: channelID (0 single), dungeonID, the
+		// other members' characterKeys and userKeys. Entering takes the dungeon's COST_STAMINA.
+		private Dictionary<string, object> EnterRaid(Call c)
+		{
+			User u = c.Account.User;
+			Tables.Record dungeon = tables.Get("DataDungeon", UInt(c.Arg(1)));
+			if (dungeon == null)
+				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no dungeon " + c.Arg(1));
+			int cost = (int)dungeon.Num("COST_STAMINA");
+			if (u.Stamina < cost)
+				return Error(ERROR_GAME_NOTENOUGH_STAMINA, "not enough stamina");
+			u.Stamina -= cost;
+			u.RaidDungeonID = UInt(c.Arg(1));
+			u.RaidChannelID = Int(c.Arg(0));
+			Dictionary<string, object> reply = RaidParty(c.Arg(2), c.Arg(3));
+			reply["restStamina"] = u.Stamina;
+			return reply;
+		}
+
+		// PlayRaid.OnNetworkCallback_ExitRaid: play time. The raid is lost; nothing is given.
+		private Dictionary<string, object> ExitRaid(Call c)
+		{
+			c.Account.User.RaidDungeonID = 0;
+			return Reply();
+		}
+
+		/// <summary>
+		/// A raid user's two chests, "id,count;id,count", drawn once per raid and user from the
+		/// dungeon's drop entries (DataDropInfo of TYPE 8 or 10, "M_ID,count" or "E_ID,count").
+		/// </summary>
+		private string RaidChests(uint dungeonID, int channelID, uint userKey)
+		{
+			string name = dungeonID + ":" + channelID + ":" + userKey;
+			string chests;
+			if (raidChests.TryGetValue(name, out chests))
+				return chests;
+			List<string> drops = tables.Table("DataDropInfo").Values
+				.Where(d => d.Num("DUNGEON_ID") == dungeonID && (d.Num("TYPE") == 8 || d.Num("TYPE") == 10))
+				.SelectMany(d => d.Str("RANDOM_VALUE").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+				.Where(v => v.StartsWith("M_") || v.StartsWith("E_")).ToList();
+			List<string> picks = new List<string>();
+			for (int i = 0; i < 2; i++)
+			{
+				if (drops.Count == 0)
+				{
+					picks.Add("0,0");
+					continue;
+				}
+				string[] drop = drops[pvpRandom.Next(drops.Count)].Split(',');
+				picks.Add(tables.IDOfEnum(drop[0].Trim()) + "," + (drop.Length > 1 ? Int(drop[1].Trim()) : 1));
+			}
+			return raidChests[name] = string.Join(";", picks);
+		}
+
+		// UISelectRewardRaid.OnNetworkCallback_FinishRaid: isBuyRewardExtra, party "userKey,server;..",
+		// characters "key,maxed;..", play time, end time. The user gets its chest (and the extra
+		// chest when bought for prices.raidPremiumItem cash) and the dungeon's COST_STAMINA in exp;
+		// a level reached refills the stamina by the new level's cap. The party's chests are
+		// named for display.
+		private Dictionary<string, object> FinishRaid(Call c)
+		{
+			User u = c.Account.User;
+			uint dungeonID = u.RaidDungeonID;
+			Tables.Record dungeon = tables.Get("DataDungeon", dungeonID);
+			if (dungeon == null)
+				return Error(ERROR_NOT_FOUND_RAID_USERKEY, "no raid entered");
+			bool extra = Int(c.Arg(0)) == 1;
+			int price = ExtraInt("prices", "raidPremiumItem");
+			if (extra && u.Cash < price)
+				return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
+			if (extra)
+				u.Cash -= price;
+
+			string chests = RaidChests(dungeonID, u.RaidChannelID, u.Key);
+			List<object> rewardItemInfos = new List<object>();
+			string[] mine = chests.Split(';');
+			for (int i = 0; i < (extra ? 2 : 1); i++)
+			{
+				string[] chest = mine[i].Split(',');
+				uint id = UInt(chest[0]);
+				if (id == 0)
+					continue;
+				ItemStack stack = u.AddItem(id, Int(chest[1]));
+				rewardItemInfos.Add(stack.Key + "," + id + "," + chest[1]);
+			}
+
+			int level = UserLevel(u);
+			u.Exp += (int)dungeon.Num("COST_STAMINA");
+			int newLevel = UserLevel(u);
+			int addStamina = 0;
+			if (newLevel > level)
+			{
+				Tables.Record caps = tables.Get("DataBalance", 1100011);
+				List<string> levels = caps == null ? new List<string>() : caps.List("LEVEL");
+				addStamina = newLevel - 1 < levels.Count ? int.Parse(levels[newLevel - 1]) : 0;
+				u.Stamina += addStamina;
+			}
+
+			List<object> party = new List<object>();
+			if (u.RaidChannelID != 0)
+				foreach (uint key in KeyList(c.Arg(1), false))
+					if (key != u.Key)
+						party.Add(Reply("userKey", key.ToString(), "rewardItemIDs", RaidChests(dungeonID, u.RaidChannelID, key)));
+			u.RaidDungeonID = 0;
+
+			return Reply(
+				"rewardItemInfos", rewardItemInfos,
+				"cash", u.Cash,
+				"gold", u.Gold,
+				"userExp", u.Exp,
+				"addStamina", addStamina,
+				"myRewardItemIDs", chests,
+				"partyRewardItemIDs", party);
 		}
 
 		#endregion
