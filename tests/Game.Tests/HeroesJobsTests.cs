@@ -710,4 +710,77 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(9900, Root.Instance.UserInfo.Gold);
 		Assert.Equal(new uint[] { 0, 0 }, u.Worn[0].Sockets);
 	}
+
+	/// <summary>
+	/// The formation panel of the unit screen, its deck cache loaded: its mode part (Normal or
+	/// JoinParty) and the join button's label beside its background image, which its label refresh
+	/// reads.
+	/// </summary>
+	static UIFormation FormationPanel(UIUnit unit)
+	{
+		UIFormation formation = Part<UIFormation>("Formation", null, false);
+		formation.uiUnit = unit;
+		formation.panelFormation = EmptyList(formation.gameObject);
+		formation.state = Part<XSUIState>("State", formation.gameObject);
+		new GameObject("Normal").transform.parent = formation.state.transform;
+		new GameObject("JoinParty").transform.parent = formation.state.transform;
+		formation.labelFormationInfo = Part<UILabel>("labelFormationInfo", formation.gameObject);
+		formation.labelDeckPower = Part<UILabel>("labelDeckPower", formation.gameObject);
+		GameObject join = new GameObject("btnJoinDeck");
+		formation.labelJoinDeck = Part<UILabel>("labelJoinDeck", join);
+		Part<UISlicedSprite>("Image", join);
+		formation.ResetSaveDeckInfo();
+		return formation;
+	}
+
+	// Formation: a hero picked in the list joins the shown deck in the slot tapped; the server's
+	// answer fills the slot and the panel goes back to its normal mode.
+	[Fact]
+	public void FormationPutsTheHeroInTheTappedSlot()
+	{
+		Character hero = null;
+		User u = LogIn(user => hero = user.AddHero(100001));
+		List<UIUnit.State> unitStates = new List<UIUnit.State>();
+		Messenger<UIUnit.State>.AddListener("OnChangeState", unitStates.Add);
+		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		UIUnit unit = Part<UIUnit>("Unit", null, false);
+		unit.SelectedCharacterInfo = Hero(hero);
+		UIFormation formation = FormationPanel(unit);
+		Set(formation, "selectedCharacterInfo", Hero(hero));
+
+		Call(formation, "OnClickJoinDeck", formation.gameObject);
+		Assert.Equal("JoinParty", formation.state.GetActive().name);
+		Call(formation, "OnClickCharterFrame", new GameObject("CharacterFrame2"));
+		RunUntilIdle();
+
+		Assert.Same(Hero(hero), Root.Instance.UserInfo.GetCurrentDeckInfo().GetCharInfo(2));
+		Assert.True(formation.IsExistCharacterInCurrentDeck(Hero(hero)));
+		Assert.Equal("Normal", formation.state.GetActive().name);
+		Assert.Equal(new[] { UIUnit.State.FORMATION_SELECT_DECKSLOT, UIUnit.State.NORMAL }, unitStates);
+		Assert.Equal(hero.Key, u.Decks[0].Slots[2]);
+	}
+
+	// Decks: a bought deck starts with the selected deck's leader; choosing it makes it the
+	// selected deck on the server and in UserInfo.
+	[Fact]
+	public void BoughtDeckCanBeSelected()
+	{
+		User u = LogIn();
+		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		UIFormation formation = FormationPanel(Part<UIUnit>("Unit", null, false));
+
+		Call(formation, "OnClickAddDeckCount", formation.gameObject);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+		DeckInfo bought = Root.Instance.UserInfo.GetCurrentDeckInfo(1);
+		Assert.Equal(u.Decks[1].Key, bought.Key);
+		Assert.Same(Root.Instance.UserInfo.GetCurrentDeckInfo(0).GetCharInfo(0), bought.GetCharInfo(0));
+		Assert.Equal(70, Root.Instance.UserInfo.Cash);
+
+		Call(formation, "ChangeDeckIndex", 1);
+		Call(formation, "UpdateSelectedDeckKey");
+		RunUntilIdle();
+		Assert.Equal(1, Root.Instance.UserInfo.DeckIndex);
+		Assert.Equal((int)bought.Key, u.SelectedDeckKey);
+	}
 }

@@ -308,13 +308,14 @@ namespace GameServerStandIn
 			return a == null ? 0 : (int)a.Num("GRADE");
 		}
 
-		/// <summary>The exp of a character's top level: the last threshold of its exp table.</summary>
+		/// <summary>The exp of a character's top level: its exp table's entry MAX_LEVEL - 1 (CharInfo.GetMaxLevelExp).</summary>
 		private int MaxExp(uint characterID)
 		{
 			Tables.Record a = tables.Get("DataActor", characterID);
 			Tables.Record balance = a == null ? null : tables.Get("DataBalance", (uint)a.Num("EXP_TABLE"));
 			List<string> levels = balance == null ? new List<string>() : balance.List("LEVEL");
-			return levels.Count == 0 ? 0 : int.Parse(levels[levels.Count - 1]);
+			int top = (int)a.Num("MAX_LEVEL") - 1;
+			return top < 0 || top >= levels.Count ? 0 : int.Parse(levels[top]);
 		}
 
 		private bool Spend(User u, int gold)
