@@ -82,6 +82,7 @@ public class BattleSystem : MonoBehaviour
 	public BATTLE_BOUND battleBound = new BATTLE_BOUND();
 
 	protected BattleMessenger battleMessenger = new BattleMessenger();
+	protected HashSet<BattleActor> deadActors = new HashSet<BattleActor>();
 	protected BattleActor[] commonTargets = new BattleActor[(int)EActorSide.MaxSide];
 	protected BattleActor skillLockActor;
 	protected BattleActor bulletTimeActor;
@@ -133,6 +134,8 @@ public class BattleSystem : MonoBehaviour
 
 	protected virtual void OnEnable()
 	{
+		// The battle system the scene switches on is the one the fighters ask.
+		Instance = this;
 		Messenger<float>.AddListener("OnAllyMoveToBattlePoint", OnAllyMoveToBattlePoint);
 		Messenger.AddListener("OnBuffAlly", OnBuffAlly);
 		Messenger.AddListener("OnBuffEnemy", OnBuffEnemy);
@@ -159,6 +162,7 @@ public class BattleSystem : MonoBehaviour
 	protected virtual void Update()
 	{
 		battleMessenger.Process();
+		CheckDeadActors();
 
 		if (!IsPlayableBattle || isEndBattle)
 		{
@@ -167,15 +171,30 @@ public class BattleSystem : MonoBehaviour
 
 		battlePlayTime += Time.deltaTime;
 
-		if (IsCompletedDeadSide(enemyList))
+		if (IsDeadSide(enemyList))
 		{
 			isEndBattle = true;
 			OnEndBattle(true);
 		}
-		else if (IsCompletedDeadSide(allyList))
+		else if (IsDeadSide(allyList))
 		{
 			isEndBattle = true;
 			OnEndBattle(false);
+		}
+	}
+
+	/// <summary>
+	/// Each fighter's fall is handled once, the frame its hp reaches 0.
+	/// </summary>
+	protected void CheckDeadActors()
+	{
+		BattleActor[] actors = actorList.ToArray();
+		for (int i = 0; i < actors.Length; i++)
+		{
+			if (actors[i] != null && !actors[i].isAlive && deadActors.Add(actors[i]))
+			{
+				OnActorDead(actors[i]);
+			}
 		}
 	}
 
@@ -184,10 +203,10 @@ public class BattleSystem : MonoBehaviour
 	#region End
 
 	/// <summary>
-	/// A side is beaten once every actor on it has finished dying; an unsummoned ally does not
-	/// count. An empty side is not beaten.
+	/// A side is beaten once every fighter on it is down; an unsummoned ally does not count. An
+	/// empty side is not beaten.
 	/// </summary>
-	protected bool IsCompletedDeadSide(List<BattleActor> side)
+	protected bool IsDeadSide(List<BattleActor> side)
 	{
 		int counted = 0;
 		for (int i = 0; i < side.Count; i++)
@@ -198,7 +217,7 @@ public class BattleSystem : MonoBehaviour
 				continue;
 			}
 			counted++;
-			if (!actor.IsCompletedDead())
+			if (actor.isAlive)
 			{
 				return false;
 			}
@@ -250,16 +269,10 @@ public class BattleSystem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Tells every actor on the field about a trigger. A finished death also records the monster
-	/// and takes down its health bar.
+	/// Tells every fighter on the field about a trigger.
 	/// </summary>
-	public virtual void BroadcastBattleTrigger(EBattleTrigger trigger, BattleActor triggerTarget, BattleActor triggerSender = null)
+	public void BroadcastBattleTrigger(EBattleTrigger trigger, BattleActor triggerTarget, BattleActor triggerSender = null)
 	{
-		if (trigger == EBattleTrigger.BTR_Dead && triggerTarget != null)
-		{
-			OnActorDead(triggerTarget);
-		}
-
 		BattleActor[] actors = actorList.ToArray();
 		for (int i = 0; i < actors.Length; i++)
 		{
@@ -271,8 +284,8 @@ public class BattleSystem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Killed monsters are remembered by data id for the clear record; the side loses it as its
-	/// common target.
+	/// Killed monsters are remembered by data id for the clear record; a fallen fighter's skill
+	/// no longer locks the others.
 	/// </summary>
 	protected virtual void OnActorDead(BattleActor actor)
 	{
@@ -527,6 +540,7 @@ public class BattleSystem : MonoBehaviour
 		actorList.Clear();
 		allyList.Clear();
 		enemyList.Clear();
+		deadActors.Clear();
 		summonAlly = null;
 		commonTargets = new BattleActor[(int)EActorSide.MaxSide];
 		skillLockActor = null;
@@ -540,6 +554,16 @@ public class BattleSystem : MonoBehaviour
 	public virtual void InitAllyActor()
 	{
 		SpawnParty(GetAllyCharInfos(), EActorSide.Ally, battleBound.center);
+
+		// In a dungeon the hired ally fights from the start; in other battles it waits to be
+		// summoned.
+		AllyInfo dungeonAlly = DungeonSystem.Instance != null ? GameDataManager.Instance.GetDungeonInfo().AllyInfo : null;
+		if (dungeonAlly != null && dungeonAlly.GetMainCharInfo() != null && !dungeonAlly.GetMainCharInfo().IsDie())
+		{
+			CharInfo charInfo = dungeonAlly.GetMainCharInfo();
+			SpawnActor(charInfo.CharacterData, charInfo, EActorSide.Ally, CommonDefine.ALLY_SLOTNO, battleBound.center);
+			return;
+		}
 
 		AllyInfo allyInfo = GameDataManager.Instance.GetBattleInfo().AllyInfo;
 		if (allyInfo != null && allyInfo.GetMainCharInfo() != null)

@@ -54,6 +54,9 @@ namespace GameServerStandIn
 			handlers["CompletionService.getMyCompetionsByJson"] = c => Reply("completions", string.Empty, "rebuy", string.Empty);
 			handlers["UserService.keepalive"] = c => Reply();
 			RegisterHeroes();
+			RegisterMisc();
+			RegisterGuild();
+			RegisterSocial();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)
@@ -68,7 +71,11 @@ namespace GameServerStandIn
 			Dictionary<string, object> reply;
 
 			lock (server.Calls)
+			{
 				server.Calls.Add(packet.Api);
+				if (packet.Encrypted)
+					server.EncryptedCalls++;
+			}
 
 			bool sessionCall = !packet.Api.StartsWith("GlobalService.") && !packet.Api.StartsWith("LoginService.");
 			if (sessionCall)
@@ -84,6 +91,7 @@ namespace GameServerStandIn
 				reply = Error(ERROR_SYSTEM_UNKNOWN_API, "unknown api " + packet.Api);
 			else
 				reply = handler(call);
+			AddPayloads(call, reply);
 
 			if (sessionCall && !reply.ContainsKey("errorCode"))
 				reply["sequence"] = long.Parse(packet.Param(2));
@@ -170,7 +178,7 @@ namespace GameServerStandIn
 				"stamina", u.Stamina,
 				"pstamina", u.PStamina,
 				"arenaTitle", 0,
-				"lastDungeonID", 0,
+				"lastDungeonID", u.LastDungeonID,
 				"staminaUpdatedTime", now,
 				"pstaminaUpdatedTime", now,
 				"selectedDeckKey", u.SelectedDeckKey,
