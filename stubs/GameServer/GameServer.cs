@@ -104,6 +104,7 @@ namespace GameServerStandIn
 		public void Stop()
 		{
 			Api.StopSocial();
+			Api.StopPvp();
 			try
 			{
 				listener.Stop();
