@@ -68,6 +68,7 @@ public class GuildJobsTests : IDisposable
 		ui = NewGuildWindow();
 		ui.gameObject.SetActive(true);
 		Assert.True(EngineLoop.RunUntil(() => ui.CurrentState == UIGuild.State.Idle, 300));
+		EngineLoop.RunFrames(10);
 	}
 
 	/// <summary>Sends a call the way the guild screen sends it, with the named GuildDef.NetworkCallback callback, and waits for the reply.</summary>
@@ -79,6 +80,13 @@ public class GuildJobsTests : IDisposable
 		NetworkManager.Instance.Call(r => { replied = true; done(r); }, r => replied = true, api, args);
 		Assert.True(EngineLoop.RunUntil(() => replied, 300));
 		EngineLoop.RunFrames(2);
+	}
+
+	/// <summary>The confirm button of a guild message box: its GuildDef.MessageBoxCallback with button 1.</summary>
+	static void Confirm(string callback, string data)
+	{
+		Game.GetType("GuildDef.MessageBoxCallback").GetMethod(callback).Invoke(null, new object[] { 1, data });
+		EngineLoop.RunFrames(10);
 	}
 
 	static object Get(object target, string name)
@@ -207,7 +215,8 @@ public class GuildJobsTests : IDisposable
 	#endregion
 
 	// Creating a guild spends its cost and the creator's guild shows them as master; a second
-	// user joins the open guild and finds both in the member list.
+	// user finds it among the recommended guilds, joins it (it is open) and finds both in the
+	// member list, then leaves it.
 	[Fact]
 	public void CreateAndJoinGuild()
 	{
@@ -223,10 +232,18 @@ public class GuildJobsTests : IDisposable
 		uint guildKey = (uint)Get(MyGuild, "key");
 
 		Login("member");
+		IList found = (IList)DataRef((int)GuildDef.View.Office, (int)GuildDef.OfficeTab.Search, typeof(List<>).MakeGenericType(GuildType));
+		Assert.Equal("Knights", (string)Get(found.Cast<object>().Single(), "name"));
 		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
 		Assert.Equal(GuildDef.View.Main, ui.CurrentView);
 		Assert.Equal(new[] { masterKey, Root.Instance.UserInfo.Key }.OrderBy(k => k), MemberKeys(MyGuild).OrderBy(k => k));
 		Assert.False((bool)Get(GuildType, "isMaster"));
+
+		// Leaving: the confirm button of the leave warning.
+		Confirm("OutGuildWarning", string.Empty);
+		Assert.False((bool)Get(GuildType, "isExist"));
+		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
+		Assert.Equal(new[] { masterKey }, server.Api.Guilds.Get(guildKey).Members.Select(m => m.UserKey));
 	}
 
 	/// <summary>Creates a guild for the user logged in and returns its key.</summary>
@@ -351,8 +368,7 @@ public class GuildJobsTests : IDisposable
 
 		ui.SetView(GuildDef.View.Skill);
 		EngineLoop.RunFrames(10);
-		Game.GetType("GuildDef.MessageBoxCallback").GetMethod("SkillLevelUp").Invoke(null, new object[] { 1, "AddMember" });
-		EngineLoop.RunFrames(10);
+		Confirm("SkillLevelUp", "AddMember");
 		object skill = Get(MyGuild, "skill");
 		Assert.Equal(1, skill.GetType().GetMethod("GetLevel").Invoke(skill, new object[] { EGuildSkill.AddMember }));
 		Assert.Equal(0, (int)Get(MyGuild, "gp"));
@@ -451,8 +467,7 @@ public class GuildJobsTests : IDisposable
 		ui.SetView(GuildDef.View.Raid);
 		EngineLoop.RunFrames(10);
 		Click("OnClickOpenDungeon");
-		Game.GetType("GuildDef.MessageBoxCallback").GetMethod("ReceiveRaidRewardWarning").Invoke(null, new object[] { 1, string.Empty });
-		EngineLoop.RunFrames(10);
+		Confirm("ReceiveRaidRewardWarning", string.Empty);
 		Assert.True((bool)Get(GuildType, "isExistRaidRewardDungeon"));
 		Assert.Equal(TimeSpan.FromMinutes(40), (DateTime)Get(MyGuild, "raidRewardEndDateTime") - (DateTime)Get(MyGuild, "raidRewardDateTime"));
 	}
