@@ -1,6 +1,8 @@
 // Stand-in for the Unity player that hosts the game (the engine is not available here): sets up this machine and runs the frames.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 
@@ -19,7 +21,10 @@ namespace GamePlayer
 		public GameServer Server { get; private set; }
 		public string WorkDirectory { get; private set; }
 
-		public static GameHost Start()
+		/// <summary>
+		/// settings are build settings lines ("encrypt = true") that replace the shipped ones.
+		/// </summary>
+		public static GameHost Start(params string[] settings)
 		{
 			GameHost host = new GameHost();
 			host.Server = GameServer.Start();
@@ -27,13 +32,18 @@ namespace GamePlayer
 
 			string data = Path.Combine(host.WorkDirectory, "Data");
 			CopyDirectory(Path.Combine(AppContext.BaseDirectory, "Data", "Resources"), Path.Combine(data, "Resources"));
-			string settings = Path.Combine(data, "Resources", "BuildSettings.txt");
-			File.WriteAllLines(settings, Array.ConvertAll(File.ReadAllLines(settings),
-				line => line.TrimStart().StartsWith("serverUrl") ? "serverUrl = " + host.Server.ConfigUrl : line));
+			string file = Path.Combine(data, "Resources", "BuildSettings.txt");
+			List<string> lines = new List<string>(File.ReadAllLines(file));
+			lines.Add("serverUrl = " + host.Server.ConfigUrl);
+			lines.AddRange(settings);
+			File.WriteAllLines(file, lines);
 
+			host.saved = new object[] { Application.platform, Application.dataPath, Application.persistentDataPath };
 			// A phone: the game signs in through the publisher's SDK only on a mobile platform.
 			Application.platform = RuntimePlatform.Android;
 			Application.dataPath = data;
+			// A settings asset an earlier run in this process loaded is dropped, so this run's is read.
+			UnityEngine.Object.DestroyImmediate(Resources.Load(BuildSettings.RESOURCE_NAME), true);
 			Application.persistentDataPath = Path.Combine(host.WorkDirectory, "persistent");
 			Directory.CreateDirectory(Application.persistentDataPath);
 
@@ -50,9 +60,46 @@ namespace GamePlayer
 		{
 			return EngineLoop.RunUntil(() =>
 			{
+				LogChanges();
 				Scenes.TapWaitingScreen();
 				return InLobby();
 			}, maxFrames);
+		}
+
+		private string lastScene = string.Empty;
+		private readonly Dictionary<MonoBehaviour, string> lastStates = new Dictionary<MonoBehaviour, string>();
+
+		/// <summary>
+		/// Prints each scene load and each state change of the game's state machines (FSM).
+		/// </summary>
+		private void LogChanges()
+		{
+			if (Application.loadedLevelName != lastScene)
+			{
+				lastScene = Application.loadedLevelName;
+				Console.WriteLine("Player: scene " + lastScene);
+			}
+			foreach (MonoBehaviour mb in Resources.FindObjectsOfTypeAll(typeof(MonoBehaviour)))
+			{
+				PropertyInfo state = IsFSM(mb.GetType()) ? mb.GetType().GetProperty("CurrentState") : null;
+				if (state == null)
+					continue;
+				string now = state.GetValue(mb).ToString();
+				string before;
+				if (!lastStates.TryGetValue(mb, out before) || before != now)
+				{
+					lastStates[mb] = now;
+					Console.WriteLine(string.Format("Player: {0} state {1}", mb.GetType().Name, now));
+				}
+			}
+		}
+
+		private static bool IsFSM(Type type)
+		{
+			for (; type != null; type = type.BaseType)
+				if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(FSM<>))
+					return true;
+			return false;
 		}
 
 		public static bool InLobby()
@@ -63,9 +110,17 @@ namespace GamePlayer
 			return lobby != null && lobby.CurrentState == Lobby.State.LOBBY;
 		}
 
+		private object[] saved;
+
+		/// <summary>
+		/// Stops the server, deletes the run's folder and gives the platform settings back.
+		/// </summary>
 		public void Stop()
 		{
 			Server.Stop();
+			Application.platform = (RuntimePlatform)saved[0];
+			Application.dataPath = (string)saved[1];
+			Application.persistentDataPath = (string)saved[2];
 			try
 			{
 				Directory.Delete(WorkDirectory, true);
