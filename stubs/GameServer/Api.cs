@@ -57,6 +57,7 @@ namespace GameServerStandIn
 			RegisterMisc();
 			RegisterGuild();
 			RegisterSocial();
+			RegisterPvp();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)
