@@ -6,11 +6,13 @@ using UnityEngine;
 public class MathHelper
 {
 	/// <summary>
-	/// True with a chance of rate out of max (percent by default): rate 30 passes 30 times in 100.
+	/// True with a chance of rate (1 is always), rolled in max steps: the battle passes its hit
+	/// chance (GameHelper.GetHitChance, 0.25 and up) and critical, block and combo chances as
+	/// rates with 1000 steps, so a rate of 1 never fails (a raid boss never dodges).
 	/// </summary>
 	public static bool IsPercentChanceByFloat(float rate, float max = 100f)
 	{
-		return Random.Range(0f, max) < rate;
+		return Random.Range(0, (int)max) < rate * max;
 	}
 
 	public static bool RandomBoolean()
