@@ -27,6 +27,7 @@ public class StartTests : IDisposable
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
+		DatabaseHelper.UnloadDatabase();
 	}
 
 	static readonly string[] LoginChain =
