@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using GamePlayer;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -13,47 +14,45 @@ using Xunit;
 /// </summary>
 public class HeroesJobsTests : IDisposable
 {
-	GameServer server;
+	GameHost host;
 	Account account;
 
 	public HeroesJobsTests()
 	{
 		EngineLoop.Reset();
-		PlayerPrefs.DeleteAll();
-		Application.dataPath = CoreRulesTests.RepoFile("src");
-		GameObject root = new GameObject("[Root]");
-		root.AddComponent<Root>();
-		new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;
-		server = GameServer.Start();
-		server.Log = line => Console.WriteLine(line);
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
 	}
 
 	public void Dispose()
 	{
-		server.Stop();
-		DatabaseHelper.UnloadDatabase();
+		if (host != null)
+			host.Stop();
 		EngineLoop.Reset();
-		PlayerPrefs.DeleteAll();
 	}
 
-	/// <summary>Logs the test user in through the intro's callback chain, after setup has filled its account.</summary>
+	/// <summary>
+	/// Starts the game as the Player does and runs it to the lobby; setup first fills the account
+	/// this device will log in to.
+	/// </summary>
 	User LogIn(Action<User> setup = null)
 	{
+		host = GameHost.Start();
 		bool created;
-		account = server.Accounts.Login("heroes-test", out created);
+		account = host.Server.Accounts.Login(SystemInfo.deviceUniqueIdentifier, out created);
 		if (setup != null)
 			setup(account.User);
-		DatabaseHelper.LoadDatabase(new StreamReader(new MemoryStream(server.DataFile.Bytes)));
-		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
-		Messenger.AddListener("OnReadyState", () => { });
-		NetworkManager.Instance.Call(r =>
-		{
-			NetworkManager.Instance.ServerProperty.AccountKey = (uint)(long)r["accountKey"];
-			NetworkManager.Instance.ServerProperty.SessionKey = (string)r["sessionKey"];
-			NetworkManager.Instance.CallWithoutProgressUI(Intro.OnNetworkCallback_GetGameExtraInfos, "GlobalService.getGameExtraInfos", "google", "ko", "1");
-		}, "LoginService.login", 1, "heroes-test");
-		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("DungeonService.getMyClearedDungeonIDs") && NetworkManager.Instance.IsEmptyRequest(), 2000));
+		Assert.True(host.RunToLobby(3000));
+		RunUntilIdle();
 		return account.User;
+	}
+
+	/// <summary>The player's YES on the message box the screen asked with.</summary>
+	static void Yes()
+	{
+		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
+		Assert.True(box.activeSelf);
+		box.SendMessage("OnClickTwoButton2");
 	}
 
 	void RunUntilIdle()
@@ -294,7 +293,7 @@ public class HeroesJobsTests : IDisposable
 		Assert.True(combine.CanBeMaterialSecond(Hero(material)));
 		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Hero(material));
 		combine.SendMessage("OnClickCombine", combine.gameObject);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 
 		Assert.Null(Hero(target));
@@ -373,7 +372,7 @@ public class HeroesJobsTests : IDisposable
 		nation.Awake();
 
 		Call(nation, "OnClickLevelUp", nation.gameObject);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 		Assert.Equal(10, Root.Instance.UserInfo.NationSkillUserLevel);
 		Assert.Equal(1, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
@@ -421,7 +420,7 @@ public class HeroesJobsTests : IDisposable
 		detail.characterFrame = MidFrame("CharacterFrame", detail.gameObject);
 
 		Call(detail, "OnRandomExpUp", detail.btnRandomExpUp);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 
 		Assert.Equal(90, Root.Instance.UserInfo.Cash);
@@ -525,7 +524,7 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(new[] { 99, 99, 52 }, Array.ConvertAll(new[] { 0, 1, 2 }, i => inventory.GetInvenItem(UIItemInventory.Tab.Etc, i).bundleCount));
 
 		Call(inventory, "OnClickExtensionInventory", inventory.gameObject);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 		Assert.Equal("(5/60)", inventory.labelInventoryCount.text);
 		Assert.Equal(80, Root.Instance.UserInfo.Cash);
@@ -543,7 +542,7 @@ public class HeroesJobsTests : IDisposable
 		equip.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetDontEquipedItemByID(400001))[0];
 
 		Call(equip, "OnClickEquip", equip.gameObject);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 
 		Assert.Equal(400001u, hero.GetEquipItemBySlotNo(0).id);
@@ -697,14 +696,14 @@ public class HeroesJobsTests : IDisposable
 		socketButton.transform.parent.parent = cell.transform;
 
 		Call(jewel, "OnClickSocket", socketButton);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 		EquipItem sword = hero.GetEquipItemBySlotNo(0);
 		Assert.Equal(430000u, sword.GetJewel(0).id);
 		Assert.Equal(0, Root.Instance.UserInfo.GetEquipItemCountByID(430000));
 
 		Call(jewel, "OnClickUnSocket", socketButton);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 		Assert.Null(sword.GetJewel(0));
 		Assert.Equal(9900, Root.Instance.UserInfo.Gold);
@@ -770,7 +769,7 @@ public class HeroesJobsTests : IDisposable
 		UIFormation formation = FormationPanel(Part<UIUnit>("Unit", null, false));
 
 		Call(formation, "OnClickAddDeckCount", formation.gameObject);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 		DeckInfo bought = Root.Instance.UserInfo.GetCurrentDeckInfo(1);
 		Assert.Equal(u.Decks[1].Key, bought.Key);

@@ -288,6 +288,18 @@ namespace GameServerStandIn
 			return Extra(path).GetDouble();
 		}
 
+		// The hero services call these: a call of two names and an index would otherwise bind to
+		// MiscApi's ExtraInt(group, name, fallback).
+		private int HeroesExtraInt(params object[] path)
+		{
+			return ExtraInt(path);
+		}
+
+		private double HeroesExtraDouble(params object[] path)
+		{
+			return ExtraDouble(path);
+		}
+
 		#endregion
 
 		#region Helpers
@@ -381,10 +393,10 @@ namespace GameServerStandIn
 				return Error(ERROR_GAME_ENCHANT_FAILED, "enchant failed");
 
 			int grade = Grade(target);
-			int max = ExtraInt("maxes", "characterEnchantCountByGrade", grade);
+			int max = HeroesExtraInt("maxes", "characterEnchantCountByGrade", grade);
 			if (target.EnchantCount >= max)
 				return Error(ERROR_GAME_ENCHANT_FAILED, "enchant count at max");
-			int price = (int)Math.Round(ExtraInt("prices", "enchantCharacterByGrade", grade) * Math.Pow(ExtraDouble("etc", "characterEnchantConstValue"), target.EnchantCount + 1), MidpointRounding.ToEven) * keys.Count;
+			int price = (int)Math.Round(HeroesExtraInt("prices", "enchantCharacterByGrade", grade) * Math.Pow(HeroesExtraDouble("etc", "characterEnchantConstValue"), target.EnchantCount + 1), MidpointRounding.ToEven) * keys.Count;
 			if (!Spend(u, price))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 
@@ -396,7 +408,7 @@ namespace GameServerStandIn
 				if (data != null && data.Num("CHARACTER_TYPE") == 2)
 					points += data.Num("STATIC_ENCHANT_RATE") / 10;
 				else
-					points += ExtraDouble("etc", "enchantPointByGradeGap", Grade(material) - grade + 7);
+					points += HeroesExtraDouble("etc", "enchantPointByGradeGap", Grade(material) - grade + 7);
 				u.Characters.Remove(material);
 			}
 			target.EnchantCount = Math.Min(max, target.EnchantCount + (int)(points / 100));
@@ -415,12 +427,12 @@ namespace GameServerStandIn
 			if (data == null || tables.Get("DataActor", (uint)data.Num("UPGRADE_CHAR_ID")) == null)
 				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no upgrade character");
 			int grade = Grade(ch);
-			if (ch.Exp < MaxExp(ch.ID) || ch.EnchantCount < ExtraInt("maxes", "characterEnchantCountByGrade", grade))
+			if (ch.Exp < MaxExp(ch.ID) || ch.EnchantCount < HeroesExtraInt("maxes", "characterEnchantCountByGrade", grade))
 				return Error(ERROR_GAME_ENCHANT_FAILED, "not at max level and enchant");
 			List<KeyValuePair<uint, int>> group = tables.Group((uint)data.Num("UPGRADE_MATERIAL_GROUP"));
 			if (!HasGroup(u, group))
 				return Error(ERROR_GAME_NOTENOUGH_MATERIAL, "not enough material");
-			if (!Spend(u, ExtraInt("prices", "upgradeCharacterByGrade", grade)))
+			if (!Spend(u, HeroesExtraInt("prices", "upgradeCharacterByGrade", grade)))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 
 			ch.ID = (uint)data.Num("UPGRADE_CHAR_ID");
@@ -444,7 +456,7 @@ namespace GameServerStandIn
 			char[] open = target.OpenEquipmentSlot.PadRight(3, '0').ToCharArray();
 			if (open[slot] != '0')
 				return Error(ERROR_GAME_ENCHANT_FAILED, "slot already open");
-			if (!Spend(u, ExtraInt("prices", "openEquipmentSlotByGrade", Grade(target))))
+			if (!Spend(u, HeroesExtraInt("prices", "openEquipmentSlotByGrade", Grade(target))))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 
 			open[slot] = '1';
@@ -463,13 +475,13 @@ namespace GameServerStandIn
 			if (target == null || material == null || target == material || u.InDeck(target.Key) || u.InDeck(material.Key))
 				return Error(ERROR_GAME_CHARACTER_ADD, "not combinable");
 			int grade = Grade(target);
-			int max = ExtraInt("maxes", "characterEnchantCountByGrade", grade);
+			int max = HeroesExtraInt("maxes", "characterEnchantCountByGrade", grade);
 			if (Grade(material) != grade || target.EnchantCount < max || material.EnchantCount < max)
 				return Error(ERROR_GAME_CHARACTER_ADD, "not combinable");
 			List<Tables.Record> results = tables.Table("DataActor").Values.Where(a => a.Num("GRADE") == grade + 1 && a.Num("ID") <= 199990).ToList();
 			if (results.Count == 0)
 				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no character of the next grade");
-			if (!Spend(u, ExtraInt("prices", "combineCharacterByGrade", grade)))
+			if (!Spend(u, HeroesExtraInt("prices", "combineCharacterByGrade", grade)))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 
 			Character result = u.AddHero((uint)results[heroesRandom.Next(results.Count)].Num("ID"));
@@ -490,7 +502,7 @@ namespace GameServerStandIn
 			{
 				Character ch = u.Hero(key);
 				if (Grade(ch) < count)
-					u.Gold += ExtraInt("prices", "sellCharacter", Grade(ch));
+					u.Gold += HeroesExtraInt("prices", "sellCharacter", Grade(ch));
 				u.Characters.Remove(ch);
 			}
 			return Reply("gold", u.Gold);
@@ -530,12 +542,12 @@ namespace GameServerStandIn
 			if (skill == null)
 				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no skill in the slot");
 			int level = int.Parse(ch.SkillLevel.PadRight((slot + 1) * 2, '0').Substring(slot * 2, 2));
-			if (level >= ExtraInt("maxes", "skillSlotCountByGrade", Grade(ch)))
+			if (level >= HeroesExtraInt("maxes", "skillSlotCountByGrade", Grade(ch)))
 				return Error(ERROR_GAME_ENCHANT_FAILED, "skill level at max");
 			List<KeyValuePair<uint, int>> group = tables.Group(SkillGroup(skill, level));
 			if (!HasGroup(u, group))
 				return Error(ERROR_GAME_NOTENOUGH_MATERIAL, "not enough material");
-			int price = (int)Math.Round(ExtraInt("etc", "skillLevelUpConstValue1") * Math.Pow(level + 1, ExtraDouble("etc", "skillLevelUpConstValue2")));
+			int price = (int)Math.Round(HeroesExtraInt("etc", "skillLevelUpConstValue1") * Math.Pow(level + 1, HeroesExtraDouble("etc", "skillLevelUpConstValue2")));
 			if (!Spend(u, price))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 
@@ -552,7 +564,7 @@ namespace GameServerStandIn
 			int index = int.Parse(c.Arg(1));
 			if (ch == null || index < 0)
 				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no such skill");
-			if (!Spend(u, ExtraInt("prices", "resetCharacterSkill")))
+			if (!Spend(u, HeroesExtraInt("prices", "resetCharacterSkill")))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 			ch.SkillLevel = SetSkillLevel(ch.SkillLevel, index, index == 0 ? 1 : 0);
 			return Reply("gold", u.Gold, "skillLevel", ch.SkillLevel);
@@ -568,7 +580,7 @@ namespace GameServerStandIn
 			int max = ch == null ? 0 : MaxExp(ch.ID);
 			if (ch == null || ch.Exp >= max)
 				return Error(ERROR_GAME_ENCHANT_FAILED, "character at max level");
-			int price = ExtraInt("prices", "randomCharacterExp");
+			int price = HeroesExtraInt("prices", "randomCharacterExp");
 			if (u.Cash < price)
 				return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
 			u.Cash -= price;
@@ -585,8 +597,8 @@ namespace GameServerStandIn
 		{
 			if (u.NationSkillLevels == null)
 			{
-				int min = ExtraInt("etc", "nationSkillMinUserLevel");
-				u.NationSkillLevels = new int[(ExtraInt("etc", "nationSkillMaxUserLevel") - min) / ExtraInt("etc", "nationSkillUserLevelStep") + 1];
+				int min = HeroesExtraInt("etc", "nationSkillMinUserLevel");
+				u.NationSkillLevels = new int[(HeroesExtraInt("etc", "nationSkillMaxUserLevel") - min) / HeroesExtraInt("etc", "nationSkillUserLevelStep") + 1];
 			}
 			return u.NationSkillLevels;
 		}
@@ -619,12 +631,12 @@ namespace GameServerStandIn
 			User u = c.Account.User;
 			int[] levels = NationSkills(u);
 			int required = int.Parse(c.Arg(0));
-			int min = ExtraInt("etc", "nationSkillMinUserLevel");
-			int step = ExtraInt("etc", "nationSkillUserLevelStep");
+			int min = HeroesExtraInt("etc", "nationSkillMinUserLevel");
+			int step = HeroesExtraInt("etc", "nationSkillUserLevelStep");
 			int slot = (required - min) / step;
 			if (slot < 0 || slot >= levels.Length || (required - min) % step != 0 || u.NationSkillUserLevel >= required)
 				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no such nation skill");
-			int price = ExtraInt("prices", "nationSkillUserLevelByIndex", slot);
+			int price = HeroesExtraInt("prices", "nationSkillUserLevelByIndex", slot);
 			if (u.Cash < price)
 				return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
 			u.Cash -= price;
@@ -643,7 +655,7 @@ namespace GameServerStandIn
 			int index = int.Parse(c.Arg(0));
 			if (index < 0 || index >= levels.Length || levels[index] <= 0 || levels[index] >= UserLevel(u))
 				return Error(ERROR_GAME_ENCHANT_FAILED, "nation skill not enchantable");
-			int price = (int)Math.Round(ExtraInt("prices", "enchantNationSkillValue1") * (Math.Pow(levels[index], ExtraDouble("prices", "enchantNationSkillValue2")) / 17600 + 0.0088f), MidpointRounding.AwayFromZero);
+			int price = (int)Math.Round(HeroesExtraInt("prices", "enchantNationSkillValue1") * (Math.Pow(levels[index], HeroesExtraDouble("prices", "enchantNationSkillValue2")) / 17600 + 0.0088f), MidpointRounding.AwayFromZero);
 			if (!Spend(u, price))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 			levels[index]++;
@@ -715,7 +727,7 @@ namespace GameServerStandIn
 			Tables.Record data = w == null ? null : tables.Get("DataEquipment", w.ID);
 			if (data == null)
 				return Error(ERROR_NOT_FOUND_EQUIPITEM, "no such equipment");
-			int price = ExtraInt("prices", "unEquipItem", (int)data.Num("LEVEL"));
+			int price = HeroesExtraInt("prices", "unEquipItem", (int)data.Num("LEVEL"));
 			if (u.Cash < price)
 				return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
 			u.Cash -= price;
@@ -750,13 +762,13 @@ namespace GameServerStandIn
 				.Select(p => p.Split(',')).Select(p => new KeyValuePair<uint, int>(uint.Parse(p[0]), int.Parse(p[1]))).ToList();
 			if (materials.Count == 0 || !HasGroup(u, materials))
 				return Error(ERROR_GAME_NOTENOUGH_MATERIAL, "not enough material");
-			int need = ExtraInt("etc", "needExpByEnchantEquipment");
+			int need = HeroesExtraInt("etc", "needExpByEnchantEquipment");
 			int level = (int)data.Num("LEVEL");
-			int maxExp = level * ExtraInt("maxes", "equipmentEnchantCountValue") * need;
+			int maxExp = level * HeroesExtraInt("maxes", "equipmentEnchantCountValue") * need;
 			if (w.EnchantExp >= maxExp)
 				return Error(ERROR_GAME_ENCHANT_FAILED, "enchant at max");
 			int enchantCount = w.EnchantExp / need;
-			int price = (int)(ExtraInt("prices", "equipment", "enchantLevelValue", level) * (1 + enchantCount * ExtraDouble("prices", "equipment", "enchantGradeValue")))
+			int price = (int)(HeroesExtraInt("prices", "equipment", "enchantLevelValue", level) * (1 + enchantCount * HeroesExtraDouble("prices", "equipment", "enchantGradeValue")))
 				* materials.Sum(m => m.Value);
 			if (!Spend(u, price))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
@@ -767,11 +779,11 @@ namespace GameServerStandIn
 				Tables.Record material = tables.Get("DataMaterial", m.Key);
 				Tables.Record equipment = tables.Get("DataEquipment", m.Key);
 				if (material != null && material.Num("TYPE") == 2)
-					exp += m.Value * ExtraInt("etc", "materialExpByLevel", (int)material.Num("LEVEL")) * (int)material.Num("GRADE");
+					exp += m.Value * HeroesExtraInt("etc", "materialExpByLevel", (int)material.Num("LEVEL")) * (int)material.Num("GRADE");
 				else if (material != null && material.Num("TYPE") == 5)
-					exp += m.Value * ExtraInt("etc", "equipmentPotionExpByGrade", (int)material.Num("GRADE"));
+					exp += m.Value * HeroesExtraInt("etc", "equipmentPotionExpByGrade", (int)material.Num("GRADE"));
 				else if (equipment != null)
-					exp += m.Value * ExtraInt("etc", "equipmentExpByLevel", (int)equipment.Num("LEVEL")) * (int)equipment.Num("GRADE");
+					exp += m.Value * HeroesExtraInt("etc", "equipmentExpByLevel", (int)equipment.Num("LEVEL")) * (int)equipment.Num("GRADE");
 			}
 			w.EnchantExp = Math.Min(maxExp, w.EnchantExp + exp);
 			return Reply("gold", u.Gold, "enchantExp", w.EnchantExp, "resultMaterials", TakeGroup(u, materials),
@@ -790,7 +802,7 @@ namespace GameServerStandIn
 			List<KeyValuePair<uint, int>> group = tables.Group((uint)data.Num("UPGRADE_MATERIAL_GROUP"));
 			if (!HasGroup(u, group))
 				return Error(ERROR_GAME_NOTENOUGH_MATERIAL, "not enough material");
-			if (!Spend(u, ExtraInt("prices", "equipment", "upgrade", data.Num("LEVEL").ToString(), (int)data.Num("GRADE"))))
+			if (!Spend(u, HeroesExtraInt("prices", "equipment", "upgrade", data.Num("LEVEL").ToString(), (int)data.Num("GRADE"))))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 			w.ID = (uint)data.Num("UPGRADE_ITEM_ID");
 			u.BookItems.Add(w.ID);
@@ -814,14 +826,14 @@ namespace GameServerStandIn
 			{
 				group = tables.Group((uint)equipment.Num("UPGRADE_MATERIAL_GROUP"));
 				group.Add(new KeyValuePair<uint, int>(id, 1));
-				price = ExtraInt("prices", "equipment", "upgrade", equipment.Num("LEVEL").ToString(), (int)equipment.Num("GRADE"));
+				price = HeroesExtraInt("prices", "equipment", "upgrade", equipment.Num("LEVEL").ToString(), (int)equipment.Num("GRADE"));
 				result = (uint)equipment.Num("UPGRADE_ITEM_ID");
 			}
 			else if (material != null)
 			{
-				group = new List<KeyValuePair<uint, int>> { new KeyValuePair<uint, int>(id, ExtraInt("etc", "materialUpgradeNeedCount")) };
-				price = material.Num("TYPE") == 2 ? ExtraInt("prices", "upgradeMaterial", "equipment", material.Num("LEVEL").ToString(), (int)material.Num("GRADE"))
-					: material.Num("TYPE") == 3 ? ExtraInt("prices", "upgradeMaterial", "skill", (int)material.Num("GRADE")) : 0;
+				group = new List<KeyValuePair<uint, int>> { new KeyValuePair<uint, int>(id, HeroesExtraInt("etc", "materialUpgradeNeedCount")) };
+				price = material.Num("TYPE") == 2 ? HeroesExtraInt("prices", "upgradeMaterial", "equipment", material.Num("LEVEL").ToString(), (int)material.Num("GRADE"))
+					: material.Num("TYPE") == 3 ? HeroesExtraInt("prices", "upgradeMaterial", "skill", (int)material.Num("GRADE")) : 0;
 				result = (uint)material.Num("UPGRADE_ITEM_ID");
 			}
 			else
@@ -844,19 +856,19 @@ namespace GameServerStandIn
 			Tables.Record material = tables.Get("DataMaterial", id);
 			if (equipment != null)
 			{
-				int gradeValue = ExtraInt("prices", "sellItemConstantValueByGrade", (int)equipment.Num("GRADE"));
-				double factor = Math.Round(Math.Pow(ExtraDouble("prices", "sellEquipmentConstantValue2"), equipment.Num("LEVEL") * ExtraDouble("prices", "sellEquipmentConstantValue3")), MidpointRounding.AwayFromZero);
-				return (int)(gradeValue * ExtraDouble("prices", "sellEquipmentConstantValue1") * factor);
+				int gradeValue = HeroesExtraInt("prices", "sellItemConstantValueByGrade", (int)equipment.Num("GRADE"));
+				double factor = Math.Round(Math.Pow(HeroesExtraDouble("prices", "sellEquipmentConstantValue2"), equipment.Num("LEVEL") * HeroesExtraDouble("prices", "sellEquipmentConstantValue3")), MidpointRounding.AwayFromZero);
+				return (int)(gradeValue * HeroesExtraDouble("prices", "sellEquipmentConstantValue1") * factor);
 			}
 			if (material != null)
 			{
-				int gradeValue = ExtraInt("prices", "sellItemConstantValueByGrade", (int)material.Num("GRADE"));
+				int gradeValue = HeroesExtraInt("prices", "sellItemConstantValueByGrade", (int)material.Num("GRADE"));
 				if (material.Num("TYPE") == 2)
-					return (int)(gradeValue * Math.Round(Math.Pow(ExtraDouble("prices", "sellMaterialEquipmentConstantValue1"), material.Num("LEVEL") * ExtraDouble("prices", "sellMaterialEquipmentConstantValue2")), MidpointRounding.AwayFromZero));
+					return (int)(gradeValue * Math.Round(Math.Pow(HeroesExtraDouble("prices", "sellMaterialEquipmentConstantValue1"), material.Num("LEVEL") * HeroesExtraDouble("prices", "sellMaterialEquipmentConstantValue2")), MidpointRounding.AwayFromZero));
 				string[] constants = { null, "sellMaterialCharacterConstantValue1", null, "sellMaterialSkillConstantValue1", "sellCharacterPosionConstantValue1",
 					"sellEquipmentPosionConstantValue1", "sellDungeonTicketConstantValue1" };
 				int type = (int)material.Num("TYPE");
-				return type < constants.Length && constants[type] != null ? (int)(gradeValue * ExtraDouble("prices", constants[type])) : 0;
+				return type < constants.Length && constants[type] != null ? (int)(gradeValue * HeroesExtraDouble("prices", constants[type])) : 0;
 			}
 			return 0;
 		}
@@ -885,7 +897,7 @@ namespace GameServerStandIn
 				return Error(ERROR_NOT_FOUND_MATERIAL, "no such potion");
 			int max = MaxExp(ch.ID);
 			bool wasMax = ch.Exp >= max;
-			ch.Exp = Math.Min(max, ch.Exp + ExtraInt("etc", "characterPotionExpByGrade", (int)potion.Num("GRADE")));
+			ch.Exp = Math.Min(max, ch.Exp + HeroesExtraInt("etc", "characterPotionExpByGrade", (int)potion.Num("GRADE")));
 			ItemStack s = u.AddItem(id, -1);
 			return Reply("itemKey", s.Key, "remainCount", s.Count, "exp", ch.Exp, "isMaster", !wasMax && ch.Exp >= max ? 1 : 0);
 		}
@@ -902,7 +914,7 @@ namespace GameServerStandIn
 				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no such evolution");
 			if (used.Any(m => tables.Get("DataMaterial", m.Key) == null || tables.Get("DataMaterial", m.Key).Num("EVOLUTION") != data.Num("EVOLUTION")) || !HasGroup(u, used))
 				return Error(ERROR_GAME_NOTENOUGH_MATERIAL, "not enough material");
-			if (!Spend(u, ExtraInt("prices", "MaterialEvolution")))
+			if (!Spend(u, HeroesExtraInt("prices", "MaterialEvolution")))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 			string left = TakeGroup(u, used);
 			ItemStack made = u.AddItem(target, 1);
@@ -937,7 +949,7 @@ namespace GameServerStandIn
 			if (w == null || index < 0 || index >= w.Sockets.Length || w.Sockets[index] == 0)
 				return Error(ERROR_NOT_FOUND_EQUIPITEM, "no jewel in the socket");
 			Tables.Record jewel = tables.Get("DataEquipment", w.Sockets[index]);
-			if (!Spend(u, ExtraInt("prices", "unEquipSocket", jewel == null ? 0 : (int)jewel.Num("GRADE"))))
+			if (!Spend(u, HeroesExtraInt("prices", "unEquipSocket", jewel == null ? 0 : (int)jewel.Num("GRADE"))))
 				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
 			ItemStack s = u.AddItem(w.Sockets[index], 1);
 			w.Sockets[index] = 0;
@@ -948,13 +960,13 @@ namespace GameServerStandIn
 		private Dictionary<string, object> BuyUserItemInventory(Call c)
 		{
 			User u = c.Account.User;
-			if (u.MaxItemInventoryCount >= ExtraInt("maxes", "itemInventoryCount"))
+			if (u.MaxItemInventoryCount >= HeroesExtraInt("maxes", "itemInventoryCount"))
 				return Error(ERROR_GAME_MAXCHARACTERSLOT_ALREADY_FULL, "item inventory at max");
-			int price = ExtraInt("prices", "buyItemInventoryCount");
+			int price = HeroesExtraInt("prices", "buyItemInventoryCount");
 			if (u.Cash < price)
 				return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
 			u.Cash -= price;
-			u.MaxItemInventoryCount += ExtraInt("etc", "addItemInventoryCount");
+			u.MaxItemInventoryCount += HeroesExtraInt("etc", "addItemInventoryCount");
 			return Reply("cash", u.Cash, "itemInventoryCount", u.MaxItemInventoryCount);
 		}
 
@@ -963,13 +975,13 @@ namespace GameServerStandIn
 		private Dictionary<string, object> BuyUserCharacterInventory(Call c)
 		{
 			User u = c.Account.User;
-			if (u.MaxCharacterInventoryCount >= ExtraInt("maxes", "characterInventoryCount"))
+			if (u.MaxCharacterInventoryCount >= HeroesExtraInt("maxes", "characterInventoryCount"))
 				return Error(ERROR_GAME_MAXCHARACTERSLOT_ALREADY_FULL, "character inventory at max");
-			int price = ExtraInt("prices", "buyCharacterInventoryCount");
+			int price = HeroesExtraInt("prices", "buyCharacterInventoryCount");
 			if (u.Cash < price)
 				return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
 			u.Cash -= price;
-			u.MaxCharacterInventoryCount += ExtraInt("etc", "addCharacterInventoryCount");
+			u.MaxCharacterInventoryCount += HeroesExtraInt("etc", "addCharacterInventoryCount");
 			return Reply("cash", u.Cash, "characterInventoryCount", u.MaxCharacterInventoryCount);
 		}
 
@@ -1021,9 +1033,9 @@ namespace GameServerStandIn
 		private Dictionary<string, object> BuyUserDeck(Call c)
 		{
 			User u = c.Account.User;
-			if (u.Decks.Count >= ExtraInt("maxes", "deckCount"))
+			if (u.Decks.Count >= HeroesExtraInt("maxes", "deckCount"))
 				return Error(ERROR_GAME_MAXDECK_ALREADY_FULL, "deck count at max");
-			int price = ExtraInt("prices", "buyDeckCount");
+			int price = HeroesExtraInt("prices", "buyDeckCount");
 			if (u.Cash < price)
 				return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
 			u.Cash -= price;
