@@ -678,6 +678,33 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(100, u.Characters[0].Exp);
 	}
 
+	// Navigation: the material's page lists the stages that drop it, by stage; a stage the player
+	// has not opened yet answers with the lock message.
+	[Fact]
+	public void NavigateListsTheStagesThatDropTheMaterial()
+	{
+		LogIn();
+		UIMaterialNavigate navigate = Part<UIMaterialNavigate>("MaterialNavigate", null, false);
+		navigate.uiCraft = Part<UIMaterialCraft>("MaterialCraft", null, false);
+		navigate.uiCraft.navigateMaterialID = 2200001;
+		navigate.itemFrame = ItemFrame("Item", navigate.gameObject);
+		navigate.labelName = Part<UILabel>("labelName", navigate.gameObject);
+		navigate.labelDesc = Part<UILabel>("labelDesc", navigate.gameObject);
+		navigate.labelSpecialDesc = Part<UILabel>("labelSpecialDesc", navigate.gameObject);
+		navigate.panelList = EmptyList(navigate.gameObject);
+
+		navigate.Refresh();
+		List<DataDungeon> stages = (List<DataDungeon>)typeof(UIMaterialNavigate).GetField("dungeonList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigate);
+		Assert.Equal(new uint[] { 800002, 800003 }, stages.ConvertAll(d => d.GetID()));
+		Assert.Equal(Localization.Localize("UI_LABEL_ITEM_MATERIAL_NAVIGATE_DESC"), navigate.labelDesc.text);
+
+		Call(navigate, "OnClickDungeon", new GameObject("800003"));
+		MessageBox box = Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
+		Assert.True(box.gameObject.activeSelf);
+		Assert.Equal(Localization.instance.Get("MSG_LOCK_DUNGEON"), box.labelMessage.text);
+		Assert.Equal(0u, UIMaterialNavigate.navigatedDungeonID);
+	}
+
 	// Jewels: a ruby goes into the worn sword's first socket once confirmed, and comes out again
 	// for gold.
 	[Fact]
