@@ -809,4 +809,161 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(1, Root.Instance.UserInfo.DeckIndex);
 		Assert.Equal((int)bought.Key, u.SelectedDeckKey);
 	}
+
+	// ---- Rules the hero, item and formation jobs rest on ----
+
+	// The upgrade hint: a hero shows as upgradable only at its top level and enchant with its
+	// upgrade materials held; a frame with no hero behind it (key of no owned hero) is not.
+	[Fact]
+	public void UpgradeHintNeedsAMaxedHeroWithItsMaterials()
+	{
+		User u = LogIn(user => { user.Characters[0].Exp = 1500; user.Characters[0].EnchantCount = 5; });
+		CharInfo hero = Hero(u.Characters[0]);
+		Assert.False(NavigateHelper.UpgradeIsPossibleCharacter(hero));
+		Root.Instance.UserInfo.UpsertItem(7, 2200226, 1);
+		Assert.True(NavigateHelper.UpgradeIsPossibleCharacter(hero));
+		Assert.False(NavigateHelper.UpgradeIsPossibleCharacter(Root.Instance.UserInfo.GetCharInfoByKey(99999)));
+	}
+
+	// The upgrade screen refuses a hero below its top level with its message and asks the server
+	// nothing.
+	[Fact]
+	public void UpgradeRefusesAHeroBelowItsTopLevel()
+	{
+		User u = LogIn(user => { user.Characters[0].EnchantCount = 5; user.AddItem(2200226, 1); });
+		UIUpgrade upgrade = Part<UIUpgrade>("Upgrade", null, false);
+		upgrade.targetCharacterInfo = new CharInfo(Hero(u.Characters[0]));
+		int calls = host.Server.Calls.Count;
+
+		Call(upgrade, "OnClickUpgrade", upgrade.gameObject);
+
+		MessageBox box = Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
+		Assert.Equal(Localization.Localize("MSG_ERROR_UPGRADE_MAX_LEVEL"), box.labelMessage.text);
+		RunUntilIdle();
+		Assert.Equal(calls, host.Server.Calls.Count);
+	}
+
+	// The enchant preview counts 100 points a level and stops at the grade's maximum: one level
+	// short of it, two levels' worth of material shows +1 and MAX, and a further material is
+	// refused.
+	[Fact]
+	public void EnchantPreviewStopsAtTheGradeMaximum()
+	{
+		Character[] materials = new Character[3];
+		User u = LogIn(user =>
+		{
+			user.Characters[0].EnchantCount = 4;
+			for (int i = 0; i < 3; i++)
+				materials[i] = user.AddHero(100009);
+		});
+		UICharacterEnchant enchant = Part<UICharacterEnchant>("Enchant");
+		enchant.uiCharDetailInfo = DetailOf(Hero(u.Characters[0]));
+		enchant.uiSelectCharacter = Part<UIInventorySelectCharacter>("SelectCharacter", enchant.gameObject, false);
+		enchant.invenList = EmptyList(enchant.gameObject);
+		enchant.materialFrames = Array.ConvertAll(new[] { 0, 1, 2, 3, 4, 5 }, i => Frame("Material" + i, enchant.gameObject));
+		enchant.labelCost = Part<UILabel>("labelCost", enchant.gameObject);
+		enchant.labelPlusLv = Part<UILabel>("labelPlusLv", enchant.gameObject);
+		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
+		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
+		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
+		Messenger.Broadcast("OnCharacterEnchantInit");
+
+		enchant.SendMessage("OnClickInvenItem", Cell(materials[0].Key));
+		Assert.Equal("+0", enchant.labelPlusLv.text);
+		Assert.Equal("60%", enchant.labelExp.text);
+		enchant.SendMessage("OnClickInvenItem", Cell(materials[1].Key));
+		Assert.Equal("+1", enchant.labelPlusLv.text);
+		Assert.Equal("MAX", enchant.labelExp.text);
+		enchant.SendMessage("OnClickInvenItem", Cell(materials[2].Key));
+		Assert.Equal(Localization.Localize("MSG_ERROR_MAX_ENCHANT_COUNT_SET_MATERIAL"), Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().labelMessage.text);
+		Assert.Equal("498", enchant.labelCost.text);
+	}
+
+	// The equipment enchant preview shows the progress past the last whole step: with 150 exp a
+	// step, four 50-exp potions make one step and a third of the next.
+	[Fact]
+	public void EquipEnchantPreviewShowsTheProgressPastAStep()
+	{
+		User u = LogIn(user => { WearSword(user); user.AddItem(2200112, 4); });
+		((Hashtable)NetworkManager.Instance.ServerProperty.GameExtraInfos<Hashtable>("etc"))["needExpByEnchantEquipment"] = 150L;
+		CharInfo hero = Hero(u.Characters[0]);
+		UIEquipEnchant enchant = Part<UIEquipEnchant>("EquipEnchant", null, false);
+		enchant.uiCharDetailInfo = DetailOf(hero);
+		enchant.uiEquip = EquipPanel(enchant.uiCharDetailInfo, EEquipItemType.Weapon, hero.GetEquipItemBySlotNo(0));
+		enchant.invenList = EmptyList(enchant.gameObject);
+		enchant.materialFrame = Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => ItemFrame("Material" + i, enchant.gameObject));
+		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
+		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
+		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
+		enchant.labelEnchantCount = Part<UILabel>("labelEnchantCount", enchant.gameObject);
+		enchant.labelGold = Part<UILabel>("labelGold", enchant.gameObject);
+		Set(enchant, "targetEquip", hero.GetEquipItemBySlotNo(0));
+		enchant.ClearMaterial();
+		Call(enchant, "BuildMaterialList", true);
+
+		for (int i = 0; i < 4; i++)
+			Call(enchant, "OnClickItemList", Cell(0).transform.parent.gameObject);
+
+		Assert.Equal("+1", enchant.labelEnchantCount.text);
+		Assert.Equal("33%", enchant.labelExp.text);
+	}
+
+	// Equipment stats: the enchant count is whole steps of exp, capped at level times the
+	// server's count; the enchant bonus (rounded up) goes to the first stat line only, a socketed
+	// jewel's stat is added as it is.
+	[Fact]
+	public void EquipEnchantBonusGoesToTheFirstStatLine()
+	{
+		User u = LogIn(user => { WearSword(user, 150).Sockets[0] = 430000; });
+		CharInfo hero = Hero(u.Characters[0]);
+		EquipItem sword = hero.GetEquipItemBySlotNo(0);
+		Assert.Equal(1, sword.EnchantCount);
+		Assert.Equal(0.5f, sword.currentExpRatio);
+		Assert.Equal(2, EquipItem.s_enchant(1, 900));
+		Assert.True(EquipItem.s_isMaxEnchant(1, 200));
+
+		Assert.Equal(21f, sword.GetStatValue(EAppliableStat.AS_AverDamage, true));
+		Assert.Equal(26, hero.ItemMinDamage);
+		Assert.Equal(26, hero.ItemMaxDamage);
+	}
+
+	// Sorting the hero list: by grade, then id, then key; by time got, newest first, equal times
+	// by id.
+	[Fact]
+	public void HeroListSortsByGradeAndByTimeGot()
+	{
+		LogIn();
+		DateTime now = new DateTime(2026, 1, 1);
+		CharInfo[] heroes = { new CharInfo(5, 100017), new CharInfo(4, 100021), new CharInfo(3, 100009), new CharInfo(2, 100009) };
+		heroes[0].CreateDate = now;
+		heroes[1].CreateDate = now.AddDays(-1);
+		heroes[2].CreateDate = now;
+		heroes[3].CreateDate = now.AddDays(1);
+		List<CharInfo> list = new List<CharInfo>(heroes);
+
+		GameHelper.Sort(ref list, ECharacterListAlign.GradeDown);
+		Assert.Equal(new uint[] { 4, 2, 3, 5 }, list.ConvertAll(c => c.Key));
+		GameHelper.Sort(ref list, ECharacterListAlign.GradeUp);
+		Assert.Equal(new uint[] { 2, 3, 5, 4 }, list.ConvertAll(c => c.Key));
+		GameHelper.Sort(ref list, ECharacterListAlign.GetDown);
+		Assert.Equal(new uint[] { 2, 3, 5, 4 }, list.ConvertAll(c => c.Key));
+	}
+
+	// Super enchant materials: the same root hero, grade S or more and not above the target; each
+	// grade opens its own slot once.
+	[Fact]
+	public void SuperEnchantTakesOnlyTheSameHeroForAClosedSlot()
+	{
+		Character target = null, copy = null, other = null;
+		LogIn(user => { target = user.AddHero(100021); copy = user.AddHero(100021); other = user.AddHero(100010); });
+		UISuperEnchant superEnchant = Part<UISuperEnchant>("SuperEnchant", null, false);
+		Set(superEnchant, "targetCharacterInfo", Hero(target));
+
+		Assert.True(superEnchant.CanBeMaterial(Hero(copy)));
+		Assert.False(superEnchant.CanBeMaterial(Hero(other)));
+		Assert.Equal(1, Hero(target).GetPossibleOpenSlotCount());
+		Hero(target).OpenEquipmentSlot = "100";
+		Assert.False(superEnchant.CanBeMaterial(Hero(copy)));
+		Assert.Equal(0, Hero(target).GetPossibleOpenSlotCount());
+	}
 }
