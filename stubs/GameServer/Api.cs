@@ -89,7 +89,8 @@ namespace GameServerStandIn
 				reply = handler(call);
 			AddPayloads(call, reply);
 
-			if (sessionCall && !reply.ContainsKey("errorCode"))
+			// Sequences start at 1; a call without one (CallNoRetry) sends 0 and gets none back.
+			if (sessionCall && !reply.ContainsKey("errorCode") && packet.Param(2) != "0")
 				reply["sequence"] = long.Parse(packet.Param(2));
 
 			server.Log(string.Format("[GameServer] {0}({1}){2} -> {3}", packet.Api, string.Join(", ", call.Args),

@@ -1,0 +1,405 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GamePlayer;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The game started on this machine up to the lobby, once for the jobs' tests.</summary>
+public class SocialLobby : IDisposable
+{
+	public readonly GameHost Host;
+
+	public SocialLobby()
+	{
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+		Host = GameHost.Start();
+		Assert.True(Host.RunToLobby(3000), "the game did not reach the lobby");
+		AddCompletionScreens();
+		// The scene's reminder service with its notifications (a level up reschedules the stamina
+		// reminder).
+		SocialJobsTests.Screen<LocalPush>("LocalPush").gameObject.SetActive(true);
+	}
+
+	/// <summary>
+	/// The common UI's mission popup and level-up dialog with the parts their code reads (the
+	/// common UI prefab is not here): a completed mission with a reward and a level up open them.
+	/// </summary>
+	static void AddCompletionScreens()
+	{
+		Transform common = Root.Instance.CommonUIManager.transform;
+		UIMissionPopup popup = SocialJobsTests.Screen<UIMissionPopup>("MissionComplete");
+		popup.gameObject.AddComponent<UIButtonTween>();
+		popup.listReward.listItem = new GameObject("Reward");
+		popup.transform.parent = common;
+
+		UILevelUpDialog dialog = SocialJobsTests.Screen<UILevelUpDialog>("LevelUpDialog");
+		GameObject user = Child(dialog.state.gameObject, "User");
+		Child(user, "labelExp").AddComponent<UILabel>();
+		Child(user, "labelLevel").AddComponent<UILabel>();
+		Child(user, "labelBasicDesc").AddComponent<UILabel>();
+		GameObject stamina = Child(user, "AddBenefitStemina");
+		Child(stamina, "labelPrevMaxStamina").AddComponent<UILabel>();
+		Child(stamina, "labelCurMaxStamina").AddComponent<UILabel>();
+		Child(Child(user, "AddBenefitNationSkillLevel"), "labelNationSkillLevel").AddComponent<UILabel>();
+		Child(user, "AddGrid").AddComponent<UIGrid>();
+		Child(user, "sliderEXP").AddComponent<UISlider>();
+		dialog.transform.parent = common;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	public void Dispose()
+	{
+		Host.Stop();
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+	}
+}
+
+/// <summary>
+/// The shop, mail, missions, allies and chat as a user runs them: the game in the lobby
+/// (SocialLobby) against the game server stand-in, then each screen's own handler or network call
+/// and callback. A screen's inspector references are given blank objects (the prefabs are not
+/// here); what the screens look up by name in their prefab is not built.
+/// </summary>
+public class SocialJobsTests : IClassFixture<SocialLobby>, IDisposable
+{
+	readonly GameHost host;
+	readonly List<Action> unlisten = new List<Action>();
+
+	public SocialJobsTests(SocialLobby lobby)
+	{
+		host = lobby.Host;
+	}
+
+	public void Dispose()
+	{
+		foreach (Action remove in unlisten)
+			remove();
+	}
+
+	Api Server { get { return host.Server.Api; } }
+
+	/// <summary>The logged-in user as the server keeps it.</summary>
+	GameServerStandIn.User Me { get { return host.Server.Accounts.ByUserKey(Root.Instance.UserInfo.Key).User; } }
+
+	static UserInfo Client { get { return Root.Instance.UserInfo; } }
+
+	/// <summary>A screen with blank objects in its inspector references (arrays of eight).</summary>
+	internal static T Screen<T>(string name) where T : MonoBehaviour
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		T screen = go.AddComponent<T>();
+		for (Type type = typeof(T); type != typeof(MonoBehaviour); type = type.BaseType)
+		{
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+			{
+				if (f.GetValue(screen) != null)
+					continue;
+				if (f.FieldType.IsArray && Blank(f.FieldType.GetElementType(), f.Name, go) != null)
+				{
+					Array items = Array.CreateInstance(f.FieldType.GetElementType(), 8);
+					for (int i = 0; i < items.Length; i++)
+						items.SetValue(Blank(f.FieldType.GetElementType(), f.Name + i, go), i);
+					f.SetValue(screen, items);
+				}
+				else
+				{
+					object blank = Blank(f.FieldType, f.Name, go);
+					if (blank != null)
+						f.SetValue(screen, blank);
+				}
+			}
+		}
+		return screen;
+	}
+
+	static object Blank(Type type, string name, GameObject parent)
+	{
+		if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+			return null;
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		if (type == typeof(GameObject))
+			return go;
+		if (type == typeof(Transform))
+			return go.transform;
+		if (type == typeof(XSUIDraggablePanelInventory))
+		{
+			// A list panel with its grid and no rows.
+			GameObject grid = new GameObject("Grid");
+			grid.transform.parent = go.transform;
+			grid.AddComponent<UIGrid>();
+		}
+		return go.AddComponent(type);
+	}
+
+	static object Invoke(object target, string method, params object[] args)
+	{
+		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
+	}
+
+	/// <summary>Runs frames until every call sent has been answered.</summary>
+	static void Answered()
+	{
+		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 600), "no answer");
+	}
+
+	/// <summary>Listens to a message the screens around would listen to, until the test ends.</summary>
+	void Listen(string name, Callback callback)
+	{
+		Messenger.AddListener(name, callback);
+		unlisten.Add(() => Messenger.RemoveListener(name, callback));
+	}
+
+	void Listen<T, U>(string name, Callback<T, U> callback)
+	{
+		Messenger<T, U>.AddListener(name, callback);
+		unlisten.Add(() => Messenger<T, U>.RemoveListener(name, callback));
+	}
+
+	void Listen<T, U, V>(string name, Callback<T, U, V> callback)
+	{
+		Messenger<T, U, V>.AddListener(name, callback);
+		unlisten.Add(() => Messenger<T, U, V>.RemoveListener(name, callback));
+	}
+
+	/// <summary>A slot named after a key with its button two levels down, as the list screens read the key back.</summary>
+	static GameObject Button(uint key)
+	{
+		GameObject slot = new GameObject(key.ToString());
+		GameObject line = SocialLobby_Child(slot, "Line");
+		return SocialLobby_Child(SocialLobby_Child(line, "Item"), "btn");
+	}
+
+	static GameObject SocialLobby_Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// Shop and summons: a summon paid in cash puts the drawn hero in the list as the server
+	// answered; the monthly item, sold for money, is refused while the store answers unpaid and
+	// given once a paid receipt comes back: its cash, VIP exp, the monthly record and the day's
+	// reward by mail.
+	[Fact]
+	public void ShopSummonAndMoneyPurchase()
+	{
+		List<CharInfo> summoned = null;
+		Listen<List<CharInfo>, bool>("OnSummonNewCharacter", (list, fixedReward) => summoned = list);
+		Listen("OnRefreshTopMenu", () => { });
+		Listen("OnCharacterEnchantInit", () => { });
+		Listen("OnSetRebuyItemID", () => { });
+		int cash = Client.Cash;
+
+		UIShopItem summon = Screen<UIShopItem>("1410006");
+		summon.state = (uint)EShopCategory.Character;
+		summon.shopItemID = 1410006;
+		Invoke(summon, "OnMessageBoxCallback_Buy", 1, string.Empty);
+		Answered();
+		Assert.Single(summoned);
+		Assert.Same(summoned[0], Client.GetCharInfoByKey(summoned[0].Key));
+		Assert.Contains(Me.Characters, c => c.Key == summoned[0].Key && c.ID == summoned[0].ID);
+		Assert.Equal(cash - 30, Client.Cash);
+
+		// The shop screen takes the store's answer (UIShop.OnEnable listens to it).
+		UIShop shop = Screen<UIShop>("Shop");
+		Listen<string, string, bool>("OnCompletePay", (data, id, isPackage) => Invoke(shop, "OnCompletePay", data, id, isPackage));
+		Listen("SetVIPSlider", () => { });
+		Listen("SetRebuy", () => { });
+		UIShopItem monthly = Screen<UIShopItem>("1410028");
+		monthly.state = (uint)EShopCategory.Cash;
+		monthly.shopItemID = 1410028;
+		UIShop.selectedItem = monthly;
+		Invoke(monthly, "OnMessageBoxCallback_BuyGeustWarning", 1, string.Empty);
+		Answered();
+		Assert.Equal(cash - 30, Client.Cash);
+		Assert.Null(Client.GetMonthlyInfo(1410028));
+
+		Fenvirio.FenvirioSDK.Pay.SetPaidForTest(true);
+		try
+		{
+			Invoke(monthly, "OnMessageBoxCallback_BuyGeustWarning", 1, string.Empty);
+			Answered();
+		}
+		finally
+		{
+			Fenvirio.FenvirioSDK.Pay.SetPaidForTest(false);
+		}
+		Assert.Equal(cash - 30 + 300, Client.Cash);
+		Assert.Equal(Me.Cash, Client.Cash);
+		Assert.Equal(Me.VipExp, Client.VipExp);
+		Assert.NotNull(Client.GetMonthlyInfo(1410028));
+		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMonthly && m.SubType == Api.GoodsCash && m.Value == "100");
+	}
+
+	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
+	// the server answered, and receiving all takes the tab's other presents.
+	[Fact]
+	public void MailListReceiveAndReceiveAll()
+	{
+		Mail gold = Server.SendMail(Me, Api.MailPresent, Api.GoodsGold, "500", "present", string.Empty);
+		Mail cash = Server.SendMail(Me, Api.MailPresent, Api.GoodsCash, "7", "present", string.Empty);
+		Mail allyPoint = Server.SendMail(Me, Api.MailPresent, Api.GoodsAllyPoint, "30", "present", string.Empty);
+		UIMailBox box = Screen<UIMailBox>("MailBox");
+
+		NetworkManager.Instance.Call(box.OnNetworkCallback_GetMails, "MailService.getMails");
+		Answered();
+		Assert.Equal(EMailConfirmType.UnConfirm, Client.GetMailInfo(gold.Key).confirm);
+		Assert.Equal((int)EGoodsType.AllyPoint, Client.GetMailInfo(allyPoint.Key).subType);
+
+		int goldBefore = Client.Gold;
+		Invoke(box, "OnClickGet", Button(gold.Key).transform.parent.gameObject);
+		Answered();
+		Assert.Equal(goldBefore + 500, Client.Gold);
+		Assert.Equal(Me.Gold, Client.Gold);
+		Assert.Null(Client.GetMailInfo(gold.Key));
+
+		int allyPointBefore = Client.AllyPoint;
+		Invoke(box, "MessageBoxCallback_GetAll", 1, string.Empty);
+		Answered();
+		Assert.Equal(Me.Cash, Client.Cash);
+		Assert.Equal(Me.AllyPoint, Client.AllyPoint);
+		Assert.True(Client.AllyPoint >= allyPointBefore + 30);
+		Assert.Null(Client.GetMailInfo(cash.Key));
+		Assert.Null(Client.GetMailInfo(allyPoint.Key));
+	}
+
+	// Missions and level-up: buying gold completes the daily mission; its reward comes by mail and
+	// its exp levels the user up (the level-up dialog opens). Attendance: the login brought day
+	// one of the month's sheet by mail; back after a long absence, the user is on its first
+	// comeback day, whose reward comes by mail.
+	[Fact]
+	public void MissionLevelUpAttendanceAndComeback()
+	{
+		int levelBefore = Client.Level;
+		int[] levelUp = null;
+		Listen<UILevelUpDialog.ELevelUp, int, int>("OnShowLevelUp", (type, prev, current) => levelUp = new[] { prev, current });
+		Listen("OnRefreshTopMenu", () => { });
+		UIShopItem gold = Screen<UIShopItem>("1410019");
+		gold.state = (uint)EShopCategory.Gold;
+		gold.shopItemID = 1410019;
+		Invoke(gold, "OnMessageBoxCallback_Buy", 1, string.Empty);
+		Answered();
+		Assert.Equal((int)ECompletionRewardState.즉시실행, Client.GetCompletion(1130001).rewardState);
+		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMission && m.SubType == Api.GoodsGold && m.Value == "500");
+		Assert.Equal(Me.Exp, Client.Exp);
+		Assert.True(Client.Level > levelBefore);
+		Assert.Equal(new[] { levelBefore, Client.Level }, levelUp);
+
+		Assert.Contains(Me.Mails, m => m.MainType == Api.MailAttendance && m.Title == "ATTENDANCE_DAY_1" && m.Value == "1000");
+		Me.LastAttendance = DateTime.Now.AddDays(-20);
+		Me.LastAttendanceRewardDay = DateTime.Now.Date.AddDays(-20);
+		Lobby lobby = UnityEngine.Object.FindObjectOfType(typeof(Lobby)) as Lobby;
+		NetworkManager.Instance.CallNoRetry(result => Invoke(lobby, "OnNetworkCallback_Attendance", result), "UserService.attendance");
+		Answered();
+		Assert.Equal(1, Client.ReturnCount);
+		Assert.True(Client.IsAttendanceCheck);
+		Assert.Contains(Me.Mails, m => m.MainType == Api.MailReturnAttendance && m.SubType == Api.GoodsGold && m.Value == "3000");
+	}
+
+	// Allies and friends: another user's request is in the list and accepted; a user found by
+	// nickname gets a request; an ally point present reaches the ally's mailbox; the ally is
+	// removed from both lists; a friend code names who brought the user to the game.
+	[Fact]
+	public void AlliesAcceptSearchPresentRemoveAndRecommend()
+	{
+		bool created;
+		GameServerStandIn.User friend = host.Server.Accounts.Login("social-friend", out created).User;
+		GameServerStandIn.User other = host.Server.Accounts.Login("social-other", out created).User;
+		friend.Allies.Add(new AllyLink { AllyKey = 1, UserKey = Me.Key, State = Api.AllyRequest, CreateDate = DateTime.Now });
+		Me.Allies.Add(new AllyLink { AllyKey = 1, UserKey = friend.Key, State = Api.AllyWaitingForAccept, CreateDate = DateTime.Now });
+		UIAlly ally = Screen<UIAlly>("Ally");
+		new GameObject("labelID").AddComponent<UILabel>().transform.parent = ally.transform;
+
+		NetworkManager.Instance.Call(result => Invoke(ally, "OnNetworkCallback_GetAllies", result), "AllyService.getMyAllies");
+		Answered();
+		Assert.Equal(EAllyStateType.WaittingForAccept, Client.GetAlly(friend.Key).State);
+		Invoke(ally, "OnClickAllyConfirm", Button(friend.Key));
+		Answered();
+		Assert.Equal(EAllyStateType.Allied, Client.GetAlly(friend.Key).State);
+		Assert.Equal(Api.AllyAllied, friend.Allies.Single().State);
+
+		NetworkManager.Instance.Call(result => Invoke(ally, "OnNetworkCallback_FindAlly", result), "UserService.findUser", (int)EFindUserType.NickName, other.Nickname);
+		Answered();
+		Invoke(ally, "OnClickApplyAlly", Button(other.Key));
+		Answered();
+		Assert.Equal(EAllyStateType.Request, Client.GetAlly(other.Key).State);
+		Assert.Equal(Api.AllyWaitingForAccept, other.Allies.Single(a => a.UserKey == Me.Key).State);
+
+		Invoke(ally, "OnClickSendAllyPoint", Button(friend.Key));
+		Answered();
+		Assert.Contains(friend.Mails, m => m.SendUserKey == Me.Key && m.SubType == Api.GoodsAllyPoint);
+		Assert.True((TimeHelper.GetServerCurrentTime() - Client.GetAlly(friend.Key).AllyPointSendTimeWithMessage).TotalMinutes < 1);
+
+		Invoke(ally, "OnMessageBoxCallback_DeleteAlly", 1, friend.Key.ToString());
+		Answered();
+		Assert.Null(Client.GetAlly(friend.Key));
+		Assert.Empty(friend.Allies);
+
+		UIFriendRecommend recommend = Screen<UIFriendRecommend>("FriendRecommend");
+		recommend.labelFreindCode.text = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(friend.Key.ToString()));
+		Invoke(recommend, "OnClickConfirm");
+		Answered();
+		Assert.Contains(Me.Key, friend.Recommended);
+	}
+
+	// Chat: the lobby's chat client is in a channel of the chat server; a message it sends reaches
+	// another client of that channel (the game's own chat client class).
+	[Fact]
+	public void ChatMessageReachesAnotherClient()
+	{
+		Assert.True(RunFrames(() => NetworkManager.ChatInterface.CanSendToChatServer()), "the lobby's chat client did not enter a channel");
+		bool created;
+		Account friend = host.Server.Accounts.Login("social-chat", out created);
+		global::ChatServer other = new global::ChatServer();
+		List<string> heard = new List<string>();
+		int entered = 0;
+		other.OnConnect = () => other.Sender.Authorize(friend.AccountKey, friend.User.Key, friend.SessionKey, NetworkManager.ChatInterface.ChannelNo);
+		other.OnAuthorize += (channelNo, ip, port, max, now, arena, tournament) =>
+		{
+			other.OnConnect = () => other.Sender.EnterChannel(friend.User.Key, channelNo);
+			other.Connect(ip, port);
+			return true;
+		};
+		other.OnEnterChannel += result => { entered = result; return true; };
+		other.OnSendMessage += (type, key, nick, message) => { heard.Add(string.Join("/", type, key, nick, message)); return true; };
+		other.Connect(host.Server.ChatManagerServerIP, host.Server.ChatManagerServerPort);
+		try
+		{
+			Assert.True(RunFrames(() => { other.Update(); return entered == NetworkManager.ChatInterface.ChannelNo; }), "the other client did not enter the channel");
+			Assert.True(NetworkManager.ChatInterface.SendMessage("hello"));
+			Assert.True(RunFrames(() => { other.Update(); return heard.Count > 0; }), "the message did not come");
+			Assert.Equal(string.Join("/", Protocol.ChatMessageType.Normal, Client.Key, Client.ArenaTitle + "|" + Client.Nickname, "hello"), heard[0]);
+		}
+		finally
+		{
+			other.Shutdown();
+		}
+	}
+
+	/// <summary>Runs frames, a little real time apart for the chat sockets, until done.</summary>
+	static bool RunFrames(Func<bool> done)
+	{
+		for (int i = 0; i < 1000; i++)
+		{
+			if (done())
+				return true;
+			EngineLoop.RunFrame();
+			System.Threading.Thread.Sleep(5);
+		}
+		return done();
+	}
+}
