@@ -8,7 +8,12 @@ using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The game started on this machine up to the lobby, once for the jobs' tests.</summary>
+[CollectionDefinition("Social lobby")]
+public class SocialLobbyCollection : ICollectionFixture<SocialLobby>
+{
+}
+
+/// <summary>The game started on this machine up to the lobby, once for the social tests.</summary>
 public class SocialLobby : IDisposable
 {
 	public readonly GameHost Host;
@@ -72,7 +77,8 @@ public class SocialLobby : IDisposable
 /// and callback. A screen's inspector references are given blank objects (the prefabs are not
 /// here); what the screens look up by name in their prefab is not built.
 /// </summary>
-public class SocialJobsTests : IClassFixture<SocialLobby>, IDisposable
+[Collection("Social lobby")]
+public class SocialJobsTests : IDisposable
 {
 	readonly GameHost host;
 	readonly List<Action> unlisten = new List<Action>();
