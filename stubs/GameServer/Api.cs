@@ -57,6 +57,7 @@ namespace GameServerStandIn
 			RegisterMisc();
 			RegisterGuild();
 			RegisterSocial();
+			RegisterPvp();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)
@@ -71,7 +72,11 @@ namespace GameServerStandIn
 			Dictionary<string, object> reply;
 
 			lock (server.Calls)
+			{
 				server.Calls.Add(packet.Api);
+				if (packet.Encrypted)
+					server.EncryptedCalls++;
+			}
 
 			bool sessionCall = !packet.Api.StartsWith("GlobalService.") && !packet.Api.StartsWith("LoginService.");
 			if (sessionCall)
@@ -175,7 +180,7 @@ namespace GameServerStandIn
 				"stamina", u.Stamina,
 				"pstamina", u.PStamina,
 				"arenaTitle", 0,
-				"lastDungeonID", 0,
+				"lastDungeonID", u.LastDungeonID,
 				"staminaUpdatedTime", now,
 				"pstaminaUpdatedTime", now,
 				"selectedDeckKey", u.SelectedDeckKey,

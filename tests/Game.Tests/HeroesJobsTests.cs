@@ -1,0 +1,786 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The hero, item and formation jobs, each through the screen code that runs it, against the game
+/// server stand-in.
+/// </summary>
+public class HeroesJobsTests : IDisposable
+{
+	GameServer server;
+	Account account;
+
+	public HeroesJobsTests()
+	{
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+		Application.dataPath = CoreRulesTests.RepoFile("src");
+		GameObject root = new GameObject("[Root]");
+		root.AddComponent<Root>();
+		new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;
+		server = GameServer.Start();
+		server.Log = line => Console.WriteLine(line);
+	}
+
+	public void Dispose()
+	{
+		server.Stop();
+		DatabaseHelper.UnloadDatabase();
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+	}
+
+	/// <summary>Logs the test user in through the intro's callback chain, after setup has filled its account.</summary>
+	User LogIn(Action<User> setup = null)
+	{
+		bool created;
+		account = server.Accounts.Login("heroes-test", out created);
+		if (setup != null)
+			setup(account.User);
+		DatabaseHelper.LoadDatabase(new StreamReader(new MemoryStream(server.DataFile.Bytes)));
+		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
+		Messenger.AddListener("OnReadyState", () => { });
+		NetworkManager.Instance.Call(r =>
+		{
+			NetworkManager.Instance.ServerProperty.AccountKey = (uint)(long)r["accountKey"];
+			NetworkManager.Instance.ServerProperty.SessionKey = (string)r["sessionKey"];
+			NetworkManager.Instance.CallWithoutProgressUI(Intro.OnNetworkCallback_GetGameExtraInfos, "GlobalService.getGameExtraInfos", "google", "ko", "1");
+		}, "LoginService.login", 1, "heroes-test");
+		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("DungeonService.getMyClearedDungeonIDs") && NetworkManager.Instance.IsEmptyRequest(), 2000));
+		return account.User;
+	}
+
+	void RunUntilIdle()
+	{
+		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 2000));
+	}
+
+	static T Screen<T>(string name) where T : Component
+	{
+		return new GameObject(name).AddComponent<T>();
+	}
+
+	/// <summary>A component on a new object under parent, the object inactive when asked (no Awake or OnEnable yet).</summary>
+	static T Part<T>(string name, GameObject parent = null, bool active = true) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(active);
+		if (parent != null)
+			go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>A hero frame with its state part (element), which Setup switches unchecked.</summary>
+	static UICharacterFrameLow Frame(string name, GameObject parent)
+	{
+		UICharacterFrameLow frame = Part<UICharacterFrameLow>(name, parent);
+		frame.element = Part<XSUIState>("Element", frame.gameObject);
+		frame.labelLevel = Part<UILabel>("labelLevel", frame.gameObject);
+		frame.labelEnchant = Part<UILabel>("labelEnchant", frame.gameObject);
+		return frame;
+	}
+
+	/// <summary>A large hero frame with the slot its model goes in and no element marks.</summary>
+	static UICharacterFrameMid MidFrame(string name, GameObject parent)
+	{
+		UICharacterFrameMid frame = Part<UICharacterFrameMid>(name, parent);
+		frame.slot = new GameObject("Slot").transform;
+		frame.slot.parent = frame.transform;
+		frame.goElement = new GameObject[0];
+		frame.itemFrame = new UIItemFrame[0];
+		frame.skillFrame = new UISkillFrame[0];
+		return frame;
+	}
+
+	/// <summary>An item frame with the frame and icon sprites and the state part its Setup draws on.</summary>
+	static UIItemFrame ItemFrame(string name, GameObject parent)
+	{
+		UIItemFrame frame = Part<UIItemFrame>(name, parent);
+		frame.spriteFrame = Part<UISprite>("spriteFrame", frame.gameObject);
+		frame.spriteIcon = Part<UISprite>("spriteIcon", frame.gameObject);
+		frame.spriteNew = Part<UISprite>("spriteNew", frame.gameObject);
+		frame.stateCurrent = Part<XSUIState>("stateCurrent", frame.gameObject);
+		frame.stateLevel = Part<XSUIState>("stateLevel", frame.gameObject);
+		frame.listStar = Part<XSUIList>("listStar", frame.gameObject);
+		return frame;
+	}
+
+	/// <summary>Runs a screen's handler on a screen whose prefab parts are not built (SendMessage reaches active objects only).</summary>
+	static void Call(object target, string method, params object[] args)
+	{
+		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	/// <summary>An inventory list with no items, as the screens' lists before their rows load.</summary>
+	static XSUIDraggablePanelInventory EmptyList(GameObject parent)
+	{
+		XSUIDraggablePanelInventory list = Part<XSUIDraggablePanelInventory>("List", parent);
+		Part<UIGrid>("Grid", list.gameObject);
+		return list;
+	}
+
+	/// <summary>A list cell named after a key, two levels above the tapped button, as the lists name their rows.</summary>
+	static GameObject Cell(uint key)
+	{
+		GameObject row = new GameObject(key.ToString());
+		GameObject frame = new GameObject("Frame");
+		frame.transform.parent = row.transform;
+		GameObject button = new GameObject("Button");
+		button.transform.parent = frame.transform;
+		return button;
+	}
+
+	CharInfo Hero(Character c)
+	{
+		return Root.Instance.UserInfo.GetCharInfoByKey(c.Key);
+	}
+
+	// Enchanting: the hero's enchant tab takes two material heroes; the server spends them and the
+	// gold and the hero's enchant level and points come from its answer.
+	[Fact]
+	public void EnchantSpendsMaterialHeroesAndGold()
+	{
+		Character first = null, second = null;
+		User u = LogIn(user => { first = user.AddHero(100009); second = user.AddHero(100017); });
+		CharInfo target = Hero(u.Characters[0]);
+		UICharacterDetailInfo detail = Part<UICharacterDetailInfo>("CharacterDetailInfo", null, false);
+		Set(detail, "current_info", target);
+		UICharacterEnchant enchant = Part<UICharacterEnchant>("Enchant");
+		enchant.uiCharDetailInfo = detail;
+		enchant.uiSelectCharacter = Part<UIInventorySelectCharacter>("SelectCharacter", enchant.gameObject, false);
+		enchant.invenList = EmptyList(enchant.gameObject);
+		enchant.materialFrames = new UICharacterFrameLow[6];
+		for (int i = 0; i < 6; i++)
+			enchant.materialFrames[i] = Frame("Material" + i, enchant.gameObject);
+		enchant.labelCost = Part<UILabel>("labelCost", enchant.gameObject);
+		enchant.labelPlusLv = Part<UILabel>("labelPlusLv", enchant.gameObject);
+		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
+		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
+		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
+		enchant.imgSuccessType = Part<UISprite>("imgSuccessType", enchant.gameObject);
+		enchant.enchantSeq = new GameObject("EnchantSeq");
+		new GameObject("2").transform.parent = enchant.enchantSeq.transform;
+		enchant.expSliderSeq = new GameObject("ExpSliderSeq");
+
+		Messenger.Broadcast("OnCharacterEnchantInit");
+		enchant.SendMessage("OnClickInvenItem", Cell(first.Key));
+		enchant.SendMessage("OnClickInvenItem", Cell(second.Key));
+		Assert.Equal("240", enchant.labelCost.text);
+		enchant.SendMessage("OnClickEnchantCharacter", enchant.gameObject);
+		RunUntilIdle();
+
+		Assert.Equal(1, target.LvEnchant);
+		Assert.Equal(20f, target.EnchantPoint);
+		Assert.Equal(9760, Root.Instance.UserInfo.Gold);
+		Assert.Null(Hero(first));
+		Assert.Null(Hero(second));
+		Assert.Equal(1, u.Characters[0].EnchantCount);
+	}
+
+	// Upgrading: a hero at its top level and enchant becomes its next form for gold and its
+	// upgrade material, as the upgrade screen asks.
+	[Fact]
+	public void UpgradeTurnsAMaxedHeroIntoItsNextForm()
+	{
+		User u = LogIn(user =>
+		{
+			user.Characters[0].Exp = 1500;
+			user.Characters[0].EnchantCount = 5;
+			user.AddItem(2200226, 1);
+		});
+		CharInfo hero = Hero(u.Characters[0]);
+		UIUnit unit = Part<UIUnit>("Unit", null, false);
+		unit.SelectedCharacterInfo = hero;
+		UIUpgrade upgrade = Part<UIUpgrade>("Upgrade", null, false);
+		upgrade.uiUnit = unit;
+		upgrade.sequence = new GameObject("Sequence");
+		upgrade.disableGameObject = new GameObject[0];
+		upgrade.material = new GameObject[0];
+		upgrade.materialTable = Part<UITable>("MaterialTable", upgrade.gameObject);
+		upgrade.labelDoUpgrade = Part<UILabel>("labelDoUpgrade", upgrade.gameObject);
+		upgrade.uiTargetCharacterFrame = MidFrame("Target", upgrade.gameObject);
+		upgrade.uiResultCharacterFrame = MidFrame("Result", upgrade.gameObject);
+		upgrade.btnMemorizeCombine = new GameObject("btnMemorizeCombine");
+		upgrade.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
+		upgrade.gameObject.SetActive(true);
+		List<UIUnit.State> unitStates = new List<UIUnit.State>();
+		Messenger<UIUnit.State>.AddListener("OnChangeState", unitStates.Add);
+		EngineLoop.RunFrames(2);
+		Assert.Equal("1000", upgrade.labelDoUpgrade.text);
+
+		upgrade.SendMessage("OnClickUpgrade", upgrade.gameObject);
+		RunUntilIdle();
+
+		Assert.Equal(100018u, hero.ID);
+		Assert.Equal(0, hero.LvEnchant);
+		Assert.Equal(9000, Root.Instance.UserInfo.Gold);
+		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemByID(2200226).bundleCount);
+		Assert.Equal(100018u, u.Characters[0].ID);
+		EngineLoop.RunFrames(2);
+		Assert.Equal(new[] { UIUnit.State.UPGRADE_RESULT }, unitStates);
+	}
+
+	// Super enchant: a second S-grade copy of the hero opens its first extra equipment slot.
+	[Fact]
+	public void SuperEnchantOpensAnEquipmentSlot()
+	{
+		Character target = null, material = null;
+		LogIn(user => { target = user.AddHero(100021); material = user.AddHero(100021); });
+		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		Messenger.AddListener("OnRefreshTopMenu", () => { });
+		UIUnit unit = Part<UIUnit>("Unit", null, false);
+		unit.SelectedCharacterInfo = Hero(target);
+		UISuperEnchant superEnchant = Part<UISuperEnchant>("SuperEnchant", null, false);
+		superEnchant.uiUnit = unit;
+		superEnchant.labelDoEnchant = Part<UILabel>("labelDoEnchant", superEnchant.gameObject);
+		superEnchant.uiTargetCharacterFrame = Frame("Target", superEnchant.gameObject);
+		superEnchant.uiMaterialCharacterFrame = Frame("Material", superEnchant.gameObject);
+		superEnchant.state = Part<XSUIState>("State", superEnchant.gameObject);
+		superEnchant.sequence = new GameObject("Sequence");
+		superEnchant.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
+		superEnchant.gameObject.SetActive(true);
+		EngineLoop.RunFrames(2);
+
+		Assert.True(superEnchant.CanBeMaterial(Hero(material)));
+		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Hero(material));
+		Assert.Equal("2000", superEnchant.labelDoEnchant.text);
+		superEnchant.SendMessage("OnClickSuperEnchant", superEnchant.gameObject);
+		RunUntilIdle();
+
+		Assert.Equal("100", Hero(target).OpenEquipmentSlot);
+		Assert.Null(Hero(material));
+		Assert.Equal(8000, Root.Instance.UserInfo.Gold);
+	}
+
+	// Combining: two fully enchanted heroes of one grade make a hero of the next grade, once the
+	// player confirms combining main heroes.
+	[Fact]
+	public void CombineMakesAHeroOfTheNextGrade()
+	{
+		Character target = null, material = null;
+		LogIn(user =>
+		{
+			target = user.AddHero(100009);
+			material = user.AddHero(100009);
+			target.EnchantCount = material.EnchantCount = 5;
+		});
+		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		UIUnit unit = Part<UIUnit>("Unit", null, false);
+		unit.SelectedCharacterInfo = Hero(target);
+		Assert.True(UICombine.CanBeMaterialFirst(Hero(target)));
+		UICombine combine = Part<UICombine>("Combine", null, false);
+		combine.uiUnit = unit;
+		combine.labelDoCombine = Part<UILabel>("labelDoCombine", combine.gameObject);
+		combine.labelDesc1Value = Part<UILabel>("labelDesc1Value", combine.gameObject);
+		combine.labelDesc2Value = Part<UILabel>("labelDesc2Value", combine.gameObject);
+		combine.uiTargetCharacterFrame = Frame("Target", combine.gameObject);
+		combine.uiMaterialCharacterFrame = Frame("Material", combine.gameObject);
+		combine.sequence = new GameObject("Sequence");
+		combine.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
+		combine.gameObject.SetActive(true);
+		EngineLoop.RunFrames(2);
+
+		Assert.True(combine.CanBeMaterialSecond(Hero(material)));
+		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Hero(material));
+		combine.SendMessage("OnClickCombine", combine.gameObject);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+
+		Assert.Null(Hero(target));
+		Assert.Null(Hero(material));
+		CharInfo result = unit.SelectedCharacterInfo;
+		Assert.Equal(EGrade.C, result.GetGrade());
+		Assert.Same(result, Root.Instance.UserInfo.GetCharInfoByKey(result.Key));
+		Assert.Equal(9500, Root.Instance.UserInfo.Gold);
+	}
+
+	// Memorize combine: three hero memories of one tier make the memory the upgrade asks for.
+	[Fact]
+	public void MemorizeCombineMakesTheUpgradeMemory()
+	{
+		LogIn(user => { user.AddItem(2200223, 2); user.AddItem(2200220, 1); });
+		UIUnitMemofizeCombine memorize = Part<UIUnitMemofizeCombine>("UnitMemorizeCombine", null, false);
+		memorize.listTargetItem = EmptyList(memorize.gameObject);
+		memorize.listMaterialItem = EmptyList(memorize.gameObject);
+		memorize.materialSelectState = Part<XSUIState>("MaterialSelectState", memorize.gameObject);
+		memorize.TargetItemFrame = ItemFrame("Target", memorize.gameObject);
+		for (int i = 0; i < 3; i++)
+			memorize.MaterialItemFrame[i] = ItemFrame("Material" + i, memorize.gameObject);
+		memorize.btnCombine = new GameObject("btnCombine");
+		memorize.labelCost = Part<UILabel>("labelCost", memorize.gameObject);
+		memorize.selectTargetID = 2200226;
+		memorize.gameObject.SetActive(true);
+
+		foreach (uint id in new uint[] { 2200223, 2200223, 2200220 })
+			memorize.SendMessage("OnClickSelectMaterial", Cell(id).transform.parent.gameObject);
+		Assert.Equal("300", memorize.labelCost.text);
+		memorize.SendMessage("OnClickCraft", memorize.btnCombine);
+		RunUntilIdle();
+
+		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200226));
+		Assert.Null(Root.Instance.UserInfo.GetMaterialItemByID(2200223));
+		Assert.Null(Root.Instance.UserInfo.GetMaterialItemByID(2200220));
+		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
+	}
+
+	// Skills: the skill panel raises the chosen skill one level for gold and the level's material;
+	// the hero's skill levels come from the server's answer.
+	[Fact]
+	public void SkillUpgradeRaisesTheSkillLevel()
+	{
+		User u = LogIn(user => user.AddItem(2200129, 1));
+		CharInfo hero = Hero(u.Characters[0]);
+		UISkillUpgradeInfo skills = Part<UISkillUpgradeInfo>("SkillUpgradeInfo", null, false);
+		skills.selectState = Part<XSUIState>("SelectState", skills.gameObject);
+		skills.skipBox = new GameObject("SkipBox");
+		skills.sequence = new GameObject("Sequence");
+		new GameObject("Seq_Skillup1").transform.parent = skills.sequence.transform;
+		skills.gameObject.SetActive(true);
+		// The skill the player picked: RefreshDetailSkill leaves these set for the upgrade button.
+		Set(skills, "currentCharInfo", hero);
+		Set(skills, "currentSkillID", 310001u);
+		Set(skills, "skillSlotNo", 0);
+
+		skills.SendMessage("OnClickUpgradeSkill", skills.gameObject);
+		RunUntilIdle();
+
+		Assert.Equal(2, hero.GetSkillLevel(0));
+		Assert.Equal(9717, Root.Instance.UserInfo.Gold);
+		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemByID(2200129).bundleCount);
+		Assert.Equal("02000000", u.Characters[0].SkillLevel);
+	}
+
+	// Nation skills: the first skill is learned for cash once the player confirms, then raised a
+	// level for gold. (The panel's redraw after each answer needs its prefab's skill frames; the
+	// state it draws from is checked.)
+	[Fact]
+	public void NationSkillIsLearnedThenRaised()
+	{
+		User u = LogIn(user => user.Exp = 4000);
+		UINationSkillInfo nation = Part<UINationSkillInfo>("NationSkillInfo", null, false);
+		Set(nation, "selectedSkillLevelIndex", 0);
+		nation.Awake();
+
+		Call(nation, "OnClickLevelUp", nation.gameObject);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+		Assert.Equal(10, Root.Instance.UserInfo.NationSkillUserLevel);
+		Assert.Equal(1, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
+		Assert.Equal(90, Root.Instance.UserInfo.Cash);
+
+		Call(nation, "OnClickLevelUp", nation.gameObject);
+		RunUntilIdle();
+		Assert.Equal(2, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
+		Assert.Equal(9991, Root.Instance.UserInfo.Gold);
+		Assert.Equal(new[] { 2, 0, 0, 0, 0, 0, 0, 0 }, u.NationSkillLevels);
+	}
+
+	// The hero list: the heroes of the shown deck first, in slot order, then the others by grade.
+	[Fact]
+	public void HeroListPutsTheDeckFirstThenSortsByGrade()
+	{
+		Character low = null, high = null;
+		User u = LogIn(user => { low = user.AddHero(100010); high = user.AddHero(100021); });
+		UIFormation formation = Part<UIFormation>("Formation", null, false);
+		formation.ResetSaveDeckInfo();
+		UIUnit unit = Part<UIUnit>("Unit", null, false);
+		unit.uiFormation = formation;
+		unit.panelInventory = EmptyList(unit.gameObject);
+		unit.labelInvenInfo = Part<UILabel>("labelInvenInfo", unit.gameObject);
+
+		Call(unit, "BuildInventoryList", ECharacterListAlign.GradeDown);
+
+		List<CharInfo> list = (List<CharInfo>)typeof(UIUnit).GetField("listCharInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(unit);
+		Assert.Equal(new[] { u.Characters[0].Key, u.Characters[1].Key, high.Key, low.Key }, list.ConvertAll(c => c.Key));
+	}
+
+	// The hero detail: the random exp button spends cash and the hero gains the exp the server
+	// drew.
+	[Fact]
+	public void DetailRandomExpRaisesTheHero()
+	{
+		User u = LogIn();
+		CharInfo hero = Hero(u.Characters[0]);
+		UICharacterDetailInfo detail = Part<UICharacterDetailInfo>("CharacterDetailInfo", null, false);
+		Set(detail, "current_info", hero);
+		detail.uiSelectChar = new GameObject("SelectChar");
+		detail.btnRandomExpUp = new GameObject("btnRandomExpUp");
+		detail.btnRandomExpUp.AddComponent<BoxCollider>();
+		detail.randomExpUpSeq = new GameObject("RandomExpUpSeq");
+		detail.characterFrame = MidFrame("CharacterFrame", detail.gameObject);
+
+		Call(detail, "OnRandomExpUp", detail.btnRandomExpUp);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+
+		Assert.Equal(90, Root.Instance.UserInfo.Cash);
+		Assert.Contains(hero.Exp, new[] { 100, 200, 400 });
+		Assert.Equal(u.Characters[0].Exp, hero.Exp);
+		Assert.True(detail.btnRandomExpUp.GetComponent<BoxCollider>().enabled);
+	}
+
+	// The book: each main hero is listed once, at its highest grade; heroes the player has
+	// collected (any grade) are drawn in full colour, the others greyed.
+	[Fact]
+	public void BookShowsCollectedHeroesInColour()
+	{
+		LogIn();
+		UIBookDetailCharacter book = Part<UIBookDetailCharacter>("Character", null, false);
+		book.panelGrid = Part<UIGrid>("Grid", book.gameObject);
+		book.panelGrid.maxPerLine = 3;
+		Call(book, "Awake");
+		XSUIDraggablePanelInventory.Line line = new XSUIDraggablePanelInventory.Line { idx = 1, go = new GameObject[3] };
+		for (int i = 0; i < 3; i++)
+		{
+			UIBookItem item = Part<UIBookItem>("Item" + i, book.gameObject);
+			item.frameCharacter = Frame("Character", item.gameObject);
+			item.frameCharacter.gradeFrame = Part<UISprite>("gradeFrame", item.frameCharacter.gameObject);
+			item.frameEquipment = ItemFrame("Equipment", item.gameObject);
+			item.goTitle = new GameObject("Title");
+			line.go[i] = item.gameObject;
+		}
+
+		Call(book, "OnRefreshCharacter", line);
+
+		UICharacterFrameLow[] frames = Array.ConvertAll(line.go, go => go.GetComponent<UIBookItem>().frameCharacter);
+		Assert.Equal(new[] { "100021", "100010", "100001" }, Array.ConvertAll(frames, f => f.name));
+		Assert.Equal(new[] { Color.white, Color.white, Color.gray }, Array.ConvertAll(frames, f => f.gradeFrame.color));
+	}
+
+	// Selling: the sell screen totals the picked heroes and the server pays their price by grade;
+	// the heroes leave the list.
+	[Fact]
+	public void SellPaysForThePickedHeroes()
+	{
+		Character extra = null;
+		User u = LogIn(user => extra = user.AddHero(100009));
+		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		UIUnitSell sell = Screen<UIUnitSell>("Sell");
+
+		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Root.Instance.UserInfo.GetCharInfoByKey(extra.Key));
+		sell.SendMessage("OnClickSell", sell.gameObject);
+		RunUntilIdle();
+
+		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(extra.Key));
+		Assert.Equal(10050, Root.Instance.UserInfo.Gold);
+		Assert.Equal(u.Gold, Root.Instance.UserInfo.Gold);
+	}
+
+	/// <summary>The hero detail screen showing a hero, as the item screens read their hero from it.</summary>
+	static UICharacterDetailInfo DetailOf(CharInfo hero)
+	{
+		UICharacterDetailInfo detail = Part<UICharacterDetailInfo>("CharacterDetailInfo", null, false);
+		Set(detail, "current_info", hero);
+		return detail;
+	}
+
+	/// <summary>A sword worn in the hero's first slot, on the server account.</summary>
+	static WornItem WearSword(User user, int enchantExp = 0)
+	{
+		WornItem sword = new WornItem { Key = user.NewKey(), ID = 400001, CharacterKey = user.Characters[0].Key, SlotNo = 0, EnchantExp = enchantExp };
+		user.Worn.Add(sword);
+		return sword;
+	}
+
+	/// <summary>The item screen's equip panel with the worn item of a slot type selected.</summary>
+	static UIItemEquip EquipPanel(UICharacterDetailInfo detail, EEquipItemType type, EquipItem worn)
+	{
+		UIItemEquip equip = Part<UIItemEquip>("ItemEquip", null, false);
+		equip.uiCharDetailInfo = detail;
+		equip.selectedEquipType = type;
+		EquipItem[] slots = new EquipItem[3];
+		slots[(int)type - 1] = worn;
+		Set(equip, "equipItem", slots);
+		return equip;
+	}
+
+	// The inventory: stacks are listed in bundles of 99 on their tabs and counted against the slots;
+	// buying slots spends cash and raises the count.
+	[Fact]
+	public void InventoryCountsBundlesAndBuysSlots()
+	{
+		LogIn(user => { user.AddItem(2200001, 250); user.AddItem(400001, 2); user.AddItem(2200106, 3); });
+		UIItemInventory inventory = Part<UIItemInventory>("ItemInventory", null, false);
+		inventory.charDetailInfo = DetailOf(Hero(account.User.Characters[0]));
+		inventory.charDetailInfo.uiItemEquip = Part<UIItemEquip>("ItemEquip", null, false);
+		inventory.charDetailInfo.uiItemEquip.invenInfo = Part<UIItemDetailInfo>("InvenInfo", null, false);
+		inventory.charDetailInfo.uiItemEquip.invenInfo.selectState = Part<XSUIState>("SelectState", null, false);
+		inventory.invenList = new[] { EmptyList(inventory.gameObject), EmptyList(inventory.gameObject), EmptyList(inventory.gameObject) };
+		inventory.labelInventoryCount = Part<UILabel>("labelInventoryCount", inventory.gameObject);
+		Call(inventory, "Awake");
+
+		Call(inventory, "BuildInventoryAll");
+		Assert.Equal("(5/50)", inventory.labelInventoryCount.text);
+		Assert.Equal(new[] { 99, 99, 52 }, Array.ConvertAll(new[] { 0, 1, 2 }, i => inventory.GetInvenItem(UIItemInventory.Tab.Etc, i).bundleCount));
+
+		Call(inventory, "OnClickExtensionInventory", inventory.gameObject);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+		Assert.Equal("(5/60)", inventory.labelInventoryCount.text);
+		Assert.Equal(80, Root.Instance.UserInfo.Cash);
+	}
+
+	// Equipping: the sword picked in the inventory goes into the hero's weapon slot once the player
+	// confirms; one sword leaves the stack.
+	[Fact]
+	public void EquipPutsTheSwordInTheWeaponSlot()
+	{
+		User u = LogIn(user => user.AddItem(400001, 2));
+		CharInfo hero = Hero(u.Characters[0]);
+		UIItemEquip equip = EquipPanel(DetailOf(hero), EEquipItemType.Weapon, null);
+		equip.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
+		equip.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetDontEquipedItemByID(400001))[0];
+
+		Call(equip, "OnClickEquip", equip.gameObject);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+
+		Assert.Equal(400001u, hero.GetEquipItemBySlotNo(0).id);
+		Assert.Equal(1, Root.Instance.UserInfo.GetDontEquipedItemByID(400001).bundleCount);
+		Assert.Equal(hero.Key, u.Worn[0].CharacterKey);
+	}
+
+	// Equipment enchant: two weapon materials and an enchant potion feed the worn sword 100 exp,
+	// one enchant; the price is the sword's enchant price per material.
+	[Fact]
+	public void EquipEnchantFeedsMaterialsToTheWornSword()
+	{
+		User u = LogIn(user => { WearSword(user); user.AddItem(2200001, 2); user.AddItem(2200112, 1); });
+		CharInfo hero = Hero(u.Characters[0]);
+		EquipItem sword = hero.GetEquipItemBySlotNo(0);
+		UIEquipEnchant enchant = Part<UIEquipEnchant>("EquipEnchant", null, false);
+		enchant.uiCharDetailInfo = DetailOf(hero);
+		enchant.uiEquip = EquipPanel(enchant.uiCharDetailInfo, EEquipItemType.Weapon, sword);
+		enchant.invenList = EmptyList(enchant.gameObject);
+		enchant.materialFrame = Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => ItemFrame("Material" + i, enchant.gameObject));
+		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
+		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
+		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
+		enchant.labelEnchantCount = Part<UILabel>("labelEnchantCount", enchant.gameObject);
+		enchant.labelGold = Part<UILabel>("labelGold", enchant.gameObject);
+		Set(enchant, "targetEquip", sword);
+		enchant.ClearMaterial();
+		Call(enchant, "BuildMaterialList", true);
+
+		foreach (int index in new[] { 0, 1, 1 })
+			Call(enchant, "OnClickItemList", Cell((uint)index).transform.parent.gameObject);
+		Assert.Equal("+1", enchant.labelEnchantCount.text);
+		Assert.Equal("300", enchant.labelGold.text);
+		Call(enchant, "OnClickEnchant", enchant.gameObject);
+		RunUntilIdle();
+
+		Assert.Equal(100, sword.EnchantExp);
+		Assert.Equal(1, sword.EnchantCount);
+		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
+		Assert.Null(Root.Instance.UserInfo.GetMaterialItemByID(2200001));
+		Assert.Equal(100, u.Worn[0].EnchantExp);
+	}
+
+	// Equipment upgrade: the fully enchanted sword becomes its next level for gold and its upgrade
+	// materials.
+	[Fact]
+	public void EquipUpgradeRaisesTheWornSword()
+	{
+		User u = LogIn(user => { WearSword(user, 200); user.AddItem(2200001, 2); });
+		CharInfo hero = Hero(u.Characters[0]);
+		EquipItem sword = hero.GetEquipItemBySlotNo(0);
+		UIEquipUpgrade upgrade = Part<UIEquipUpgrade>("EquipUpgrade", null, false);
+		upgrade.uiTargetFrame = ItemFrame("Target", upgrade.gameObject);
+		upgrade.uiResultFrame = ItemFrame("Result", upgrade.gameObject);
+		upgrade.labelGold = Part<UILabel>("labelGold", upgrade.gameObject);
+		upgrade.material = new[] { new UIEquipUpgrade.Material { go = new GameObject("Material0"), frame = ItemFrame("Frame", null), label = Part<UILabel>("label") } };
+		Set(upgrade, "targetEquip", sword);
+		Call(upgrade, "RefreshUpgradeInfo", sword);
+		Call(upgrade, "RefreshMaterial");
+		Assert.Equal("300", upgrade.labelGold.text);
+		Assert.Equal("2 / 2", upgrade.material[0].label.text);
+
+		Call(upgrade, "OnClickUpgrade", upgrade.gameObject);
+		RunUntilIdle();
+
+		Assert.Equal(400002u, sword.id);
+		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemCountByID(2200001));
+		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
+		Assert.Equal(400002u, u.Worn[0].ID);
+	}
+
+	// Material craft: three weapon materials of the lower step make one of the next step for its
+	// gold price.
+	[Fact]
+	public void CraftMakesTheNextStepMaterial()
+	{
+		LogIn(user => user.AddItem(2200001, 3));
+		UIMaterialCraft craft = Part<UIMaterialCraft>("MaterialCraft", null, false);
+		craft.targetFrame = ItemFrame("2200002", craft.gameObject);
+		craft.btnCraft = new GameObject("btnCraft");
+		craft.btnCraft.AddComponent<BoxCollider>();
+		// What RefreshMaterialUpgrade leaves for the chosen step: its ingredient and price.
+		object ingredient = Activator.CreateInstance(typeof(UIMaterialCraft).GetNestedType("matarialData", BindingFlags.NonPublic), true);
+		Set(ingredient, "id", 2200001u);
+		((IList)typeof(UIMaterialCraft).GetField("materialIDList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(craft)).Add(ingredient);
+		Set(craft, "costGold", 100);
+
+		Call(craft, "OnClickCraft", craft.btnCraft);
+		RunUntilIdle();
+
+		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200002));
+		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemCountByID(2200001));
+		Assert.Equal(9900, Root.Instance.UserInfo.Gold);
+	}
+
+	// Material sale: two of three potions sell for their price each; the stack keeps one.
+	[Fact]
+	public void MaterialSellPaysPerItem()
+	{
+		LogIn(user => user.AddItem(2200106, 3));
+		UIMaterialSell sell = Part<UIMaterialSell>("MaterialSell", null, false);
+		sell.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
+		sell.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetMaterialItemByID(2200106))[0];
+		sell.btnSell = new GameObject("btnSell");
+		Set(sell, "maxCount", 3);
+		Set(sell, "count", 2);
+
+		Call(sell, "OnClickSell", sell.btnSell);
+		RunUntilIdle();
+
+		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200106));
+		Assert.Equal(1, sell.uiInven.selectedItem.bundleCount);
+		Assert.Equal(10020, Root.Instance.UserInfo.Gold);
+	}
+
+	// Consuming: a hero potion from the inventory gives the shown hero its exp.
+	[Fact]
+	public void ConsumePotionGivesTheHeroExp()
+	{
+		User u = LogIn(user => user.AddItem(2200106, 3));
+		CharInfo hero = Hero(u.Characters[0]);
+		UIMaterialConsume consume = Part<UIMaterialConsume>("MaterialConsume", null, false);
+		consume.uiCharDetailInfo = DetailOf(hero);
+		consume.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
+		consume.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetMaterialItemByID(2200106))[0];
+		consume.btnConsume = new GameObject("btnConsume");
+
+		Call(consume, "OnClickConsume", consume.btnConsume);
+		RunUntilIdle();
+
+		Assert.Equal(100, hero.Exp);
+		Assert.Equal(2, Root.Instance.UserInfo.GetMaterialItemCountByID(2200106));
+		Assert.Equal(100, u.Characters[0].Exp);
+	}
+
+	// Jewels: a ruby goes into the worn sword's first socket once confirmed, and comes out again
+	// for gold.
+	[Fact]
+	public void JewelSocketsIntoTheSwordAndComesOut()
+	{
+		User u = LogIn(user => { WearSword(user); user.AddItem(430000, 1); });
+		CharInfo hero = Hero(u.Characters[0]);
+		UIJewel jewel = Part<UIJewel>("Jewel", null, false);
+		typeof(UIJewel).GetProperty("character").SetValue(jewel, hero);
+		typeof(UIJewel).Assembly.GetType("JewelDef.CallBackBase").GetField("ui").SetValue(null, jewel);
+		Set(jewel, "jewels", Root.Instance.UserInfo.GetJewelItemList());
+		GameObject socketButton = Cell(0);
+		GameObject cell = socketButton.transform.parent.gameObject;
+		socketButton = new GameObject("btnSocket");
+		socketButton.transform.parent = new GameObject("Button").transform;
+		socketButton.transform.parent.parent = cell.transform;
+
+		Call(jewel, "OnClickSocket", socketButton);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+		EquipItem sword = hero.GetEquipItemBySlotNo(0);
+		Assert.Equal(430000u, sword.GetJewel(0).id);
+		Assert.Equal(0, Root.Instance.UserInfo.GetEquipItemCountByID(430000));
+
+		Call(jewel, "OnClickUnSocket", socketButton);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+		Assert.Null(sword.GetJewel(0));
+		Assert.Equal(9900, Root.Instance.UserInfo.Gold);
+		Assert.Equal(new uint[] { 0, 0 }, u.Worn[0].Sockets);
+	}
+
+	/// <summary>
+	/// The formation panel of the unit screen, its deck cache loaded: its mode part (Normal or
+	/// JoinParty) and the join button's label beside its background image, which its label refresh
+	/// reads.
+	/// </summary>
+	static UIFormation FormationPanel(UIUnit unit)
+	{
+		UIFormation formation = Part<UIFormation>("Formation", null, false);
+		formation.uiUnit = unit;
+		formation.panelFormation = EmptyList(formation.gameObject);
+		formation.state = Part<XSUIState>("State", formation.gameObject);
+		new GameObject("Normal").transform.parent = formation.state.transform;
+		new GameObject("JoinParty").transform.parent = formation.state.transform;
+		formation.labelFormationInfo = Part<UILabel>("labelFormationInfo", formation.gameObject);
+		formation.labelDeckPower = Part<UILabel>("labelDeckPower", formation.gameObject);
+		GameObject join = new GameObject("btnJoinDeck");
+		formation.labelJoinDeck = Part<UILabel>("labelJoinDeck", join);
+		Part<UISlicedSprite>("Image", join);
+		formation.ResetSaveDeckInfo();
+		return formation;
+	}
+
+	// Formation: a hero picked in the list joins the shown deck in the slot tapped; the server's
+	// answer fills the slot and the panel goes back to its normal mode.
+	[Fact]
+	public void FormationPutsTheHeroInTheTappedSlot()
+	{
+		Character hero = null;
+		User u = LogIn(user => hero = user.AddHero(100001));
+		List<UIUnit.State> unitStates = new List<UIUnit.State>();
+		Messenger<UIUnit.State>.AddListener("OnChangeState", unitStates.Add);
+		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		UIUnit unit = Part<UIUnit>("Unit", null, false);
+		unit.SelectedCharacterInfo = Hero(hero);
+		UIFormation formation = FormationPanel(unit);
+		Set(formation, "selectedCharacterInfo", Hero(hero));
+
+		Call(formation, "OnClickJoinDeck", formation.gameObject);
+		Assert.Equal("JoinParty", formation.state.GetActive().name);
+		Call(formation, "OnClickCharterFrame", new GameObject("CharacterFrame2"));
+		RunUntilIdle();
+
+		Assert.Same(Hero(hero), Root.Instance.UserInfo.GetCurrentDeckInfo().GetCharInfo(2));
+		Assert.True(formation.IsExistCharacterInCurrentDeck(Hero(hero)));
+		Assert.Equal("Normal", formation.state.GetActive().name);
+		Assert.Equal(new[] { UIUnit.State.FORMATION_SELECT_DECKSLOT, UIUnit.State.NORMAL }, unitStates);
+		Assert.Equal(hero.Key, u.Decks[0].Slots[2]);
+	}
+
+	// Decks: a bought deck starts with the selected deck's leader; choosing it makes it the
+	// selected deck on the server and in UserInfo.
+	[Fact]
+	public void BoughtDeckCanBeSelected()
+	{
+		User u = LogIn();
+		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		UIFormation formation = FormationPanel(Part<UIUnit>("Unit", null, false));
+
+		Call(formation, "OnClickAddDeckCount", formation.gameObject);
+		MobileNativePopup.Showing.Tap(1);
+		RunUntilIdle();
+		DeckInfo bought = Root.Instance.UserInfo.GetCurrentDeckInfo(1);
+		Assert.Equal(u.Decks[1].Key, bought.Key);
+		Assert.Same(Root.Instance.UserInfo.GetCurrentDeckInfo(0).GetCharInfo(0), bought.GetCharInfo(0));
+		Assert.Equal(70, Root.Instance.UserInfo.Cash);
+
+		Call(formation, "ChangeDeckIndex", 1);
+		Call(formation, "UpdateSelectedDeckKey");
+		RunUntilIdle();
+		Assert.Equal(1, Root.Instance.UserInfo.DeckIndex);
+		Assert.Equal((int)bought.Key, u.SelectedDeckKey);
+	}
+}
