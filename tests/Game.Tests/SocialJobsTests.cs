@@ -20,8 +20,13 @@ public class SocialLobby : IDisposable
 
 	public SocialLobby()
 	{
+		// As at the app's launch: no data tables loaded (other tests fill some).
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
+		Root.IsFirstEnterToLobby = true;
+		Root.IsFirstEnterToExos = true;
 		Host = GameHost.Start();
 		Assert.True(Host.RunToLobby(3000), "the game did not reach the lobby");
 		AddCompletionScreens();
@@ -66,6 +71,7 @@ public class SocialLobby : IDisposable
 	public void Dispose()
 	{
 		Host.Stop();
+		DatabaseHelper.UnloadDatabase();
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
 	}
