@@ -289,13 +289,15 @@ public class SocialJobsTests : IDisposable
 		Assert.Null(Client.GetMailInfo(allyPoint.Key));
 	}
 
-	// Missions and level-up: buying gold completes the daily mission; its reward comes by mail and
-	// its exp levels the user up (the level-up dialog opens). Attendance: the login brought day
-	// one of the month's sheet by mail; back after a long absence, the user is on its first
-	// comeback day, whose reward comes by mail.
+	// Missions, quests and level-up: buying gold completes the daily mission and the daily quest
+	// (the quest list empties); their rewards come by mail and their exp levels the user up (the
+	// level-up dialog opens). Attendance: the login brought day one of the month's sheet by mail;
+	// back after a long absence, the user is on its first comeback day, whose reward comes by mail.
 	[Fact]
-	public void MissionLevelUpAttendanceAndComeback()
+	public void MissionQuestLevelUpAttendanceAndComeback()
 	{
+		UIServeQuest quests = Screen<UIServeQuest>("ServeQuest");
+		Assert.Equal(1, quests.GetServeQuestCount());
 		int levelBefore = Client.Level;
 		int[] levelUp = null;
 		Listen<UILevelUpDialog.ELevelUp, int, int>("OnShowLevelUp", (type, prev, current) => levelUp = new[] { prev, current });
@@ -307,6 +309,8 @@ public class SocialJobsTests : IDisposable
 		Answered();
 		Assert.Equal((int)ECompletionRewardState.즉시실행, Client.GetCompletion(1130001).rewardState);
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMission && m.SubType == Api.GoodsGold && m.Value == "500");
+		Assert.Equal(0, quests.GetServeQuestCount());
+		Assert.Contains(Me.Mails, m => m.MainType == Api.MailQuest && m.SubType == Api.GoodsPStamina && m.Value == "5");
 		Assert.Equal(Me.Exp, Client.Exp);
 		Assert.True(Client.Level > levelBefore);
 		Assert.Equal(new[] { levelBefore, Client.Level }, levelUp);
