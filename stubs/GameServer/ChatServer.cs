@@ -318,10 +318,11 @@ namespace GameServerStandIn
 					break;
 				}
 				case KeepAlive:
-					// No wheel of destiny, events or game status run here; the arena rank is not
-					// being updated.
+					// The wheel of destiny's count (Accounts.WheelOfDestiny); no events or game
+					// status run here; the arena rank is not being updated.
 					r.UInt();
-					Send(client, KeepAlive, w => { w.Int(0); w.Int(0); w.String(string.Empty); w.String(string.Empty); w.Byte(0); });
+					int[] wheel = accounts.WheelOfDestiny();
+					Send(client, KeepAlive, w => { w.Int(wheel[0]); w.Int(wheel[1]); w.String(string.Empty); w.String(string.Empty); w.Byte(0); });
 					break;
 				default:
 					Log("[ChatServer] unknown command " + command);

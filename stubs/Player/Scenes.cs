@@ -20,7 +20,6 @@ namespace GamePlayer
 				string path = file;
 				EngineLoop.Scenes[Path.GetFileNameWithoutExtension(file)] = () => SceneFile.Load(path);
 			}
-			MiscScenes.Register();
 		}
 
 		/// <summary>

@@ -25,6 +25,19 @@ namespace GameServerStandIn
 				return byKey.Values.OrderBy(a => a.AccountKey).ToList();
 		}
 
+		/// <summary>Heroes the wheel of destiny holds: each hero bought in the shop fills one place.</summary>
+		public int WheelOfDestinySize = 100;
+
+		/// <summary>
+		/// The wheel of destiny as the chat server's keep-alive tells it: its size and how many
+		/// places the heroes bought by all users fill since it was last full.
+		/// </summary>
+		public int[] WheelOfDestiny()
+		{
+			int bought = All().Sum(a => a.User.BuyCharacterCount);
+			return new[] { WheelOfDestinySize, WheelOfDestinySize > 0 ? bought % WheelOfDestinySize : 0 };
+		}
+
 		/// <summary>The account whose user has the given key, or null.</summary>
 		public Account ByUserKey(uint userKey)
 		{

@@ -212,6 +212,7 @@ namespace GameServerStandIn
 				ids.Add(hero.ID.ToString());
 			}
 			Bought(shop, p);
+			u.BuyCharacterCount += draws;
 			return Reply("characterKeys", string.Join(",", keys), "characterIDs", string.Join(",", ids),
 				"costType", costType, "resultGoods", GetGoods(u, costType));
 		}
