@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using GamePlayer;
+using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -21,8 +23,53 @@ public class MiscJobsTests : IDisposable
 
 	public void Dispose()
 	{
+		if (host != null)
+			host.Stop();
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
+	}
+
+	GameHost host;
+	readonly List<string> serverLog = new List<string>();
+
+	/// <summary>The game from its first scene against a fresh server, setup filling the server first.</summary>
+	GameHost Start(Action<GameServer> setup = null)
+	{
+		// A new run of the game: its first lobby shows the banner and the notices.
+		Root.IsFirstEnterToLobby = true;
+		host = GameHost.Start();
+		host.Server.Log = line => { lock (serverLog) serverLog.Add(line); };
+		if (setup != null)
+			setup(host.Server);
+		return host;
+	}
+
+	User ServerUser()
+	{
+		return host.Server.Accounts.ByUserKey(Root.Instance.UserInfo.Key).User;
+	}
+
+	static T Find<T>(string name) where T : Component
+	{
+		foreach (T c in Resources.FindObjectsOfTypeAll(typeof(T)))
+		{
+			if (c.name == name)
+				return c;
+		}
+		return null;
+	}
+
+	/// <summary>The common message box's answer: button 1 (yes) or 0.</summary>
+	static void Answer(int button)
+	{
+		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
+		Assert.True(box.activeSelf);
+		box.SendMessage(button == 1 ? "OnClickTwoButton2" : "OnClickTwoButton1");
+	}
+
+	static bool Idle()
+	{
+		return NetworkManager.Instance.IsEmptyRequest();
 	}
 
 	static void WriteString(BinaryWriter w, string s)
@@ -197,6 +244,122 @@ public class MiscJobsTests : IDisposable
 		// No count from the server yet (a total of 0) leaves the wheel at the top.
 		NetworkManager.ChatInterface.OnKeepAlive(0, 0, string.Empty, string.Empty, false);
 		Assert.Equal(0f, Root.Instance.Destiny.ratio);
+	}
+
+	#endregion
+
+	#region Jobs
+
+	// The first lobby of the day: notices and badges are asked, the attendance names the hero
+	// event and its page opens on day one with the first days' hero shown once; the lobby's hero
+	// event button opens the page again.
+	[Fact]
+	public void LobbyOpensTheDaysHeroEventPage()
+	{
+		Start();
+		Assert.True(host.RunToLobby(3000));
+		Assert.Contains("GlobalService.getNotices", host.Server.Calls);
+		Assert.Contains("UserService.getBadgeCount", host.Server.Calls);
+		Assert.NotNull(GameDataManager.Instance.GetNotices());
+
+		UserInfo user = Root.Instance.UserInfo;
+		Assert.Equal(1700001, user.heroEventID);
+		Assert.Equal(1, user.heroEventCount);
+		UIHeroEvent page = UIWindowManager.Instance.GetUIWindowComponent<UIHeroEvent>("EventPage");
+		Assert.True(page.gameObject.activeSelf);
+		Assert.Equal("ToDay", page.GetControlComponent<XSUIState>("State", page.GetControlGameObject("Day1")).GetActive().name);
+		GameObject day2 = page.GetControlGameObject("Day2");
+		Assert.Equal("NextDay", page.GetControlComponent<XSUIState>("State", day2).GetActive().name);
+		Assert.Equal(100009u, page.GetControlComponent<UICharacterFrameLow>("CharacterFrameLow", day2).ID);
+		UILobbyMain lobbyMain = UIWindowManager.Instance.GetUIWindowComponent<UILobbyMain>("LobbyMain");
+		Assert.True(lobbyMain.goTempHeroEvent.activeSelf);
+		Assert.Equal(user.Key.ToString(), PlayerPrefs.GetString("TempHeroEvent"));
+
+		page.gameObject.SetActive(false);
+		lobbyMain.SendMessage("OnClickHeroEvent", lobbyMain.gameObject);
+		Assert.True(page.gameObject.activeSelf);
+	}
+
+	// The language chosen in the options is asked to confirm, kept in the settings file, and the
+	// game goes back to the intro, which loads that language's text and logs in with it.
+	[Fact]
+	public void LanguageChosenInTheOptionsIsKeptAndTheGameRestartsInIt()
+	{
+		Start();
+		Assert.True(host.RunToLobby(3000));
+		UIOption option = Find<UIOption>("Option");
+		option.gameObject.SetActive(true);
+		option.GetControlGameObject("btnSelectLanguage").SendMessage("OnClick");
+		EngineLoop.RunFrames(1);
+		GameObject popup = option.popupState.GetActive();
+		Assert.Equal("Localization", popup.name);
+		Assert.True(option.GetControlComponent<UICheckbox>("btnko", popup).isChecked);
+		Assert.False(option.GetControlGameObject("btnja", popup).activeSelf);
+
+		option.GetControlGameObject("btnen", popup).SendMessage("OnClick");
+		option.GetControlGameObject("btnConfirm", popup).SendMessage("OnClick");
+		Answer(1);
+		Assert.Equal("02.Intro", SceneManager.Instance.CurrentSceneName);
+		Assert.Equal("Eng", Localization.instance.currentLanguage);
+		Assert.Equal("Alert", Localization.Localize("ALERT"));
+		PlayerPrefs.Save();
+		Assert.Contains("LANGUAGE_0", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
+
+		serverLog.Clear();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 300));
+		Assert.True(host.RunToLobby(3000));
+		Assert.Contains(serverLog, line => line.Contains("LoginService.login(") && line.Contains(", en, "));
+	}
+
+	// A new player's tutorial comes up in the lobby and holds it; the skip (offered by the server)
+	// saves the last tutorial point and the lobby goes on.
+	[Fact]
+	public void NewPlayersTutorialHoldsTheLobbyUntilSkipped()
+	{
+		Start(server => server.Accounts.StartTutorialPoint = 0);
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			Scenes.TapWaitingScreen();
+			return Root.Instance != null && Root.Instance.tutorialUIManager != null && Root.Instance.tutorialUIManager.isWorking;
+		}, 3000));
+		UITutorial tutorial = Root.Instance.tutorialUIManager;
+		EngineLoop.RunFrames(30);
+		Assert.Equal(Lobby.State.TUTORIAL, (UnityEngine.Object.FindObjectOfType(typeof(Lobby)) as Lobby).CurrentState);
+		GameObject skip = tutorial.GetControlGameObject("btnSkip");
+		Assert.True(skip.activeSelf);
+
+		tutorial.SendMessage("OnClickSkip", skip);
+		Answer(1);
+		Assert.True(host.RunToLobby(600));
+		Assert.True(Root.Instance.UserInfo.isCompleteTutorial);
+		Assert.Equal(6, ServerUser().TutorialPoint);
+		Assert.False(tutorial.gameObject.activeSelf);
+	}
+
+	// The wheel of destiny turns to the share of its places the heroes bought by everyone fill, as
+	// the chat server's keep-alive tells it; a tap shows the player's rank among the buyers.
+	[Fact]
+	public void WheelOfDestinyShowsHeroesBoughtAndThePlayersRank()
+	{
+		Start(server =>
+		{
+			bool created;
+			server.Accounts.Login("other-buyer", out created).User.BuyCharacterCount = 40;
+		});
+		Assert.True(host.RunToLobby(3000));
+		ServerUser().BuyCharacterCount = 10;
+		UIWheelOfDestiny wheel = Find<UIWheelOfDestiny>("WheelOfDestiny");
+
+		Assert.True(EngineLoop.RunUntil(() => Root.Instance.Destiny.Current == 50, 30 * 30));
+		Assert.Equal(100, Root.Instance.Destiny.Max);
+		EngineLoop.RunFrames(30);
+		Assert.Equal(180f, wheel.tw.transform.localEulerAngles.z, 2);
+
+		wheel.GetControlGameObject("btnWheel").SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(Idle, 300));
+		Assert.Equal(2, Root.Instance.Destiny.totalUser);
+		Assert.Equal(10, Root.Instance.Destiny.buyCharacterCount);
+		Assert.Equal(2, Root.Instance.Destiny.rank);
 	}
 
 	#endregion
