@@ -29,7 +29,9 @@ public class GuildJobsTests : IDisposable
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
 		Application.dataPath = CoreRulesTests.RepoFile("src");
-		new GameObject("[Root]").AddComponent<Root>();
+		GameObject root = new GameObject("Root");
+		root.AddComponent<Root>();
+		Part(root, "GameDataManager").AddComponent<GameDataManager>();
 		server = GameServer.Start();
 		server.Log = line => { };
 		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
@@ -410,15 +412,35 @@ public class GuildJobsTests : IDisposable
 		Send("FinishSiegeWarfare", "GuildService.finishSiegeWarfare", guildKey, score, 60, 831001u, 100);
 	}
 
-	// Siege results rank the members who fought by their best score (those who did not get no
-	// rank) and grade the guild by its total; the next day's reward pays silver by the grade the
-	// day before reached, once.
+	/// <summary>Puts the user's first hero in the siege or raid deck, as closing the unit popup sends it, then taps enter on that view.</summary>
+	void Enter(GuildDef.View view, string updateDeckCallback, string updateDeckApi)
+	{
+		Send(updateDeckCallback, updateDeckApi, Root.Instance.UserInfo.characterList[0].Key + ";0;0;0;0");
+		ui.SetView(view);
+		EngineLoop.RunFrames(10);
+		Click("OnClickEnterSiege");
+	}
+
+	static string Today(string prefix)
+	{
+		return prefix + TimeHelper.DayOfWeek("guildSiegeWarfareResetHour").ToUpper() + "_01";
+	}
+
+	// Entering the siege sets up the day's siege battle with the siege deck. Its results rank the
+	// members who fought by their best score (those who did not get no rank) and grade the guild
+	// by its total; the next day's reward pays silver by the grade the day before reached, once.
 	[Fact]
 	public void SiegeScoresRankMembersAndGradeTheReward()
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		uint master = Root.Instance.UserInfo.Key;
+		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
+		Assert.Equal("10.PlaySiegeBattle", SceneManager.Instance.CurrentSceneName);
+		BattleInfo battle = GameDataManager.Instance.GetBattleInfo();
+		Assert.Equal(DataDungeon.GetIDByEnumID(Today("GUILD_")), battle.ID);
+		Assert.Equal(Root.Instance.UserInfo.characterList[0].Key, battle.DeckInfo.GetCharInfo(0).Key);
+
 		Login("fighter");
 		uint fighter = Root.Instance.UserInfo.Key;
 		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
@@ -444,13 +466,20 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(150, Root.Instance.UserInfo.Silver);
 	}
 
-	// Raid damage adds up per member against the day's boss and grades the guild; the next day
-	// the master opens the reward dungeon for the time the last day's grade gives.
+	// Entering the guild raid sets up the day's raid in guild mode. Raid damage adds up per member
+	// against the day's boss and grades the guild; the next day the master opens the reward
+	// dungeon for the time the last day's grade gives.
 	[Fact]
 	public void RaidDamageAddsUpAndOpensTheRewardDungeon()
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
+		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
+		Assert.Equal("10.PlayRaid", SceneManager.Instance.CurrentSceneName);
+		RaidInfo raid = GameDataManager.Instance.GetRaidInfo();
+		Assert.Equal(RaidInfo.Mode.Guild, raid.mode);
+		Assert.Equal((int)DataDungeon.GetIDByEnumID(Today("G_RAID_")), raid.dungeonID);
+		Login("master");
 		Send("FinishRaid", "GuildService.finishRaid", guildKey, 1200, 60, 831008u, 100);
 		Send("FinishRaid", "GuildService.finishRaid", guildKey, 1300, 60, 831008u, 100);
 		Assert.Equal(2500u, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));

@@ -10,8 +10,6 @@ namespace GameServerStandIn
 	{
 		/// <summary>Silver, the siege reward currency.</summary>
 		public int Silver;
-		/// <summary>Guild attendance rewards sent by mail, by mail key: "goodsType,amount".</summary>
-		public Dictionary<uint, string> GuildRewardMails = new Dictionary<uint, string>();
 	}
 
 	/// <summary>
@@ -687,11 +685,11 @@ namespace GameServerStandIn
 			});
 		}
 
+		/// <summary>One "goodsType,amount" reward of the guild attendance, as a mail (EMailType.GuildAttendance).</summary>
 		private long GuildRewardMail(User u, string reward)
 		{
-			uint key = Guilds.NextKey();
-			u.GuildRewardMails[key] = reward;
-			return key;
+			string[] parts = reward.Split(',');
+			return SendMail(u, MailGuildAttendance, int.Parse(parts[0]), parts.Length > 1 ? parts[1] : "0", string.Empty, string.Empty).Key;
 		}
 
 		#endregion

@@ -62,20 +62,12 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>
-		/// Mails not yet received, deleted or out of date. The guild attendance rewards the guild
-		/// service keeps ("goodsType,amount" by mail key) join the mailbox here.
+		/// Mails not yet received, deleted or out of date.
 		/// </summary>
 		private List<Mail> OpenMails(User u)
 		{
 			lock (u.Mails)
 			{
-				foreach (KeyValuePair<uint, string> reward in u.GuildRewardMails.ToList())
-				{
-					string[] parts = reward.Value.Split(',');
-					u.Mails.Add(new Mail { Key = reward.Key, SendNickName = SystemSender, MainType = MailGuildAttendance,
-						SubType = int.Parse(parts[0]), Value = parts.Length > 1 ? parts[1] : "0", SendDate = DateTime.Now });
-					u.GuildRewardMails.Remove(reward.Key);
-				}
 				return u.Mails.Where(m => m.Confirm < MailConfirmGift && m.SendDate.AddDays(m.ValidDays) > DateTime.Now).ToList();
 			}
 		}
