@@ -406,10 +406,23 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(new[] { 1, 2, 3 }, top.Cast<object>().Select(g => (int)Get(g, "rank")));
 	}
 
-	/// <summary>The siege result as UISiegeResult sends it: guild key, score, play time, battle and attack power.</summary>
-	void FinishSiege(uint guildKey, int score)
+	/// <summary>
+	/// The end of a guild battle in its scene: the battle system, the damage the battle recorded
+	/// (GuildDef.Siege.Record, which the battle code does not feed yet) and the result window,
+	/// which sends the result.
+	/// </summary>
+	void FinishBattle<TBattle, TResult>(int damage) where TBattle : BattleSystem where TResult : Component
 	{
-		Send("FinishSiegeWarfare", "GuildService.finishSiegeWarfare", guildKey, score, 60, 831001u, 100);
+		new GameObject("BattleSystem").AddComponent<TBattle>();
+		object record = Get(Game.GetType("GuildDef.Siege+Record"), "instance");
+		record.GetType().GetMethod("AddDamage").Invoke(record, new object[] { damage });
+		GameObject result = new GameObject(typeof(TResult).Name);
+		result.SetActive(false);
+		result.AddComponent<TResult>();
+		int calls = server.Calls.Count;
+		result.SetActive(true);
+		Assert.True(EngineLoop.RunUntil(() => server.Calls.Count > calls, 300));
+		EngineLoop.RunFrames(10);
 	}
 
 	/// <summary>Puts the user's first hero in the siege or raid deck, as closing the unit popup sends it, then taps enter on that view.</summary>
@@ -426,9 +439,9 @@ public class GuildJobsTests : IDisposable
 		return prefix + TimeHelper.DayOfWeek("guildSiegeWarfareResetHour").ToUpper() + "_01";
 	}
 
-	// Entering the siege sets up the day's siege battle with the siege deck. Its results rank the
-	// members who fought by their best score (those who did not get no rank) and grade the guild
-	// by its total; the next day's reward pays silver by the grade the day before reached, once.
+	// Entering the siege sets up the day's siege battle with the siege deck; the result window
+	// sends the battle's score. The results rank the members who fought (those who did not get no
+	// rank) and grade the guild by its total; the next day's reward pays silver by the grade the day before reached, once.
 	[Fact]
 	public void SiegeScoresRankMembersAndGradeTheReward()
 	{
@@ -441,17 +454,18 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(DataDungeon.GetIDByEnumID(Today("GUILD_")), battle.ID);
 		Assert.Equal(Root.Instance.UserInfo.characterList[0].Key, battle.DeckInfo.GetCharInfo(0).Key);
 
+		FinishBattle<BattleSystemSiege, UISiegeResult>(1500);
+
 		Login("fighter");
 		uint fighter = Root.Instance.UserInfo.Key;
 		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
-		FinishSiege(guildKey, 2500);
-		FinishSiege(guildKey, 900);
+		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
+		FinishBattle<BattleSystemSiege, UISiegeResult>(2500);
 		Login("idle");
 		uint idle = Root.Instance.UserInfo.Key;
 		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
 
 		Login("master");
-		FinishSiege(guildKey, 1500);
 		ui.SetView(GuildDef.View.Siege);
 		EngineLoop.RunFrames(10);
 		Dictionary<uint, int> ranks = ((IEnumerable)Get(MyGuild, "members")).Cast<object>().ToDictionary(m => (uint)Get(m, "key"), m => (int)Get(Get(m, "siege"), "rank"));
@@ -466,7 +480,8 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(150, Root.Instance.UserInfo.Silver);
 	}
 
-	// Entering the guild raid sets up the day's raid in guild mode. Raid damage adds up per member
+	// Entering the guild raid sets up the day's raid in guild mode; the result window sends the
+	// damage dealt. Raid damage adds up per member
 	// against the day's boss and grades the guild; the next day the master opens the reward
 	// dungeon for the time the last day's grade gives.
 	[Fact]
@@ -479,13 +494,12 @@ public class GuildJobsTests : IDisposable
 		RaidInfo raid = GameDataManager.Instance.GetRaidInfo();
 		Assert.Equal(RaidInfo.Mode.Guild, raid.mode);
 		Assert.Equal((int)DataDungeon.GetIDByEnumID(Today("G_RAID_")), raid.dungeonID);
-		Login("master");
-		Send("FinishRaid", "GuildService.finishRaid", guildKey, 1200, 60, 831008u, 100);
-		Send("FinishRaid", "GuildService.finishRaid", guildKey, 1300, 60, 831008u, 100);
+		FinishBattle<BattleSystemRaid, UIRaidResult>(2500);
 		Assert.Equal(2500u, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));
 		Login("fighter");
 		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
-		Send("FinishRaid", "GuildService.finishRaid", guildKey, 800, 60, 831008u, 100);
+		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
+		FinishBattle<BattleSystemRaid, UIRaidResult>(800);
 
 		Login("master");
 		Assert.Equal(3300u, (uint)Get(MyGuild, "currentRaidScore"));
