@@ -301,6 +301,42 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(2, server.Api.Guilds.Get(guildKey).Members.Count);
 	}
 
+	/// <summary>Taps the request button of a guild's row in the office search list (the row is named after the guild).</summary>
+	void Request(uint guildKey)
+	{
+		GameObject button = Part(ui.gameObject, "Rows/" + guildKey + "/Func/btnRequest");
+		int calls = server.Calls.Count;
+		ui.SendMessage("OnClickRequest", button);
+		EngineLoop.RunUntil(() => server.Calls.Count > calls, 30);
+		EngineLoop.RunFrames(10);
+	}
+
+	// A user may keep at most maxes.guildSignUp requests to guilds that ask for permission: the
+	// next request only warns. A full guild takes no one.
+	[Fact]
+	public void SignUpRequestsStopAtTheLimit()
+	{
+		List<uint> guilds = new List<uint>();
+		for (int i = 0; i < 4; i++)
+		{
+			Login("master" + i);
+			guilds.Add(CreateGuild("Guild" + i));
+			Send("UpdateGuildSignUpType", "GuildService.updateGuildSignUpType", guilds[i], (int)EGuildSignUpType.Permit);
+		}
+
+		Login("applicant");
+		foreach (uint guild in guilds)
+			Request(guild);
+		Assert.Equal(3, server.Calls.Count(api => api == "GuildService.applySignUp"));
+		Assert.Equal(guilds.Take(3), server.Api.Guilds.AppliedBy(Root.Instance.UserInfo.Key).Select(g => g.Key));
+
+		server.Api.Guilds.Get(guilds[3]).MaxMemberCount = 1;
+		Send("CancelSignUp", "GuildService.cancelSignUp", guilds[0]);
+		Request(guilds[3]);
+		Assert.Equal(4, server.Calls.Count(api => api == "GuildService.applySignUp"));
+		Assert.Equal(guilds.Skip(1).Take(2), server.Api.Guilds.AppliedBy(Root.Instance.UserInfo.Key).Select(g => g.Key));
+	}
+
 	/// <summary>Opens the board tab, writes a post as the board's input box submits it, and loads the first page again.</summary>
 	void Post(string text)
 	{
