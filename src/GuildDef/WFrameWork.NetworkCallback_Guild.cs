@@ -101,6 +101,7 @@ internal class NetworkCallback : CallBackBase
                 MessageBoxHelper.ShowMessageBoxKey_OneButton( "CONFIRM"
                                                             , "UI_LABEL_GUILD_WAS_KICKED_DESC"
                                                             , "CONFIRM");
+            Guild.instance = null;
             ui.SetView( View.Office );
         }
 

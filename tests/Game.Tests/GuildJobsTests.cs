@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
+using GamePlayer;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -21,55 +21,53 @@ public class GuildJobsTests : IDisposable
 	static readonly Type MemberType = Game.GetType("GuildDef.Member");
 	static readonly Type CallbackType = Game.GetType("GuildDef.NetworkCallback");
 
+	GameHost host;
 	GameServer server;
 	UIGuild ui;
+	string device = SystemInfo.deviceUniqueIdentifier;
 
 	public GuildJobsTests()
 	{
 		EngineLoop.Reset();
-		PlayerPrefs.DeleteAll();
-		Application.dataPath = CoreRulesTests.RepoFile("src");
-		GameObject root = new GameObject("Root");
-		root.AddComponent<Root>();
-		Part(root, "GameDataManager").AddComponent<GameDataManager>();
-		server = GameServer.Start();
-		server.Log = line => { };
-		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
-		DatabaseHelper.LoadDatabase(new StreamReader(new MemoryStream(server.DataFile.Bytes)));
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
 	}
 
 	public void Dispose()
 	{
-		server.Stop();
+		if (host != null)
+			host.Stop();
 		EngineLoop.Reset();
-		PlayerPrefs.DeleteAll();
+		SystemInfo.deviceUniqueIdentifier = device;
 	}
 
 	#region Client
 
-	/// <summary>Logs a channel user in (login, extra infos and the user load chain) and opens a fresh guild window for them.</summary>
-	void Login(string channelUserID)
+	/// <summary>
+	/// The user of a device comes to the lobby (a first start, then back to the title and in
+	/// again as the next device's user) and opens the guild window from the bottom menu.
+	/// </summary>
+	void Login(string user, Action atIdle = null)
 	{
-		if (ui != null)
-			UnityEngine.Object.DestroyImmediate(ui.gameObject);
-		GuildType.GetField("instance").SetValue(null, null);
-		MemberType.GetField("instance").SetValue(null, null);
-
-		ServerProperty sp = NetworkManager.Instance.ServerProperty;
-		sp.SessionKey = string.Empty;
-		Root.Instance.UserInfo = null;
-		NetworkManager.Instance.Call(r =>
+		SystemInfo.deviceUniqueIdentifier = "guild-test-" + user;
+		if (host == null)
 		{
-			sp.AccountKey = (uint)(long)r["accountKey"];
-			sp.SessionKey = (string)r["sessionKey"];
-			sp.ResetSequence();
-			NetworkManager.Instance.CallWithoutProgressUI(Intro.OnNetworkCallback_GetGameExtraInfos, "GlobalService.getGameExtraInfos", "google", "ko", "1");
-		}, "LoginService.login", 0, channelUserID, "google", "ko", "1", 1);
-		Assert.True(EngineLoop.RunUntil(() => Root.Instance.UserInfo != null && Root.Instance.UserInfo.characterList.Count > 0, 300));
+			host = GameHost.Start();
+			server = host.Server;
+			server.Log = line => { };
+		}
+		else
+		{
+			NetworkManager.Instance.ReturnToIntro();
+			Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		}
+		Assert.True(host.RunToLobby(3000));
 
-		ui = NewGuildWindow();
-		ui.gameObject.SetActive(true);
+		UIWindowManager.Instance.OnShowUIWindow("Guild");
+		ui = UIWindowManager.Instance.GetUIWindowComponent<UIGuild>("Guild");
 		Assert.True(EngineLoop.RunUntil(() => ui.CurrentState == UIGuild.State.Idle, 300));
+		if (atIdle != null)
+			atIdle();
 		EngineLoop.RunFrames(10);
 	}
 
@@ -111,110 +109,12 @@ public class GuildJobsTests : IDisposable
 
 	#endregion
 
-	#region The guild window's wired parts
-
-	/// <summary>
-	/// The guild window with the parts its inspector fields point at and the parts the screen
-	/// reads without a check (view and tab states, input boxes, lists, the board table); the
-	/// look of each part is left out.
-	/// </summary>
-	static UIGuild NewGuildWindow()
-	{
-		GameObject root = new GameObject("Guild");
-		root.SetActive(false);
-		root.AddComponent<UIWindow>();
-		UIGuild ui = root.AddComponent<UIGuild>();
-		ui.labelViewTitle = Part(root, "labelViewTitle").AddComponent<UILabel>();
-		ui.goPortrait = Part(root, "Portrait");
-		ui.uiViewState = States(root, "View", typeof(GuildDef.View));
-		GameObject view = ui.uiViewState.gameObject;
-
-		ui.uiOfficeTabState = States(Part(view, "Office"), "State", typeof(GuildDef.OfficeTab));
-		Input(view, "Office/State/Search/Title/imgEditbox");
-		Input(view, "Office/State/Create/NickName/imgEditbox");
-		Input(view, "Office/State/Create/Introduction/imgEditbox");
-		ui.officeTabPanelList = new[] { Panel(view, "Office/State/Search/List"), Panel(view, "Office/State/Request/List") };
-
-		ui.uiMainTabState = States(Part(view, "Main"), "State", typeof(GuildDef.MainTab));
-		States(Part(view, "Main/State/Lobby/Attendance"), "State", "Deadline", "Attendance");
-		States(Part(view, "Main/State/Lobby/Popup/Rank"), "State", typeof(GuildDef.RankTab));
-		Input(view, "Main/State/Search/Title/imgEditbox");
-		Input(view, "Main/State/Board/Title/imgEditbox");
-		Input(view, "Main/State/Board/EditBox/imgEditbox");
-		Part(view, "Main/State/Board/List").AddComponent<UIDraggablePanel>();
-		GameObject table = Part(view, "Main/State/Board/List/tableBoard");
-		table.AddComponent<UITable>();
-		for (int i = 0; i < 10; i++)
-		{
-			Part(table, "Slot" + i + "/btnDelete");
-			Part(table, "Slot" + i + "/btnEdit");
-		}
-		ui.mainTabPanelList = new[] { Panel(view, "Main/State/Lobby/List"), Panel(view, "Main/State/Member/List"), Panel(view, "Main/State/Search/List") };
-
-		ui.uiManageTabState = States(Part(view, "Manage"), "State", typeof(GuildDef.ManageTab));
-		Input(view, "Manage/State/Guild/Notice/btnEditNotice");
-		Input(view, "Manage/State/Guild/Intro/btnEditIntro");
-		Input(view, "Manage/State/Guild/EditBox/imgEditbox");
-		ui.manageTabPanelList = new[] { Panel(view, "Manage/State/Member/List"), Panel(view, "Manage/State/Guild/List"), Panel(view, "Manage/State/Permission/List") };
-
-		ui.uiDetailTabState = States(Part(view, "Detail"), "State", typeof(GuildDef.DetailTab));
-		ui.logPanelList = Panel(view, "Log/List");
-		States(Part(view, "Siege"), "State", typeof(GuildDef.SiegeTab));
-		States(Part(view, "Siege/Battle"), "TimeState", "Deadline", "RemainTime");
-		States(Part(view, "Raid"), "State", typeof(GuildDef.RaidTab));
-		States(Part(view, "Raid/Battle"), "TimeState", "Deadline", "RemainTime");
-		States(Part(view, "Raid/Battle/Grade"), "RewardState", "Receive", "Open");
-		return ui;
-	}
-
 	static GameObject Part(GameObject parent, string path)
 	{
-		GameObject go = parent;
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = go.transform.Find(name);
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.parent = go.transform;
-			}
-			go = child.gameObject;
-		}
-		return go;
+		Transform part = parent.transform.Find(path);
+		Assert.NotNull(part);
+		return part.gameObject;
 	}
-
-	static XSUIState States(GameObject parent, string name, Type states)
-	{
-		return States(parent, name, Enum.GetNames(states).Where(s => s != "Max").ToArray());
-	}
-
-	static XSUIState States(GameObject parent, string name, params string[] states)
-	{
-		GameObject go = Part(parent, name);
-		foreach (string state in states)
-			Part(go, state);
-		return go.AddComponent<XSUIState>();
-	}
-
-	static void Input(GameObject parent, string path)
-	{
-		GameObject go = Part(parent, path);
-		Part(go, "label").AddComponent<UILabel>();
-		go.AddComponent<UIInput>();
-	}
-
-	static XSUIDraggablePanelInventory Panel(GameObject parent, string path)
-	{
-		GameObject go = Part(parent, path);
-		go.AddComponent<UIPanel>();
-		XSUIDraggablePanelInventory inventory = go.AddComponent<XSUIDraggablePanelInventory>();
-		GameObject grid = Part(go, "Grid");
-		grid.AddComponent<UIGrid>();
-		grid.AddComponent<XSUIList>().listItem = new GameObject("item");
-		return inventory;
-	}
-
-	#endregion
 
 	// Creating a guild spends its cost and the creator's guild shows them as master; a second
 	// user finds it among the recommended guilds, joins it (it is open) and finds both in the
@@ -263,9 +163,10 @@ public class GuildJobsTests : IDisposable
 
 	// A guild that asks for permission keeps a request pending: the applicant sees it among their
 	// requests, the master sees the count and the applicant, permits them and makes them sub
-	// master; the sub master may not ban the master.
+	// master; the sub master may not ban the master, the master bans them after dismissing them,
+	// and their guild screen drops the guild as soon as it learns it.
 	[Fact]
-	public void PermitSignUpAndAssignSubMaster()
+	public void PermitSignUpAssignSubMasterAndBan()
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
@@ -299,12 +200,24 @@ public class GuildJobsTests : IDisposable
 		Send("BanGuildMember", "GuildService.banGuildMember", masterKey, "master");
 		Assert.Contains(masterKey, MemberKeys(MyGuild));
 		Assert.Equal(2, server.Api.Guilds.Get(guildKey).Members.Count);
+
+		Login("master");
+		Confirm("DismissWarning", applicantKey + ",applicant");
+		Confirm("KickWarning", applicantKey + ",applicant");
+		Assert.Equal(new[] { masterKey }, MemberKeys(MyGuild));
+
+		bool inGuild = true;
+		Login("applicant", () => inGuild = (bool)Get(GuildType, "isExist"));
+		Assert.False(inGuild);
+		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
 	}
 
-	/// <summary>Taps the request button of a guild's row in the office search list (the row is named after the guild).</summary>
+	/// <summary>Taps the request button of a guild's row in the office search list (the list names each row after its guild).</summary>
 	void Request(uint guildKey)
 	{
-		GameObject button = Part(ui.gameObject, "Rows/" + guildKey + "/Func/btnRequest");
+		Transform row = ui.uiOfficeTabState.transform.Search(guildKey.ToString());
+		Assert.NotNull(row);
+		GameObject button = Part(row.gameObject, "Func/btnRequest");
 		int calls = server.Calls.Count;
 		ui.SendMessage("OnClickRequest", button);
 		EngineLoop.RunUntil(() => server.Calls.Count > calls, 30);
@@ -431,11 +344,7 @@ public class GuildJobsTests : IDisposable
 		Click("OnClickAttendance");
 
 		Login("b");
-		GameObject popup = Part(ui.uiMainTabState.gameObject, "Lobby/Popup/Rank");
-		GameObject button = Part(ui.gameObject, "btnRank");
-		button.AddComponent<UIButtonActivate>().target = popup;
-		popup.SetActive(true);
-		ui.SendMessage("OnClickRank", button);
+		Part(ui.uiMainTabState.gameObject, "Lobby/btnRank").SendMessage("OnClick");
 		EngineLoop.RunFrames(10);
 		IList top = (IList)DataRef((int)GuildDef.View.Main, (int)GuildDef.RankTab.Top, typeof(List<>).MakeGenericType(GuildType));
 		Assert.Equal(new[] { c, a, b }, top.Cast<object>().Select(g => (uint)Get(g, "key")));
