@@ -58,6 +58,7 @@ namespace GameServerStandIn
 			RegisterGuild();
 			RegisterSocial();
 			RegisterPvp();
+			RegisterAdventure();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)

@@ -20,10 +20,6 @@ namespace GamePlayer
 				string path = file;
 				EngineLoop.Scenes[Path.GetFileNameWithoutExtension(file)] = () => SceneFile.Load(path);
 			}
-			EngineLoop.Scenes["01.Logo"] = Logo;
-			EngineLoop.Scenes["02.Intro"] = Intro;
-			EngineLoop.Scenes["77.CommonUI"] = CommonUI;
-			EngineLoop.Scenes["04.Lobby"] = Lobby;
 			MiscScenes.Register();
 		}
 

@@ -173,7 +173,7 @@ public class BattleTests : IDisposable
 		return child;
 	}
 
-	static void BuildPrefabs()
+	internal static void BuildPrefabs()
 	{
 		GameObject wrapper = Asset(PathDefine.BATTLE + "BattleActor");
 		if (wrapper.transform.childCount > 0)
@@ -182,8 +182,25 @@ public class BattleTests : IDisposable
 		}
 		Child(wrapper, "Scale Factor");
 		Child(wrapper, "Resize");
+		BuildModel("Prefab/Character/" + (ERace)0 + "/" + PREFAB);
 
-		GameObject model = Asset("Prefab/Character/" + (ERace)0 + "/" + PREFAB);
+		// The damage number the hit shows.
+		GameObject number = Asset("Prefab/Effect/UI/Eff_DamageAmountUI");
+		GameObject label = Child(number, "Label");
+		PrintNumber print = number.AddComponent<PrintNumber>();
+		print.label = label.AddComponent<UILabel>();
+		print.label.font = Child(number, "Font").AddComponent<UIFont>();
+		number.AddComponent<SetWorldToScreenPoint>();
+	}
+
+	// A fighter's art at its prefab path: sockets, one clip for every animation, a hit at 0.1 s.
+	internal static void BuildModel(string path)
+	{
+		GameObject model = Asset(path);
+		if (model.transform.childCount > 0)
+		{
+			return;
+		}
 		foreach (string socket in new string[] { "Low", "Mid", "High", "Attack", "WeaponL", "WeaponR" })
 		{
 			Child(model, "Socket " + socket);
@@ -206,14 +223,6 @@ public class BattleTests : IDisposable
 		hit.time = 0.1f;
 		hit.value = string.Empty;
 		model.AddComponent<UIFaceAnimation>();
-
-		// The damage number the hit shows.
-		GameObject number = Asset("Prefab/Effect/UI/Eff_DamageAmountUI");
-		GameObject label = Child(number, "Label");
-		PrintNumber print = number.AddComponent<PrintNumber>();
-		print.label = label.AddComponent<UILabel>();
-		print.label.font = Child(number, "Font").AddComponent<UIFont>();
-		number.AddComponent<SetWorldToScreenPoint>();
 	}
 
 	// The battle system with its cameras, as the battle scene holds them.

@@ -13,7 +13,6 @@ namespace GameServerStandIn
 		/// <summary>Characters the user bought; the wheel of destiny ranks users by it.</summary>
 		public int BuyCharacterCount;
 		public string Profile = string.Empty;
-		public int LastDungeonID;
 		public int ArenaTitle;
 	}
 

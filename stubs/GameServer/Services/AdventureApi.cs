@@ -1,0 +1,378 @@
+// Stand-in for the game server's dungeon service: entering, clearing, continuing and leaving the adventure's dungeons, their daily entry counts and the cleared event areas.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json;
+
+namespace GameServerStandIn
+{
+	/// <summary>The entries into the dungeons of one battle area since the last daily reset.</summary>
+	public class AreaEntries
+	{
+		public int EnterCount;
+		public int ResetCount;
+		public DateTime Updated;
+	}
+
+	public partial class User
+	{
+		/// <summary>The dungeon entered and not yet cleared or left; 0 when none.</summary>
+		public uint PlayingDungeonID;
+		/// <summary>Paid reshuffles of the result cards in the playing dungeon.</summary>
+		public int PlayingRetries;
+		/// <summary>Entries by battle area, for the dungeons with an entry limit.</summary>
+		public Dictionary<uint, AreaEntries> AreaEntries = new Dictionary<uint, AreaEntries>();
+		/// <summary>Event battle areas cleared, with the time of the clear.</summary>
+		public Dictionary<uint, DateTime> ClearedAreas = new Dictionary<uint, DateTime>();
+	}
+
+	public partial class Api
+	{
+		public const int ERROR_NOT_FOUND_DUNGEON_DUNGEONKEY = 235;
+		public const int ERROR_GAME_DUNGEON_LIMIT_DAYS = 258;
+		public const int ERROR_GAME_ALREADY_CLREAR_DUNGEON = 284;
+		public const int ERROR_GAME_DUNGEON_ENTER_TIME = 297;
+
+		/// <summary>Battle area EVENT_TYPE values (EBattleAreaEventType).</summary>
+		private const int AREA_EVENT_SPECIAL = 2;
+		private const int AREA_EVENT_GUERRILLA = 3;
+		private const int AREA_EVENT_EVENT = 4;
+
+		/// <summary>DataDropInfo TYPE values of the rewards (EDropInfoType).</summary>
+		private const int DROP_BATTLE_RESULT_REWARD = 8;
+		private const int DROP_BATTLE_MONSTER_REWARD = 10;
+
+		private readonly Random adventureRandom = new Random();
+
+		private void RegisterAdventure()
+		{
+			Add("DungeonService.enterDungeon", EnterDungeon);
+			Add("DungeonService.clearDungeon", ClearDungeon);
+			Add("DungeonService.exitDungeon", ExitDungeon);
+			Add("DungeonService.continueDungeon", ContinueDungeon);
+			Add("DungeonService.resetEnterCount", ResetEnterCount);
+			Add("DungeonService.getMyClearedDungeonIDs", GetMyClearedDungeonIDs);
+		}
+
+		#region Dungeon data
+
+		private Tables.Record Dungeon(uint id)
+		{
+			return tables.Get("DataDungeon", id);
+		}
+
+		private Tables.Record AreaOf(Tables.Record dungeon)
+		{
+			return tables.Get("DataBattleArea", (uint)dungeon.Num("BATTLEAREA_ID"));
+		}
+
+		/// <summary>The day the daily counts belong to: the day turns at the dungeonRetryDailyResetHour.</summary>
+		private DateTime RetryDay(DateTime time)
+		{
+			return time.AddHours(-ExtraInt("times", "dungeonRetryDailyResetHour")).Date;
+		}
+
+		/// <summary>An area's entries, counted from zero again once the reset day has turned.</summary>
+		private AreaEntries Entries(User u, uint areaID)
+		{
+			AreaEntries entries;
+			if (!u.AreaEntries.TryGetValue(areaID, out entries))
+			{
+				entries = new AreaEntries { Updated = DateTime.Now };
+				u.AreaEntries[areaID] = entries;
+			}
+			if (RetryDay(entries.Updated) != RetryDay(DateTime.Now))
+			{
+				entries.EnterCount = 0;
+				entries.ResetCount = 0;
+				entries.Updated = DateTime.Now;
+			}
+			return entries;
+		}
+
+		// UserInfo.DungeonRetry: {"dungeons": {areaID: {enterCount, resetCount, lastUpdateDateTime}}}.
+		private Dictionary<string, object> DungeonRetry(User u)
+		{
+			Dictionary<string, object> dungeons = new Dictionary<string, object>();
+			foreach (KeyValuePair<uint, AreaEntries> e in u.AreaEntries)
+			{
+				dungeons[e.Key.ToString()] = Reply(
+					"enterCount", e.Value.EnterCount,
+					"resetCount", e.Value.ResetCount,
+					"lastUpdateDateTime", e.Value.Updated.ToString(TimeFormat));
+			}
+			return Reply("dungeons", dungeons, "lastUpdateDateTime", Now());
+		}
+
+		/// <summary>
+		/// The event of the extra infos' events.dungeons with this key on this battle area, while
+		/// it has not ended; null otherwise.
+		/// </summary>
+		private JsonElement? ActiveEvent(uint eventKey, uint areaID)
+		{
+			foreach (JsonElement e in Extra("events", "dungeons").EnumerateArray())
+			{
+				if (e.GetProperty("eventKey").ToString() == eventKey.ToString() && e.GetProperty("contents").ToString() == areaID.ToString()
+					&& DateTime.Parse(e.GetProperty("endDateTime").GetString(), CultureInfo.InvariantCulture) > DateTime.Now)
+					return e;
+			}
+			return null;
+		}
+
+		/// <summary>ELimitDays of today: Mondays 1 to Sundays 7, the day turning at the reset hour.</summary>
+		private int LimitDayToday()
+		{
+			DayOfWeek day = RetryDay(DateTime.Now).DayOfWeek;
+			return day == DayOfWeek.Sunday ? 7 : (int)day;
+		}
+
+		/// <summary>
+		/// One pick of each repeat of a drop row: the value whose running per-mille ratio first
+		/// reaches a roll of 0..1000 (a single value needs no roll), as BattleInfo picks them.
+		/// </summary>
+		private List<string> DropPicks(Tables.Record row)
+		{
+			string[] values = row.Str("RANDOM_VALUE").Split(';');
+			string[] ratios = row.Str("RANDOM_RATIO").Split(';');
+			List<string> picks = new List<string>();
+			for (int repeat = 0; repeat < Math.Max(1, (int)row.Num("REPEAT_COUNT")); repeat++)
+			{
+				int index = 0;
+				if (ratios.Length > 1)
+				{
+					int roll = adventureRandom.Next(0, 1001);
+					int sum = 0;
+					for (; index < ratios.Length; index++)
+					{
+						sum += int.Parse(ratios[index]);
+						if (roll <= sum)
+							break;
+					}
+				}
+				picks.Add(values[Math.Min(index, values.Length - 1)].Trim());
+			}
+			return picks;
+		}
+
+		/// <summary>
+		/// Gives one reward value of a drop row: "E_..,count" equipment or "M_..,count" materials go
+		/// to the stacks, an actor id to the heroes; gold amounts are left to the client's report.
+		/// </summary>
+		private void GiveReward(User u, string value, List<object> characters, List<object> items)
+		{
+			string[] parts = value.Split(',');
+			string enumID = parts[0].Trim();
+			int count = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+			uint gold;
+			if (uint.TryParse(enumID, out gold))
+				return;
+			uint id = tables.IDOfEnum(enumID);
+			if (id == 0)
+				return;
+			if (enumID.StartsWith("E_") || enumID.StartsWith("M_"))
+			{
+				ItemStack s = u.AddItem(id, count);
+				items.Add(string.Format("{0},{1},{2}", s.Key, id, count));
+			}
+			else
+			{
+				Character ch = u.AddHero(id);
+				characters.Add(string.Format("{0},{1},1,0", ch.Key, id));
+			}
+		}
+
+		#endregion
+
+		// UISelectAlly, UIDailyDungeon, UIBattleResult, UIBattleDefeat, UIDungeonEventDef:
+		// params dungeonID, eventKey, allyKey, allyCharacterKey, client hash. Spends the dungeon's
+		// stamina and counts the entry of a limited area; answers dungeonID and restStamina.
+		private Dictionary<string, object> EnterDungeon(Call c)
+		{
+			User u = c.Account.User;
+			uint id = uint.Parse(c.Arg(0));
+			uint eventKey = c.Arg(1).Length > 0 ? uint.Parse(c.Arg(1)) : 0;
+			Tables.Record dungeon = Dungeon(id);
+			Tables.Record area = dungeon == null ? null : AreaOf(dungeon);
+			if (area == null)
+				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no dungeon " + id);
+			uint areaID = (uint)area.Num("ID");
+
+			int cost = (int)dungeon.Num("COST_STAMINA");
+			if (u.Stamina < cost)
+				return Error(ERROR_GAME_NOTENOUGH_STAMINA, "not enough stamina");
+
+			int limitDays = (int)area.Num("LIMIT_DAYS");
+			if (limitDays != 0 && limitDays != LimitDayToday())
+				return Error(ERROR_GAME_DUNGEON_LIMIT_DAYS, "not the day of battle area " + areaID);
+
+			int eventType = (int)area.Num("EVENT_TYPE");
+			if (eventType == AREA_EVENT_SPECIAL || eventType == AREA_EVENT_GUERRILLA || eventType == AREA_EVENT_EVENT)
+			{
+				JsonElement? active = ActiveEvent(eventKey, areaID);
+				if (active == null)
+					return Error(ERROR_GAME_DUNGEON_ENTER_TIME, "no event " + eventKey + " on battle area " + areaID);
+				DateTime cleared;
+				if (eventType == AREA_EVENT_SPECIAL && u.ClearedAreas.TryGetValue(areaID, out cleared)
+					&& cleared > DateTime.Parse(active.Value.GetProperty("startDateTime").GetString(), CultureInfo.InvariantCulture))
+					return Error(ERROR_GAME_ALREADY_CLREAR_DUNGEON, "battle area " + areaID + " already cleared in this event");
+			}
+
+			int enterCount = (int)dungeon.Num("ENTER_COUNT");
+			if (enterCount > 0)
+			{
+				AreaEntries entries = Entries(u, areaID);
+				if (entries.EnterCount >= enterCount)
+					return Error(ERROR_GAME_DUNGEON_LIMIT_DAYS, "no entries left today in battle area " + areaID);
+				entries.EnterCount++;
+				entries.Updated = DateTime.Now;
+			}
+
+			u.Stamina -= cost;
+			u.PlayingDungeonID = id;
+			u.PlayingRetries = 0;
+			return Reply("dungeonID", id, "restStamina", u.Stamina);
+		}
+
+		// UIRewardShellGame.OnSendPacketClearDungeon: params retry (1 a paid reshuffle), "key,flag;.."
+		// of the characters gaining exp, the clear gold, acquired materials, acquired equipments,
+		// "index,rating", continue count, play time, attack power, guerrilla shop, ally key, time,
+		// check values. A reshuffle only takes its price; the clear gives the reported gold, the
+		// dungeon's exp to the user and the listed characters, the drop rows' rewards (one result
+		// reward per shuffle), opens the next dungeon and records a cleared event area.
+		private Dictionary<string, object> ClearDungeon(Call c)
+		{
+			User u = c.Account.User;
+			Tables.Record dungeon = u.PlayingDungeonID == 0 ? null : Dungeon(u.PlayingDungeonID);
+			if (dungeon == null)
+				return Error(ERROR_NOT_FOUND_DUNGEON_DUNGEONKEY, "no dungeon entered");
+
+			List<object> characters = new List<object>();
+			List<object> items = new List<object>();
+			List<string> expUpKeys = new List<string>();
+			int clearExp = (int)dungeon.Num("CLEAR_EXP");
+
+			if (c.Arg(0) == "1")
+			{
+				int price = ExtraInt("prices", "retryRandomCard");
+				if (u.Cash < price)
+					return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
+				u.Cash -= price;
+				u.PlayingRetries++;
+				clearExp = 0;
+			}
+			else
+			{
+				u.Gold += int.Parse(c.Arg(2));
+				u.Exp += clearExp;
+				foreach (string entry in c.Arg(1).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					Character ch = u.Hero(uint.Parse(entry.Split(',')[0]));
+					if (ch == null)
+						continue;
+					ch.Exp = Math.Min(MaxExp(ch.ID), ch.Exp + clearExp);
+					expUpKeys.Add(ch.Key.ToString());
+				}
+
+				List<Tables.Record> rows = tables.Table("DataDropInfo").Values
+					.Where(r => r.Num("DUNGEON_ID") == dungeon.Num("ID")).OrderBy(r => r.Num("ID")).ToList();
+				foreach (Tables.Record row in rows)
+				{
+					List<string> picks = DropPicks(row);
+					if (row.Num("TYPE") == DROP_BATTLE_RESULT_REWARD)
+						picks = picks.Take(u.PlayingRetries + 1).ToList();
+					else if (row.Num("TYPE") != DROP_BATTLE_MONSTER_REWARD)
+						continue;
+					foreach (string pick in picks)
+						GiveReward(u, pick, characters, items);
+				}
+
+				uint next = (uint)dungeon.Num("NEXT_DUNGEON_ID");
+				if (next > u.LastDungeonID && Dungeon(next) != null)
+					u.LastDungeonID = (int)next;
+
+				Tables.Record area = AreaOf(dungeon);
+				if (area != null && area.Num("EVENT_TYPE") == AREA_EVENT_SPECIAL)
+					u.ClearedAreas[(uint)area.Num("ID")] = DateTime.Now;
+				u.PlayingDungeonID = 0;
+			}
+
+			return Reply(
+				"allyPoint", 0,
+				"rewardCharacterInfos", characters,
+				"rewardItemInfos", items,
+				"expUpCharacterKeysString", string.Join(",", expUpKeys),
+				"maxLevelRewardCharacterIDs", string.Empty,
+				"nextDungeonID", u.LastDungeonID,
+				"gold", u.Gold,
+				"cash", u.Cash,
+				"stamina", u.Stamina,
+				"dungeonRetry", DungeonRetry(u),
+				"userExp", u.Exp,
+				"rewardCharacterExp", clearExp,
+				"retryRandomCard", c.Arg(0) == "1" ? u.PlayingRetries : 0);
+		}
+
+		// UIBattleDefeat.OnCallExitDungeon: leaving a lost battle ends the run.
+		private Dictionary<string, object> ExitDungeon(Call c)
+		{
+			c.Account.User.PlayingDungeonID = 0;
+			return Reply();
+		}
+
+		// UIBattleDefeat.OnClickContinue: a continue costs prices.continueDungeon cash.
+		private Dictionary<string, object> ContinueDungeon(Call c)
+		{
+			User u = c.Account.User;
+			if (u.PlayingDungeonID == 0)
+				return Error(ERROR_NOT_FOUND_DUNGEON_DUNGEONKEY, "no dungeon entered");
+			int price = ExtraInt("prices", "continueDungeon");
+			if (u.Cash < price)
+				return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
+			u.Cash -= price;
+			return Reply("cash", u.Cash);
+		}
+
+		// UIDailyDungeon.OnMessageBoxCallback_RefreshEnterCount: param dungeonID. Gives the
+		// dungeon's battle area its entries again for USER_VIP_DAILY_BUY_COST[resetCount] cash,
+		// USER_VIP_DAILY_LIMITED_COUNT[0] times a day (the stand-in's users have no VIP level).
+		private Dictionary<string, object> ResetEnterCount(Call c)
+		{
+			User u = c.Account.User;
+			Tables.Record dungeon = Dungeon(uint.Parse(c.Arg(0)));
+			Tables.Record area = dungeon == null ? null : AreaOf(dungeon);
+			Tables.Record limit = BalanceByEnum("USER_VIP_DAILY_LIMITED_COUNT");
+			Tables.Record cost = BalanceByEnum("USER_VIP_DAILY_BUY_COST");
+			if (area == null || limit == null || cost == null)
+				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no dungeon or balance for " + c.Arg(0));
+
+			AreaEntries entries = Entries(u, (uint)area.Num("ID"));
+			List<string> limits = limit.List("LEVEL");
+			List<string> costs = cost.List("LEVEL");
+			if (entries.ResetCount >= int.Parse(limits[0]) || entries.ResetCount >= costs.Count)
+				return Error(ERROR_GAME_DUNGEON_LIMIT_DAYS, "no resets left today");
+			int price = int.Parse(costs[entries.ResetCount]);
+			if (u.Cash < price)
+				return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
+			u.Cash -= price;
+			entries.ResetCount++;
+			entries.EnterCount = 0;
+			entries.Updated = DateTime.Now;
+			return Reply("dungeonRetry", DungeonRetry(u), "cash", u.Cash);
+		}
+
+		private Tables.Record BalanceByEnum(string enumID)
+		{
+			return tables.Table("DataBalance").Values.FirstOrDefault(r => r.EnumID != null && r.EnumID.Split(':')[0].Trim() == enumID);
+		}
+
+		// GameDataManager.SettingClearedDungeonIDs: the cleared event areas, as strings.
+		private Dictionary<string, object> GetMyClearedDungeonIDs(Call c)
+		{
+			List<object> list = new List<object>();
+			foreach (KeyValuePair<uint, DateTime> area in c.Account.User.ClearedAreas)
+				list.Add(Reply("battleAreaID", area.Key.ToString(), "clearTime", area.Value.ToString(TimeFormat)));
+			return Reply("clearedDungeonIDs", list);
+		}
+	}
+}
