@@ -184,13 +184,16 @@ public class BattleTests : IDisposable
 		Child(wrapper, "Resize");
 		BuildModel("Prefab/Character/" + (ERace)0 + "/" + PREFAB);
 
-		// The damage number the hit shows.
-		GameObject number = Asset("Prefab/Effect/UI/Eff_DamageAmountUI");
-		GameObject label = Child(number, "Label");
-		PrintNumber print = number.AddComponent<PrintNumber>();
-		print.label = label.AddComponent<UILabel>();
-		print.label.font = Child(number, "Font").AddComponent<UIFont>();
-		number.AddComponent<SetWorldToScreenPoint>();
+		// The damage numbers a hit, a critical hit and a skill show.
+		foreach (string name in new string[] { "Eff_DamageAmountUI", "Eff_DamageAmountCriticalUI", "Eff_DamageAmountSkillUI" })
+		{
+			GameObject number = Asset("Prefab/Effect/UI/" + name);
+			GameObject label = Child(number, "Label");
+			PrintNumber print = number.AddComponent<PrintNumber>();
+			print.label = label.AddComponent<UILabel>();
+			print.label.font = Child(number, "Font").AddComponent<UIFont>();
+			number.AddComponent<SetWorldToScreenPoint>();
+		}
 	}
 
 	// A fighter's art at its prefab path: sockets, one clip for every animation, a hit at 0.1 s.
