@@ -20,6 +20,7 @@ namespace GamePlayer
 				string path = file;
 				EngineLoop.Scenes[Path.GetFileNameWithoutExtension(file)] = () => SceneFile.Load(path);
 			}
+			AdventureScenes.Register();
 		}
 
 		/// <summary>
