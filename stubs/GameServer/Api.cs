@@ -56,6 +56,7 @@ namespace GameServerStandIn
 			RegisterHeroes();
 			RegisterMisc();
 			RegisterGuild();
+			RegisterSocial();
 			RegisterPvp();
 		}
 
@@ -71,7 +72,11 @@ namespace GameServerStandIn
 			Dictionary<string, object> reply;
 
 			lock (server.Calls)
+			{
 				server.Calls.Add(packet.Api);
+				if (packet.Encrypted)
+					server.EncryptedCalls++;
+			}
 
 			bool sessionCall = !packet.Api.StartsWith("GlobalService.") && !packet.Api.StartsWith("LoginService.");
 			if (sessionCall)
@@ -87,6 +92,7 @@ namespace GameServerStandIn
 				reply = Error(ERROR_SYSTEM_UNKNOWN_API, "unknown api " + packet.Api);
 			else
 				reply = handler(call);
+			AddPayloads(call, reply);
 
 			if (sessionCall && !reply.ContainsKey("errorCode"))
 				reply["sequence"] = long.Parse(packet.Param(2));
@@ -173,7 +179,7 @@ namespace GameServerStandIn
 				"stamina", u.Stamina,
 				"pstamina", u.PStamina,
 				"arenaTitle", 0,
-				"lastDungeonID", 0,
+				"lastDungeonID", u.LastDungeonID,
 				"staminaUpdatedTime", now,
 				"pstaminaUpdatedTime", now,
 				"selectedDeckKey", u.SelectedDeckKey,
