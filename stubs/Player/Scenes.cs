@@ -21,6 +21,7 @@ namespace GamePlayer
 				EngineLoop.Scenes[Path.GetFileNameWithoutExtension(file)] = () => SceneFile.Load(path);
 			}
 			MiscScenes.Register();
+			PvpScenes.Register();
 		}
 
 		/// <summary>

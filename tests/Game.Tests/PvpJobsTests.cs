@@ -25,7 +25,9 @@ public class PvpJobsTests : IDisposable
 		root.AddComponent<Root>();
 		new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;
 		server = GameServer.Start();
-		PvpScenes.Register();
+		GamePlayer.Scenes.Register();
+		Application.LoadLevelAdditiveAsync("77.CommonUI");
+		EngineLoop.RunFrame();
 	}
 
 	public void Dispose()
@@ -62,7 +64,7 @@ public class PvpJobsTests : IDisposable
 			}, "LoginService.login", 1, channelUser);
 		}, "GlobalService.getEnvironmentInfos");
 		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("DungeonService.getMyClearedDungeonIDs") && NetworkManager.Instance.IsEmptyRequest(), 2000));
-		PvpScenes.BuildArt();
+		PvpArt.BuildArt();
 		return account.User;
 	}
 
