@@ -21,8 +21,6 @@ namespace GameServerStandIn
 		public int BestArenaPoint;
 		public int BestConsecutiveWin;
 		public int BestConsecutiveLose;
-		/// <summary>Honor won in the arena.</summary>
-		public int ArenaAllyPoint;
 		/// <summary>The arena opponent the last refresh matched and the extra points beating it gives.</summary>
 		public uint ArenaMatchKey;
 		public int ArenaMatchAddPoint;
@@ -106,7 +104,17 @@ namespace GameServerStandIn
 			Add("ArenaService.getTopRankings", GetArenaTopRankings);
 			Add("ArenaService.getMyRankings", GetArenaMyRankings);
 			Add("ArenaService.getMyRecord", GetArenaMyRecord);
+			Add("ArenaService.getAlliesRanks", GetArenaAlliesRanks);
 			Add("ArenaService.getMyArenaReward", c => Reply());
+			// The arena matches the user has played (UIArenaWait shows beginners a plain rival).
+			Func<Call, Dictionary<string, object>> loginUser = handlers["UserService.loginUser"];
+			Add("UserService.loginUser", c =>
+			{
+				Dictionary<string, object> reply = loginUser(c);
+				if (!reply.ContainsKey("errorCode"))
+					reply["totalMatchCount"] = c.Account.User.ArenaTotalMatchCount;
+				return reply;
+			});
 
 			// Raids: UIRaid and UISingleRaid (entry), PlayRaid (defeat), UISelectRewardRaid (clear).
 			Add("CharacterService.getCharactersSimpleInfo", GetCharactersSimpleInfo);
@@ -125,6 +133,7 @@ namespace GameServerStandIn
 			Add("HeroTournamentService.finishHeroTournament", FinishHeroTournament);
 			Add("HeroTournamentService.getMyHeroTournamentHistory", GetMyHeroTournamentHistory);
 			Add("HeroTournamentService.refreshRetryCoolTime", RefreshHeroTournamentRetryCoolTime);
+			Add("HeroTournamentService.receiveAccumTrophy", ReceiveAccumTrophy);
 			Add("HeroTournamentService.getTopRankings", GetHeroTournamentTopRankings);
 			Add("HeroTournamentService.getMyRankings", GetHeroTournamentMyRankings);
 			Add("HeroTournamentService.getAlliesRanks", GetHeroTournamentAlliesRanks);
@@ -341,7 +350,7 @@ namespace GameServerStandIn
 				enemy.ArenaTotalDefence++;
 				allyPoint = ExtraInt("rewards", "arenaLoseAllyPoint");
 			}
-			u.ArenaAllyPoint += allyPoint;
+			u.AllyPoint += allyPoint;
 			u.ArenaTotalMatchCount++;
 			u.ArenaMatchKey = 0;
 			int rank = ArenaRank(u);
@@ -355,7 +364,7 @@ namespace GameServerStandIn
 				"result", Reply(
 					"arenaPoint", u.ArenaPoint.ToString(),
 					"consecutiveWin", u.ArenaConsecutiveWin.ToString(),
-					"allyPoint", u.ArenaAllyPoint.ToString(),
+					"allyPoint", u.AllyPoint.ToString(),
 					"totalArenaPoint", u.TotalArenaPoint.ToString()));
 		}
 
@@ -375,6 +384,17 @@ namespace GameServerStandIn
 			return Reply(
 				"myRank", ArenaRank(u),
 				"rankUsers", ranking.Skip(Math.Max(0, index - 5)).Take(11).Select(o => (object)ArenaUserRow(o)).ToList());
+		}
+
+		// UIArenaRank.OnNetworkCallback_GetAlliesRanks: each ally's place and points (numbers),
+		// then their arena rows.
+		private Dictionary<string, object> GetArenaAlliesRanks(Call c)
+		{
+			List<User> allies = c.Account.User.Allies.Where(a => a.State == AllyAllied)
+				.Select(a => ArenaUser(a.UserKey)).Where(a => a != null).ToList();
+			return Reply(
+				"alliesRanks", allies.Select(a => (object)Reply("rank", ArenaRank(a), "arenaPoint", a.ArenaPoint, "userKey", a.Key.ToString())).ToList(),
+				"allyArenaUsers", allies.Select(a => (object)ArenaUserRow(a)).ToList());
 		}
 
 		// UIArenaRecord.OnNetworkCallback_GetMyRecord: the record's numbers as strings; no week
@@ -686,6 +706,23 @@ namespace GameServerStandIn
 			while (level < levels.Count && ch.Exp >= int.Parse(levels[level - 1]))
 				level++;
 			return level;
+		}
+
+		// UIHeroTournament.OnNetworkCallback_ReceiveAccumTrophy: the trophies gathered so far go to
+		// the user's trophies.
+		private Dictionary<string, object> ReceiveAccumTrophy(Call c)
+		{
+			User u = c.Account.User;
+			if (u.HeroTournamentRank == 0)
+				return Error(ERROR_GAME_HEROTOURNAMENT_NOT_FOUND_MATCHING_USER, "not ranked");
+			AccrueTrophies(u, DateTime.Now);
+			int received = u.HeroTournamentAccumTrophy;
+			u.Trophy += received;
+			u.HeroTournamentAccumTrophy = 0;
+			return Reply(
+				"trophy", u.Trophy,
+				"lastAccumTrophyUpdateTime", TimeText(u.HeroTournamentLastAccumTrophyUpdateTime),
+				"accumTrophy", received.ToString());
 		}
 
 		// UIHeroTournament.OnNetworkCallback_RefreshRetryCoolTime (GameHelper.SetMyGoods): ends the
