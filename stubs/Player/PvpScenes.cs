@@ -8,7 +8,7 @@ namespace GamePlayer
 	/// The play scenes the pvp screens load: "10.PlayArena", "10.PlayRaid", "10.PlayTournament"
 	/// and "10.PlayTreasure", each "[Scene] NAME" (the raid's name is how BattleNetworkInterface
 	/// knows the raid is on) with its play component, the battle system it sets up (inactive until
-	/// then), the battle cameras and the spawn pools. Built like Scenes' own: named as the code
+	/// then, but for the raid's), the battle cameras and the spawn pools. Built like Scenes' own: named as the code
 	/// looks them up, fields set as the scene sets them, the root switched on last.
 	/// </summary>
 	public static class PvpScenes
@@ -16,7 +16,8 @@ namespace GamePlayer
 		public static void Register()
 		{
 			EngineLoop.Scenes["10.PlayArena"] = () => Play<PlayArena, BattleSystemArena>("PlayArena", (p, b) => p.battleSystem = b);
-			EngineLoop.Scenes["10.PlayRaid"] = () => Play<PlayRaid, BattleSystemRaid>("PlayRaid", (p, b) => p.battleSystem = b);
+			// PlayRaid builds the raid on a battle system already on, and switches it off after.
+			EngineLoop.Scenes["10.PlayRaid"] = () => Play<PlayRaid, BattleSystemRaid>("PlayRaid", (p, b) => { p.battleSystem = b; b.gameObject.SetActive(true); });
 			EngineLoop.Scenes["10.PlayTournament"] = () => Play<PlayTournament, BattleSystemTournament>("PlayTournament", (p, b) => p.battleSystem = b);
 			EngineLoop.Scenes["10.PlayTreasure"] = () => Play<PlayTreasure, BattleSystemTreasure>("PlayTreasure", (p, b) => p.battleSystem = b);
 		}

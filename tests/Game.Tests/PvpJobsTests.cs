@@ -127,6 +127,83 @@ public class PvpJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => !BattleSystem.Instance.IsPlayableBattle, 30 * 120));
 	}
 
+	/// <summary>A hero frame with its state part (element), which Setup switches unchecked.</summary>
+	static UICharacterFrameLow Frame(string name, GameObject parent)
+	{
+		UICharacterFrameLow frame = Part<UICharacterFrameLow>(name, parent);
+		frame.element = Part<XSUIState>("Element", frame.gameObject);
+		return frame;
+	}
+
+	/// <summary>The multi raid room (UIRaid) with its party slots, boss panel and reward popup, not yet shown.</summary>
+	static UIRaid RaidRoom()
+	{
+		UIRaid raid = Part<UIRaid>("Raid", null, false);
+		raid.partyInfoSlots = new UIRaidPartySlot[3];
+		for (int i = 0; i < raid.partyInfoSlots.Length; i++)
+		{
+			UIRaidPartySlot slot = Part<UIRaidPartySlot>("Party" + i, raid.gameObject);
+			slot.goInfo = Child("Info", slot.gameObject);
+			slot.goWaiting = Child("Waiting", slot.gameObject);
+			slot.labelNickName = Part<UILabel>("labelNickName", slot.gameObject);
+			slot.watingTitle = Part<UILabel>("watingTitle", slot.gameObject);
+			slot.uiCharacterFrame = Enumerable.Range(0, 5).Select(f => Frame(f.ToString(), slot.goInfo)).ToArray();
+			raid.partyInfoSlots[i] = slot;
+		}
+		raid.labelChallenge = Part<UILabel>("labelChallenge", raid.gameObject);
+		raid.labelBossDesc = Part<UILabel>("labelBossDesc", raid.gameObject);
+		raid.labelBossName = Part<UILabel>("labelBossName", raid.gameObject);
+		raid.labelCost = Part<UILabel>("labelCost", raid.gameObject);
+		raid.popupRewardRaid = Child("PopupRewardRaid", raid.gameObject, false);
+		Part<XSUIList>("listInventory", raid.popupRewardRaid);
+		raid.popupSearch = Child("PopupSearch", raid.gameObject, false);
+		raid.goBossSlot = Child("BossSlot", Child("Boss", raid.gameObject));
+		return raid;
+	}
+
+	/// <summary>
+	/// A second client of the raid, on its own connection: the game's battle server client, its
+	/// packets written as BattleSender writes them but under this client's user key.
+	/// </summary>
+	class RaidClient
+	{
+		public readonly BattleServer Link = new BattleServer();
+		public readonly Account Account;
+		public readonly List<string> Heard = new List<string>();
+		public int ChannelID;
+		public List<UIRaid.RaidPartyInfo> Members;
+		public string BattleIP;
+		public int BattlePort;
+		public PacketReadStream LastP2P;
+
+		public RaidClient(Account account)
+		{
+			Account = account;
+			Link.OnEnterChannel = (channel, dungeon, type, members) => { Heard.Add("EnterChannel"); ChannelID = channel; Members = members; return true; };
+			Link.OnJoinUser = info => { Heard.Add("JoinUser"); return true; };
+			Link.OnStartBattle = (channel, ip, port, members) => { Heard.Add(port == 0 ? "Search" : "StartBattle"); ChannelID = channel; BattleIP = ip; BattlePort = port; return true; };
+			Link.OnPlayBattle = () => { Heard.Add("PlayBattle"); return true; };
+			Link.OnPlayBattleP2PPacket = stream => { Heard.Add("P2P"); LastP2P = stream; return true; };
+			Link.OnFinishBattle = result => { Heard.Add("FinishBattle " + result); return true; };
+			Link.OnError = (code, message) => { Heard.Add("Error " + code); return true; };
+		}
+
+		public void Send(Protocol.Packet command, Action<PacketWriteStream> body)
+		{
+			PacketWriteStream stream = new PacketWriteStream();
+			stream.PacketOpen((short)command, 0);
+			stream.Write(Account.User.Key);
+			body(stream);
+			Assert.True(Link.Socket.SendPending(stream.PacketClose()));
+		}
+
+		/// <summary>Runs frames, this client's link pumped in each, until done.</summary>
+		public bool RunUntil(Func<bool> done, int maxFrames = 600)
+		{
+			return EngineLoop.RunUntil(() => { Link.Update(); return done(); }, maxFrames);
+		}
+	}
+
 	#endregion
 
 	// Arena: the wait screen's paid refresh matches the other account nearest in points; the
@@ -178,5 +255,84 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(4, arena.rank);
 		Assert.Equal(4, arena.myUserInfo.rankingInList);
 		Assert.Equal(9, me.PStamina);
+	}
+
+	// Multi raid: the master's room opens on the battle manager; a second client joins it and the
+	// master loads the joiner's heroes; the master's challenge starts both, each reaches the
+	// battle server, the play begins once both ask for it and a party's status packet reaches the
+	// other party unchanged.
+	[Fact]
+	public void TwoClientsJoinAMultiRaidRoomAndBothSeeTheStart()
+	{
+		RaidClient joiner = new RaidClient(Other("pvp-joiner", u => u.Characters[0].Exp = 200));
+		User me = LogIn("pvp-master");
+		UIRaid room = RaidRoom();
+		room.gameObject.SetActive(true);
+		Assert.True(EngineLoop.RunUntil(() => room.CurrentState == UIRaid.State.READY, 600));
+		Assert.True(UIRaid.isMaster);
+		Assert.Equal(820004, UIRaid.DungeonID);
+
+		Assert.True(joiner.Link.Connect(server.Api.Battle.IP, server.Api.Battle.ManagerPort));
+		Assert.True(joiner.RunUntil(() => joiner.Link.Socket.IsConnected()));
+		joiner.Link.Sender.EnterChannel(joiner.Account.AccountKey, joiner.Account.User.Key, joiner.Account.SessionKey, (byte)EBattleServerType.Raid, 820004, 0,
+			joiner.Account.User.Nickname, 1, joiner.Account.User.Decks[0].Slots, UIRaid.ChannelID);
+		Assert.True(joiner.RunUntil(() => room.listRaidPartyInfo.Count == 2 && room.listRaidPartyInfo[1].charInfos[0].ID != 0));
+		Assert.Equal(new List<string> { "EnterChannel" }, joiner.Heard);
+		joiner.Heard.Clear();
+		Assert.Equal((int)me.Key, joiner.Members.Single().userKey);
+		UIRaid.RaidPartyInfo joined = room.listRaidPartyInfo[1];
+		Assert.Equal((int)joiner.Account.User.Key, joined.userKey);
+		Assert.Equal(joiner.Account.User.Characters[0].ID, joined.charInfos[0].ID);
+		Assert.Equal(200, joined.charInfos[0].Exp);
+
+		bool played = false;
+		Callback onPlay = () => played = true;
+		Messenger.AddListener("OnPlayBattle", onPlay);
+		try
+		{
+			// Two of three: the party searches for a third, and with no wait set out starts as it is.
+			server.Api.Battle.SearchSeconds = 0;
+			int stamina = me.Stamina;
+			Invoke(room, "OnClickChallenge", room.gameObject);
+			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("StartBattle") && NetworkManager.BattleInterface.IsConnectedToBattleServer()));
+			Assert.Equal(stamina - 5, me.Stamina);
+			Assert.Equal(me.Stamina, Root.Instance.UserInfo.Stamina);
+			RaidInfo raidInfo = GameDataManager.Instance.GetRaidInfo();
+			Assert.Equal(RaidInfo.Mode.Multi, raidInfo.mode);
+			Assert.Equal(joiner.ChannelID, raidInfo.channelID);
+			Assert.Equal(2, raidInfo.listRaidPartyInfo.Count);
+
+			Assert.True(joiner.Link.Connect(joiner.BattleIP, joiner.BattlePort));
+			Assert.True(joiner.RunUntil(() => joiner.Link.Socket.IsConnected()));
+			joiner.Send(Protocol.Packet.EnterChannel, w => w.Write(joiner.ChannelID));
+			Assert.True(joiner.RunUntil(() => Application.loadedLevelName == "10.PlayRaid"));
+			// The play waits for both parties.
+			Assert.True(NetworkManager.BattleInterface.SendPlayBattle());
+			joiner.RunUntil(() => played, 30);
+			Assert.False(played);
+			joiner.Send(Protocol.Packet.PlayBattle, w => { });
+			Assert.True(joiner.RunUntil(() => played && joiner.Heard.Contains("PlayBattle")));
+			Assert.True(raidInfo.isPlay);
+			Assert.Equal(new List<string> { "Search", "StartBattle", "PlayBattle" }, joiner.Heard);
+
+			Assert.True(NetworkManager.BattleInterface.SendPlayBattleP2PPacket_Status(new List<int> { 100, 80 }, 2, 1234));
+			Assert.True(joiner.RunUntil(() => joiner.LastP2P != null));
+			int userKey, type, bossSequence, bossHP;
+			List<int> status;
+			joiner.LastP2P.Read(out userKey);
+			joiner.LastP2P.Read(out type);
+			joiner.LastP2P.Read(out status);
+			joiner.LastP2P.Read(out bossSequence);
+			joiner.LastP2P.Read(out bossHP);
+			Assert.Equal((int)me.Key, userKey);
+			Assert.Equal((int)Protocol.BattleP2PPacketType.RaidStatus, type);
+			Assert.Equal(new List<int> { 100, 80 }, status);
+			Assert.Equal(1234, bossHP);
+		}
+		finally
+		{
+			Messenger.RemoveListener("OnPlayBattle", onPlay);
+			joiner.Link.Shutdown();
+		}
 	}
 }

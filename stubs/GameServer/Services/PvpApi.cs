@@ -72,6 +72,8 @@ namespace GameServerStandIn
 		public const int ERROR_GAME_HEROTOURNAMENT_NOT_FOUND_MATCHING_USER = 350;
 		public const int ERROR_GAME_HEROTOURNAMENT_NO_PLAY_COUNT = 354;
 		public const int ERROR_GAME_HEROTOURNAMENT_RETRY_COOL_TIME = 355;
+		/// <summary>DataDungeon.eDungeonID.HERO_TOURNAMENT.</summary>
+		public const uint HeroTournamentDungeonID = 820007;
 		/// <summary>Targets listed for a challenge.</summary>
 		public const int HeroTournamentTargets = 3;
 		public const int ERROR_GAME_NOTENOUGH_STAMINA = 256;
@@ -528,7 +530,7 @@ namespace GameServerStandIn
 
 		private Tables.Record HeroTournamentDungeon()
 		{
-			return tables.Table("DataDungeon").Values.FirstOrDefault(d => d.EnumID == "HERO_TOURNAMENT");
+			return tables.Get("DataDungeon", HeroTournamentDungeonID);
 		}
 
 		/// <summary>UserInfo.DungeonRetry: the tournament's entries today under its battle area.</summary>
