@@ -43,6 +43,7 @@ namespace GameServerStandIn
 		public const int ERROR_SESSION_EXPIRED = 107;
 		public const int ERROR_NOT_AUTHORIZED = 101;
 		public const int ERROR_WRONG_CHANNEL = 102;
+		public const int ERROR_NOT_IN_GUILD = 103;
 
 		public const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
 
@@ -60,6 +61,8 @@ namespace GameServerStandIn
 		public string IP { get { return "127.0.0.1"; } }
 		public int Port { get; private set; }
 		public Action<string> Log = line => Console.WriteLine(line);
+		/// <summary>The key of the guild a user is in, 0 for none (the game server's guilds).</summary>
+		public Func<uint, int> GuildKeyOf = userKey => 0;
 
 		private class Client
 		{
@@ -67,7 +70,6 @@ namespace GameServerStandIn
 			public NetworkStream Stream;
 			public uint UserKey;
 			public int Channel;
-			public int GuildKey;
 			public uint Sequence;
 		}
 
@@ -268,8 +270,13 @@ namespace GameServerStandIn
 					List<Client> to;
 					if (type == GuildMessage)
 					{
-						client.GuildKey = r.Int();
-						to = clients.FindAll(c => c.Channel != 0 && c.GuildKey == client.GuildKey);
+						int guildKey = r.Int();
+						if (guildKey <= 0 || GuildKeyOf(userKey) != guildKey)
+						{
+							Send(client, Error, w => { w.Int(ERROR_NOT_IN_GUILD); w.String("not in the guild"); });
+							break;
+						}
+						to = clients.FindAll(c => c.Channel != 0 && GuildKeyOf(c.UserKey) == guildKey);
 					}
 					else
 					{

@@ -154,6 +154,20 @@ namespace GameServerStandIn
 
 			Chat = new ChatServer(server.Accounts);
 			Chat.Log = line => server.Log(line);
+			Chat.GuildKeyOf = userKey =>
+			{
+				// Read from the chat server's threads while a call may change the guilds: a
+				// change in between reads as no guild this time.
+				try
+				{
+					Guild guild = Guilds.OfUser(userKey);
+					return guild == null ? 0 : (int)guild.Key;
+				}
+				catch (InvalidOperationException)
+				{
+					return 0;
+				}
+			};
 			Chat.Start();
 			server.ChatManagerServerIP = Chat.IP;
 			server.ChatManagerServerPort = Chat.Port;
