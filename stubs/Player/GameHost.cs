@@ -26,6 +26,9 @@ namespace GamePlayer
 		/// </summary>
 		public static GameHost Start(params string[] settings)
 		{
+			// A new launch of the app: nothing of a run before in this process is left.
+			EngineLoop.Reset();
+
 			GameHost host = new GameHost();
 			host.Server = GameServer.Start();
 			host.WorkDirectory = Path.Combine(Path.GetTempPath(), "GamePlayer", Guid.NewGuid().ToString("N"));
@@ -42,8 +45,6 @@ namespace GamePlayer
 			// A phone: the game signs in through the publisher's SDK only on a mobile platform.
 			Application.platform = RuntimePlatform.Android;
 			Application.dataPath = data;
-			// A settings asset an earlier run in this process loaded is dropped, so this run's is read.
-			UnityEngine.Object.DestroyImmediate(Resources.Load(BuildSettings.RESOURCE_NAME), true);
 			Application.persistentDataPath = Path.Combine(host.WorkDirectory, "persistent");
 			Directory.CreateDirectory(Application.persistentDataPath);
 
@@ -113,10 +114,12 @@ namespace GamePlayer
 		private object[] saved;
 
 		/// <summary>
-		/// Stops the server, deletes the run's folder and gives the platform settings back.
+		/// Ends the run's scene, stops the server, deletes the run's folder and gives the platform
+		/// settings back.
 		/// </summary>
 		public void Stop()
 		{
+			EngineLoop.Reset();
 			Server.Stop();
 			Application.platform = (RuntimePlatform)saved[0];
 			Application.dataPath = (string)saved[1];

@@ -134,18 +134,19 @@ namespace UnityEngine
 			return done();
 		}
 
-		// For tests: destroys every object and drops all pending work; time goes back to 0.
+		// For tests, as a new start of the player: destroys every object and drops all pending work
+		// and loaded assets; time goes back to 0, the scripts' static fields to their initial values
+		// (ScriptDomain) and the preferences are read from their file again.
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToArray())
-			{
-				if (!go.destroyed && go.transform.parent == null)
-				{
-					DestroyNow(go);
-				}
-			}
-			objects.Clear();
-			behaviours.Clear();
+			DestroyAll();
+			Time.Reset();
+			Input.Reset();
+			Resources.Reset();
+			PlayerPrefs.Reset();
+			ScriptDomain.Reload();
+			// An initializer run by the reload may have made an object (an instance on first use).
+			DestroyAll();
 			pendingStart.Clear();
 			pendingDestroy.Clear();
 			pendingLevels.Clear();
@@ -154,9 +155,25 @@ namespace UnityEngine
 			Invokes.Clear();
 			fixedTimeLeft = 0f;
 			quitRequested = false;
-			Time.Reset();
-			Input.Reset();
 			Application.loadedLevelName = "";
+		}
+
+		// Objects made while others are destroyed (a script's OnDestroy may make one) go too.
+		private static void DestroyAll()
+		{
+			for (int pass = 0; pass < 10 && objects.Exists(go => !go.destroyed); pass++)
+			{
+				foreach (GameObject go in objects.ToArray())
+				{
+					if (!go.destroyed && go.transform.parent == null)
+					{
+						DestroyNow(go);
+					}
+				}
+				objects.RemoveAll(go => go.destroyed);
+			}
+			objects.Clear();
+			behaviours.Clear();
 		}
 
 		private static List<MonoBehaviour> Live()

@@ -119,6 +119,13 @@ namespace UnityEngine
 			dirty = true;
 		}
 
+		// The application ends (its preferences are written) and the next reads them again.
+		internal static void Reset()
+		{
+			Save();
+			values = null;
+		}
+
 		// Writes the preferences to the file (also done on Application.Quit and when the process ends).
 		public static void Save()
 		{

@@ -81,6 +81,12 @@ namespace UnityEngine
 			return asset;
 		}
 
+		// A new start of the player loads every asset afresh.
+		internal static void Reset()
+		{
+			loaded.Clear();
+		}
+
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			AsyncOperation op = new AsyncOperation();
