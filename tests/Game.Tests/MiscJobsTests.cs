@@ -256,7 +256,7 @@ public class MiscJobsTests : IDisposable
 	[Fact]
 	public void LobbyOpensTheDaysHeroEventPage()
 	{
-		Start();
+		Start(server => server.Api.HeroEventRunning = true);
 		Assert.True(host.RunToLobby(3000));
 		Assert.Contains("GlobalService.getNotices", host.Server.Calls);
 		Assert.Contains("UserService.getBadgeCount", host.Server.Calls);

@@ -58,6 +58,9 @@ namespace GameServerStandIn
 		/// <summary>Days a hero event runs (UserInfo.haveHeroEvent).</summary>
 		public const int HeroEventDays = 15;
 
+		/// <summary>Whether the server runs a hero event (none unless set).</summary>
+		public bool HeroEventRunning;
+
 		/// <summary>One posting of a character or dungeon board.</summary>
 		private class Posting
 		{
@@ -167,15 +170,15 @@ namespace GameServerStandIn
 				"equipItems", new List<object>());
 		}
 
-		// The user's hero event is the first shipped DataHeroEvent record; each new attendance day
-		// counts one day of it, up to its last day.
+		// While one runs, the user's hero event is the first shipped DataHeroEvent record; each new
+		// attendance day counts one day of it, up to its last day.
 		private Dictionary<string, object> HeroEvent(Call c, Dictionary<string, object> reply)
 		{
 			if (reply.ContainsKey("errorCode"))
 				return reply;
 			User u = c.Account.User;
 			List<uint> events = TableRecords("DataHeroEvent").Select(r => UInt(r["ID"])).ToList();
-			if (events.Count == 0)
+			if (!HeroEventRunning || events.Count == 0)
 				return reply;
 			if (Convert.ToInt32(reply["isUpdate"]) == 1 && u.HeroEventCount < HeroEventDays)
 				u.HeroEventCount++;
