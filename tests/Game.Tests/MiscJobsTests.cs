@@ -25,6 +25,8 @@ public class MiscJobsTests : IDisposable
 	{
 		if (host != null)
 			host.Stop();
+		DatabaseHelper.UnloadDatabase();
+		DataLocalization.Unload();
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
 	}
@@ -210,13 +212,14 @@ public class MiscJobsTests : IDisposable
 
 	#region Mini-game rules
 
-	// The wheel of destiny shows the chat server's count: the first count after the screen opens
-	// sets the wheel at once, later ones turn it on from where it stands, always the same way
-	// round, past the top as the count restarts.
+	// The wheel of destiny shows the chat server's count: opening the screen sets the wheel at the
+	// count at once, later counts turn it on from where it stands, always the same way round, past
+	// the top as the count restarts.
 	[Fact]
-	public void WheelSnapsToTheFirstCountThenTurnsOnOneWay()
+	public void WheelSnapsToTheCountThenTurnsOnOneWay()
 	{
 		new GameObject("[Root]").AddComponent<Root>();
+		NetworkManager.ChatInterface.OnKeepAlive(120, 30, string.Empty, string.Empty, false);
 		GameObject go = new GameObject("WheelOfDestiny");
 		go.SetActive(false);
 		UIWheelOfDestiny wheel = go.AddComponent<UIWheelOfDestiny>();
@@ -224,8 +227,6 @@ public class MiscJobsTests : IDisposable
 		wheel.tw.duration = 0.5f;
 		go.SetActive(true);
 		Transform t = wheel.tw.transform;
-
-		NetworkManager.ChatInterface.OnKeepAlive(120, 30, string.Empty, string.Empty, false);
 		Assert.True(t.gameObject.activeSelf);
 		Assert.Equal(270f, t.localEulerAngles.z, 2);
 
@@ -251,12 +252,12 @@ public class MiscJobsTests : IDisposable
 	#region Jobs
 
 	// The first lobby of the day: notices and badges are asked, the attendance names the hero
-	// event and its page opens on day one with the first days' hero shown once; the lobby's hero
+	// event the server runs and its page opens on day one with the first days' hero shown once; the lobby's hero
 	// event button opens the page again.
 	[Fact]
 	public void LobbyOpensTheDaysHeroEventPage()
 	{
-		Start();
+		Start(server => server.Accounts.HeroEvents = new uint[] { 1700001, 1700002 });
 		Assert.True(host.RunToLobby(3000));
 		Assert.Contains("GlobalService.getNotices", host.Server.Calls);
 		Assert.Contains("UserService.getBadgeCount", host.Server.Calls);

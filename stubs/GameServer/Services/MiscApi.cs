@@ -25,6 +25,9 @@ namespace GameServerStandIn
 				return byKey.Values.OrderBy(a => a.AccountKey).ToList();
 		}
 
+		/// <summary>The hero event running, then the next one (DataHeroEvent ids); none by default.</summary>
+		public uint[] HeroEvents = new uint[0];
+
 		/// <summary>Heroes the wheel of destiny holds: each hero bought in the shop fills one place.</summary>
 		public int WheelOfDestinySize = 100;
 
@@ -59,7 +62,7 @@ namespace GameServerStandIn
 		public const int HeroEventDays = 15;
 
 		/// <summary>One posting of a character or dungeon board.</summary>
-		private class Posting
+		private class MiscPosting
 		{
 			public uint Key;
 			public uint TargetID;
@@ -72,35 +75,35 @@ namespace GameServerStandIn
 			public HashSet<uint> Likes = new HashSet<uint>();
 		}
 
-		private readonly Dictionary<string, List<Posting>> boards = new Dictionary<string, List<Posting>>();
-		private readonly Dictionary<uint, Dictionary<uint, int>> characterRatings = new Dictionary<uint, Dictionary<uint, int>>();
-		private uint nextPostingKey = 1;
+		private readonly Dictionary<string, List<MiscPosting>> miscBoards = new Dictionary<string, List<MiscPosting>>();
+		private readonly Dictionary<uint, Dictionary<uint, int>> miscCharacterRatings = new Dictionary<uint, Dictionary<uint, int>>();
+		private uint miscNextPostingKey = 1;
 
 		private void RegisterMisc()
 		{
 			// Lobby: another user's lobby (Lobby.OnVisitUser -> UserInfo.SettingVisitUserInfos).
-			Add("UserService.getVisitUserInfos", GetVisitUserInfos);
+			Add("UserService.getVisitUserInfos", MiscGetVisitUserInfos);
 
 			// Attendance also names the user's hero event (Lobby.OnNetworkCallback_Attendance).
 			Func<Call, Dictionary<string, object>> attendance = handlers["UserService.attendance"];
-			Add("UserService.attendance", c => HeroEvent(c, attendance(c)));
+			Add("UserService.attendance", c => MiscHeroEvent(c, attendance(c)));
 
 			// Wheel of destiny: the caller's rank among all users by characters bought.
-			Add("GlobalService.getWheelOfDestinyRank", GetWheelOfDestinyRank);
+			Add("GlobalService.getWheelOfDestinyRank", MiscGetWheelOfDestinyRank);
 
 			// Tutorial: UserInfo.SaveTutorial / RestoreTutorial / SkipTutorial.
-			Add("UserService.saveTutorial", SaveTutorial);
+			Add("UserService.saveTutorial", MiscSaveTutorial);
 
 			// Rating board (UIRatingBoard) and tip board (UITipBoard, Tip.NetworkCallback).
-			Add("CharacterBoardService.getCharacterBoards", c => GetBoards(c, "character", "characterBoards", "characterBoardKey"));
-			Add("CharacterBoardService.posting", c => Post(c, "character", "characterBoardKey", "characterID"));
-			Add("CharacterBoardService.deletePosting", c => DeletePosting(c, "character", "characterBoardKey"));
-			Add("CharacterBoardService.likeCharacterBoard", c => Like(c, "character", "characterBoardKey"));
-			Add("CharacterBoardService.characterRating", CharacterRating);
-			Add("DungeonBoardService.getDungeonBoards", c => GetBoards(c, "dungeon", "dungeonBoards", "dungeonBoardKey"));
-			Add("DungeonBoardService.posting", c => Post(c, "dungeon", "dungeonBoardKey", "dungeonID"));
-			Add("DungeonBoardService.deletePosting", c => DeletePosting(c, "dungeon", "dungeonBoardKey"));
-			Add("DungeonBoardService.likeDungeonBoard", c => Like(c, "dungeon", "dungeonBoardKey"));
+			Add("CharacterBoardService.getCharacterBoards", c => MiscGetBoards(c, "character", "characterBoards", "characterBoardKey"));
+			Add("CharacterBoardService.posting", c => MiscPost(c, "character", "characterBoardKey", "characterID"));
+			Add("CharacterBoardService.deletePosting", c => MiscDeletePosting(c, "character", "characterBoardKey"));
+			Add("CharacterBoardService.likeCharacterBoard", c => MiscLike(c, "character", "characterBoardKey"));
+			Add("CharacterBoardService.characterRating", MiscCharacterRating);
+			Add("DungeonBoardService.getDungeonBoards", c => MiscGetBoards(c, "dungeon", "dungeonBoards", "dungeonBoardKey"));
+			Add("DungeonBoardService.posting", c => MiscPost(c, "dungeon", "dungeonBoardKey", "dungeonID"));
+			Add("DungeonBoardService.deletePosting", c => MiscDeletePosting(c, "dungeon", "dungeonBoardKey"));
+			Add("DungeonBoardService.likeDungeonBoard", c => MiscLike(c, "dungeon", "dungeonBoardKey"));
 		}
 
 		private static uint UInt(string s)
@@ -118,7 +121,7 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>The records of a shipped table (Data/tables/NAME.txt), field name to text, in file order.</summary>
-		private List<Dictionary<string, string>> TableRecords(string table)
+		private List<Dictionary<string, string>> MiscTableRecords(string table)
 		{
 			List<Dictionary<string, string>> records = new List<Dictionary<string, string>>();
 			string path = Path.Combine(server.DataDirectory, "tables", table + ".txt");
@@ -145,7 +148,7 @@ namespace GameServerStandIn
 
 		// UserInfo.SettingVisitUserInfos: userInfo fields as strings, the nation skill table, the
 		// visited user's characters and decks as the user's own load reads them.
-		private Dictionary<string, object> GetVisitUserInfos(Call c)
+		private Dictionary<string, object> MiscGetVisitUserInfos(Call c)
 		{
 			Account other = server.Accounts.ByUserKey(UInt(c.Arg(0)));
 			if (other == null)
@@ -167,27 +170,25 @@ namespace GameServerStandIn
 				"equipItems", new List<object>());
 		}
 
-		// The user's hero event is the first shipped DataHeroEvent record; each new attendance day
-		// counts one day of it, up to its last day.
-		private Dictionary<string, object> HeroEvent(Call c, Dictionary<string, object> reply)
+		// The hero event running (Accounts.HeroEvents, ids of shipped DataHeroEvent records), if
+		// any, and the next; each new attendance day counts one day of it, up to its last day.
+		private Dictionary<string, object> MiscHeroEvent(Call c, Dictionary<string, object> reply)
 		{
-			if (reply.ContainsKey("errorCode"))
+			uint[] events = server.Accounts.HeroEvents;
+			if (reply.ContainsKey("errorCode") || events.Length == 0)
 				return reply;
 			User u = c.Account.User;
-			List<uint> events = TableRecords("DataHeroEvent").Select(r => UInt(r["ID"])).ToList();
-			if (events.Count == 0)
-				return reply;
 			if (Convert.ToInt32(reply["isUpdate"]) == 1 && u.HeroEventCount < HeroEventDays)
 				u.HeroEventCount++;
 			reply["heroEventID"] = events[0];
-			reply["nextHeroEventID"] = events.Count > 1 ? events[1] : 0u;
+			reply["nextHeroEventID"] = events.Length > 1 ? events[1] : 0u;
 			reply["heroEventCount"] = u.HeroEventCount;
 			return reply;
 		}
 
 		// WheelOfDestiny.SetRank: users counted, the caller's characters bought and its place
 		// among all users by that count (1 = most).
-		private Dictionary<string, object> GetWheelOfDestinyRank(Call c)
+		private Dictionary<string, object> MiscGetWheelOfDestinyRank(Call c)
 		{
 			List<Account> all = server.Accounts.All();
 			Account me = server.Accounts.ByUserKey(UInt(c.Arg(0)));
@@ -197,29 +198,29 @@ namespace GameServerStandIn
 		}
 
 		// UserInfo's tutorial calls: the point reached (and the seconds it took).
-		private Dictionary<string, object> SaveTutorial(Call c)
+		private Dictionary<string, object> MiscSaveTutorial(Call c)
 		{
 			User u = c.Account.User;
 			u.TutorialPoint = Int(c.Arg(0));
 			return Reply("tutorialPoint", u.TutorialPoint);
 		}
 
-		private List<Posting> Board(string kind, uint target)
+		private List<MiscPosting> MiscBoard(string kind, uint target)
 		{
 			string name = kind + ":" + target;
-			List<Posting> board;
-			if (!boards.TryGetValue(name, out board))
-				boards[name] = board = new List<Posting>();
+			List<MiscPosting> board;
+			if (!miscBoards.TryGetValue(name, out board))
+				miscBoards[name] = board = new List<MiscPosting>();
 			return board;
 		}
 
-		private Posting FindPosting(string kind, uint key)
+		private MiscPosting MiscFindPosting(string kind, uint key)
 		{
-			foreach (KeyValuePair<string, List<Posting>> board in boards)
+			foreach (KeyValuePair<string, List<MiscPosting>> board in miscBoards)
 			{
 				if (!board.Key.StartsWith(kind + ":"))
 					continue;
-				Posting p = board.Value.Find(x => x.Key == key);
+				MiscPosting p = board.Value.Find(x => x.Key == key);
 				if (p != null)
 					return p;
 			}
@@ -228,22 +229,22 @@ namespace GameServerStandIn
 
 		// params: target id, language, order (RatingBoard.Order: 0 newest first, 1 most liked
 		// first), page. A page holds maxes.characterBoardPageCount postings.
-		private Dictionary<string, object> GetBoards(Call c, string kind, string listName, string keyName)
+		private Dictionary<string, object> MiscGetBoards(Call c, string kind, string listName, string keyName)
 		{
 			uint target = UInt(c.Arg(0));
 			string language = c.Arg(1);
 			int order = Int(c.Arg(2));
 			int page = Int(c.Arg(3));
-			int perPage = ExtraInt("maxes", "characterBoardPageCount", 20);
+			int perPage = MiscExtraInt("maxes", "characterBoardPageCount", 20);
 
-			lock (boards)
+			lock (miscBoards)
 			{
-				IEnumerable<Posting> postings = Board(kind, target).Where(p => p.Language == language);
+				IEnumerable<MiscPosting> postings = MiscBoard(kind, target).Where(p => p.Language == language);
 				postings = order == 1
 					? postings.OrderByDescending(p => p.Likes.Count).ThenBy(p => p.UpdateTime)
 					: postings.OrderByDescending(p => p.UpdateTime);
 				List<object> list = new List<object>();
-				foreach (Posting p in postings.Skip(page * perPage).Take(perPage))
+				foreach (MiscPosting p in postings.Skip(page * perPage).Take(perPage))
 				{
 					list.Add(Reply(
 						keyName, p.Key.ToString(),
@@ -258,7 +259,7 @@ namespace GameServerStandIn
 				Dictionary<string, object> reply = Reply(listName, list);
 				if (kind == "character")
 				{
-					Dictionary<uint, int> scores = Ratings(target);
+					Dictionary<uint, int> scores = MiscRatings(target);
 					reply["userCount"] = scores.Count;
 					reply["score"] = scores.Values.Sum();
 				}
@@ -267,46 +268,46 @@ namespace GameServerStandIn
 		}
 
 		// params: target id, language, text.
-		private Dictionary<string, object> Post(Call c, string kind, string keyName, string targetName)
+		private Dictionary<string, object> MiscPost(Call c, string kind, string keyName, string targetName)
 		{
 			User u = c.Account.User;
-			lock (boards)
+			lock (miscBoards)
 			{
-				Posting p = new Posting
+				MiscPosting p = new MiscPosting
 				{
-					Key = nextPostingKey++,
+					Key = miscNextPostingKey++,
 					TargetID = UInt(c.Arg(0)),
 					UserKey = u.Key,
 					Nickname = u.Nickname,
-					Level = UserLevel(u.Exp),
+					Level = MiscUserLevel(u.Exp),
 					Language = c.Arg(1),
 					Desc = c.Arg(2),
 					UpdateTime = DateTime.Now,
 				};
-				Board(kind, p.TargetID).Add(p);
+				MiscBoard(kind, p.TargetID).Add(p);
 				return Reply(keyName, p.Key.ToString(), targetName, p.TargetID.ToString());
 			}
 		}
 
 		// Only the writer may delete a posting.
-		private Dictionary<string, object> DeletePosting(Call c, string kind, string keyName)
+		private Dictionary<string, object> MiscDeletePosting(Call c, string kind, string keyName)
 		{
-			lock (boards)
+			lock (miscBoards)
 			{
-				Posting p = FindPosting(kind, UInt(c.Arg(0)));
+				MiscPosting p = MiscFindPosting(kind, UInt(c.Arg(0)));
 				if (p == null || p.UserKey != c.Account.User.Key)
 					return Error(ERROR_GAME_NOT_FOUND_CHARACTER_BOARD, "no posting " + c.Arg(0) + " of this user");
-				Board(kind, p.TargetID).Remove(p);
+				MiscBoard(kind, p.TargetID).Remove(p);
 				return Reply(keyName, p.Key.ToString());
 			}
 		}
 
 		// A user likes another's posting once.
-		private Dictionary<string, object> Like(Call c, string kind, string keyName)
+		private Dictionary<string, object> MiscLike(Call c, string kind, string keyName)
 		{
-			lock (boards)
+			lock (miscBoards)
 			{
-				Posting p = FindPosting(kind, UInt(c.Arg(0)));
+				MiscPosting p = MiscFindPosting(kind, UInt(c.Arg(0)));
 				uint me = c.Account.User.Key;
 				if (p == null)
 					return Error(ERROR_GAME_NOT_FOUND_CHARACTER_BOARD, "no posting " + c.Arg(0));
@@ -318,30 +319,30 @@ namespace GameServerStandIn
 			}
 		}
 
-		private Dictionary<uint, int> Ratings(uint characterID)
+		private Dictionary<uint, int> MiscRatings(uint characterID)
 		{
 			Dictionary<uint, int> scores;
-			if (!characterRatings.TryGetValue(characterID, out scores))
-				characterRatings[characterID] = scores = new Dictionary<uint, int>();
+			if (!miscCharacterRatings.TryGetValue(characterID, out scores))
+				miscCharacterRatings[characterID] = scores = new Dictionary<uint, int>();
 			return scores;
 		}
 
 		// params: character id, stars 1..5. A user's later rating replaces the earlier one.
-		private Dictionary<string, object> CharacterRating(Call c)
+		private Dictionary<string, object> MiscCharacterRating(Call c)
 		{
 			int stars = Int(c.Arg(1));
 			if (stars < 1 || stars > 5)
 				return Error(ERROR_SYSTEM_WRONG_PACKET_PARAMETER, "rating out of range " + c.Arg(1));
-			lock (boards)
+			lock (miscBoards)
 			{
-				Dictionary<uint, int> scores = Ratings(UInt(c.Arg(0)));
+				Dictionary<uint, int> scores = MiscRatings(UInt(c.Arg(0)));
 				scores[c.Account.User.Key] = stars;
 				return Reply("userCount", scores.Count, "score", scores.Values.Sum());
 			}
 		}
 
 		/// <summary>A number of the game extra infos, or the fallback when it has none.</summary>
-		private int ExtraInt(string group, string name, int fallback)
+		private int MiscExtraInt(string group, string name, int fallback)
 		{
 			System.Text.Json.JsonElement g, v;
 			Dictionary<string, object> extra = ReadJson("gameExtraInfos.json");
@@ -359,9 +360,9 @@ namespace GameServerStandIn
 		/// The user level of an exp total as GameHelper.GetUserLevel counts it: the highest level
 		/// whose DataBalance USER_EXP threshold the exp reached, 1 when none.
 		/// </summary>
-		private int UserLevel(int exp)
+		private int MiscUserLevel(int exp)
 		{
-			Dictionary<string, string> balance = TableRecords("DataBalance").Find(r => r["ID"] == "1100000");
+			Dictionary<string, string> balance = MiscTableRecords("DataBalance").Find(r => r["ID"] == "1100000");
 			if (balance == null)
 				return 1;
 			int[] levels = balance["LEVEL"].Split(',').Select(Int).ToArray();
