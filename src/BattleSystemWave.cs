@@ -168,6 +168,12 @@ public class BattleSystemWave : BattleSystem
 	/// </summary>
 	protected override void Update()
 	{
+		// The simulator's fighters come in no waves: the plain battle's end rules apply.
+		if (isSimulate)
+		{
+			base.Update();
+			return;
+		}
 		battleMessenger.Process();
 		CheckDeadActors();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -18,6 +19,10 @@ public class MiscJobsTests : IDisposable
 	{
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
+		// No game data loaded yet, as in a new run (tables an earlier test read are dropped).
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
+		DataLocalization.Unload();
 		Application.dataPath = CoreRulesTests.RepoFile("src");
 	}
 
@@ -39,6 +44,7 @@ public class MiscJobsTests : IDisposable
 	{
 		// A new run of the game: its first lobby shows the banner and the notices.
 		Root.IsFirstEnterToLobby = true;
+		EmoticonPrefab();
 		host = GameHost.Start();
 		host.Server.Log = line => { lock (serverLog) serverLog.Add(line); };
 		if (setup != null)
@@ -127,6 +133,18 @@ public class MiscJobsTests : IDisposable
 			Child(name, go, false);
 		}
 		return state;
+	}
+
+	// The emoticon a hero frame hangs on a hero's model (Prefab/UI/Emoticon), as PvpArt builds it.
+	static void EmoticonPrefab()
+	{
+		GameObject emoticon = (GameObject)Resources.Load("Prefab/UI/Emoticon");
+		if (emoticon.GetComponent<UIEmoticon>() != null)
+			return;
+		UIEmoticon face = emoticon.AddComponent<UIEmoticon>();
+		face.imgEmotion = Child("imgEmotion", emoticon).AddComponent<UISprite>();
+		face.state = States(Child("State", emoticon), "None", "Show");
+		face.state.transform.Find("Show").gameObject.AddComponent<AutoDeactiveTime>();
 	}
 
 	// The speaker's portrait prefab (Prefab/UI/Portrait_NAME): its active and emotion states.
@@ -361,6 +379,95 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal(2, Root.Instance.Destiny.totalUser);
 		Assert.Equal(10, Root.Instance.Destiny.buyCharacterCount);
 		Assert.Equal(2, Root.Instance.Destiny.rank);
+	}
+
+
+	// The simulator screen's parts the battle run uses: its main and battle states (the versus
+	// and result boards with a home and an away grid each), the stage name, clock and hp bars.
+	static UISimulator SimulatorScreen(GameObject simulator)
+	{
+		GameObject holder = Child("Screens", simulator, false);
+		GameObject go = Child("UISimulator", holder, false);
+		UISimulator ui = go.AddComponent<UISimulator>();
+		ui.uiMainState = States(Child("MainState", go), "Simulator", "Simulate");
+		ui.uiBattleState = States(Child("BattleState", go), "Versus", "Result");
+		foreach (Transform board in ui.uiBattleState.transform)
+		{
+			foreach (string side in new[] { "Home", "Away" })
+				Child("Grid", Child(side, board.gameObject)).AddComponent<UIGrid>();
+		}
+		ui.labelStageName = Child("labelStageName", go).AddComponent<UILabel>();
+		ui.labelStageName.text = "Battle_Forest01";
+		ui.playTime = Child("labelPlayTime", go).AddComponent<UILabel>();
+		ui.homeHP = Child("HomeHP", go).AddComponent<UITotalHPSlider>();
+		ui.awayHp = Child("AwayHP", go).AddComponent<UITotalHPSlider>();
+		ui.matchCount = 1;
+		return ui;
+	}
+
+	// The battle simulator loads the server's config, data and values by itself, then plays the
+	// groups against each other in the wave battle scene; each versus adds its testers' records to
+	// the group totals, counts the winner and saves both groups' files.
+	[Fact]
+	public void SimulatorPlaysAVersusAndSavesTheGroupsRecords()
+	{
+		string saved = Environment.CurrentDirectory;
+		string work = Path.Combine(Path.GetTempPath(), "MiscJobsTests_" + Guid.NewGuid().ToString("N"));
+		GameServer server = GameServer.Start();
+		server.Log = line => { };
+		try
+		{
+			Directory.CreateDirectory(work);
+			Environment.CurrentDirectory = work;
+			Application.persistentDataPath = work;
+			GameObject root = new GameObject("[Root]");
+			root.AddComponent<Root>();
+			new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;
+			NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ConfigUrl;
+			Scenes.Register();
+			BattleTests.BuildPrefabs();
+			BattleTests.BuildModel("Prefab/Character/Human/Human_Rachel01");
+			BattleTests.BuildModel("Prefab/Character/Human/Human_Baraka01");
+
+			GameObject go = new GameObject("Simulator");
+			go.SetActive(false);
+			Simulator sim = go.AddComponent<Simulator>();
+			UISimulator ui = sim.uiSimulator = SimulatorScreen(go);
+			go.SetActive(true);
+			Assert.True(EngineLoop.RunUntil(() => ui.gameObject.activeSelf, 600));
+			Assert.Equal(new[] { "GlobalService.getEnvironmentInfos", "GlobalService.getGameExtraInfos" }, server.Calls.ToArray());
+			Assert.NotNull(DataActor.GetByID(100017));
+
+			simulator.Group home = new simulator.Group();
+			home.AddMember(DataActor.GetByID(100017));
+			simulator.Group away = new simulator.Group();
+			away.AddMember(DataActor.GetByID(100009));
+			ui.dicGroups[home.key] = home;
+			ui.dicGroups[away.key] = away;
+			Messenger.Broadcast("OnStartSimulate");
+			Assert.Equal("Simulate", ui.uiMainState.GetActive().name);
+			Assert.True(EngineLoop.RunUntil(() => home.battleCount > 0, 30 * 120));
+
+			Assert.Equal(1u, away.battleCount);
+			Assert.Equal(1u, home.winCount + away.winCount);
+			simulator.Tester tester = home.list[0];
+			Assert.Equal(1u, tester.battleCount);
+			Assert.True(tester.accumulateDamage[0] > 0);
+			Assert.Equal(tester.accumulateDamage[0], away.list[0].accumulateDamage[1]);
+			Hashtable file = LitJson.JsonMapper.ToObject<Hashtable>(File.ReadAllText(Path.Combine(work, "Simulator", "Save", home.key + ".txt")));
+			simulator.Group reloaded = new simulator.Group();
+			reloaded.LoadFromHashTable(file);
+			Assert.Equal(home.winCount, reloaded.winCount);
+			Assert.Equal(tester.accumulateDamage[0], reloaded.list[0].accumulateDamage[0]);
+
+			Assert.True(EngineLoop.RunUntil(() => ui.uiMainState.GetActive().name == "Simulator", 30 * 30));
+		}
+		finally
+		{
+			Environment.CurrentDirectory = saved;
+			server.Stop();
+			Directory.Delete(work, true);
+		}
 	}
 
 	#endregion
