@@ -471,4 +471,68 @@ public class MiscJobsTests : IDisposable
 	}
 
 	#endregion
+
+	#region Mini-game rules with the server
+
+	// The tip board (UITipBoard) as a stage screen holds it: the rows, their scroll panel, the text
+	// input and the difficulty tabs.
+	static UITipBoard TipBoard(int rows)
+	{
+		GameObject go = new GameObject("TipBoard");
+		go.SetActive(false);
+		GameObject list = Child("list", go);
+		list.AddComponent<UITable>();
+		for (int i = 0; i < rows; i++)
+		{
+			GameObject row = Child("Row" + i, list);
+			GameObject user = Child("User", row);
+			Child("labelName", user).AddComponent<UILabel>();
+			Child("labelLevel", user).AddComponent<UILabel>();
+			GameObject func = Child("Func", row);
+			Child("btnLike", func).AddComponent<BoxCollider>();
+			Child("btnDelete", func).AddComponent<BoxCollider>();
+			Child("labelLike", row).AddComponent<UILabel>();
+			Child("labelDesc", row).AddComponent<UILabel>();
+		}
+		Child("List", go).AddComponent<UIDraggablePanel>();
+		UIInput input = Child("imgTypeSqure", go).AddComponent<UIInput>();
+		input.label = Child("labelInput", input.gameObject).AddComponent<UILabel>();
+		UITipBoard board = go.AddComponent<UITipBoard>();
+		board.uiLODTabState = States(Child("LODTab", go), "Easy", "Normal", "Hard", "VeryHard");
+		return board;
+	}
+
+	// The tip board of the stage the player is at: a tip written there is filtered and posted in
+	// the player's language and shows with the writer's name and level; the writer can delete it
+	// but not like it.
+	[Fact]
+	public void TipWrittenOnTheStageBoardShowsAndIsDeletedByItsWriter()
+	{
+		Start();
+		Assert.True(host.RunToLobby(3000));
+		UITipBoard board = TipBoard(3);
+		board.gameObject.SetActive(true);
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonBoardService.getDungeonBoards") && Idle(), 300));
+		Assert.Equal(Tip.LODTab.Easy, board.CurrentLODTab);
+		Transform row = board.GetControlGameObject("list").transform.GetChild(0);
+		Assert.False(row.gameObject.activeSelf);
+
+		board.GetControlComponent<UIInput>("imgTypeSqure").label.text = "Kill the archers first";
+		board.SendMessage("OnClickPosting", board.gameObject);
+		Assert.True(EngineLoop.RunUntil(Idle, 300));
+		Assert.True(row.gameObject.activeSelf);
+		Assert.Equal("Kill the archers first", board.GetControlComponent<UILabel>("labelDesc", row.gameObject).text);
+		Assert.Equal(Root.Instance.UserInfo.Nickname, board.GetControlComponent<UILabel>("labelName", row.gameObject).text);
+		Assert.False(board.GetControlGameObject("btnLike", row.gameObject).activeSelf);
+		Assert.True(board.GetControlGameObject("btnDelete", row.gameObject).activeSelf);
+		Assert.Contains(serverLog, line => line.Contains("DungeonBoardService.posting(") && line.Contains(", ko, Kill the archers first)"));
+
+		board.SendMessage("OnClickDelete", board.GetControlGameObject("btnDelete", row.gameObject));
+		Answer(1);
+		Assert.True(EngineLoop.RunUntil(Idle, 300));
+		Assert.False(row.gameObject.activeSelf);
+		Assert.Contains(serverLog, line => line.Contains("DungeonBoardService.deletePosting(") && line.Contains("dungeonBoardKey"));
+	}
+
+	#endregion
 }
