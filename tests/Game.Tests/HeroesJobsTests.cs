@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using GamePlayer;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -13,47 +14,45 @@ using Xunit;
 /// </summary>
 public class HeroesJobsTests : IDisposable
 {
-	GameServer server;
+	GameHost host;
 	Account account;
 
 	public HeroesJobsTests()
 	{
 		EngineLoop.Reset();
-		PlayerPrefs.DeleteAll();
-		Application.dataPath = CoreRulesTests.RepoFile("src");
-		GameObject root = new GameObject("[Root]");
-		root.AddComponent<Root>();
-		new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;
-		server = GameServer.Start();
-		server.Log = line => Console.WriteLine(line);
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
 	}
 
 	public void Dispose()
 	{
-		server.Stop();
-		DatabaseHelper.UnloadDatabase();
+		if (host != null)
+			host.Stop();
 		EngineLoop.Reset();
-		PlayerPrefs.DeleteAll();
 	}
 
-	/// <summary>Logs the test user in through the intro's callback chain, after setup has filled its account.</summary>
+	/// <summary>
+	/// Starts the game as the Player does and runs it to the lobby; setup first fills the account
+	/// this device will log in to.
+	/// </summary>
 	User LogIn(Action<User> setup = null)
 	{
+		host = GameHost.Start();
 		bool created;
-		account = server.Accounts.Login("heroes-test", out created);
+		account = host.Server.Accounts.Login(SystemInfo.deviceUniqueIdentifier, out created);
 		if (setup != null)
 			setup(account.User);
-		DatabaseHelper.LoadDatabase(new StreamReader(new MemoryStream(server.DataFile.Bytes)));
-		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
-		Messenger.AddListener("OnReadyState", () => { });
-		NetworkManager.Instance.Call(r =>
-		{
-			NetworkManager.Instance.ServerProperty.AccountKey = (uint)(long)r["accountKey"];
-			NetworkManager.Instance.ServerProperty.SessionKey = (string)r["sessionKey"];
-			NetworkManager.Instance.CallWithoutProgressUI(Intro.OnNetworkCallback_GetGameExtraInfos, "GlobalService.getGameExtraInfos", "google", "ko", "1");
-		}, "LoginService.login", 1, "heroes-test");
-		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("DungeonService.getMyClearedDungeonIDs") && NetworkManager.Instance.IsEmptyRequest(), 2000));
+		Assert.True(host.RunToLobby(3000));
+		RunUntilIdle();
 		return account.User;
+	}
+
+	/// <summary>The player's YES on the message box the screen asked with.</summary>
+	static void Yes()
+	{
+		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
+		Assert.True(box.activeSelf);
+		box.SendMessage("OnClickTwoButton2");
 	}
 
 	void RunUntilIdle()
@@ -294,7 +293,7 @@ public class HeroesJobsTests : IDisposable
 		Assert.True(combine.CanBeMaterialSecond(Hero(material)));
 		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Hero(material));
 		combine.SendMessage("OnClickCombine", combine.gameObject);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 
 		Assert.Null(Hero(target));
@@ -373,7 +372,7 @@ public class HeroesJobsTests : IDisposable
 		nation.Awake();
 
 		Call(nation, "OnClickLevelUp", nation.gameObject);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 		Assert.Equal(10, Root.Instance.UserInfo.NationSkillUserLevel);
 		Assert.Equal(1, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
@@ -421,7 +420,7 @@ public class HeroesJobsTests : IDisposable
 		detail.characterFrame = MidFrame("CharacterFrame", detail.gameObject);
 
 		Call(detail, "OnRandomExpUp", detail.btnRandomExpUp);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 
 		Assert.Equal(90, Root.Instance.UserInfo.Cash);
@@ -525,7 +524,7 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(new[] { 99, 99, 52 }, Array.ConvertAll(new[] { 0, 1, 2 }, i => inventory.GetInvenItem(UIItemInventory.Tab.Etc, i).bundleCount));
 
 		Call(inventory, "OnClickExtensionInventory", inventory.gameObject);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 		Assert.Equal("(5/60)", inventory.labelInventoryCount.text);
 		Assert.Equal(80, Root.Instance.UserInfo.Cash);
@@ -543,7 +542,7 @@ public class HeroesJobsTests : IDisposable
 		equip.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetDontEquipedItemByID(400001))[0];
 
 		Call(equip, "OnClickEquip", equip.gameObject);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 
 		Assert.Equal(400001u, hero.GetEquipItemBySlotNo(0).id);
@@ -679,6 +678,33 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(100, u.Characters[0].Exp);
 	}
 
+	// Navigation: the material's page lists the stages that drop it, by stage; a stage the player
+	// has not opened yet answers with the lock message.
+	[Fact]
+	public void NavigateListsTheStagesThatDropTheMaterial()
+	{
+		LogIn();
+		UIMaterialNavigate navigate = Part<UIMaterialNavigate>("MaterialNavigate", null, false);
+		navigate.uiCraft = Part<UIMaterialCraft>("MaterialCraft", null, false);
+		navigate.uiCraft.navigateMaterialID = 2200001;
+		navigate.itemFrame = ItemFrame("Item", navigate.gameObject);
+		navigate.labelName = Part<UILabel>("labelName", navigate.gameObject);
+		navigate.labelDesc = Part<UILabel>("labelDesc", navigate.gameObject);
+		navigate.labelSpecialDesc = Part<UILabel>("labelSpecialDesc", navigate.gameObject);
+		navigate.panelList = EmptyList(navigate.gameObject);
+
+		navigate.Refresh();
+		List<DataDungeon> stages = (List<DataDungeon>)typeof(UIMaterialNavigate).GetField("dungeonList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigate);
+		Assert.Equal(new uint[] { 800002, 800003 }, stages.ConvertAll(d => d.GetID()));
+		Assert.Equal(Localization.Localize("UI_LABEL_ITEM_MATERIAL_NAVIGATE_DESC"), navigate.labelDesc.text);
+
+		Call(navigate, "OnClickDungeon", new GameObject("800003"));
+		MessageBox box = Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
+		Assert.True(box.gameObject.activeSelf);
+		Assert.Equal(Localization.instance.Get("MSG_LOCK_DUNGEON"), box.labelMessage.text);
+		Assert.Equal(0u, UIMaterialNavigate.navigatedDungeonID);
+	}
+
 	// Jewels: a ruby goes into the worn sword's first socket once confirmed, and comes out again
 	// for gold.
 	[Fact]
@@ -697,14 +723,14 @@ public class HeroesJobsTests : IDisposable
 		socketButton.transform.parent.parent = cell.transform;
 
 		Call(jewel, "OnClickSocket", socketButton);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 		EquipItem sword = hero.GetEquipItemBySlotNo(0);
 		Assert.Equal(430000u, sword.GetJewel(0).id);
 		Assert.Equal(0, Root.Instance.UserInfo.GetEquipItemCountByID(430000));
 
 		Call(jewel, "OnClickUnSocket", socketButton);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 		Assert.Null(sword.GetJewel(0));
 		Assert.Equal(9900, Root.Instance.UserInfo.Gold);
@@ -770,7 +796,7 @@ public class HeroesJobsTests : IDisposable
 		UIFormation formation = FormationPanel(Part<UIUnit>("Unit", null, false));
 
 		Call(formation, "OnClickAddDeckCount", formation.gameObject);
-		MobileNativePopup.Showing.Tap(1);
+		Yes();
 		RunUntilIdle();
 		DeckInfo bought = Root.Instance.UserInfo.GetCurrentDeckInfo(1);
 		Assert.Equal(u.Decks[1].Key, bought.Key);
@@ -782,5 +808,162 @@ public class HeroesJobsTests : IDisposable
 		RunUntilIdle();
 		Assert.Equal(1, Root.Instance.UserInfo.DeckIndex);
 		Assert.Equal((int)bought.Key, u.SelectedDeckKey);
+	}
+
+	// ---- Rules the hero, item and formation jobs rest on ----
+
+	// The upgrade hint: a hero shows as upgradable only at its top level and enchant with its
+	// upgrade materials held; a frame with no hero behind it (key of no owned hero) is not.
+	[Fact]
+	public void UpgradeHintNeedsAMaxedHeroWithItsMaterials()
+	{
+		User u = LogIn(user => { user.Characters[0].Exp = 1500; user.Characters[0].EnchantCount = 5; });
+		CharInfo hero = Hero(u.Characters[0]);
+		Assert.False(NavigateHelper.UpgradeIsPossibleCharacter(hero));
+		Root.Instance.UserInfo.UpsertItem(7, 2200226, 1);
+		Assert.True(NavigateHelper.UpgradeIsPossibleCharacter(hero));
+		Assert.False(NavigateHelper.UpgradeIsPossibleCharacter(Root.Instance.UserInfo.GetCharInfoByKey(99999)));
+	}
+
+	// The upgrade screen refuses a hero below its top level with its message and asks the server
+	// nothing.
+	[Fact]
+	public void UpgradeRefusesAHeroBelowItsTopLevel()
+	{
+		User u = LogIn(user => { user.Characters[0].EnchantCount = 5; user.AddItem(2200226, 1); });
+		UIUpgrade upgrade = Part<UIUpgrade>("Upgrade", null, false);
+		upgrade.targetCharacterInfo = new CharInfo(Hero(u.Characters[0]));
+		int calls = host.Server.Calls.Count;
+
+		Call(upgrade, "OnClickUpgrade", upgrade.gameObject);
+
+		MessageBox box = Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
+		Assert.Equal(Localization.Localize("MSG_ERROR_UPGRADE_MAX_LEVEL"), box.labelMessage.text);
+		RunUntilIdle();
+		Assert.Equal(calls, host.Server.Calls.Count);
+	}
+
+	// The enchant preview counts 100 points a level and stops at the grade's maximum: one level
+	// short of it, two levels' worth of material shows +1 and MAX, and a further material is
+	// refused.
+	[Fact]
+	public void EnchantPreviewStopsAtTheGradeMaximum()
+	{
+		Character[] materials = new Character[3];
+		User u = LogIn(user =>
+		{
+			user.Characters[0].EnchantCount = 4;
+			for (int i = 0; i < 3; i++)
+				materials[i] = user.AddHero(100009);
+		});
+		UICharacterEnchant enchant = Part<UICharacterEnchant>("Enchant");
+		enchant.uiCharDetailInfo = DetailOf(Hero(u.Characters[0]));
+		enchant.uiSelectCharacter = Part<UIInventorySelectCharacter>("SelectCharacter", enchant.gameObject, false);
+		enchant.invenList = EmptyList(enchant.gameObject);
+		enchant.materialFrames = Array.ConvertAll(new[] { 0, 1, 2, 3, 4, 5 }, i => Frame("Material" + i, enchant.gameObject));
+		enchant.labelCost = Part<UILabel>("labelCost", enchant.gameObject);
+		enchant.labelPlusLv = Part<UILabel>("labelPlusLv", enchant.gameObject);
+		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
+		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
+		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
+		Messenger.Broadcast("OnCharacterEnchantInit");
+
+		enchant.SendMessage("OnClickInvenItem", Cell(materials[0].Key));
+		Assert.Equal("+0", enchant.labelPlusLv.text);
+		Assert.Equal("60%", enchant.labelExp.text);
+		enchant.SendMessage("OnClickInvenItem", Cell(materials[1].Key));
+		Assert.Equal("+1", enchant.labelPlusLv.text);
+		Assert.Equal("MAX", enchant.labelExp.text);
+		enchant.SendMessage("OnClickInvenItem", Cell(materials[2].Key));
+		Assert.Equal(Localization.Localize("MSG_ERROR_MAX_ENCHANT_COUNT_SET_MATERIAL"), Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().labelMessage.text);
+		Assert.Equal("498", enchant.labelCost.text);
+	}
+
+	// The equipment enchant preview shows the progress past the last whole step: with 150 exp a
+	// step, four 50-exp potions make one step and a third of the next.
+	[Fact]
+	public void EquipEnchantPreviewShowsTheProgressPastAStep()
+	{
+		User u = LogIn(user => { WearSword(user); user.AddItem(2200112, 4); });
+		((Hashtable)NetworkManager.Instance.ServerProperty.GameExtraInfos<Hashtable>("etc"))["needExpByEnchantEquipment"] = 150L;
+		CharInfo hero = Hero(u.Characters[0]);
+		UIEquipEnchant enchant = Part<UIEquipEnchant>("EquipEnchant", null, false);
+		enchant.uiCharDetailInfo = DetailOf(hero);
+		enchant.uiEquip = EquipPanel(enchant.uiCharDetailInfo, EEquipItemType.Weapon, hero.GetEquipItemBySlotNo(0));
+		enchant.invenList = EmptyList(enchant.gameObject);
+		enchant.materialFrame = Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => ItemFrame("Material" + i, enchant.gameObject));
+		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
+		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
+		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
+		enchant.labelEnchantCount = Part<UILabel>("labelEnchantCount", enchant.gameObject);
+		enchant.labelGold = Part<UILabel>("labelGold", enchant.gameObject);
+		Set(enchant, "targetEquip", hero.GetEquipItemBySlotNo(0));
+		enchant.ClearMaterial();
+		Call(enchant, "BuildMaterialList", true);
+
+		for (int i = 0; i < 4; i++)
+			Call(enchant, "OnClickItemList", Cell(0).transform.parent.gameObject);
+
+		Assert.Equal("+1", enchant.labelEnchantCount.text);
+		Assert.Equal("33%", enchant.labelExp.text);
+	}
+
+	// Equipment stats: the enchant count is whole steps of exp, capped at level times the
+	// server's count; the enchant bonus (rounded up) goes to the first stat line only, a socketed
+	// jewel's stat is added as it is.
+	[Fact]
+	public void EquipEnchantBonusGoesToTheFirstStatLine()
+	{
+		User u = LogIn(user => { WearSword(user, 150).Sockets[0] = 430000; });
+		CharInfo hero = Hero(u.Characters[0]);
+		EquipItem sword = hero.GetEquipItemBySlotNo(0);
+		Assert.Equal(1, sword.EnchantCount);
+		Assert.Equal(0.5f, sword.currentExpRatio);
+		Assert.Equal(2, EquipItem.s_enchant(1, 900));
+		Assert.True(EquipItem.s_isMaxEnchant(1, 200));
+
+		Assert.Equal(21f, sword.GetStatValue(EAppliableStat.AS_AverDamage, true));
+		Assert.Equal(26, hero.ItemMinDamage);
+		Assert.Equal(26, hero.ItemMaxDamage);
+	}
+
+	// Sorting the hero list: by grade, then id, then key; by time got, newest first, equal times
+	// by id.
+	[Fact]
+	public void HeroListSortsByGradeAndByTimeGot()
+	{
+		LogIn();
+		DateTime now = new DateTime(2026, 1, 1);
+		CharInfo[] heroes = { new CharInfo(5, 100017), new CharInfo(4, 100021), new CharInfo(3, 100009), new CharInfo(2, 100009) };
+		heroes[0].CreateDate = now;
+		heroes[1].CreateDate = now.AddDays(-1);
+		heroes[2].CreateDate = now;
+		heroes[3].CreateDate = now.AddDays(1);
+		List<CharInfo> list = new List<CharInfo>(heroes);
+
+		GameHelper.Sort(ref list, ECharacterListAlign.GradeDown);
+		Assert.Equal(new uint[] { 4, 2, 3, 5 }, list.ConvertAll(c => c.Key));
+		GameHelper.Sort(ref list, ECharacterListAlign.GradeUp);
+		Assert.Equal(new uint[] { 2, 3, 5, 4 }, list.ConvertAll(c => c.Key));
+		GameHelper.Sort(ref list, ECharacterListAlign.GetDown);
+		Assert.Equal(new uint[] { 2, 3, 5, 4 }, list.ConvertAll(c => c.Key));
+	}
+
+	// Super enchant materials: the same root hero, grade S or more and not above the target; each
+	// grade opens its own slot once.
+	[Fact]
+	public void SuperEnchantTakesOnlyTheSameHeroForAClosedSlot()
+	{
+		Character target = null, copy = null, other = null;
+		LogIn(user => { target = user.AddHero(100021); copy = user.AddHero(100021); other = user.AddHero(100010); });
+		UISuperEnchant superEnchant = Part<UISuperEnchant>("SuperEnchant", null, false);
+		Set(superEnchant, "targetCharacterInfo", Hero(target));
+
+		Assert.True(superEnchant.CanBeMaterial(Hero(copy)));
+		Assert.False(superEnchant.CanBeMaterial(Hero(other)));
+		Assert.Equal(1, Hero(target).GetPossibleOpenSlotCount());
+		Hero(target).OpenEquipmentSlot = "100";
+		Assert.False(superEnchant.CanBeMaterial(Hero(copy)));
+		Assert.Equal(0, Hero(target).GetPossibleOpenSlotCount());
 	}
 }
