@@ -27,7 +27,18 @@ public class AdventureJobsTests : IDisposable
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
+		// The art goes back to blank placeholders, as later tests find it.
+		foreach (string path in ArtPaths)
+			UnityEngine.Object.DestroyImmediate(Resources.Load(path), true);
 	}
+
+	static readonly string[] ArtPaths =
+	{
+		PathDefine.BATTLE + "BattleActor", "Prefab/Character/None/TestFighter",
+		"Prefab/Character/Human/Human_Rachel01", "Prefab/Character/Human/Human_Baraka01", "Prefab/Character/Goblin/Goblin_Warrior01",
+		"Prefab/Effect/UI/Eff_DamageAmountUI", "Prefab/Effect/UI/Eff_DamageAmountCriticalUI", "Prefab/Effect/UI/Eff_DamageAmountSkillUI",
+		"Prefab/Effect/Play/Eff_DropItem", "Prefab/Effect/Play/Eff_DropGold", "Prefab/Effect/UI/Eff_DropItemUI", "Prefab/Effect/UI/Eff_DropGoldUI",
+	};
 
 	User ToLobby()
 	{
@@ -59,10 +70,7 @@ public class AdventureJobsTests : IDisposable
 			BattleTests.BuildModel("Prefab/Character/" + model);
 		foreach (string drop in new[] { "Eff_DropItem", "Eff_DropGold" })
 		{
-			GameObject effect = (GameObject)Resources.Load("Prefab/Effect/Play/" + drop);
-			if (effect.GetComponent<DropBattleItem>() != null)
-				continue;
-			effect.AddComponent<DropBattleItem>();
+			((GameObject)Resources.Load("Prefab/Effect/Play/" + drop)).AddComponent<DropBattleItem>();
 			// The copy that flies to the HUD's counters.
 			GameObject flying = (GameObject)Resources.Load("Prefab/Effect/UI/" + drop + "UI");
 			flying.AddComponent<TweenPosition>();
