@@ -19,6 +19,9 @@ public partial class BattleInfo
 	{
 		battleDropInfoList.Clear();
 		dungeonClearGold = 0;
+		// The exp each deck character gains by the clear: the dungeon's clear exp, which the clear
+		// report names the gaining characters by (GetCharactersKeyString).
+		dropCharacterExp = DataDungeon == null ? 0 : DataDungeon.GetCLEAR_EXP();
 		BattleResultReward = new ArrayList();
 		BattleMonsterReward = new ArrayList();
 

@@ -53,6 +53,15 @@ namespace GameServerStandIn
 			Add("DungeonService.continueDungeon", ContinueDungeon);
 			Add("DungeonService.resetEnterCount", ResetEnterCount);
 			Add("DungeonService.getMyClearedDungeonIDs", GetMyClearedDungeonIDs);
+			// UserInfo reads the day's entries (dungeonRetry) at login as a JSON string.
+			Func<Call, Dictionary<string, object>> loginUser = handlers["UserService.loginUser"];
+			Add("UserService.loginUser", c =>
+			{
+				Dictionary<string, object> reply = loginUser(c);
+				if (!reply.ContainsKey("errorCode"))
+					reply["dungeonRetry"] = JsonSerializer.Serialize(DungeonRetry(c.Account.User));
+				return reply;
+			});
 		}
 
 		#region Dungeon data
