@@ -36,7 +36,7 @@ public class AdventureJobsTests : IDisposable
 	static readonly string[] ArtPaths =
 	{
 		PathDefine.BATTLE + "BattleActor", "Prefab/Character/None/TestFighter",
-		"Prefab/Character/Human/Human_Rachel01", "Prefab/Character/Human/Human_Baraka01", "Prefab/Character/Goblin/Goblin_Warrior01",
+		"Prefab/Character/Human/Human_Rachel01", "Prefab/Character/Human/Human_Baraka01", "Prefab/Character/Goblin/Goblin_Warrior01", "Prefab/Character/Goblin/Goblin_Boss01",
 		"Prefab/Effect/UI/Eff_DamageAmountUI", "Prefab/Effect/UI/Eff_DamageAmountCriticalUI", "Prefab/Effect/UI/Eff_DamageAmountSkillUI",
 		"Prefab/Effect/Play/Eff_DropItem", "Prefab/Effect/Play/Eff_DropGold", "Prefab/Effect/UI/Eff_DropItemUI", "Prefab/Effect/UI/Eff_DropGoldUI",
 	};
@@ -93,12 +93,19 @@ DailyDungeon/MonsterItem -
 DailyDungeon/MonsterItem/Frame          UICharacterFrameLow element=@./Element
 DailyDungeon/MonsterItem/Frame/Element  XSUIState";
 
+	// The event dungeon screen: its list and detail views.
+	const string DungeonEvent = @"
+DungeonEvent -                          UIWindow UIDungeonEvent uiViewState=@./View
+DungeonEvent/View                       XSUIState
+DungeonEvent/View/Lobby -
+DungeonEvent/View/Detail -";
+
 	// The fighters' art (BattleTests' fighter) at the deck's and the goblin's prefab paths, and
 	// the drops a fallen monster leaves.
 	static void BuildArt()
 	{
 		BattleTests.BuildPrefabs();
-		foreach (string model in new[] { "Human/Human_Rachel01", "Human/Human_Baraka01", "Goblin/Goblin_Warrior01" })
+		foreach (string model in new[] { "Human/Human_Rachel01", "Human/Human_Baraka01", "Goblin/Goblin_Warrior01", "Goblin/Goblin_Boss01" })
 			BattleTests.BuildModel("Prefab/Character/" + model);
 		foreach (string drop in new[] { "Eff_DropItem", "Eff_DropGold" })
 		{
@@ -229,5 +236,120 @@ DailyDungeon/MonsterItem/Frame/Element  XSUIState";
 		daily.gameObject.SetActive(true);
 		Assert.Equal(2, daily.remainEnterCount);
 		Assert.Equal(28, Root.Instance.UserInfo.Stamina);
+	}
+
+	static MessageBox Box()
+	{
+		return Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
+	}
+
+	// Runs until the entry call has been answered.
+	void AnswerEntry()
+	{
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonService.enterDungeon") && NetworkManager.Instance.IsEmptyRequest(), 300));
+		EngineLoop.RunFrames(10);
+	}
+
+	// Stamina: the enter button holds the entry back when the stage costs more than the user
+	// has; a server that finds the stamina short refuses the entry and takes nothing.
+	[Fact]
+	public void EntryNeedsTheStageStamina()
+	{
+		User user = ToLobby();
+		LoadWindows(SelectAlly);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		Root.Instance.UserInfo.Stamina = 0;
+		ally.Set(800001);
+		ally.OnQuickStart();
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.DoesNotContain("DungeonService.enterDungeon", host.Server.Calls);
+
+		Box().gameObject.SetActive(false);
+		Root.Instance.UserInfo.Stamina = 30;
+		user.Stamina = 0;
+		ally.OnQuickStart();
+		AnswerEntry();
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Equal("04.Lobby", Application.loadedLevelName);
+		Assert.Equal(0, user.Stamina);
+		Assert.Equal(0u, user.PlayingDungeonID);
+	}
+
+	// The event's entries: with the day's entries used, the event screen holds the entry back; a
+	// client that has not counted them is refused by the server, which counts no more.
+	[Fact]
+	public void EventDungeonStopsAtItsDailyEntries()
+	{
+		User user = ToLobby();
+		user.AreaEntries[710002] = new AreaEntries { EnterCount = 2, Updated = DateTime.Now };
+		NetworkManager.Instance.ReturnToIntro();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		Assert.True(host.RunToLobby(3000));
+		LoadWindows(SelectAlly + DungeonEvent);
+		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
+		events.gameObject.SetActive(true);
+		EngineLoop.RunFrames(3);
+		events.SendMessage("OnClickEventItem", new GameObject("1"));
+		Assert.Equal(840003u, events.CurrentDungeonID);
+		Assert.Equal(0, events.CurrentGameDungeonInfo.remainCount);
+		events.SendMessage("OnClickEnter", events.gameObject);
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.DoesNotContain("DungeonService.enterDungeon", host.Server.Calls);
+
+		Box().gameObject.SetActive(false);
+		Root.Instance.UserInfo.DungeonRetry = null;
+		events.SendMessage("OnClickEnter", events.gameObject);
+		AnswerEntry();
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Equal("04.Lobby", Application.loadedLevelName);
+		Assert.Equal(2, user.AreaEntries[710002].EnterCount);
+		Assert.Equal(30, user.Stamina);
+	}
+
+	// Progress only moves forward: clearing an earlier stage again leaves the furthest stage
+	// where it was, on the server and in UserInfo.
+	[Fact]
+	public void ReplayOfAnEarlierStageKeepsTheFurthestStage()
+	{
+		User user = ToLobby();
+		BuildArt();
+		user.LastDungeonID = 800003;
+		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800003);
+		LoadWindows(SelectAlly);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800001);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		WinTheBattle();
+		ConfirmTheCard();
+		Assert.Equal(800003, user.LastDungeonID);
+		Assert.Equal(800003, Root.Instance.UserInfo.LastDungeonID);
+		Assert.Equal(10300, user.Gold);
+	}
+
+	// A lost battle: the defeat screen comes up, leaving it ends the run on the server with the
+	// stamina spent and no reward, back in the lobby.
+	[Fact]
+	public void LostBattleEndsTheRunWithoutReward()
+	{
+		User user = ToLobby();
+		BuildArt();
+		LoadWindows(SelectAlly);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800004);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return UIWindowManager.Instance.IsShow("BattleDefeat"); }, 30 * 60));
+		Assert.Equal(800004u, user.PlayingDungeonID);
+
+		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickHome");
+		Assert.True(host.RunToLobby(600));
+		Assert.Contains("DungeonService.exitDungeon", host.Server.Calls);
+		Assert.Equal(0u, user.PlayingDungeonID);
+		Assert.Equal(29, user.Stamina);
+		Assert.Equal(10000, user.Gold);
+		Assert.Equal(10000, Root.Instance.UserInfo.Gold);
 	}
 }
