@@ -352,4 +352,36 @@ DungeonEvent/View/Detail -";
 		Assert.Equal(10000, user.Gold);
 		Assert.Equal(10000, Root.Instance.UserInfo.Gold);
 	}
+
+	// Hot time: the chat server's keep-alive brings the current events; a dungeon gold buff still
+	// running shows its rate, one already over is dropped, and a dungeon event joins the event
+	// dungeons with its area's stages. The list replaces the events known before.
+	[Fact]
+	public void HotTimeFollowsTheChatServersEvents()
+	{
+		ToLobby();
+		Assert.NotNull(HotTimeDungeon.GetEvent(1));
+		string later = TimeHelper.GetServerCurrentTime().AddHours(2).ToString(Api.TimeFormat);
+		string earlier = TimeHelper.GetServerCurrentTime().AddHours(-1).ToString(Api.TimeFormat);
+		string events = "[" +
+			Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "," +
+			Event(1, (int)ECompletionType.BuffDungeonUserExp, 502, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"30\\\"}", earlier) + "," +
+			Event(2, 0, 503, "710002", later) + "]";
+		NetworkManager.ChatInterface.OnKeepAlive(0, 0, events, string.Empty, false);
+
+		Assert.True(HotTime.isExist(ECompletionType.BuffDungeonGold));
+		Assert.Equal(50, HotTime.GetRate(ECompletionType.BuffDungeonGold));
+		Assert.False(HotTime.isExist(ECompletionType.BuffDungeonUserExp));
+		Assert.Null(HotTimeDungeon.GetEvent(1));
+		GameDungeonInfo hotTimeDungeon = HotTimeDungeon.GetEvent(503);
+		Assert.True(hotTimeDungeon.isValid);
+		Assert.Equal(new uint[] { 840003 }, hotTimeDungeon.dungeons.ConvertAll(d => d.GetID()).ToArray());
+		Assert.Equal(2, hotTimeDungeon.remainCount);
+	}
+
+	static string Event(int mainType, int subType, int key, string contents, string end)
+	{
+		return string.Format("{{\"storeType\":\"all\",\"language\":\"all\",\"mainType\":{0},\"subType\":{1},\"eventKey\":{2},\"title\":\"HOT_TIME_{2}\",\"contents\":\"{3}\",\"startDateTime\":\"2024-01-01 00:00:00\",\"endDateTime\":\"{4}\"}}",
+			mainType, subType, key, contents, end);
+	}
 }
