@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using GamePlayer;
 using GameServerStandIn;
@@ -58,11 +57,6 @@ public class HeroesJobsTests : IDisposable
 	void RunUntilIdle()
 	{
 		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 2000));
-	}
-
-	static T Screen<T>(string name) where T : Component
-	{
-		return new GameObject(name).AddComponent<T>();
 	}
 
 	/// <summary>A component on a new object under parent, the object inactive when asked (no Awake or OnEnable yet).</summary>
@@ -129,15 +123,20 @@ public class HeroesJobsTests : IDisposable
 		return list;
 	}
 
-	/// <summary>A list cell named after a key, two levels above the tapped button, as the lists name their rows.</summary>
-	static GameObject Cell(uint key)
+	/// <summary>
+	/// What the player taps in a list: an object depth levels below the row, which the lists name
+	/// after the key or index the row shows.
+	/// </summary>
+	static GameObject Cell(uint key, int depth = 2)
 	{
-		GameObject row = new GameObject(key.ToString());
-		GameObject frame = new GameObject("Frame");
-		frame.transform.parent = row.transform;
-		GameObject button = new GameObject("Button");
-		button.transform.parent = frame.transform;
-		return button;
+		GameObject go = new GameObject(key.ToString());
+		for (int i = 0; i < depth; i++)
+		{
+			GameObject child = new GameObject("Part" + i);
+			child.transform.parent = go.transform;
+			go = child;
+		}
+		return go;
 	}
 
 	CharInfo Hero(Character c)
@@ -322,7 +321,7 @@ public class HeroesJobsTests : IDisposable
 		memorize.gameObject.SetActive(true);
 
 		foreach (uint id in new uint[] { 2200223, 2200223, 2200220 })
-			memorize.SendMessage("OnClickSelectMaterial", Cell(id).transform.parent.gameObject);
+			memorize.SendMessage("OnClickSelectMaterial", Cell(id, 1));
 		Assert.Equal("300", memorize.labelCost.text);
 		memorize.SendMessage("OnClickCraft", memorize.btnCombine);
 		RunUntilIdle();
@@ -573,7 +572,7 @@ public class HeroesJobsTests : IDisposable
 		Call(enchant, "BuildMaterialList", true);
 
 		foreach (int index in new[] { 0, 1, 1 })
-			Call(enchant, "OnClickItemList", Cell((uint)index).transform.parent.gameObject);
+			Call(enchant, "OnClickItemList", Cell((uint)index, 1));
 		Assert.Equal("+1", enchant.labelEnchantCount.text);
 		Assert.Equal("300", enchant.labelGold.text);
 		Call(enchant, "OnClickEnchant", enchant.gameObject);
@@ -716,11 +715,7 @@ public class HeroesJobsTests : IDisposable
 		typeof(UIJewel).GetProperty("character").SetValue(jewel, hero);
 		typeof(UIJewel).Assembly.GetType("JewelDef.CallBackBase").GetField("ui").SetValue(null, jewel);
 		Set(jewel, "jewels", Root.Instance.UserInfo.GetJewelItemList());
-		GameObject socketButton = Cell(0);
-		GameObject cell = socketButton.transform.parent.gameObject;
-		socketButton = new GameObject("btnSocket");
-		socketButton.transform.parent = new GameObject("Button").transform;
-		socketButton.transform.parent.parent = cell.transform;
+		GameObject socketButton = Cell(0, 3);
 
 		Call(jewel, "OnClickSocket", socketButton);
 		Yes();
@@ -902,7 +897,7 @@ public class HeroesJobsTests : IDisposable
 		Call(enchant, "BuildMaterialList", true);
 
 		for (int i = 0; i < 4; i++)
-			Call(enchant, "OnClickItemList", Cell(0).transform.parent.gameObject);
+			Call(enchant, "OnClickItemList", Cell(0, 1));
 
 		Assert.Equal("+1", enchant.labelEnchantCount.text);
 		Assert.Equal("33%", enchant.labelExp.text);
