@@ -464,7 +464,7 @@ public class HeroesJobsTests : IDisposable
 		Character extra = null;
 		User u = LogIn(user => extra = user.AddHero(100009));
 		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
-		UIUnitSell sell = Screen<UIUnitSell>("Sell");
+		UIUnitSell sell = Part<UIUnitSell>("Sell");
 
 		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Root.Instance.UserInfo.GetCharInfoByKey(extra.Key));
 		sell.SendMessage("OnClickSell", sell.gameObject);
