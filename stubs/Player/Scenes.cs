@@ -20,6 +20,8 @@ namespace GamePlayer
 				string path = file;
 				EngineLoop.Scenes[Path.GetFileNameWithoutExtension(file)] = () => SceneFile.Load(path);
 			}
+			AdventureScenes.Register();
+			PvpScenes.Register();
 		}
 
 		/// <summary>

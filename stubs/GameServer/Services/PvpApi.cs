@@ -21,8 +21,6 @@ namespace GameServerStandIn
 		public int BestArenaPoint;
 		public int BestConsecutiveWin;
 		public int BestConsecutiveLose;
-		/// <summary>Honor won in the arena.</summary>
-		public int ArenaAllyPoint;
 		/// <summary>The arena opponent the last refresh matched and the extra points beating it gives.</summary>
 		public uint ArenaMatchKey;
 		public int ArenaMatchAddPoint;
@@ -74,6 +72,8 @@ namespace GameServerStandIn
 		public const int ERROR_GAME_HEROTOURNAMENT_NOT_FOUND_MATCHING_USER = 350;
 		public const int ERROR_GAME_HEROTOURNAMENT_NO_PLAY_COUNT = 354;
 		public const int ERROR_GAME_HEROTOURNAMENT_RETRY_COOL_TIME = 355;
+		/// <summary>DataDungeon.eDungeonID.HERO_TOURNAMENT.</summary>
+		public const uint HeroTournamentDungeonID = 820007;
 		/// <summary>Targets listed for a challenge.</summary>
 		public const int HeroTournamentTargets = 3;
 		public const int ERROR_GAME_NOTENOUGH_STAMINA = 256;
@@ -106,7 +106,17 @@ namespace GameServerStandIn
 			Add("ArenaService.getTopRankings", GetArenaTopRankings);
 			Add("ArenaService.getMyRankings", GetArenaMyRankings);
 			Add("ArenaService.getMyRecord", GetArenaMyRecord);
+			Add("ArenaService.getAlliesRanks", GetArenaAlliesRanks);
 			Add("ArenaService.getMyArenaReward", c => Reply());
+			// The arena matches the user has played (UIArenaWait shows beginners a plain rival).
+			Func<Call, Dictionary<string, object>> loginUser = handlers["UserService.loginUser"];
+			Add("UserService.loginUser", c =>
+			{
+				Dictionary<string, object> reply = loginUser(c);
+				if (!reply.ContainsKey("errorCode"))
+					reply["totalMatchCount"] = c.Account.User.ArenaTotalMatchCount;
+				return reply;
+			});
 
 			// Raids: UIRaid and UISingleRaid (entry), PlayRaid (defeat), UISelectRewardRaid (clear).
 			Add("CharacterService.getCharactersSimpleInfo", GetCharactersSimpleInfo);
@@ -125,6 +135,7 @@ namespace GameServerStandIn
 			Add("HeroTournamentService.finishHeroTournament", FinishHeroTournament);
 			Add("HeroTournamentService.getMyHeroTournamentHistory", GetMyHeroTournamentHistory);
 			Add("HeroTournamentService.refreshRetryCoolTime", RefreshHeroTournamentRetryCoolTime);
+			Add("HeroTournamentService.receiveAccumTrophy", ReceiveAccumTrophy);
 			Add("HeroTournamentService.getTopRankings", GetHeroTournamentTopRankings);
 			Add("HeroTournamentService.getMyRankings", GetHeroTournamentMyRankings);
 			Add("HeroTournamentService.getAlliesRanks", GetHeroTournamentAlliesRanks);
@@ -341,7 +352,7 @@ namespace GameServerStandIn
 				enemy.ArenaTotalDefence++;
 				allyPoint = ExtraInt("rewards", "arenaLoseAllyPoint");
 			}
-			u.ArenaAllyPoint += allyPoint;
+			u.AllyPoint += allyPoint;
 			u.ArenaTotalMatchCount++;
 			u.ArenaMatchKey = 0;
 			int rank = ArenaRank(u);
@@ -355,7 +366,7 @@ namespace GameServerStandIn
 				"result", Reply(
 					"arenaPoint", u.ArenaPoint.ToString(),
 					"consecutiveWin", u.ArenaConsecutiveWin.ToString(),
-					"allyPoint", u.ArenaAllyPoint.ToString(),
+					"allyPoint", u.AllyPoint.ToString(),
 					"totalArenaPoint", u.TotalArenaPoint.ToString()));
 		}
 
@@ -375,6 +386,17 @@ namespace GameServerStandIn
 			return Reply(
 				"myRank", ArenaRank(u),
 				"rankUsers", ranking.Skip(Math.Max(0, index - 5)).Take(11).Select(o => (object)ArenaUserRow(o)).ToList());
+		}
+
+		// UIArenaRank.OnNetworkCallback_GetAlliesRanks: each ally's place and points (numbers),
+		// then their arena rows.
+		private Dictionary<string, object> GetArenaAlliesRanks(Call c)
+		{
+			List<User> allies = c.Account.User.Allies.Where(a => a.State == AllyAllied)
+				.Select(a => ArenaUser(a.UserKey)).Where(a => a != null).ToList();
+			return Reply(
+				"alliesRanks", allies.Select(a => (object)Reply("rank", ArenaRank(a), "arenaPoint", a.ArenaPoint, "userKey", a.Key.ToString())).ToList(),
+				"allyArenaUsers", allies.Select(a => (object)ArenaUserRow(a)).ToList());
 		}
 
 		// UIArenaRecord.OnNetworkCallback_GetMyRecord: the record's numbers as strings; no week
@@ -508,7 +530,7 @@ namespace GameServerStandIn
 
 		private Tables.Record HeroTournamentDungeon()
 		{
-			return tables.Table("DataDungeon").Values.FirstOrDefault(d => d.EnumID == "HERO_TOURNAMENT");
+			return tables.Get("DataDungeon", HeroTournamentDungeonID);
 		}
 
 		/// <summary>UserInfo.DungeonRetry: the tournament's entries today under its battle area.</summary>
@@ -686,6 +708,23 @@ namespace GameServerStandIn
 			while (level < levels.Count && ch.Exp >= int.Parse(levels[level - 1]))
 				level++;
 			return level;
+		}
+
+		// UIHeroTournament.OnNetworkCallback_ReceiveAccumTrophy: the trophies gathered so far go to
+		// the user's trophies.
+		private Dictionary<string, object> ReceiveAccumTrophy(Call c)
+		{
+			User u = c.Account.User;
+			if (u.HeroTournamentRank == 0)
+				return Error(ERROR_GAME_HEROTOURNAMENT_NOT_FOUND_MATCHING_USER, "not ranked");
+			AccrueTrophies(u, DateTime.Now);
+			int received = u.HeroTournamentAccumTrophy;
+			u.Trophy += received;
+			u.HeroTournamentAccumTrophy = 0;
+			return Reply(
+				"trophy", u.Trophy,
+				"lastAccumTrophyUpdateTime", TimeText(u.HeroTournamentLastAccumTrophyUpdateTime),
+				"accumTrophy", received.ToString());
 		}
 
 		// UIHeroTournament.OnNetworkCallback_RefreshRetryCoolTime (GameHelper.SetMyGoods): ends the
