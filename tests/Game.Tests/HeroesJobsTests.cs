@@ -25,9 +25,29 @@ public class HeroesJobsTests : IDisposable
 
 	public void Dispose()
 	{
+		foreach (Action remove in listeners)
+			remove();
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
+	}
+
+	readonly List<Action> listeners = new List<Action>();
+
+	/// <summary>
+	/// Stands in for a screen of the lobby that listens to a message the screen under test sends
+	/// (the unit screen's list and state, the top menu); removed when the test ends.
+	/// </summary>
+	void Listen<T>(string message, Callback<T> handler)
+	{
+		Messenger<T>.AddListener(message, handler);
+		listeners.Add(() => Messenger<T>.RemoveListener(message, handler));
+	}
+
+	void Listen(string message, Callback handler)
+	{
+		Messenger.AddListener(message, handler);
+		listeners.Add(() => Messenger.RemoveListener(message, handler));
 	}
 
 	/// <summary>
@@ -213,7 +233,7 @@ public class HeroesJobsTests : IDisposable
 		upgrade.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
 		upgrade.gameObject.SetActive(true);
 		List<UIUnit.State> unitStates = new List<UIUnit.State>();
-		Messenger<UIUnit.State>.AddListener("OnChangeState", unitStates.Add);
+		Listen<UIUnit.State>("OnChangeState", unitStates.Add);
 		EngineLoop.RunFrames(2);
 		Assert.Equal("1000", upgrade.labelDoUpgrade.text);
 
@@ -235,8 +255,8 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character target = null, material = null;
 		LogIn(user => { target = user.AddHero(100021); material = user.AddHero(100021); });
-		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
-		Messenger.AddListener("OnRefreshTopMenu", () => { });
+		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
+		Listen("OnRefreshTopMenu", () => { });
 		UIUnit unit = Part<UIUnit>("Unit", null, false);
 		unit.SelectedCharacterInfo = Hero(target);
 		UISuperEnchant superEnchant = Part<UISuperEnchant>("SuperEnchant", null, false);
@@ -273,7 +293,7 @@ public class HeroesJobsTests : IDisposable
 			material = user.AddHero(100009);
 			target.EnchantCount = material.EnchantCount = 5;
 		});
-		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
 		UIUnit unit = Part<UIUnit>("Unit", null, false);
 		unit.SelectedCharacterInfo = Hero(target);
 		Assert.True(UICombine.CanBeMaterialFirst(Hero(target)));
@@ -463,7 +483,7 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character extra = null;
 		User u = LogIn(user => extra = user.AddHero(100009));
-		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
 		UIUnitSell sell = Part<UIUnitSell>("Sell");
 
 		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Root.Instance.UserInfo.GetCharInfoByKey(extra.Key));
@@ -677,8 +697,8 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(100, u.Characters[0].Exp);
 	}
 
-	// Navigation: the material's page lists the stages that drop it, by stage; a stage the player
-	// has not opened yet answers with the lock message.
+	// Navigation: the material's page lists the stages that drop it (two story stages and a raid's
+	// chest), by stage; a stage the player has not opened yet answers with the lock message.
 	[Fact]
 	public void NavigateListsTheStagesThatDropTheMaterial()
 	{
@@ -694,7 +714,7 @@ public class HeroesJobsTests : IDisposable
 
 		navigate.Refresh();
 		List<DataDungeon> stages = (List<DataDungeon>)typeof(UIMaterialNavigate).GetField("dungeonList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigate);
-		Assert.Equal(new uint[] { 800002, 800003 }, stages.ConvertAll(d => d.GetID()));
+		Assert.Equal(new uint[] { 800002, 800003, 820001 }, stages.ConvertAll(d => d.GetID()));
 		Assert.Equal(Localization.Localize("UI_LABEL_ITEM_MATERIAL_NAVIGATE_DESC"), navigate.labelDesc.text);
 
 		Call(navigate, "OnClickDungeon", new GameObject("800003"));
@@ -762,8 +782,8 @@ public class HeroesJobsTests : IDisposable
 		Character hero = null;
 		User u = LogIn(user => hero = user.AddHero(100001));
 		List<UIUnit.State> unitStates = new List<UIUnit.State>();
-		Messenger<UIUnit.State>.AddListener("OnChangeState", unitStates.Add);
-		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		Listen<UIUnit.State>("OnChangeState", unitStates.Add);
+		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
 		UIUnit unit = Part<UIUnit>("Unit", null, false);
 		unit.SelectedCharacterInfo = Hero(hero);
 		UIFormation formation = FormationPanel(unit);
@@ -787,7 +807,7 @@ public class HeroesJobsTests : IDisposable
 	public void BoughtDeckCanBeSelected()
 	{
 		User u = LogIn();
-		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
 		UIFormation formation = FormationPanel(Part<UIUnit>("Unit", null, false));
 
 		Call(formation, "OnClickAddDeckCount", formation.gameObject);
