@@ -388,7 +388,7 @@ namespace GameServerStandIn
 		{
 			User u = c.Account.User;
 			Character target = u.Hero(uint.Parse(c.Arg(0)));
-			List<uint> keys = Keys(c.Arg(1));
+			List<uint> keys = Keys(c.Arg(1)).Distinct().ToList();
 			if (target == null || keys.Count == 0 || keys.Contains(target.Key) || keys.Any(k => u.Hero(k) == null || u.InDeck(k)))
 				return Error(ERROR_GAME_ENCHANT_FAILED, "enchant failed");
 
@@ -494,7 +494,7 @@ namespace GameServerStandIn
 		private Dictionary<string, object> SellCharacter(Call c)
 		{
 			User u = c.Account.User;
-			List<uint> keys = Keys(c.Arg(0));
+			List<uint> keys = Keys(c.Arg(0)).Distinct().ToList();
 			if (keys.Count == 0 || keys.Any(k => u.Hero(k) == null || u.InDeck(k)))
 				return Error(ERROR_GAME_CHARACTER_SELL, "not sellable");
 			int count = Extra("prices", "sellCharacter").GetArrayLength();
