@@ -68,7 +68,18 @@ public class GuildJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => ui.CurrentState == UIGuild.State.Idle, 300));
 		if (atIdle != null)
 			atIdle();
-		EngineLoop.RunFrames(10);
+		Settle();
+	}
+
+	/// <summary>Runs frames until the calls sent (and those their callbacks send) are answered.</summary>
+	static void Settle()
+	{
+		do
+		{
+			Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 600));
+			EngineLoop.RunFrames(2);
+		}
+		while (!NetworkManager.Instance.IsEmptyRequest());
 	}
 
 	/// <summary>Sends a call the way the guild screen sends it, with the named GuildDef.NetworkCallback callback, and waits for the reply.</summary>
@@ -79,14 +90,14 @@ public class GuildJobsTests : IDisposable
 		bool replied = false;
 		NetworkManager.Instance.Call(r => { replied = true; done(r); }, r => replied = true, api, args);
 		Assert.True(EngineLoop.RunUntil(() => replied, 300));
-		EngineLoop.RunFrames(2);
+		Settle();
 	}
 
 	/// <summary>The confirm button of a guild message box: its GuildDef.MessageBoxCallback with button 1.</summary>
 	static void Confirm(string callback, string data)
 	{
 		Game.GetType("GuildDef.MessageBoxCallback").GetMethod(callback).Invoke(null, new object[] { 1, data });
-		EngineLoop.RunFrames(10);
+		Settle();
 	}
 
 	static object Get(object target, string name)
@@ -185,7 +196,7 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(1, (int)DataRef((int)GuildDef.View.Manage, -1, typeof(int)));
 		ui.SetView(GuildDef.View.Manage, true);
 		ui.SendMessage("OnClickTabPermission", ui.gameObject);
-		EngineLoop.RunFrames(10);
+		Settle();
 		IList applicants = (IList)Get(MyGuild, "permissionMembers");
 		Assert.Equal(applicantKey, (uint)Get(applicants.Cast<object>().Single(), "key"));
 
@@ -221,7 +232,7 @@ public class GuildJobsTests : IDisposable
 		int calls = server.Calls.Count;
 		ui.SendMessage("OnClickRequest", button);
 		EngineLoop.RunUntil(() => server.Calls.Count > calls, 30);
-		EngineLoop.RunFrames(10);
+		Settle();
 	}
 
 	// A user may keep at most maxes.guildSignUp requests to guilds that ask for permission: the
@@ -255,13 +266,13 @@ public class GuildJobsTests : IDisposable
 	{
 		EngineLoop.RunFrames(40);
 		ui.SendMessage("OnClickTabBoard", ui.gameObject);
-		EngineLoop.RunFrames(10);
+		Settle();
 		UIInput input = Part(ui.uiMainTabState.gameObject, "Board/Title/imgEditbox").GetComponent<UIInput>();
 		input.text = text;
 		input.onSubmit(input.text);
-		EngineLoop.RunFrames(10);
+		Settle();
 		ui.SendMessage("OnClickMore", ui.gameObject);
-		EngineLoop.RunFrames(10);
+		Settle();
 	}
 
 	/// <summary>The board table's shown slots: post text, and whether delete and edit show.</summary>
@@ -303,7 +314,7 @@ public class GuildJobsTests : IDisposable
 	void Click(string handler)
 	{
 		ui.SendMessage(handler, ui.gameObject);
-		EngineLoop.RunFrames(10);
+		Settle();
 	}
 
 	// Attendance brings the guild GP once a day; the master spends it on the AddMember skill,
@@ -318,7 +329,7 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(1, (int)Get(MyGuild, "attendanceCount"));
 
 		ui.SetView(GuildDef.View.Skill);
-		EngineLoop.RunFrames(10);
+		Settle();
 		Confirm("SkillLevelUp", "AddMember");
 		object skill = Get(MyGuild, "skill");
 		Assert.Equal(1, skill.GetType().GetMethod("GetLevel").Invoke(skill, new object[] { EGuildSkill.AddMember }));
@@ -345,7 +356,7 @@ public class GuildJobsTests : IDisposable
 
 		Login("b");
 		Part(ui.uiMainTabState.gameObject, "Lobby/btnRank").SendMessage("OnClick");
-		EngineLoop.RunFrames(10);
+		Settle();
 		IList top = (IList)DataRef((int)GuildDef.View.Main, (int)GuildDef.RankTab.Top, typeof(List<>).MakeGenericType(GuildType));
 		Assert.Equal(new[] { c, a, b }, top.Cast<object>().Select(g => (uint)Get(g, "key")));
 		Assert.Equal(new[] { 1, 2, 3 }, top.Cast<object>().Select(g => (int)Get(g, "rank")));
@@ -367,7 +378,7 @@ public class GuildJobsTests : IDisposable
 		int calls = server.Calls.Count;
 		result.SetActive(true);
 		Assert.True(EngineLoop.RunUntil(() => server.Calls.Count > calls, 300));
-		EngineLoop.RunFrames(10);
+		Settle();
 	}
 
 	/// <summary>Puts the user's first hero in the siege or raid deck, as closing the unit popup sends it, then taps enter on that view.</summary>
@@ -375,7 +386,7 @@ public class GuildJobsTests : IDisposable
 	{
 		Send(updateDeckCallback, updateDeckApi, Root.Instance.UserInfo.characterList[0].Key + ";0;0;0;0");
 		ui.SetView(view);
-		EngineLoop.RunFrames(10);
+		Settle();
 		Click("OnClickEnterSiege");
 	}
 
@@ -412,7 +423,7 @@ public class GuildJobsTests : IDisposable
 
 		Login("master");
 		ui.SetView(GuildDef.View.Siege);
-		EngineLoop.RunFrames(10);
+		Settle();
 		Dictionary<uint, int> ranks = ((IEnumerable)Get(MyGuild, "members")).Cast<object>().ToDictionary(m => (uint)Get(m, "key"), m => (int)Get(Get(m, "siege"), "rank"));
 		Assert.Equal(new Dictionary<uint, int> { { fighter, 1 }, { master, 2 }, { idle, 0 } }, ranks);
 		Assert.Equal(4000u, (uint)Get(MyGuild, "currentSiegeScore"));
@@ -453,7 +464,7 @@ public class GuildJobsTests : IDisposable
 		server.Api.Guilds.Get(guildKey).BeforeRaidScore = 3300;
 		Login("master");
 		ui.SetView(GuildDef.View.Raid);
-		EngineLoop.RunFrames(10);
+		Settle();
 		Click("OnClickOpenDungeon");
 		Confirm("ReceiveRaidRewardWarning", string.Empty);
 		Assert.True((bool)Get(GuildType, "isExistRaidRewardDungeon"));
