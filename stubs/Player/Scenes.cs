@@ -20,7 +20,8 @@ namespace GamePlayer
 				string path = file;
 				EngineLoop.Scenes[Path.GetFileNameWithoutExtension(file)] = () => SceneFile.Load(path);
 			}
-			MiscScenes.Register();
+			AdventureScenes.Register();
+			PvpScenes.Register();
 		}
 
 		/// <summary>
