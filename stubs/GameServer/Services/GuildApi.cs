@@ -8,7 +8,7 @@ namespace GameServerStandIn
 {
 	public partial class User
 	{
-		/// <summary>Silver, the siege reward currency.</summary>
+		/// <summary>Silver, the currency the siege reward pays.</summary>
 		public int Silver;
 	}
 
@@ -52,9 +52,6 @@ namespace GameServerStandIn
 		public int GuildAttendanceGP = 10;
 
 		public readonly Guilds Guilds = new Guilds();
-		/// <summary>Users seen by the guild service, by user key, with the time of their last call.</summary>
-		private readonly Dictionary<uint, Account> guildUsers = new Dictionary<uint, Account>();
-		private readonly Dictionary<uint, DateTime> guildUserSeen = new Dictionary<uint, DateTime>();
 
 		private void RegisterGuild()
 		{
@@ -113,13 +110,11 @@ namespace GameServerStandIn
 			AddGuild("GuildService.getGuildBeforeSiegeWarfareRank", c => GuildBeforeRank(c, g => g.BeforeSiegeWarfareScore));
 		}
 
-		/// <summary>Every guild call records its user (for member rows) and rolls the guilds over to the current day.</summary>
+		/// <summary>Every guild call first rolls the guilds over to the current day.</summary>
 		private void AddGuild(string api, Func<Call, Dictionary<string, object>> handler)
 		{
 			Add(api, c =>
 			{
-				guildUsers[c.Account.User.Key] = c.Account;
-				guildUserSeen[c.Account.User.Key] = DateTime.Now;
 				foreach (Guild g in Guilds.ByKey.Values)
 					GuildRollOver(g);
 				return handler(c);
@@ -194,8 +189,8 @@ namespace GameServerStandIn
 
 		private User GuildUserOf(uint userKey)
 		{
-			Account account;
-			return guildUsers.TryGetValue(userKey, out account) ? account.User : null;
+			Account account = server.Accounts.ByUserKey(userKey);
+			return account == null ? null : account.User;
 		}
 
 		private string GuildNickName(uint userKey)
@@ -244,25 +239,23 @@ namespace GameServerStandIn
 			return 0;
 		}
 
-		/// <summary>GuildDef.Member(Hashtable): the user and the first of their heroes.</summary>
+		/// <summary>GuildDef.Member(Hashtable): the user and their leader, the first of their heroes.</summary>
 		private Dictionary<string, object> GuildUserInfoRow(uint userKey)
 		{
 			User u = GuildUserOf(userKey);
-			Character leader = u != null && u.Characters.Count > 0 ? u.Characters[0] : null;
-			DateTime seen;
-			guildUserSeen.TryGetValue(userKey, out seen);
+			Character leader = u.Characters.Count > 0 ? u.Characters[0] : new Character();
 			return Reply(
 				"userKey", userKey.ToString(),
-				"nickName", u == null ? string.Empty : u.Nickname,
-				"exp", (u == null ? 0 : u.Exp).ToString(),
-				"countryCode", "KR",
-				"arenaTitle", "0",
-				"lastDungeonID", "0",
-				"loginDate", GuildTime(seen == default(DateTime) ? Guilds.Never : seen),
-				"characterID", (leader == null ? 0 : leader.ID).ToString(),
-				"characterExp", (leader == null ? 0 : leader.Exp).ToString(),
-				"enchantCount", "0",
-				"ultimateCount", "0");
+				"nickName", u.Nickname,
+				"exp", u.Exp.ToString(),
+				"countryCode", u.CountryCode,
+				"arenaTitle", u.ArenaTitle.ToString(),
+				"lastDungeonID", u.LastDungeonID.ToString(),
+				"loginDate", GuildTime(u.LoginDate),
+				"characterID", leader.ID.ToString(),
+				"characterExp", leader.Exp.ToString(),
+				"enchantCount", leader.EnchantCount.ToString(),
+				"ultimateCount", leader.UltimateCount.ToString());
 		}
 
 		/// <summary>GuildDef.Member.AddMemberTable, Siege(Hashtable) and Raid(Hashtable).</summary>
