@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,6 +10,9 @@ using UnityEngine;
 public static class PvpArt
 {
 	const string CLIP = "BackStepIdleAttackIdleRunWalkAttack1DamageNormalDeadWinStandupDodgeBlockKnockback";
+
+	/// <summary>The templates filled here, dropped again by Clear.</summary>
+	static readonly List<GameObject> built = new List<GameObject>();
 
 	// Resources hands out one template per path; filling it makes it the prefab the game loads.
 	static GameObject Asset(string path)
@@ -23,11 +27,26 @@ public static class PvpArt
 		return child;
 	}
 
+	static GameObject Fill(GameObject template)
+	{
+		built.Add(template);
+		return template;
+	}
+
+	/// <summary>Drops the filled templates, so the next load of their paths is blank again.</summary>
+	public static void Clear()
+	{
+		foreach (GameObject template in built)
+			UnityEngine.Object.DestroyImmediate(template, true);
+		built.Clear();
+	}
+
 	public static void BuildArt()
 	{
 		GameObject wrapper = Asset(PathDefine.BATTLE + "BattleActor");
 		if (wrapper.transform.childCount == 0)
 		{
+			Fill(wrapper);
 			AssetChild(wrapper, "Scale Factor");
 			AssetChild(wrapper, "Resize");
 		}
@@ -37,6 +56,7 @@ public static class PvpArt
 			GameObject number = Asset("Prefab/Effect/UI/Eff_DamageAmount" + kind + "UI");
 			if (number.GetComponent<PrintNumber>() == null)
 			{
+				Fill(number);
 				PrintNumber print = number.AddComponent<PrintNumber>();
 				print.label = AssetChild(number, "Label").AddComponent<UILabel>();
 				print.label.font = AssetChild(number, "Font").AddComponent<UIFont>();
@@ -47,6 +67,7 @@ public static class PvpArt
 		GameObject emoticon = Asset("Prefab/UI/Emoticon");
 		if (emoticon.GetComponent<UIEmoticon>() == null)
 		{
+			Fill(emoticon);
 			UIEmoticon face = emoticon.AddComponent<UIEmoticon>();
 			face.imgEmotion = AssetChild(emoticon, "imgEmotion").AddComponent<UISprite>();
 			face.state = AssetChild(emoticon, "State").AddComponent<XSUIState>();
@@ -61,6 +82,7 @@ public static class PvpArt
 			{
 				continue;
 			}
+			Fill(model);
 			foreach (string socket in new string[] { "Low", "Mid", "High", "Attack", "WeaponL", "WeaponR" })
 			{
 				AssetChild(model, "Socket " + socket);

@@ -33,6 +33,7 @@ public class PvpJobsTests : IDisposable
 	public void Dispose()
 	{
 		server.Stop();
+		PvpArt.Clear();
 		DatabaseHelper.UnloadDatabase();
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
@@ -50,6 +51,9 @@ public class PvpJobsTests : IDisposable
 		Account account = server.Accounts.Login(channelUser, out created);
 		if (setup != null)
 			setup(account.User);
+		// Tables other tests filled one by one go first, as at the app's launch.
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
 		DatabaseHelper.LoadDatabase(new StreamReader(new MemoryStream(server.DataFile.Bytes)));
 		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
 		Messenger.AddListener("OnReadyState", () => { });
