@@ -208,6 +208,55 @@ public class PvpJobsTests : IDisposable
 		}
 	}
 
+	static UITournamentPartySlot TournamentSlot(string name, GameObject parent)
+	{
+		UITournamentPartySlot slot = Part<UITournamentPartySlot>(name, parent);
+		slot.goInfo = Child("Info", slot.gameObject);
+		slot.labelAttackPowerValue = Part<UILabel>("labelAttackPowerValue", slot.gameObject);
+		slot.uiCharacterFrame = Enumerable.Range(0, 5).Select(f => Frame(f.ToString(), slot.goInfo)).ToArray();
+		return slot;
+	}
+
+	/// <summary>
+	/// The hero tournament window (not shown; its tournament info as its Awake takes it) with the
+	/// match preparation popup it opens.
+	/// </summary>
+	static UIHeroTournament TournamentWindow()
+	{
+		UIHeroTournament window = Part<UIHeroTournament>("HeroTournament", null, false);
+		Set(window, "myTournamentInfo", GameDataManager.Instance.GetTouramentInfo());
+		// The popups stand apart: the window itself is never shown here.
+		window.popupState = Part<XSUIState>("PopupState");
+		UIHeroTournamentBattleReady ready = Part<UIHeroTournamentBattleReady>("BattleReady", window.popupState.gameObject, false);
+		ready.myPartyInfoSlots = Enumerable.Range(0, 3).Select(i => TournamentSlot("My" + i, ready.gameObject)).ToArray();
+		ready.targetPartyInfoSlots = Enumerable.Range(0, 3).Select(i => TournamentSlot("Target" + i, ready.gameObject)).ToArray();
+		ready.labelMyNickname = Part<UILabel>("labelMyNickname", ready.gameObject);
+		ready.labelMyRank = Part<UILabel>("labelMyRank", ready.gameObject);
+		ready.labelTargetNickname = Part<UILabel>("labelTargetNickname", ready.gameObject);
+		ready.labelTargetRank = Part<UILabel>("labelTargetRank", ready.gameObject);
+		return window;
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	/// <summary>A button two levels under a list row named name, as the lists name their rows.</summary>
+	static GameObject RowButton(string name)
+	{
+		GameObject row = new GameObject(name);
+		GameObject button = Child("Button", Child("Frame", row));
+		return button;
+	}
+
+	/// <summary>Calls a service and waits for its answer.</summary>
+	static void Call(Action<Hashtable> callback, string api, params object[] args)
+	{
+		NetworkManager.Instance.Call(callback, api, args);
+		RunUntilIdle();
+	}
+
 	#endregion
 
 	// Arena: the wait screen's paid refresh matches the other account nearest in points; the
@@ -338,5 +387,76 @@ public class PvpJobsTests : IDisposable
 			Messenger.RemoveListener("OnPlayBattle", onPlay);
 			joiner.Link.Shutdown();
 		}
+	}
+
+	// Hero tournament: the user's three defense parties enter it at the last place; the targets
+	// are the places above; the challenge enters against the weakest of them, the saved offense
+	// deck wins the first two rounds in the tournament scene, and the user takes the target's
+	// place as the server swapped them.
+	[Fact]
+	public void HeroTournamentChallengeWinsTwoRoundsAndTakesTheTargetsPlace()
+	{
+		User me = LogIn("pvp-hero", u => { u.AddHero(100001); u.Characters.ForEach(c => c.Exp = 1500); });
+		TournamentInfo info = GameDataManager.Instance.GetTouramentInfo();
+		string[] parties = new string[3];
+		for (int p = 0; p < 3; p++)
+		{
+			CharInfo hero = Root.Instance.UserInfo.GetCharInfoByKey(me.Characters[p].Key);
+			Assert.True(info.defensePartyInfos[p].AddCharInfo(hero));
+			parties[p] = info.defensePartyInfos[p].GetCharacterKeysString();
+		}
+		Call(r => { }, "HeroTournamentService.updateHeroTournamentDefenseDeck", parties[0], parties[1], parties[2], "100,100,100");
+		Call(r => info.SetTournamentInfo((Hashtable)r["myHeroTournamentInfo"], true, true), "HeroTournamentService.getMyHeroTournament");
+		Assert.Equal(4, info.rank);
+		Call(r =>
+		{
+			info.ClearEnemyInfo();
+			foreach (Hashtable enemy in (ArrayList)r["enemyInfos"])
+				info.AddEnemyInfo(enemy);
+			info.SortByRank();
+		}, "HeroTournamentService.getEnemyInfos", info.rank);
+		Assert.Equal(new[] { 1, 2, 3 }, Enumerable.Range(0, info.GetEnemyInfoCount()).Select(i => info.GetEnemyInfoByIndex(i).rank));
+		TournamentInfo target = info.GetEnemyInfoByIndex(2);
+
+		// The offense deck the formation popup saved: one strong hero a party.
+		SettingPrefs.Instance.HERO_TOUNAMENT_DECK = string.Join(";", me.Characters.Take(3).Select(c => c.Key + ",0,0,0,0"));
+		UIHeroTournament window = TournamentWindow();
+		Invoke(window, "OnClickChallengeTarget", RowButton(target.userKey.ToString()));
+		RunUntilIdle();
+		Assert.Same(target, info.GetCurrentTargetTournamentInfo());
+		Assert.Equal(1, me.HeroTournamentEnterCount);
+		Assert.Equal(1, Root.Instance.UserInfo.GetDungeonEnterCount(700102));
+		Assert.NotEqual(0u, target.defensePartyInfos[0].GetCharInfo(0).ID);
+
+		UIHeroTournamentBattleReady ready = window.popupState.GetComponentInChildren<UIHeroTournamentBattleReady>(true);
+		Invoke(ready, "OnClickChallenge", ready.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance is BattleSystemTournament && BattleSystem.Instance.enemyList.Count > 0, 600));
+		List<bool> ends = new List<bool>();
+		Callback<bool> onEnd = isWin => ends.Add(isWin);
+		Messenger<bool>.AddListener("OnTournamentEnd", onEnd);
+		try
+		{
+			for (int round = 0; round < 2; round++)
+			{
+				if (round == 0)
+					Messenger.Broadcast("OnStartPlayTournament");
+				else
+					Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 5));
+				Assert.Equal(round, info.currentRound);
+				FightToTheEnd();
+			}
+			RunUntilIdle();
+		}
+		finally
+		{
+			Messenger<bool>.RemoveListener("OnTournamentEnd", onEnd);
+		}
+
+		Assert.Equal(new List<bool> { true }, ends);
+		Assert.Equal(2, info.roundWinCount);
+		Assert.Equal(3, me.HeroTournamentRank);
+		Assert.Equal(3, info.rank);
+		Assert.Equal(4, target.rank);
+		Assert.Equal(me.HeroTournamentHistory[0].Target.HeroTournamentRank, target.rank);
 	}
 }
