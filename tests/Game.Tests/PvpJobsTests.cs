@@ -459,4 +459,50 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(4, target.rank);
 		Assert.Equal(me.HeroTournamentHistory[0].Target.HeroTournamentRank, target.rank);
 	}
+
+	// Treasure island: the lobby's first look matches the island's fights, weakest deck first;
+	// the island deck beats the first enemy in the treasure scene, the server moves the user on to
+	// the chest, and the beaten enemy and the deck's wounds come back as the fight left them.
+	[Fact]
+	public void TreasureIslandFirstFightIsWonAndTheIslandMovesOn()
+	{
+		Account rival = Other("pvp-weak", u => { u.Decks[0].Slots[1] = 0; u.ArenaTitle = 2; });
+		User me = LogIn("pvp-islander", u => u.Characters.ForEach(c => c.Exp = 1500));
+		UILobbyMain lobby = Part<UILobbyMain>("LobbyMain", null, false);
+		Call(r => Invoke(lobby, "OnNetworkCallback_GetTreasureIsland", r), "TreasureIslandService.getTreasureIsland");
+		TreasureIslandInfo island = Root.Instance.UserInfo.TreasureIslandInfo;
+		Assert.Equal(0, island.Step);
+		TreasureIslandInfo.EnemyUserInfo first = island.GetCurrentEnemyUserInfo();
+		Assert.Equal(rival.User.Key, first.userKey);
+		Assert.Equal(2, first.arenaTitle);
+		Assert.NotNull(island.GetEnemyUserInfoByIndex(TreasureIslandInfo.MAX_BATTLE_COUNT - 1));
+
+		foreach (Character c in me.Characters)
+			Assert.True(island.SetIntoDeck(Root.Instance.UserInfo.GetCharInfoByKey(c.Key)));
+		UITreasureIsland window = Part<UITreasureIsland>("TreasureIsland", null, false);
+		Invoke(window, "OnClickEnterBattle", window.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance is BattleSystemTreasure && BattleSystem.Instance.enemyList.Count > 0, 600));
+		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
+		List<bool> ends = new List<bool>();
+		Callback<bool> onEnd = isWin => ends.Add(isWin);
+		Messenger<bool>.AddListener("OnTreasureEnd", onEnd);
+		try
+		{
+			Messenger.Broadcast("OnStartPlayTreasure");
+			FightToTheEnd();
+			RunUntilIdle();
+		}
+		finally
+		{
+			Messenger<bool>.RemoveListener("OnTreasureEnd", onEnd);
+		}
+
+		Assert.Equal(new List<bool> { true }, ends);
+		Assert.Equal(1, me.TreasureStep);
+		Assert.Equal(1, island.Step);
+		Assert.True(island.IsClearedEnemyUser(island.GetEnemyUserInfoByIndex(0)));
+		Assert.Equal(0, island.GetEnemyUserInfoByIndex(0).enemyCharacterInfo[0].hp);
+		Assert.Equal(2, island.GetMyCharInfoInDeck().Count);
+		Assert.Equal(me.TreasureMyCharacters.Count, island.GetUsedMyCharacterInfoList().Count);
+	}
 }

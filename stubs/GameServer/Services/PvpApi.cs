@@ -66,9 +66,31 @@ namespace GameServerStandIn
 		public List<HeroTournamentMatch> HeroTournamentHistory = new List<HeroTournamentMatch>();
 	}
 
+	public partial class User
+	{
+		/// <summary>
+		/// Where the user stands on the treasure island: even steps are the fights against
+		/// TreasureEnemies[step / 2], odd steps the chests between them.
+		/// </summary>
+		public int TreasureStep;
+		public int TreasureBeforeStep;
+		public int TreasureBestStep;
+		public int TreasureResetCount;
+		public DateTime TreasureLastResetTime = DateTime.Now;
+		/// <summary>The characters used on the island by key: "hpRate,cooltime,slotNo" (slot -1 out of the deck).</summary>
+		public Dictionary<string, string> TreasureMyCharacters = new Dictionary<string, string>();
+		/// <summary>The matched enemies' rows, slot by slot, with what the fights left of them.</summary>
+		public List<Dictionary<string, object>> TreasureEnemies = new List<Dictionary<string, object>>();
+	}
+
 	public partial class Api
 	{
 		public const int ERROR_NOT_FOUND_ARENA_USERKEY = 245;
+		public const int ERROR_GAME_NOTENOUGH_DUNGEONTICKET = 308;
+		/// <summary>TreasureIslandInfo.MAX_BATTLE_COUNT: the island's fights.</summary>
+		public const int TreasureBattles = 15;
+		/// <summary>The dungeon ticket material (UserInfo.SetDungeonTicketCount).</summary>
+		public const uint DungeonTicketID = 2200144;
 		public const int ERROR_GAME_HEROTOURNAMENT_NOT_FOUND_MATCHING_USER = 350;
 		public const int ERROR_GAME_HEROTOURNAMENT_NO_PLAY_COUNT = 354;
 		public const int ERROR_GAME_HEROTOURNAMENT_RETRY_COOL_TIME = 355;
@@ -139,6 +161,14 @@ namespace GameServerStandIn
 			Add("HeroTournamentService.getTopRankings", GetHeroTournamentTopRankings);
 			Add("HeroTournamentService.getMyRankings", GetHeroTournamentMyRankings);
 			Add("HeroTournamentService.getAlliesRanks", GetHeroTournamentAlliesRanks);
+
+			// Treasure island: UILobbyMain, UITreasureIsland, PlayTreasure.
+			Add("TreasureIslandService.getTreasureIsland", c => Reply("treasure", TreasureRow(c.Account.User)));
+			Add("TreasureIslandService.updateMyCharacterInfos", UpdateTreasureMyCharacterInfos);
+			Add("TreasureIslandService.finishTreasureIsland", FinishTreasureIsland);
+			Add("TreasureIslandService.getTreasureIslandReward", GetTreasureIslandReward);
+			Add("TreasureIslandService.resetTreasureIsland", ResetTreasureIsland);
+			Add("TreasureIslandService.instantFinishTreasureIsland", InstantFinishTreasureIsland);
 		}
 
 		public void StopPvp()
@@ -764,6 +794,172 @@ namespace GameServerStandIn
 					list.Add(Reply("userKey", key.ToString(), "rank", ally.HeroTournamentRank.ToString()));
 			}
 			return Reply("alliesRanks", list);
+		}
+
+		#endregion
+
+		#region Treasure island
+
+		/// <summary>A deck's weight for the island's order: each hero's grade and level.</summary>
+		private int DeckPower(User u)
+		{
+			return DeckCharacters(u).Sum(ch => Grade(ch) * 100 + CharacterLevel(ch));
+		}
+
+		/// <summary>
+		/// An enemy of the island as TreasureIslandInfo.Set reads it (all strings): the user, its
+		/// leader, nation skill levels and the selected deck's characters with their equipment.
+		/// </summary>
+		private Dictionary<string, object> TreasureEnemyRow(User e, int slot)
+		{
+			List<Character> deck = DeckCharacters(e);
+			Character leader = deck.First();
+			List<object> characters = deck.Select(ch => (object)Reply(
+				"characterID", ch.ID.ToString(),
+				"exp", ch.Exp.ToString(),
+				"enchantCount", ch.EnchantCount.ToString(),
+				"skillLevel", ch.SkillLevel,
+				"ultimateCount", ch.UltimateCount.ToString(),
+				"equipItems", EquipRows(e, new[] { ch }))).ToList();
+			return Reply(
+				"userKey", e.Key.ToString(),
+				"nickName", e.Nickname,
+				"arenaTitle", e.ArenaTitle.ToString(),
+				"exp", e.Exp.ToString(),
+				"countryCode", "KR",
+				"characterID", leader.ID.ToString(),
+				"characterExp", leader.Exp.ToString(),
+				"enchantCount", leader.EnchantCount.ToString(),
+				"nationSkillLevels", string.Join(",", NationSkills(e)),
+				"characterInfos", characters,
+				"slotNo", slot.ToString());
+		}
+
+		/// <summary>
+		/// The island's fifteen fights: the other arena users with a deck, weakest first, taken
+		/// again from the first when there are fewer.
+		/// </summary>
+		private void MatchTreasureEnemies(User u)
+		{
+			List<User> others = ArenaUsers().Where(o => o != u && DeckCharacters(o).Count > 0).OrderBy(DeckPower).ThenBy(o => o.Key).ToList();
+			u.TreasureEnemies.Clear();
+			for (int i = 0; i < TreasureBattles && others.Count > 0; i++)
+				u.TreasureEnemies.Add(TreasureEnemyRow(others[i % others.Count], i));
+		}
+
+		/// <summary>The island as TreasureIslandInfo.Set reads it, matched on the first look.</summary>
+		private Dictionary<string, object> TreasureRow(User u)
+		{
+			if (u.TreasureEnemies.Count == 0)
+				MatchTreasureEnemies(u);
+			return Reply(
+				"step", u.TreasureStep.ToString(),
+				"resetCount", u.TreasureResetCount.ToString(),
+				"lastResetDateTime", TimeText(u.TreasureLastResetTime),
+				"beforeStep", u.TreasureBeforeStep.ToString(),
+				"bestStep", u.TreasureBestStep.ToString(),
+				"myCharacterInfos", u.TreasureMyCharacters.ToDictionary(kv => kv.Key, kv => (object)kv.Value),
+				"enemyInfos", Reply("matchingEnemyInfos", u.TreasureEnemies.Cast<object>().ToList()));
+		}
+
+		/// <summary>A JSON value as the replies hold them: objects, lists, strings (numbers as text).</summary>
+		private static object FromJson(System.Text.Json.JsonElement e)
+		{
+			switch (e.ValueKind)
+			{
+				case System.Text.Json.JsonValueKind.Object:
+					return e.EnumerateObject().ToDictionary(p => p.Name, p => FromJson(p.Value));
+				case System.Text.Json.JsonValueKind.Array:
+					return e.EnumerateArray().Select(FromJson).ToList();
+				case System.Text.Json.JsonValueKind.String:
+					return e.GetString();
+				default:
+					return e.GetRawText();
+			}
+		}
+
+		/// <summary>The characters' "hpRate,cooltime,slotNo" by key from GetJsonUsedMyCharacterInfo (empty for none).</summary>
+		private static Dictionary<string, string> TreasureMyCharacters(string json)
+		{
+			if (string.IsNullOrEmpty(json))
+				return new Dictionary<string, string>();
+			using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(json))
+				return doc.RootElement.EnumerateObject().ToDictionary(p => p.Name, p => p.Value.GetString());
+		}
+
+		// UITreasureIsland.OnClickBack: the island deck as GetJsonUsedMyCharacterInfo writes it.
+		private Dictionary<string, object> UpdateTreasureMyCharacterInfos(Call c)
+		{
+			c.Account.User.TreasureMyCharacters = TreasureMyCharacters(c.Arg(0));
+			return Reply();
+		}
+
+		// PlayTreasure.OnNetworkCallback_FinishTreasureIsland: win (1), the deck's and the enemies'
+		// state as the fight left them, play time, end time. A won fight moves the user on to the
+		// chest after it.
+		private Dictionary<string, object> FinishTreasureIsland(Call c)
+		{
+			User u = c.Account.User;
+			if (u.TreasureStep % 2 != 0 || u.TreasureStep / 2 >= u.TreasureEnemies.Count)
+				return Error(ERROR_SYSTEM_WRONG_PACKET_PARAMETER, "no fight at step " + u.TreasureStep);
+			u.TreasureMyCharacters = TreasureMyCharacters(c.Arg(1));
+			if (!string.IsNullOrEmpty(c.Arg(2)))
+				using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(c.Arg(2)))
+					u.TreasureEnemies = ((List<object>)FromJson(doc.RootElement.GetProperty("matchingEnemyInfos")))
+						.Cast<Dictionary<string, object>>().OrderBy(row => Int(row.ContainsKey("slotNo") ? (string)row["slotNo"] : "0")).ToList();
+			bool win = Int(c.Arg(0)) == 1;
+			if (win)
+			{
+				u.TreasureStep++;
+				u.TreasureBestStep = Math.Max(u.TreasureBestStep, u.TreasureStep);
+			}
+			return Reply("treasure", TreasureRow(u), "win", win ? "1" : "0");
+		}
+
+		// UITreasureIsland.OnNetworkCallback_GetTreasureIslandReward: the chest of the current (odd)
+		// step: 500 gold and one skull ring for each fight won so far; the user moves on to the
+		// next fight.
+		private Dictionary<string, object> GetTreasureIslandReward(Call c)
+		{
+			User u = c.Account.User;
+			if (u.TreasureStep % 2 != 1)
+				return Error(ERROR_SYSTEM_WRONG_PACKET_PARAMETER, "no chest at step " + u.TreasureStep);
+			int won = u.TreasureStep / 2 + 1;
+			u.Gold += 500 * won;
+			u.SkullRing += won;
+			u.TreasureStep++;
+			u.TreasureBestStep = Math.Max(u.TreasureBestStep, u.TreasureStep);
+			return Reply("gold", u.Gold, "skullRing", u.SkullRing, "step", u.TreasureStep);
+		}
+
+		// UITreasureIsland.OnMessageBoxCallback_Reset: a new island, matched again, from the first
+		// fight; the step reached stays as beforeStep.
+		private Dictionary<string, object> ResetTreasureIsland(Call c)
+		{
+			User u = c.Account.User;
+			u.TreasureBeforeStep = u.TreasureStep;
+			u.TreasureStep = 0;
+			u.TreasureResetCount++;
+			u.TreasureLastResetTime = DateTime.Now;
+			u.TreasureMyCharacters.Clear();
+			MatchTreasureEnemies(u);
+			return Reply("treasure", TreasureRow(u));
+		}
+
+		// UITreasureIsland.OnClickInstant: prices.treasureIslandDungeonTicket dungeon tickets pass
+		// the current fight, while it lies more than maxes.treasureIslandInstant fights before the
+		// step reached before the last reset.
+		private Dictionary<string, object> InstantFinishTreasureIsland(Call c)
+		{
+			User u = c.Account.User;
+			int price = ExtraInt("prices", "treasureIslandDungeonTicket");
+			if (u.TreasureStep % 2 != 0 || u.TreasureStep / 2 >= u.TreasureBeforeStep / 2 - ExtraInt("maxes", "treasureIslandInstant"))
+				return Error(ERROR_SYSTEM_WRONG_PACKET_PARAMETER, "no instant finish at step " + u.TreasureStep);
+			if (u.CountOf(DungeonTicketID) < price)
+				return Error(ERROR_GAME_NOTENOUGH_DUNGEONTICKET, "not enough dungeon tickets");
+			u.AddItem(DungeonTicketID, -price);
+			u.TreasureStep++;
+			return Reply("treasure", TreasureRow(u), "dungeonTicketCount", u.CountOf(DungeonTicketID));
 		}
 
 		#endregion
