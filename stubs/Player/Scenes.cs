@@ -20,7 +20,7 @@ namespace GamePlayer
 				string path = file;
 				EngineLoop.Scenes[Path.GetFileNameWithoutExtension(file)] = () => SceneFile.Load(path);
 			}
-			MiscScenes.Register();
+			AdventureScenes.Register();
 			PvpScenes.Register();
 		}
 

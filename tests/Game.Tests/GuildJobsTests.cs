@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
+using GamePlayer;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -21,53 +21,53 @@ public class GuildJobsTests : IDisposable
 	static readonly Type MemberType = Game.GetType("GuildDef.Member");
 	static readonly Type CallbackType = Game.GetType("GuildDef.NetworkCallback");
 
+	GameHost host;
 	GameServer server;
 	UIGuild ui;
+	string device = SystemInfo.deviceUniqueIdentifier;
 
 	public GuildJobsTests()
 	{
 		EngineLoop.Reset();
-		PlayerPrefs.DeleteAll();
-		Application.dataPath = CoreRulesTests.RepoFile("src");
-		new GameObject("[Root]").AddComponent<Root>();
-		server = GameServer.Start();
-		server.Log = line => { };
-		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
-		DatabaseHelper.LoadDatabase(new StreamReader(new MemoryStream(server.DataFile.Bytes)));
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
 	}
 
 	public void Dispose()
 	{
-		server.Stop();
+		if (host != null)
+			host.Stop();
 		EngineLoop.Reset();
-		PlayerPrefs.DeleteAll();
+		SystemInfo.deviceUniqueIdentifier = device;
 	}
 
 	#region Client
 
-	/// <summary>Logs a channel user in (login, extra infos and the user load chain) and opens a fresh guild window for them.</summary>
-	void Login(string channelUserID)
+	/// <summary>
+	/// The user of a device comes to the lobby (a first start, then back to the title and in
+	/// again as the next device's user) and opens the guild window from the bottom menu.
+	/// </summary>
+	void Login(string user, Action atIdle = null)
 	{
-		if (ui != null)
-			UnityEngine.Object.DestroyImmediate(ui.gameObject);
-		GuildType.GetField("instance").SetValue(null, null);
-		MemberType.GetField("instance").SetValue(null, null);
-
-		ServerProperty sp = NetworkManager.Instance.ServerProperty;
-		sp.SessionKey = string.Empty;
-		Root.Instance.UserInfo = null;
-		NetworkManager.Instance.Call(r =>
+		SystemInfo.deviceUniqueIdentifier = "guild-test-" + user;
+		if (host == null)
 		{
-			sp.AccountKey = (uint)(long)r["accountKey"];
-			sp.SessionKey = (string)r["sessionKey"];
-			sp.ResetSequence();
-			NetworkManager.Instance.CallWithoutProgressUI(Intro.OnNetworkCallback_GetGameExtraInfos, "GlobalService.getGameExtraInfos", "google", "ko", "1");
-		}, "LoginService.login", 0, channelUserID, "google", "ko", "1", 1);
-		Assert.True(EngineLoop.RunUntil(() => Root.Instance.UserInfo != null && Root.Instance.UserInfo.characterList.Count > 0, 300));
+			host = GameHost.Start();
+			server = host.Server;
+			server.Log = line => { };
+		}
+		else
+		{
+			NetworkManager.Instance.ReturnToIntro();
+			Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		}
+		Assert.True(host.RunToLobby(3000));
 
-		ui = NewGuildWindow();
-		ui.gameObject.SetActive(true);
+		UIWindowManager.Instance.OnShowUIWindow("Guild");
+		ui = UIWindowManager.Instance.GetUIWindowComponent<UIGuild>("Guild");
 		Assert.True(EngineLoop.RunUntil(() => ui.CurrentState == UIGuild.State.Idle, 300));
+		if (atIdle != null)
+			atIdle();
 		EngineLoop.RunFrames(10);
 	}
 
@@ -109,110 +109,12 @@ public class GuildJobsTests : IDisposable
 
 	#endregion
 
-	#region The guild window's wired parts
-
-	/// <summary>
-	/// The guild window with the parts its inspector fields point at and the parts the screen
-	/// reads without a check (view and tab states, input boxes, lists, the board table); the
-	/// look of each part is left out.
-	/// </summary>
-	static UIGuild NewGuildWindow()
-	{
-		GameObject root = new GameObject("Guild");
-		root.SetActive(false);
-		root.AddComponent<UIWindow>();
-		UIGuild ui = root.AddComponent<UIGuild>();
-		ui.labelViewTitle = Part(root, "labelViewTitle").AddComponent<UILabel>();
-		ui.goPortrait = Part(root, "Portrait");
-		ui.uiViewState = States(root, "View", typeof(GuildDef.View));
-		GameObject view = ui.uiViewState.gameObject;
-
-		ui.uiOfficeTabState = States(Part(view, "Office"), "State", typeof(GuildDef.OfficeTab));
-		Input(view, "Office/State/Search/Title/imgEditbox");
-		Input(view, "Office/State/Create/NickName/imgEditbox");
-		Input(view, "Office/State/Create/Introduction/imgEditbox");
-		ui.officeTabPanelList = new[] { Panel(view, "Office/State/Search/List"), Panel(view, "Office/State/Request/List") };
-
-		ui.uiMainTabState = States(Part(view, "Main"), "State", typeof(GuildDef.MainTab));
-		States(Part(view, "Main/State/Lobby/Attendance"), "State", "Deadline", "Attendance");
-		States(Part(view, "Main/State/Lobby/Popup/Rank"), "State", typeof(GuildDef.RankTab));
-		Input(view, "Main/State/Search/Title/imgEditbox");
-		Input(view, "Main/State/Board/Title/imgEditbox");
-		Input(view, "Main/State/Board/EditBox/imgEditbox");
-		Part(view, "Main/State/Board/List").AddComponent<UIDraggablePanel>();
-		GameObject table = Part(view, "Main/State/Board/List/tableBoard");
-		table.AddComponent<UITable>();
-		for (int i = 0; i < 10; i++)
-		{
-			Part(table, "Slot" + i + "/btnDelete");
-			Part(table, "Slot" + i + "/btnEdit");
-		}
-		ui.mainTabPanelList = new[] { Panel(view, "Main/State/Lobby/List"), Panel(view, "Main/State/Member/List"), Panel(view, "Main/State/Search/List") };
-
-		ui.uiManageTabState = States(Part(view, "Manage"), "State", typeof(GuildDef.ManageTab));
-		Input(view, "Manage/State/Guild/Notice/btnEditNotice");
-		Input(view, "Manage/State/Guild/Intro/btnEditIntro");
-		Input(view, "Manage/State/Guild/EditBox/imgEditbox");
-		ui.manageTabPanelList = new[] { Panel(view, "Manage/State/Member/List"), Panel(view, "Manage/State/Guild/List"), Panel(view, "Manage/State/Permission/List") };
-
-		ui.uiDetailTabState = States(Part(view, "Detail"), "State", typeof(GuildDef.DetailTab));
-		ui.logPanelList = Panel(view, "Log/List");
-		States(Part(view, "Siege"), "State", typeof(GuildDef.SiegeTab));
-		States(Part(view, "Siege/Battle"), "TimeState", "Deadline", "RemainTime");
-		States(Part(view, "Raid"), "State", typeof(GuildDef.RaidTab));
-		States(Part(view, "Raid/Battle"), "TimeState", "Deadline", "RemainTime");
-		States(Part(view, "Raid/Battle/Grade"), "RewardState", "Receive", "Open");
-		return ui;
-	}
-
 	static GameObject Part(GameObject parent, string path)
 	{
-		GameObject go = parent;
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = go.transform.Find(name);
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.parent = go.transform;
-			}
-			go = child.gameObject;
-		}
-		return go;
+		Transform part = parent.transform.Find(path);
+		Assert.NotNull(part);
+		return part.gameObject;
 	}
-
-	static XSUIState States(GameObject parent, string name, Type states)
-	{
-		return States(parent, name, Enum.GetNames(states).Where(s => s != "Max").ToArray());
-	}
-
-	static XSUIState States(GameObject parent, string name, params string[] states)
-	{
-		GameObject go = Part(parent, name);
-		foreach (string state in states)
-			Part(go, state);
-		return go.AddComponent<XSUIState>();
-	}
-
-	static void Input(GameObject parent, string path)
-	{
-		GameObject go = Part(parent, path);
-		Part(go, "label").AddComponent<UILabel>();
-		go.AddComponent<UIInput>();
-	}
-
-	static XSUIDraggablePanelInventory Panel(GameObject parent, string path)
-	{
-		GameObject go = Part(parent, path);
-		go.AddComponent<UIPanel>();
-		XSUIDraggablePanelInventory inventory = go.AddComponent<XSUIDraggablePanelInventory>();
-		GameObject grid = Part(go, "Grid");
-		grid.AddComponent<UIGrid>();
-		grid.AddComponent<XSUIList>().listItem = new GameObject("item");
-		return inventory;
-	}
-
-	#endregion
 
 	// Creating a guild spends its cost and the creator's guild shows them as master; a second
 	// user finds it among the recommended guilds, joins it (it is open) and finds both in the
@@ -261,9 +163,10 @@ public class GuildJobsTests : IDisposable
 
 	// A guild that asks for permission keeps a request pending: the applicant sees it among their
 	// requests, the master sees the count and the applicant, permits them and makes them sub
-	// master; the sub master may not ban the master.
+	// master; the sub master may not ban the master, the master bans them after dismissing them,
+	// and their guild screen drops the guild as soon as it learns it.
 	[Fact]
-	public void PermitSignUpAndAssignSubMaster()
+	public void PermitSignUpAssignSubMasterAndBan()
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
@@ -297,6 +200,54 @@ public class GuildJobsTests : IDisposable
 		Send("BanGuildMember", "GuildService.banGuildMember", masterKey, "master");
 		Assert.Contains(masterKey, MemberKeys(MyGuild));
 		Assert.Equal(2, server.Api.Guilds.Get(guildKey).Members.Count);
+
+		Login("master");
+		Confirm("DismissWarning", applicantKey + ",applicant");
+		Confirm("KickWarning", applicantKey + ",applicant");
+		Assert.Equal(new[] { masterKey }, MemberKeys(MyGuild));
+
+		bool inGuild = true;
+		Login("applicant", () => inGuild = (bool)Get(GuildType, "isExist"));
+		Assert.False(inGuild);
+		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
+	}
+
+	/// <summary>Taps the request button of a guild's row in the office search list (the list names each row after its guild).</summary>
+	void Request(uint guildKey)
+	{
+		Transform row = ui.uiOfficeTabState.transform.Search(guildKey.ToString());
+		Assert.NotNull(row);
+		GameObject button = Part(row.gameObject, "Func/btnRequest");
+		int calls = server.Calls.Count;
+		ui.SendMessage("OnClickRequest", button);
+		EngineLoop.RunUntil(() => server.Calls.Count > calls, 30);
+		EngineLoop.RunFrames(10);
+	}
+
+	// A user may keep at most maxes.guildSignUp requests to guilds that ask for permission: the
+	// next request only warns. A full guild takes no one.
+	[Fact]
+	public void SignUpRequestsStopAtTheLimit()
+	{
+		List<uint> guilds = new List<uint>();
+		for (int i = 0; i < 4; i++)
+		{
+			Login("master" + i);
+			guilds.Add(CreateGuild("Guild" + i));
+			Send("UpdateGuildSignUpType", "GuildService.updateGuildSignUpType", guilds[i], (int)EGuildSignUpType.Permit);
+		}
+
+		Login("applicant");
+		foreach (uint guild in guilds)
+			Request(guild);
+		Assert.Equal(3, server.Calls.Count(api => api == "GuildService.applySignUp"));
+		Assert.Equal(guilds.Take(3), server.Api.Guilds.AppliedBy(Root.Instance.UserInfo.Key).Select(g => g.Key));
+
+		server.Api.Guilds.Get(guilds[3]).MaxMemberCount = 1;
+		Send("CancelSignUp", "GuildService.cancelSignUp", guilds[0]);
+		Request(guilds[3]);
+		Assert.Equal(4, server.Calls.Count(api => api == "GuildService.applySignUp"));
+		Assert.Equal(guilds.Skip(1).Take(2), server.Api.Guilds.AppliedBy(Root.Instance.UserInfo.Key).Select(g => g.Key));
 	}
 
 	/// <summary>Opens the board tab, writes a post as the board's input box submits it, and loads the first page again.</summary>
@@ -393,43 +344,73 @@ public class GuildJobsTests : IDisposable
 		Click("OnClickAttendance");
 
 		Login("b");
-		GameObject popup = Part(ui.uiMainTabState.gameObject, "Lobby/Popup/Rank");
-		GameObject button = Part(ui.gameObject, "btnRank");
-		button.AddComponent<UIButtonActivate>().target = popup;
-		popup.SetActive(true);
-		ui.SendMessage("OnClickRank", button);
+		Part(ui.uiMainTabState.gameObject, "Lobby/btnRank").SendMessage("OnClick");
 		EngineLoop.RunFrames(10);
 		IList top = (IList)DataRef((int)GuildDef.View.Main, (int)GuildDef.RankTab.Top, typeof(List<>).MakeGenericType(GuildType));
 		Assert.Equal(new[] { c, a, b }, top.Cast<object>().Select(g => (uint)Get(g, "key")));
 		Assert.Equal(new[] { 1, 2, 3 }, top.Cast<object>().Select(g => (int)Get(g, "rank")));
 	}
 
-	/// <summary>The siege result as UISiegeResult sends it: guild key, score, play time, battle and attack power.</summary>
-	void FinishSiege(uint guildKey, int score)
+	/// <summary>
+	/// The end of a guild battle in its scene: the battle system, the damage the battle recorded
+	/// (GuildDef.Siege.Record, which the battle code does not feed yet) and the result window,
+	/// which sends the result.
+	/// </summary>
+	void FinishBattle<TBattle, TResult>(int damage) where TBattle : BattleSystem where TResult : Component
 	{
-		Send("FinishSiegeWarfare", "GuildService.finishSiegeWarfare", guildKey, score, 60, 831001u, 100);
+		new GameObject("BattleSystem").AddComponent<TBattle>();
+		object record = Get(Game.GetType("GuildDef.Siege+Record"), "instance");
+		record.GetType().GetMethod("AddDamage").Invoke(record, new object[] { damage });
+		GameObject result = new GameObject(typeof(TResult).Name);
+		result.SetActive(false);
+		result.AddComponent<TResult>();
+		int calls = server.Calls.Count;
+		result.SetActive(true);
+		Assert.True(EngineLoop.RunUntil(() => server.Calls.Count > calls, 300));
+		EngineLoop.RunFrames(10);
 	}
 
-	// Siege results rank the members who fought by their best score (those who did not get no
-	// rank) and grade the guild by its total; the next day's reward pays silver by the grade the
-	// day before reached, once.
+	/// <summary>Puts the user's first hero in the siege or raid deck, as closing the unit popup sends it, then taps enter on that view.</summary>
+	void Enter(GuildDef.View view, string updateDeckCallback, string updateDeckApi)
+	{
+		Send(updateDeckCallback, updateDeckApi, Root.Instance.UserInfo.characterList[0].Key + ";0;0;0;0");
+		ui.SetView(view);
+		EngineLoop.RunFrames(10);
+		Click("OnClickEnterSiege");
+	}
+
+	static string Today(string prefix)
+	{
+		return prefix + TimeHelper.DayOfWeek("guildSiegeWarfareResetHour").ToUpper() + "_01";
+	}
+
+	// Entering the siege sets up the day's siege battle with the siege deck; the result window
+	// sends the battle's score. The results rank the members who fought (those who did not get no
+	// rank) and grade the guild by its total; the next day's reward pays silver by the grade the day before reached, once.
 	[Fact]
 	public void SiegeScoresRankMembersAndGradeTheReward()
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		uint master = Root.Instance.UserInfo.Key;
+		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
+		Assert.Equal("10.PlaySiegeBattle", SceneManager.Instance.CurrentSceneName);
+		BattleInfo battle = GameDataManager.Instance.GetBattleInfo();
+		Assert.Equal(DataDungeon.GetIDByEnumID(Today("GUILD_")), battle.ID);
+		Assert.Equal(Root.Instance.UserInfo.characterList[0].Key, battle.DeckInfo.GetCharInfo(0).Key);
+
+		FinishBattle<BattleSystemSiege, UISiegeResult>(1500);
+
 		Login("fighter");
 		uint fighter = Root.Instance.UserInfo.Key;
 		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
-		FinishSiege(guildKey, 2500);
-		FinishSiege(guildKey, 900);
+		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
+		FinishBattle<BattleSystemSiege, UISiegeResult>(2500);
 		Login("idle");
 		uint idle = Root.Instance.UserInfo.Key;
 		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
 
 		Login("master");
-		FinishSiege(guildKey, 1500);
 		ui.SetView(GuildDef.View.Siege);
 		EngineLoop.RunFrames(10);
 		Dictionary<uint, int> ranks = ((IEnumerable)Get(MyGuild, "members")).Cast<object>().ToDictionary(m => (uint)Get(m, "key"), m => (int)Get(Get(m, "siege"), "rank"));
@@ -444,19 +425,26 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(150, Root.Instance.UserInfo.Silver);
 	}
 
-	// Raid damage adds up per member against the day's boss and grades the guild; the next day
-	// the master opens the reward dungeon for the time the last day's grade gives.
+	// Entering the guild raid sets up the day's raid in guild mode; the result window sends the
+	// damage dealt. Raid damage adds up per member
+	// against the day's boss and grades the guild; the next day the master opens the reward
+	// dungeon for the time the last day's grade gives.
 	[Fact]
 	public void RaidDamageAddsUpAndOpensTheRewardDungeon()
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
-		Send("FinishRaid", "GuildService.finishRaid", guildKey, 1200, 60, 831008u, 100);
-		Send("FinishRaid", "GuildService.finishRaid", guildKey, 1300, 60, 831008u, 100);
+		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
+		Assert.Equal("10.PlayRaid", SceneManager.Instance.CurrentSceneName);
+		RaidInfo raid = GameDataManager.Instance.GetRaidInfo();
+		Assert.Equal(RaidInfo.Mode.Guild, raid.mode);
+		Assert.Equal((int)DataDungeon.GetIDByEnumID(Today("G_RAID_")), raid.dungeonID);
+		FinishBattle<BattleSystemRaid, UIRaidResult>(2500);
 		Assert.Equal(2500u, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));
 		Login("fighter");
 		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
-		Send("FinishRaid", "GuildService.finishRaid", guildKey, 800, 60, 831008u, 100);
+		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
+		FinishBattle<BattleSystemRaid, UIRaidResult>(800);
 
 		Login("master");
 		Assert.Equal(3300u, (uint)Get(MyGuild, "currentRaidScore"));
