@@ -16,6 +16,29 @@ public class BattleSystemRaid : BattleSystem
 
 	protected BattleActorRaidMonster raidMonster;
 
+	protected override void OnEnable()
+	{
+		base.OnEnable();
+		Messenger<string>.AddListener("OnChangeRaidMonsterState", OnChangeRaidMonsterState);
+	}
+
+	protected override void OnDisable()
+	{
+		base.OnDisable();
+		Messenger<string>.RemoveListener("OnChangeRaidMonsterState", OnChangeRaidMonsterState);
+	}
+
+	/// <summary>
+	/// The raid screen's ready sequence moves the boss on ("Show" once the parties stand ready).
+	/// </summary>
+	protected void OnChangeRaidMonsterState(string state)
+	{
+		if (raidMonster != null && raidMonster.isAlive)
+		{
+			raidMonster.ChangeState(state);
+		}
+	}
+
 	/// <summary>
 	/// Builds the raid of a dungeon: its ground, the parties and the boss.
 	/// </summary>

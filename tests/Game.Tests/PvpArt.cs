@@ -87,6 +87,18 @@ public static class PvpArt
 			{
 				AssetChild(model, "Socket " + socket);
 			}
+			if (data.GetPREFAB_NAME().StartsWith("Raid_"))
+			{
+				// A raid boss: a column of low, mid and high sockets for each party, and its skeleton.
+				for (int column = 1; column <= 3; column++)
+				{
+					foreach (string socket in new string[] { "Low", "Mid", "High" })
+					{
+						AssetChild(model, "Socket " + socket + column);
+					}
+				}
+				AssetChild(model, "Skeleton").AddComponent<SkeletonAnimation>();
+			}
 			GameObject moveBox = AssetChild(model, "MoveBox");
 			moveBox.AddComponent<Animation>();
 			AnimationClip clip = new AnimationClip();

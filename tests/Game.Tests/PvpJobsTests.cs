@@ -122,6 +122,22 @@ public class PvpJobsTests : IDisposable
 		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
 	}
 
+	/// <summary>Runs frames until a play scene has set its battle up (OnLoadedSceneObject).</summary>
+	static void RunUntilPlaySceneIsReady()
+	{
+		bool loaded = false;
+		Callback onLoaded = () => loaded = true;
+		Messenger.AddListener("OnLoadedSceneObject", onLoaded);
+		try
+		{
+			Assert.True(EngineLoop.RunUntil(() => loaded, 600));
+		}
+		finally
+		{
+			Messenger.RemoveListener("OnLoadedSceneObject", onLoaded);
+		}
+	}
+
 	/// <summary>Runs frames while the battle of the current play scene fights, until it has ended.</summary>
 	static void FightToTheEnd()
 	{
@@ -257,6 +273,75 @@ public class PvpJobsTests : IDisposable
 		RunUntilIdle();
 	}
 
+	/// <summary>An item frame with its frame and icon sprites.</summary>
+	static UIItemFrame ItemFrame(string name, GameObject parent)
+	{
+		UIItemFrame frame = Part<UIItemFrame>(name, parent);
+		frame.spriteFrame = Part<UISprite>("spriteFrame", frame.gameObject);
+		frame.spriteIcon = Part<UISprite>("spriteIcon", frame.gameObject);
+		frame.stateCurrent = Part<XSUIState>("State", frame.gameObject);
+		foreach (UIItemFrame.EStateCurrent state in Enum.GetValues(typeof(UIItemFrame.EStateCurrent)))
+			Child(state.ToString(), frame.stateCurrent.gameObject, false);
+		return frame;
+	}
+
+	/// <summary>
+	/// The single raid window (not shown yet) with its three party slots, boss panel and the
+	/// reward list, whose rows are an item frame in an "Item" state.
+	/// </summary>
+	static UISingleRaid SingleRaidWindow()
+	{
+		UISingleRaid window = Part<UISingleRaid>("SingleRaid", null, false);
+		window.partyInfoSlots = new UIRaidPartySlot[3];
+		for (int i = 0; i < 3; i++)
+		{
+			UIRaidPartySlot slot = Part<UIRaidPartySlot>("Party" + i, window.gameObject);
+			slot.goInfo = Child("Info", slot.gameObject);
+			slot.goWaiting = Child("Waiting", slot.gameObject);
+			slot.watingTitle = Part<UILabel>("watingTitle", slot.gameObject);
+			slot.uiCharacterFrame = Enumerable.Range(0, 5).Select(f => Frame(f.ToString(), slot.goInfo)).ToArray();
+			window.partyInfoSlots[i] = slot;
+		}
+		window.labelBossDesc = Part<UILabel>("labelBossDesc", window.gameObject);
+		window.labelBossName = Part<UILabel>("labelBossName", window.gameObject);
+		window.labelCost = Part<UILabel>("labelCost", window.gameObject);
+		window.SelectEnterCharacter = Child("SelectEnterCharacter", window.gameObject, false);
+		window.goBossSlot = Child("BossSlot", Child("Boss", window.gameObject));
+		window.popupRewardRaid = Child("PopupRewardRaid", window.gameObject, false);
+		XSUIList rewards = Part<XSUIList>("listInventory", window.popupRewardRaid);
+		rewards.listItem = new GameObject("RewardItem");
+		rewards.listItem.AddComponent<XSUIState>();
+		ItemFrame("Item", rewards.listItem);
+		return window;
+	}
+
+	/// <summary>
+	/// The raid's reward choice (not shown yet): three chests named Reward1..3, each with its
+	/// player and chest states, and the extra chest.
+	/// </summary>
+	static UISelectRewardRaid RewardChoice()
+	{
+		UISelectRewardRaid choice = Part<UISelectRewardRaid>("SelectRewardRaid", null, false);
+		choice.labelTimeValue = Part<UILabel>("labelTimeValue", choice.gameObject);
+		choice.extraRewardDesc = Part<UILabel>("extraRewardDesc", choice.gameObject);
+		choice.btnBuyExtraReward = Child("btnBuyExtraReward", choice.gameObject);
+		choice.extraChestState = Part<XSUIState>("ExtraChest", choice.gameObject);
+		ItemFrame("Frame", Child("Open", choice.extraChestState.gameObject, false));
+		choice.rewards = new UIRaidReward[3];
+		for (int i = 0; i < 3; i++)
+		{
+			UIRaidReward reward = Part<UIRaidReward>("Chest", Child("Reward" + (i + 1), choice.gameObject));
+			reward.labelUserName = Part<UILabel>("labelUserName", reward.gameObject);
+			reward.playerState = Part<XSUIState>("PlayerState", reward.gameObject);
+			Child("Empty", reward.playerState.gameObject, false);
+			Frame("Frame", Child("Selected", reward.playerState.gameObject, false));
+			reward.chestState = Part<XSUIState>("ChestState", reward.gameObject);
+			ItemFrame("Frame", Child("Open", reward.chestState.gameObject, false));
+			choice.rewards[i] = reward;
+		}
+		return choice;
+	}
+
 	#endregion
 
 	// Arena: the wait screen's paid refresh matches the other account nearest in points; the
@@ -288,8 +373,7 @@ public class PvpJobsTests : IDisposable
 		Assert.Null(arena.GetEnemyInfo(1));
 
 		Invoke(wait, "OnClickChallenge", wait.gameObject);
-		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(PlayArena)) != null && BattleSystem.Instance != null && BattleSystem.Instance.enemyList.Count > 0, 600));
-		EngineLoop.RunFrames(5);
+		RunUntilPlaySceneIsReady();
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.Single(BattleSystem.Instance.enemyList);
 		List<bool> ends = new List<bool>();
@@ -430,7 +514,7 @@ public class PvpJobsTests : IDisposable
 
 		UIHeroTournamentBattleReady ready = window.popupState.GetComponentInChildren<UIHeroTournamentBattleReady>(true);
 		Invoke(ready, "OnClickChallenge", ready.gameObject);
-		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance is BattleSystemTournament && BattleSystem.Instance.enemyList.Count > 0, 600));
+		RunUntilPlaySceneIsReady();
 		List<bool> ends = new List<bool>();
 		Callback<bool> onEnd = isWin => ends.Add(isWin);
 		Messenger<bool>.AddListener("OnTournamentEnd", onEnd);
@@ -481,7 +565,7 @@ public class PvpJobsTests : IDisposable
 			Assert.True(island.SetIntoDeck(Root.Instance.UserInfo.GetCharInfoByKey(c.Key)));
 		UITreasureIsland window = Part<UITreasureIsland>("TreasureIsland", null, false);
 		Invoke(window, "OnClickEnterBattle", window.gameObject);
-		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance is BattleSystemTreasure && BattleSystem.Instance.enemyList.Count > 0, 600));
+		RunUntilPlaySceneIsReady();
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		List<bool> ends = new List<bool>();
 		Callback<bool> onEnd = isWin => ends.Add(isWin);
@@ -504,5 +588,46 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(0, island.GetEnemyUserInfoByIndex(0).enemyCharacterInfo[0].hp);
 		Assert.Equal(2, island.GetMyCharInfoInDeck().Count);
 		Assert.Equal(me.TreasureMyCharacters.Count, island.GetUsedMyCharacterInfoList().Count);
+	}
+
+	// Single raid: the saved deck fills the parties, the challenge enters the raid (its stamina
+	// spent), the parties beat the boss in the raid scene, the chest picked in the reward choice is
+	// the one the server gives, and the user's exp and items follow the server's answer.
+	[Fact]
+	public void SingleRaidIsClearedAndTheChosenChestIsGiven()
+	{
+		User me = LogIn("pvp-raider", u => u.Characters.ForEach(c => c.Exp = 1500));
+		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
+		UISingleRaid window = SingleRaidWindow();
+		window.Set(820001);
+		window.gameObject.SetActive(true);
+		Assert.Equal(2, window.partyInfos[0].GetCharCount());
+		int stamina = me.Stamina;
+		Invoke(window, "OnClickChallenge", window.gameObject);
+		RunUntilPlaySceneIsReady();
+		Assert.Equal(stamina - 5, me.Stamina);
+		Assert.Equal(me.Stamina, Root.Instance.UserInfo.Stamina);
+		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
+		Assert.IsAssignableFrom<BattleActorRaidMonster>(BattleSystem.Instance.enemyList[0]);
+
+		// The raid screen's ready sequence: the parties walk up, the boss shows, the fight starts.
+		Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", 0f, MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger<string>.Broadcast("OnChangeRaidMonsterState", "Show", MessengerMode.DONT_REQUIRE_LISTENER);
+		FightToTheEnd();
+		Assert.True(BattleSystem.Instance.allyList.Exists(a => a.hp < a.maxHp));
+		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
+
+		UISelectRewardRaid choice = RewardChoice();
+		choice.gameObject.SetActive(true);
+		Invoke(choice, "OnSelectChest", choice.rewards[1].gameObject);
+		Assert.Equal((int)me.Key, choice.rewards[1].SelectedUserKey);
+		int exp = me.Exp;
+		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("RaidService.finishRaid") && NetworkManager.Instance.IsEmptyRequest(), 30 * 8));
+		Assert.Equal(exp + 5, me.Exp);
+		Assert.Equal(me.Exp, Root.Instance.UserInfo.Exp);
+		string[] chest = me.Stacks.Where(st => st.Count > 0).Select(st => st.ID + "," + st.Count).ToArray();
+		Assert.Single(chest);
+		Assert.Equal(uint.Parse(chest[0].Split(',')[0]), choice.rewards[1].chestState.GetActive().GetComponentInChildren<UIItemFrame>().GetID());
 	}
 }
