@@ -296,8 +296,7 @@ public class UIArenaMain : UIManager
 		string arenaPointString = string.Empty;
 		if (arenaPoint != GameDataManager.Instance.GetArenaInfo().myUserInfo.arenaPoint)
 		{
-			// A point delta of +15 is shown as "(+15)". A loss is also wrapped in "(+", so a delta
-			// of -10 appears as "(+-10)".
+			// A point delta of +15 is shown as "(+15)" after a win, a loss of 10 as "(-10)".
 			arenaPointString = (GameDataManager.Instance.GetArenaInfo().myUserInfo.arenaPoint - arenaPoint).ToString();
 		}
 		
@@ -325,7 +324,7 @@ public class UIArenaMain : UIManager
 		else
 		{
 			uiResultInfo[1].labelRankingValue.text = string.Format(Localization.instance.Get("UI_LABEL_ARENA_RANK_CHANGE"), (arenaPoint != 0) ? rank.ToString() : "(-)", GameDataManager.Instance.GetArenaInfo().myUserInfo.rankingInList) + rankChangeString;
-			uiResultInfo[1].labelArenaPointValue.text = string.Format(Localization.instance.Get("UI_LABEL_ARENA_POINT"), arenaPoint, GameDataManager.Instance.GetArenaInfo().myUserInfo.arenaPoint) + ((arenaPointString == string.Empty) ? (string.Empty) : ("(+" + arenaPointString + ")"));
+			uiResultInfo[1].labelArenaPointValue.text = string.Format(Localization.instance.Get("UI_LABEL_ARENA_POINT"), arenaPoint, GameDataManager.Instance.GetArenaInfo().myUserInfo.arenaPoint) + ((arenaPointString == string.Empty) ? (string.Empty) : ("(" + arenaPointString + ")"));
 
 			if (currentLimitTime <= 0.0f)
 			{
