@@ -25,12 +25,15 @@ public class PvpJobsTests : IDisposable
 		root.AddComponent<Root>();
 		new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;
 		server = GameServer.Start();
-		PvpScenes.Register();
+		GamePlayer.Scenes.Register();
+		Application.LoadLevelAdditiveAsync("77.CommonUI");
+		EngineLoop.RunFrame();
 	}
 
 	public void Dispose()
 	{
 		server.Stop();
+		PvpArt.Clear();
 		DatabaseHelper.UnloadDatabase();
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
@@ -48,6 +51,9 @@ public class PvpJobsTests : IDisposable
 		Account account = server.Accounts.Login(channelUser, out created);
 		if (setup != null)
 			setup(account.User);
+		// Tables other tests filled one by one go first, as at the app's launch.
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
 		DatabaseHelper.LoadDatabase(new StreamReader(new MemoryStream(server.DataFile.Bytes)));
 		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
 		Messenger.AddListener("OnReadyState", () => { });
@@ -62,7 +68,7 @@ public class PvpJobsTests : IDisposable
 			}, "LoginService.login", 1, channelUser);
 		}, "GlobalService.getEnvironmentInfos");
 		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("DungeonService.getMyClearedDungeonIDs") && NetworkManager.Instance.IsEmptyRequest(), 2000));
-		PvpScenes.BuildArt();
+		PvpArt.BuildArt();
 		return account.User;
 	}
 
@@ -116,6 +122,22 @@ public class PvpJobsTests : IDisposable
 		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
 	}
 
+	/// <summary>Runs frames until a play scene has set its battle up (OnLoadedSceneObject).</summary>
+	static void RunUntilPlaySceneIsReady()
+	{
+		bool loaded = false;
+		Callback onLoaded = () => loaded = true;
+		Messenger.AddListener("OnLoadedSceneObject", onLoaded);
+		try
+		{
+			Assert.True(EngineLoop.RunUntil(() => loaded, 600));
+		}
+		finally
+		{
+			Messenger.RemoveListener("OnLoadedSceneObject", onLoaded);
+		}
+	}
+
 	/// <summary>Runs frames while the battle of the current play scene fights, until it has ended.</summary>
 	static void FightToTheEnd()
 	{
@@ -123,6 +145,201 @@ public class PvpJobsTests : IDisposable
 		Messenger.Broadcast("OnReadyBattle", MessengerMode.DONT_REQUIRE_LISTENER);
 		Messenger.Broadcast("OnStartBattle", MessengerMode.DONT_REQUIRE_LISTENER);
 		Assert.True(EngineLoop.RunUntil(() => !BattleSystem.Instance.IsPlayableBattle, 30 * 120));
+	}
+
+	/// <summary>A hero frame with its state part (element), which Setup switches unchecked.</summary>
+	static UICharacterFrameLow Frame(string name, GameObject parent)
+	{
+		UICharacterFrameLow frame = Part<UICharacterFrameLow>(name, parent);
+		frame.element = Part<XSUIState>("Element", frame.gameObject);
+		return frame;
+	}
+
+	/// <summary>The multi raid room (UIRaid) with its party slots, boss panel and reward popup, not yet shown.</summary>
+	static UIRaid RaidRoom()
+	{
+		UIRaid raid = Part<UIRaid>("Raid", null, false);
+		raid.partyInfoSlots = new UIRaidPartySlot[3];
+		for (int i = 0; i < raid.partyInfoSlots.Length; i++)
+		{
+			UIRaidPartySlot slot = Part<UIRaidPartySlot>("Party" + i, raid.gameObject);
+			slot.goInfo = Child("Info", slot.gameObject);
+			slot.goWaiting = Child("Waiting", slot.gameObject);
+			slot.labelNickName = Part<UILabel>("labelNickName", slot.gameObject);
+			slot.watingTitle = Part<UILabel>("watingTitle", slot.gameObject);
+			slot.uiCharacterFrame = Enumerable.Range(0, 5).Select(f => Frame(f.ToString(), slot.goInfo)).ToArray();
+			raid.partyInfoSlots[i] = slot;
+		}
+		raid.labelChallenge = Part<UILabel>("labelChallenge", raid.gameObject);
+		raid.labelBossDesc = Part<UILabel>("labelBossDesc", raid.gameObject);
+		raid.labelBossName = Part<UILabel>("labelBossName", raid.gameObject);
+		raid.labelCost = Part<UILabel>("labelCost", raid.gameObject);
+		raid.popupRewardRaid = Child("PopupRewardRaid", raid.gameObject, false);
+		Part<XSUIList>("listInventory", raid.popupRewardRaid);
+		raid.popupSearch = Child("PopupSearch", raid.gameObject, false);
+		raid.goBossSlot = Child("BossSlot", Child("Boss", raid.gameObject));
+		return raid;
+	}
+
+	/// <summary>
+	/// A second client of the raid, on its own connection: the game's battle server client, its
+	/// packets written as BattleSender writes them but under this client's user key.
+	/// </summary>
+	class RaidClient
+	{
+		public readonly BattleServer Link = new BattleServer();
+		public readonly Account Account;
+		public readonly List<string> Heard = new List<string>();
+		public int ChannelID;
+		public List<UIRaid.RaidPartyInfo> Members;
+		public string BattleIP;
+		public int BattlePort;
+		public PacketReadStream LastP2P;
+
+		public RaidClient(Account account)
+		{
+			Account = account;
+			Link.OnEnterChannel = (channel, dungeon, type, members) => { Heard.Add("EnterChannel"); ChannelID = channel; Members = members; return true; };
+			Link.OnJoinUser = info => { Heard.Add("JoinUser"); return true; };
+			Link.OnStartBattle = (channel, ip, port, members) => { Heard.Add(port == 0 ? "Search" : "StartBattle"); ChannelID = channel; BattleIP = ip; BattlePort = port; return true; };
+			Link.OnPlayBattle = () => { Heard.Add("PlayBattle"); return true; };
+			Link.OnPlayBattleP2PPacket = stream => { Heard.Add("P2P"); LastP2P = stream; return true; };
+			Link.OnFinishBattle = result => { Heard.Add("FinishBattle " + result); return true; };
+			Link.OnError = (code, message) => { Heard.Add("Error " + code); return true; };
+		}
+
+		public void Send(Protocol.Packet command, Action<PacketWriteStream> body)
+		{
+			PacketWriteStream stream = new PacketWriteStream();
+			stream.PacketOpen((short)command, 0);
+			stream.Write(Account.User.Key);
+			body(stream);
+			Assert.True(Link.Socket.SendPending(stream.PacketClose()));
+		}
+
+		/// <summary>Runs frames, this client's link pumped in each, until done.</summary>
+		public bool RunUntil(Func<bool> done, int maxFrames = 600)
+		{
+			return EngineLoop.RunUntil(() => { Link.Update(); return done(); }, maxFrames);
+		}
+	}
+
+	static UITournamentPartySlot TournamentSlot(string name, GameObject parent)
+	{
+		UITournamentPartySlot slot = Part<UITournamentPartySlot>(name, parent);
+		slot.goInfo = Child("Info", slot.gameObject);
+		slot.labelAttackPowerValue = Part<UILabel>("labelAttackPowerValue", slot.gameObject);
+		slot.uiCharacterFrame = Enumerable.Range(0, 5).Select(f => Frame(f.ToString(), slot.goInfo)).ToArray();
+		return slot;
+	}
+
+	/// <summary>
+	/// The hero tournament window (not shown; its tournament info as its Awake takes it) with the
+	/// match preparation popup it opens.
+	/// </summary>
+	static UIHeroTournament TournamentWindow()
+	{
+		UIHeroTournament window = Part<UIHeroTournament>("HeroTournament", null, false);
+		Set(window, "myTournamentInfo", GameDataManager.Instance.GetTouramentInfo());
+		// The popups stand apart: the window itself is never shown here.
+		window.popupState = Part<XSUIState>("PopupState");
+		UIHeroTournamentBattleReady ready = Part<UIHeroTournamentBattleReady>("BattleReady", window.popupState.gameObject, false);
+		ready.myPartyInfoSlots = Enumerable.Range(0, 3).Select(i => TournamentSlot("My" + i, ready.gameObject)).ToArray();
+		ready.targetPartyInfoSlots = Enumerable.Range(0, 3).Select(i => TournamentSlot("Target" + i, ready.gameObject)).ToArray();
+		ready.labelMyNickname = Part<UILabel>("labelMyNickname", ready.gameObject);
+		ready.labelMyRank = Part<UILabel>("labelMyRank", ready.gameObject);
+		ready.labelTargetNickname = Part<UILabel>("labelTargetNickname", ready.gameObject);
+		ready.labelTargetRank = Part<UILabel>("labelTargetRank", ready.gameObject);
+		return window;
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	/// <summary>A button two levels under a list row named name, as the lists name their rows.</summary>
+	static GameObject RowButton(string name)
+	{
+		GameObject row = new GameObject(name);
+		GameObject button = Child("Button", Child("Frame", row));
+		return button;
+	}
+
+	/// <summary>Calls a service and waits for its answer.</summary>
+	static void Call(Action<Hashtable> callback, string api, params object[] args)
+	{
+		NetworkManager.Instance.Call(callback, api, args);
+		RunUntilIdle();
+	}
+
+	/// <summary>An item frame with its frame and icon sprites.</summary>
+	static UIItemFrame ItemFrame(string name, GameObject parent)
+	{
+		UIItemFrame frame = Part<UIItemFrame>(name, parent);
+		frame.spriteFrame = Part<UISprite>("spriteFrame", frame.gameObject);
+		frame.spriteIcon = Part<UISprite>("spriteIcon", frame.gameObject);
+		frame.stateCurrent = Part<XSUIState>("State", frame.gameObject);
+		foreach (UIItemFrame.EStateCurrent state in Enum.GetValues(typeof(UIItemFrame.EStateCurrent)))
+			Child(state.ToString(), frame.stateCurrent.gameObject, false);
+		return frame;
+	}
+
+	/// <summary>
+	/// The single raid window (not shown yet) with its three party slots, boss panel and the
+	/// reward list, whose rows are an item frame in an "Item" state.
+	/// </summary>
+	static UISingleRaid SingleRaidWindow()
+	{
+		UISingleRaid window = Part<UISingleRaid>("SingleRaid", null, false);
+		window.partyInfoSlots = new UIRaidPartySlot[3];
+		for (int i = 0; i < 3; i++)
+		{
+			UIRaidPartySlot slot = Part<UIRaidPartySlot>("Party" + i, window.gameObject);
+			slot.goInfo = Child("Info", slot.gameObject);
+			slot.goWaiting = Child("Waiting", slot.gameObject);
+			slot.watingTitle = Part<UILabel>("watingTitle", slot.gameObject);
+			slot.uiCharacterFrame = Enumerable.Range(0, 5).Select(f => Frame(f.ToString(), slot.goInfo)).ToArray();
+			window.partyInfoSlots[i] = slot;
+		}
+		window.labelBossDesc = Part<UILabel>("labelBossDesc", window.gameObject);
+		window.labelBossName = Part<UILabel>("labelBossName", window.gameObject);
+		window.labelCost = Part<UILabel>("labelCost", window.gameObject);
+		window.SelectEnterCharacter = Child("SelectEnterCharacter", window.gameObject, false);
+		window.goBossSlot = Child("BossSlot", Child("Boss", window.gameObject));
+		window.popupRewardRaid = Child("PopupRewardRaid", window.gameObject, false);
+		XSUIList rewards = Part<XSUIList>("listInventory", window.popupRewardRaid);
+		rewards.listItem = new GameObject("RewardItem");
+		rewards.listItem.AddComponent<XSUIState>();
+		ItemFrame("Item", rewards.listItem);
+		return window;
+	}
+
+	/// <summary>
+	/// The raid's reward choice (not shown yet): three chests named Reward1..3, each with its
+	/// player and chest states, and the extra chest.
+	/// </summary>
+	static UISelectRewardRaid RewardChoice()
+	{
+		UISelectRewardRaid choice = Part<UISelectRewardRaid>("SelectRewardRaid", null, false);
+		choice.labelTimeValue = Part<UILabel>("labelTimeValue", choice.gameObject);
+		choice.extraRewardDesc = Part<UILabel>("extraRewardDesc", choice.gameObject);
+		choice.btnBuyExtraReward = Child("btnBuyExtraReward", choice.gameObject);
+		choice.extraChestState = Part<XSUIState>("ExtraChest", choice.gameObject);
+		ItemFrame("Frame", Child("Open", choice.extraChestState.gameObject, false));
+		choice.rewards = new UIRaidReward[3];
+		for (int i = 0; i < 3; i++)
+		{
+			UIRaidReward reward = Part<UIRaidReward>("Chest", Child("Reward" + (i + 1), choice.gameObject));
+			reward.labelUserName = Part<UILabel>("labelUserName", reward.gameObject);
+			reward.playerState = Part<XSUIState>("PlayerState", reward.gameObject);
+			Child("Empty", reward.playerState.gameObject, false);
+			Frame("Frame", Child("Selected", reward.playerState.gameObject, false));
+			reward.chestState = Part<XSUIState>("ChestState", reward.gameObject);
+			ItemFrame("Frame", Child("Open", reward.chestState.gameObject, false));
+			choice.rewards[i] = reward;
+		}
+		return choice;
 	}
 
 	#endregion
@@ -156,8 +373,7 @@ public class PvpJobsTests : IDisposable
 		Assert.Null(arena.GetEnemyInfo(1));
 
 		Invoke(wait, "OnClickChallenge", wait.gameObject);
-		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(PlayArena)) != null && BattleSystem.Instance != null && BattleSystem.Instance.enemyList.Count > 0, 600));
-		EngineLoop.RunFrames(5);
+		RunUntilPlaySceneIsReady();
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.Single(BattleSystem.Instance.enemyList);
 		List<bool> ends = new List<bool>();
@@ -176,5 +392,242 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(4, arena.rank);
 		Assert.Equal(4, arena.myUserInfo.rankingInList);
 		Assert.Equal(9, me.PStamina);
+	}
+
+	// Multi raid: the master's room opens on the battle manager; a second client joins it and the
+	// master loads the joiner's heroes; the master's challenge starts both, each reaches the
+	// battle server, the play begins once both ask for it and a party's status packet reaches the
+	// other party unchanged.
+	[Fact]
+	public void TwoClientsJoinAMultiRaidRoomAndBothSeeTheStart()
+	{
+		RaidClient joiner = new RaidClient(Other("pvp-joiner", u => u.Characters[0].Exp = 200));
+		User me = LogIn("pvp-master");
+		UIRaid room = RaidRoom();
+		room.gameObject.SetActive(true);
+		Assert.True(EngineLoop.RunUntil(() => room.CurrentState == UIRaid.State.READY, 600));
+		Assert.True(UIRaid.isMaster);
+		Assert.Equal(820004, UIRaid.DungeonID);
+
+		Assert.True(joiner.Link.Connect(server.Api.Battle.IP, server.Api.Battle.ManagerPort));
+		Assert.True(joiner.RunUntil(() => joiner.Link.Socket.IsConnected()));
+		joiner.Link.Sender.EnterChannel(joiner.Account.AccountKey, joiner.Account.User.Key, joiner.Account.SessionKey, (byte)EBattleServerType.Raid, 820004, 0,
+			joiner.Account.User.Nickname, 1, joiner.Account.User.Decks[0].Slots, UIRaid.ChannelID);
+		Assert.True(joiner.RunUntil(() => room.listRaidPartyInfo.Count == 2 && room.listRaidPartyInfo[1].charInfos[0].ID != 0));
+		Assert.Equal(new List<string> { "EnterChannel" }, joiner.Heard);
+		joiner.Heard.Clear();
+		Assert.Equal((int)me.Key, joiner.Members.Single().userKey);
+		UIRaid.RaidPartyInfo joined = room.listRaidPartyInfo[1];
+		Assert.Equal((int)joiner.Account.User.Key, joined.userKey);
+		Assert.Equal(joiner.Account.User.Characters[0].ID, joined.charInfos[0].ID);
+		Assert.Equal(200, joined.charInfos[0].Exp);
+
+		bool played = false;
+		Callback onPlay = () => played = true;
+		Messenger.AddListener("OnPlayBattle", onPlay);
+		try
+		{
+			// Two of three: the party searches for a third, and with no wait set out starts as it is.
+			server.Api.Battle.SearchSeconds = 0;
+			int stamina = me.Stamina;
+			Invoke(room, "OnClickChallenge", room.gameObject);
+			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("StartBattle") && NetworkManager.BattleInterface.IsConnectedToBattleServer()));
+			Assert.Equal(stamina - 5, me.Stamina);
+			Assert.Equal(me.Stamina, Root.Instance.UserInfo.Stamina);
+			RaidInfo raidInfo = GameDataManager.Instance.GetRaidInfo();
+			Assert.Equal(RaidInfo.Mode.Multi, raidInfo.mode);
+			Assert.Equal(joiner.ChannelID, raidInfo.channelID);
+			Assert.Equal(2, raidInfo.listRaidPartyInfo.Count);
+
+			Assert.True(joiner.Link.Connect(joiner.BattleIP, joiner.BattlePort));
+			Assert.True(joiner.RunUntil(() => joiner.Link.Socket.IsConnected()));
+			joiner.Send(Protocol.Packet.EnterChannel, w => w.Write(joiner.ChannelID));
+			Assert.True(joiner.RunUntil(() => Application.loadedLevelName == "10.PlayRaid"));
+			// The play waits for both parties.
+			Assert.True(NetworkManager.BattleInterface.SendPlayBattle());
+			joiner.RunUntil(() => played, 30);
+			Assert.False(played);
+			joiner.Send(Protocol.Packet.PlayBattle, w => { });
+			Assert.True(joiner.RunUntil(() => played && joiner.Heard.Contains("PlayBattle")));
+			Assert.True(raidInfo.isPlay);
+			Assert.Equal(new List<string> { "Search", "StartBattle", "PlayBattle" }, joiner.Heard);
+
+			Assert.True(NetworkManager.BattleInterface.SendPlayBattleP2PPacket_Status(new List<int> { 100, 80 }, 2, 1234));
+			Assert.True(joiner.RunUntil(() => joiner.LastP2P != null));
+			int userKey, type, bossSequence, bossHP;
+			List<int> status;
+			joiner.LastP2P.Read(out userKey);
+			joiner.LastP2P.Read(out type);
+			joiner.LastP2P.Read(out status);
+			joiner.LastP2P.Read(out bossSequence);
+			joiner.LastP2P.Read(out bossHP);
+			Assert.Equal((int)me.Key, userKey);
+			Assert.Equal((int)Protocol.BattleP2PPacketType.RaidStatus, type);
+			Assert.Equal(new List<int> { 100, 80 }, status);
+			Assert.Equal(1234, bossHP);
+		}
+		finally
+		{
+			Messenger.RemoveListener("OnPlayBattle", onPlay);
+			joiner.Link.Shutdown();
+		}
+	}
+
+	// Hero tournament: the user's three defense parties enter it at the last place; the targets
+	// are the places above; the challenge enters against the weakest of them, the saved offense
+	// deck wins the first two rounds in the tournament scene, and the user takes the target's
+	// place as the server swapped them.
+	[Fact]
+	public void HeroTournamentChallengeWinsTwoRoundsAndTakesTheTargetsPlace()
+	{
+		User me = LogIn("pvp-hero", u => { u.AddHero(100001); u.Characters.ForEach(c => c.Exp = 1500); });
+		TournamentInfo info = GameDataManager.Instance.GetTouramentInfo();
+		string[] parties = new string[3];
+		for (int p = 0; p < 3; p++)
+		{
+			CharInfo hero = Root.Instance.UserInfo.GetCharInfoByKey(me.Characters[p].Key);
+			Assert.True(info.defensePartyInfos[p].AddCharInfo(hero));
+			parties[p] = info.defensePartyInfos[p].GetCharacterKeysString();
+		}
+		Call(r => { }, "HeroTournamentService.updateHeroTournamentDefenseDeck", parties[0], parties[1], parties[2], "100,100,100");
+		Call(r => info.SetTournamentInfo((Hashtable)r["myHeroTournamentInfo"], true, true), "HeroTournamentService.getMyHeroTournament");
+		Assert.Equal(4, info.rank);
+		Call(r =>
+		{
+			info.ClearEnemyInfo();
+			foreach (Hashtable enemy in (ArrayList)r["enemyInfos"])
+				info.AddEnemyInfo(enemy);
+			info.SortByRank();
+		}, "HeroTournamentService.getEnemyInfos", info.rank);
+		Assert.Equal(new[] { 1, 2, 3 }, Enumerable.Range(0, info.GetEnemyInfoCount()).Select(i => info.GetEnemyInfoByIndex(i).rank));
+		TournamentInfo target = info.GetEnemyInfoByIndex(2);
+
+		// The offense deck the formation popup saved: one strong hero a party.
+		SettingPrefs.Instance.HERO_TOUNAMENT_DECK = string.Join(";", me.Characters.Take(3).Select(c => c.Key + ",0,0,0,0"));
+		UIHeroTournament window = TournamentWindow();
+		Invoke(window, "OnClickChallengeTarget", RowButton(target.userKey.ToString()));
+		RunUntilIdle();
+		Assert.Same(target, info.GetCurrentTargetTournamentInfo());
+		Assert.Equal(1, me.HeroTournamentEnterCount);
+		Assert.Equal(1, Root.Instance.UserInfo.GetDungeonEnterCount(700102));
+		Assert.NotEqual(0u, target.defensePartyInfos[0].GetCharInfo(0).ID);
+
+		UIHeroTournamentBattleReady ready = window.popupState.GetComponentInChildren<UIHeroTournamentBattleReady>(true);
+		Invoke(ready, "OnClickChallenge", ready.gameObject);
+		RunUntilPlaySceneIsReady();
+		List<bool> ends = new List<bool>();
+		Callback<bool> onEnd = isWin => ends.Add(isWin);
+		Messenger<bool>.AddListener("OnTournamentEnd", onEnd);
+		try
+		{
+			for (int round = 0; round < 2; round++)
+			{
+				if (round == 0)
+					Messenger.Broadcast("OnStartPlayTournament");
+				else
+					Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 5));
+				Assert.Equal(round, info.currentRound);
+				FightToTheEnd();
+			}
+			RunUntilIdle();
+		}
+		finally
+		{
+			Messenger<bool>.RemoveListener("OnTournamentEnd", onEnd);
+		}
+
+		Assert.Equal(new List<bool> { true }, ends);
+		Assert.Equal(2, info.roundWinCount);
+		Assert.Equal(3, me.HeroTournamentRank);
+		Assert.Equal(3, info.rank);
+		Assert.Equal(4, target.rank);
+		Assert.Equal(me.HeroTournamentHistory[0].Target.HeroTournamentRank, target.rank);
+	}
+
+	// Treasure island: the lobby's first look matches the island's fights, weakest deck first;
+	// the island deck beats the first enemy in the treasure scene, the server moves the user on to
+	// the chest, and the beaten enemy and the deck's wounds come back as the fight left them.
+	[Fact]
+	public void TreasureIslandFirstFightIsWonAndTheIslandMovesOn()
+	{
+		Account rival = Other("pvp-weak", u => { u.Decks[0].Slots[1] = 0; u.ArenaTitle = 2; });
+		User me = LogIn("pvp-islander", u => u.Characters.ForEach(c => c.Exp = 1500));
+		UILobbyMain lobby = Part<UILobbyMain>("LobbyMain", null, false);
+		Call(r => Invoke(lobby, "OnNetworkCallback_GetTreasureIsland", r), "TreasureIslandService.getTreasureIsland");
+		TreasureIslandInfo island = Root.Instance.UserInfo.TreasureIslandInfo;
+		Assert.Equal(0, island.Step);
+		TreasureIslandInfo.EnemyUserInfo first = island.GetCurrentEnemyUserInfo();
+		Assert.Equal(rival.User.Key, first.userKey);
+		Assert.Equal(2, first.arenaTitle);
+		Assert.NotNull(island.GetEnemyUserInfoByIndex(TreasureIslandInfo.MAX_BATTLE_COUNT - 1));
+
+		foreach (Character c in me.Characters)
+			Assert.True(island.SetIntoDeck(Root.Instance.UserInfo.GetCharInfoByKey(c.Key)));
+		UITreasureIsland window = Part<UITreasureIsland>("TreasureIsland", null, false);
+		Invoke(window, "OnClickEnterBattle", window.gameObject);
+		RunUntilPlaySceneIsReady();
+		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
+		List<bool> ends = new List<bool>();
+		Callback<bool> onEnd = isWin => ends.Add(isWin);
+		Messenger<bool>.AddListener("OnTreasureEnd", onEnd);
+		try
+		{
+			Messenger.Broadcast("OnStartPlayTreasure");
+			FightToTheEnd();
+			RunUntilIdle();
+		}
+		finally
+		{
+			Messenger<bool>.RemoveListener("OnTreasureEnd", onEnd);
+		}
+
+		Assert.Equal(new List<bool> { true }, ends);
+		Assert.Equal(1, me.TreasureStep);
+		Assert.Equal(1, island.Step);
+		Assert.True(island.IsClearedEnemyUser(island.GetEnemyUserInfoByIndex(0)));
+		Assert.Equal(0, island.GetEnemyUserInfoByIndex(0).enemyCharacterInfo[0].hp);
+		Assert.Equal(2, island.GetMyCharInfoInDeck().Count);
+		Assert.Equal(me.TreasureMyCharacters.Count, island.GetUsedMyCharacterInfoList().Count);
+	}
+
+	// Single raid: the saved deck fills the parties, the challenge enters the raid (its stamina
+	// spent), the parties beat the boss in the raid scene, the chest picked in the reward choice is
+	// the one the server gives, and the user's exp and items follow the server's answer.
+	[Fact]
+	public void SingleRaidIsClearedAndTheChosenChestIsGiven()
+	{
+		User me = LogIn("pvp-raider", u => u.Characters.ForEach(c => c.Exp = 1500));
+		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
+		UISingleRaid window = SingleRaidWindow();
+		window.Set(820001);
+		window.gameObject.SetActive(true);
+		Assert.Equal(2, window.partyInfos[0].GetCharCount());
+		int stamina = me.Stamina;
+		Invoke(window, "OnClickChallenge", window.gameObject);
+		RunUntilPlaySceneIsReady();
+		Assert.Equal(stamina - 5, me.Stamina);
+		Assert.Equal(me.Stamina, Root.Instance.UserInfo.Stamina);
+		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
+		Assert.IsAssignableFrom<BattleActorRaidMonster>(BattleSystem.Instance.enemyList[0]);
+
+		// The raid screen's ready sequence: the parties walk up, the boss shows, the fight starts.
+		Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", 0f, MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger<string>.Broadcast("OnChangeRaidMonsterState", "Show", MessengerMode.DONT_REQUIRE_LISTENER);
+		FightToTheEnd();
+		Assert.True(BattleSystem.Instance.allyList.Exists(a => a.hp < a.maxHp));
+		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
+
+		UISelectRewardRaid choice = RewardChoice();
+		choice.gameObject.SetActive(true);
+		Invoke(choice, "OnSelectChest", choice.rewards[1].gameObject);
+		Assert.Equal((int)me.Key, choice.rewards[1].SelectedUserKey);
+		int exp = me.Exp;
+		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("RaidService.finishRaid") && NetworkManager.Instance.IsEmptyRequest(), 30 * 8));
+		Assert.Equal(exp + 5, me.Exp);
+		Assert.Equal(me.Exp, Root.Instance.UserInfo.Exp);
+		string[] chest = me.Stacks.Where(st => st.Count > 0).Select(st => st.ID + "," + st.Count).ToArray();
+		Assert.Single(chest);
+		Assert.Equal(uint.Parse(chest[0].Split(',')[0]), choice.rewards[1].chestState.GetActive().GetComponentInChildren<UIItemFrame>().GetID());
 	}
 }
