@@ -28,6 +28,8 @@ public class AdventureJobsTests : IDisposable
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
+		// No hot time runs on (a dungeon buff would offer automatic play to later tests).
+		HotTime.Sync(new System.Collections.ArrayList());
 		// The art goes back to blank placeholders, as later tests find it.
 		foreach (string path in ArtPaths)
 			UnityEngine.Object.DestroyImmediate(Resources.Load(path), true);
