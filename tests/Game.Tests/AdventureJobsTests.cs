@@ -310,6 +310,49 @@ DungeonEvent/View/Detail -";
 		Assert.Equal(30, user.Stamina);
 	}
 
+	// A special event's dungeon is cleared once an event: the event screen enters it with the
+	// event's key, the clear records the area on both sides, and the event screen then holds the
+	// next entry back; a client that has not recorded the clear is refused by the server.
+	[Fact]
+	public void SpecialEventDungeonIsClearedOnceAnEvent()
+	{
+		User user = ToLobby();
+		BuildArt();
+		LoadWindows(SelectAlly + DungeonEvent);
+		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
+		events.gameObject.SetActive(true);
+		EngineLoop.RunFrames(3);
+		events.SendMessage("OnClickEventItem", new GameObject("2"));
+		Assert.Equal(1, events.CurrentGameDungeonInfo.remainCount);
+		events.SendMessage("OnClickEnter", events.gameObject);
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.Equal(2u, GameDataManager.Instance.GetBattleInfo().eventDungeon.eventKey);
+		WinTheBattle();
+		ConfirmTheCard();
+		Assert.True(user.ClearedAreas.ContainsKey(710001));
+		Home();
+
+		LoadWindows(SelectAlly + DungeonEvent);
+		events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
+		events.gameObject.SetActive(true);
+		EngineLoop.RunFrames(3);
+		events.SendMessage("OnClickEventItem", new GameObject("2"));
+		Assert.Equal(0, events.CurrentGameDungeonInfo.remainCount);
+		events.SendMessage("OnClickEnter", events.gameObject);
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Single(host.Server.Calls, "DungeonService.enterDungeon");
+
+		Box().gameObject.SetActive(false);
+		GameDataManager.Instance.SettingClearedDungeonIDs(new System.Collections.Hashtable { { "clearedDungeonIDs", new System.Collections.ArrayList() } });
+		events.SendMessage("OnClickEnter", events.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.FindAll(c => c == "DungeonService.enterDungeon").Count == 2 && NetworkManager.Instance.IsEmptyRequest(), 300));
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Equal("04.Lobby", Application.loadedLevelName);
+		Assert.Equal(27, user.Stamina);
+	}
+
 	// Progress only moves forward: clearing an earlier stage again leaves the furthest stage
 	// where it was, on the server and in UserInfo.
 	[Fact]
