@@ -10,9 +10,10 @@ using Xunit;
 
 /// <summary>
 /// The guild jobs against the game server stand-in: create, join, members and permissions, board,
-/// skills, ranking, raid and siege entry and result. The guild window opens as the lobby opens
-/// it; each action then sends the call its handler sends, answered by GuildDef.NetworkCallback's
-/// own callback.
+/// skills, ranking, raid and siege entry and result. Each user comes to the lobby through the
+/// Player and opens the guild window; the window's handlers run where the window has their parts,
+/// elsewhere the test sends the call the handler sends, answered by GuildDef.NetworkCallback's own
+/// callback.
 /// </summary>
 public class GuildJobsTests : IDisposable
 {
@@ -85,7 +86,6 @@ public class GuildJobsTests : IDisposable
 	/// <summary>Sends a call the way the guild screen sends it, with the named GuildDef.NetworkCallback callback, and waits for the reply.</summary>
 	void Send(string callback, string api, params object[] args)
 	{
-		int before = server.Calls.Count;
 		Action<Hashtable> done = (Action<Hashtable>)Delegate.CreateDelegate(typeof(Action<Hashtable>), CallbackType.GetMethod(callback));
 		bool replied = false;
 		NetworkManager.Instance.Call(r => { replied = true; done(r); }, r => replied = true, api, args);
@@ -100,6 +100,7 @@ public class GuildJobsTests : IDisposable
 		Settle();
 	}
 
+	/// <summary>A property or field of a GuildDef object (internal to the game, so read by reflection); a type for a static one.</summary>
 	static object Get(object target, string name)
 	{
 		Type type = target as Type ?? target.GetType();
@@ -118,14 +119,42 @@ public class GuildJobsTests : IDisposable
 		return ((IEnumerable)Get(guild, "members")).Cast<object>().Select(m => (uint)Get(m, "key")).ToList();
 	}
 
-	#endregion
+	void Click(string handler)
+	{
+		ui.SendMessage(handler, ui.gameObject);
+		Settle();
+	}
 
+	/// <summary>The create tab: types the guild's name and taps create; returns the new guild's key.</summary>
+	uint CreateGuild(string name)
+	{
+		Click("OnClickTabCreate");
+		Part(ui.uiOfficeTabState.gameObject, "Create/NickName/imgEditbox").GetComponent<UIInput>().text = name;
+		Click("OnClickCreateGuild");
+		return (uint)Get(MyGuild, "key");
+	}
+
+	/// <summary>Taps the request button of a guild's row in the office search list (the list names each row after its guild).</summary>
+	void Request(uint guildKey)
+	{
+		Transform row = ui.uiOfficeTabState.transform.Search(guildKey.ToString());
+		Assert.NotNull(row);
+		GameObject button = Part(row.gameObject, "Func/btnRequest");
+		int calls = server.Calls.Count;
+		ui.SendMessage("OnClickRequest", button);
+		EngineLoop.RunUntil(() => server.Calls.Count > calls, 30);
+		Settle();
+	}
+
+	/// <summary>A part of the guild window (see the lobby scene).</summary>
 	static GameObject Part(GameObject parent, string path)
 	{
 		Transform part = parent.transform.Find(path);
 		Assert.NotNull(part);
 		return part.gameObject;
 	}
+
+	#endregion
 
 	// Creating a guild spends its cost and the creator's guild shows them as master; a second
 	// user finds it among the recommended guilds, joins it (it is open) and finds both in the
@@ -137,17 +166,16 @@ public class GuildJobsTests : IDisposable
 		uint masterKey = Root.Instance.UserInfo.Key;
 		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
 
-		Send("CreateGuild", "GuildService.createGuild", "Knights", "SaintWest", "Welcome", "ko");
+		uint guildKey = CreateGuild("Knights");
 		Assert.Equal(10000 - 1000, Root.Instance.UserInfo.Gold);
 		Assert.Equal(GuildDef.View.Main, ui.CurrentView);
 		Assert.Equal(masterKey, (uint)Get(MyGuild, "masterKey"));
 		Assert.True((bool)Get(GuildType, "isMaster"));
-		uint guildKey = (uint)Get(MyGuild, "key");
 
 		Login("member");
 		IList found = (IList)DataRef((int)GuildDef.View.Office, (int)GuildDef.OfficeTab.Search, typeof(List<>).MakeGenericType(GuildType));
 		Assert.Equal("Knights", (string)Get(found.Cast<object>().Single(), "name"));
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 		Assert.Equal(GuildDef.View.Main, ui.CurrentView);
 		Assert.Equal(new[] { masterKey, Root.Instance.UserInfo.Key }.OrderBy(k => k), MemberKeys(MyGuild).OrderBy(k => k));
 		Assert.False((bool)Get(GuildType, "isMaster"));
@@ -157,13 +185,6 @@ public class GuildJobsTests : IDisposable
 		Assert.False((bool)Get(GuildType, "isExist"));
 		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
 		Assert.Equal(new[] { masterKey }, server.Api.Guilds.Get(guildKey).Members.Select(m => m.UserKey));
-	}
-
-	/// <summary>Creates a guild for the user logged in and returns its key.</summary>
-	uint CreateGuild(string name)
-	{
-		Send("CreateGuild", "GuildService.createGuild", name, "SaintWest", "Welcome", "ko");
-		return (uint)Get(MyGuild, "key");
 	}
 
 	object DataRef(int view, int tab, Type type)
@@ -187,7 +208,7 @@ public class GuildJobsTests : IDisposable
 
 		Login("applicant");
 		uint applicantKey = Root.Instance.UserInfo.Key;
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 		Assert.False((bool)Get(GuildType, "isExist"));
 		IList requests = (IList)DataRef((int)GuildDef.View.Office, (int)GuildDef.OfficeTab.Request, typeof(List<>).MakeGenericType(GuildType));
 		Assert.Equal(guildKey, (uint)Get(requests.Cast<object>().Single(), "key"));
@@ -221,18 +242,6 @@ public class GuildJobsTests : IDisposable
 		Login("applicant", () => inGuild = (bool)Get(GuildType, "isExist"));
 		Assert.False(inGuild);
 		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
-	}
-
-	/// <summary>Taps the request button of a guild's row in the office search list (the list names each row after its guild).</summary>
-	void Request(uint guildKey)
-	{
-		Transform row = ui.uiOfficeTabState.transform.Search(guildKey.ToString());
-		Assert.NotNull(row);
-		GameObject button = Part(row.gameObject, "Func/btnRequest");
-		int calls = server.Calls.Count;
-		ui.SendMessage("OnClickRequest", button);
-		EngineLoop.RunUntil(() => server.Calls.Count > calls, 30);
-		Settle();
 	}
 
 	// A user may keep at most maxes.guildSignUp requests to guilds that ask for permission: the
@@ -298,7 +307,7 @@ public class GuildJobsTests : IDisposable
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		Login("member");
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 		Post("hello from a member");
 		System.Threading.Thread.Sleep(1100);
 
@@ -309,12 +318,6 @@ public class GuildJobsTests : IDisposable
 		Login("member");
 		Post("thanks");
 		Assert.Equal(new[] { "thanks delete edit", "welcome", "hello from a member delete edit" }, BoardSlots());
-	}
-
-	void Click(string handler)
-	{
-		ui.SendMessage(handler, ui.gameObject);
-		Settle();
 	}
 
 	// Attendance brings the guild GP once a day; the master spends it on the AddMember skill,
@@ -351,7 +354,7 @@ public class GuildJobsTests : IDisposable
 		uint c = CreateGuild("C");
 		Click("OnClickAttendance");
 		Login("c2");
-		Send("ApplySignUp", "GuildService.applySignUp", c);
+		Request(c);
 		Click("OnClickAttendance");
 
 		Login("b");
@@ -414,12 +417,12 @@ public class GuildJobsTests : IDisposable
 
 		Login("fighter");
 		uint fighter = Root.Instance.UserInfo.Key;
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
 		FinishBattle<BattleSystemSiege, UISiegeResult>(2500);
 		Login("idle");
 		uint idle = Root.Instance.UserInfo.Key;
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 
 		Login("master");
 		ui.SetView(GuildDef.View.Siege);
@@ -453,7 +456,7 @@ public class GuildJobsTests : IDisposable
 		FinishBattle<BattleSystemRaid, UIRaidResult>(2500);
 		Assert.Equal(2500u, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));
 		Login("fighter");
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
 		FinishBattle<BattleSystemRaid, UIRaidResult>(800);
 
