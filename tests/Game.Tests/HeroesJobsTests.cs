@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using GamePlayer;
 using GameServerStandIn;
@@ -26,9 +25,29 @@ public class HeroesJobsTests : IDisposable
 
 	public void Dispose()
 	{
+		foreach (Action remove in listeners)
+			remove();
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
+	}
+
+	readonly List<Action> listeners = new List<Action>();
+
+	/// <summary>
+	/// Stands in for a screen of the lobby that listens to a message the screen under test sends
+	/// (the unit screen's list and state, the top menu); removed when the test ends.
+	/// </summary>
+	void Listen<T>(string message, Callback<T> handler)
+	{
+		Messenger<T>.AddListener(message, handler);
+		listeners.Add(() => Messenger<T>.RemoveListener(message, handler));
+	}
+
+	void Listen(string message, Callback handler)
+	{
+		Messenger.AddListener(message, handler);
+		listeners.Add(() => Messenger.RemoveListener(message, handler));
 	}
 
 	/// <summary>
@@ -58,11 +77,6 @@ public class HeroesJobsTests : IDisposable
 	void RunUntilIdle()
 	{
 		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 2000));
-	}
-
-	static T Screen<T>(string name) where T : Component
-	{
-		return new GameObject(name).AddComponent<T>();
 	}
 
 	/// <summary>A component on a new object under parent, the object inactive when asked (no Awake or OnEnable yet).</summary>
@@ -129,15 +143,20 @@ public class HeroesJobsTests : IDisposable
 		return list;
 	}
 
-	/// <summary>A list cell named after a key, two levels above the tapped button, as the lists name their rows.</summary>
-	static GameObject Cell(uint key)
+	/// <summary>
+	/// What the player taps in a list: an object depth levels below the row, which the lists name
+	/// after the key or index the row shows.
+	/// </summary>
+	static GameObject Cell(uint key, int depth = 2)
 	{
-		GameObject row = new GameObject(key.ToString());
-		GameObject frame = new GameObject("Frame");
-		frame.transform.parent = row.transform;
-		GameObject button = new GameObject("Button");
-		button.transform.parent = frame.transform;
-		return button;
+		GameObject go = new GameObject(key.ToString());
+		for (int i = 0; i < depth; i++)
+		{
+			GameObject child = new GameObject("Part" + i);
+			child.transform.parent = go.transform;
+			go = child;
+		}
+		return go;
 	}
 
 	CharInfo Hero(Character c)
@@ -214,7 +233,7 @@ public class HeroesJobsTests : IDisposable
 		upgrade.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
 		upgrade.gameObject.SetActive(true);
 		List<UIUnit.State> unitStates = new List<UIUnit.State>();
-		Messenger<UIUnit.State>.AddListener("OnChangeState", unitStates.Add);
+		Listen<UIUnit.State>("OnChangeState", unitStates.Add);
 		EngineLoop.RunFrames(2);
 		Assert.Equal("1000", upgrade.labelDoUpgrade.text);
 
@@ -236,8 +255,8 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character target = null, material = null;
 		LogIn(user => { target = user.AddHero(100021); material = user.AddHero(100021); });
-		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
-		Messenger.AddListener("OnRefreshTopMenu", () => { });
+		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
+		Listen("OnRefreshTopMenu", () => { });
 		UIUnit unit = Part<UIUnit>("Unit", null, false);
 		unit.SelectedCharacterInfo = Hero(target);
 		UISuperEnchant superEnchant = Part<UISuperEnchant>("SuperEnchant", null, false);
@@ -274,7 +293,7 @@ public class HeroesJobsTests : IDisposable
 			material = user.AddHero(100009);
 			target.EnchantCount = material.EnchantCount = 5;
 		});
-		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
 		UIUnit unit = Part<UIUnit>("Unit", null, false);
 		unit.SelectedCharacterInfo = Hero(target);
 		Assert.True(UICombine.CanBeMaterialFirst(Hero(target)));
@@ -322,7 +341,7 @@ public class HeroesJobsTests : IDisposable
 		memorize.gameObject.SetActive(true);
 
 		foreach (uint id in new uint[] { 2200223, 2200223, 2200220 })
-			memorize.SendMessage("OnClickSelectMaterial", Cell(id).transform.parent.gameObject);
+			memorize.SendMessage("OnClickSelectMaterial", Cell(id, 1));
 		Assert.Equal("300", memorize.labelCost.text);
 		memorize.SendMessage("OnClickCraft", memorize.btnCombine);
 		RunUntilIdle();
@@ -464,8 +483,8 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character extra = null;
 		User u = LogIn(user => extra = user.AddHero(100009));
-		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
-		UIUnitSell sell = Screen<UIUnitSell>("Sell");
+		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
+		UIUnitSell sell = Part<UIUnitSell>("Sell");
 
 		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Root.Instance.UserInfo.GetCharInfoByKey(extra.Key));
 		sell.SendMessage("OnClickSell", sell.gameObject);
@@ -573,7 +592,7 @@ public class HeroesJobsTests : IDisposable
 		Call(enchant, "BuildMaterialList", true);
 
 		foreach (int index in new[] { 0, 1, 1 })
-			Call(enchant, "OnClickItemList", Cell((uint)index).transform.parent.gameObject);
+			Call(enchant, "OnClickItemList", Cell((uint)index, 1));
 		Assert.Equal("+1", enchant.labelEnchantCount.text);
 		Assert.Equal("300", enchant.labelGold.text);
 		Call(enchant, "OnClickEnchant", enchant.gameObject);
@@ -678,8 +697,8 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(100, u.Characters[0].Exp);
 	}
 
-	// Navigation: the material's page lists the stages that drop it, by stage; a stage the player
-	// has not opened yet answers with the lock message.
+	// Navigation: the material's page lists the stages that drop it (two story stages and a raid's
+	// chest), by stage; a stage the player has not opened yet answers with the lock message.
 	[Fact]
 	public void NavigateListsTheStagesThatDropTheMaterial()
 	{
@@ -695,7 +714,7 @@ public class HeroesJobsTests : IDisposable
 
 		navigate.Refresh();
 		List<DataDungeon> stages = (List<DataDungeon>)typeof(UIMaterialNavigate).GetField("dungeonList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigate);
-		Assert.Equal(new uint[] { 800002, 800003 }, stages.ConvertAll(d => d.GetID()));
+		Assert.Equal(new uint[] { 800002, 800003, 820001 }, stages.ConvertAll(d => d.GetID()));
 		Assert.Equal(Localization.Localize("UI_LABEL_ITEM_MATERIAL_NAVIGATE_DESC"), navigate.labelDesc.text);
 
 		Call(navigate, "OnClickDungeon", new GameObject("800003"));
@@ -716,11 +735,7 @@ public class HeroesJobsTests : IDisposable
 		typeof(UIJewel).GetProperty("character").SetValue(jewel, hero);
 		typeof(UIJewel).Assembly.GetType("JewelDef.CallBackBase").GetField("ui").SetValue(null, jewel);
 		Set(jewel, "jewels", Root.Instance.UserInfo.GetJewelItemList());
-		GameObject socketButton = Cell(0);
-		GameObject cell = socketButton.transform.parent.gameObject;
-		socketButton = new GameObject("btnSocket");
-		socketButton.transform.parent = new GameObject("Button").transform;
-		socketButton.transform.parent.parent = cell.transform;
+		GameObject socketButton = Cell(0, 3);
 
 		Call(jewel, "OnClickSocket", socketButton);
 		Yes();
@@ -767,8 +782,8 @@ public class HeroesJobsTests : IDisposable
 		Character hero = null;
 		User u = LogIn(user => hero = user.AddHero(100001));
 		List<UIUnit.State> unitStates = new List<UIUnit.State>();
-		Messenger<UIUnit.State>.AddListener("OnChangeState", unitStates.Add);
-		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		Listen<UIUnit.State>("OnChangeState", unitStates.Add);
+		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
 		UIUnit unit = Part<UIUnit>("Unit", null, false);
 		unit.SelectedCharacterInfo = Hero(hero);
 		UIFormation formation = FormationPanel(unit);
@@ -792,7 +807,7 @@ public class HeroesJobsTests : IDisposable
 	public void BoughtDeckCanBeSelected()
 	{
 		User u = LogIn();
-		Messenger<ECharacterListAlign>.AddListener("OnRefreshInventoryList", align => { });
+		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
 		UIFormation formation = FormationPanel(Part<UIUnit>("Unit", null, false));
 
 		Call(formation, "OnClickAddDeckCount", formation.gameObject);
@@ -902,7 +917,7 @@ public class HeroesJobsTests : IDisposable
 		Call(enchant, "BuildMaterialList", true);
 
 		for (int i = 0; i < 4; i++)
-			Call(enchant, "OnClickItemList", Cell(0).transform.parent.gameObject);
+			Call(enchant, "OnClickItemList", Cell(0, 1));
 
 		Assert.Equal("+1", enchant.labelEnchantCount.text);
 		Assert.Equal("33%", enchant.labelExp.text);
