@@ -317,6 +317,12 @@ public class BattleSystem : MonoBehaviour
 		if (sender != null && sender.actorSide == EActorSide.Ally)
 		{
 			record.AddAttackedAmount(dealt);
+			// The guild siege and the guild raid score the damage dealt (their HUDs show it, their
+			// results send it).
+			if (this is BattleSystemSiege || (this is BattleSystemRaid && GameDataManager.Instance.GetRaidInfo().mode == RaidInfo.Mode.Guild))
+			{
+				GuildDef.Siege.Record.instance.AddDamage(dealt);
+			}
 		}
 		if (target.actorSide == EActorSide.Ally)
 		{

@@ -22,7 +22,7 @@ namespace GamePlayer
 			EngineLoop.Scenes["10.PlayTreasure"] = () => Play<PlayTreasure, BattleSystemTreasure>("PlayTreasure", (p, b) => p.battleSystem = b);
 		}
 
-		private static void Play<TPlay, TBattle>(string name, Action<TPlay, TBattle> wire) where TPlay : MonoBehaviour where TBattle : BattleSystem
+		internal static void Play<TPlay, TBattle>(string name, Action<TPlay, TBattle> wire) where TPlay : MonoBehaviour where TBattle : BattleSystem
 		{
 			GameObject scene = new GameObject("[Scene] " + name);
 			scene.SetActive(false);

@@ -22,6 +22,7 @@ namespace GamePlayer
 			}
 			AdventureScenes.Register();
 			PvpScenes.Register();
+			GuildScenes.Register();
 		}
 
 		/// <summary>

@@ -36,6 +36,7 @@ public class GuildJobsTests : IDisposable
 
 	public void Dispose()
 	{
+		PvpArt.Clear();
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
@@ -393,27 +394,61 @@ public class GuildJobsTests : IDisposable
 		Click("OnClickEnterSiege");
 	}
 
+	GameObject playedPhase;
+
+	/// <summary>
+	/// The siege battle, fought as its scene plays it: each phase of the siege HUD, once shown,
+	/// sends the HUD what its animation ends with, until the result comes up.
+	/// </summary>
+	void FightSiege()
+	{
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlaySiegeBattle", 300));
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			UISiegeMain hud = UIWindowManager.Instance.GetUIWindowComponent<UISiegeMain>("SiegeMain");
+			GameObject phase = hud == null ? null : hud.battleState.GetActive();
+			if (phase != null && phase != playedPhase)
+			{
+				playedPhase = phase;
+				string[] messages = phase.name == "01.Ready" ? new[] { "OnEnableBattleSystem", "OnReadyStartBattle" }
+					: phase.name == "02.CameraWalk" ? new[] { "OnAllyMoveToPoint", "OnReleaseFocus", "OnReadyStartBattle" }
+					: phase.name == "03.StartBattle" ? new[] { "OnStartBattle" } : new string[0];
+				foreach (string message in messages)
+					hud.SendMessage(message, phase);
+			}
+			return UIWindowManager.Instance.IsShow("SiegeResult");
+		}, 30 * 60));
+		Settle();
+	}
+
 	static string Today(string prefix)
 	{
 		return prefix + TimeHelper.DayOfWeek("guildSiegeWarfareResetHour").ToUpper() + "_01";
 	}
 
-	// Entering the siege sets up the day's siege battle with the siege deck; the result window
-	// sends the battle's score. The results rank the members who fought (those who did not get no
-	// rank) and grade the guild by its total; the next day's reward pays silver by the grade the day before reached, once.
+	// Entering the siege loads the day's siege battle with the siege deck; the battle is fought
+	// and its result window sends the damage dealt as the score; the siege button brings the user
+	// back to the guild's siege view. The results rank the members who fought (those who did not
+	// get no rank) and grade the guild by its total; the next day's reward pays silver by the
+	// grade the day before reached, once.
 	[Fact]
-	public void SiegeScoresRankMembersAndGradeTheReward()
+	public void SiegeIsFoughtAndItsScoresRankMembersAndGradeTheReward()
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		uint master = Root.Instance.UserInfo.Key;
+		PvpArt.BuildArt();
 		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
-		Assert.Equal("10.PlaySiegeBattle", SceneManager.Instance.CurrentSceneName);
 		BattleInfo battle = GameDataManager.Instance.GetBattleInfo();
 		Assert.Equal(DataDungeon.GetIDByEnumID(Today("GUILD_")), battle.ID);
 		Assert.Equal(Root.Instance.UserInfo.characterList[0].Key, battle.DeckInfo.GetCharInfo(0).Key);
-
-		FinishBattle<BattleSystemSiege, UISiegeResult>(1500);
+		FightSiege();
+		uint fought = server.Api.Guilds.Get(guildKey).Member(master).SiegeWarfareScore;
+		Assert.Equal(60u, fought);
+		UIWindowManager.Instance.GetUIWindow("SiegeResult").SendMessage("OnClickSiege", UIWindowManager.Instance.GetUIWindow("SiegeResult").gameObject);
+		Assert.True(host.RunToLobby(600));
+		ui = UIWindowManager.Instance.GetUIWindowComponent<UIGuild>("Guild");
+		Assert.True(EngineLoop.RunUntil(() => ui.gameObject.activeSelf && ui.CurrentView == GuildDef.View.Siege, 300));
 
 		Login("fighter");
 		uint fighter = Root.Instance.UserInfo.Key;
@@ -429,8 +464,8 @@ public class GuildJobsTests : IDisposable
 		Settle();
 		Dictionary<uint, int> ranks = ((IEnumerable)Get(MyGuild, "members")).Cast<object>().ToDictionary(m => (uint)Get(m, "key"), m => (int)Get(Get(m, "siege"), "rank"));
 		Assert.Equal(new Dictionary<uint, int> { { fighter, 1 }, { master, 2 }, { idle, 0 } }, ranks);
-		Assert.Equal(4000u, (uint)Get(MyGuild, "currentSiegeScore"));
-		Assert.Equal(EGrade.C, (EGrade)Get(MyGuild, "currentSiegeGrade"));
+		Assert.Equal(2560u, (uint)Get(MyGuild, "currentSiegeScore"));
+		Assert.Equal(EGrade.D, (EGrade)Get(MyGuild, "currentSiegeGrade"));
 
 		server.Api.Guilds.Get(guildKey).BeforeSiegeWarfareScore = 3500;
 		Login("master");
