@@ -367,9 +367,8 @@ public class GuildJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The end of a guild battle in its scene: the battle system, the damage the battle recorded
-	/// (GuildDef.Siege.Record, which the battle code does not feed yet) and the result window,
-	/// which sends the result.
+	/// The end of a guild battle without fighting it: the battle system, the damage a fight would
+	/// have recorded (GuildDef.Siege.Record) and the result window, which sends the result.
 	/// </summary>
 	void FinishBattle<TBattle, TResult>(int damage) where TBattle : BattleSystem where TResult : Component
 	{
