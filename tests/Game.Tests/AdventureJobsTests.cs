@@ -28,6 +28,8 @@ public class AdventureJobsTests : IDisposable
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
+		// No hot time runs on (a dungeon buff would offer automatic play to later tests).
+		HotTime.Sync(new System.Collections.ArrayList());
 		// The art goes back to blank placeholders, as later tests find it.
 		foreach (string path in ArtPaths)
 			UnityEngine.Object.DestroyImmediate(Resources.Load(path), true);
@@ -36,7 +38,7 @@ public class AdventureJobsTests : IDisposable
 	static readonly string[] ArtPaths =
 	{
 		PathDefine.BATTLE + "BattleActor", "Prefab/Character/None/TestFighter",
-		"Prefab/Character/Human/Human_Rachel01", "Prefab/Character/Human/Human_Baraka01", "Prefab/Character/Goblin/Goblin_Warrior01",
+		"Prefab/Character/Human/Human_Rachel01", "Prefab/Character/Human/Human_Baraka01", "Prefab/Character/Goblin/Goblin_Warrior01", "Prefab/Character/Goblin/Goblin_Boss01",
 		"Prefab/Effect/UI/Eff_DamageAmountUI", "Prefab/Effect/UI/Eff_DamageAmountCriticalUI", "Prefab/Effect/UI/Eff_DamageAmountSkillUI",
 		"Prefab/Effect/Play/Eff_DropItem", "Prefab/Effect/Play/Eff_DropGold", "Prefab/Effect/UI/Eff_DropItemUI", "Prefab/Effect/UI/Eff_DropGoldUI",
 	};
@@ -93,12 +95,19 @@ DailyDungeon/MonsterItem -
 DailyDungeon/MonsterItem/Frame          UICharacterFrameLow element=@./Element
 DailyDungeon/MonsterItem/Frame/Element  XSUIState";
 
+	// The event dungeon screen: its list and detail views.
+	const string DungeonEvent = @"
+DungeonEvent -                          UIWindow UIDungeonEvent uiViewState=@./View
+DungeonEvent/View                       XSUIState
+DungeonEvent/View/Lobby -
+DungeonEvent/View/Detail -";
+
 	// The fighters' art (BattleTests' fighter) at the deck's and the goblin's prefab paths, and
 	// the drops a fallen monster leaves.
 	static void BuildArt()
 	{
 		BattleTests.BuildPrefabs();
-		foreach (string model in new[] { "Human/Human_Rachel01", "Human/Human_Baraka01", "Goblin/Goblin_Warrior01" })
+		foreach (string model in new[] { "Human/Human_Rachel01", "Human/Human_Baraka01", "Goblin/Goblin_Warrior01", "Goblin/Goblin_Boss01" })
 			BattleTests.BuildModel("Prefab/Character/" + model);
 		foreach (string drop in new[] { "Eff_DropItem", "Eff_DropGold" })
 		{
@@ -229,5 +238,152 @@ DailyDungeon/MonsterItem/Frame/Element  XSUIState";
 		daily.gameObject.SetActive(true);
 		Assert.Equal(2, daily.remainEnterCount);
 		Assert.Equal(28, Root.Instance.UserInfo.Stamina);
+	}
+
+	static MessageBox Box()
+	{
+		return Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
+	}
+
+	// Runs until the entry call has been answered.
+	void AnswerEntry()
+	{
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonService.enterDungeon") && NetworkManager.Instance.IsEmptyRequest(), 300));
+		EngineLoop.RunFrames(10);
+	}
+
+	// Stamina: the enter button holds the entry back when the stage costs more than the user
+	// has; a server that finds the stamina short refuses the entry and takes nothing.
+	[Fact]
+	public void EntryNeedsTheStageStamina()
+	{
+		User user = ToLobby();
+		LoadWindows(SelectAlly);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		Root.Instance.UserInfo.Stamina = 0;
+		ally.Set(800001);
+		ally.OnQuickStart();
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.DoesNotContain("DungeonService.enterDungeon", host.Server.Calls);
+
+		Box().gameObject.SetActive(false);
+		Root.Instance.UserInfo.Stamina = 30;
+		user.Stamina = 0;
+		ally.OnQuickStart();
+		AnswerEntry();
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Equal("04.Lobby", Application.loadedLevelName);
+		Assert.Equal(0, user.Stamina);
+		Assert.Equal(0u, user.PlayingDungeonID);
+	}
+
+	// The event's entries: with the day's entries used, the event screen holds the entry back; a
+	// client that has not counted them is refused by the server, which counts no more.
+	[Fact]
+	public void EventDungeonStopsAtItsDailyEntries()
+	{
+		User user = ToLobby();
+		user.AreaEntries[710002] = new AreaEntries { EnterCount = 2, Updated = DateTime.Now };
+		NetworkManager.Instance.ReturnToIntro();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		Assert.True(host.RunToLobby(3000));
+		LoadWindows(SelectAlly + DungeonEvent);
+		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
+		events.gameObject.SetActive(true);
+		EngineLoop.RunFrames(3);
+		events.SendMessage("OnClickEventItem", new GameObject("1"));
+		Assert.Equal(840003u, events.CurrentDungeonID);
+		Assert.Equal(0, events.CurrentGameDungeonInfo.remainCount);
+		events.SendMessage("OnClickEnter", events.gameObject);
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.DoesNotContain("DungeonService.enterDungeon", host.Server.Calls);
+
+		Box().gameObject.SetActive(false);
+		Root.Instance.UserInfo.DungeonRetry = null;
+		events.SendMessage("OnClickEnter", events.gameObject);
+		AnswerEntry();
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Equal("04.Lobby", Application.loadedLevelName);
+		Assert.Equal(2, user.AreaEntries[710002].EnterCount);
+		Assert.Equal(30, user.Stamina);
+	}
+
+	// Progress only moves forward: clearing an earlier stage again leaves the furthest stage
+	// where it was, on the server and in UserInfo.
+	[Fact]
+	public void ReplayOfAnEarlierStageKeepsTheFurthestStage()
+	{
+		User user = ToLobby();
+		BuildArt();
+		user.LastDungeonID = 800003;
+		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800003);
+		LoadWindows(SelectAlly);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800001);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		WinTheBattle();
+		ConfirmTheCard();
+		Assert.Equal(800003, user.LastDungeonID);
+		Assert.Equal(800003, Root.Instance.UserInfo.LastDungeonID);
+		Assert.Equal(10300, user.Gold);
+	}
+
+	// A lost battle: the defeat screen comes up, leaving it ends the run on the server with the
+	// stamina spent and no reward, back in the lobby.
+	[Fact]
+	public void LostBattleEndsTheRunWithoutReward()
+	{
+		User user = ToLobby();
+		BuildArt();
+		LoadWindows(SelectAlly);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800004);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return UIWindowManager.Instance.IsShow("BattleDefeat"); }, 30 * 60));
+		Assert.Equal(800004u, user.PlayingDungeonID);
+
+		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickHome");
+		Assert.True(host.RunToLobby(600));
+		Assert.Contains("DungeonService.exitDungeon", host.Server.Calls);
+		Assert.Equal(0u, user.PlayingDungeonID);
+		Assert.Equal(29, user.Stamina);
+		Assert.Equal(10000, user.Gold);
+		Assert.Equal(10000, Root.Instance.UserInfo.Gold);
+	}
+
+	// Hot time: the chat server's keep-alive brings the current events; a dungeon gold buff still
+	// running shows its rate, one already over is dropped, and a dungeon event joins the event
+	// dungeons with its area's stages. The list replaces the events known before.
+	[Fact]
+	public void HotTimeFollowsTheChatServersEvents()
+	{
+		ToLobby();
+		Assert.NotNull(HotTimeDungeon.GetEvent(1));
+		string later = TimeHelper.GetServerCurrentTime().AddHours(2).ToString(Api.TimeFormat);
+		string earlier = TimeHelper.GetServerCurrentTime().AddHours(-1).ToString(Api.TimeFormat);
+		string events = "[" +
+			Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "," +
+			Event(1, (int)ECompletionType.BuffDungeonUserExp, 502, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"30\\\"}", earlier) + "," +
+			Event(2, 0, 503, "710002", later) + "]";
+		NetworkManager.ChatInterface.OnKeepAlive(0, 0, events, string.Empty, false);
+
+		Assert.True(HotTime.isExist(ECompletionType.BuffDungeonGold));
+		Assert.Equal(50, HotTime.GetRate(ECompletionType.BuffDungeonGold));
+		Assert.False(HotTime.isExist(ECompletionType.BuffDungeonUserExp));
+		Assert.Null(HotTimeDungeon.GetEvent(1));
+		GameDungeonInfo hotTimeDungeon = HotTimeDungeon.GetEvent(503);
+		Assert.True(hotTimeDungeon.isValid);
+		Assert.Equal(new uint[] { 840003 }, hotTimeDungeon.dungeons.ConvertAll(d => d.GetID()).ToArray());
+		Assert.Equal(2, hotTimeDungeon.remainCount);
+	}
+
+	static string Event(int mainType, int subType, int key, string contents, string end)
+	{
+		return string.Format("{{\"storeType\":\"all\",\"language\":\"all\",\"mainType\":{0},\"subType\":{1},\"eventKey\":{2},\"title\":\"HOT_TIME_{2}\",\"contents\":\"{3}\",\"startDateTime\":\"2024-01-01 00:00:00\",\"endDateTime\":\"{4}\"}}",
+			mainType, subType, key, contents, end);
 	}
 }
