@@ -396,8 +396,8 @@ public class PvpJobsTests : IDisposable
 
 	// Multi raid: the master's room opens on the battle manager; a second client joins it and the
 	// master loads the joiner's heroes; the master's challenge starts both, each reaches the
-	// battle server, the play begins once both ask for it and a party's status packet reaches the
-	// other party unchanged.
+	// battle server, the play begins once both ask for it, a party's status packet reaches the
+	// other party unchanged, and the master's win is the joiner's too.
 	[Fact]
 	public void TwoClientsJoinAMultiRaidRoomAndBothSeeTheStart()
 	{
@@ -465,6 +465,13 @@ public class PvpJobsTests : IDisposable
 			Assert.Equal((int)Protocol.BattleP2PPacketType.RaidStatus, type);
 			Assert.Equal(new List<int> { 100, 80 }, status);
 			Assert.Equal(1234, bossHP);
+
+			// One beaten party waits for the other; the other's win is both parties'.
+			joiner.Send(Protocol.Packet.FinishBattle, w => w.Write((int)EBattleResultType.Lose));
+			joiner.RunUntil(() => joiner.Heard.Exists(h => h.StartsWith("FinishBattle")), 30);
+			Assert.DoesNotContain("FinishBattle Lose", joiner.Heard);
+			Assert.True(NetworkManager.BattleInterface.SendFinishBattle(EBattleResultType.Win));
+			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("FinishBattle Win") && !BattleSystem.Instance.enemyList[0].isAlive));
 		}
 		finally
 		{
