@@ -515,7 +515,7 @@ public class PvpJobsTests : IDisposable
 		Invoke(window, "OnClickChallengeTarget", RowButton(target.userKey.ToString()));
 		RunUntilIdle();
 		Assert.Same(target, info.GetCurrentTargetTournamentInfo());
-		Assert.Equal(1, me.HeroTournamentEnterCount);
+		Assert.Equal(1, me.AreaEntries[700102].EnterCount);
 		Assert.Equal(1, Root.Instance.UserInfo.GetDungeonEnterCount(700102));
 		Assert.NotEqual(0u, target.defensePartyInfos[0].GetCharInfo(0).ID);
 
@@ -614,6 +614,7 @@ public class PvpJobsTests : IDisposable
 		RunUntilPlaySceneIsReady();
 		Assert.Equal(stamina - 5, me.Stamina);
 		Assert.Equal(me.Stamina, Root.Instance.UserInfo.Stamina);
+		Assert.Equal(1, me.AreaEntries[700100].EnterCount);
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.IsAssignableFrom<BattleActorRaidMonster>(BattleSystem.Instance.enemyList[0]);
 

@@ -59,10 +59,8 @@ namespace GameServerStandIn
 		public uint[][] HeroTournamentDefense = { new uint[5], new uint[5], new uint[5] };
 		public int[] HeroTournamentDefensePowers = new int[3];
 		public string HeroTournamentOffense = string.Empty;
-		/// <summary>The user entered against (0 none) and the entries made today.</summary>
+		/// <summary>The user entered against, 0 when none.</summary>
 		public uint HeroTournamentTargetKey;
-		public int HeroTournamentEnterCount;
-		public DateTime HeroTournamentEnterDay = DateTime.MinValue;
 		public List<HeroTournamentMatch> HeroTournamentHistory = new List<HeroTournamentMatch>();
 	}
 
@@ -546,32 +544,9 @@ namespace GameServerStandIn
 			return row;
 		}
 
-		/// <summary>Entries made today (the count starts again at times.dungeonRetryDailyResetHour).</summary>
-		private int HeroTournamentEntries(User u, DateTime now)
-		{
-			DateTime day = now.AddHours(-ExtraInt("times", "dungeonRetryDailyResetHour")).Date;
-			if (u.HeroTournamentEnterDay != day)
-			{
-				u.HeroTournamentEnterDay = day;
-				u.HeroTournamentEnterCount = 0;
-			}
-			return u.HeroTournamentEnterCount;
-		}
-
 		private Tables.Record HeroTournamentDungeon()
 		{
 			return tables.Get("DataDungeon", HeroTournamentDungeonID);
-		}
-
-		/// <summary>UserInfo.DungeonRetry: the tournament's entries today under its battle area.</summary>
-		private Dictionary<string, object> HeroTournamentRetry(User u, DateTime now)
-		{
-			Tables.Record dungeon = HeroTournamentDungeon();
-			string day = TimeText(now);
-			Dictionary<string, object> dungeons = new Dictionary<string, object>();
-			if (dungeon != null)
-				dungeons[dungeon.Num("BATTLEAREA_ID").ToString()] = Reply("enterCount", HeroTournamentEntries(u, now), "lastUpdateDateTime", day);
-			return Reply("dungeons", dungeons, "lastUpdateDateTime", day);
 		}
 
 		// UIHeroTournament.OnNetworkCallback_GetMyHeroTournament.
@@ -623,8 +598,8 @@ namespace GameServerStandIn
 		}
 
 		// UIHeroTournament.OnClickChallengeTarget: target, my three parties and powers, leader
-		// strings. An entry needs a defense deck, an entry left today (the dungeon's ENTER_COUNT)
-		// and the retry cool time (times.heroTouranmentRetryCoolTime minutes) passed.
+		// strings. An entry needs a defense deck, an entry left today (the dungeon's ENTER_COUNT in
+		// its battle area) and the retry cool time (times.heroTouranmentRetryCoolTime minutes) passed.
 		private Dictionary<string, object> EnterHeroTournament(Call c)
 		{
 			User u = c.Account.User;
@@ -635,18 +610,20 @@ namespace GameServerStandIn
 				return Error(ERROR_SYSTEM_WRONG_PACKET_PARAMETER, "no defense deck");
 			if (target == null || target == u || target.HeroTournamentRank == 0)
 				return Error(ERROR_GAME_HEROTOURNAMENT_NOT_FOUND_MATCHING_USER, "no target " + c.Arg(0));
-			if (dungeon == null || HeroTournamentEntries(u, now) >= dungeon.Num("ENTER_COUNT"))
+			AreaEntries entries = dungeon == null ? null : Entries(u, (uint)dungeon.Num("BATTLEAREA_ID"));
+			if (entries == null || entries.EnterCount >= dungeon.Num("ENTER_COUNT"))
 				return Error(ERROR_GAME_HEROTOURNAMENT_NO_PLAY_COUNT, "no entry left");
 			if ((now - u.HeroTournamentEndPlayTime).TotalMinutes < ExtraInt("times", "heroTouranmentRetryCoolTime"))
 				return Error(ERROR_GAME_HEROTOURNAMENT_RETRY_COOL_TIME, "retry cool time");
-			u.HeroTournamentEnterCount++;
+			entries.EnterCount++;
+			entries.Updated = now;
 			u.HeroTournamentTargetKey = target.Key;
 			u.HeroTournamentStartPlayTime = now;
 
 			List<Character> defense = target.HeroTournamentDefense.SelectMany(p => p).Distinct()
 				.Select(k => k == 0 ? null : target.Hero(k)).Where(ch => ch != null).ToList();
 			return Reply(
-				"dungeonRetry", HeroTournamentRetry(u, now),
+				"dungeonRetry", DungeonRetry(u),
 				"characters", defense.Select(ch => (object)CharacterRow(ch)).ToList(),
 				"equipItems", EquipRows(target, defense),
 				"nationSkill", NationSkillRow(target));
@@ -674,7 +651,7 @@ namespace GameServerStandIn
 			if (target == null || target.Key != u.HeroTournamentTargetKey)
 				return Reply(
 					"error", ERROR_GAME_HEROTOURNAMENT_NOT_FOUND_MATCHING_USER,
-					"dungeonRetry", HeroTournamentRetry(u, now),
+					"dungeonRetry", DungeonRetry(u),
 					"endPlayTime", TimeText(u.HeroTournamentEndPlayTime),
 					"accumTrophy", u.HeroTournamentAccumTrophy,
 					"lastAccumTrophyUpdateTime", TimeText(u.HeroTournamentLastAccumTrophyUpdateTime));
@@ -1040,7 +1017,8 @@ namespace GameServerStandIn
 		}
 
 		// UIRaid / UISingleRaid.OnNetworkCallback_EnterRaid: channelID (0 single), dungeonID, the
-		// other members' characterKeys and userKeys. Entering takes the dungeon's COST_STAMINA.
+		// other members' characterKeys and userKeys. Entering takes the dungeon's COST_STAMINA and,
+		// where it has an ENTER_COUNT, one of the day's entries.
 		private Dictionary<string, object> EnterRaid(Call c)
 		{
 			User u = c.Account.User;
@@ -1050,6 +1028,15 @@ namespace GameServerStandIn
 			int cost = (int)dungeon.Num("COST_STAMINA");
 			if (u.Stamina < cost)
 				return Error(ERROR_GAME_NOTENOUGH_STAMINA, "not enough stamina");
+			// A raid with an entry limit (the single raids) counts the day's entries in its battle area.
+			if (dungeon.Num("ENTER_COUNT") > 0)
+			{
+				AreaEntries entries = Entries(u, (uint)dungeon.Num("BATTLEAREA_ID"));
+				if (entries.EnterCount >= dungeon.Num("ENTER_COUNT"))
+					return Error(ERROR_GAME_DUNGEON_LIMIT_DAYS, "no raid entries left today");
+				entries.EnterCount++;
+				entries.Updated = DateTime.Now;
+			}
 			u.Stamina -= cost;
 			u.RaidDungeonID = UInt(c.Arg(1));
 			u.RaidChannelID = Int(c.Arg(0));
