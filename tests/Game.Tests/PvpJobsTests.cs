@@ -396,8 +396,8 @@ public class PvpJobsTests : IDisposable
 
 	// Multi raid: the master's room opens on the battle manager; a second client joins it and the
 	// master loads the joiner's heroes; the master's challenge starts both, each reaches the
-	// battle server, the play begins once both ask for it and a party's status packet reaches the
-	// other party unchanged.
+	// battle server, the play begins once both ask for it, a party's status packet reaches the
+	// other party unchanged, and the master's win is the joiner's too.
 	[Fact]
 	public void TwoClientsJoinAMultiRaidRoomAndBothSeeTheStart()
 	{
@@ -465,6 +465,13 @@ public class PvpJobsTests : IDisposable
 			Assert.Equal((int)Protocol.BattleP2PPacketType.RaidStatus, type);
 			Assert.Equal(new List<int> { 100, 80 }, status);
 			Assert.Equal(1234, bossHP);
+
+			// One beaten party waits for the other; the other's win is both parties'.
+			joiner.Send(Protocol.Packet.FinishBattle, w => w.Write((int)EBattleResultType.Lose));
+			joiner.RunUntil(() => joiner.Heard.Exists(h => h.StartsWith("FinishBattle")), 30);
+			Assert.DoesNotContain("FinishBattle Lose", joiner.Heard);
+			Assert.True(NetworkManager.BattleInterface.SendFinishBattle(EBattleResultType.Win));
+			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("FinishBattle Win") && !BattleSystem.Instance.enemyList[0].isAlive));
 		}
 		finally
 		{
@@ -508,7 +515,7 @@ public class PvpJobsTests : IDisposable
 		Invoke(window, "OnClickChallengeTarget", RowButton(target.userKey.ToString()));
 		RunUntilIdle();
 		Assert.Same(target, info.GetCurrentTargetTournamentInfo());
-		Assert.Equal(1, me.HeroTournamentEnterCount);
+		Assert.Equal(1, me.AreaEntries[700102].EnterCount);
 		Assert.Equal(1, Root.Instance.UserInfo.GetDungeonEnterCount(700102));
 		Assert.NotEqual(0u, target.defensePartyInfos[0].GetCharInfo(0).ID);
 
@@ -607,6 +614,7 @@ public class PvpJobsTests : IDisposable
 		RunUntilPlaySceneIsReady();
 		Assert.Equal(stamina - 5, me.Stamina);
 		Assert.Equal(me.Stamina, Root.Instance.UserInfo.Stamina);
+		Assert.Equal(1, me.AreaEntries[700100].EnterCount);
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.IsAssignableFrom<BattleActorRaidMonster>(BattleSystem.Instance.enemyList[0]);
 
