@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using GamePlayer;
 using GameServerStandIn;
 using UnityEngine;
@@ -27,7 +28,20 @@ public class AdventureJobsTests : IDisposable
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
+		// No hot time runs on (a dungeon buff would offer automatic play to later tests).
+		HotTime.Sync(new System.Collections.ArrayList());
+		// The art goes back to blank placeholders, as later tests find it.
+		foreach (string path in ArtPaths)
+			UnityEngine.Object.DestroyImmediate(Resources.Load(path), true);
 	}
+
+	static readonly string[] ArtPaths =
+	{
+		PathDefine.BATTLE + "BattleActor", "Prefab/Character/None/TestFighter",
+		"Prefab/Character/Human/Human_Rachel01", "Prefab/Character/Human/Human_Baraka01", "Prefab/Character/Goblin/Goblin_Warrior01", "Prefab/Character/Goblin/Goblin_Boss01",
+		"Prefab/Effect/UI/Eff_DamageAmountUI", "Prefab/Effect/UI/Eff_DamageAmountCriticalUI", "Prefab/Effect/UI/Eff_DamageAmountSkillUI",
+		"Prefab/Effect/Play/Eff_DropItem", "Prefab/Effect/Play/Eff_DropGold", "Prefab/Effect/UI/Eff_DropItemUI", "Prefab/Effect/UI/Eff_DropGoldUI",
+	};
 
 	User ToLobby()
 	{
@@ -36,33 +50,68 @@ public class AdventureJobsTests : IDisposable
 		return host.Server.Accounts.All()[0].User;
 	}
 
-	// The ally screen of the lobby (the window UISelectDungeonNew and the event screen open): only
-	// its enter button, which the entry reply disables.
-	static UISelectAlly SelectAllyWindow()
+	// Lobby windows the jobs open, as the lobby scene holds them (only the parts their code
+	// reads), described as Player's scene files are.
+	static void LoadWindows(string description)
 	{
-		GameObject go = new GameObject("SelectAlly");
-		go.SetActive(false);
-		go.AddComponent<UIWindow>();
-		UISelectAlly ally = go.AddComponent<UISelectAlly>();
-		ally.btnEnter = new GameObject("btnEnter");
-		ally.btnEnter.AddComponent<BoxCollider>();
-		ally.btnEnter.transform.parent = go.transform;
-		return ally;
+		string file = Path.GetTempFileName();
+		File.WriteAllText(file, description);
+		SceneFile.Load(file);
+		File.Delete(file);
 	}
+
+	// The ally screen (UISelectDungeonNew, the special and event screens open it): its enter
+	// button, which the entry reply disables.
+	const string SelectAlly = @"
+SelectAlly -                            UIWindow UISelectAlly btnEnter=@./btnEnter
+SelectAlly/btnEnter                     BoxCollider";
+
+	// The daily dungeon screen: the title, count and cost labels, the three level buttons (each
+	// with its dungeon's description), the reward and monster lists with the rows they copy.
+	const string DailyDungeon = @"
+DailyDungeon -                          UIWindow UIDailyDungeon labelTitle=@./labelTitle labelEnterCount=@./labelEnterCount labelStamina=@./labelStamina rewardItemList=@./Reward/List monsterItemList=@./Monster/List btnRefreshEnterCount=@./btnRefreshEnterCount levelBtns=@./Levels/btnEasy,@./Levels/btnNormal,@./Levels/btnHard
+DailyDungeon/labelTitle                 UILabel
+DailyDungeon/labelEnterCount            UILabel
+DailyDungeon/labelStamina               UILabel
+DailyDungeon/btnRefreshEnterCount -     BoxCollider
+DailyDungeon/Levels
+DailyDungeon/Levels/btnEasy             UICheckbox radioButtonRoot=@DailyDungeon/Levels eventReceiver=@DailyDungeon functionName=OnCheckLevel
+DailyDungeon/Levels/btnEasy/labelDesc   UILabel
+DailyDungeon/Levels/btnNormal           UICheckbox radioButtonRoot=@DailyDungeon/Levels eventReceiver=@DailyDungeon functionName=OnCheckLevel
+DailyDungeon/Levels/btnNormal/labelDesc UILabel
+DailyDungeon/Levels/btnHard             UICheckbox radioButtonRoot=@DailyDungeon/Levels eventReceiver=@DailyDungeon functionName=OnCheckLevel
+DailyDungeon/Levels/btnHard/labelDesc   UILabel
+DailyDungeon/Reward                     UIPanel
+DailyDungeon/Reward/List                XSUIList listItem=@DailyDungeon/RewardItem
+DailyDungeon/RewardItem -
+DailyDungeon/RewardItem/Type            XSUIState
+DailyDungeon/RewardItem/Type/Item -     UIItemFrame spriteFrame=@./spriteFrame spriteIcon=@./spriteIcon stateCurrent=@./State
+DailyDungeon/RewardItem/Type/Item/spriteFrame   UISprite
+DailyDungeon/RewardItem/Type/Item/spriteIcon    UISprite
+DailyDungeon/RewardItem/Type/Item/State         XSUIState
+DailyDungeon/Monster                    UIPanel
+DailyDungeon/Monster/List               XSUIList listItem=@DailyDungeon/MonsterItem
+DailyDungeon/MonsterItem -
+DailyDungeon/MonsterItem/Frame          UICharacterFrameLow element=@./Element
+DailyDungeon/MonsterItem/Frame/Element  XSUIState";
+
+	// The event dungeon screen: its list and detail views.
+	const string DungeonEvent = @"
+DungeonEvent -                          UIWindow UIDungeonEvent uiViewState=@./View
+DungeonEvent/View                       XSUIState
+DungeonEvent/View/Lobby -
+DungeonEvent/View/Detail -";
 
 	// The fighters' art (BattleTests' fighter) at the deck's and the goblin's prefab paths, and
 	// the drops a fallen monster leaves.
 	static void BuildArt()
 	{
 		BattleTests.BuildPrefabs();
-		foreach (string model in new[] { "Human/Human_Rachel01", "Human/Human_Baraka01", "Goblin/Goblin_Warrior01" })
+		foreach (string model in new[] { "Human/Human_Rachel01", "Human/Human_Baraka01", "Goblin/Goblin_Warrior01", "Goblin/Goblin_Boss01" })
 			BattleTests.BuildModel("Prefab/Character/" + model);
 		foreach (string drop in new[] { "Eff_DropItem", "Eff_DropGold" })
 		{
-			GameObject effect = (GameObject)Resources.Load("Prefab/Effect/Play/" + drop);
-			if (effect.GetComponent<DropBattleItem>() != null)
-				continue;
-			effect.AddComponent<DropBattleItem>();
+			((GameObject)Resources.Load("Prefab/Effect/Play/" + drop)).AddComponent<DropBattleItem>();
 			// The copy that flies to the HUD's counters.
 			GameObject flying = (GameObject)Resources.Load("Prefab/Effect/UI/" + drop + "UI");
 			flying.AddComponent<TweenPosition>();
@@ -98,6 +147,32 @@ public class AdventureJobsTests : IDisposable
 		return Application.loadedLevelName == "10.PlayWaveBattle";
 	}
 
+	// Runs the wave battle to its win: the HUD's phases play until the result cards come up.
+	void WinTheBattle()
+	{
+		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return UIWindowManager.Instance.IsShow("RewardShellGame"); }, 30 * 60));
+	}
+
+	// The cards: the ready animation ends, a chest is picked, its opening ends, the pick is
+	// confirmed and the clear reported; the result comes up.
+	static void ConfirmTheCard()
+	{
+		UIRewardShellGame cards = UIWindowManager.Instance.GetUIWindowComponent<UIRewardShellGame>("RewardShellGame");
+		EngineLoop.RunFrame();
+		cards.SendMessage("OnFinishedReady", cards.gameObject);
+		cards.SendMessage("OnSelectChest1", cards.collisionSelect1[1].gameObject);
+		cards.SendMessage("OnFinishedSelect1", cards.gameObject);
+		cards.SendMessage("OnClickConfirmSelect", cards.btnConfirms[0]);
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
+	}
+
+	// The result's home button: back to the lobby.
+	void Home()
+	{
+		UIWindowManager.Instance.GetUIWindow("BattleResult").SendMessage("OnClickHome");
+		Assert.True(host.RunToLobby(600));
+	}
+
 	// Job 6: the stage's enter button with no ally to pick quick-starts the entry: the deck is
 	// refreshed, the dungeon entered for its stamina and the wave battle loaded; the battle is
 	// won wave by wave, the result card confirmed and the clear reported; the user comes back to
@@ -107,37 +182,251 @@ public class AdventureJobsTests : IDisposable
 	{
 		User user = ToLobby();
 		BuildArt();
-		UISelectAlly ally = SelectAllyWindow();
+		LoadWindows(SelectAlly);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
 		ally.OnQuickStart();
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.Equal(29, Root.Instance.UserInfo.Stamina);
 		Assert.Equal(29, user.Stamina);
 		Assert.Equal(800001u, user.PlayingDungeonID);
-		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return UIWindowManager.Instance.IsShow("RewardShellGame"); }, 30 * 60));
-		BattleInfo battle = GameDataManager.Instance.GetBattleInfo();
-		Assert.Equal(2, (int)battle.CurrentWave);
 
-		// The cards: the ready animation ends, a chest is picked, its opening ends, the pick is
-		// confirmed.
-		UIRewardShellGame cards = UIWindowManager.Instance.GetUIWindowComponent<UIRewardShellGame>("RewardShellGame");
-		EngineLoop.RunFrame();
-		cards.SendMessage("OnFinishedReady", cards.gameObject);
-		cards.SendMessage("OnSelectChest1", cards.collisionSelect1[1].gameObject);
-		cards.SendMessage("OnFinishedSelect1", cards.gameObject);
-		cards.SendMessage("OnClickConfirmSelect", cards.btnConfirms[0]);
-		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
+		WinTheBattle();
+		Assert.Equal(2, (int)GameDataManager.Instance.GetBattleInfo().CurrentWave);
+		ConfirmTheCard();
 		UserInfo info = Root.Instance.UserInfo;
 		Assert.Equal(10300, info.Gold);
 		Assert.Equal(800002, info.LastDungeonID);
 		Assert.Equal(2, info.GetMaterialItemCountByID(2200112));
 		Assert.Equal(1, info.GetMaterialItemCountByID(2200106));
 		Assert.Equal(user.Exp, info.Exp);
+		// The deck's heroes gain the stage's clear exp on both sides.
+		Assert.Equal(10, user.Characters[0].Exp);
+		Assert.Equal(10, info.GetCurrentDeckInfo().GetCharInfo(0).Exp);
 		Assert.Equal(0u, user.PlayingDungeonID);
 
-		// Home: back to the lobby.
-		UIWindowManager.Instance.GetUIWindow("BattleResult").SendMessage("OnClickHome");
-		Assert.True(host.RunToLobby(600));
+		Home();
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
+	}
+
+	// Job 7: the daily screen shows today's dungeon of the chosen level with its three entries;
+	// entering spends its stamina, the clear counts the entry, and the screen opened again shows
+	// one entry fewer.
+	[Fact]
+	public void DailyDungeonCountsItsEntries()
+	{
+		User user = ToLobby();
+		BuildArt();
+		LoadWindows(DailyDungeon);
+		UIDailyDungeon daily = UIWindowManager.Instance.GetUIWindowComponent<UIDailyDungeon>("DailyDungeon");
+		daily.gameObject.SetActive(true);
+		string today = TimeHelper.DayOfWeek("dungeonRetryDailyResetHour").ToUpper();
+		Assert.Equal("DAILY_" + today + "01_1_3", DataDungeon.GetEnumIDByID(daily.currentDungeonID));
+		Assert.Equal(3, daily.remainEnterCount);
+		Assert.Equal("2", daily.labelStamina.text);
+
+		daily.SendMessage("OnClickEnter", daily.gameObject);
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.Equal(28, user.Stamina);
+		WinTheBattle();
+		ConfirmTheCard();
+		Assert.Equal(1, Root.Instance.UserInfo.GetDungeonEnterCount((int)DataDungeon.GetByID(daily.currentDungeonID).GetBATTLEAREA_ID().GetID()));
+		Home();
+
+		LoadWindows(DailyDungeon);
+		daily = UIWindowManager.Instance.GetUIWindowComponent<UIDailyDungeon>("DailyDungeon");
+		daily.gameObject.SetActive(true);
+		Assert.Equal(2, daily.remainEnterCount);
+		Assert.Equal(28, Root.Instance.UserInfo.Stamina);
+	}
+
+	static MessageBox Box()
+	{
+		return Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
+	}
+
+	// Runs until the entry call has been answered.
+	void AnswerEntry()
+	{
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonService.enterDungeon") && NetworkManager.Instance.IsEmptyRequest(), 300));
+		EngineLoop.RunFrames(10);
+	}
+
+	// Stamina: the enter button holds the entry back when the stage costs more than the user
+	// has; a server that finds the stamina short refuses the entry and takes nothing.
+	[Fact]
+	public void EntryNeedsTheStageStamina()
+	{
+		User user = ToLobby();
+		LoadWindows(SelectAlly);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		Root.Instance.UserInfo.Stamina = 0;
+		ally.Set(800001);
+		ally.OnQuickStart();
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.DoesNotContain("DungeonService.enterDungeon", host.Server.Calls);
+
+		Box().gameObject.SetActive(false);
+		Root.Instance.UserInfo.Stamina = 30;
+		user.Stamina = 0;
+		ally.OnQuickStart();
+		AnswerEntry();
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Equal("04.Lobby", Application.loadedLevelName);
+		Assert.Equal(0, user.Stamina);
+		Assert.Equal(0u, user.PlayingDungeonID);
+	}
+
+	// The event's entries: with the day's entries used, the event screen holds the entry back; a
+	// client that has not counted them is refused by the server, which counts no more.
+	[Fact]
+	public void EventDungeonStopsAtItsDailyEntries()
+	{
+		User user = ToLobby();
+		user.AreaEntries[710002] = new AreaEntries { EnterCount = 2, Updated = DateTime.Now };
+		NetworkManager.Instance.ReturnToIntro();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		Assert.True(host.RunToLobby(3000));
+		LoadWindows(SelectAlly + DungeonEvent);
+		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
+		events.gameObject.SetActive(true);
+		EngineLoop.RunFrames(3);
+		events.SendMessage("OnClickEventItem", new GameObject("1"));
+		Assert.Equal(840003u, events.CurrentDungeonID);
+		Assert.Equal(0, events.CurrentGameDungeonInfo.remainCount);
+		events.SendMessage("OnClickEnter", events.gameObject);
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.DoesNotContain("DungeonService.enterDungeon", host.Server.Calls);
+
+		Box().gameObject.SetActive(false);
+		Root.Instance.UserInfo.DungeonRetry = null;
+		events.SendMessage("OnClickEnter", events.gameObject);
+		AnswerEntry();
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Equal("04.Lobby", Application.loadedLevelName);
+		Assert.Equal(2, user.AreaEntries[710002].EnterCount);
+		Assert.Equal(30, user.Stamina);
+	}
+
+	// A special event's dungeon is cleared once an event: the event screen enters it with the
+	// event's key, the clear records the area on both sides, and the event screen then holds the
+	// next entry back; a client that has not recorded the clear is refused by the server.
+	[Fact]
+	public void SpecialEventDungeonIsClearedOnceAnEvent()
+	{
+		User user = ToLobby();
+		BuildArt();
+		LoadWindows(SelectAlly + DungeonEvent);
+		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
+		events.gameObject.SetActive(true);
+		EngineLoop.RunFrames(3);
+		events.SendMessage("OnClickEventItem", new GameObject("2"));
+		Assert.Equal(1, events.CurrentGameDungeonInfo.remainCount);
+		events.SendMessage("OnClickEnter", events.gameObject);
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.Equal(2u, GameDataManager.Instance.GetBattleInfo().eventDungeon.eventKey);
+		WinTheBattle();
+		ConfirmTheCard();
+		Assert.True(user.ClearedAreas.ContainsKey(710001));
+		Home();
+
+		LoadWindows(SelectAlly + DungeonEvent);
+		events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
+		events.gameObject.SetActive(true);
+		EngineLoop.RunFrames(3);
+		events.SendMessage("OnClickEventItem", new GameObject("2"));
+		Assert.Equal(0, events.CurrentGameDungeonInfo.remainCount);
+		events.SendMessage("OnClickEnter", events.gameObject);
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Single(host.Server.Calls, "DungeonService.enterDungeon");
+
+		Box().gameObject.SetActive(false);
+		GameDataManager.Instance.SettingClearedDungeonIDs(new System.Collections.Hashtable { { "clearedDungeonIDs", new System.Collections.ArrayList() } });
+		events.SendMessage("OnClickEnter", events.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.FindAll(c => c == "DungeonService.enterDungeon").Count == 2 && NetworkManager.Instance.IsEmptyRequest(), 300));
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Equal("04.Lobby", Application.loadedLevelName);
+		Assert.Equal(27, user.Stamina);
+	}
+
+	// Progress only moves forward: clearing an earlier stage again leaves the furthest stage
+	// where it was, on the server and in UserInfo.
+	[Fact]
+	public void ReplayOfAnEarlierStageKeepsTheFurthestStage()
+	{
+		User user = ToLobby();
+		BuildArt();
+		user.LastDungeonID = 800003;
+		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800003);
+		LoadWindows(SelectAlly);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800001);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		WinTheBattle();
+		ConfirmTheCard();
+		Assert.Equal(800003, user.LastDungeonID);
+		Assert.Equal(800003, Root.Instance.UserInfo.LastDungeonID);
+		Assert.Equal(10300, user.Gold);
+	}
+
+	// A lost battle: the defeat screen comes up, leaving it ends the run on the server with the
+	// stamina spent and no reward, back in the lobby.
+	[Fact]
+	public void LostBattleEndsTheRunWithoutReward()
+	{
+		User user = ToLobby();
+		BuildArt();
+		LoadWindows(SelectAlly);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800004);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return UIWindowManager.Instance.IsShow("BattleDefeat"); }, 30 * 60));
+		Assert.Equal(800004u, user.PlayingDungeonID);
+
+		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickHome");
+		Assert.True(host.RunToLobby(600));
+		Assert.Contains("DungeonService.exitDungeon", host.Server.Calls);
+		Assert.Equal(0u, user.PlayingDungeonID);
+		Assert.Equal(29, user.Stamina);
+		Assert.Equal(10000, user.Gold);
+		Assert.Equal(10000, Root.Instance.UserInfo.Gold);
+	}
+
+	// Hot time: the chat server's keep-alive brings the current events; a dungeon gold buff still
+	// running shows its rate, one already over is dropped, and a dungeon event joins the event
+	// dungeons with its area's stages. The list replaces the events known before.
+	[Fact]
+	public void HotTimeFollowsTheChatServersEvents()
+	{
+		ToLobby();
+		Assert.NotNull(HotTimeDungeon.GetEvent(1));
+		string later = TimeHelper.GetServerCurrentTime().AddHours(2).ToString(Api.TimeFormat);
+		string earlier = TimeHelper.GetServerCurrentTime().AddHours(-1).ToString(Api.TimeFormat);
+		string events = "[" +
+			Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "," +
+			Event(1, (int)ECompletionType.BuffDungeonUserExp, 502, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"30\\\"}", earlier) + "," +
+			Event(2, 0, 503, "710002", later) + "]";
+		NetworkManager.ChatInterface.OnKeepAlive(0, 0, events, string.Empty, false);
+
+		Assert.True(HotTime.isExist(ECompletionType.BuffDungeonGold));
+		Assert.Equal(50, HotTime.GetRate(ECompletionType.BuffDungeonGold));
+		Assert.False(HotTime.isExist(ECompletionType.BuffDungeonUserExp));
+		Assert.Null(HotTimeDungeon.GetEvent(1));
+		GameDungeonInfo hotTimeDungeon = HotTimeDungeon.GetEvent(503);
+		Assert.True(hotTimeDungeon.isValid);
+		Assert.Equal(new uint[] { 840003 }, hotTimeDungeon.dungeons.ConvertAll(d => d.GetID()).ToArray());
+		Assert.Equal(2, hotTimeDungeon.remainCount);
+	}
+
+	static string Event(int mainType, int subType, int key, string contents, string end)
+	{
+		return string.Format("{{\"storeType\":\"all\",\"language\":\"all\",\"mainType\":{0},\"subType\":{1},\"eventKey\":{2},\"title\":\"HOT_TIME_{2}\",\"contents\":\"{3}\",\"startDateTime\":\"2024-01-01 00:00:00\",\"endDateTime\":\"{4}\"}}",
+			mainType, subType, key, contents, end);
 	}
 }
