@@ -226,6 +226,63 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal("Eng", Localization.instance.currentLanguage);
 	}
 
+	// Automatic play's options as set on its screen: the heroes whose skills go off by
+	// themselves, the chest to pick, the repeat count (a new count starts again from none) and
+	// the stops. A wave battle counts a repeat only while automatic play is open to the player,
+	// here by a monthly pass whose reward time runs; leaving ends the run but keeps the options.
+	[Fact]
+	public void AutomaticPlayOptionsCountRepeatsOnlyWhileAPassRuns()
+	{
+		new GameObject("[Root]").AddComponent<Root>();
+		new GameObject("[Manager] GameData").AddComponent<GameDataManager>();
+		Root.Instance.UserInfo = new UserInfo("Tester");
+		GameObject go = new GameObject("AutomaticOption");
+		go.SetActive(false);
+		UIAutomaticOption screen = go.AddComponent<UIAutomaticOption>();
+		screen.uiViewState = States(Child("State", go), "Wave", "Raid");
+		go.SetActive(true);
+		EngineLoop.RunFrames(2);
+		Assert.Equal("Wave", screen.uiViewState.GetActive().name);
+
+		Func<string, bool, UICheckbox> box = (name, check) =>
+		{
+			UICheckbox c = Child(name, go).AddComponent<UICheckbox>();
+			c.isChecked = check;
+			return c;
+		};
+		AutomaticDef.Option.Wave wave = AutomaticDef.Option.instance.wave;
+		go.SendMessage("OnCheckSkill", box("2", true));
+		Assert.Equal(4, wave.auto & 4);
+		go.SendMessage("OnCheckSkill", box("2", false));
+		Assert.Equal(0, wave.auto & 4);
+		go.SendMessage("OnCheckReward", box("1", true));
+		Assert.Equal(1, wave.reward);
+		go.SendMessage("OnCheckDefeat", box("btnDefeat", true));
+		Assert.Equal(1, wave.ignore & 1);
+		wave.current = 3;
+		go.SendMessage("OnCheckRepeat", box("10", true));
+		Assert.Equal(10, wave.repeat);
+		Assert.Equal(0, wave.current);
+
+		wave.active = true;
+		wave.Enter();
+		Assert.False(wave.active);
+		Assert.Equal(0, wave.current);
+
+		DateTime now = TimeHelper.GetServerCurrentTime();
+		Root.Instance.UserInfo.SetRebuyLocalInfo((uint)DataShop.eShopID.MONTHLY,
+			new RebuyInfo(now.AddDays(-1).ToString("G"), now.AddDays(1).ToString("G"), 1));
+		wave.active = true;
+		wave.Enter();
+		wave.Enter();
+		Assert.True(wave.active);
+		Assert.Equal(2, wave.current);
+		AutomaticDef.Option.instance.Exit();
+		Assert.False(wave.active);
+		Assert.Equal(0, wave.current);
+		Assert.Equal(10, wave.repeat);
+	}
+
 	#endregion
 
 	#region Mini-game rules
