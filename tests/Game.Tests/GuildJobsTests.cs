@@ -10,9 +10,10 @@ using Xunit;
 
 /// <summary>
 /// The guild jobs against the game server stand-in: create, join, members and permissions, board,
-/// skills, ranking, raid and siege entry and result. The guild window opens as the lobby opens
-/// it; each action then sends the call its handler sends, answered by GuildDef.NetworkCallback's
-/// own callback.
+/// skills, ranking, raid and siege entry and result. Each user comes to the lobby through the
+/// Player and opens the guild window; the window's handlers run where the window has their parts,
+/// elsewhere the test sends the call the handler sends, answered by GuildDef.NetworkCallback's own
+/// callback.
 /// </summary>
 public class GuildJobsTests : IDisposable
 {
@@ -35,6 +36,7 @@ public class GuildJobsTests : IDisposable
 
 	public void Dispose()
 	{
+		PvpArt.Clear();
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
@@ -68,27 +70,38 @@ public class GuildJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => ui.CurrentState == UIGuild.State.Idle, 300));
 		if (atIdle != null)
 			atIdle();
-		EngineLoop.RunFrames(10);
+		Settle();
+	}
+
+	/// <summary>Runs frames until the calls sent (and those their callbacks send) are answered.</summary>
+	static void Settle()
+	{
+		do
+		{
+			Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 600));
+			EngineLoop.RunFrames(2);
+		}
+		while (!NetworkManager.Instance.IsEmptyRequest());
 	}
 
 	/// <summary>Sends a call the way the guild screen sends it, with the named GuildDef.NetworkCallback callback, and waits for the reply.</summary>
 	void Send(string callback, string api, params object[] args)
 	{
-		int before = server.Calls.Count;
 		Action<Hashtable> done = (Action<Hashtable>)Delegate.CreateDelegate(typeof(Action<Hashtable>), CallbackType.GetMethod(callback));
 		bool replied = false;
 		NetworkManager.Instance.Call(r => { replied = true; done(r); }, r => replied = true, api, args);
 		Assert.True(EngineLoop.RunUntil(() => replied, 300));
-		EngineLoop.RunFrames(2);
+		Settle();
 	}
 
 	/// <summary>The confirm button of a guild message box: its GuildDef.MessageBoxCallback with button 1.</summary>
 	static void Confirm(string callback, string data)
 	{
 		Game.GetType("GuildDef.MessageBoxCallback").GetMethod(callback).Invoke(null, new object[] { 1, data });
-		EngineLoop.RunFrames(10);
+		Settle();
 	}
 
+	/// <summary>A property or field of a GuildDef object (internal to the game, so read by reflection); a type for a static one.</summary>
 	static object Get(object target, string name)
 	{
 		Type type = target as Type ?? target.GetType();
@@ -107,14 +120,42 @@ public class GuildJobsTests : IDisposable
 		return ((IEnumerable)Get(guild, "members")).Cast<object>().Select(m => (uint)Get(m, "key")).ToList();
 	}
 
-	#endregion
+	void Click(string handler)
+	{
+		ui.SendMessage(handler, ui.gameObject);
+		Settle();
+	}
 
+	/// <summary>The create tab: types the guild's name and taps create; returns the new guild's key.</summary>
+	uint CreateGuild(string name)
+	{
+		Click("OnClickTabCreate");
+		Part(ui.uiOfficeTabState.gameObject, "Create/NickName/imgEditbox").GetComponent<UIInput>().text = name;
+		Click("OnClickCreateGuild");
+		return (uint)Get(MyGuild, "key");
+	}
+
+	/// <summary>Taps the request button of a guild's row in the office search list (the list names each row after its guild).</summary>
+	void Request(uint guildKey)
+	{
+		Transform row = ui.uiOfficeTabState.transform.Search(guildKey.ToString());
+		Assert.NotNull(row);
+		GameObject button = Part(row.gameObject, "Func/btnRequest");
+		int calls = server.Calls.Count;
+		ui.SendMessage("OnClickRequest", button);
+		EngineLoop.RunUntil(() => server.Calls.Count > calls, 30);
+		Settle();
+	}
+
+	/// <summary>A part of the guild window (see the lobby scene).</summary>
 	static GameObject Part(GameObject parent, string path)
 	{
 		Transform part = parent.transform.Find(path);
 		Assert.NotNull(part);
 		return part.gameObject;
 	}
+
+	#endregion
 
 	// Creating a guild spends its cost and the creator's guild shows them as master; a second
 	// user finds it among the recommended guilds, joins it (it is open) and finds both in the
@@ -126,17 +167,16 @@ public class GuildJobsTests : IDisposable
 		uint masterKey = Root.Instance.UserInfo.Key;
 		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
 
-		Send("CreateGuild", "GuildService.createGuild", "Knights", "SaintWest", "Welcome", "ko");
+		uint guildKey = CreateGuild("Knights");
 		Assert.Equal(10000 - 1000, Root.Instance.UserInfo.Gold);
 		Assert.Equal(GuildDef.View.Main, ui.CurrentView);
 		Assert.Equal(masterKey, (uint)Get(MyGuild, "masterKey"));
 		Assert.True((bool)Get(GuildType, "isMaster"));
-		uint guildKey = (uint)Get(MyGuild, "key");
 
 		Login("member");
 		IList found = (IList)DataRef((int)GuildDef.View.Office, (int)GuildDef.OfficeTab.Search, typeof(List<>).MakeGenericType(GuildType));
 		Assert.Equal("Knights", (string)Get(found.Cast<object>().Single(), "name"));
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 		Assert.Equal(GuildDef.View.Main, ui.CurrentView);
 		Assert.Equal(new[] { masterKey, Root.Instance.UserInfo.Key }.OrderBy(k => k), MemberKeys(MyGuild).OrderBy(k => k));
 		Assert.False((bool)Get(GuildType, "isMaster"));
@@ -146,13 +186,6 @@ public class GuildJobsTests : IDisposable
 		Assert.False((bool)Get(GuildType, "isExist"));
 		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
 		Assert.Equal(new[] { masterKey }, server.Api.Guilds.Get(guildKey).Members.Select(m => m.UserKey));
-	}
-
-	/// <summary>Creates a guild for the user logged in and returns its key.</summary>
-	uint CreateGuild(string name)
-	{
-		Send("CreateGuild", "GuildService.createGuild", name, "SaintWest", "Welcome", "ko");
-		return (uint)Get(MyGuild, "key");
 	}
 
 	object DataRef(int view, int tab, Type type)
@@ -176,7 +209,7 @@ public class GuildJobsTests : IDisposable
 
 		Login("applicant");
 		uint applicantKey = Root.Instance.UserInfo.Key;
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 		Assert.False((bool)Get(GuildType, "isExist"));
 		IList requests = (IList)DataRef((int)GuildDef.View.Office, (int)GuildDef.OfficeTab.Request, typeof(List<>).MakeGenericType(GuildType));
 		Assert.Equal(guildKey, (uint)Get(requests.Cast<object>().Single(), "key"));
@@ -185,7 +218,7 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(1, (int)DataRef((int)GuildDef.View.Manage, -1, typeof(int)));
 		ui.SetView(GuildDef.View.Manage, true);
 		ui.SendMessage("OnClickTabPermission", ui.gameObject);
-		EngineLoop.RunFrames(10);
+		Settle();
 		IList applicants = (IList)Get(MyGuild, "permissionMembers");
 		Assert.Equal(applicantKey, (uint)Get(applicants.Cast<object>().Single(), "key"));
 
@@ -210,18 +243,6 @@ public class GuildJobsTests : IDisposable
 		Login("applicant", () => inGuild = (bool)Get(GuildType, "isExist"));
 		Assert.False(inGuild);
 		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
-	}
-
-	/// <summary>Taps the request button of a guild's row in the office search list (the list names each row after its guild).</summary>
-	void Request(uint guildKey)
-	{
-		Transform row = ui.uiOfficeTabState.transform.Search(guildKey.ToString());
-		Assert.NotNull(row);
-		GameObject button = Part(row.gameObject, "Func/btnRequest");
-		int calls = server.Calls.Count;
-		ui.SendMessage("OnClickRequest", button);
-		EngineLoop.RunUntil(() => server.Calls.Count > calls, 30);
-		EngineLoop.RunFrames(10);
 	}
 
 	// A user may keep at most maxes.guildSignUp requests to guilds that ask for permission: the
@@ -255,13 +276,13 @@ public class GuildJobsTests : IDisposable
 	{
 		EngineLoop.RunFrames(40);
 		ui.SendMessage("OnClickTabBoard", ui.gameObject);
-		EngineLoop.RunFrames(10);
+		Settle();
 		UIInput input = Part(ui.uiMainTabState.gameObject, "Board/Title/imgEditbox").GetComponent<UIInput>();
 		input.text = text;
 		input.onSubmit(input.text);
-		EngineLoop.RunFrames(10);
+		Settle();
 		ui.SendMessage("OnClickMore", ui.gameObject);
-		EngineLoop.RunFrames(10);
+		Settle();
 	}
 
 	/// <summary>The board table's shown slots: post text, and whether delete and edit show.</summary>
@@ -287,7 +308,7 @@ public class GuildJobsTests : IDisposable
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		Login("member");
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 		Post("hello from a member");
 		System.Threading.Thread.Sleep(1100);
 
@@ -298,12 +319,6 @@ public class GuildJobsTests : IDisposable
 		Login("member");
 		Post("thanks");
 		Assert.Equal(new[] { "thanks delete edit", "welcome", "hello from a member delete edit" }, BoardSlots());
-	}
-
-	void Click(string handler)
-	{
-		ui.SendMessage(handler, ui.gameObject);
-		EngineLoop.RunFrames(10);
 	}
 
 	// Attendance brings the guild GP once a day; the master spends it on the AddMember skill,
@@ -318,7 +333,7 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(1, (int)Get(MyGuild, "attendanceCount"));
 
 		ui.SetView(GuildDef.View.Skill);
-		EngineLoop.RunFrames(10);
+		Settle();
 		Confirm("SkillLevelUp", "AddMember");
 		object skill = Get(MyGuild, "skill");
 		Assert.Equal(1, skill.GetType().GetMethod("GetLevel").Invoke(skill, new object[] { EGuildSkill.AddMember }));
@@ -340,21 +355,20 @@ public class GuildJobsTests : IDisposable
 		uint c = CreateGuild("C");
 		Click("OnClickAttendance");
 		Login("c2");
-		Send("ApplySignUp", "GuildService.applySignUp", c);
+		Request(c);
 		Click("OnClickAttendance");
 
 		Login("b");
 		Part(ui.uiMainTabState.gameObject, "Lobby/btnRank").SendMessage("OnClick");
-		EngineLoop.RunFrames(10);
+		Settle();
 		IList top = (IList)DataRef((int)GuildDef.View.Main, (int)GuildDef.RankTab.Top, typeof(List<>).MakeGenericType(GuildType));
 		Assert.Equal(new[] { c, a, b }, top.Cast<object>().Select(g => (uint)Get(g, "key")));
 		Assert.Equal(new[] { 1, 2, 3 }, top.Cast<object>().Select(g => (int)Get(g, "rank")));
 	}
 
 	/// <summary>
-	/// The end of a guild battle in its scene: the battle system, the damage the battle recorded
-	/// (GuildDef.Siege.Record, which the battle code does not feed yet) and the result window,
-	/// which sends the result.
+	/// The end of a guild battle without fighting it: the battle system, the damage a fight would
+	/// have recorded (GuildDef.Siege.Record) and the result window, which sends the result.
 	/// </summary>
 	void FinishBattle<TBattle, TResult>(int damage) where TBattle : BattleSystem where TResult : Component
 	{
@@ -367,7 +381,7 @@ public class GuildJobsTests : IDisposable
 		int calls = server.Calls.Count;
 		result.SetActive(true);
 		Assert.True(EngineLoop.RunUntil(() => server.Calls.Count > calls, 300));
-		EngineLoop.RunFrames(10);
+		Settle();
 	}
 
 	/// <summary>Puts the user's first hero in the siege or raid deck, as closing the unit popup sends it, then taps enter on that view.</summary>
@@ -375,8 +389,35 @@ public class GuildJobsTests : IDisposable
 	{
 		Send(updateDeckCallback, updateDeckApi, Root.Instance.UserInfo.characterList[0].Key + ";0;0;0;0");
 		ui.SetView(view);
-		EngineLoop.RunFrames(10);
+		Settle();
 		Click("OnClickEnterSiege");
+	}
+
+	GameObject playedPhase;
+
+	/// <summary>
+	/// The siege battle, fought as its scene plays it: each phase of the siege HUD, once shown,
+	/// sends the HUD what its animation ends with, until the result comes up.
+	/// </summary>
+	void FightSiege()
+	{
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlaySiegeBattle", 300));
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			UISiegeMain hud = UIWindowManager.Instance.GetUIWindowComponent<UISiegeMain>("SiegeMain");
+			GameObject phase = hud == null ? null : hud.battleState.GetActive();
+			if (phase != null && phase != playedPhase)
+			{
+				playedPhase = phase;
+				string[] messages = phase.name == "01.Ready" ? new[] { "OnEnableBattleSystem", "OnReadyStartBattle" }
+					: phase.name == "02.CameraWalk" ? new[] { "OnAllyMoveToPoint", "OnReleaseFocus", "OnReadyStartBattle" }
+					: phase.name == "03.StartBattle" ? new[] { "OnStartBattle" } : new string[0];
+				foreach (string message in messages)
+					hud.SendMessage(message, phase);
+			}
+			return UIWindowManager.Instance.IsShow("SiegeResult");
+		}, 30 * 60));
+		Settle();
 	}
 
 	static string Today(string prefix)
@@ -384,39 +425,46 @@ public class GuildJobsTests : IDisposable
 		return prefix + TimeHelper.DayOfWeek("guildSiegeWarfareResetHour").ToUpper() + "_01";
 	}
 
-	// Entering the siege sets up the day's siege battle with the siege deck; the result window
-	// sends the battle's score. The results rank the members who fought (those who did not get no
-	// rank) and grade the guild by its total; the next day's reward pays silver by the grade the day before reached, once.
+	// Entering the siege loads the day's siege battle with the siege deck; the battle is fought
+	// and its result window sends the damage dealt as the score; the siege button brings the user
+	// back to the guild's siege view. The results rank the members who fought (those who did not
+	// get no rank) and grade the guild by its total; the next day's reward pays silver by the
+	// grade the day before reached, once.
 	[Fact]
-	public void SiegeScoresRankMembersAndGradeTheReward()
+	public void SiegeIsFoughtAndItsScoresRankMembersAndGradeTheReward()
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		uint master = Root.Instance.UserInfo.Key;
+		PvpArt.BuildArt();
 		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
-		Assert.Equal("10.PlaySiegeBattle", SceneManager.Instance.CurrentSceneName);
 		BattleInfo battle = GameDataManager.Instance.GetBattleInfo();
 		Assert.Equal(DataDungeon.GetIDByEnumID(Today("GUILD_")), battle.ID);
 		Assert.Equal(Root.Instance.UserInfo.characterList[0].Key, battle.DeckInfo.GetCharInfo(0).Key);
-
-		FinishBattle<BattleSystemSiege, UISiegeResult>(1500);
+		FightSiege();
+		uint fought = server.Api.Guilds.Get(guildKey).Member(master).SiegeWarfareScore;
+		Assert.Equal(60u, fought);
+		UIWindowManager.Instance.GetUIWindow("SiegeResult").SendMessage("OnClickSiege", UIWindowManager.Instance.GetUIWindow("SiegeResult").gameObject);
+		Assert.True(host.RunToLobby(600));
+		ui = UIWindowManager.Instance.GetUIWindowComponent<UIGuild>("Guild");
+		Assert.True(EngineLoop.RunUntil(() => ui.gameObject.activeSelf && ui.CurrentView == GuildDef.View.Siege, 300));
 
 		Login("fighter");
 		uint fighter = Root.Instance.UserInfo.Key;
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
 		FinishBattle<BattleSystemSiege, UISiegeResult>(2500);
 		Login("idle");
 		uint idle = Root.Instance.UserInfo.Key;
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 
 		Login("master");
 		ui.SetView(GuildDef.View.Siege);
-		EngineLoop.RunFrames(10);
+		Settle();
 		Dictionary<uint, int> ranks = ((IEnumerable)Get(MyGuild, "members")).Cast<object>().ToDictionary(m => (uint)Get(m, "key"), m => (int)Get(Get(m, "siege"), "rank"));
 		Assert.Equal(new Dictionary<uint, int> { { fighter, 1 }, { master, 2 }, { idle, 0 } }, ranks);
-		Assert.Equal(4000u, (uint)Get(MyGuild, "currentSiegeScore"));
-		Assert.Equal(EGrade.C, (EGrade)Get(MyGuild, "currentSiegeGrade"));
+		Assert.Equal(2560u, (uint)Get(MyGuild, "currentSiegeScore"));
+		Assert.Equal(EGrade.D, (EGrade)Get(MyGuild, "currentSiegeGrade"));
 
 		server.Api.Guilds.Get(guildKey).BeforeSiegeWarfareScore = 3500;
 		Login("master");
@@ -442,7 +490,7 @@ public class GuildJobsTests : IDisposable
 		FinishBattle<BattleSystemRaid, UIRaidResult>(2500);
 		Assert.Equal(2500u, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));
 		Login("fighter");
-		Send("ApplySignUp", "GuildService.applySignUp", guildKey);
+		Request(guildKey);
 		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
 		FinishBattle<BattleSystemRaid, UIRaidResult>(800);
 
@@ -453,7 +501,7 @@ public class GuildJobsTests : IDisposable
 		server.Api.Guilds.Get(guildKey).BeforeRaidScore = 3300;
 		Login("master");
 		ui.SetView(GuildDef.View.Raid);
-		EngineLoop.RunFrames(10);
+		Settle();
 		Click("OnClickOpenDungeon");
 		Confirm("ReceiveRaidRewardWarning", string.Empty);
 		Assert.True((bool)Get(GuildType, "isExistRaidRewardDungeon"));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -18,6 +19,10 @@ public class MiscJobsTests : IDisposable
 	{
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
+		// No game data loaded yet, as in a new run (tables an earlier test read are dropped).
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
+		DataLocalization.Unload();
 		Application.dataPath = CoreRulesTests.RepoFile("src");
 	}
 
@@ -25,6 +30,8 @@ public class MiscJobsTests : IDisposable
 	{
 		if (host != null)
 			host.Stop();
+		DatabaseHelper.UnloadDatabase();
+		DataLocalization.Unload();
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
 	}
@@ -37,6 +44,7 @@ public class MiscJobsTests : IDisposable
 	{
 		// A new run of the game: its first lobby shows the banner and the notices.
 		Root.IsFirstEnterToLobby = true;
+		EmoticonPrefab();
 		host = GameHost.Start();
 		host.Server.Log = line => { lock (serverLog) serverLog.Add(line); };
 		if (setup != null)
@@ -127,6 +135,18 @@ public class MiscJobsTests : IDisposable
 		return state;
 	}
 
+	// The emoticon a hero frame hangs on a hero's model (Prefab/UI/Emoticon), as PvpArt builds it.
+	static void EmoticonPrefab()
+	{
+		GameObject emoticon = (GameObject)Resources.Load("Prefab/UI/Emoticon");
+		if (emoticon.GetComponent<UIEmoticon>() != null)
+			return;
+		UIEmoticon face = emoticon.AddComponent<UIEmoticon>();
+		face.imgEmotion = Child("imgEmotion", emoticon).AddComponent<UISprite>();
+		face.state = States(Child("State", emoticon), "None", "Show");
+		face.state.transform.Find("Show").gameObject.AddComponent<AutoDeactiveTime>();
+	}
+
 	// The speaker's portrait prefab (Prefab/UI/Portrait_NAME): its active and emotion states.
 	static void PortraitPrefab(string speaker)
 	{
@@ -206,17 +226,75 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal("Eng", Localization.instance.currentLanguage);
 	}
 
+	// Automatic play's options as set on its screen: the heroes whose skills go off by
+	// themselves, the chest to pick, the repeat count (a new count starts again from none) and
+	// the stops. A wave battle counts a repeat only while automatic play is open to the player,
+	// here by a monthly pass whose reward time runs; leaving ends the run but keeps the options.
+	[Fact]
+	public void AutomaticPlayOptionsCountRepeatsOnlyWhileAPassRuns()
+	{
+		new GameObject("[Root]").AddComponent<Root>();
+		new GameObject("[Manager] GameData").AddComponent<GameDataManager>();
+		Root.Instance.UserInfo = new UserInfo("Tester");
+		GameObject go = new GameObject("AutomaticOption");
+		go.SetActive(false);
+		UIAutomaticOption screen = go.AddComponent<UIAutomaticOption>();
+		screen.uiViewState = States(Child("State", go), "Wave", "Raid");
+		go.SetActive(true);
+		EngineLoop.RunFrames(2);
+		Assert.Equal("Wave", screen.uiViewState.GetActive().name);
+
+		Func<string, bool, UICheckbox> box = (name, check) =>
+		{
+			UICheckbox c = Child(name, go).AddComponent<UICheckbox>();
+			c.isChecked = check;
+			return c;
+		};
+		AutomaticDef.Option.Wave wave = AutomaticDef.Option.instance.wave;
+		go.SendMessage("OnCheckSkill", box("2", true));
+		Assert.Equal(4, wave.auto & 4);
+		go.SendMessage("OnCheckSkill", box("2", false));
+		Assert.Equal(0, wave.auto & 4);
+		go.SendMessage("OnCheckReward", box("1", true));
+		Assert.Equal(1, wave.reward);
+		go.SendMessage("OnCheckDefeat", box("btnDefeat", true));
+		Assert.Equal(1, wave.ignore & 1);
+		wave.current = 3;
+		go.SendMessage("OnCheckRepeat", box("10", true));
+		Assert.Equal(10, wave.repeat);
+		Assert.Equal(0, wave.current);
+
+		wave.active = true;
+		wave.Enter();
+		Assert.False(wave.active);
+		Assert.Equal(0, wave.current);
+
+		DateTime now = TimeHelper.GetServerCurrentTime();
+		Root.Instance.UserInfo.SetRebuyLocalInfo((uint)DataShop.eShopID.MONTHLY,
+			new RebuyInfo(now.AddDays(-1).ToString("G"), now.AddDays(1).ToString("G"), 1));
+		wave.active = true;
+		wave.Enter();
+		wave.Enter();
+		Assert.True(wave.active);
+		Assert.Equal(2, wave.current);
+		AutomaticDef.Option.instance.Exit();
+		Assert.False(wave.active);
+		Assert.Equal(0, wave.current);
+		Assert.Equal(10, wave.repeat);
+	}
+
 	#endregion
 
 	#region Mini-game rules
 
-	// The wheel of destiny shows the chat server's count: the first count after the screen opens
-	// sets the wheel at once, later ones turn it on from where it stands, always the same way
-	// round, past the top as the count restarts.
+	// The wheel of destiny shows the chat server's count: opening the screen sets the wheel at the
+	// count at once, later counts turn it on from where it stands, always the same way round, past
+	// the top as the count restarts.
 	[Fact]
-	public void WheelSnapsToTheFirstCountThenTurnsOnOneWay()
+	public void WheelSnapsToTheCountThenTurnsOnOneWay()
 	{
 		new GameObject("[Root]").AddComponent<Root>();
+		NetworkManager.ChatInterface.OnKeepAlive(120, 30, string.Empty, string.Empty, false);
 		GameObject go = new GameObject("WheelOfDestiny");
 		go.SetActive(false);
 		UIWheelOfDestiny wheel = go.AddComponent<UIWheelOfDestiny>();
@@ -224,8 +302,6 @@ public class MiscJobsTests : IDisposable
 		wheel.tw.duration = 0.5f;
 		go.SetActive(true);
 		Transform t = wheel.tw.transform;
-
-		NetworkManager.ChatInterface.OnKeepAlive(120, 30, string.Empty, string.Empty, false);
 		Assert.True(t.gameObject.activeSelf);
 		Assert.Equal(270f, t.localEulerAngles.z, 2);
 
@@ -251,12 +327,12 @@ public class MiscJobsTests : IDisposable
 	#region Jobs
 
 	// The first lobby of the day: notices and badges are asked, the attendance names the hero
-	// event and its page opens on day one with the first days' hero shown once; the lobby's hero
+	// event the server runs and its page opens on day one with the first days' hero shown once; the lobby's hero
 	// event button opens the page again.
 	[Fact]
 	public void LobbyOpensTheDaysHeroEventPage()
 	{
-		Start(server => server.Api.HeroEventRunning = true);
+		Start(server => server.Accounts.HeroEvents = new uint[] { 1700001, 1700002 });
 		Assert.True(host.RunToLobby(3000));
 		Assert.Contains("GlobalService.getNotices", host.Server.Calls);
 		Assert.Contains("UserService.getBadgeCount", host.Server.Calls);
@@ -360,6 +436,159 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal(2, Root.Instance.Destiny.totalUser);
 		Assert.Equal(10, Root.Instance.Destiny.buyCharacterCount);
 		Assert.Equal(2, Root.Instance.Destiny.rank);
+	}
+
+
+	// The simulator screen's parts the battle run uses: its main and battle states (the versus
+	// and result boards with a home and an away grid each), the stage name, clock and hp bars.
+	static UISimulator SimulatorScreen(GameObject simulator)
+	{
+		GameObject holder = Child("Screens", simulator, false);
+		GameObject go = Child("UISimulator", holder, false);
+		UISimulator ui = go.AddComponent<UISimulator>();
+		ui.uiMainState = States(Child("MainState", go), "Simulator", "Simulate");
+		ui.uiBattleState = States(Child("BattleState", go), "Versus", "Result");
+		foreach (Transform board in ui.uiBattleState.transform)
+		{
+			foreach (string side in new[] { "Home", "Away" })
+				Child("Grid", Child(side, board.gameObject)).AddComponent<UIGrid>();
+		}
+		ui.labelStageName = Child("labelStageName", go).AddComponent<UILabel>();
+		ui.labelStageName.text = "Battle_Forest01";
+		ui.playTime = Child("labelPlayTime", go).AddComponent<UILabel>();
+		ui.homeHP = Child("HomeHP", go).AddComponent<UITotalHPSlider>();
+		ui.awayHp = Child("AwayHP", go).AddComponent<UITotalHPSlider>();
+		ui.matchCount = 1;
+		return ui;
+	}
+
+	// The battle simulator loads the server's config, data and values by itself, then plays the
+	// groups against each other in the wave battle scene; each versus adds its testers' records to
+	// the group totals, counts the winner and saves both groups' files.
+	[Fact]
+	public void SimulatorPlaysAVersusAndSavesTheGroupsRecords()
+	{
+		string saved = Environment.CurrentDirectory;
+		string work = Path.Combine(Path.GetTempPath(), "MiscJobsTests_" + Guid.NewGuid().ToString("N"));
+		GameServer server = GameServer.Start();
+		server.Log = line => { };
+		try
+		{
+			Directory.CreateDirectory(work);
+			Environment.CurrentDirectory = work;
+			Application.persistentDataPath = work;
+			GameObject root = new GameObject("[Root]");
+			root.AddComponent<Root>();
+			new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;
+			NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ConfigUrl;
+			Scenes.Register();
+			BattleTests.BuildPrefabs();
+			BattleTests.BuildModel("Prefab/Character/Human/Human_Rachel01");
+			BattleTests.BuildModel("Prefab/Character/Human/Human_Baraka01");
+
+			GameObject go = new GameObject("Simulator");
+			go.SetActive(false);
+			Simulator sim = go.AddComponent<Simulator>();
+			UISimulator ui = sim.uiSimulator = SimulatorScreen(go);
+			go.SetActive(true);
+			Assert.True(EngineLoop.RunUntil(() => ui.gameObject.activeSelf, 600));
+			Assert.Equal(new[] { "GlobalService.getEnvironmentInfos", "GlobalService.getGameExtraInfos" }, server.Calls.ToArray());
+			Assert.NotNull(DataActor.GetByID(100017));
+
+			simulator.Group home = new simulator.Group();
+			home.AddMember(DataActor.GetByID(100017));
+			simulator.Group away = new simulator.Group();
+			away.AddMember(DataActor.GetByID(100009));
+			ui.dicGroups[home.key] = home;
+			ui.dicGroups[away.key] = away;
+			Messenger.Broadcast("OnStartSimulate");
+			Assert.Equal("Simulate", ui.uiMainState.GetActive().name);
+			Assert.True(EngineLoop.RunUntil(() => home.battleCount > 0, 30 * 120));
+
+			Assert.Equal(1u, away.battleCount);
+			Assert.Equal(1u, home.winCount + away.winCount);
+			simulator.Tester tester = home.list[0];
+			Assert.Equal(1u, tester.battleCount);
+			Assert.True(tester.accumulateDamage[0] > 0);
+			Assert.Equal(tester.accumulateDamage[0], away.list[0].accumulateDamage[1]);
+			Hashtable file = LitJson.JsonMapper.ToObject<Hashtable>(File.ReadAllText(Path.Combine(work, "Simulator", "Save", home.key + ".txt")));
+			simulator.Group reloaded = new simulator.Group();
+			reloaded.LoadFromHashTable(file);
+			Assert.Equal(home.winCount, reloaded.winCount);
+			Assert.Equal(tester.accumulateDamage[0], reloaded.list[0].accumulateDamage[0]);
+
+			Assert.True(EngineLoop.RunUntil(() => ui.uiMainState.GetActive().name == "Simulator", 30 * 30));
+		}
+		finally
+		{
+			Environment.CurrentDirectory = saved;
+			server.Stop();
+			Directory.Delete(work, true);
+		}
+	}
+
+	#endregion
+
+	#region Mini-game rules with the server
+
+	// The tip board (UITipBoard) as a stage screen holds it: the rows, their scroll panel, the text
+	// input and the difficulty tabs.
+	static UITipBoard TipBoard(int rows)
+	{
+		GameObject go = new GameObject("TipBoard");
+		go.SetActive(false);
+		GameObject list = Child("list", go);
+		list.AddComponent<UITable>();
+		for (int i = 0; i < rows; i++)
+		{
+			GameObject row = Child("Row" + i, list);
+			GameObject user = Child("User", row);
+			Child("labelName", user).AddComponent<UILabel>();
+			Child("labelLevel", user).AddComponent<UILabel>();
+			GameObject func = Child("Func", row);
+			Child("btnLike", func).AddComponent<BoxCollider>();
+			Child("btnDelete", func).AddComponent<BoxCollider>();
+			Child("labelLike", row).AddComponent<UILabel>();
+			Child("labelDesc", row).AddComponent<UILabel>();
+		}
+		Child("List", go).AddComponent<UIDraggablePanel>();
+		UIInput input = Child("imgTypeSqure", go).AddComponent<UIInput>();
+		input.label = Child("labelInput", input.gameObject).AddComponent<UILabel>();
+		UITipBoard board = go.AddComponent<UITipBoard>();
+		board.uiLODTabState = States(Child("LODTab", go), "Easy", "Normal", "Hard", "VeryHard");
+		return board;
+	}
+
+	// The tip board of the stage the player is at: a tip written there is filtered and posted in
+	// the player's language and shows with the writer's name and level; the writer can delete it
+	// but not like it.
+	[Fact]
+	public void TipWrittenOnTheStageBoardShowsAndIsDeletedByItsWriter()
+	{
+		Start();
+		Assert.True(host.RunToLobby(3000));
+		UITipBoard board = TipBoard(3);
+		board.gameObject.SetActive(true);
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonBoardService.getDungeonBoards") && Idle(), 300));
+		Assert.Equal(Tip.LODTab.Easy, board.CurrentLODTab);
+		Transform row = board.GetControlGameObject("list").transform.GetChild(0);
+		Assert.False(row.gameObject.activeSelf);
+
+		board.GetControlComponent<UIInput>("imgTypeSqure").label.text = "Kill the archers first";
+		board.SendMessage("OnClickPosting", board.gameObject);
+		Assert.True(EngineLoop.RunUntil(Idle, 300));
+		Assert.True(row.gameObject.activeSelf);
+		Assert.Equal("Kill the archers first", board.GetControlComponent<UILabel>("labelDesc", row.gameObject).text);
+		Assert.Equal(Root.Instance.UserInfo.Nickname, board.GetControlComponent<UILabel>("labelName", row.gameObject).text);
+		Assert.False(board.GetControlGameObject("btnLike", row.gameObject).activeSelf);
+		Assert.True(board.GetControlGameObject("btnDelete", row.gameObject).activeSelf);
+		Assert.Contains(serverLog, line => line.Contains("DungeonBoardService.posting(") && line.Contains(", ko, Kill the archers first)"));
+
+		board.SendMessage("OnClickDelete", board.GetControlGameObject("btnDelete", row.gameObject));
+		Answer(1);
+		Assert.True(EngineLoop.RunUntil(Idle, 300));
+		Assert.False(row.gameObject.activeSelf);
+		Assert.Contains(serverLog, line => line.Contains("DungeonBoardService.deletePosting(") && line.Contains("dungeonBoardKey"));
 	}
 
 	#endregion

@@ -33,6 +33,7 @@ public class PvpJobsTests : IDisposable
 	public void Dispose()
 	{
 		server.Stop();
+		PvpArt.Clear();
 		DatabaseHelper.UnloadDatabase();
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
@@ -50,6 +51,9 @@ public class PvpJobsTests : IDisposable
 		Account account = server.Accounts.Login(channelUser, out created);
 		if (setup != null)
 			setup(account.User);
+		// Tables other tests filled one by one go first, as at the app's launch.
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
 		DatabaseHelper.LoadDatabase(new StreamReader(new MemoryStream(server.DataFile.Bytes)));
 		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
 		Messenger.AddListener("OnReadyState", () => { });
@@ -116,6 +120,22 @@ public class PvpJobsTests : IDisposable
 	static void Invoke(object target, string method, params object[] args)
 	{
 		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+	}
+
+	/// <summary>Runs frames until a play scene has set its battle up (OnLoadedSceneObject).</summary>
+	static void RunUntilPlaySceneIsReady()
+	{
+		bool loaded = false;
+		Callback onLoaded = () => loaded = true;
+		Messenger.AddListener("OnLoadedSceneObject", onLoaded);
+		try
+		{
+			Assert.True(EngineLoop.RunUntil(() => loaded, 600));
+		}
+		finally
+		{
+			Messenger.RemoveListener("OnLoadedSceneObject", onLoaded);
+		}
 	}
 
 	/// <summary>Runs frames while the battle of the current play scene fights, until it has ended.</summary>
@@ -204,6 +224,124 @@ public class PvpJobsTests : IDisposable
 		}
 	}
 
+	static UITournamentPartySlot TournamentSlot(string name, GameObject parent)
+	{
+		UITournamentPartySlot slot = Part<UITournamentPartySlot>(name, parent);
+		slot.goInfo = Child("Info", slot.gameObject);
+		slot.labelAttackPowerValue = Part<UILabel>("labelAttackPowerValue", slot.gameObject);
+		slot.uiCharacterFrame = Enumerable.Range(0, 5).Select(f => Frame(f.ToString(), slot.goInfo)).ToArray();
+		return slot;
+	}
+
+	/// <summary>
+	/// The hero tournament window (not shown; its tournament info as its Awake takes it) with the
+	/// match preparation popup it opens.
+	/// </summary>
+	static UIHeroTournament TournamentWindow()
+	{
+		UIHeroTournament window = Part<UIHeroTournament>("HeroTournament", null, false);
+		Set(window, "myTournamentInfo", GameDataManager.Instance.GetTouramentInfo());
+		// The popups stand apart: the window itself is never shown here.
+		window.popupState = Part<XSUIState>("PopupState");
+		UIHeroTournamentBattleReady ready = Part<UIHeroTournamentBattleReady>("BattleReady", window.popupState.gameObject, false);
+		ready.myPartyInfoSlots = Enumerable.Range(0, 3).Select(i => TournamentSlot("My" + i, ready.gameObject)).ToArray();
+		ready.targetPartyInfoSlots = Enumerable.Range(0, 3).Select(i => TournamentSlot("Target" + i, ready.gameObject)).ToArray();
+		ready.labelMyNickname = Part<UILabel>("labelMyNickname", ready.gameObject);
+		ready.labelMyRank = Part<UILabel>("labelMyRank", ready.gameObject);
+		ready.labelTargetNickname = Part<UILabel>("labelTargetNickname", ready.gameObject);
+		ready.labelTargetRank = Part<UILabel>("labelTargetRank", ready.gameObject);
+		return window;
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	/// <summary>A button two levels under a list row named name, as the lists name their rows.</summary>
+	static GameObject RowButton(string name)
+	{
+		GameObject row = new GameObject(name);
+		GameObject button = Child("Button", Child("Frame", row));
+		return button;
+	}
+
+	/// <summary>Calls a service and waits for its answer.</summary>
+	static void Call(Action<Hashtable> callback, string api, params object[] args)
+	{
+		NetworkManager.Instance.Call(callback, api, args);
+		RunUntilIdle();
+	}
+
+	/// <summary>An item frame with its frame and icon sprites.</summary>
+	static UIItemFrame ItemFrame(string name, GameObject parent)
+	{
+		UIItemFrame frame = Part<UIItemFrame>(name, parent);
+		frame.spriteFrame = Part<UISprite>("spriteFrame", frame.gameObject);
+		frame.spriteIcon = Part<UISprite>("spriteIcon", frame.gameObject);
+		frame.stateCurrent = Part<XSUIState>("State", frame.gameObject);
+		foreach (UIItemFrame.EStateCurrent state in Enum.GetValues(typeof(UIItemFrame.EStateCurrent)))
+			Child(state.ToString(), frame.stateCurrent.gameObject, false);
+		return frame;
+	}
+
+	/// <summary>
+	/// The single raid window (not shown yet) with its three party slots, boss panel and the
+	/// reward list, whose rows are an item frame in an "Item" state.
+	/// </summary>
+	static UISingleRaid SingleRaidWindow()
+	{
+		UISingleRaid window = Part<UISingleRaid>("SingleRaid", null, false);
+		window.partyInfoSlots = new UIRaidPartySlot[3];
+		for (int i = 0; i < 3; i++)
+		{
+			UIRaidPartySlot slot = Part<UIRaidPartySlot>("Party" + i, window.gameObject);
+			slot.goInfo = Child("Info", slot.gameObject);
+			slot.goWaiting = Child("Waiting", slot.gameObject);
+			slot.watingTitle = Part<UILabel>("watingTitle", slot.gameObject);
+			slot.uiCharacterFrame = Enumerable.Range(0, 5).Select(f => Frame(f.ToString(), slot.goInfo)).ToArray();
+			window.partyInfoSlots[i] = slot;
+		}
+		window.labelBossDesc = Part<UILabel>("labelBossDesc", window.gameObject);
+		window.labelBossName = Part<UILabel>("labelBossName", window.gameObject);
+		window.labelCost = Part<UILabel>("labelCost", window.gameObject);
+		window.SelectEnterCharacter = Child("SelectEnterCharacter", window.gameObject, false);
+		window.goBossSlot = Child("BossSlot", Child("Boss", window.gameObject));
+		window.popupRewardRaid = Child("PopupRewardRaid", window.gameObject, false);
+		XSUIList rewards = Part<XSUIList>("listInventory", window.popupRewardRaid);
+		rewards.listItem = new GameObject("RewardItem");
+		rewards.listItem.AddComponent<XSUIState>();
+		ItemFrame("Item", rewards.listItem);
+		return window;
+	}
+
+	/// <summary>
+	/// The raid's reward choice (not shown yet): three chests named Reward1..3, each with its
+	/// player and chest states, and the extra chest.
+	/// </summary>
+	static UISelectRewardRaid RewardChoice()
+	{
+		UISelectRewardRaid choice = Part<UISelectRewardRaid>("SelectRewardRaid", null, false);
+		choice.labelTimeValue = Part<UILabel>("labelTimeValue", choice.gameObject);
+		choice.extraRewardDesc = Part<UILabel>("extraRewardDesc", choice.gameObject);
+		choice.btnBuyExtraReward = Child("btnBuyExtraReward", choice.gameObject);
+		choice.extraChestState = Part<XSUIState>("ExtraChest", choice.gameObject);
+		ItemFrame("Frame", Child("Open", choice.extraChestState.gameObject, false));
+		choice.rewards = new UIRaidReward[3];
+		for (int i = 0; i < 3; i++)
+		{
+			UIRaidReward reward = Part<UIRaidReward>("Chest", Child("Reward" + (i + 1), choice.gameObject));
+			reward.labelUserName = Part<UILabel>("labelUserName", reward.gameObject);
+			reward.playerState = Part<XSUIState>("PlayerState", reward.gameObject);
+			Child("Empty", reward.playerState.gameObject, false);
+			Frame("Frame", Child("Selected", reward.playerState.gameObject, false));
+			reward.chestState = Part<XSUIState>("ChestState", reward.gameObject);
+			ItemFrame("Frame", Child("Open", reward.chestState.gameObject, false));
+			choice.rewards[i] = reward;
+		}
+		return choice;
+	}
+
 	#endregion
 
 	// Arena: the wait screen's paid refresh matches the other account nearest in points; the
@@ -235,8 +373,7 @@ public class PvpJobsTests : IDisposable
 		Assert.Null(arena.GetEnemyInfo(1));
 
 		Invoke(wait, "OnClickChallenge", wait.gameObject);
-		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(PlayArena)) != null && BattleSystem.Instance != null && BattleSystem.Instance.enemyList.Count > 0, 600));
-		EngineLoop.RunFrames(5);
+		RunUntilPlaySceneIsReady();
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.Single(BattleSystem.Instance.enemyList);
 		List<bool> ends = new List<bool>();
@@ -259,8 +396,8 @@ public class PvpJobsTests : IDisposable
 
 	// Multi raid: the master's room opens on the battle manager; a second client joins it and the
 	// master loads the joiner's heroes; the master's challenge starts both, each reaches the
-	// battle server, the play begins once both ask for it and a party's status packet reaches the
-	// other party unchanged.
+	// battle server, the play begins once both ask for it, a party's status packet reaches the
+	// other party unchanged, and the master's win is the joiner's too.
 	[Fact]
 	public void TwoClientsJoinAMultiRaidRoomAndBothSeeTheStart()
 	{
@@ -328,11 +465,177 @@ public class PvpJobsTests : IDisposable
 			Assert.Equal((int)Protocol.BattleP2PPacketType.RaidStatus, type);
 			Assert.Equal(new List<int> { 100, 80 }, status);
 			Assert.Equal(1234, bossHP);
+
+			// One beaten party waits for the other; the other's win is both parties'.
+			joiner.Send(Protocol.Packet.FinishBattle, w => w.Write((int)EBattleResultType.Lose));
+			joiner.RunUntil(() => joiner.Heard.Exists(h => h.StartsWith("FinishBattle")), 30);
+			Assert.DoesNotContain("FinishBattle Lose", joiner.Heard);
+			Assert.True(NetworkManager.BattleInterface.SendFinishBattle(EBattleResultType.Win));
+			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("FinishBattle Win") && !BattleSystem.Instance.enemyList[0].isAlive));
 		}
 		finally
 		{
 			Messenger.RemoveListener("OnPlayBattle", onPlay);
 			joiner.Link.Shutdown();
 		}
+	}
+
+	// Hero tournament: the user's three defense parties enter it at the last place; the targets
+	// are the places above; the challenge enters against the weakest of them, the saved offense
+	// deck wins the first two rounds in the tournament scene, and the user takes the target's
+	// place as the server swapped them.
+	[Fact]
+	public void HeroTournamentChallengeWinsTwoRoundsAndTakesTheTargetsPlace()
+	{
+		User me = LogIn("pvp-hero", u => { u.AddHero(100001); u.Characters.ForEach(c => c.Exp = 1500); });
+		TournamentInfo info = GameDataManager.Instance.GetTouramentInfo();
+		string[] parties = new string[3];
+		for (int p = 0; p < 3; p++)
+		{
+			CharInfo hero = Root.Instance.UserInfo.GetCharInfoByKey(me.Characters[p].Key);
+			Assert.True(info.defensePartyInfos[p].AddCharInfo(hero));
+			parties[p] = info.defensePartyInfos[p].GetCharacterKeysString();
+		}
+		Call(r => { }, "HeroTournamentService.updateHeroTournamentDefenseDeck", parties[0], parties[1], parties[2], "100,100,100");
+		Call(r => info.SetTournamentInfo((Hashtable)r["myHeroTournamentInfo"], true, true), "HeroTournamentService.getMyHeroTournament");
+		Assert.Equal(4, info.rank);
+		Call(r =>
+		{
+			info.ClearEnemyInfo();
+			foreach (Hashtable enemy in (ArrayList)r["enemyInfos"])
+				info.AddEnemyInfo(enemy);
+			info.SortByRank();
+		}, "HeroTournamentService.getEnemyInfos", info.rank);
+		Assert.Equal(new[] { 1, 2, 3 }, Enumerable.Range(0, info.GetEnemyInfoCount()).Select(i => info.GetEnemyInfoByIndex(i).rank));
+		TournamentInfo target = info.GetEnemyInfoByIndex(2);
+
+		// The offense deck the formation popup saved: one strong hero a party.
+		SettingPrefs.Instance.HERO_TOUNAMENT_DECK = string.Join(";", me.Characters.Take(3).Select(c => c.Key + ",0,0,0,0"));
+		UIHeroTournament window = TournamentWindow();
+		Invoke(window, "OnClickChallengeTarget", RowButton(target.userKey.ToString()));
+		RunUntilIdle();
+		Assert.Same(target, info.GetCurrentTargetTournamentInfo());
+		Assert.Equal(1, me.AreaEntries[700102].EnterCount);
+		Assert.Equal(1, Root.Instance.UserInfo.GetDungeonEnterCount(700102));
+		Assert.NotEqual(0u, target.defensePartyInfos[0].GetCharInfo(0).ID);
+
+		UIHeroTournamentBattleReady ready = window.popupState.GetComponentInChildren<UIHeroTournamentBattleReady>(true);
+		Invoke(ready, "OnClickChallenge", ready.gameObject);
+		RunUntilPlaySceneIsReady();
+		List<bool> ends = new List<bool>();
+		Callback<bool> onEnd = isWin => ends.Add(isWin);
+		Messenger<bool>.AddListener("OnTournamentEnd", onEnd);
+		try
+		{
+			for (int round = 0; round < 2; round++)
+			{
+				if (round == 0)
+					Messenger.Broadcast("OnStartPlayTournament");
+				else
+					Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 5));
+				Assert.Equal(round, info.currentRound);
+				FightToTheEnd();
+			}
+			RunUntilIdle();
+		}
+		finally
+		{
+			Messenger<bool>.RemoveListener("OnTournamentEnd", onEnd);
+		}
+
+		Assert.Equal(new List<bool> { true }, ends);
+		Assert.Equal(2, info.roundWinCount);
+		Assert.Equal(3, me.HeroTournamentRank);
+		Assert.Equal(3, info.rank);
+		Assert.Equal(4, target.rank);
+		Assert.Equal(me.HeroTournamentHistory[0].Target.HeroTournamentRank, target.rank);
+	}
+
+	// Treasure island: the lobby's first look matches the island's fights, weakest deck first;
+	// the island deck beats the first enemy in the treasure scene, the server moves the user on to
+	// the chest, and the beaten enemy and the deck's wounds come back as the fight left them.
+	[Fact]
+	public void TreasureIslandFirstFightIsWonAndTheIslandMovesOn()
+	{
+		Account rival = Other("pvp-weak", u => { u.Decks[0].Slots[1] = 0; u.ArenaTitle = 2; });
+		User me = LogIn("pvp-islander", u => u.Characters.ForEach(c => c.Exp = 1500));
+		UILobbyMain lobby = Part<UILobbyMain>("LobbyMain", null, false);
+		Call(r => Invoke(lobby, "OnNetworkCallback_GetTreasureIsland", r), "TreasureIslandService.getTreasureIsland");
+		TreasureIslandInfo island = Root.Instance.UserInfo.TreasureIslandInfo;
+		Assert.Equal(0, island.Step);
+		TreasureIslandInfo.EnemyUserInfo first = island.GetCurrentEnemyUserInfo();
+		Assert.Equal(rival.User.Key, first.userKey);
+		Assert.Equal(2, first.arenaTitle);
+		Assert.NotNull(island.GetEnemyUserInfoByIndex(TreasureIslandInfo.MAX_BATTLE_COUNT - 1));
+
+		foreach (Character c in me.Characters)
+			Assert.True(island.SetIntoDeck(Root.Instance.UserInfo.GetCharInfoByKey(c.Key)));
+		UITreasureIsland window = Part<UITreasureIsland>("TreasureIsland", null, false);
+		Invoke(window, "OnClickEnterBattle", window.gameObject);
+		RunUntilPlaySceneIsReady();
+		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
+		List<bool> ends = new List<bool>();
+		Callback<bool> onEnd = isWin => ends.Add(isWin);
+		Messenger<bool>.AddListener("OnTreasureEnd", onEnd);
+		try
+		{
+			Messenger.Broadcast("OnStartPlayTreasure");
+			FightToTheEnd();
+			RunUntilIdle();
+		}
+		finally
+		{
+			Messenger<bool>.RemoveListener("OnTreasureEnd", onEnd);
+		}
+
+		Assert.Equal(new List<bool> { true }, ends);
+		Assert.Equal(1, me.TreasureStep);
+		Assert.Equal(1, island.Step);
+		Assert.True(island.IsClearedEnemyUser(island.GetEnemyUserInfoByIndex(0)));
+		Assert.Equal(0, island.GetEnemyUserInfoByIndex(0).enemyCharacterInfo[0].hp);
+		Assert.Equal(2, island.GetMyCharInfoInDeck().Count);
+		Assert.Equal(me.TreasureMyCharacters.Count, island.GetUsedMyCharacterInfoList().Count);
+	}
+
+	// Single raid: the saved deck fills the parties, the challenge enters the raid (its stamina
+	// spent), the parties beat the boss in the raid scene, the chest picked in the reward choice is
+	// the one the server gives, and the user's exp and items follow the server's answer.
+	[Fact]
+	public void SingleRaidIsClearedAndTheChosenChestIsGiven()
+	{
+		User me = LogIn("pvp-raider", u => u.Characters.ForEach(c => c.Exp = 1500));
+		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
+		UISingleRaid window = SingleRaidWindow();
+		window.Set(820001);
+		window.gameObject.SetActive(true);
+		Assert.Equal(2, window.partyInfos[0].GetCharCount());
+		int stamina = me.Stamina;
+		Invoke(window, "OnClickChallenge", window.gameObject);
+		RunUntilPlaySceneIsReady();
+		Assert.Equal(stamina - 5, me.Stamina);
+		Assert.Equal(me.Stamina, Root.Instance.UserInfo.Stamina);
+		Assert.Equal(1, me.AreaEntries[700100].EnterCount);
+		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
+		Assert.IsAssignableFrom<BattleActorRaidMonster>(BattleSystem.Instance.enemyList[0]);
+
+		// The raid screen's ready sequence: the parties walk up, the boss shows, the fight starts.
+		Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", 0f, MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger<string>.Broadcast("OnChangeRaidMonsterState", "Show", MessengerMode.DONT_REQUIRE_LISTENER);
+		FightToTheEnd();
+		Assert.True(BattleSystem.Instance.allyList.Exists(a => a.hp < a.maxHp));
+		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
+
+		UISelectRewardRaid choice = RewardChoice();
+		choice.gameObject.SetActive(true);
+		Invoke(choice, "OnSelectChest", choice.rewards[1].gameObject);
+		Assert.Equal((int)me.Key, choice.rewards[1].SelectedUserKey);
+		int exp = me.Exp;
+		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("RaidService.finishRaid") && NetworkManager.Instance.IsEmptyRequest(), 30 * 8));
+		Assert.Equal(exp + 5, me.Exp);
+		Assert.Equal(me.Exp, Root.Instance.UserInfo.Exp);
+		string[] chest = me.Stacks.Where(st => st.Count > 0).Select(st => st.ID + "," + st.Count).ToArray();
+		Assert.Single(chest);
+		Assert.Equal(uint.Parse(chest[0].Split(',')[0]), choice.rewards[1].chestState.GetActive().GetComponentInChildren<UIItemFrame>().GetID());
 	}
 }
