@@ -213,18 +213,6 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		internal static bool AnyWaitingForDownload()
-		{
-			foreach (Coroutine c in all)
-			{
-				if (!c.done && c.waitingFor is WWW && !((WWW)c.waitingFor).isDone)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
 	}
 
 	internal static class Invokes

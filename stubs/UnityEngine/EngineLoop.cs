@@ -21,7 +21,8 @@ namespace UnityEngine
 		private static readonly List<bool> pendingAdditive = new List<bool>();
 		private static float fixedTimeLeft;
 		private static readonly Stopwatch clock = Stopwatch.StartNew();
-		private static long lastFrameTicks;
+		// The longest a frame waits for the downloads in flight.
+		private const int DownloadWaitMilliseconds = 5000;
 		// Set by Application.Quit: no more frames run.
 		internal static bool quitRequested;
 
@@ -31,18 +32,17 @@ namespace UnityEngine
 			{
 				return;
 			}
-			// While a download is awaited, frames keep to real time so that time-outs mean seconds.
-			if (WWW.inFlight > 0 || Coroutines.AnyWaitingForDownload())
+			// While a download is in flight the frame waits for it, so a reply takes the same frames
+			// however fast this machine and the server are; one not done within the wait lets the
+			// real time it took pass in this frame, so the game's time-outs still mean seconds.
+			float frameTime = FrameTime;
+			long start = clock.ElapsedTicks;
+			if (!WWW.WaitForAll(DownloadWaitMilliseconds))
 			{
-				long wait = lastFrameTicks + (long)(FrameTime * Stopwatch.Frequency) - clock.ElapsedTicks;
-				if (wait > 0)
-				{
-					System.Threading.Thread.Sleep((int)(wait * 1000 / Stopwatch.Frequency));
-				}
+				frameTime = Math.Max(FrameTime, (float)(clock.ElapsedTicks - start) / Stopwatch.Frequency);
 			}
-			lastFrameTicks = clock.ElapsedTicks;
 
-			Time.BeginFrame(FrameTime);
+			Time.BeginFrame(frameTime);
 			RunStarts();
 
 			fixedTimeLeft += Time.deltaTime;
@@ -121,13 +121,26 @@ namespace UnityEngine
 			return ran;
 		}
 
+		// The second half of the frames keeps to real time (a frame's time apart), so what the game
+		// waits for outside the frames (a server's answer on a socket) has time to come however
+		// slow the machine.
 		public static bool RunUntil(Func<bool> done, int maxFrames)
 		{
+			long last = clock.ElapsedTicks;
 			for (int i = 0; i < maxFrames && !quitRequested; i++)
 			{
 				if (done())
 				{
 					return true;
+				}
+				if (i >= maxFrames / 2)
+				{
+					long wait = last + (long)(FrameTime * Stopwatch.Frequency) - clock.ElapsedTicks;
+					if (wait > 0)
+					{
+						System.Threading.Thread.Sleep((int)(wait * 1000 / Stopwatch.Frequency));
+					}
+					last = clock.ElapsedTicks;
 				}
 				RunFrame();
 			}

@@ -13,8 +13,8 @@ namespace UnityEngine
 	public class WWW
 	{
 		private static readonly HttpClient client = new HttpClient();
-		// Downloads not yet finished; the frame loop keeps to real time while there are any.
-		internal static int inFlight;
+		// Downloads not yet finished; the frame loop waits for them.
+		private static readonly List<Task> inFlight = new List<Task>();
 
 		private readonly string m_Url;
 		private readonly Task task;
@@ -37,8 +37,23 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			m_Url = url;
-			Interlocked.Increment(ref inFlight);
 			task = Task.Run(() => Fetch(url, postData, headers));
+			lock (inFlight)
+			{
+				inFlight.Add(task);
+			}
+		}
+
+		// Waits until every download is done or the time is up; false when some are not done.
+		internal static bool WaitForAll(int milliseconds)
+		{
+			Task[] tasks;
+			lock (inFlight)
+			{
+				inFlight.RemoveAll(t => t.IsCompleted);
+				tasks = inFlight.ToArray();
+			}
+			return tasks.Length == 0 || Task.WaitAll(tasks, milliseconds);
 		}
 
 		private async Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)
@@ -103,10 +118,6 @@ namespace UnityEngine
 			{
 				Exception inner = e.InnerException ?? e;
 				m_Error = inner.Message;
-			}
-			finally
-			{
-				Interlocked.Decrement(ref inFlight);
 			}
 		}
 
