@@ -11,14 +11,26 @@ namespace GamePlayer
 	public static class Scenes
 	{
 		/// <summary>
-		/// Each file Scenes/NAME.txt beside the program is the scene NAME.
+		/// Each file Scenes/NAME.txt beside the program is the scene NAME; files NAME+PART.txt
+		/// hold more of its objects, built after it.
 		/// </summary>
 		public static void Register()
 		{
-			foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Scenes"), "*.txt"))
+			string folder = Path.Combine(AppContext.BaseDirectory, "Scenes");
+			foreach (string file in Directory.GetFiles(folder, "*.txt"))
 			{
+				string name = Path.GetFileNameWithoutExtension(file);
+				if (name.Contains("+"))
+					continue;
 				string path = file;
-				EngineLoop.Scenes[Path.GetFileNameWithoutExtension(file)] = () => SceneFile.Load(path);
+				string[] parts = Directory.GetFiles(folder, name + "+*.txt");
+				Array.Sort(parts, StringComparer.Ordinal);
+				EngineLoop.Scenes[name] = () =>
+				{
+					SceneFile.Load(path);
+					foreach (string part in parts)
+						SceneFile.Load(part);
+				};
 			}
 			AdventureScenes.Register();
 			PvpScenes.Register();

@@ -265,22 +265,22 @@ public class SocialJobsTests : IDisposable
 		Mail gold = Server.SendMail(Me, Api.MailPresent, Api.GoodsGold, "500", "present", string.Empty);
 		Mail cash = Server.SendMail(Me, Api.MailPresent, Api.GoodsCash, "7", "present", string.Empty);
 		Mail allyPoint = Server.SendMail(Me, Api.MailPresent, Api.GoodsAllyPoint, "30", "present", string.Empty);
-		UIMailBox box = Screen<UIMailBox>("MailBox");
-
-		NetworkManager.Instance.Call(box.OnNetworkCallback_GetMails, "MailService.getMails");
+		UIMailBox box = UIWindowManager.Instance.OnShowUIWindow("MailBox").GetComponent<UIMailBox>();
 		Answered();
+		EngineLoop.RunFrames(2);
 		Assert.Equal(EMailConfirmType.UnConfirm, Client.GetMailInfo(gold.Key).confirm);
 		Assert.Equal((int)EGoodsType.AllyPoint, Client.GetMailInfo(allyPoint.Key).subType);
 
 		int goldBefore = Client.Gold;
-		Invoke(box, "OnClickGet", Button(gold.Key).transform.parent.gameObject);
+		box.GetControlGameObject(gold.Key.ToString()).GetComponent<UIMailBoxItem>().btnGet.SendMessage("OnClick");
 		Answered();
 		Assert.Equal(goldBefore + 500, Client.Gold);
 		Assert.Equal(Me.Gold, Client.Gold);
 		Assert.Null(Client.GetMailInfo(gold.Key));
 
 		int allyPointBefore = Client.AllyPoint;
-		Invoke(box, "MessageBoxCallback_GetAll", 1, string.Empty);
+		box.btnGetAll.SendMessage("OnClick");
+		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton2");
 		Answered();
 		Assert.Equal(Me.Cash, Client.Cash);
 		Assert.Equal(Me.AllyPoint, Client.AllyPoint);
