@@ -379,25 +379,21 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal("02000000", u.Characters[0].SkillLevel);
 	}
 
-	// Nation skills: the first skill is learned for cash once the player confirms, then raised a
-	// level for gold. (The panel's redraw after each answer needs its prefab's skill frames; the
-	// state it draws from is checked.)
+	// Nation skills: the first skill, tapped by a user of its level, is learned for cash, then
+	// raised a level for gold with the raise button.
 	[Fact]
 	public void NationSkillIsLearnedThenRaised()
 	{
 		User u = LogIn(user => user.Exp = 4000);
-		UINationSkillInfo nation = Part<UINationSkillInfo>("NationSkillInfo", null, false);
-		Set(nation, "selectedSkillLevelIndex", 0);
-		nation.Awake();
+		UINationSkillInfo nation = UIWindowManager.Instance.OnShowUIWindow("NationSkillInfo").GetComponent<UINationSkillInfo>();
 
-		Call(nation, "OnClickLevelUp", nation.gameObject);
-		Yes();
+		nation.skillFrames[0].SendMessage("OnClick");
 		RunUntilIdle();
 		Assert.Equal(10, Root.Instance.UserInfo.NationSkillUserLevel);
 		Assert.Equal(1, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
 		Assert.Equal(90, Root.Instance.UserInfo.Cash);
 
-		Call(nation, "OnClickLevelUp", nation.gameObject);
+		nation.btnSkillLevelup.SendMessage("OnClick");
 		RunUntilIdle();
 		Assert.Equal(2, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
 		Assert.Equal(9991, Root.Instance.UserInfo.Gold);
