@@ -426,15 +426,9 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn();
 		CharInfo hero = Hero(u.Characters[0]);
-		UICharacterDetailInfo detail = Part<UICharacterDetailInfo>("CharacterDetailInfo", null, false);
-		Set(detail, "current_info", hero);
-		detail.uiSelectChar = new GameObject("SelectChar");
-		detail.btnRandomExpUp = new GameObject("btnRandomExpUp");
-		detail.btnRandomExpUp.AddComponent<BoxCollider>();
-		detail.randomExpUpSeq = new GameObject("RandomExpUpSeq");
-		detail.characterFrame = MidFrame("CharacterFrame", detail.gameObject);
+		UICharacterDetailInfo detail = DetailOf(hero);
 
-		Call(detail, "OnRandomExpUp", detail.btnRandomExpUp);
+		detail.btnRandomExpUp.SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
 
@@ -491,11 +485,12 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(u.Gold, Root.Instance.UserInfo.Gold);
 	}
 
-	/// <summary>The hero detail screen showing a hero, as the item screens read their hero from it.</summary>
-	static UICharacterDetailInfo DetailOf(CharInfo hero)
+	/// <summary>The hero's page opened on a hero, as the lobby's inventory button opens it.</summary>
+	static UICharacterDetailInfo DetailOf(CharInfo hero, UICharacterDetailInfo.ESideInfo tab = UICharacterDetailInfo.ESideInfo.Info)
 	{
-		UICharacterDetailInfo detail = Part<UICharacterDetailInfo>("CharacterDetailInfo", null, false);
-		Set(detail, "current_info", hero);
+		UICharacterDetailInfo detail = UIWindowManager.Instance.GetUIWindowComponent<UICharacterDetailInfo>("CharacterDetailInfo");
+		detail.SetChar(hero, true, tab);
+		UIWindowManager.Instance.OnShowUIWindow("CharacterDetailInfo");
 		return detail;
 	}
 
@@ -679,13 +674,11 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => user.AddItem(2200106, 3));
 		CharInfo hero = Hero(u.Characters[0]);
-		UIMaterialConsume consume = Part<UIMaterialConsume>("MaterialConsume", null, false);
-		consume.uiCharDetailInfo = DetailOf(hero);
-		consume.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
-		consume.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetMaterialItemByID(2200106))[0];
-		consume.btnConsume = new GameObject("btnConsume");
+		UIItemInventory inventory = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item).uiInventory;
+		inventory.ChangeTab(UIItemInventory.Tab.Consume, true);
+		Messenger<UIItemInventory.Tab, uint>.Broadcast("OnSelectInvenItemByKey", UIItemInventory.Tab.Consume, Root.Instance.UserInfo.GetMaterialItemByID(2200106).key);
 
-		Call(consume, "OnClickConsume", consume.btnConsume);
+		inventory.GetComponentInParent<UIItem>().uiNormal.GetComponentInChildren<UIMaterialConsume>().btnConsume.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(100, hero.Exp);
