@@ -520,20 +520,12 @@ public class HeroesJobsTests : IDisposable
 	public void InventoryCountsBundlesAndBuysSlots()
 	{
 		LogIn(user => { user.AddItem(2200001, 250); user.AddItem(400001, 2); user.AddItem(2200106, 3); });
-		UIItemInventory inventory = Part<UIItemInventory>("ItemInventory", null, false);
-		inventory.charDetailInfo = DetailOf(Hero(account.User.Characters[0]));
-		inventory.charDetailInfo.uiItemEquip = Part<UIItemEquip>("ItemEquip", null, false);
-		inventory.charDetailInfo.uiItemEquip.invenInfo = Part<UIItemDetailInfo>("InvenInfo", null, false);
-		inventory.charDetailInfo.uiItemEquip.invenInfo.selectState = Part<XSUIState>("SelectState", null, false);
-		inventory.invenList = new[] { EmptyList(inventory.gameObject), EmptyList(inventory.gameObject), EmptyList(inventory.gameObject) };
-		inventory.labelInventoryCount = Part<UILabel>("labelInventoryCount", inventory.gameObject);
-		Call(inventory, "Awake");
+		UIItemInventory inventory = DetailOf(Hero(account.User.Characters[0]), UICharacterDetailInfo.ESideInfo.Item).uiInventory;
 
-		Call(inventory, "BuildInventoryAll");
 		Assert.Equal("(5/50)", inventory.labelInventoryCount.text);
 		Assert.Equal(new[] { 99, 99, 52 }, Array.ConvertAll(new[] { 0, 1, 2 }, i => inventory.GetInvenItem(UIItemInventory.Tab.Etc, i).bundleCount));
 
-		Call(inventory, "OnClickExtensionInventory", inventory.gameObject);
+		inventory.btnExtensionInventory.SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
 		Assert.Equal("(5/60)", inventory.labelInventoryCount.text);
@@ -547,11 +539,10 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => user.AddItem(400001, 2));
 		CharInfo hero = Hero(u.Characters[0]);
-		UIItemEquip equip = EquipPanel(DetailOf(hero), EEquipItemType.Weapon, null);
-		equip.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
-		equip.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetDontEquipedItemByID(400001))[0];
+		UIItemEquip equip = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item).uiItemEquip;
+		Messenger<UIItemInventory.Tab, uint>.Broadcast("OnSelectInvenItemByKey", UIItemInventory.Tab.Equip, Root.Instance.UserInfo.GetDontEquipedItemByID(400001).key);
 
-		Call(equip, "OnClickEquip", equip.gameObject);
+		equip.btnEquip.SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
 
@@ -653,14 +644,14 @@ public class HeroesJobsTests : IDisposable
 	public void MaterialSellPaysPerItem()
 	{
 		LogIn(user => user.AddItem(2200106, 3));
-		UIMaterialSell sell = Part<UIMaterialSell>("MaterialSell", null, false);
-		sell.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
-		sell.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetMaterialItemByID(2200106))[0];
-		sell.btnSell = new GameObject("btnSell");
-		Set(sell, "maxCount", 3);
-		Set(sell, "count", 2);
+		UIItemInventory inventory = DetailOf(Hero(account.User.Characters[0]), UICharacterDetailInfo.ESideInfo.Item).uiInventory;
+		Messenger<UIItemInventory.Tab, uint>.Broadcast("OnSelectInvenItemByKey", UIItemInventory.Tab.Consume, Root.Instance.UserInfo.GetMaterialItemByID(2200106).key);
+		inventory.btnSell.SendMessage("OnClick");
+		UIMaterialSell sell = inventory.uiMaterialSell;
+		sell.btnPlus.SendMessage("OnClick");
+		sell.btnPlus.SendMessage("OnClick");
 
-		Call(sell, "OnClickSell", sell.btnSell);
+		sell.btnSell.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200106));
