@@ -164,6 +164,31 @@ public class HeroesJobsTests : IDisposable
 		return Root.Instance.UserInfo.GetCharInfoByKey(c.Key);
 	}
 
+	/// <summary>
+	/// The heroes window opened and brought back on top (its deck cache and hero list loaded), the
+	/// hero's row in its list tapped.
+	/// </summary>
+	static UIUnit Heroes(CharInfo pick = null)
+	{
+		UIUnit unit = UIWindowManager.Instance.OnShowUIWindow("Unit").GetComponent<UIUnit>();
+		unit.SendMessage("OnTopPosition");
+		if (pick != null)
+			Tap(unit, pick.Key);
+		return unit;
+	}
+
+	/// <summary>The player's tap on the heroes list's row of the hero with that key.</summary>
+	static void Tap(UIUnit unit, uint key)
+	{
+		unit.panelInventory.GetComponentInChildren<UIGrid>().transform.Find(key.ToString()).SendMessage("OnClick");
+	}
+
+	/// <summary>The player's tap on one of the formation panel's buttons.</summary>
+	static void Press(UIUnit unit, string button)
+	{
+		unit.uiFormation.transform.Find(button).SendMessage("OnClick");
+	}
+
 	// Enchanting: the hero's enchant tab takes two material heroes; the server spends them and the
 	// gold and the hero's enchant level and points come from its answer.
 	[Fact]
@@ -218,26 +243,14 @@ public class HeroesJobsTests : IDisposable
 			user.AddItem(2200226, 1);
 		});
 		CharInfo hero = Hero(u.Characters[0]);
-		UIUnit unit = Part<UIUnit>("Unit", null, false);
-		unit.SelectedCharacterInfo = hero;
-		UIUpgrade upgrade = Part<UIUpgrade>("Upgrade", null, false);
-		upgrade.uiUnit = unit;
-		upgrade.sequence = new GameObject("Sequence");
-		upgrade.disableGameObject = new GameObject[0];
-		upgrade.material = new GameObject[0];
-		upgrade.materialTable = Part<UITable>("MaterialTable", upgrade.gameObject);
-		upgrade.labelDoUpgrade = Part<UILabel>("labelDoUpgrade", upgrade.gameObject);
-		upgrade.uiTargetCharacterFrame = MidFrame("Target", upgrade.gameObject);
-		upgrade.uiResultCharacterFrame = MidFrame("Result", upgrade.gameObject);
-		upgrade.btnMemorizeCombine = new GameObject("btnMemorizeCombine");
-		upgrade.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
-		upgrade.gameObject.SetActive(true);
+		UIUnit unit = Heroes(hero);
 		List<UIUnit.State> unitStates = new List<UIUnit.State>();
 		Listen<UIUnit.State>("OnChangeState", unitStates.Add);
+		Press(unit, "BottomButtons/btnChangeUpgrade");
 		EngineLoop.RunFrames(2);
-		Assert.Equal("1000", upgrade.labelDoUpgrade.text);
+		Assert.Equal("1000", unit.uiUpgrade.labelDoUpgrade.text);
 
-		upgrade.SendMessage("OnClickUpgrade", upgrade.gameObject);
+		unit.uiUpgrade.labelDoUpgrade.transform.parent.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(100018u, hero.ID);
@@ -246,7 +259,7 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemByID(2200226).bundleCount);
 		Assert.Equal(100018u, u.Characters[0].ID);
 		EngineLoop.RunFrames(2);
-		Assert.Equal(new[] { UIUnit.State.UPGRADE_RESULT }, unitStates);
+		Assert.Equal(new[] { UIUnit.State.UPGRADE_SELECT_MATERIAL, UIUnit.State.UPGRADE_RESULT }, unitStates);
 	}
 
 	// Super enchant: a second S-grade copy of the hero opens its first extra equipment slot.
@@ -255,25 +268,15 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character target = null, material = null;
 		LogIn(user => { target = user.AddHero(100021); material = user.AddHero(100021); });
-		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
 		Listen("OnRefreshTopMenu", () => { });
-		UIUnit unit = Part<UIUnit>("Unit", null, false);
-		unit.SelectedCharacterInfo = Hero(target);
-		UISuperEnchant superEnchant = Part<UISuperEnchant>("SuperEnchant", null, false);
-		superEnchant.uiUnit = unit;
-		superEnchant.labelDoEnchant = Part<UILabel>("labelDoEnchant", superEnchant.gameObject);
-		superEnchant.uiTargetCharacterFrame = Frame("Target", superEnchant.gameObject);
-		superEnchant.uiMaterialCharacterFrame = Frame("Material", superEnchant.gameObject);
-		superEnchant.state = Part<XSUIState>("State", superEnchant.gameObject);
-		superEnchant.sequence = new GameObject("Sequence");
-		superEnchant.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
-		superEnchant.gameObject.SetActive(true);
+		UIUnit unit = Heroes(Hero(target));
+		Press(unit, "BottomButtons/btnChangeSuperEnchant");
 		EngineLoop.RunFrames(2);
 
-		Assert.True(superEnchant.CanBeMaterial(Hero(material)));
-		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Hero(material));
+		Tap(unit, material.Key);
+		UISuperEnchant superEnchant = unit.uiSuperEnchant;
 		Assert.Equal("2000", superEnchant.labelDoEnchant.text);
-		superEnchant.SendMessage("OnClickSuperEnchant", superEnchant.gameObject);
+		superEnchant.labelDoEnchant.transform.parent.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal("100", Hero(target).OpenEquipmentSlot);
@@ -293,25 +296,12 @@ public class HeroesJobsTests : IDisposable
 			material = user.AddHero(100009);
 			target.EnchantCount = material.EnchantCount = 5;
 		});
-		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
-		UIUnit unit = Part<UIUnit>("Unit", null, false);
-		unit.SelectedCharacterInfo = Hero(target);
-		Assert.True(UICombine.CanBeMaterialFirst(Hero(target)));
-		UICombine combine = Part<UICombine>("Combine", null, false);
-		combine.uiUnit = unit;
-		combine.labelDoCombine = Part<UILabel>("labelDoCombine", combine.gameObject);
-		combine.labelDesc1Value = Part<UILabel>("labelDesc1Value", combine.gameObject);
-		combine.labelDesc2Value = Part<UILabel>("labelDesc2Value", combine.gameObject);
-		combine.uiTargetCharacterFrame = Frame("Target", combine.gameObject);
-		combine.uiMaterialCharacterFrame = Frame("Material", combine.gameObject);
-		combine.sequence = new GameObject("Sequence");
-		combine.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
-		combine.gameObject.SetActive(true);
+		UIUnit unit = Heroes(Hero(target));
+		Press(unit, "BottomButtons/btnChangeCombine");
 		EngineLoop.RunFrames(2);
 
-		Assert.True(combine.CanBeMaterialSecond(Hero(material)));
-		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Hero(material));
-		combine.SendMessage("OnClickCombine", combine.gameObject);
+		Tap(unit, material.Key);
+		unit.uiCombine.labelDoCombine.transform.parent.SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
 
@@ -406,14 +396,9 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character low = null, high = null;
 		User u = LogIn(user => { low = user.AddHero(100010); high = user.AddHero(100021); });
-		UIFormation formation = Part<UIFormation>("Formation", null, false);
-		formation.ResetSaveDeckInfo();
-		UIUnit unit = Part<UIUnit>("Unit", null, false);
-		unit.uiFormation = formation;
-		unit.panelInventory = EmptyList(unit.gameObject);
-		unit.labelInvenInfo = Part<UILabel>("labelInvenInfo", unit.gameObject);
+		UIUnit unit = Heroes();
 
-		Call(unit, "BuildInventoryList", ECharacterListAlign.GradeDown);
+		Messenger<ECharacterListAlign>.Broadcast("OnRefreshInventoryList", ECharacterListAlign.GradeDown);
 
 		List<CharInfo> list = (List<CharInfo>)typeof(UIUnit).GetField("listCharInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(unit);
 		Assert.Equal(new[] { u.Characters[0].Key, u.Characters[1].Key, high.Key, low.Key }, list.ConvertAll(c => c.Key));
@@ -473,11 +458,12 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character extra = null;
 		User u = LogIn(user => extra = user.AddHero(100009));
-		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
-		UIUnitSell sell = Part<UIUnitSell>("Sell");
+		UIUnit unit = Heroes();
+		Press(unit, "BottomButtons/btnChangeSell");
+		EngineLoop.RunFrames(2);
 
-		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Root.Instance.UserInfo.GetCharInfoByKey(extra.Key));
-		sell.SendMessage("OnClickSell", sell.gameObject);
+		Tap(unit, extra.Key);
+		unit.uiSell.transform.Find("btnSell").SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(extra.Key));
