@@ -718,28 +718,6 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(new uint[] { 0, 0 }, u.Worn[0].Sockets);
 	}
 
-	/// <summary>
-	/// The formation panel of the unit screen, its deck cache loaded: its mode part (Normal or
-	/// JoinParty) and the join button's label beside its background image, which its label refresh
-	/// reads.
-	/// </summary>
-	static UIFormation FormationPanel(UIUnit unit)
-	{
-		UIFormation formation = Part<UIFormation>("Formation", null, false);
-		formation.uiUnit = unit;
-		formation.panelFormation = EmptyList(formation.gameObject);
-		formation.state = Part<XSUIState>("State", formation.gameObject);
-		new GameObject("Normal").transform.parent = formation.state.transform;
-		new GameObject("JoinParty").transform.parent = formation.state.transform;
-		formation.labelFormationInfo = Part<UILabel>("labelFormationInfo", formation.gameObject);
-		formation.labelDeckPower = Part<UILabel>("labelDeckPower", formation.gameObject);
-		GameObject join = new GameObject("btnJoinDeck");
-		formation.labelJoinDeck = Part<UILabel>("labelJoinDeck", join);
-		Part<UISlicedSprite>("Image", join);
-		formation.ResetSaveDeckInfo();
-		return formation;
-	}
-
 	// Formation: a hero picked in the list joins the shown deck in the slot tapped; the server's
 	// answer fills the slot and the panel goes back to its normal mode.
 	[Fact]
@@ -749,13 +727,9 @@ public class HeroesJobsTests : IDisposable
 		User u = LogIn(user => hero = user.AddHero(100001));
 		List<UIUnit.State> unitStates = new List<UIUnit.State>();
 		Listen<UIUnit.State>("OnChangeState", unitStates.Add);
-		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
-		UIUnit unit = Part<UIUnit>("Unit", null, false);
-		unit.SelectedCharacterInfo = Hero(hero);
-		UIFormation formation = FormationPanel(unit);
-		Set(formation, "selectedCharacterInfo", Hero(hero));
+		UIFormation formation = Heroes(Hero(hero)).uiFormation;
 
-		Call(formation, "OnClickJoinDeck", formation.gameObject);
+		Press(formation.uiUnit, "btnJoinDeck");
 		Assert.Equal("JoinParty", formation.state.GetActive().name);
 		Call(formation, "OnClickCharterFrame", new GameObject("CharacterFrame2"));
 		RunUntilIdle();
@@ -773,10 +747,9 @@ public class HeroesJobsTests : IDisposable
 	public void BoughtDeckCanBeSelected()
 	{
 		User u = LogIn();
-		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
-		UIFormation formation = FormationPanel(Part<UIUnit>("Unit", null, false));
+		UIFormation formation = Heroes().uiFormation;
 
-		Call(formation, "OnClickAddDeckCount", formation.gameObject);
+		Press(formation.uiUnit, "btnAddDeckCount");
 		Yes();
 		RunUntilIdle();
 		DeckInfo bought = Root.Instance.UserInfo.GetCurrentDeckInfo(1);
