@@ -180,7 +180,20 @@ public class HeroesJobsTests : IDisposable
 	/// <summary>The player's tap on the heroes list's row of the hero with that key.</summary>
 	static void Tap(UIUnit unit, uint key)
 	{
-		unit.panelInventory.GetComponentInChildren<UIGrid>().transform.Find(key.ToString()).SendMessage("OnClick");
+		Tap(unit.panelInventory, key.ToString());
+	}
+
+	/// <summary>The player's tap on a list's row (by the name the list gave it) or a part of it.</summary>
+	static void Tap(Component list, string row)
+	{
+		list.GetComponentInChildren<UIGrid>().transform.Find(row).SendMessage("OnClick");
+	}
+
+	/// <summary>The hero's enchant tab, opened with the formation's enchant button.</summary>
+	static UICharacterEnchant EnchantTab(CharInfo hero)
+	{
+		Press(Heroes(hero), "BottomButtons/btnChangeEnchant");
+		return UIWindowManager.Instance.GetUIWindow("CharacterDetailInfo").GetComponentInChildren<UICharacterEnchant>();
 	}
 
 	/// <summary>The player's tap on one of the formation panel's buttons.</summary>
@@ -197,30 +210,12 @@ public class HeroesJobsTests : IDisposable
 		Character first = null, second = null;
 		User u = LogIn(user => { first = user.AddHero(100009); second = user.AddHero(100017); });
 		CharInfo target = Hero(u.Characters[0]);
-		UICharacterDetailInfo detail = Part<UICharacterDetailInfo>("CharacterDetailInfo", null, false);
-		Set(detail, "current_info", target);
-		UICharacterEnchant enchant = Part<UICharacterEnchant>("Enchant");
-		enchant.uiCharDetailInfo = detail;
-		enchant.uiSelectCharacter = Part<UIInventorySelectCharacter>("SelectCharacter", enchant.gameObject, false);
-		enchant.invenList = EmptyList(enchant.gameObject);
-		enchant.materialFrames = new UICharacterFrameLow[6];
-		for (int i = 0; i < 6; i++)
-			enchant.materialFrames[i] = Frame("Material" + i, enchant.gameObject);
-		enchant.labelCost = Part<UILabel>("labelCost", enchant.gameObject);
-		enchant.labelPlusLv = Part<UILabel>("labelPlusLv", enchant.gameObject);
-		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
-		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
-		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
-		enchant.imgSuccessType = Part<UISprite>("imgSuccessType", enchant.gameObject);
-		enchant.enchantSeq = new GameObject("EnchantSeq");
-		new GameObject("2").transform.parent = enchant.enchantSeq.transform;
-		enchant.expSliderSeq = new GameObject("ExpSliderSeq");
+		UICharacterEnchant enchant = EnchantTab(target);
 
-		Messenger.Broadcast("OnCharacterEnchantInit");
-		enchant.SendMessage("OnClickInvenItem", Cell(first.Key));
-		enchant.SendMessage("OnClickInvenItem", Cell(second.Key));
+		Tap(enchant.invenList, first.Key + "/Line/CharacterFrame");
+		Tap(enchant.invenList, second.Key + "/Line/CharacterFrame");
 		Assert.Equal("240", enchant.labelCost.text);
-		enchant.SendMessage("OnClickEnchantCharacter", enchant.gameObject);
+		enchant.transform.Find("btnEnchant").SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(1, target.LvEnchant);
@@ -810,25 +805,15 @@ public class HeroesJobsTests : IDisposable
 			for (int i = 0; i < 3; i++)
 				materials[i] = user.AddHero(100009);
 		});
-		UICharacterEnchant enchant = Part<UICharacterEnchant>("Enchant");
-		enchant.uiCharDetailInfo = DetailOf(Hero(u.Characters[0]));
-		enchant.uiSelectCharacter = Part<UIInventorySelectCharacter>("SelectCharacter", enchant.gameObject, false);
-		enchant.invenList = EmptyList(enchant.gameObject);
-		enchant.materialFrames = Array.ConvertAll(new[] { 0, 1, 2, 3, 4, 5 }, i => Frame("Material" + i, enchant.gameObject));
-		enchant.labelCost = Part<UILabel>("labelCost", enchant.gameObject);
-		enchant.labelPlusLv = Part<UILabel>("labelPlusLv", enchant.gameObject);
-		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
-		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
-		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
-		Messenger.Broadcast("OnCharacterEnchantInit");
+		UICharacterEnchant enchant = EnchantTab(Hero(u.Characters[0]));
 
-		enchant.SendMessage("OnClickInvenItem", Cell(materials[0].Key));
+		Tap(enchant.invenList, materials[0].Key + "/Line/CharacterFrame");
 		Assert.Equal("+0", enchant.labelPlusLv.text);
 		Assert.Equal("60%", enchant.labelExp.text);
-		enchant.SendMessage("OnClickInvenItem", Cell(materials[1].Key));
+		Tap(enchant.invenList, materials[1].Key + "/Line/CharacterFrame");
 		Assert.Equal("+1", enchant.labelPlusLv.text);
 		Assert.Equal("MAX", enchant.labelExp.text);
-		enchant.SendMessage("OnClickInvenItem", Cell(materials[2].Key));
+		Tap(enchant.invenList, materials[2].Key + "/Line/CharacterFrame");
 		Assert.Equal(Localization.Localize("MSG_ERROR_MAX_ENCHANT_COUNT_SET_MATERIAL"), Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().labelMessage.text);
 		Assert.Equal("498", enchant.labelCost.text);
 	}
