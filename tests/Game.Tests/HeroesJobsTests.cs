@@ -780,11 +780,12 @@ public class HeroesJobsTests : IDisposable
 	public void UpgradeRefusesAHeroBelowItsTopLevel()
 	{
 		User u = LogIn(user => { user.Characters[0].EnchantCount = 5; user.AddItem(2200226, 1); });
-		UIUpgrade upgrade = Part<UIUpgrade>("Upgrade", null, false);
-		upgrade.targetCharacterInfo = new CharInfo(Hero(u.Characters[0]));
+		UIUnit unit = Heroes(Hero(u.Characters[0]));
+		Press(unit, "BottomButtons/btnChangeUpgrade");
+		EngineLoop.RunFrames(2);
 		int calls = host.Server.Calls.Count;
 
-		Call(upgrade, "OnClickUpgrade", upgrade.gameObject);
+		unit.uiUpgrade.labelDoUpgrade.transform.parent.SendMessage("OnClick");
 
 		MessageBox box = Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
 		Assert.Equal(Localization.Localize("MSG_ERROR_UPGRADE_MAX_LEVEL"), box.labelMessage.text);
@@ -895,8 +896,10 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character target = null, copy = null, other = null;
 		LogIn(user => { target = user.AddHero(100021); copy = user.AddHero(100021); other = user.AddHero(100010); });
-		UISuperEnchant superEnchant = Part<UISuperEnchant>("SuperEnchant", null, false);
-		Set(superEnchant, "targetCharacterInfo", Hero(target));
+		UIUnit unit = Heroes(Hero(target));
+		Press(unit, "BottomButtons/btnChangeSuperEnchant");
+		EngineLoop.RunFrames(2);
+		UISuperEnchant superEnchant = unit.uiSuperEnchant;
 
 		Assert.True(superEnchant.CanBeMaterial(Hero(copy)));
 		Assert.False(superEnchant.CanBeMaterial(Hero(other)));
