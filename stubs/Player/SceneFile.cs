@@ -14,7 +14,8 @@ namespace GamePlayer
 	/// objects are kept), then the components to add, each a type name followed by its field=value settings.
 	/// A value "@path" names an object of the scene (a GameObject field gets it, a component field
 	/// gets that object's component of the field's type), "@./path" one below the line's object;
-	/// "@a,@b" fills an array; other values are
+	/// "@a,@b" fills an array; "field.2.part=value" sets a part of the third item of an array of
+	/// serialized (non-component) classes, "field.part=value" a part of one; other values are
 	/// numbers, true/false, enum member names or text. '#' starts a comment line. The roots are
 	/// switched on after the whole scene is built, so Awake and OnEnable see it complete.
 	/// </summary>
@@ -112,6 +113,12 @@ namespace GamePlayer
 			string value = setting.Substring(eq + 1);
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
+			if (name.IndexOf('.') > 0)
+			{
+				SetPart(component, name.Split('.'), 0, value, objects, file);
+				return;
+			}
+
 			for (Type type = component.GetType(); type != null; type = type.BaseType)
 			{
 				FieldInfo field = type.GetField(name, flags | BindingFlags.DeclaredOnly);
@@ -128,6 +135,50 @@ namespace GamePlayer
 				}
 			}
 			throw new InvalidDataException(string.Format("{0}: {1} has no field {2}", file, component.GetType().Name, name));
+		}
+
+		/// <summary>
+		/// Sets parts[i..] of target: a field, or an item of an array field (made or grown to hold
+		/// it), and so on down to the last part, which gets the value.
+		/// </summary>
+		private static void SetPart(object target, string[] parts, int i, string value, Dictionary<string, GameObject> objects, string file)
+		{
+			FieldInfo field = null;
+			for (Type type = target.GetType(); type != null && field == null; type = type.BaseType)
+				field = type.GetField(parts[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field == null)
+				throw new InvalidDataException(string.Format("{0}: {1} has no field {2}", file, target.GetType().Name, parts[i]));
+			if (i == parts.Length - 1)
+			{
+				field.SetValue(target, Parse(field.FieldType, value, objects, file));
+				return;
+			}
+			if (!field.FieldType.IsArray)
+			{
+				object part = field.GetValue(target) ?? Activator.CreateInstance(field.FieldType);
+				SetPart(part, parts, i + 1, value, objects, file);
+				field.SetValue(target, part);
+				return;
+			}
+			Type itemType = field.FieldType.GetElementType();
+			int index = int.Parse(parts[i + 1], CultureInfo.InvariantCulture);
+			Array items = (Array)field.GetValue(target);
+			if (items == null || items.Length <= index)
+			{
+				Array grown = Array.CreateInstance(itemType, index + 1);
+				if (items != null)
+					Array.Copy(items, grown, items.Length);
+				items = grown;
+				field.SetValue(target, items);
+			}
+			if (i + 2 == parts.Length)
+			{
+				items.SetValue(Parse(itemType, value, objects, file), index);
+				return;
+			}
+			object item = items.GetValue(index) ?? Activator.CreateInstance(itemType);
+			SetPart(item, parts, i + 2, value, objects, file);
+			items.SetValue(item, index);
 		}
 
 		private static object Parse(Type type, string value, Dictionary<string, GameObject> objects, string file)

@@ -344,18 +344,10 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => user.AddItem(2200129, 1));
 		CharInfo hero = Hero(u.Characters[0]);
-		UISkillUpgradeInfo skills = Part<UISkillUpgradeInfo>("SkillUpgradeInfo", null, false);
-		skills.selectState = Part<XSUIState>("SelectState", skills.gameObject);
-		skills.skipBox = new GameObject("SkipBox");
-		skills.sequence = new GameObject("Sequence");
-		new GameObject("Seq_Skillup1").transform.parent = skills.sequence.transform;
-		skills.gameObject.SetActive(true);
-		// The skill the player picked: RefreshDetailSkill leaves these set for the upgrade button.
-		Set(skills, "currentCharInfo", hero);
-		Set(skills, "currentSkillID", 310001u);
-		Set(skills, "skillSlotNo", 0);
+		UICharacterDetailInfo detail = DetailOf(hero);
+		detail.skill[0].SendMessage("OnClick");
 
-		skills.SendMessage("OnClickUpgradeSkill", skills.gameObject);
+		detail.skillUpgradeInfo.btnUpgradeSkill.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(2, hero.GetSkillLevel(0));
