@@ -475,16 +475,14 @@ public class HeroesJobsTests : IDisposable
 		return sword;
 	}
 
-	/// <summary>The item screen's equip panel with the worn item of a slot type selected.</summary>
-	static UIItemEquip EquipPanel(UICharacterDetailInfo detail, EEquipItemType type, EquipItem worn)
+	/// <summary>The item tab's enchant panel on the hero's weapon: the weapon slot tapped, then the enchant button.</summary>
+	static UIEquipEnchant EquipEnchantPanel(CharInfo hero)
 	{
-		UIItemEquip equip = Part<UIItemEquip>("ItemEquip", null, false);
-		equip.uiCharDetailInfo = detail;
-		equip.selectedEquipType = type;
-		EquipItem[] slots = new EquipItem[3];
-		slots[(int)type - 1] = worn;
-		Set(equip, "equipItem", slots);
-		return equip;
+		UICharacterDetailInfo detail = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item);
+		detail.itemSlot[0].SendMessage("OnClick");
+		UIItem item = detail.uiItem;
+		item.btnEnchant.SendMessage("OnClick");
+		return item.uiEnchant;
 	}
 
 	// The inventory: stacks are listed in bundles of 99 on their tabs and counted against the slots;
@@ -532,25 +530,13 @@ public class HeroesJobsTests : IDisposable
 		User u = LogIn(user => { WearSword(user); user.AddItem(2200001, 2); user.AddItem(2200112, 1); });
 		CharInfo hero = Hero(u.Characters[0]);
 		EquipItem sword = hero.GetEquipItemBySlotNo(0);
-		UIEquipEnchant enchant = Part<UIEquipEnchant>("EquipEnchant", null, false);
-		enchant.uiCharDetailInfo = DetailOf(hero);
-		enchant.uiEquip = EquipPanel(enchant.uiCharDetailInfo, EEquipItemType.Weapon, sword);
-		enchant.invenList = EmptyList(enchant.gameObject);
-		enchant.materialFrame = Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => ItemFrame("Material" + i, enchant.gameObject));
-		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
-		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
-		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
-		enchant.labelEnchantCount = Part<UILabel>("labelEnchantCount", enchant.gameObject);
-		enchant.labelGold = Part<UILabel>("labelGold", enchant.gameObject);
-		Set(enchant, "targetEquip", sword);
-		enchant.ClearMaterial();
-		Call(enchant, "BuildMaterialList", true);
+		UIEquipEnchant enchant = EquipEnchantPanel(hero);
 
 		foreach (int index in new[] { 0, 1, 1 })
-			Call(enchant, "OnClickItemList", Cell((uint)index, 1));
+			Tap(enchant.invenList, index + "/Frame");
 		Assert.Equal("+1", enchant.labelEnchantCount.text);
 		Assert.Equal("300", enchant.labelGold.text);
-		Call(enchant, "OnClickEnchant", enchant.gameObject);
+		enchant.btnEnchant.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(100, sword.EnchantExp);
@@ -818,23 +804,10 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => { WearSword(user); user.AddItem(2200112, 4); });
 		((Hashtable)NetworkManager.Instance.ServerProperty.GameExtraInfos<Hashtable>("etc"))["needExpByEnchantEquipment"] = 150L;
-		CharInfo hero = Hero(u.Characters[0]);
-		UIEquipEnchant enchant = Part<UIEquipEnchant>("EquipEnchant", null, false);
-		enchant.uiCharDetailInfo = DetailOf(hero);
-		enchant.uiEquip = EquipPanel(enchant.uiCharDetailInfo, EEquipItemType.Weapon, hero.GetEquipItemBySlotNo(0));
-		enchant.invenList = EmptyList(enchant.gameObject);
-		enchant.materialFrame = Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => ItemFrame("Material" + i, enchant.gameObject));
-		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
-		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
-		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
-		enchant.labelEnchantCount = Part<UILabel>("labelEnchantCount", enchant.gameObject);
-		enchant.labelGold = Part<UILabel>("labelGold", enchant.gameObject);
-		Set(enchant, "targetEquip", hero.GetEquipItemBySlotNo(0));
-		enchant.ClearMaterial();
-		Call(enchant, "BuildMaterialList", true);
+		UIEquipEnchant enchant = EquipEnchantPanel(Hero(u.Characters[0]));
 
 		for (int i = 0; i < 4; i++)
-			Call(enchant, "OnClickItemList", Cell(0, 1));
+			Tap(enchant.invenList, "0/Frame");
 
 		Assert.Equal("+1", enchant.labelEnchantCount.text);
 		Assert.Equal("33%", enchant.labelExp.text);
