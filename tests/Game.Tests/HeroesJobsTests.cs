@@ -670,20 +670,20 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => { WearSword(user); user.AddItem(430000, 1); });
 		CharInfo hero = Hero(u.Characters[0]);
-		UIJewel jewel = Part<UIJewel>("Jewel", null, false);
-		typeof(UIJewel).GetProperty("character").SetValue(jewel, hero);
-		typeof(UIJewel).Assembly.GetType("JewelDef.CallBackBase").GetField("ui").SetValue(null, jewel);
-		Set(jewel, "jewels", Root.Instance.UserInfo.GetJewelItemList());
-		GameObject socketButton = Cell(0, 3);
+		UICharacterDetailInfo detail = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item);
+		detail.itemSlot[0].SendMessage("OnClick");
+		detail.uiItem.btnJewel.SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		UIJewel jewel = UIWindowManager.Instance.GetUIWindowComponent<UIJewel>("Jewel");
 
-		Call(jewel, "OnClickSocket", socketButton);
+		Tap(jewel, "0/Func/Grid/btnSocket");
 		Yes();
 		RunUntilIdle();
 		EquipItem sword = hero.GetEquipItemBySlotNo(0);
 		Assert.Equal(430000u, sword.GetJewel(0).id);
 		Assert.Equal(0, Root.Instance.UserInfo.GetEquipItemCountByID(430000));
 
-		Call(jewel, "OnClickUnSocket", socketButton);
+		jewel.transform.Find("View/Lobby/Func/btnUnSocket").SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
 		Assert.Null(sword.GetJewel(0));
