@@ -189,6 +189,15 @@ public class HeroesJobsTests : IDisposable
 		list.GetComponentInChildren<UIGrid>().transform.Find(row).SendMessage("OnClick");
 	}
 
+	/// <summary>The material craft window on a material, as the lobby opens it for a material's craft.</summary>
+	static UIMaterialCraft Craft(uint id)
+	{
+		UIMaterialCraft craft = UIWindowManager.Instance.GetUIWindowComponent<UIMaterialCraft>("MaterialCraft");
+		craft.targetID = id;
+		UIWindowManager.Instance.OnShowUIWindow("MaterialCraft");
+		return craft;
+	}
+
 	/// <summary>The hero's enchant tab, opened with the formation's enchant button.</summary>
 	static UICharacterEnchant EnchantTab(CharInfo hero)
 	{
@@ -580,17 +589,9 @@ public class HeroesJobsTests : IDisposable
 	public void CraftMakesTheNextStepMaterial()
 	{
 		LogIn(user => user.AddItem(2200001, 3));
-		UIMaterialCraft craft = Part<UIMaterialCraft>("MaterialCraft", null, false);
-		craft.targetFrame = ItemFrame("2200002", craft.gameObject);
-		craft.btnCraft = new GameObject("btnCraft");
-		craft.btnCraft.AddComponent<BoxCollider>();
-		// What RefreshMaterialUpgrade leaves for the chosen step: its ingredient and price.
-		object ingredient = Activator.CreateInstance(typeof(UIMaterialCraft).GetNestedType("matarialData", BindingFlags.NonPublic), true);
-		Set(ingredient, "id", 2200001u);
-		((IList)typeof(UIMaterialCraft).GetField("materialIDList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(craft)).Add(ingredient);
-		Set(craft, "costGold", 100);
+		UIMaterialCraft craft = Craft(2200002);
 
-		Call(craft, "OnClickCraft", craft.btnCraft);
+		craft.btnCraft.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200002));
@@ -642,21 +643,13 @@ public class HeroesJobsTests : IDisposable
 	public void NavigateListsTheStagesThatDropTheMaterial()
 	{
 		LogIn();
-		UIMaterialNavigate navigate = Part<UIMaterialNavigate>("MaterialNavigate", null, false);
-		navigate.uiCraft = Part<UIMaterialCraft>("MaterialCraft", null, false);
-		navigate.uiCraft.navigateMaterialID = 2200001;
-		navigate.itemFrame = ItemFrame("Item", navigate.gameObject);
-		navigate.labelName = Part<UILabel>("labelName", navigate.gameObject);
-		navigate.labelDesc = Part<UILabel>("labelDesc", navigate.gameObject);
-		navigate.labelSpecialDesc = Part<UILabel>("labelSpecialDesc", navigate.gameObject);
-		navigate.panelList = EmptyList(navigate.gameObject);
+		UIMaterialNavigate navigate = Craft(2200001).goNavigate.GetComponent<UIMaterialNavigate>();
 
-		navigate.Refresh();
 		List<DataDungeon> stages = (List<DataDungeon>)typeof(UIMaterialNavigate).GetField("dungeonList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigate);
 		Assert.Equal(new uint[] { 800002, 800003, 820001 }, stages.ConvertAll(d => d.GetID()));
 		Assert.Equal(Localization.Localize("UI_LABEL_ITEM_MATERIAL_NAVIGATE_DESC"), navigate.labelDesc.text);
 
-		Call(navigate, "OnClickDungeon", new GameObject("800003"));
+		Tap(navigate.panelList, "800003");
 		MessageBox box = Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
 		Assert.True(box.gameObject.activeSelf);
 		Assert.Equal(Localization.instance.Get("MSG_LOCK_DUNGEON"), box.labelMessage.text);
