@@ -321,23 +321,17 @@ public class HeroesJobsTests : IDisposable
 	[Fact]
 	public void MemorizeCombineMakesTheUpgradeMemory()
 	{
-		LogIn(user => { user.AddItem(2200223, 2); user.AddItem(2200220, 1); });
-		UIUnitMemofizeCombine memorize = Part<UIUnitMemofizeCombine>("UnitMemorizeCombine", null, false);
-		memorize.listTargetItem = EmptyList(memorize.gameObject);
-		memorize.listMaterialItem = EmptyList(memorize.gameObject);
-		memorize.materialSelectState = Part<XSUIState>("MaterialSelectState", memorize.gameObject);
-		memorize.TargetItemFrame = ItemFrame("Target", memorize.gameObject);
-		for (int i = 0; i < 3; i++)
-			memorize.MaterialItemFrame[i] = ItemFrame("Material" + i, memorize.gameObject);
-		memorize.btnCombine = new GameObject("btnCombine");
-		memorize.labelCost = Part<UILabel>("labelCost", memorize.gameObject);
-		memorize.selectTargetID = 2200226;
-		memorize.gameObject.SetActive(true);
+		User u = LogIn(user => { user.AddItem(2200223, 2); user.AddItem(2200220, 1); });
+		UIUnit unit = Heroes(Hero(u.Characters[0]));
+		Press(unit, "BottomButtons/btnChangeUpgrade");
+		EngineLoop.RunFrames(2);
+		unit.uiUpgrade.btnMemorizeCombine.SendMessage("OnClick");
+		UIUnitMemofizeCombine memorize = unit.uiUpgrade.unitMemorizeCombine.GetComponent<UIUnitMemofizeCombine>();
 
 		foreach (uint id in new uint[] { 2200223, 2200223, 2200220 })
-			memorize.SendMessage("OnClickSelectMaterial", Cell(id, 1));
+			Tap(memorize.listMaterialItem, id + "/Frame");
 		Assert.Equal("300", memorize.labelCost.text);
-		memorize.SendMessage("OnClickCraft", memorize.btnCombine);
+		memorize.btnCombine.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200226));
