@@ -187,6 +187,14 @@ public class SocialJobsTests : IDisposable
 		unlisten.Add(() => Messenger<T, U, V>.RemoveListener(name, callback));
 	}
 
+	/// <summary>The player's buy in the shop: the tab, the item's buy button, YES on the question.</summary>
+	static void Buy(UIShop shop, UIShop.Tab tab, uint id)
+	{
+		shop.SetShopState(tab);
+		shop.penalList[(int)tab].GetComponentInChildren<UIGrid>().transform.Find(id + "/btnBuy").SendMessage("OnClick");
+		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton2");
+	}
+
 	/// <summary>A slot named after a key with its button two levels down, as the list screens read the key back.</summary>
 	static GameObject Button(uint key)
 	{
@@ -215,27 +223,17 @@ public class SocialJobsTests : IDisposable
 		Listen("OnCharacterEnchantInit", () => { });
 		Listen("OnSetRebuyItemID", () => { });
 		int cash = Client.Cash;
+		UIShop shop = UIWindowManager.Instance.OnShowUIWindow("Shop").GetComponent<UIShop>();
+		EngineLoop.RunFrames(1);
 
-		UIShopItem summon = Screen<UIShopItem>("1410006");
-		summon.state = (uint)EShopCategory.Character;
-		summon.shopItemID = 1410006;
-		Invoke(summon, "OnMessageBoxCallback_Buy", 1, string.Empty);
+		Buy(shop, UIShop.Tab.Character, 1410006);
 		Answered();
 		Assert.Single(summoned);
 		Assert.Same(summoned[0], Client.GetCharInfoByKey(summoned[0].Key));
 		Assert.Contains(Me.Characters, c => c.Key == summoned[0].Key && c.ID == summoned[0].ID);
 		Assert.Equal(cash - 30, Client.Cash);
 
-		// The shop screen takes the store's answer (UIShop.OnEnable listens to it).
-		UIShop shop = Screen<UIShop>("Shop");
-		Listen<string, string, bool>("OnCompletePay", (data, id, isPackage) => Invoke(shop, "OnCompletePay", data, id, isPackage));
-		Listen("SetVIPSlider", () => { });
-		Listen("SetRebuy", () => { });
-		UIShopItem monthly = Screen<UIShopItem>("1410028");
-		monthly.state = (uint)EShopCategory.Cash;
-		monthly.shopItemID = 1410028;
-		UIShop.selectedItem = monthly;
-		Invoke(monthly, "OnMessageBoxCallback_BuyGeustWarning", 1, string.Empty);
+		Buy(shop, UIShop.Tab.Cash, 1410028);
 		Answered();
 		Assert.Equal(cash - 30, Client.Cash);
 		Assert.Null(Client.GetMonthlyInfo(1410028));
@@ -243,7 +241,7 @@ public class SocialJobsTests : IDisposable
 		Fenvirio.FenvirioSDK.Pay.SetPaidForTest(true);
 		try
 		{
-			Invoke(monthly, "OnMessageBoxCallback_BuyGeustWarning", 1, string.Empty);
+			Buy(shop, UIShop.Tab.Cash, 1410028);
 			Answered();
 		}
 		finally
@@ -302,10 +300,7 @@ public class SocialJobsTests : IDisposable
 		int[] levelUp = null;
 		Listen<UILevelUpDialog.ELevelUp, int, int>("OnShowLevelUp", (type, prev, current) => levelUp = new[] { prev, current });
 		Listen("OnRefreshTopMenu", () => { });
-		UIShopItem gold = Screen<UIShopItem>("1410019");
-		gold.state = (uint)EShopCategory.Gold;
-		gold.shopItemID = 1410019;
-		Invoke(gold, "OnMessageBoxCallback_Buy", 1, string.Empty);
+		Buy(UIWindowManager.Instance.OnShowUIWindow("Shop").GetComponent<UIShop>(), UIShop.Tab.VipRecharge, 1410019);
 		Answered();
 		Assert.Equal((int)ECompletionRewardState.즉시실행, Client.GetCompletion(1130001).rewardState);
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMission && m.SubType == Api.GoodsGold && m.Value == "500");
