@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using GamePlayer;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -28,6 +29,8 @@ public class PvpJobsTests : IDisposable
 		GamePlayer.Scenes.Register();
 		Application.LoadLevelAdditiveAsync("77.CommonUI");
 		EngineLoop.RunFrame();
+		// The lobby scene's windows, as the lobby scene holds them (the lobby's own start does not run here).
+		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Windows.txt"));
 	}
 
 	public void Dispose()
@@ -105,18 +108,6 @@ public class PvpJobsTests : IDisposable
 		return go;
 	}
 
-	/// <summary>A large hero frame with the slot its model goes in and no element marks.</summary>
-	static UICharacterFrameMid MidFrame(string name, GameObject parent)
-	{
-		UICharacterFrameMid frame = Part<UICharacterFrameMid>(name, parent);
-		frame.slot = new GameObject("Slot").transform;
-		frame.slot.parent = frame.transform;
-		frame.goElement = new GameObject[0];
-		frame.itemFrame = new UIItemFrame[0];
-		frame.skillFrame = new UISkillFrame[0];
-		return frame;
-	}
-
 	static void Invoke(object target, string method, params object[] args)
 	{
 		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
@@ -145,40 +136,6 @@ public class PvpJobsTests : IDisposable
 		Messenger.Broadcast("OnReadyBattle", MessengerMode.DONT_REQUIRE_LISTENER);
 		Messenger.Broadcast("OnStartBattle", MessengerMode.DONT_REQUIRE_LISTENER);
 		Assert.True(EngineLoop.RunUntil(() => !BattleSystem.Instance.IsPlayableBattle, 30 * 120));
-	}
-
-	/// <summary>A hero frame with its state part (element), which Setup switches unchecked.</summary>
-	static UICharacterFrameLow Frame(string name, GameObject parent)
-	{
-		UICharacterFrameLow frame = Part<UICharacterFrameLow>(name, parent);
-		frame.element = Part<XSUIState>("Element", frame.gameObject);
-		return frame;
-	}
-
-	/// <summary>The multi raid room (UIRaid) with its party slots, boss panel and reward popup, not yet shown.</summary>
-	static UIRaid RaidRoom()
-	{
-		UIRaid raid = Part<UIRaid>("Raid", null, false);
-		raid.partyInfoSlots = new UIRaidPartySlot[3];
-		for (int i = 0; i < raid.partyInfoSlots.Length; i++)
-		{
-			UIRaidPartySlot slot = Part<UIRaidPartySlot>("Party" + i, raid.gameObject);
-			slot.goInfo = Child("Info", slot.gameObject);
-			slot.goWaiting = Child("Waiting", slot.gameObject);
-			slot.labelNickName = Part<UILabel>("labelNickName", slot.gameObject);
-			slot.watingTitle = Part<UILabel>("watingTitle", slot.gameObject);
-			slot.uiCharacterFrame = Enumerable.Range(0, 5).Select(f => Frame(f.ToString(), slot.goInfo)).ToArray();
-			raid.partyInfoSlots[i] = slot;
-		}
-		raid.labelChallenge = Part<UILabel>("labelChallenge", raid.gameObject);
-		raid.labelBossDesc = Part<UILabel>("labelBossDesc", raid.gameObject);
-		raid.labelBossName = Part<UILabel>("labelBossName", raid.gameObject);
-		raid.labelCost = Part<UILabel>("labelCost", raid.gameObject);
-		raid.popupRewardRaid = Child("PopupRewardRaid", raid.gameObject, false);
-		Part<XSUIList>("listInventory", raid.popupRewardRaid);
-		raid.popupSearch = Child("PopupSearch", raid.gameObject, false);
-		raid.goBossSlot = Child("BossSlot", Child("Boss", raid.gameObject));
-		return raid;
 	}
 
 	/// <summary>
@@ -222,6 +179,14 @@ public class PvpJobsTests : IDisposable
 		{
 			return EngineLoop.RunUntil(() => { Link.Update(); return done(); }, maxFrames);
 		}
+	}
+
+	/// <summary>A hero frame with its state part (element), which Setup switches unchecked.</summary>
+	static UICharacterFrameLow Frame(string name, GameObject parent)
+	{
+		UICharacterFrameLow frame = Part<UICharacterFrameLow>(name, parent);
+		frame.element = Part<XSUIState>("Element", frame.gameObject);
+		return frame;
 	}
 
 	static UITournamentPartySlot TournamentSlot(string name, GameObject parent)
@@ -273,75 +238,6 @@ public class PvpJobsTests : IDisposable
 		RunUntilIdle();
 	}
 
-	/// <summary>An item frame with its frame and icon sprites.</summary>
-	static UIItemFrame ItemFrame(string name, GameObject parent)
-	{
-		UIItemFrame frame = Part<UIItemFrame>(name, parent);
-		frame.spriteFrame = Part<UISprite>("spriteFrame", frame.gameObject);
-		frame.spriteIcon = Part<UISprite>("spriteIcon", frame.gameObject);
-		frame.stateCurrent = Part<XSUIState>("State", frame.gameObject);
-		foreach (UIItemFrame.EStateCurrent state in Enum.GetValues(typeof(UIItemFrame.EStateCurrent)))
-			Child(state.ToString(), frame.stateCurrent.gameObject, false);
-		return frame;
-	}
-
-	/// <summary>
-	/// The single raid window (not shown yet) with its three party slots, boss panel and the
-	/// reward list, whose rows are an item frame in an "Item" state.
-	/// </summary>
-	static UISingleRaid SingleRaidWindow()
-	{
-		UISingleRaid window = Part<UISingleRaid>("SingleRaid", null, false);
-		window.partyInfoSlots = new UIRaidPartySlot[3];
-		for (int i = 0; i < 3; i++)
-		{
-			UIRaidPartySlot slot = Part<UIRaidPartySlot>("Party" + i, window.gameObject);
-			slot.goInfo = Child("Info", slot.gameObject);
-			slot.goWaiting = Child("Waiting", slot.gameObject);
-			slot.watingTitle = Part<UILabel>("watingTitle", slot.gameObject);
-			slot.uiCharacterFrame = Enumerable.Range(0, 5).Select(f => Frame(f.ToString(), slot.goInfo)).ToArray();
-			window.partyInfoSlots[i] = slot;
-		}
-		window.labelBossDesc = Part<UILabel>("labelBossDesc", window.gameObject);
-		window.labelBossName = Part<UILabel>("labelBossName", window.gameObject);
-		window.labelCost = Part<UILabel>("labelCost", window.gameObject);
-		window.SelectEnterCharacter = Child("SelectEnterCharacter", window.gameObject, false);
-		window.goBossSlot = Child("BossSlot", Child("Boss", window.gameObject));
-		window.popupRewardRaid = Child("PopupRewardRaid", window.gameObject, false);
-		XSUIList rewards = Part<XSUIList>("listInventory", window.popupRewardRaid);
-		rewards.listItem = new GameObject("RewardItem");
-		rewards.listItem.AddComponent<XSUIState>();
-		ItemFrame("Item", rewards.listItem);
-		return window;
-	}
-
-	/// <summary>
-	/// The raid's reward choice (not shown yet): three chests named Reward1..3, each with its
-	/// player and chest states, and the extra chest.
-	/// </summary>
-	static UISelectRewardRaid RewardChoice()
-	{
-		UISelectRewardRaid choice = Part<UISelectRewardRaid>("SelectRewardRaid", null, false);
-		choice.labelTimeValue = Part<UILabel>("labelTimeValue", choice.gameObject);
-		choice.extraRewardDesc = Part<UILabel>("extraRewardDesc", choice.gameObject);
-		choice.btnBuyExtraReward = Child("btnBuyExtraReward", choice.gameObject);
-		choice.extraChestState = Part<XSUIState>("ExtraChest", choice.gameObject);
-		ItemFrame("Frame", Child("Open", choice.extraChestState.gameObject, false));
-		choice.rewards = new UIRaidReward[3];
-		for (int i = 0; i < 3; i++)
-		{
-			UIRaidReward reward = Part<UIRaidReward>("Chest", Child("Reward" + (i + 1), choice.gameObject));
-			reward.labelUserName = Part<UILabel>("labelUserName", reward.gameObject);
-			reward.playerState = Part<XSUIState>("PlayerState", reward.gameObject);
-			Child("Empty", reward.playerState.gameObject, false);
-			Frame("Frame", Child("Selected", reward.playerState.gameObject, false));
-			reward.chestState = Part<XSUIState>("ChestState", reward.gameObject);
-			ItemFrame("Frame", Child("Open", reward.chestState.gameObject, false));
-			choice.rewards[i] = reward;
-		}
-		return choice;
-	}
-
 	#endregion
 
 	// Arena: the wait screen's paid refresh matches the other account nearest in points; the
@@ -354,14 +250,7 @@ public class PvpJobsTests : IDisposable
 		User me = LogIn("pvp-me", u => u.Characters.ForEach(c => c.Exp = 1500));
 		GameDataManager.Instance.GetArenaInfo().myUserInfo = new ArenaUserInfo(Root.Instance.UserInfo, 0);
 
-		UIArenaWait wait = Part<UIArenaWait>("ArenaWait", null, false);
-		wait.ally = new UICharacterFrameMid[0];
-		wait.enemy = Enumerable.Range(0, 5).Select(i => MidFrame("Enemy" + i, wait.gameObject)).ToArray();
-		wait.twEnemy = Part<PlayTweenOnEnable>("TweenEnemy", wait.gameObject);
-		wait.btnRefreshMatchUser = Child("btnRefreshMatchUser", wait.gameObject);
-		wait.nickEnemy = Part<UILabel>("nickEnemy", wait.gameObject);
-		wait.rankEnemy = Part<UILabel>("rankEnemy", wait.gameObject);
-		wait.deckPowerEnemy = Part<UILabel>("deckPowerEnemy", wait.gameObject);
+		UIArenaWait wait = UIWindowManager.Instance.GetUIWindowComponent<UIArenaWait>("ArenaWait");
 		int gold = me.Gold;
 		Invoke(wait, "OnMessageBoxCallback_RefreshMatchUser", 1, "100");
 		RunUntilIdle();
@@ -403,8 +292,7 @@ public class PvpJobsTests : IDisposable
 	{
 		RaidClient joiner = new RaidClient(Other("pvp-joiner", u => u.Characters[0].Exp = 200));
 		User me = LogIn("pvp-master");
-		UIRaid room = RaidRoom();
-		room.gameObject.SetActive(true);
+		UIRaid room = UIWindowManager.Instance.OnShowUIWindow("Raid").GetComponent<UIRaid>();
 		Assert.True(EngineLoop.RunUntil(() => room.CurrentState == UIRaid.State.READY, 600));
 		Assert.True(UIRaid.isMaster);
 		Assert.Equal(820004, UIRaid.DungeonID);
@@ -570,7 +458,8 @@ public class PvpJobsTests : IDisposable
 
 		foreach (Character c in me.Characters)
 			Assert.True(island.SetIntoDeck(Root.Instance.UserInfo.GetCharInfoByKey(c.Key)));
-		UITreasureIsland window = Part<UITreasureIsland>("TreasureIsland", null, false);
+		UITreasureIsland window = UIWindowManager.Instance.GetUIWindowComponent<UITreasureIsland>("TreasureIsland");
+		Assert.True(window.gameObject.activeSelf);
 		Invoke(window, "OnClickEnterBattle", window.gameObject);
 		RunUntilPlaySceneIsReady();
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
@@ -605,9 +494,9 @@ public class PvpJobsTests : IDisposable
 	{
 		User me = LogIn("pvp-raider", u => u.Characters.ForEach(c => c.Exp = 1500));
 		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
-		UISingleRaid window = SingleRaidWindow();
+		UISingleRaid window = UIWindowManager.Instance.GetUIWindowComponent<UISingleRaid>("SingleRaid");
 		window.Set(820001);
-		window.gameObject.SetActive(true);
+		UIWindowManager.Instance.OnShowUIWindow("SingleRaid");
 		Assert.Equal(2, window.partyInfos[0].GetCharCount());
 		int stamina = me.Stamina;
 		Invoke(window, "OnClickChallenge", window.gameObject);
@@ -626,8 +515,7 @@ public class PvpJobsTests : IDisposable
 		Assert.True(BattleSystem.Instance.allyList.Exists(a => a.hp < a.maxHp));
 		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
 
-		UISelectRewardRaid choice = RewardChoice();
-		choice.gameObject.SetActive(true);
+		UISelectRewardRaid choice = UIWindowManager.Instance.OnShowUIWindow("SelectRewardRaid").GetComponent<UISelectRewardRaid>();
 		Invoke(choice, "OnSelectChest", choice.rewards[1].gameObject);
 		Assert.Equal((int)me.Key, choice.rewards[1].SelectedUserKey);
 		int exp = me.Exp;
