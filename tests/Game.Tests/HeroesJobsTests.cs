@@ -557,18 +557,14 @@ public class HeroesJobsTests : IDisposable
 		User u = LogIn(user => { WearSword(user, 200); user.AddItem(2200001, 2); });
 		CharInfo hero = Hero(u.Characters[0]);
 		EquipItem sword = hero.GetEquipItemBySlotNo(0);
-		UIEquipUpgrade upgrade = Part<UIEquipUpgrade>("EquipUpgrade", null, false);
-		upgrade.uiTargetFrame = ItemFrame("Target", upgrade.gameObject);
-		upgrade.uiResultFrame = ItemFrame("Result", upgrade.gameObject);
-		upgrade.labelGold = Part<UILabel>("labelGold", upgrade.gameObject);
-		upgrade.material = new[] { new UIEquipUpgrade.Material { go = new GameObject("Material0"), frame = ItemFrame("Frame", null), label = Part<UILabel>("label") } };
-		Set(upgrade, "targetEquip", sword);
-		Call(upgrade, "RefreshUpgradeInfo", sword);
-		Call(upgrade, "RefreshMaterial");
+		UICharacterDetailInfo detail = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item);
+		detail.itemSlot[0].SendMessage("OnClick");
+		detail.uiItem.btnUpgrade.SendMessage("OnClick");
+		UIEquipUpgrade upgrade = detail.uiItem.uiUpgrade;
 		Assert.Equal("300", upgrade.labelGold.text);
 		Assert.Equal("2 / 2", upgrade.material[0].label.text);
 
-		Call(upgrade, "OnClickUpgrade", upgrade.gameObject);
+		upgrade.btnUpgrade.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(400002u, sword.id);
