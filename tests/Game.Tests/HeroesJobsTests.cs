@@ -99,18 +99,6 @@ public class HeroesJobsTests : IDisposable
 		return frame;
 	}
 
-	/// <summary>A large hero frame with the slot its model goes in and no element marks.</summary>
-	static UICharacterFrameMid MidFrame(string name, GameObject parent)
-	{
-		UICharacterFrameMid frame = Part<UICharacterFrameMid>(name, parent);
-		frame.slot = new GameObject("Slot").transform;
-		frame.slot.parent = frame.transform;
-		frame.goElement = new GameObject[0];
-		frame.itemFrame = new UIItemFrame[0];
-		frame.skillFrame = new UISkillFrame[0];
-		return frame;
-	}
-
 	/// <summary>An item frame with the frame and icon sprites and the state part its Setup draws on.</summary>
 	static UIItemFrame ItemFrame(string name, GameObject parent)
 	{
@@ -128,35 +116,6 @@ public class HeroesJobsTests : IDisposable
 	static void Call(object target, string method, params object[] args)
 	{
 		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
-
-	/// <summary>An inventory list with no items, as the screens' lists before their rows load.</summary>
-	static XSUIDraggablePanelInventory EmptyList(GameObject parent)
-	{
-		XSUIDraggablePanelInventory list = Part<XSUIDraggablePanelInventory>("List", parent);
-		Part<UIGrid>("Grid", list.gameObject);
-		return list;
-	}
-
-	/// <summary>
-	/// What the player taps in a list: an object depth levels below the row, which the lists name
-	/// after the key or index the row shows.
-	/// </summary>
-	static GameObject Cell(uint key, int depth = 2)
-	{
-		GameObject go = new GameObject(key.ToString());
-		for (int i = 0; i < depth; i++)
-		{
-			GameObject child = new GameObject("Part" + i);
-			child.transform.parent = go.transform;
-			go = child;
-		}
-		return go;
 	}
 
 	CharInfo Hero(Character c)
