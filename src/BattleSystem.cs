@@ -143,6 +143,7 @@ public class BattleSystem : MonoBehaviour
 		Messenger<bool>.AddListener("OnChangeSpeedUp", OnChangeSpeedUp);
 		Messenger.AddListener("OnSummonAlly", OnSummonAlly);
 		Messenger.AddListener("OnUnsummonAlly", OnUnsummonAlly);
+		Messenger.AddListener("OnContinueBattle", OnContinueBattle);
 	}
 
 	protected virtual void OnDisable()
@@ -154,6 +155,7 @@ public class BattleSystem : MonoBehaviour
 		Messenger<bool>.RemoveListener("OnChangeSpeedUp", OnChangeSpeedUp);
 		Messenger.RemoveListener("OnSummonAlly", OnSummonAlly);
 		Messenger.RemoveListener("OnUnsummonAlly", OnUnsummonAlly);
+		Messenger.RemoveListener("OnContinueBattle", OnContinueBattle);
 	}
 
 	/// <summary>
@@ -181,6 +183,25 @@ public class BattleSystem : MonoBehaviour
 			isEndBattle = true;
 			OnEndBattle(false);
 		}
+	}
+
+	/// <summary>
+	/// A continue bought on the defeat screen: the fallen allies stand up again at full health
+	/// (their Revival state) and the fight goes on.
+	/// </summary>
+	protected virtual void OnContinueBattle()
+	{
+		foreach (BattleActor ally in allyList)
+		{
+			if (ally != null && !ally.isAlive && ally.gameObject.activeInHierarchy)
+			{
+				ally.revivalHealth = 1f;
+				ally.ForceChangeState("Revival");
+				deadActors.Remove(ally);
+			}
+		}
+		isEndBattle = false;
+		IsPlayableBattle = true;
 	}
 
 	/// <summary>

@@ -47,6 +47,8 @@ public class AdventureJobsTests : IDisposable
 	{
 		host = GameHost.Start();
 		Assert.True(host.RunToLobby(3000));
+		// The lobby's loading screen is done (a player taps nothing below it).
+		Assert.True(EngineLoop.RunUntil(() => !Root.Instance.CommonUIManager.sceneLoading.gameObject.activeSelf, 300));
 		return host.Server.Accounts.All()[0].User;
 	}
 
@@ -59,12 +61,6 @@ public class AdventureJobsTests : IDisposable
 		SceneFile.Load(file);
 		File.Delete(file);
 	}
-
-	// The ally screen (UISelectDungeonNew, the special and event screens open it): its enter
-	// button, which the entry reply disables.
-	const string SelectAlly = @"
-SelectAlly -                            UIWindow UISelectAlly btnEnter=@./btnEnter
-SelectAlly/btnEnter                     BoxCollider";
 
 	// The daily dungeon screen: the title, count and cost labels, the three level buttons (each
 	// with its dungeon's description), the reward and monster lists with the rows they copy.
@@ -182,7 +178,6 @@ DungeonEvent/View/Detail -";
 	{
 		User user = ToLobby();
 		BuildArt();
-		LoadWindows(SelectAlly);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
 		ally.OnQuickStart();
@@ -207,6 +202,49 @@ DungeonEvent/View/Detail -";
 
 		Home();
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
+	}
+
+	// The player's tap on a button below a screen.
+	static void Tap(Component screen, string button)
+	{
+		screen.transform.Find(button).gameObject.SendMessage("OnClick");
+		EngineLoop.RunFrames(3);
+	}
+
+	// Job 6 through the screens: the lobby's adventure button opens the world map, the region's
+	// enter button its battle areas, the area's button its stages; the stage tapped and its enter
+	// button start the battle, which is won and cleared.
+	[Fact]
+	public void StageIsReachedThroughTheSelectScreens()
+	{
+		User user = ToLobby();
+		BuildArt();
+		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
+		UISelectWorld world = UIWindowManager.Instance.GetUIWindowComponent<UISelectWorld>("SelectWorld");
+		Assert.True(world.gameObject.activeSelf);
+		Assert.Equal("Open", world.tableRegion.transform.Find("SaintWestSouth/State").GetComponent<XSUIState>().GetActive().name);
+
+		Tap(world, "Regions/SaintWestSouth/Buttons/btnEnter");
+		UISelectBattleArea area = UIWindowManager.Instance.GetUIWindowComponent<UISelectBattleArea>("SelectBattleArea");
+		Assert.True(area.gameObject.activeSelf);
+		Assert.Equal(700000u, area.currentDistrictBattleAreaID);
+
+		Tap(area, "Region/SAINTWEST_SOUTH/BattleArea/1/BtnState/Active");
+		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
+		Assert.True(stages.gameObject.activeSelf);
+		// The stage its trigger opened is chosen (the second); the player picks the first.
+		Assert.Equal(800002u, stages.selelectDungeonID);
+		Tap(stages, "Dungeons/List/800001");
+		Assert.Equal(800001u, stages.selelectDungeonID);
+		Assert.Equal("1", stages.labelCostStamina.text);
+
+		Tap(stages, "btnEnter");
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.Equal(800001u, user.PlayingDungeonID);
+		WinTheBattle();
+		ConfirmTheCard();
+		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
+		Home();
 	}
 
 	// Job 7: the daily screen shows today's dungeon of the chosen level with its three entries;
@@ -258,7 +296,6 @@ DungeonEvent/View/Detail -";
 	public void EntryNeedsTheStageStamina()
 	{
 		User user = ToLobby();
-		LoadWindows(SelectAlly);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		Root.Instance.UserInfo.Stamina = 0;
 		ally.Set(800001);
@@ -288,7 +325,7 @@ DungeonEvent/View/Detail -";
 		NetworkManager.Instance.ReturnToIntro();
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
 		Assert.True(host.RunToLobby(3000));
-		LoadWindows(SelectAlly + DungeonEvent);
+		LoadWindows(DungeonEvent);
 		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
 		events.gameObject.SetActive(true);
 		EngineLoop.RunFrames(3);
@@ -318,7 +355,7 @@ DungeonEvent/View/Detail -";
 	{
 		User user = ToLobby();
 		BuildArt();
-		LoadWindows(SelectAlly + DungeonEvent);
+		LoadWindows(DungeonEvent);
 		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
 		events.gameObject.SetActive(true);
 		EngineLoop.RunFrames(3);
@@ -332,7 +369,7 @@ DungeonEvent/View/Detail -";
 		Assert.True(user.ClearedAreas.ContainsKey(710001));
 		Home();
 
-		LoadWindows(SelectAlly + DungeonEvent);
+		LoadWindows(DungeonEvent);
 		events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
 		events.gameObject.SetActive(true);
 		EngineLoop.RunFrames(3);
@@ -362,7 +399,6 @@ DungeonEvent/View/Detail -";
 		BuildArt();
 		user.LastDungeonID = 800003;
 		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800003);
-		LoadWindows(SelectAlly);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
 		ally.OnQuickStart();
@@ -381,7 +417,6 @@ DungeonEvent/View/Detail -";
 	{
 		User user = ToLobby();
 		BuildArt();
-		LoadWindows(SelectAlly);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800004);
 		ally.OnQuickStart();
@@ -396,6 +431,40 @@ DungeonEvent/View/Detail -";
 		Assert.Equal(29, user.Stamina);
 		Assert.Equal(10000, user.Gold);
 		Assert.Equal(10000, Root.Instance.UserInfo.Gold);
+	}
+
+	// A lost battle continued: the defeat screen's continue pays its cash on both sides, the
+	// fallen allies stand up at full health and the fight goes on. Lost again, the select-battle
+	// button leaves the run and the lobby opens the world map and the battle areas on the region
+	// and district of the stage just played.
+	[Fact]
+	public void LostBattleIsContinuedWithTheAlliesRevived()
+	{
+		User user = ToLobby();
+		BuildArt();
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800004);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return UIWindowManager.Instance.IsShow("BattleDefeat"); }, 30 * 60));
+
+		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickContinue");
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonService.continueDungeon") && !UIWindowManager.Instance.IsShow("BattleDefeat"), 300));
+		Assert.Equal(90, user.Cash);
+		Assert.Equal(90, Root.Instance.UserInfo.Cash);
+		foreach (BattleActor fighter in BattleSystem.Instance.allyList)
+			Assert.Equal(fighter.maxHp, fighter.hp);
+		Assert.True(BattleSystem.Instance.IsPlayableBattle);
+
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleDefeat"), 30 * 60));
+		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickSelectBattle");
+		Assert.True(host.RunToLobby(600));
+		EngineLoop.RunFrames(10);
+		Assert.Equal(0u, user.PlayingDungeonID);
+		Assert.True(UIWindowManager.Instance.IsShow("SelectWorld"));
+		UISelectBattleArea area = UIWindowManager.Instance.GetUIWindowComponent<UISelectBattleArea>("SelectBattleArea");
+		Assert.True(area.gameObject.activeSelf);
+		Assert.Equal(700000u, area.currentDistrictBattleAreaID);
 	}
 
 	// Hot time: the chat server's keep-alive brings the current events; a dungeon gold buff still
