@@ -247,6 +247,47 @@ DungeonEvent/View/Detail -";
 		Home();
 	}
 
+	// Opens the stage screen by the taps of the test above and picks the first stage.
+	UISelectDungeonNew TapToTheFirstStage()
+	{
+		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
+		Tap(UIWindowManager.Instance.GetUIWindow("SelectWorld"), "Regions/SaintWestSouth/Buttons/btnEnter");
+		Tap(UIWindowManager.Instance.GetUIWindow("SelectBattleArea"), "Region/SAINTWEST_SOUTH/BattleArea/1/BtnState/Active");
+		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
+		Tap(stages, "Dungeons/List/800001");
+		return stages;
+	}
+
+	// Instant clear: a stage cleared with three stars is cleared again at once for a dungeon
+	// ticket and its stamina; the clear's gold, exp and rewards come to both sides and the
+	// rewards screen lists them.
+	[Fact]
+	public void ThreeStarStageIsClearedInstantlyForATicket()
+	{
+		User user = ToLobby();
+		user.DungeonRating = "3";
+		user.AddItem(Api.DungeonTicketID, 2);
+		NetworkManager.Instance.ReturnToIntro();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		Assert.True(host.RunToLobby(3000));
+		UISelectDungeonNew stages = TapToTheFirstStage();
+		Assert.Equal("2", stages.labelDungeonTicketCount.text);
+
+		Tap(stages, "btnGetOnce");
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("InstantDropInfo"), 300));
+		Assert.Equal(1, user.CountOf(Api.DungeonTicketID));
+		Assert.Equal("1", stages.labelDungeonTicketCount.text);
+		Assert.Equal(29, user.Stamina);
+		UserInfo info = Root.Instance.UserInfo;
+		Assert.Equal(29, info.Stamina);
+		Assert.Equal(10300, info.Gold);
+		Assert.Equal(10, info.Exp);
+		Assert.Equal(2, info.GetMaterialItemCountByID(2200112));
+		Assert.Equal(1, info.GetMaterialItemCountByID(2200106));
+		Assert.Equal(10300, user.Gold);
+		Assert.Equal(800001, user.LastDungeonID);
+	}
+
 	// Job 7: the daily screen shows today's dungeon of the chosen level with its three entries;
 	// entering spends its stamina, the clear counts the entry, and the screen opened again shows
 	// one entry fewer.

@@ -25,6 +25,8 @@ namespace GameServerStandIn
 		public Dictionary<uint, AreaEntries> AreaEntries = new Dictionary<uint, AreaEntries>();
 		/// <summary>Event battle areas cleared, with the time of the clear.</summary>
 		public Dictionary<uint, DateTime> ClearedAreas = new Dictionary<uint, DateTime>();
+		/// <summary>The best rating of each story stage, one digit a stage from 800001 on (UserInfo.DungeonRating).</summary>
+		public string DungeonRating = string.Empty;
 	}
 
 	public partial class Api
@@ -40,6 +42,7 @@ namespace GameServerStandIn
 		private const int AREA_EVENT_EVENT = 4;
 
 		/// <summary>DataDropInfo TYPE values of the rewards (EDropInfoType).</summary>
+		private const int DROP_GOLD = 4;
 		private const int DROP_BATTLE_RESULT_REWARD = 8;
 		private const int DROP_BATTLE_MONSTER_REWARD = 10;
 
@@ -53,13 +56,18 @@ namespace GameServerStandIn
 			Add("DungeonService.continueDungeon", ContinueDungeon);
 			Add("DungeonService.resetEnterCount", ResetEnterCount);
 			Add("DungeonService.getMyClearedDungeonIDs", GetMyClearedDungeonIDs);
-			// UserInfo reads the day's entries (dungeonRetry) at login as a JSON string.
+			Add("DungeonService.instantClearDungeon", InstantClearDungeon);
+			// UserInfo reads the day's entries (dungeonRetry) at login as a JSON string, and the
+			// stages' best ratings (dungeonRating).
 			Func<Call, Dictionary<string, object>> loginUser = handlers["UserService.loginUser"];
 			Add("UserService.loginUser", c =>
 			{
 				Dictionary<string, object> reply = loginUser(c);
 				if (!reply.ContainsKey("errorCode"))
+				{
 					reply["dungeonRetry"] = JsonSerializer.Serialize(DungeonRetry(c.Account.User));
+					reply["dungeonRating"] = c.Account.User.DungeonRating;
+				}
 				return reply;
 			});
 		}
@@ -296,6 +304,8 @@ namespace GameServerStandIn
 						GiveReward(u, pick, characters, items);
 				}
 
+				SetRating(u, c.Arg(5));
+
 				uint next = (uint)dungeon.Num("NEXT_DUNGEON_ID");
 				if (next > u.LastDungeonID && Dungeon(next) != null)
 					u.LastDungeonID = (int)next;
@@ -320,6 +330,80 @@ namespace GameServerStandIn
 				"userExp", u.Exp,
 				"rewardCharacterExp", clearExp,
 				"retryRandomCard", c.Arg(0) == "1" ? u.PlayingRetries : 0);
+		}
+
+		/// <summary>
+		/// Keeps a reported "index,rating" of a story stage when it beats the stage's best; the
+		/// ratings stand one digit a stage, '0' for the stages between.
+		/// </summary>
+		private static void SetRating(User u, string report)
+		{
+			string[] parts = report.Split(',');
+			int index, rating;
+			if (parts.Length != 2 || !int.TryParse(parts[0], out index) || !int.TryParse(parts[1], out rating) || index < 0 || rating < 0 || rating > 9)
+				return;
+			char[] digits = u.DungeonRating.PadRight(index + 1, '0').ToCharArray();
+			if (rating > digits[index] - '0')
+				digits[index] = (char)('0' + rating);
+			u.DungeonRating = new string(digits);
+		}
+
+		private static int Rating(User u, int index)
+		{
+			return index >= 0 && index < u.DungeonRating.Length ? u.DungeonRating[index] - '0' : 0;
+		}
+
+		// UISelectDungeonNew.OnUseDungeonTicket: params dungeonID, count. A story stage cleared with
+		// three stars is cleared count times at once for a dungeon ticket and its stamina each: the
+		// clear exp to the user, and each clear's clear gold, monster rewards and one result reward
+		// as one reward entry.
+		private Dictionary<string, object> InstantClearDungeon(Call c)
+		{
+			User u = c.Account.User;
+			uint id = uint.Parse(c.Arg(0));
+			int count = int.Parse(c.Arg(1));
+			Tables.Record dungeon = Dungeon(id);
+			if (dungeon == null || count <= 0)
+				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no dungeon " + id);
+			if (Rating(u, (int)(id - 800001)) < 3)
+				return Error(ERROR_SYSTEM_WRONG_PACKET_PARAMETER, "dungeon " + id + " not cleared with three stars");
+			int cost = (int)dungeon.Num("COST_STAMINA") * count;
+			if (u.Stamina < cost)
+				return Error(ERROR_GAME_NOTENOUGH_STAMINA, "not enough stamina");
+			if (u.CountOf(DungeonTicketID) < count)
+				return Error(ERROR_GAME_NOTENOUGH_DUNGEONTICKET, "not enough dungeon tickets");
+
+			u.Stamina -= cost;
+			u.AddItem(DungeonTicketID, -count);
+			u.Exp += (int)dungeon.Num("CLEAR_EXP") * count;
+			List<Tables.Record> rows = tables.Table("DataDropInfo").Values
+				.Where(r => r.Num("DUNGEON_ID") == dungeon.Num("ID")).OrderBy(r => r.Num("ID")).ToList();
+			List<object> clears = new List<object>();
+			for (int i = 0; i < count; i++)
+			{
+				List<object> characters = new List<object>();
+				List<object> items = new List<object>();
+				int gold = 0;
+				foreach (Tables.Record row in rows)
+				{
+					if (row.Num("TYPE") != DROP_GOLD && row.Num("TYPE") != DROP_BATTLE_RESULT_REWARD && row.Num("TYPE") != DROP_BATTLE_MONSTER_REWARD)
+						continue;
+					List<string> picks = DropPicks(row);
+					if (row.Num("TYPE") == DROP_BATTLE_RESULT_REWARD)
+						picks = picks.Take(1).ToList();
+					foreach (string pick in picks)
+					{
+						int amount;
+						if (int.TryParse(pick.Split(',')[0], out amount))
+							gold += amount;
+						else
+							GiveReward(u, pick, characters, items);
+					}
+				}
+				u.Gold += gold;
+				clears.Add(Reply("rewardCharacterInfos", characters, "rewardItemInfos", items, "rewardGold", gold));
+			}
+			return Reply("userExp", u.Exp, "gold", u.Gold, "restStamina", u.Stamina, "rewardAllInfos", clears);
 		}
 
 		// UIBattleDefeat.OnCallExitDungeon: leaving a lost battle ends the run.

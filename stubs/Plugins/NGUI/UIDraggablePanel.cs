@@ -32,7 +32,8 @@ public class UIDraggablePanel : IgnoreTimeScale
 	}
 
 	/// <summary>
-	/// Bounds of the content in the panel's local space, measured once until marked dirty.
+	/// Bounds of the content in the panel's local space, measured once until marked dirty (a
+	/// window's OnEnable may ask before this panel's own Awake).
 	/// </summary>
 	public virtual Bounds bounds
 	{
@@ -40,6 +41,7 @@ public class UIDraggablePanel : IgnoreTimeScale
 		{
 			if (!mCalculatedBounds)
 			{
+				Init();
 				mCalculatedBounds = true;
 				mBounds = NGUIMath.CalculateRelativeWidgetBounds(mTrans, mTrans);
 			}
