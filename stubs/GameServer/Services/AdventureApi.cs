@@ -46,6 +46,10 @@ namespace GameServerStandIn
 		private const int DROP_BATTLE_RESULT_REWARD = 8;
 		private const int DROP_BATTLE_MONSTER_REWARD = 10;
 
+		/// <summary>CommonDefine.START_TUTORIAL_DUNGEON_ID: the tutorial's copies of the story stages start here.</summary>
+		private const uint START_TUTORIAL_DUNGEON_ID = 850001;
+		private const uint TUTORIAL_DUNGEON_OFFSET = 50000;
+
 		private readonly Random adventureRandom = new Random();
 
 		private void RegisterAdventure()
@@ -307,6 +311,9 @@ namespace GameServerStandIn
 				SetRating(u, c.Arg(5));
 
 				uint next = (uint)dungeon.Num("NEXT_DUNGEON_ID");
+				// A tutorial copy (the story stage's id + 50000, UISelectAlly) moves the story on.
+				if (u.PlayingDungeonID >= START_TUTORIAL_DUNGEON_ID)
+					next -= TUTORIAL_DUNGEON_OFFSET;
 				if (next > u.LastDungeonID && Dungeon(next) != null)
 					u.LastDungeonID = (int)next;
 
