@@ -288,6 +288,33 @@ DungeonEvent/View/Detail -";
 		Assert.Equal(800001, user.LastDungeonID);
 	}
 
+	// Instant clear needs the stage's three stars: below them the button holds the clear back; a
+	// client that counts stars the server has not recorded is refused, and nothing is taken.
+	[Fact]
+	public void InstantClearNeedsTheStagesThreeStars()
+	{
+		User user = ToLobby();
+		user.AddItem(Api.DungeonTicketID, 1);
+		NetworkManager.Instance.ReturnToIntro();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		Assert.True(host.RunToLobby(3000));
+		UISelectDungeonNew stages = TapToTheFirstStage();
+		Tap(stages, "btnGetOnce");
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.DoesNotContain("DungeonService.instantClearDungeon", host.Server.Calls);
+
+		Box().gameObject.SetActive(false);
+		Root.Instance.UserInfo.SetDungeonRating(0, 3);
+		Tap(stages, "btnGetOnce");
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonService.instantClearDungeon") && NetworkManager.Instance.IsEmptyRequest(), 300));
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.False(UIWindowManager.Instance.IsShow("InstantDropInfo"));
+		Assert.Equal(1, user.CountOf(Api.DungeonTicketID));
+		Assert.Equal(30, user.Stamina);
+		Assert.Equal(10000, user.Gold);
+	}
+
 	// A player still in the tutorial enters the tutorial's copy of the stage (its id + 50000); its
 	// clear moves the story on to the next story stage, not to the copy's next.
 	[Fact]
