@@ -288,6 +288,20 @@ DungeonEvent/View/Detail -";
 		Assert.Equal(800001, user.LastDungeonID);
 	}
 
+	// A region the user has not reached (none of its first area's stages open) shows closed on the
+	// world map, and its enter button holds the battle areas back.
+	[Fact]
+	public void UnreachedRegionStaysClosed()
+	{
+		ToLobby();
+		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
+		UISelectWorld world = UIWindowManager.Instance.GetUIWindowComponent<UISelectWorld>("SelectWorld");
+		Assert.Equal("Close", world.tableRegion.transform.Find("Phedas/State").GetComponent<XSUIState>().GetActive().name);
+		Tap(world, "Regions/Phedas/Buttons/btnEnter");
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.False(UIWindowManager.Instance.IsShow("SelectBattleArea"));
+	}
+
 	// Instant clear needs the stage's three stars: below them the button holds the clear back; a
 	// client that counts stars the server has not recorded is refused, and nothing is taken.
 	[Fact]
