@@ -202,7 +202,7 @@ namespace GameServerStandIn
 			try
 			{
 				byte[] header = new byte[10];
-				while (ReadFully(c.Stream, header, header.Length))
+				while (Wire.ReadFully(c.Stream, header, header.Length))
 				{
 					Reader head = new Reader(header);
 					int length = head.Int();
@@ -211,7 +211,7 @@ namespace GameServerStandIn
 					if (length < header.Length)
 						break;
 					byte[] body = new byte[length - header.Length];
-					if (!ReadFully(c.Stream, body, body.Length))
+					if (!Wire.ReadFully(c.Stream, body, body.Length))
 						break;
 					lock (channels)
 						Handle(c, command, body);
@@ -228,20 +228,6 @@ namespace GameServerStandIn
 				Closed(c);
 			}
 			c.Tcp.Close();
-		}
-
-		private static bool ReadFully(Stream stream, byte[] buffer, int count)
-		{
-			int offset = 0;
-			while (count > 0)
-			{
-				int read = stream.Read(buffer, offset, count);
-				if (read <= 0)
-					return false;
-				offset += read;
-				count -= read;
-			}
-			return true;
 		}
 
 		private void Handle(Connection c, short command, byte[] body)
@@ -310,7 +296,7 @@ namespace GameServerStandIn
 					break;
 				case PlayBattleP2PPacket:
 				{
-					byte[] packet = Frame(PlayBattleP2PPacket, body, 0);
+					byte[] packet = Wire.Frame(PlayBattleP2PPacket, body, 0);
 					foreach (Member m in channel.Members)
 						if (m != me && m.Battle != null)
 							Send(m.Battle, packet);
@@ -615,7 +601,7 @@ namespace GameServerStandIn
 				return;
 			Writer w = new Writer();
 			write(w);
-			Send(c, Frame(command, w.ToArray(), c.Sequence++));
+			Send(c, Wire.Frame(command, w.ToArray(), c.Sequence++));
 		}
 
 		private void Send(Connection c, byte[] packet)
@@ -628,79 +614,6 @@ namespace GameServerStandIn
 			{
 				if (!(e is IOException) && !(e is ObjectDisposedException) && !(e is InvalidOperationException))
 					throw;
-			}
-		}
-
-		/// <summary>A packet: length, command and sequence, then the body.</summary>
-		public static byte[] Frame(short command, byte[] body, uint sequence)
-		{
-			Writer w = new Writer();
-			w.Int(10 + body.Length);
-			w.Short(command);
-			w.UInt(sequence);
-			w.Bytes(body);
-			return w.ToArray();
-		}
-
-		private static byte[] BigEndian(byte[] bytes)
-		{
-			if (BitConverter.IsLittleEndian)
-				Array.Reverse(bytes);
-			return bytes;
-		}
-
-		private class Writer
-		{
-			private readonly MemoryStream stream = new MemoryStream();
-
-			public void Byte(byte value) { stream.WriteByte(value); }
-			public void Short(short value) { Put(BitConverter.GetBytes(value)); }
-			public void Int(int value) { Put(BitConverter.GetBytes(value)); }
-			public void UInt(uint value) { Put(BitConverter.GetBytes(value)); }
-			public void Bytes(byte[] bytes) { stream.Write(bytes, 0, bytes.Length); }
-
-			public void String(string value)
-			{
-				byte[] bytes = Encoding.UTF8.GetBytes(value ?? string.Empty);
-				Int(bytes.Length);
-				Bytes(bytes);
-			}
-
-			public byte[] ToArray() { return stream.ToArray(); }
-
-			private void Put(byte[] bytes)
-			{
-				Bytes(BigEndian(bytes));
-			}
-		}
-
-		private class Reader
-		{
-			private readonly byte[] bytes;
-			private int cursor;
-
-			public Reader(byte[] bytes) { this.bytes = bytes; }
-
-			public int Left { get { return bytes.Length - cursor; } }
-
-			private byte[] Take(int count)
-			{
-				if (count < 0 || cursor + count > bytes.Length)
-					throw new InvalidDataException("battle packet shorter than its fields");
-				byte[] part = new byte[count];
-				Buffer.BlockCopy(bytes, cursor, part, 0, count);
-				cursor += count;
-				return part;
-			}
-
-			public byte Byte() { return Take(1)[0]; }
-			public short Short() { return BitConverter.ToInt16(BigEndian(Take(2)), 0); }
-			public int Int() { return BitConverter.ToInt32(BigEndian(Take(4)), 0); }
-			public uint UInt() { return BitConverter.ToUInt32(BigEndian(Take(4)), 0); }
-
-			public string String()
-			{
-				return Encoding.UTF8.GetString(Take(Int()));
 			}
 		}
 	}

@@ -141,7 +141,7 @@ namespace GameServerStandIn
 			try
 			{
 				byte[] header = new byte[10];
-				while (ReadFully(client.Stream, header, 0, header.Length))
+				while (Wire.ReadFully(client.Stream, header, header.Length))
 				{
 					Reader head = new Reader(header);
 					int length = head.Int();
@@ -150,7 +150,7 @@ namespace GameServerStandIn
 					if (length < header.Length)
 						break;
 					byte[] body = new byte[length - header.Length];
-					if (!ReadFully(client.Stream, body, 0, body.Length))
+					if (!Wire.ReadFully(client.Stream, body, body.Length))
 						break;
 					lock (clients)
 						Handle(client, command, new Reader(body));
@@ -164,19 +164,6 @@ namespace GameServerStandIn
 			lock (clients)
 				clients.Remove(client);
 			client.Tcp.Close();
-		}
-
-		private static bool ReadFully(Stream stream, byte[] buffer, int offset, int count)
-		{
-			while (count > 0)
-			{
-				int read = stream.Read(buffer, offset, count);
-				if (read <= 0)
-					return false;
-				offset += read;
-				count -= read;
-			}
-			return true;
 		}
 
 		private void Handle(Client client, short command, Reader r)
@@ -364,13 +351,8 @@ namespace GameServerStandIn
 		private void Send(Client client, short command, Action<Writer> fields)
 		{
 			Writer w = new Writer();
-			w.Int(0);
-			w.Short(command);
-			w.UInt(client.Sequence++);
 			fields(w);
-			byte[] packet = w.ToArray();
-			byte[] length = BigEndian(BitConverter.GetBytes(packet.Length));
-			Buffer.BlockCopy(length, 0, packet, 0, 4);
+			byte[] packet = Wire.Frame(command, w.ToArray(), client.Sequence++);
 			try
 			{
 				client.Stream.Write(packet, 0, packet.Length);
@@ -379,86 +361,6 @@ namespace GameServerStandIn
 			{
 				if (!(e is IOException) && !(e is ObjectDisposedException))
 					throw;
-			}
-		}
-
-		private static byte[] BigEndian(byte[] bytes)
-		{
-			if (BitConverter.IsLittleEndian)
-				Array.Reverse(bytes);
-			return bytes;
-		}
-
-		private class Writer
-		{
-			private readonly MemoryStream stream = new MemoryStream();
-
-			public void Byte(byte value) { stream.WriteByte(value); }
-			public void Short(short value) { Put(BitConverter.GetBytes(value)); }
-			public void Int(int value) { Put(BitConverter.GetBytes(value)); }
-			public void UInt(uint value) { Put(BitConverter.GetBytes(value)); }
-
-			public void String(string value)
-			{
-				byte[] bytes = Encoding.UTF8.GetBytes(value ?? string.Empty);
-				Int(bytes.Length);
-				stream.Write(bytes, 0, bytes.Length);
-			}
-
-			public void UIntList(List<uint> values)
-			{
-				UInt((uint)values.Count);
-				foreach (uint v in values)
-					UInt(v);
-			}
-
-			public byte[] ToArray() { return stream.ToArray(); }
-
-			private void Put(byte[] bytes)
-			{
-				BigEndian(bytes);
-				stream.Write(bytes, 0, bytes.Length);
-			}
-		}
-
-		private class Reader
-		{
-			private readonly byte[] bytes;
-			private int cursor;
-
-			public Reader(byte[] bytes) { this.bytes = bytes; }
-
-			private byte[] Take(int count)
-			{
-				if (cursor + count > bytes.Length)
-					throw new InvalidDataException("chat packet shorter than its fields");
-				byte[] part = new byte[count];
-				Buffer.BlockCopy(bytes, cursor, part, 0, count);
-				cursor += count;
-				return BigEndian(part);
-			}
-
-			public short Short() { return BitConverter.ToInt16(Take(2), 0); }
-			public int Int() { return BitConverter.ToInt32(Take(4), 0); }
-			public uint UInt() { return BitConverter.ToUInt32(Take(4), 0); }
-
-			public string String()
-			{
-				int length = Int();
-				if (length < 0 || cursor + length > bytes.Length)
-					throw new InvalidDataException("chat string longer than its packet");
-				string s = Encoding.UTF8.GetString(bytes, cursor, length);
-				cursor += length;
-				return s;
-			}
-
-			public List<uint> UIntList()
-			{
-				int count = Int();
-				List<uint> list = new List<uint>();
-				for (int i = 0; i < count; i++)
-					list.Add(UInt());
-				return list;
 			}
 		}
 	}
