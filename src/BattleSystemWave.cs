@@ -253,6 +253,18 @@ public class BattleSystemWave : BattleSystem
 	}
 
 	/// <summary>
+	/// A continue counts on the run: the clear and the exit report it to the server.
+	/// </summary>
+	protected override void OnContinueBattle()
+	{
+		base.OnContinueBattle();
+		if (battleInfo != null)
+		{
+			battleInfo.ContinueCount++;
+		}
+	}
+
+	/// <summary>
 	/// A wave monster drops its rewards and, the wave's gold monster, the wave's gold.
 	/// </summary>
 	protected override void OnActorDead(BattleActor actor)

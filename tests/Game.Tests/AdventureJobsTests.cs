@@ -536,7 +536,7 @@ DungeonEvent/View/Detail -";
 	}
 
 	// A lost battle continued: the defeat screen's continue pays its cash on both sides, the
-	// fallen allies stand up at full health and the fight goes on. Lost again, the select-battle
+	// fallen allies stand up at full health, the run counts the continue and the fight goes on. Lost again, the select-battle
 	// button leaves the run and the lobby opens the world map and the battle areas on the region
 	// and district of the stage just played.
 	[Fact]
@@ -554,6 +554,7 @@ DungeonEvent/View/Detail -";
 		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonService.continueDungeon") && !UIWindowManager.Instance.IsShow("BattleDefeat"), 300));
 		Assert.Equal(90, user.Cash);
 		Assert.Equal(90, Root.Instance.UserInfo.Cash);
+		Assert.Equal(1, GameDataManager.Instance.GetBattleInfo().ContinueCount);
 		foreach (BattleActor fighter in BattleSystem.Instance.allyList)
 			Assert.Equal(fighter.maxHp, fighter.hp);
 		Assert.True(BattleSystem.Instance.IsPlayableBattle);
