@@ -70,4 +70,36 @@ public class LobbyJobsTests : IDisposable
 		Assert.Equal(new[] { "UserService.getBadgeCount" }, host.Server.Calls.GetRange(calls, host.Server.Calls.Count - calls));
 		Assert.False(Common("BannerBackCollider").activeSelf);
 	}
+
+	static void Tap(string path)
+	{
+		GameObject.Find(path).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	// Job 2, a lobby menu: the first entry of the day opens the month's attendance sheet on day
+	// one; its confirm tells today's reward once. The lobby's attendance button opens the sheet
+	// again, whose confirm now just closes it.
+	[Fact]
+	public void AttendanceSheetTellsTodaysRewardOnceAndReopensFromTheLobby()
+	{
+		ToLobby();
+		UIAttendance sheet = UIWindowManager.Instance.GetUIWindowComponent<UIAttendance>("AttendanceCheck");
+		Assert.True(sheet.gameObject.activeSelf);
+		Assert.Equal("1", sheet.labelToDay.text);
+		Transform grid = sheet.paneRewardList.transform.Find("Grid");
+		Assert.Equal(28, grid.GetComponentsInChildren<UIAttendanceItem>().Length);
+		Assert.Equal("ToDay", grid.Find("1").GetComponent<UIAttendanceItem>().stampState.GetActive().name);
+		Assert.Equal("NextDay", grid.Find("2").GetComponent<UIAttendanceItem>().stampState.GetActive().name);
+
+		Tap("AttendanceCheck/btnConfirm");
+		Assert.True(Box().gameObject.activeSelf);
+		Box().SendMessage("OnClickOneButton");
+		Assert.False(sheet.gameObject.activeSelf);
+
+		Tap("btnAttendanceCheck");
+		Assert.True(sheet.gameObject.activeSelf);
+		Tap("AttendanceCheck/btnConfirm");
+		Assert.False(Box().gameObject.activeSelf);
+		Assert.False(sheet.gameObject.activeSelf);
+	}
 }
