@@ -25,6 +25,8 @@ public class LobbyJobsTests : IDisposable
 
 	public void Dispose()
 	{
+		if (adventure != null)
+			adventure.Dispose();
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
@@ -101,5 +103,107 @@ public class LobbyJobsTests : IDisposable
 		Tap("AttendanceCheck/btnConfirm");
 		Assert.False(Box().gameObject.activeSelf);
 		Assert.False(sheet.gameObject.activeSelf);
+	}
+
+	// Job 2, the town: a new user's town shows the contents still closed (their stages not
+	// reached, the hero tournament's level not either) and the shop's rebuy slot for sale; the
+	// daily dungeon's button tells why and opens nothing.
+	[Fact]
+	public void NewUsersTownKeepsItsContentsClosed()
+	{
+		ToLobby();
+		LobbyTown town = UnityEngine.Object.FindObjectOfType(typeof(LobbyTown)) as LobbyTown;
+		foreach (string content in new[] { "btnTreasureIsland", "btnRaid", "btnArena", "btnDailyDungeon", "btnHeroTournament" })
+			Assert.Equal("Close", town.transform.Find(content + "/State").GetComponent<XSUIState>().GetActive().name);
+		Assert.Equal("Free", town.transform.Find("Rebuy1/DelayState").GetComponent<XSUIState>().GetActive().name);
+
+		Tap("btnDailyDungeon");
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.False(UIWindowManager.Instance.IsShow("DailyDungeon"));
+	}
+
+	// The chat server's channel entry (once the lobby is up) names the channel in the common
+	// UI's chat window and tells it in the one-line strip while the window is closed.
+	[Fact]
+	public void ChatChannelEntryNamesTheChannel()
+	{
+		ToLobby();
+		Assert.True(EngineLoop.RunUntil(() => UIChatting.currentChannel == 1, 600));
+		UIChatting chat = Common("Chatting").GetComponent<UIChatting>();
+		Assert.Equal(1, chat.channelChatList.GetItemCount());
+		Assert.True(Common("ChattingOneLine").activeSelf);
+	}
+
+	// A level up that opens a nation skill pushes its notice, shown in a copy of the common UI's
+	// notice; a notice pushed while one shows (the clear's guerrilla shop) waits until that one
+	// is closed, then shows with its own character.
+	[Fact]
+	public void ContentNoticesShowOneAtATime()
+	{
+		ToLobby();
+		Root.Instance.UserInfo.Exp = GameHelper.GetMaxExpByUserLevel(9);
+		Assert.Equal(10, Root.Instance.UserInfo.Level);
+		GameObject first = UIGameNotice.current;
+		Assert.Equal("UI_LABEL_OPEN_NOTICE_NATION_SKILL", first.GetComponentInChildren<UILabel>().text);
+		Assert.Equal("Default", first.GetComponentInChildren<XSUIState>().GetActive().name);
+
+		Messenger<string>.Broadcast("OnPushNotice", "UI_LABEL_GUERRILLA_TITLE;Carlos");
+		Messenger.Broadcast("OnShowNotice");
+		Assert.Same(first, UIGameNotice.current);
+
+		first.SetActive(false);
+		GameObject second = UIGameNotice.current;
+		Assert.NotSame(first, second);
+		Assert.Equal("UI_LABEL_GUERRILLA_TITLE", second.GetComponentInChildren<UILabel>().text);
+		Assert.Equal("Carlos", second.GetComponentInChildren<XSUIState>().GetActive().name);
+		second.SetActive(false);
+		Assert.Null(UIGameNotice.current);
+	}
+
+	AdventureJobsTests adventure;
+
+	// The adventure's own steps (AdventureJobsTests) up to the result cards of the first stage.
+	object Adventure(string step, params object[] args)
+	{
+		const BindingFlags any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic;
+		return typeof(AdventureJobsTests).GetMethod(step, any).Invoke(adventure, args);
+	}
+
+	// Job 20, the shell game: after the first pick the paid reshuffle takes its cash, the chests
+	// shuffle and the first-picked one is out of the second pick; the confirm gives both picked
+	// cards' rewards.
+	[Fact]
+	public void ShellGameReshuffleGivesASecondCardForItsCash()
+	{
+		adventure = new AdventureJobsTests();
+		User user = (User)Adventure("ToLobby");
+		Adventure("BuildArt");
+		Adventure("LoadWindows", typeof(AdventureJobsTests).GetField("SelectAlly", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800001);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlayWaveBattle", 300));
+		Adventure("WinTheBattle");
+
+		UIRewardShellGame cards = UIWindowManager.Instance.GetUIWindowComponent<UIRewardShellGame>("RewardShellGame");
+		EngineLoop.RunFrame();
+		cards.SendMessage("OnFinishedReady", cards.gameObject);
+		cards.SendMessage("OnSelectChest1", cards.collisionSelect1[0].gameObject);
+		cards.SendMessage("OnFinishedSelect1", cards.gameObject);
+		cards.SendMessage("OnClickRetry", cards.gameObject);
+		Box().SendMessage("OnClickTwoButton2");
+		Assert.True(EngineLoop.RunUntil(() => cards.state.GetActive().name == "3.Shuffle", 300));
+		Assert.Equal(95, Root.Instance.UserInfo.Cash);
+		Assert.Equal(95, user.Cash);
+
+		cards.SendMessage("OnFinishedShuffle", cards.gameObject);
+		Assert.False(cards.collisionSelect2[0].gameObject.activeSelf);
+		cards.SendMessage("OnSelectChest2", cards.collisionSelect2[2].gameObject);
+		cards.SendMessage("OnFinishedSelect2", cards.gameObject);
+		Assert.Equal("5.Result2", cards.state.GetActive().name);
+		cards.SendMessage("OnClickConfirmSelect", cards.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
+		Assert.Equal(4, Root.Instance.UserInfo.GetMaterialItemCountByID(2200112));
+		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
 	}
 }
