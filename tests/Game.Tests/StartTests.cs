@@ -57,7 +57,8 @@ public class StartTests : IDisposable
 		Assert.Equal(2, user.characterListRef.Count);
 		Assert.Equal(2, user.GetCurrentDeckInfo().GetCharInfoCount());
 		Assert.True(user.IsAttendanceCheck);
-		Assert.Equal("LobbyMain", UIWindowManager.Instance.topWindowName);
+		// The first lobby of the day ends on the month's attendance sheet over the lobby main.
+		Assert.Equal("AttendanceCheck", UIWindowManager.Instance.topWindowName);
 	}
 
 	// With encryption on, every post goes out XORed with the packet key and every reply comes back
