@@ -206,4 +206,21 @@ public class LobbyJobsTests : IDisposable
 		Assert.Equal(4, Root.Instance.UserInfo.GetMaterialItemCountByID(2200112));
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
 	}
+
+	// Job 2, events: the lobby's event dungeon button shows while the server's dungeon events
+	// run, with the time left; once the chat server's keep-alive brings no event it goes.
+	[Fact]
+	public void EventDungeonButtonFollowsTheRunningEvents()
+	{
+		ToLobby();
+		EngineLoop.RunFrames(10);
+		GameObject button = GameObject.Find("Quest/DungeonEvent");
+		Assert.True(button.activeSelf);
+		Assert.Equal(HotTimeDungeon.remainTimeString, button.GetComponentInChildren<UILabel>().text);
+		Assert.NotEmpty(HotTimeDungeon.remainTimeString);
+
+		NetworkManager.ChatInterface.OnKeepAlive(0, 0, "[]", string.Empty, false);
+		EngineLoop.RunFrames(10);
+		Assert.False(button.activeSelf);
+	}
 }
