@@ -69,7 +69,7 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			if (Object.IsNull(owner) || Object.IsNull(owner.gameObject) || !owner.gameObject.activeState)
+			if (Object.IsNull(owner) || Object.IsNull(owner.gameObject) || !owner.gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + (Object.IsNull(owner) ? "" : owner.name) + "' is inactive!");
 				return null;

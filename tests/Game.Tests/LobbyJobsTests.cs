@@ -223,4 +223,27 @@ public class LobbyJobsTests : IDisposable
 		EngineLoop.RunFrames(10);
 		Assert.False(button.activeSelf);
 	}
+
+	// Job 2, the lobby's menus: the top menu shows the user's goods and stamina, the bottom menu
+	// the badge counts the lobby asked (the mail of the day's attendance); the top menu's chat
+	// button opens the chat window over the one-line strip, the bottom menu's guild button the
+	// guild window.
+	[Fact]
+	public void LobbyMenusShowTheUserAndOpenTheirScreens()
+	{
+		ToLobby();
+		UserInfo user = Root.Instance.UserInfo;
+		Assert.Equal(user.Gold.ToString(), GameObject.Find("TopMenu/Gold/labelGoldValue").GetComponent<UILabel>().text);
+		Assert.Equal(user.Cash.ToString(), GameObject.Find("TopMenu/Cash/labelCashValue").GetComponent<UILabel>().text);
+		Assert.Equal(user.Stamina + "/" + user.MaxStamina, GameObject.Find("TopMenu/Stamina/labelStaminaValue").GetComponent<UILabel>().text);
+		Assert.True(GameObject.Find("BottomMenu/btnMailBox/Notice").activeSelf);
+		Assert.Equal("1", GameObject.Find("BottomMenu/btnMailBox/Notice/labelCount").GetComponent<UILabel>().text);
+		Assert.False(GameObject.Find("BottomMenu/btnAlly").transform.Find("Notice").gameObject.activeSelf);
+
+		Tap("TopMenu/btnChat");
+		Assert.True(Common("Chatting").activeSelf);
+		Assert.False(Common("ChattingOneLine").activeSelf);
+		Tap("BottomMenu/btnGuild");
+		Assert.True(UIWindowManager.Instance.IsShow("Guild"));
+	}
 }
