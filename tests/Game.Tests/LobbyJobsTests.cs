@@ -135,14 +135,17 @@ public class LobbyJobsTests : IDisposable
 	}
 
 	// A level up that opens a nation skill pushes its notice, shown in a copy of the common UI's
-	// notice; a notice pushed while one shows (the clear's guerrilla shop) waits until that one
-	// is closed, then shows with its own character.
+	// notice, and reminds of the nation skills; a notice pushed while one shows (the clear's
+	// guerrilla shop) waits until that one is closed, then shows with its own character.
 	[Fact]
 	public void ContentNoticesShowOneAtATime()
 	{
 		ToLobby();
 		Root.Instance.UserInfo.Exp = GameHelper.GetMaxExpByUserLevel(9);
 		Assert.Equal(10, Root.Instance.UserInfo.Level);
+		UIRemind remind = Common("NoticeRemindPopup").GetComponent<UIRemind>();
+		Assert.True(remind.gameObject.activeSelf);
+		Assert.Equal("UI_LABEL_REMIND_TITLE_NationSkill", remind.labelTitle.text);
 		GameObject first = UIGameNotice.current;
 		Assert.Equal("UI_LABEL_OPEN_NOTICE_NATION_SKILL", first.GetComponentInChildren<UILabel>().text);
 		Assert.Equal("Default", first.GetComponentInChildren<XSUIState>().GetActive().name);
