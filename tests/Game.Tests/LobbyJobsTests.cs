@@ -172,14 +172,12 @@ public class LobbyJobsTests : IDisposable
 		return typeof(AdventureJobsTests).GetMethod(step, any).Invoke(adventure, args);
 	}
 
-	// Job 20, the shell game: after the first pick the paid reshuffle takes its cash, the chests
-	// shuffle and the first-picked one is out of the second pick; the confirm gives both picked
-	// cards' rewards.
-	[Fact]
-	public void ShellGameReshuffleGivesASecondCardForItsCash()
+	// The first stage won up to its result cards, a chest picked and opened: the cards wait on
+	// the first result.
+	UIRewardShellGame FirstResult(out User user)
 	{
 		adventure = new AdventureJobsTests();
-		User user = (User)Adventure("ToLobby");
+		user = (User)Adventure("ToLobby");
 		Adventure("BuildArt");
 		Adventure("LoadWindows", typeof(AdventureJobsTests).GetField("SelectAlly", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
@@ -193,6 +191,18 @@ public class LobbyJobsTests : IDisposable
 		cards.SendMessage("OnFinishedReady", cards.gameObject);
 		cards.SendMessage("OnSelectChest1", cards.collisionSelect1[0].gameObject);
 		cards.SendMessage("OnFinishedSelect1", cards.gameObject);
+		Assert.Equal("2.Result1", cards.state.GetActive().name);
+		return cards;
+	}
+
+	// Job 20, the shell game: after the first pick the paid reshuffle takes its cash, the chests
+	// shuffle and the first-picked one is out of the second pick; the confirm gives both picked
+	// cards' rewards.
+	[Fact]
+	public void ShellGameReshuffleGivesASecondCardForItsCash()
+	{
+		User user;
+		UIRewardShellGame cards = FirstResult(out user);
 		cards.SendMessage("OnClickRetry", cards.gameObject);
 		Box().SendMessage("OnClickTwoButton2");
 		Assert.True(EngineLoop.RunUntil(() => cards.state.GetActive().name == "3.Shuffle", 300));
@@ -248,5 +258,30 @@ public class LobbyJobsTests : IDisposable
 		Assert.False(Common("ChattingOneLine").activeSelf);
 		Tap("BottomMenu/btnGuild");
 		Assert.True(UIWindowManager.Instance.IsShow("Guild"));
+	}
+
+	// The reshuffle's price: with less cash than it the client offers none and asks nothing; a
+	// client that counts cash the server no longer holds is refused, nothing is taken and the
+	// cards stay on the first result.
+	[Fact]
+	public void ShellGameReshuffleNeedsItsPrice()
+	{
+		User user;
+		UIRewardShellGame cards = FirstResult(out user);
+		Root.Instance.UserInfo.SetCash(4);
+		cards.SendMessage("OnClickRetry", cards.gameObject);
+		Assert.Equal("ERROR_GAME_NOTENOUGH_CASH", Box().labelMessage.text);
+		Box().SendMessage("OnClickOneButton");
+		Assert.Equal(100, user.Cash);
+
+		Root.Instance.UserInfo.SetCash(100);
+		user.Cash = 4;
+		cards.SendMessage("OnClickRetry", cards.gameObject);
+		Box().SendMessage("OnClickTwoButton2");
+		EngineLoop.RunFrames(30);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Equal(4, user.Cash);
+		Assert.Equal(0, user.PlayingRetries);
+		Assert.Equal("2.Result1", cards.state.GetActive().name);
 	}
 }
