@@ -179,7 +179,6 @@ public class LobbyJobsTests : IDisposable
 		adventure = new AdventureJobsTests();
 		user = (User)Adventure("ToLobby");
 		Adventure("BuildArt");
-		Adventure("LoadWindows", typeof(AdventureJobsTests).GetField("SelectAlly", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
 		ally.OnQuickStart();
