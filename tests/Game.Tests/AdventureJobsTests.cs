@@ -288,6 +288,29 @@ DungeonEvent/View/Detail -";
 		Assert.Equal(800001, user.LastDungeonID);
 	}
 
+	// Job 7's hot time on the adventure: while a dungeon gold buff runs (the chat server's
+	// keep-alive brings it) automatic play is open, so the stage's enter button opens the ally
+	// screen rather than quick-starting; its list comes from the server and its enter button
+	// starts the battle.
+	[Fact]
+	public void DungeonHotTimeOpensTheAllyScreen()
+	{
+		User user = ToLobby();
+		BuildArt();
+		string later = TimeHelper.GetServerCurrentTime().AddHours(2).ToString(Api.TimeFormat);
+		NetworkManager.ChatInterface.OnKeepAlive(0, 0, "[" + Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "]", string.Empty, false);
+		UISelectDungeonNew stages = TapToTheFirstStage();
+		Tap(stages, "btnEnter");
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		Assert.True(ally.gameObject.activeSelf);
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("AllyService.getAlliesOnlyAlly") && ally.CurrentState == UISelectAlly.State.Idle, 300));
+		Assert.Equal("0/" + Root.Instance.UserInfo.MaxAllyCount, ally.labelAllyCount.text);
+
+		Tap(ally, "btnEnter");
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.Equal(800001u, user.PlayingDungeonID);
+	}
+
 	// A region the user has not reached (none of its first area's stages open) shows closed on the
 	// world map, and its enter button holds the battle areas back.
 	[Fact]
