@@ -9,7 +9,9 @@ using UnityEngine;
 namespace GamePlayer
 {
 	/// <summary>
-	/// One object a line: its path (parent/child, the parent declared before), "-" when it starts
+	/// One object a line: its path (parent/child, the parent declared before), a quoted name when
+	/// the object's name is not the path's last part (names with spaces: "[Scene] Lobby"; the
+	/// file still calls the object by its path), "-" when it starts
 	/// inactive, "+" for a root kept across scene loads (DontDestroyOnLoad, as the common UI's
 	/// objects are kept), then the components to add, each a type name followed by its field=value settings.
 	/// A value "@path" names an object of the scene (a GameObject field gets it, a component field
@@ -39,6 +41,16 @@ namespace GamePlayer
 
 				string[] tokens = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 				string path = tokens[0];
+				string name = path.Substring(path.LastIndexOf('/') + 1);
+				string rest = line.Substring(path.Length).TrimStart();
+				if (rest.StartsWith("\""))
+				{
+					int close = rest.IndexOf('"', 1);
+					if (close < 0)
+						throw new InvalidDataException(string.Format("{0}:{1}: no closing quote", file, lineNo));
+					name = rest.Substring(1, close - 1);
+					tokens = (path + " " + rest.Substring(close + 1)).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				}
 				int next = 1;
 				bool active = true;
 				bool keep = false;
@@ -49,7 +61,7 @@ namespace GamePlayer
 				}
 
 				int slash = path.LastIndexOf('/');
-				GameObject go = new GameObject(path.Substring(slash + 1));
+				GameObject go = new GameObject(name);
 				if (slash < 0)
 				{
 					go.SetActive(false);
