@@ -79,7 +79,7 @@ namespace GameServerStandIn
 				if (created)
 				{
 					account = new Account { AccountKey = nextAccountKey++, ChannelUserID = channelUserID };
-					account.User = NewUser();
+					account.User = UserAtLogin ? NewUser() : null;
 					byChannelUser[channelUserID] = account;
 					byKey[account.AccountKey] = account;
 				}

@@ -59,6 +59,7 @@ namespace GameServerStandIn
 			RegisterSocial();
 			RegisterPvp();
 			RegisterAdventure();
+			RegisterStory();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)

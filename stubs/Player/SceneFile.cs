@@ -13,10 +13,12 @@ namespace GamePlayer
 	/// the object's name is not the path's last part (names with spaces: "[Scene] Lobby"; the
 	/// file still calls the object by its path), "-" when it starts
 	/// inactive, "+" for a root kept across scene loads (DontDestroyOnLoad, as the common UI's
-	/// objects are kept), then the components to add, each a type name followed by its field=value settings.
+	/// objects are kept), "tag=NAME" for the object's tag, then the components to add, each a type
+	/// name followed by its field=value settings.
 	/// A value "@path" names an object of the scene (a GameObject field gets it, a component field
 	/// gets that object's component of the field's type), "@./path" one below the line's object;
-	/// "@a,@b" fills an array; other values are
+	/// "@a,@b" fills an array; a plain class (a serializable one, as TestPlayBattle.ActorInfo) is
+	/// written "field:value;field:value"; other values are
 	/// numbers, true/false, enum member names or text. '#' starts a comment line. The roots are
 	/// switched on after the whole scene is built, so Awake and OnEnable see it complete.
 	/// </summary>
@@ -85,6 +87,11 @@ namespace GamePlayer
 				{
 					if (tokens[next].IndexOf('=') > 0)
 					{
+						if (fields == null && tokens[next].StartsWith("tag="))
+						{
+							go.tag = tokens[next].Substring(4);
+							continue;
+						}
 						if (fields == null)
 							throw new InvalidDataException(string.Format("{0}:{1}: {2} before any component", file, lineNo, tokens[next]));
 						fields.Add(tokens[next].Replace("@./", "@" + path + "/"));
@@ -162,6 +169,19 @@ namespace GamePlayer
 				if (type == typeof(Transform))
 					return go.transform;
 				return go.GetComponent(type);
+			}
+			if (type.IsClass && type != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(type))
+			{
+				object item = Activator.CreateInstance(type);
+				foreach (string part in value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					int colon = part.IndexOf(':');
+					FieldInfo field = colon > 0 ? type.GetField(part.Substring(0, colon)) : null;
+					if (field == null)
+						throw new InvalidDataException(string.Format("{0}: {1} has no field {2}", file, type.Name, part));
+					field.SetValue(item, Parse(field.FieldType, part.Substring(colon + 1), objects, file));
+				}
+				return item;
 			}
 			if (type.IsEnum)
 				return Enum.Parse(type, value);
