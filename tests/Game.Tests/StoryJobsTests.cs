@@ -28,6 +28,7 @@ public class StoryJobsTests : IDisposable
 	{
 		if (host != null)
 			host.Stop();
+		PvpArt.Clear();
 		EngineLoop.Reset();
 		DatabaseHelper.UnloadDatabase();
 		PlayerPrefs.DeleteAll();
@@ -59,6 +60,7 @@ public class StoryJobsTests : IDisposable
 			return Application.loadedLevelName == "03.Openning";
 		}, 3000));
 		Assert.Null(Root.Instance.UserInfo);
+		BuildArt();
 
 		UISelectCharacter select = UIWindowManager.Instance.GetUIWindowComponent<UISelectCharacter>("SelectCharacter");
 		Click(select, "SaintWest");
@@ -76,5 +78,86 @@ public class StoryJobsTests : IDisposable
 		User user = host.Server.Accounts.All()[0].User;
 		Assert.Equal("Hero01", user.Nickname);
 		Assert.Equal((int)ENation.SaintWest, user.SelectedNation);
+
+		// The prologue's view plays to its end; the battle is the prologue's five heroes against
+		// its four waves, with the talks tapped through, and its last talk leads to the lobby.
+		EngineLoop.RunFrame();
+		Assert.Equal("Test Ningen", Root.Instance.UserInfo.Nickname);
+		GameObject.Find("Prologue").SendMessage("OnFinishedPrologue");
+		List<string> talks = new List<string>();
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			PlayHud();
+			TapTalk(talks);
+			return GameHost.InLobby();
+		}, 60 * 60));
+		Assert.Equal(new[] { "TUTORIAL_BATTLESCRIPT_START00", "TUTORIAL_BATTLESCRIPT_END00", "TUTORIAL_BATTLESCRIPT_START01",
+			"TUTORIAL_BATTLESCRIPT_END01", "TUTORIAL_BATTLESCRIPT_START02", "TUTORIAL_BATTLESCRIPT_END02",
+			"TUTORIAL_BATTLESCRIPT_START03", "TUTORIAL_BATTLESCRIPT_END03" }, talks);
+		Assert.Equal("Hero01", Root.Instance.UserInfo.Nickname);
+	}
+
+	// The fighters' and emoticons' art (PvpArt) and the speakers' portraits (Prefab/UI/Portrait_NAME)
+	// with their active and emotion states.
+	static void BuildArt()
+	{
+		PvpArt.BuildArt();
+		foreach (string speaker in new[] { "Rera", "Rachel" })
+		{
+			GameObject prefab = (GameObject)Resources.Load("Prefab/UI/Portrait_" + speaker);
+			if (prefab.GetComponent<UICharacterPortrait>() != null)
+				continue;
+			UICharacterPortrait portrait = prefab.AddComponent<UICharacterPortrait>();
+			portrait.activeState = States(prefab, "Active", "Active", "Deactive");
+			portrait.emotionState = States(prefab, "Emotion", Enum.GetNames(typeof(EPortraitEmotion)));
+		}
+	}
+
+	static XSUIState States(GameObject parent, string name, params string[] states)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		foreach (string state in states)
+		{
+			GameObject child = new GameObject(state);
+			child.SetActive(false);
+			child.transform.parent = go.transform;
+		}
+		return go.AddComponent<XSUIState>();
+	}
+
+	GameObject playedPhase;
+
+	// The HUD's phase animations: each phase, once shown, sends the HUD what its animation ends
+	// with (as AdventureJobsTests plays them).
+	void PlayHud()
+	{
+		UIBattleMain hud = UIWindowManager.Instance == null ? null : UIWindowManager.Instance.GetUIWindowComponent<UIBattleMain>("BattleMain");
+		GameObject phase = hud == null || !hud.gameObject.activeInHierarchy ? null : hud.battleState.GetActive();
+		if (phase == null || phase == playedPhase)
+			return;
+		playedPhase = phase;
+		string[] messages = null;
+		switch (phase.name)
+		{
+		case "01.Ready": messages = new[] { "OnEnableBattleSystem", "OnReadyStartBattle" }; break;
+		case "02.CameraWalk": messages = new[] { "OnAllyMoveToPoint", "OnReleaseFocus", "OnReadyStartBattle" }; break;
+		case "03.StartBattle": messages = new[] { "OnStartBattle" }; break;
+		}
+		foreach (string message in messages ?? new string[0])
+			hud.SendMessage(message, phase);
+	}
+
+	// The player's tap on an open talk box: the next line, or the talk's end.
+	static void TapTalk(List<string> talks)
+	{
+		foreach (UIPortraitScript script in Resources.FindObjectsOfTypeAll(typeof(UIPortraitScript)))
+		{
+			if (!script.gameObject.activeInHierarchy || script.scriptList.Count == 0)
+				continue;
+			if (talks.Count == 0 || talks[talks.Count - 1] != script.scriptID)
+				talks.Add(script.scriptID);
+			script.gameObject.SendMessage("OnClick");
+		}
 	}
 }
