@@ -91,10 +91,42 @@ public class StoryJobsTests : IDisposable
 			TapTalk(talks);
 			return GameHost.InLobby();
 		}, 60 * 60));
-		Assert.Equal(new[] { "TUTORIAL_BATTLESCRIPT_START00", "TUTORIAL_BATTLESCRIPT_END00", "TUTORIAL_BATTLESCRIPT_START01",
-			"TUTORIAL_BATTLESCRIPT_END01", "TUTORIAL_BATTLESCRIPT_START02", "TUTORIAL_BATTLESCRIPT_END02",
-			"TUTORIAL_BATTLESCRIPT_START03", "TUTORIAL_BATTLESCRIPT_END03" }, talks);
+		Assert.Equal(PrologueTalks, talks);
 		Assert.Equal("Hero01", Root.Instance.UserInfo.Nickname);
+	}
+
+	static readonly string[] PrologueTalks =
+	{
+		"TUTORIAL_BATTLESCRIPT_START00", "TUTORIAL_BATTLESCRIPT_END00", "TUTORIAL_BATTLESCRIPT_START01", "TUTORIAL_BATTLESCRIPT_END01",
+		"TUTORIAL_BATTLESCRIPT_START02", "TUTORIAL_BATTLESCRIPT_END02", "TUTORIAL_BATTLESCRIPT_START03", "TUTORIAL_BATTLESCRIPT_END03",
+	};
+
+	// Job 19: the options' scenario tab opens on the tutorial region and its prologue; the talk
+	// replay loads the scenario over the lobby, which plays the prologue's talks one after another
+	// as they are tapped through, then closes.
+	[Fact]
+	public void ScenarioReplayPlaysThePrologueTalksOverTheLobby()
+	{
+		Start();
+		Assert.True(host.RunToLobby(3000));
+		BuildArt();
+		UIOption option = (UIOption)Resources.FindObjectsOfTypeAll(typeof(UIOption))[0];
+		option.gameObject.SetActive(true);
+		EngineLoop.RunFrame();
+		option.GetControlGameObject("btnTabScenario").SendMessage("OnClick");
+		UIScenario scenario = option.GetComponentInChildren<UIScenario>();
+		Assert.Equal("SelectOn", scenario.scenarioState.GetActive().name);
+		Assert.Equal("888888", scenario.scenarioInven.lineList[0].go[0].name);
+
+		scenario.GetControlGameObject("btnTalkReplay").SendMessage("OnClick");
+		List<string> talks = new List<string>();
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			TapTalk(talks);
+			return ScenarioRoot.Instance != null && !ScenarioRoot.Instance.gameObject.activeSelf;
+		}, 3000));
+		Assert.Equal(PrologueTalks, talks);
+		Assert.True(GameHost.InLobby());
 	}
 
 	// The fighters' and emoticons' art (PvpArt) and the speakers' portraits (Prefab/UI/Portrait_NAME)
