@@ -129,6 +129,45 @@ public class StoryJobsTests : IDisposable
 		Assert.True(GameHost.InLobby());
 	}
 
+	// Job 19: a stage of the first region lost with an idle weapon in the bag offers the equipment
+	// guide; its GO leaves the stage for the lobby, where the guide marks its target; the tap there
+	// ends it, and it is not raised again.
+	[Fact]
+	public void LostFirstRegionStageOffersTheEquipmentGuideInTheLobby()
+	{
+		Start();
+		bool created;
+		host.Server.Accounts.Login(SystemInfo.deviceUniqueIdentifier, out created).User.AddItem(400001, 1);
+		Assert.True(host.RunToLobby(3000));
+		BuildArt();
+		// The ally screen the stage's enter button opens (only its enter button).
+		string file = System.IO.Path.GetTempFileName();
+		System.IO.File.WriteAllText(file, "SelectAlly - UIWindow UISelectAlly btnEnter=@./btnEnter\nSelectAlly/btnEnter BoxCollider\n");
+		SceneFile.Load(file);
+		System.IO.File.Delete(file);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800004);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlayWaveBattle", 300));
+		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
+		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return box.activeSelf; }, 30 * 60));
+		Assert.Equal(new[] { UIGuide.eGuide.Max, UIGuide.eGuide.EquipEquipment }, Root.Instance.CommonUIManager.GetGuide().currentGuideList);
+
+		box.SendMessage("OnClickTwoButton2");
+		Assert.True(host.RunToLobby(600));
+		GuideState guide = GameObject.Find("GuideState").GetComponent<GuideState>();
+		Assert.Equal("EquipEquipment", guide.state.GetActive().name);
+		Assert.True(guide.effect.activeSelf);
+		GameObject target = guide.effect.transform.parent.gameObject;
+		Assert.Equal("btnHero", target.name);
+
+		target.SendMessage("OnClick");
+		Assert.Equal("Max", guide.state.GetActive().name);
+		Assert.False(guide.effect.activeSelf);
+		Assert.False(SettingPrefs.Instance.EQUIP_EQUIPMENT_GUIDE);
+		Assert.Equal(new[] { UIGuide.eGuide.Max }, Root.Instance.CommonUIManager.GetGuide().currentGuideList);
+	}
+
 	// The fighters' and emoticons' art (PvpArt) and the speakers' portraits (Prefab/UI/Portrait_NAME)
 	// with their active and emotion states.
 	static void BuildArt()
