@@ -279,8 +279,8 @@ public class UIScenario : UIManager
 		}
 		else
 		{
-			listScript.Add(DataLocalization.GetEnumIDByID(GameHelper.GetShowBossEventScriptID(selectDungeonID)));
-			listScript.Add(DataLocalization.GetEnumIDByID(GameHelper.GetShowBossEventScriptID(selectDungeonID, false)));
+			listScript.Add(DataLocalization.GetEnumIDByID(GameHelper.GetShowBossEventScriptID(selectDungeonID, true, true)));
+			listScript.Add(DataLocalization.GetEnumIDByID(GameHelper.GetShowBossEventScriptID(selectDungeonID, false, true)));
 			
 			string id = string.Format("WAVE_BATTLESCRIPT_SCENARIO_{0}", selectDungeonID);
 			DataLocalization dl = DataLocalization.GetByEnumID(id);

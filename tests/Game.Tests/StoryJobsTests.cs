@@ -110,14 +110,53 @@ public class StoryJobsTests : IDisposable
 		Start();
 		Assert.True(host.RunToLobby(3000));
 		BuildArt();
+		UIScenario scenario = OpenScenarioTab();
+		Assert.Equal("SelectOn", scenario.scenarioState.GetActive().name);
+		Assert.Equal("888888", scenario.scenarioInven.lineList[0].go[0].name);
+
+		Assert.Equal(PrologueTalks, ReplayTalks(scenario));
+		Assert.True(GameHost.InLobby());
+	}
+
+	// A boss stage the player has gone past replays the boss's talks for the player's nation and
+	// the scenario after the stage: the talks are asked as a replay, whatever the furthest stage.
+	[Fact]
+	public void ReplayOfAPassedBossStagePlaysItsTalksAndScenario()
+	{
+		Start(server => server.Accounts.StartLastDungeonID = 800006);
+		Assert.True(host.RunToLobby(3000));
+		BuildArt();
+		UIScenario scenario = OpenScenarioTab();
+		Item(scenario.regionInven, "600001").SendMessage("OnClick");
+		Item(scenario.scenarioInven, "800005").SendMessage("OnClick");
+
+		Assert.Equal(new[] { "WAVE_BATTLESCRIPT_START_800005_SaintWest", "WAVE_BATTLESCRIPT_END_800005_SaintWest", "WAVE_BATTLESCRIPT_SCENARIO_800005" },
+			ReplayTalks(scenario));
+	}
+
+	// The options' scenario tab, as the player opens it.
+	static UIScenario OpenScenarioTab()
+	{
 		UIOption option = (UIOption)Resources.FindObjectsOfTypeAll(typeof(UIOption))[0];
 		option.gameObject.SetActive(true);
 		EngineLoop.RunFrame();
 		option.GetControlGameObject("btnTabScenario").SendMessage("OnClick");
-		UIScenario scenario = option.GetComponentInChildren<UIScenario>();
-		Assert.Equal("SelectOn", scenario.scenarioState.GetActive().name);
-		Assert.Equal("888888", scenario.scenarioInven.lineList[0].go[0].name);
+		return option.GetComponentInChildren<UIScenario>();
+	}
 
+	static GameObject Item(XSUIDraggablePanelInventory list, string name)
+	{
+		foreach (XSUIDraggablePanelInventory.Line line in list.lineList)
+			foreach (GameObject go in line.go)
+				if (go.activeSelf && go.name == name)
+					return go;
+		throw new InvalidOperationException("no item " + name);
+	}
+
+	// The talk replay: the scenario comes up over the lobby and its talks are tapped through
+	// until it closes.
+	static List<string> ReplayTalks(UIScenario scenario)
+	{
 		scenario.GetControlGameObject("btnTalkReplay").SendMessage("OnClick");
 		List<string> talks = new List<string>();
 		Assert.True(EngineLoop.RunUntil(() =>
@@ -125,8 +164,7 @@ public class StoryJobsTests : IDisposable
 			TapTalk(talks);
 			return ScenarioRoot.Instance != null && !ScenarioRoot.Instance.gameObject.activeSelf;
 		}, 3000));
-		Assert.Equal(PrologueTalks, talks);
-		Assert.True(GameHost.InLobby());
+		return talks;
 	}
 
 	// Job 19: a stage of the first region lost with an idle weapon in the bag offers the equipment
