@@ -6,9 +6,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The story: a new player's opening and prologue, the scenario and its replay, the boss talks
-/// around battles, the guide and the visit to another user's lobby, hosted as the Player hosts
-/// them, through the first commit's code against the game server stand-in.
+/// The story: a new player's opening and prologue, the scenario replay with its boss talks and the
+/// guide after a lost stage, hosted as the Player hosts them, through the first commit's code
+/// against the game server stand-in.
 /// </summary>
 public class StoryJobsTests : IDisposable
 {
@@ -49,7 +49,8 @@ public class StoryJobsTests : IDisposable
 
 	// Job 19: a new account has no user yet; the intro's tap leads to the opening, where the
 	// player picks a nation, reads its heroes and names the user; the server makes the user, the
-	// login chain loads it and the prologue battle comes up.
+	// login chain loads it and the prologue comes up: its view, then its battle with a stand-in
+	// user, and the lobby with the player's own user.
 	[Fact]
 	public void NewPlayerChoosesANationAndANicknameAndPlaysThePrologueIntoTheLobby()
 	{
