@@ -51,6 +51,7 @@ namespace GameServerStandIn
 			RegisterPvp();
 			RegisterAdventure();
 			RegisterLobby();
+			RegisterStory();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)

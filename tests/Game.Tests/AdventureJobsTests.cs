@@ -232,8 +232,10 @@ DungeonEvent/View/Detail -";
 		Tap(area, "Region/SAINTWEST_SOUTH/BattleArea/1/BtnState/Active");
 		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
 		Assert.True(stages.gameObject.activeSelf);
-		// The stage its trigger opened is chosen (the second); the player picks the first.
-		Assert.Equal(800002u, stages.selelectDungeonID);
+		// The stage the area's open triggers point at is offered first (the boss's, still locked:
+		// the screen says so); the player confirms and picks the first stage.
+		Assert.True(Box().gameObject.activeSelf);
+		CloseBox();
 		Tap(stages, "Dungeons/List/800001");
 		Assert.Equal(800001u, stages.selelectDungeonID);
 		Assert.Equal("1", stages.labelCostStamina.text);
@@ -254,8 +256,16 @@ DungeonEvent/View/Detail -";
 		Tap(UIWindowManager.Instance.GetUIWindow("SelectWorld"), "Regions/SaintWestSouth/Buttons/btnEnter");
 		Tap(UIWindowManager.Instance.GetUIWindow("SelectBattleArea"), "Region/SAINTWEST_SOUTH/BattleArea/1/BtnState/Active");
 		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
+		CloseBox();
 		Tap(stages, "Dungeons/List/800001");
 		return stages;
+	}
+
+	// The player's confirm on a message box, when one is up.
+	static void CloseBox()
+	{
+		if (Box().gameObject.activeSelf)
+			Box().SendMessage("OnClickOneButton");
 	}
 
 	// Instant clear: a stage cleared with three stars is cleared again at once for a dungeon
