@@ -38,20 +38,11 @@ namespace GameServerStandIn
 			handlers["LoginService.login"] = Login;
 			handlers["GlobalService.getGameExtraInfos"] = c => ReadJson("gameExtraInfos.json");
 			handlers["UserService.loginUser"] = LoginUser;
-			handlers["CharacterService.getMyCharacters"] = GetMyCharacters;
-			handlers["ItemService.getMyItems"] = c => Reply("equipItems", new List<object>(), "materials", new List<object>());
 			handlers["DeckService.getMyDecks"] = GetMyDecks;
-			handlers["UserService.getNationSkill"] = GetNationSkill;
-			handlers["AllyService.getMyAllies"] = c => Reply("allies", new List<object>());
-			handlers["CompletionService.getMyCompletions"] = c => Reply("completions", new List<object>());
-			handlers["CollectionBookService.getMyCollectionBook"] = c => Reply("collectionBook", new List<object>());
 			handlers["ShopService.getPackageShop"] = c => Reply("packageShop", new List<object>());
-			handlers["GlobalService.getWheelOfDestinyRank"] = c => Reply("totalUser", 1, "buyCharacterCount", 0, "rank", 0);
 			handlers["UserService.attendance"] = Attendance;
-			handlers["DungeonService.getMyClearedDungeonIDs"] = c => Reply("clearedDungeonIDs", new List<object>());
 			handlers["GlobalService.getNotices"] = c => Reply("notices", new List<object>());
 			handlers["UserService.getBadgeCount"] = c => Reply("badgeCount", Reply("mailCount", 0, "allyCount", 0, "receiveAllyCount", 0));
-			handlers["CompletionService.getMyCompetionsByJson"] = c => Reply("completions", string.Empty, "rebuy", string.Empty);
 			handlers["UserService.keepalive"] = c => Reply();
 			RegisterHeroes();
 			RegisterMisc();
@@ -59,6 +50,8 @@ namespace GameServerStandIn
 			RegisterSocial();
 			RegisterPvp();
 			RegisterAdventure();
+			RegisterLobby();
+			RegisterStory();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)

@@ -9,13 +9,17 @@ using UnityEngine;
 namespace GamePlayer
 {
 	/// <summary>
-	/// One object a line: its path (parent/child, the parent declared before), "-" when it starts
+	/// One object a line: its path (parent/child, the parent declared before), a quoted name when
+	/// the object's name is not the path's last part (names with spaces: "[Scene] Lobby"; the
+	/// file still calls the object by its path), "-" when it starts
 	/// inactive, "+" for a root kept across scene loads (DontDestroyOnLoad, as the common UI's
-	/// objects are kept), then the components to add, each a type name followed by its field=value settings.
+	/// objects are kept), "tag=NAME" for the object's tag, then the components to add, each a type
+	/// name followed by its field=value settings.
 	/// A value "@path" names an object of the scene (a GameObject field gets it, a component field
 	/// gets that object's component of the field's type), "@./path" one below the line's object;
-	/// "@a,@b" fills an array; "field.2.part=value" sets a part of the third item of an array of
-	/// serialized (non-component) classes, "field.part=value" a part of one; other values are
+	/// "@a,@b" fills an array; a plain class (a serializable one, as TestPlayBattle.ActorInfo) is
+	/// written "field:value;field:value"; "field.2.part=value" sets a part of the third item of an
+	/// array of such classes, "field.part=value" a part of one; other values are
 	/// numbers, true/false, enum member names or text. '#' starts a comment line. The roots are
 	/// switched on after the whole scene is built, so Awake and OnEnable see it complete.
 	/// </summary>
@@ -40,6 +44,16 @@ namespace GamePlayer
 
 				string[] tokens = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 				string path = tokens[0];
+				string name = path.Substring(path.LastIndexOf('/') + 1);
+				string rest = line.Substring(path.Length).TrimStart();
+				if (rest.StartsWith("\""))
+				{
+					int close = rest.IndexOf('"', 1);
+					if (close < 0)
+						throw new InvalidDataException(string.Format("{0}:{1}: no closing quote", file, lineNo));
+					name = rest.Substring(1, close - 1);
+					tokens = (path + " " + rest.Substring(close + 1)).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				}
 				int next = 1;
 				bool active = true;
 				bool keep = false;
@@ -50,7 +64,7 @@ namespace GamePlayer
 				}
 
 				int slash = path.LastIndexOf('/');
-				GameObject go = new GameObject(path.Substring(slash + 1));
+				GameObject go = new GameObject(name);
 				if (slash < 0)
 				{
 					go.SetActive(false);
@@ -74,6 +88,11 @@ namespace GamePlayer
 				{
 					if (tokens[next].IndexOf('=') > 0)
 					{
+						if (fields == null && tokens[next].StartsWith("tag="))
+						{
+							go.tag = tokens[next].Substring(4);
+							continue;
+						}
 						if (fields == null)
 							throw new InvalidDataException(string.Format("{0}:{1}: {2} before any component", file, lineNo, tokens[next]));
 						fields.Add(tokens[next].Replace("@./", "@" + path + "/"));
@@ -201,6 +220,19 @@ namespace GamePlayer
 				if (type == typeof(Transform))
 					return go.transform;
 				return go.GetComponent(type);
+			}
+			if (type.IsClass && type != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(type))
+			{
+				object item = Activator.CreateInstance(type);
+				foreach (string part in value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					int colon = part.IndexOf(':');
+					FieldInfo field = colon > 0 ? type.GetField(part.Substring(0, colon)) : null;
+					if (field == null)
+						throw new InvalidDataException(string.Format("{0}: {1} has no field {2}", file, type.Name, part));
+					field.SetValue(item, Parse(field.FieldType, part.Substring(colon + 1), objects, file));
+				}
+				return item;
 			}
 			if (type.IsEnum)
 				return Enum.Parse(type, value);

@@ -47,6 +47,8 @@ public class AdventureJobsTests : IDisposable
 	{
 		host = GameHost.Start();
 		Assert.True(host.RunToLobby(3000));
+		// The lobby's loading screen is done (a player taps nothing below it).
+		Assert.True(EngineLoop.RunUntil(() => !Root.Instance.CommonUIManager.sceneLoading.gameObject.activeSelf, 300));
 		return host.Server.Accounts.All()[0].User;
 	}
 
@@ -59,12 +61,6 @@ public class AdventureJobsTests : IDisposable
 		SceneFile.Load(file);
 		File.Delete(file);
 	}
-
-	// The ally screen (UISelectDungeonNew, the special and event screens open it): its enter
-	// button, which the entry reply disables.
-	const string SelectAlly = @"
-SelectAlly -                            UIWindow UISelectAlly btnEnter=@./btnEnter
-SelectAlly/btnEnter                     BoxCollider";
 
 	// The daily dungeon screen: the title, count and cost labels, the three level buttons (each
 	// with its dungeon's description), the reward and monster lists with the rows they copy.
@@ -182,7 +178,6 @@ DungeonEvent/View/Detail -";
 	{
 		User user = ToLobby();
 		BuildArt();
-		LoadWindows(SelectAlly);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
 		ally.OnQuickStart();
@@ -206,6 +201,184 @@ DungeonEvent/View/Detail -";
 		Assert.Equal(0u, user.PlayingDungeonID);
 
 		Home();
+		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
+	}
+
+	// The player's tap on a button below a screen.
+	static void Tap(Component screen, string button)
+	{
+		screen.transform.Find(button).gameObject.SendMessage("OnClick");
+		EngineLoop.RunFrames(3);
+	}
+
+	// Job 6 through the screens: the lobby's adventure button opens the world map, the region's
+	// enter button its battle areas, the area's button its stages; the stage tapped and its enter
+	// button start the battle, which is won and cleared.
+	[Fact]
+	public void StageIsReachedThroughTheSelectScreens()
+	{
+		User user = ToLobby();
+		BuildArt();
+		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
+		UISelectWorld world = UIWindowManager.Instance.GetUIWindowComponent<UISelectWorld>("SelectWorld");
+		Assert.True(world.gameObject.activeSelf);
+		Assert.Equal("Open", world.tableRegion.transform.Find("SaintWestSouth/State").GetComponent<XSUIState>().GetActive().name);
+
+		Tap(world, "Regions/SaintWestSouth/Buttons/btnEnter");
+		UISelectBattleArea area = UIWindowManager.Instance.GetUIWindowComponent<UISelectBattleArea>("SelectBattleArea");
+		Assert.True(area.gameObject.activeSelf);
+		Assert.Equal(700000u, area.currentDistrictBattleAreaID);
+
+		Tap(area, "Region/SAINTWEST_SOUTH/BattleArea/1/BtnState/Active");
+		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
+		Assert.True(stages.gameObject.activeSelf);
+		// The stage the area's open triggers point at is offered first (the boss's, still locked:
+		// the screen says so); the player confirms and picks the first stage.
+		Assert.True(Box().gameObject.activeSelf);
+		CloseBox();
+		Tap(stages, "Dungeons/List/800001");
+		Assert.Equal(800001u, stages.selelectDungeonID);
+		Assert.Equal("1", stages.labelCostStamina.text);
+
+		Tap(stages, "btnEnter");
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.Equal(800001u, user.PlayingDungeonID);
+		WinTheBattle();
+		ConfirmTheCard();
+		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
+		Home();
+	}
+
+	// Opens the stage screen by the taps of the test above and picks the first stage.
+	UISelectDungeonNew TapToTheFirstStage()
+	{
+		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
+		Tap(UIWindowManager.Instance.GetUIWindow("SelectWorld"), "Regions/SaintWestSouth/Buttons/btnEnter");
+		Tap(UIWindowManager.Instance.GetUIWindow("SelectBattleArea"), "Region/SAINTWEST_SOUTH/BattleArea/1/BtnState/Active");
+		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
+		CloseBox();
+		Tap(stages, "Dungeons/List/800001");
+		return stages;
+	}
+
+	// The player's confirm on a message box, when one is up.
+	static void CloseBox()
+	{
+		if (Box().gameObject.activeSelf)
+			Box().SendMessage("OnClickOneButton");
+	}
+
+	// Instant clear: a stage cleared with three stars is cleared again at once for a dungeon
+	// ticket and its stamina; the clear's gold, exp and rewards come to both sides and the
+	// rewards screen lists them.
+	[Fact]
+	public void ThreeStarStageIsClearedInstantlyForATicket()
+	{
+		User user = ToLobby();
+		user.DungeonRating = "3";
+		user.AddItem(Api.DungeonTicketID, 2);
+		NetworkManager.Instance.ReturnToIntro();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		Assert.True(host.RunToLobby(3000));
+		UISelectDungeonNew stages = TapToTheFirstStage();
+		Assert.Equal("2", stages.labelDungeonTicketCount.text);
+
+		Tap(stages, "btnGetOnce");
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("InstantDropInfo"), 300));
+		Assert.Equal(1, user.CountOf(Api.DungeonTicketID));
+		Assert.Equal("1", stages.labelDungeonTicketCount.text);
+		Assert.Equal(29, user.Stamina);
+		UserInfo info = Root.Instance.UserInfo;
+		Assert.Equal(29, info.Stamina);
+		Assert.Equal(10300, info.Gold);
+		Assert.Equal(10, info.Exp);
+		Assert.Equal(2, info.GetMaterialItemCountByID(2200112));
+		Assert.Equal(1, info.GetMaterialItemCountByID(2200106));
+		Assert.Equal(10300, user.Gold);
+		Assert.Equal(800001, user.LastDungeonID);
+	}
+
+	// Job 7's hot time on the adventure: while a dungeon gold buff runs (the chat server's
+	// keep-alive brings it) automatic play is open, so the stage's enter button opens the ally
+	// screen rather than quick-starting; its list comes from the server and its enter button
+	// starts the battle.
+	[Fact]
+	public void DungeonHotTimeOpensTheAllyScreen()
+	{
+		User user = ToLobby();
+		BuildArt();
+		string later = TimeHelper.GetServerCurrentTime().AddHours(2).ToString(Api.TimeFormat);
+		NetworkManager.ChatInterface.OnKeepAlive(0, 0, "[" + Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "]", string.Empty, false);
+		UISelectDungeonNew stages = TapToTheFirstStage();
+		Tap(stages, "btnEnter");
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		Assert.True(ally.gameObject.activeSelf);
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("AllyService.getAlliesOnlyAlly") && ally.CurrentState == UISelectAlly.State.Idle, 300));
+		Assert.Equal("0/" + Root.Instance.UserInfo.MaxAllyCount, ally.labelAllyCount.text);
+
+		Tap(ally, "btnEnter");
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.Equal(800001u, user.PlayingDungeonID);
+	}
+
+	// A region the user has not reached (none of its first area's stages open) shows closed on the
+	// world map, and its enter button holds the battle areas back.
+	[Fact]
+	public void UnreachedRegionStaysClosed()
+	{
+		ToLobby();
+		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
+		UISelectWorld world = UIWindowManager.Instance.GetUIWindowComponent<UISelectWorld>("SelectWorld");
+		Assert.Equal("Close", world.tableRegion.transform.Find("Phedas/State").GetComponent<XSUIState>().GetActive().name);
+		Tap(world, "Regions/Phedas/Buttons/btnEnter");
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.False(UIWindowManager.Instance.IsShow("SelectBattleArea"));
+	}
+
+	// Instant clear needs the stage's three stars: below them the button holds the clear back; a
+	// client that counts stars the server has not recorded is refused, and nothing is taken.
+	[Fact]
+	public void InstantClearNeedsTheStagesThreeStars()
+	{
+		User user = ToLobby();
+		user.AddItem(Api.DungeonTicketID, 1);
+		NetworkManager.Instance.ReturnToIntro();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		Assert.True(host.RunToLobby(3000));
+		UISelectDungeonNew stages = TapToTheFirstStage();
+		Tap(stages, "btnGetOnce");
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.DoesNotContain("DungeonService.instantClearDungeon", host.Server.Calls);
+
+		Box().gameObject.SetActive(false);
+		Root.Instance.UserInfo.SetDungeonRating(0, 3);
+		Tap(stages, "btnGetOnce");
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonService.instantClearDungeon") && NetworkManager.Instance.IsEmptyRequest(), 300));
+		EngineLoop.RunFrames(10);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.False(UIWindowManager.Instance.IsShow("InstantDropInfo"));
+		Assert.Equal(1, user.CountOf(Api.DungeonTicketID));
+		Assert.Equal(30, user.Stamina);
+		Assert.Equal(10000, user.Gold);
+	}
+
+	// A player still in the tutorial enters the tutorial's copy of the stage (its id + 50000); its
+	// clear moves the story on to the next story stage, not to the copy's next.
+	[Fact]
+	public void TutorialPlayerFightsTheStagesTutorialCopy()
+	{
+		User user = ToLobby();
+		BuildArt();
+		Root.Instance.UserInfo.TutorialPoint = 5;
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800001);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.Equal(850001u, user.PlayingDungeonID);
+		Assert.Equal(850001u, GameDataManager.Instance.GetBattleInfo().ID);
+		WinTheBattle();
+		ConfirmTheCard();
+		Assert.Equal(800002, user.LastDungeonID);
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
 	}
 
@@ -258,7 +431,6 @@ DungeonEvent/View/Detail -";
 	public void EntryNeedsTheStageStamina()
 	{
 		User user = ToLobby();
-		LoadWindows(SelectAlly);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		Root.Instance.UserInfo.Stamina = 0;
 		ally.Set(800001);
@@ -288,7 +460,7 @@ DungeonEvent/View/Detail -";
 		NetworkManager.Instance.ReturnToIntro();
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
 		Assert.True(host.RunToLobby(3000));
-		LoadWindows(SelectAlly + DungeonEvent);
+		LoadWindows(DungeonEvent);
 		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
 		events.gameObject.SetActive(true);
 		EngineLoop.RunFrames(3);
@@ -318,7 +490,7 @@ DungeonEvent/View/Detail -";
 	{
 		User user = ToLobby();
 		BuildArt();
-		LoadWindows(SelectAlly + DungeonEvent);
+		LoadWindows(DungeonEvent);
 		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
 		events.gameObject.SetActive(true);
 		EngineLoop.RunFrames(3);
@@ -332,7 +504,7 @@ DungeonEvent/View/Detail -";
 		Assert.True(user.ClearedAreas.ContainsKey(710001));
 		Home();
 
-		LoadWindows(SelectAlly + DungeonEvent);
+		LoadWindows(DungeonEvent);
 		events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
 		events.gameObject.SetActive(true);
 		EngineLoop.RunFrames(3);
@@ -362,7 +534,6 @@ DungeonEvent/View/Detail -";
 		BuildArt();
 		user.LastDungeonID = 800003;
 		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800003);
-		LoadWindows(SelectAlly);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
 		ally.OnQuickStart();
@@ -381,7 +552,6 @@ DungeonEvent/View/Detail -";
 	{
 		User user = ToLobby();
 		BuildArt();
-		LoadWindows(SelectAlly);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800004);
 		ally.OnQuickStart();
@@ -396,6 +566,41 @@ DungeonEvent/View/Detail -";
 		Assert.Equal(29, user.Stamina);
 		Assert.Equal(10000, user.Gold);
 		Assert.Equal(10000, Root.Instance.UserInfo.Gold);
+	}
+
+	// A lost battle continued: the defeat screen's continue pays its cash on both sides, the
+	// fallen allies stand up at full health, the run counts the continue and the fight goes on. Lost again, the select-battle
+	// button leaves the run and the lobby opens the world map and the battle areas on the region
+	// and district of the stage just played.
+	[Fact]
+	public void LostBattleIsContinuedWithTheAlliesRevived()
+	{
+		User user = ToLobby();
+		BuildArt();
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800004);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return UIWindowManager.Instance.IsShow("BattleDefeat"); }, 30 * 60));
+
+		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickContinue");
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonService.continueDungeon") && !UIWindowManager.Instance.IsShow("BattleDefeat"), 300));
+		Assert.Equal(90, user.Cash);
+		Assert.Equal(90, Root.Instance.UserInfo.Cash);
+		Assert.Equal(1, GameDataManager.Instance.GetBattleInfo().ContinueCount);
+		foreach (BattleActor fighter in BattleSystem.Instance.allyList)
+			Assert.Equal(fighter.maxHp, fighter.hp);
+		Assert.True(BattleSystem.Instance.IsPlayableBattle);
+
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleDefeat"), 30 * 60));
+		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickSelectBattle");
+		Assert.True(host.RunToLobby(600));
+		EngineLoop.RunFrames(10);
+		Assert.Equal(0u, user.PlayingDungeonID);
+		Assert.True(UIWindowManager.Instance.IsShow("SelectWorld"));
+		UISelectBattleArea area = UIWindowManager.Instance.GetUIWindowComponent<UISelectBattleArea>("SelectBattleArea");
+		Assert.True(area.gameObject.activeSelf);
+		Assert.Equal(700000u, area.currentDistrictBattleAreaID);
 	}
 
 	// Hot time: the chat server's keep-alive brings the current events; a dungeon gold buff still

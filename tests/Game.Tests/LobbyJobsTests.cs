@@ -1,0 +1,286 @@
+using System;
+using System.Reflection;
+using GamePlayer;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The lobby (banner, notices, attendance sheet, town, the common UI's chat and content notices)
+/// and the result cards' shell game, hosted as the Player hosts them, through the first commit's
+/// screens against the game server stand-in.
+/// </summary>
+public class LobbyJobsTests : IDisposable
+{
+	GameHost host;
+
+	public LobbyJobsTests()
+	{
+		EngineLoop.Reset();
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
+		Root.IsFirstEnterToLobby = true;
+		Root.IsFirstEnterToExos = true;
+	}
+
+	public void Dispose()
+	{
+		if (adventure != null)
+			adventure.Dispose();
+		if (host != null)
+			host.Stop();
+		EngineLoop.Reset();
+	}
+
+	void ToLobby()
+	{
+		host = GameHost.Start();
+		Assert.True(host.RunToLobby(3000));
+	}
+
+	static GameObject Common(string name)
+	{
+		return Root.Instance.CommonUIManager.GetControlGameObject(name);
+	}
+
+	static MessageBox Box()
+	{
+		return Common("MessageBox").GetComponent<MessageBox>();
+	}
+
+	// Job 2, banner and notices: the first lobby entry opens the full banner (its back collider
+	// holds the taps until the banner closes) and keeps the notices of the player's language;
+	// a later entry shows neither again and asks only the badges.
+	[Fact]
+	public void FirstEntryShowsTheBannerAndNoticesLaterEntriesSkipThem()
+	{
+		host = GameHost.Start();
+		host.Server.Api.Notices.Add(new Api.Notice { Language = "ko", Title = "점검", Contents = "02:00" });
+		host.Server.Api.Notices.Add(new Api.Notice { Language = "en", Title = "Inspection", Contents = "02:00" });
+		Assert.True(host.RunToLobby(3000));
+
+		System.Collections.ArrayList notices = (System.Collections.ArrayList)GameDataManager.Instance.GetNotices()["notices"];
+		Assert.Equal("점검", ((System.Collections.Hashtable)Assert.Single(notices))["title"]);
+		Assert.True(Common("BannerBackCollider").activeSelf);
+		Fenvirio.FenvirioSDK.InGameSP.closeFullBanner();
+		EngineLoop.RunFrames(10);
+		Assert.False(Common("BannerBackCollider").activeSelf);
+
+		int calls = host.Server.Calls.Count;
+		SceneManager.Instance.ChangeScene("04.Lobby");
+		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Count > calls && GameHost.InLobby(), 600));
+		Assert.Equal(new[] { "UserService.getBadgeCount" }, host.Server.Calls.GetRange(calls, host.Server.Calls.Count - calls));
+		Assert.False(Common("BannerBackCollider").activeSelf);
+	}
+
+	static void Tap(string path)
+	{
+		GameObject.Find(path).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	// Job 2, a lobby menu: the first entry of the day opens the month's attendance sheet on day
+	// one; its confirm tells today's reward once. The lobby's attendance button opens the sheet
+	// again, whose confirm now just closes it.
+	[Fact]
+	public void AttendanceSheetTellsTodaysRewardOnceAndReopensFromTheLobby()
+	{
+		ToLobby();
+		UIAttendance sheet = UIWindowManager.Instance.GetUIWindowComponent<UIAttendance>("AttendanceCheck");
+		Assert.True(sheet.gameObject.activeSelf);
+		Assert.Equal("1", sheet.labelToDay.text);
+		Transform grid = sheet.paneRewardList.transform.Find("Grid");
+		Assert.Equal(28, grid.GetComponentsInChildren<UIAttendanceItem>().Length);
+		Assert.Equal("ToDay", grid.Find("1").GetComponent<UIAttendanceItem>().stampState.GetActive().name);
+		Assert.Equal("NextDay", grid.Find("2").GetComponent<UIAttendanceItem>().stampState.GetActive().name);
+
+		Tap("AttendanceCheck/btnConfirm");
+		Assert.True(Box().gameObject.activeSelf);
+		Box().SendMessage("OnClickOneButton");
+		Assert.False(sheet.gameObject.activeSelf);
+
+		Tap("btnAttendanceCheck");
+		Assert.True(sheet.gameObject.activeSelf);
+		Tap("AttendanceCheck/btnConfirm");
+		Assert.False(Box().gameObject.activeSelf);
+		Assert.False(sheet.gameObject.activeSelf);
+	}
+
+	// Job 2, the town: a new user's town shows the contents still closed (their stages not
+	// reached, the hero tournament's level not either) and the shop's rebuy slot for sale; the
+	// daily dungeon's button tells why and opens nothing.
+	[Fact]
+	public void NewUsersTownKeepsItsContentsClosed()
+	{
+		ToLobby();
+		LobbyTown town = UnityEngine.Object.FindObjectOfType(typeof(LobbyTown)) as LobbyTown;
+		foreach (string content in new[] { "btnTreasureIsland", "btnRaid", "btnArena", "btnDailyDungeon", "btnHeroTournament" })
+			Assert.Equal("Close", town.transform.Find(content + "/State").GetComponent<XSUIState>().GetActive().name);
+		Assert.Equal("Free", town.transform.Find("Rebuy1/DelayState").GetComponent<XSUIState>().GetActive().name);
+
+		Tap("btnDailyDungeon");
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.False(UIWindowManager.Instance.IsShow("DailyDungeon"));
+	}
+
+	// The chat server's channel entry (once the lobby is up) names the channel in the common
+	// UI's chat window and tells it in the one-line strip while the window is closed.
+	[Fact]
+	public void ChatChannelEntryNamesTheChannel()
+	{
+		ToLobby();
+		Assert.True(EngineLoop.RunUntil(() => UIChatting.currentChannel == 1, 600));
+		UIChatting chat = Common("Chatting").GetComponent<UIChatting>();
+		Assert.Equal(1, chat.channelChatList.GetItemCount());
+		Assert.True(Common("ChattingOneLine").activeSelf);
+	}
+
+	// A level up that opens a nation skill pushes its notice, shown in a copy of the common UI's
+	// notice, and reminds of the nation skills; a notice pushed while one shows (the clear's
+	// guerrilla shop) waits until that one is closed, then shows with its own character.
+	[Fact]
+	public void ContentNoticesShowOneAtATime()
+	{
+		ToLobby();
+		Root.Instance.UserInfo.Exp = GameHelper.GetMaxExpByUserLevel(9);
+		Assert.Equal(10, Root.Instance.UserInfo.Level);
+		UIRemind remind = Common("NoticeRemindPopup").GetComponent<UIRemind>();
+		Assert.True(remind.gameObject.activeSelf);
+		Assert.Equal("UI_LABEL_REMIND_TITLE_NationSkill", remind.labelTitle.text);
+		GameObject first = UIGameNotice.current;
+		Assert.Equal("UI_LABEL_OPEN_NOTICE_NATION_SKILL", first.GetComponentInChildren<UILabel>().text);
+		Assert.Equal("Default", first.GetComponentInChildren<XSUIState>().GetActive().name);
+
+		Messenger<string>.Broadcast("OnPushNotice", "UI_LABEL_GUERRILLA_TITLE;Carlos");
+		Messenger.Broadcast("OnShowNotice");
+		Assert.Same(first, UIGameNotice.current);
+
+		first.SetActive(false);
+		GameObject second = UIGameNotice.current;
+		Assert.NotSame(first, second);
+		Assert.Equal("UI_LABEL_GUERRILLA_TITLE", second.GetComponentInChildren<UILabel>().text);
+		Assert.Equal("Carlos", second.GetComponentInChildren<XSUIState>().GetActive().name);
+		second.SetActive(false);
+		Assert.Null(UIGameNotice.current);
+	}
+
+	AdventureJobsTests adventure;
+
+	// The adventure's own steps (AdventureJobsTests) up to the result cards of the first stage.
+	object Adventure(string step, params object[] args)
+	{
+		const BindingFlags any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic;
+		return typeof(AdventureJobsTests).GetMethod(step, any).Invoke(adventure, args);
+	}
+
+	// The first stage won up to its result cards, a chest picked and opened: the cards wait on
+	// the first result.
+	UIRewardShellGame FirstResult(out User user)
+	{
+		adventure = new AdventureJobsTests();
+		user = (User)Adventure("ToLobby");
+		Adventure("BuildArt");
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800001);
+		ally.OnQuickStart();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlayWaveBattle", 300));
+		Adventure("WinTheBattle");
+
+		UIRewardShellGame cards = UIWindowManager.Instance.GetUIWindowComponent<UIRewardShellGame>("RewardShellGame");
+		EngineLoop.RunFrame();
+		cards.SendMessage("OnFinishedReady", cards.gameObject);
+		cards.SendMessage("OnSelectChest1", cards.collisionSelect1[0].gameObject);
+		cards.SendMessage("OnFinishedSelect1", cards.gameObject);
+		Assert.Equal("2.Result1", cards.state.GetActive().name);
+		return cards;
+	}
+
+	// Job 20, the shell game: after the first pick the paid reshuffle takes its cash, the chests
+	// shuffle and the first-picked one is out of the second pick; the confirm gives both picked
+	// cards' rewards.
+	[Fact]
+	public void ShellGameReshuffleGivesASecondCardForItsCash()
+	{
+		User user;
+		UIRewardShellGame cards = FirstResult(out user);
+		cards.SendMessage("OnClickRetry", cards.gameObject);
+		Box().SendMessage("OnClickTwoButton2");
+		Assert.True(EngineLoop.RunUntil(() => cards.state.GetActive().name == "3.Shuffle", 300));
+		Assert.Equal(95, Root.Instance.UserInfo.Cash);
+		Assert.Equal(95, user.Cash);
+
+		cards.SendMessage("OnFinishedShuffle", cards.gameObject);
+		Assert.False(cards.collisionSelect2[0].gameObject.activeSelf);
+		cards.SendMessage("OnSelectChest2", cards.collisionSelect2[2].gameObject);
+		cards.SendMessage("OnFinishedSelect2", cards.gameObject);
+		Assert.Equal("5.Result2", cards.state.GetActive().name);
+		cards.SendMessage("OnClickConfirmSelect", cards.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
+		Assert.Equal(4, Root.Instance.UserInfo.GetMaterialItemCountByID(2200112));
+		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
+	}
+
+	// Job 2, events: the lobby's event dungeon button shows while the server's dungeon events
+	// run, with the time left; once the chat server's keep-alive brings no event it goes.
+	[Fact]
+	public void EventDungeonButtonFollowsTheRunningEvents()
+	{
+		ToLobby();
+		EngineLoop.RunFrames(10);
+		GameObject button = GameObject.Find("Quest/DungeonEvent");
+		Assert.True(button.activeSelf);
+		Assert.Equal(HotTimeDungeon.remainTimeString, button.GetComponentInChildren<UILabel>().text);
+		Assert.NotEmpty(HotTimeDungeon.remainTimeString);
+
+		NetworkManager.ChatInterface.OnKeepAlive(0, 0, "[]", string.Empty, false);
+		EngineLoop.RunFrames(10);
+		Assert.False(button.activeSelf);
+	}
+
+	// Job 2, the lobby's menus: the top menu shows the user's goods and stamina, the bottom menu
+	// the badge counts the lobby asked (the mail of the day's attendance); the top menu's chat
+	// button opens the chat window over the one-line strip, the bottom menu's guild button the
+	// guild window.
+	[Fact]
+	public void LobbyMenusShowTheUserAndOpenTheirScreens()
+	{
+		ToLobby();
+		UserInfo user = Root.Instance.UserInfo;
+		Assert.Equal(user.Gold.ToString(), GameObject.Find("TopMenu/Gold/labelGoldValue").GetComponent<UILabel>().text);
+		Assert.Equal(user.Cash.ToString(), GameObject.Find("TopMenu/Cash/labelCashValue").GetComponent<UILabel>().text);
+		Assert.Equal(user.Stamina + "/" + user.MaxStamina, GameObject.Find("TopMenu/Stamina/labelStaminaValue").GetComponent<UILabel>().text);
+		Assert.True(GameObject.Find("BottomMenu/btnMailBox/Notice").activeSelf);
+		Assert.Equal("1", GameObject.Find("BottomMenu/btnMailBox/Notice/labelCount").GetComponent<UILabel>().text);
+		Assert.False(GameObject.Find("BottomMenu/btnAlly").transform.Find("Notice").gameObject.activeSelf);
+
+		Tap("TopMenu/btnChat");
+		Assert.True(Common("Chatting").activeSelf);
+		Assert.False(Common("ChattingOneLine").activeSelf);
+		Tap("BottomMenu/btnGuild");
+		Assert.True(UIWindowManager.Instance.IsShow("Guild"));
+	}
+
+	// The reshuffle's price: with less cash than it the client offers none and asks nothing; a
+	// client that counts cash the server no longer holds is refused, nothing is taken and the
+	// cards stay on the first result.
+	[Fact]
+	public void ShellGameReshuffleNeedsItsPrice()
+	{
+		User user;
+		UIRewardShellGame cards = FirstResult(out user);
+		Root.Instance.UserInfo.SetCash(4);
+		cards.SendMessage("OnClickRetry", cards.gameObject);
+		Assert.Equal("ERROR_GAME_NOTENOUGH_CASH", Box().labelMessage.text);
+		Box().SendMessage("OnClickOneButton");
+		Assert.Equal(100, user.Cash);
+
+		Root.Instance.UserInfo.SetCash(100);
+		user.Cash = 4;
+		cards.SendMessage("OnClickRetry", cards.gameObject);
+		Box().SendMessage("OnClickTwoButton2");
+		EngineLoop.RunFrames(30);
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.Equal(4, user.Cash);
+		Assert.Equal(0, user.PlayingRetries);
+		Assert.Equal("2.Result1", cards.state.GetActive().name);
+	}
+}
