@@ -646,7 +646,7 @@ public class HeroesJobsTests : IDisposable
 
 		Press(formation.uiUnit, "btnJoinDeck");
 		Assert.Equal("JoinParty", formation.state.GetActive().name);
-		Call(formation, "OnClickCharterFrame", new GameObject("CharacterFrame2"));
+		Tap(formation.panelFormation, "0/CharacterFrame2");
 		RunUntilIdle();
 
 		Assert.Same(Hero(hero), Root.Instance.UserInfo.GetCurrentDeckInfo().GetCharInfo(2));
