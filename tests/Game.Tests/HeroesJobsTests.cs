@@ -79,39 +79,6 @@ public class HeroesJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 2000));
 	}
 
-	/// <summary>A component on a new object under parent, the object inactive when asked (no Awake or OnEnable yet).</summary>
-	static T Part<T>(string name, GameObject parent = null, bool active = true) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(active);
-		if (parent != null)
-			go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
-	}
-
-	/// <summary>A hero frame with its state part (element), which Setup switches unchecked.</summary>
-	static UICharacterFrameLow Frame(string name, GameObject parent)
-	{
-		UICharacterFrameLow frame = Part<UICharacterFrameLow>(name, parent);
-		frame.element = Part<XSUIState>("Element", frame.gameObject);
-		frame.labelLevel = Part<UILabel>("labelLevel", frame.gameObject);
-		frame.labelEnchant = Part<UILabel>("labelEnchant", frame.gameObject);
-		return frame;
-	}
-
-	/// <summary>An item frame with the frame and icon sprites and the state part its Setup draws on.</summary>
-	static UIItemFrame ItemFrame(string name, GameObject parent)
-	{
-		UIItemFrame frame = Part<UIItemFrame>(name, parent);
-		frame.spriteFrame = Part<UISprite>("spriteFrame", frame.gameObject);
-		frame.spriteIcon = Part<UISprite>("spriteIcon", frame.gameObject);
-		frame.spriteNew = Part<UISprite>("spriteNew", frame.gameObject);
-		frame.stateCurrent = Part<XSUIState>("stateCurrent", frame.gameObject);
-		frame.stateLevel = Part<XSUIState>("stateLevel", frame.gameObject);
-		frame.listStar = Part<XSUIList>("listStar", frame.gameObject);
-		return frame;
-	}
-
 	/// <summary>Runs a screen's handler on a screen whose prefab parts are not built (SendMessage reaches active objects only).</summary>
 	static void Call(object target, string method, params object[] args)
 	{
@@ -378,23 +345,10 @@ public class HeroesJobsTests : IDisposable
 	public void BookShowsCollectedHeroesInColour()
 	{
 		LogIn();
-		UIBookDetailCharacter book = Part<UIBookDetailCharacter>("Character", null, false);
-		book.panelGrid = Part<UIGrid>("Grid", book.gameObject);
-		book.panelGrid.maxPerLine = 3;
-		Call(book, "Awake");
-		XSUIDraggablePanelInventory.Line line = new XSUIDraggablePanelInventory.Line { idx = 1, go = new GameObject[3] };
-		for (int i = 0; i < 3; i++)
-		{
-			UIBookItem item = Part<UIBookItem>("Item" + i, book.gameObject);
-			item.frameCharacter = Frame("Character", item.gameObject);
-			item.frameCharacter.gradeFrame = Part<UISprite>("gradeFrame", item.frameCharacter.gameObject);
-			item.frameEquipment = ItemFrame("Equipment", item.gameObject);
-			item.goTitle = new GameObject("Title");
-			line.go[i] = item.gameObject;
-		}
+		UICharacterBook book = UIWindowManager.Instance.OnShowUIWindow("CollectionBook").GetComponent<UICharacterBook>();
+		EngineLoop.RunFrames(1);
 
-		Call(book, "OnRefreshCharacter", line);
-
+		XSUIDraggablePanelInventory.Line line = book.uiCharacter.panelList.lineList.Find(l => l.idx == 1);
 		UICharacterFrameLow[] frames = Array.ConvertAll(line.go, go => go.GetComponent<UIBookItem>().frameCharacter);
 		Assert.Equal(new[] { "100021", "100010", "100001" }, Array.ConvertAll(frames, f => f.name));
 		Assert.Equal(new[] { Color.white, Color.white, Color.gray }, Array.ConvertAll(frames, f => f.gradeFrame.color));
