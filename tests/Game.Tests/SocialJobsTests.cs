@@ -195,19 +195,15 @@ public class SocialJobsTests : IDisposable
 		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton2");
 	}
 
-	/// <summary>A slot named after a key with its button two levels down, as the list screens read the key back.</summary>
-	static GameObject Button(uint key)
+	/// <summary>
+	/// The player's taps in the allies window: the tab, then the button of the row of the ally with
+	/// that key (the row's state and button), or with no key a button of the window.
+	/// </summary>
+	static void Tap(UIAlly ally, string tab, uint key, string button)
 	{
-		GameObject slot = new GameObject(key.ToString());
-		GameObject line = SocialLobby_Child(slot, "Line");
-		return SocialLobby_Child(SocialLobby_Child(line, "Item"), "btn");
-	}
-
-	static GameObject SocialLobby_Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
+		ally.transform.Find("Tabs/" + tab).SendMessage("OnClick");
+		Transform root = key == 0 ? ally.transform : ally.uiState.GetActive().GetComponentInChildren<UIGrid>().transform.Find(key + "/State");
+		root.Find(button).SendMessage("OnClick");
 	}
 
 	// Shop and summons: a summon paid in cash puts the drawn hero in the list as the server
@@ -332,30 +328,32 @@ public class SocialJobsTests : IDisposable
 		GameServerStandIn.User other = host.Server.Accounts.Login("social-other", out created).User;
 		friend.Allies.Add(new AllyLink { AllyKey = 1, UserKey = Me.Key, State = Api.AllyRequest, CreateDate = DateTime.Now });
 		Me.Allies.Add(new AllyLink { AllyKey = 1, UserKey = friend.Key, State = Api.AllyWaitingForAccept, CreateDate = DateTime.Now });
-		UIAlly ally = Screen<UIAlly>("Ally");
-		new GameObject("labelID").AddComponent<UILabel>().transform.parent = ally.transform;
-
-		NetworkManager.Instance.Call(result => Invoke(ally, "OnNetworkCallback_GetAllies", result), "AllyService.getMyAllies");
+		// The window asks for the list again only a second after the lobby's.
+		Assert.True(EngineLoop.RunUntil(() => TimeHelper.GetDiffTimeFromCurrentTime(Client.AllyReceiveTime).TotalSeconds > 1, 600));
+		UIAlly ally = UIWindowManager.Instance.OnShowUIWindow("Ally").GetComponent<UIAlly>();
+		EngineLoop.RunFrames(2);
 		Answered();
 		Assert.Equal(EAllyStateType.WaittingForAccept, Client.GetAlly(friend.Key).State);
-		Invoke(ally, "OnClickAllyConfirm", Button(friend.Key));
+		Tap(ally, "btnTabReceive", friend.Key, "Receive/btnAllyConfirm");
 		Answered();
 		Assert.Equal(EAllyStateType.Allied, Client.GetAlly(friend.Key).State);
 		Assert.Equal(Api.AllyAllied, friend.Allies.Single().State);
 
-		NetworkManager.Instance.Call(result => Invoke(ally, "OnNetworkCallback_FindAlly", result), "UserService.findUser", (int)EFindUserType.NickName, other.Nickname);
+		ally.GetLabel("ID").text = other.Nickname;
+		Tap(ally, "btnTabRecommend", 0, "Find/btnFind");
 		Answered();
-		Invoke(ally, "OnClickApplyAlly", Button(other.Key));
+		Tap(ally, "btnTabRecommend", other.Key, "Recommend/btnApplyAlly");
 		Answered();
 		Assert.Equal(EAllyStateType.Request, Client.GetAlly(other.Key).State);
 		Assert.Equal(Api.AllyWaitingForAccept, other.Allies.Single(a => a.UserKey == Me.Key).State);
 
-		Invoke(ally, "OnClickSendAllyPoint", Button(friend.Key));
+		Tap(ally, "btnTabMyAlly", friend.Key, "MyAlly/btnSendAllyPoint");
 		Answered();
 		Assert.Contains(friend.Mails, m => m.SendUserKey == Me.Key && m.SubType == Api.GoodsAllyPoint);
 		Assert.True((TimeHelper.GetServerCurrentTime() - Client.GetAlly(friend.Key).AllyPointSendTimeWithMessage).TotalMinutes < 1);
 
-		Invoke(ally, "OnMessageBoxCallback_DeleteAlly", 1, friend.Key.ToString());
+		Tap(ally, "btnTabMyAlly", friend.Key, "MyAlly/btnDeleteAlly");
+		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton2");
 		Answered();
 		Assert.Null(Client.GetAlly(friend.Key));
 		Assert.Empty(friend.Allies);
