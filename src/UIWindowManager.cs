@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps the stack of open windows (UIWindow objects, found by object name). A window enabled
-/// goes on top and one disabled leaves the stack; the window that comes back on top gets
-/// OnTopPosition. Before a scene change the open windows are saved, each filling its own state on
+/// goes on top (it gets OnTopPosition, the one it covers OnBottomPosition) and one disabled leaves
+/// the stack; the window that comes back on top gets OnTopPosition. Before a scene change the open windows are saved, each filling its own state on
 /// OnSaveWindow; when RestoreSceneWindow is set, the next load of that scene opens them again in
 /// order and hands each its state with OnRestoreWindow. Reserved windows are skipped (disable) or
 /// opened after (enable) on the next load.
@@ -263,8 +263,13 @@ public class UIWindowManager : MonoBehaviour
 	private void PushWindow(UIWindow window)
 	{
 		stack.Remove(window);
+		if (stack.Count > 0 && stack[stack.Count - 1] != null)
+		{
+			stack[stack.Count - 1].SendMessage("OnBottomPosition", SendMessageOptions.DontRequireReceiver);
+		}
 		stack.Add(window);
 		RefreshDepth();
+		window.SendMessage("OnTopPosition", SendMessageOptions.DontRequireReceiver);
 	}
 
 	private void RefreshDepth()

@@ -173,7 +173,8 @@ public class CoreTests : IDisposable
 		UIWindowManager.Instance.SendMessage("OnLevelWasLoaded", 0, SendMessageOptions.DontRequireReceiver);
 	}
 
-	// Windows stack in the order opened; closing the top one brings the one below back on top.
+	// Windows stack in the order opened, each on top as it opens; closing the top one brings the
+	// one below back on top.
 	// Leaving the lobby saves the open windows, and coming back with RestoreSceneWindow reopens
 	// them with their saved state, except the ones reserved to stay closed.
 	[Fact]
@@ -192,7 +193,7 @@ public class CoreTests : IDisposable
 
 		windows.OnShowUIWindow("SelectAlly", false);
 		Assert.Equal("SelectDungeon", windows.topWindowName);
-		Assert.Equal(1, windows.GetUIWindowComponent<WindowProbe>("SelectDungeon").topCount);
+		Assert.Equal(2, windows.GetUIWindowComponent<WindowProbe>("SelectDungeon").topCount);
 		windows.OnShowUIWindow("SelectAlly");
 
 		LoadScene("10.PlayWave");
