@@ -171,9 +171,19 @@ namespace UnityEngine
 			Application.loadedLevelName = "";
 		}
 
-		// Objects made while others are destroyed (a script's OnDestroy may make one) go too.
+		// As at quit, every object is disabled before any is destroyed. Objects made while others
+		// are destroyed (a script's OnDestroy may make one) go too.
 		private static void DestroyAll()
 		{
+			List<Transform> live = new List<Transform>();
+			foreach (GameObject go in objects.ToArray())
+			{
+				if (!go.destroyed && go.transform.parent == null)
+				{
+					live.AddRange(go.transform.SelfAndDescendants());
+				}
+			}
+			DisableTree(live);
 			for (int pass = 0; pass < 10 && objects.Exists(go => !go.destroyed); pass++)
 			{
 				foreach (GameObject go in objects.ToArray())
@@ -357,6 +367,22 @@ namespace UnityEngine
 			pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 		}
 
+		private static void DisableTree(List<Transform> all)
+		{
+			foreach (Transform t in all)
+			{
+				GameObject g = t.gameObject;
+				if (g.activeState)
+				{
+					g.activeState = false;
+					foreach (Component c in g.components.ToArray())
+					{
+						Deactivate(c, true);
+					}
+				}
+			}
+		}
+
 		internal static void DestroyNow(Object obj)
 		{
 			if (Object.IsNull(obj))
@@ -368,18 +394,7 @@ namespace UnityEngine
 			if (go != null)
 			{
 				List<Transform> all = new List<Transform>(go.transform.SelfAndDescendants());
-				foreach (Transform t in all)
-				{
-					GameObject g = t.gameObject;
-					if (g.activeState)
-					{
-						g.activeState = false;
-						foreach (Component c in g.components.ToArray())
-						{
-							Deactivate(c, true);
-						}
-					}
-				}
+				DisableTree(all);
 				foreach (Transform t in all)
 				{
 					foreach (Component c in t.gameObject.components.ToArray())
