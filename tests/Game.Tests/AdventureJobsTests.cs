@@ -43,7 +43,7 @@ public class AdventureJobsTests : IDisposable
 		"Prefab/Effect/Play/Eff_DropItem", "Prefab/Effect/Play/Eff_DropGold", "Prefab/Effect/UI/Eff_DropItemUI", "Prefab/Effect/UI/Eff_DropGoldUI",
 	};
 
-	User ToLobby()
+	internal User ToLobby()
 	{
 		host = GameHost.Start();
 		Assert.True(host.RunToLobby(3000));
@@ -100,7 +100,7 @@ DungeonEvent/View/Detail -";
 
 	// The fighters' art (BattleTests' fighter) at the deck's and the goblin's prefab paths, and
 	// the drops a fallen monster leaves.
-	static void BuildArt()
+	internal static void BuildArt()
 	{
 		BattleTests.BuildPrefabs();
 		foreach (string model in new[] { "Human/Human_Rachel01", "Human/Human_Baraka01", "Goblin/Goblin_Warrior01", "Goblin/Goblin_Boss01" })
@@ -144,7 +144,7 @@ DungeonEvent/View/Detail -";
 	}
 
 	// Runs the wave battle to its win: the HUD's phases play until the result cards come up.
-	void WinTheBattle()
+	internal void WinTheBattle()
 	{
 		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return UIWindowManager.Instance.IsShow("RewardShellGame"); }, 30 * 60));
 	}

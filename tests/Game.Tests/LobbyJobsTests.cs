@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using GamePlayer;
 using GameServerStandIn;
 using UnityEngine;
@@ -165,25 +164,18 @@ public class LobbyJobsTests : IDisposable
 
 	AdventureJobsTests adventure;
 
-	// The adventure's own steps (AdventureJobsTests) up to the result cards of the first stage.
-	object Adventure(string step, params object[] args)
-	{
-		const BindingFlags any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic;
-		return typeof(AdventureJobsTests).GetMethod(step, any).Invoke(adventure, args);
-	}
-
 	// The first stage won up to its result cards, a chest picked and opened: the cards wait on
 	// the first result.
 	UIRewardShellGame FirstResult(out User user)
 	{
 		adventure = new AdventureJobsTests();
-		user = (User)Adventure("ToLobby");
-		Adventure("BuildArt");
+		user = adventure.ToLobby();
+		AdventureJobsTests.BuildArt();
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
 		ally.OnQuickStart();
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlayWaveBattle", 300));
-		Adventure("WinTheBattle");
+		adventure.WinTheBattle();
 
 		UIRewardShellGame cards = UIWindowManager.Instance.GetUIWindowComponent<UIRewardShellGame>("RewardShellGame");
 		EngineLoop.RunFrame();
