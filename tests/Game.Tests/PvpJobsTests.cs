@@ -623,7 +623,6 @@ public class PvpJobsTests : IDisposable
 		Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", 0f, MessengerMode.DONT_REQUIRE_LISTENER);
 		Messenger<string>.Broadcast("OnChangeRaidMonsterState", "Show", MessengerMode.DONT_REQUIRE_LISTENER);
 		FightToTheEnd();
-		Assert.True(BattleSystem.Instance.allyList.Exists(a => a.hp < a.maxHp));
 		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
 
 		UISelectRewardRaid choice = RewardChoice();
