@@ -50,6 +50,8 @@ namespace GameServerStandIn
 		public int MaxChannelCount = 1000;
 		/// <summary>Hours between arena (and hero tournament) rank updates; the next one is on the next such hour.</summary>
 		public int RankUpdateHours = 24;
+		/// <summary>The running events (hot times, hot-time dungeons) the keep-alive answer carries, a JSON array.</summary>
+		public string Events = string.Empty;
 
 		private readonly Accounts accounts;
 		private TcpListener listener;
@@ -312,11 +314,12 @@ namespace GameServerStandIn
 					break;
 				}
 				case KeepAlive:
-					// The wheel of destiny's count (Accounts.WheelOfDestiny); no events or game
-					// status run here; the arena rank is not being updated.
+					// The wheel of destiny's count (Accounts.WheelOfDestiny) and the running events; no
+					// game status runs here; the arena rank is not being updated.
 					r.UInt();
 					int[] wheel = accounts.WheelOfDestiny();
-					Send(client, KeepAlive, w => { w.Int(wheel[0]); w.Int(wheel[1]); w.String(string.Empty); w.String(string.Empty); w.Byte(0); });
+					string events = Events;
+					Send(client, KeepAlive, w => { w.Int(wheel[0]); w.Int(wheel[1]); w.String(events); w.String(string.Empty); w.Byte(0); });
 					break;
 				default:
 					Log("[ChatServer] unknown command " + command);

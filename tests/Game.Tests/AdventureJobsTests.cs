@@ -308,7 +308,9 @@ DungeonEvent/View/Detail -";
 		User user = ToLobby();
 		BuildArt();
 		string later = TimeHelper.GetServerCurrentTime().AddHours(2).ToString(Api.TimeFormat);
-		NetworkManager.ChatInterface.OnKeepAlive(0, 0, "[" + Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "]", string.Empty, false);
+		host.Server.Api.Chat.Events = "[" + Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "]";
+		NetworkManager.ChatInterface.SendKeepAlive();
+		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 300));
 		UISelectDungeonNew stages = TapToTheFirstStage();
 		Tap(stages, "btnEnter");
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
@@ -613,11 +615,12 @@ DungeonEvent/View/Detail -";
 		Assert.NotNull(HotTimeDungeon.GetEvent(1));
 		string later = TimeHelper.GetServerCurrentTime().AddHours(2).ToString(Api.TimeFormat);
 		string earlier = TimeHelper.GetServerCurrentTime().AddHours(-1).ToString(Api.TimeFormat);
-		string events = "[" +
+		host.Server.Api.Chat.Events = "[" +
 			Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "," +
 			Event(1, (int)ECompletionType.BuffDungeonUserExp, 502, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"30\\\"}", earlier) + "," +
 			Event(2, 0, 503, "710002", later) + "]";
-		NetworkManager.ChatInterface.OnKeepAlive(0, 0, events, string.Empty, false);
+		NetworkManager.ChatInterface.SendKeepAlive();
+		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 300));
 
 		Assert.True(HotTime.isExist(ECompletionType.BuffDungeonGold));
 		Assert.Equal(50, HotTime.GetRate(ECompletionType.BuffDungeonGold));
