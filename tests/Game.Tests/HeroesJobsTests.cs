@@ -91,13 +91,12 @@ public class HeroesJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The heroes window opened and brought back on top (its deck cache and hero list loaded), the
-	/// hero's row in its list tapped.
+	/// The heroes window opened (on top it loads its deck cache and hero list), the hero's row in
+	/// its list tapped.
 	/// </summary>
 	static UIUnit Heroes(CharInfo pick = null)
 	{
 		UIUnit unit = UIWindowManager.Instance.OnShowUIWindow("Unit").GetComponent<UIUnit>();
-		unit.SendMessage("OnTopPosition");
 		if (pick != null)
 			Tap(unit, pick.Key);
 		return unit;
