@@ -20,7 +20,8 @@ namespace GamePlayer
 	/// "@a,@b" fills an array; a plain class (a serializable one, as TestPlayBattle.ActorInfo) is
 	/// written "field:value;field:value"; "field.2.part=value" sets a part of the third item of an
 	/// array of such classes, "field.part=value" a part of one; other values are
-	/// numbers, true/false, enum member names or text. '#' starts a comment line. The roots are
+	/// numbers, true/false, enum member names or text. A type named twice on a line adds a second
+	/// component of it (two click handlers on a button). '#' starts a comment line. The roots are
 	/// switched on after the whole scene is built, so Awake and OnEnable see it complete.
 	/// </summary>
 	public static class SceneFile
@@ -29,7 +30,17 @@ namespace GamePlayer
 
 		public static void Load(string file)
 		{
-			Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
+			Load(file, new Dictionary<string, GameObject>());
+		}
+
+		/// <summary>
+		/// Loads a file into a scene whose earlier files made objects: a line may name one of them
+		/// (its path as its file wrote it) to set its components' fields, or put a child under it;
+		/// such a child is switched on with the roots.
+		/// </summary>
+		public static void Load(string file, Dictionary<string, GameObject> objects)
+		{
+			HashSet<GameObject> made = new HashSet<GameObject>();
 			List<GameObject> roots = new List<GameObject>();
 			List<bool> rootsActive = new List<bool>();
 			List<KeyValuePair<Component, List<string>>> settings = new List<KeyValuePair<Component, List<string>>>();
@@ -64,9 +75,13 @@ namespace GamePlayer
 				}
 
 				int slash = path.LastIndexOf('/');
-				GameObject go = new GameObject(name);
-				if (slash < 0)
+				GameObject go;
+				if (objects.TryGetValue(path, out go) && !made.Contains(go))
 				{
+				}
+				else if (slash < 0)
+				{
+					go = new GameObject(name);
 					go.SetActive(false);
 					roots.Add(go);
 					rootsActive.Add(active);
@@ -78,12 +93,20 @@ namespace GamePlayer
 					GameObject parent;
 					if (!objects.TryGetValue(path.Substring(0, slash), out parent))
 						throw new InvalidDataException(string.Format("{0}:{1}: no parent for {2}", file, lineNo, path));
-					go.SetActive(active);
+					go = new GameObject(name);
+					go.SetActive(active && made.Contains(parent));
+					if (!made.Contains(parent))
+					{
+						roots.Add(go);
+						rootsActive.Add(active);
+					}
 					go.transform.parent = parent.transform;
 				}
 				objects[path] = go;
+				made.Add(go);
 
 				List<string> fields = null;
+				HashSet<Type> named = new HashSet<Type>();
 				for (; next < tokens.Length; next++)
 				{
 					if (tokens[next].IndexOf('=') > 0)
@@ -102,7 +125,7 @@ namespace GamePlayer
 					if (type == null)
 						throw new InvalidDataException(string.Format("{0}:{1}: no component type {2}", file, lineNo, tokens[next]));
 					fields = new List<string>();
-					settings.Add(new KeyValuePair<Component, List<string>>(go.GetComponent(type) ?? go.AddComponent(type), fields));
+					settings.Add(new KeyValuePair<Component, List<string>>((named.Add(type) ? go.GetComponent(type) : null) ?? go.AddComponent(type), fields));
 				}
 			}
 

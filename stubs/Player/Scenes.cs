@@ -1,5 +1,6 @@
 // Stand-in for the Unity scenes of the game (the scene files are not available here): each scene name the game loads, built from the game's own components.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -27,9 +28,10 @@ namespace GamePlayer
 				Array.Sort(parts, StringComparer.Ordinal);
 				EngineLoop.Scenes[name] = () =>
 				{
-					SceneFile.Load(path);
+					Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
+					SceneFile.Load(path, objects);
 					foreach (string part in parts)
-						SceneFile.Load(part);
+						SceneFile.Load(part, objects);
 				};
 			}
 			AdventureScenes.Register();

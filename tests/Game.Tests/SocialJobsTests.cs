@@ -29,43 +29,6 @@ public class SocialLobby : IDisposable
 		Root.IsFirstEnterToExos = true;
 		Host = GameHost.Start();
 		Assert.True(Host.RunToLobby(3000), "the game did not reach the lobby");
-		AddCompletionScreens();
-		// The scene's reminder service with its notifications (a level up reschedules the stamina
-		// reminder).
-		SocialJobsTests.Screen<LocalPush>("LocalPush").gameObject.SetActive(true);
-	}
-
-	/// <summary>
-	/// The common UI's mission popup and level-up dialog with the parts their code reads (the
-	/// common UI prefab is not here): a completed mission with a reward and a level up open them.
-	/// </summary>
-	static void AddCompletionScreens()
-	{
-		Transform common = Root.Instance.CommonUIManager.transform;
-		UIMissionPopup popup = SocialJobsTests.Screen<UIMissionPopup>("MissionComplete");
-		popup.gameObject.AddComponent<UIButtonTween>();
-		popup.listReward.listItem = new GameObject("Reward");
-		popup.transform.parent = common;
-
-		UILevelUpDialog dialog = SocialJobsTests.Screen<UILevelUpDialog>("LevelUpDialog");
-		GameObject user = Child(dialog.state.gameObject, "User");
-		Child(user, "labelExp").AddComponent<UILabel>();
-		Child(user, "labelLevel").AddComponent<UILabel>();
-		Child(user, "labelBasicDesc").AddComponent<UILabel>();
-		GameObject stamina = Child(user, "AddBenefitStemina");
-		Child(stamina, "labelPrevMaxStamina").AddComponent<UILabel>();
-		Child(stamina, "labelCurMaxStamina").AddComponent<UILabel>();
-		Child(Child(user, "AddBenefitNationSkillLevel"), "labelNationSkillLevel").AddComponent<UILabel>();
-		Child(user, "AddGrid").AddComponent<UIGrid>();
-		Child(user, "sliderEXP").AddComponent<UISlider>();
-		dialog.transform.parent = common;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
 	}
 
 	public void Dispose()
@@ -80,8 +43,8 @@ public class SocialLobby : IDisposable
 /// <summary>
 /// The shop, mail, missions, allies and chat as a user runs them: the game in the lobby
 /// (SocialLobby) against the game server stand-in, then each screen's own handler or network call
-/// and callback. A screen's inspector references are given blank objects (the prefabs are not
-/// here); what the screens look up by name in their prefab is not built.
+/// and callback; the screens are the lobby's and the common UI's, reached by name or by the
+/// buttons that open them.
 /// </summary>
 [Collection("Social lobby")]
 public class SocialJobsTests : IDisposable
@@ -106,56 +69,6 @@ public class SocialJobsTests : IDisposable
 	GameServerStandIn.User Me { get { return host.Server.Accounts.ByUserKey(Root.Instance.UserInfo.Key).User; } }
 
 	static UserInfo Client { get { return Root.Instance.UserInfo; } }
-
-	/// <summary>A screen with blank objects in its inspector references (arrays of eight).</summary>
-	internal static T Screen<T>(string name) where T : MonoBehaviour
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		T screen = go.AddComponent<T>();
-		for (Type type = typeof(T); type != typeof(MonoBehaviour); type = type.BaseType)
-		{
-			foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-			{
-				if (f.GetValue(screen) != null)
-					continue;
-				if (f.FieldType.IsArray && Blank(f.FieldType.GetElementType(), f.Name, go) != null)
-				{
-					Array items = Array.CreateInstance(f.FieldType.GetElementType(), 8);
-					for (int i = 0; i < items.Length; i++)
-						items.SetValue(Blank(f.FieldType.GetElementType(), f.Name + i, go), i);
-					f.SetValue(screen, items);
-				}
-				else
-				{
-					object blank = Blank(f.FieldType, f.Name, go);
-					if (blank != null)
-						f.SetValue(screen, blank);
-				}
-			}
-		}
-		return screen;
-	}
-
-	static object Blank(Type type, string name, GameObject parent)
-	{
-		if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
-			return null;
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		if (type == typeof(GameObject))
-			return go;
-		if (type == typeof(Transform))
-			return go.transform;
-		if (type == typeof(XSUIDraggablePanelInventory))
-		{
-			// A list panel with its grid and no rows.
-			GameObject grid = new GameObject("Grid");
-			grid.transform.parent = go.transform;
-			grid.AddComponent<UIGrid>();
-		}
-		return go.AddComponent(type);
-	}
 
 	static object Invoke(object target, string method, params object[] args)
 	{
@@ -290,7 +203,10 @@ public class SocialJobsTests : IDisposable
 	[Fact]
 	public void MissionQuestLevelUpAttendanceAndComeback()
 	{
-		UIServeQuest quests = Screen<UIServeQuest>("ServeQuest");
+		UILobbyMain main = UIWindowManager.Instance.GetUIWindowComponent<UILobbyMain>("LobbyMain");
+		main.transform.Find("Quest/btnShowServeQuest").SendMessage("OnClick");
+		UIServeQuest quests = main.goServrQuest.GetComponent<UIServeQuest>();
+		Assert.True(quests.gameObject.activeInHierarchy);
 		Assert.Equal(1, quests.GetServeQuestCount());
 		int levelBefore = Client.Level;
 		int[] levelUp = null;
@@ -305,6 +221,7 @@ public class SocialJobsTests : IDisposable
 		Assert.Equal(Me.Exp, Client.Exp);
 		Assert.True(Client.Level > levelBefore);
 		Assert.Equal(new[] { levelBefore, Client.Level }, levelUp);
+		Assert.Equal("User Lv. " + Client.Level, Root.Instance.CommonUIManager.GetUI("LevelUpDialog").GetComponent<UILevelUpDialog>().GetLabel("Level").text);
 
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailAttendance && m.Title == "ATTENDANCE_DAY_1" && m.Value == "1000");
 		Me.LastAttendance = DateTime.Now.AddDays(-20);
@@ -358,10 +275,14 @@ public class SocialJobsTests : IDisposable
 		Assert.Null(Client.GetAlly(friend.Key));
 		Assert.Empty(friend.Allies);
 
-		UIFriendRecommend recommend = Screen<UIFriendRecommend>("FriendRecommend");
-		recommend.labelFreindCode.text = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(friend.Key.ToString()));
-		Invoke(recommend, "OnClickConfirm");
+		UILobbyMain main = UIWindowManager.Instance.GetUIWindowComponent<UILobbyMain>("LobbyMain");
+		main.btnFriendRecommend.SendMessage("OnClick");
+		Transform recommend = main.transform.Find("FriendRecommend");
+		recommend.Find("Input").SendMessage("OnSelect", true);
+		recommend.Find("Input").SendMessage("OnInput", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(friend.Key.ToString())));
+		recommend.Find("btnConfirm").SendMessage("OnClick");
 		Answered();
+		Assert.False(recommend.gameObject.activeSelf);
 		Assert.Contains(Me.Key, friend.Recommended);
 	}
 
