@@ -100,6 +100,14 @@ public class SocialJobsTests : IDisposable
 		unlisten.Add(() => Messenger<T, U, V>.RemoveListener(name, callback));
 	}
 
+	/// <summary>The player's tap on a button of the lobby's bottom menu: the window it opened.</summary>
+	static T Menu<T>(string button, string window) where T : Component
+	{
+		UnityEngine.Object.FindObjectOfType<UIBottomMenu>().transform.Find(button).SendMessage("OnClick");
+		Assert.True(UIWindowManager.Instance.IsShow(window), window + " did not open");
+		return UIWindowManager.Instance.GetUIWindowComponent<T>(window);
+	}
+
 	/// <summary>The player's buy in the shop: the tab, the item's buy button, YES on the question.</summary>
 	static void Buy(UIShop shop, UIShop.Tab tab, uint id)
 	{
@@ -132,7 +140,7 @@ public class SocialJobsTests : IDisposable
 		Listen("OnCharacterEnchantInit", () => { });
 		Listen("OnSetRebuyItemID", () => { });
 		int cash = Client.Cash;
-		UIShop shop = UIWindowManager.Instance.OnShowUIWindow("Shop").GetComponent<UIShop>();
+		UIShop shop = Menu<UIShop>("btnShop", "Shop");
 		EngineLoop.RunFrames(1);
 
 		Buy(shop, UIShop.Tab.Character, 1410006);
@@ -172,7 +180,7 @@ public class SocialJobsTests : IDisposable
 		Mail gold = Server.SendMail(Me, Api.MailPresent, Api.GoodsGold, "500", "present", string.Empty);
 		Mail cash = Server.SendMail(Me, Api.MailPresent, Api.GoodsCash, "7", "present", string.Empty);
 		Mail allyPoint = Server.SendMail(Me, Api.MailPresent, Api.GoodsAllyPoint, "30", "present", string.Empty);
-		UIMailBox box = UIWindowManager.Instance.OnShowUIWindow("MailBox").GetComponent<UIMailBox>();
+		UIMailBox box = Menu<UIMailBox>("btnMailBox", "MailBox");
 		Answered();
 		EngineLoop.RunFrames(2);
 		Assert.Equal(EMailConfirmType.UnConfirm, Client.GetMailInfo(gold.Key).confirm);
@@ -212,7 +220,7 @@ public class SocialJobsTests : IDisposable
 		int[] levelUp = null;
 		Listen<UILevelUpDialog.ELevelUp, int, int>("OnShowLevelUp", (type, prev, current) => levelUp = new[] { prev, current });
 		Listen("OnRefreshTopMenu", () => { });
-		Buy(UIWindowManager.Instance.OnShowUIWindow("Shop").GetComponent<UIShop>(), UIShop.Tab.VipRecharge, 1410019);
+		Buy(Menu<UIShop>("btnShop", "Shop"), UIShop.Tab.VipRecharge, 1410019);
 		Answered();
 		Assert.Equal((int)ECompletionRewardState.즉시실행, Client.GetCompletion(1130001).rewardState);
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMission && m.SubType == Api.GoodsGold && m.Value == "500");
@@ -247,7 +255,7 @@ public class SocialJobsTests : IDisposable
 		Me.Allies.Add(new AllyLink { AllyKey = 1, UserKey = friend.Key, State = Api.AllyWaitingForAccept, CreateDate = DateTime.Now });
 		// The window asks for the list again only a second after the lobby's.
 		Assert.True(EngineLoop.RunUntil(() => TimeHelper.GetDiffTimeFromCurrentTime(Client.AllyReceiveTime).TotalSeconds > 1, 600));
-		UIAlly ally = UIWindowManager.Instance.OnShowUIWindow("Ally").GetComponent<UIAlly>();
+		UIAlly ally = Menu<UIAlly>("btnAlly", "Ally");
 		EngineLoop.RunFrames(2);
 		Answered();
 		Assert.Equal(EAllyStateType.WaittingForAccept, Client.GetAlly(friend.Key).State);
