@@ -233,34 +233,24 @@ public class MiscJobsTests : IDisposable
 	[Fact]
 	public void AutomaticPlayOptionsCountRepeatsOnlyWhileAPassRuns()
 	{
-		new GameObject("[Root]").AddComponent<Root>();
-		new GameObject("[Manager] GameData").AddComponent<GameDataManager>();
-		Root.Instance.UserInfo = new UserInfo("Tester");
-		GameObject go = new GameObject("AutomaticOption");
-		go.SetActive(false);
-		UIAutomaticOption screen = go.AddComponent<UIAutomaticOption>();
-		screen.uiViewState = States(Child("State", go), "Wave", "Raid");
-		go.SetActive(true);
+		Start();
+		Assert.True(host.RunToLobby(3000));
+		UIAutomaticOption screen = UIWindowManager.Instance.OnShowUIWindow("AutomaticOption").GetComponent<UIAutomaticOption>();
 		EngineLoop.RunFrames(2);
 		Assert.Equal("Wave", screen.uiViewState.GetActive().name);
 
-		Func<string, bool, UICheckbox> box = (name, check) =>
-		{
-			UICheckbox c = Child(name, go).AddComponent<UICheckbox>();
-			c.isChecked = check;
-			return c;
-		};
+		Action<string> tap = path => screen.uiViewState.transform.Find("Wave/" + path).SendMessage("OnClick");
 		AutomaticDef.Option.Wave wave = AutomaticDef.Option.instance.wave;
-		go.SendMessage("OnCheckSkill", box("2", true));
+		tap("Skill/Grid/2");
 		Assert.Equal(4, wave.auto & 4);
-		go.SendMessage("OnCheckSkill", box("2", false));
+		tap("Skill/Grid/2");
 		Assert.Equal(0, wave.auto & 4);
-		go.SendMessage("OnCheckReward", box("1", true));
+		tap("Reward/Grid/1");
 		Assert.Equal(1, wave.reward);
-		go.SendMessage("OnCheckDefeat", box("btnDefeat", true));
+		tap("Ignore/btnDefeat");
 		Assert.Equal(1, wave.ignore & 1);
 		wave.current = 3;
-		go.SendMessage("OnCheckRepeat", box("10", true));
+		tap("Repeat/Grid/10");
 		Assert.Equal(10, wave.repeat);
 		Assert.Equal(0, wave.current);
 
@@ -531,34 +521,6 @@ public class MiscJobsTests : IDisposable
 
 	#region Mini-game rules with the server
 
-	// The tip board (UITipBoard) as a stage screen holds it: the rows, their scroll panel, the text
-	// input and the difficulty tabs.
-	static UITipBoard TipBoard(int rows)
-	{
-		GameObject go = new GameObject("TipBoard");
-		go.SetActive(false);
-		GameObject list = Child("list", go);
-		list.AddComponent<UITable>();
-		for (int i = 0; i < rows; i++)
-		{
-			GameObject row = Child("Row" + i, list);
-			GameObject user = Child("User", row);
-			Child("labelName", user).AddComponent<UILabel>();
-			Child("labelLevel", user).AddComponent<UILabel>();
-			GameObject func = Child("Func", row);
-			Child("btnLike", func).AddComponent<BoxCollider>();
-			Child("btnDelete", func).AddComponent<BoxCollider>();
-			Child("labelLike", row).AddComponent<UILabel>();
-			Child("labelDesc", row).AddComponent<UILabel>();
-		}
-		Child("List", go).AddComponent<UIDraggablePanel>();
-		UIInput input = Child("imgTypeSqure", go).AddComponent<UIInput>();
-		input.label = Child("labelInput", input.gameObject).AddComponent<UILabel>();
-		UITipBoard board = go.AddComponent<UITipBoard>();
-		board.uiLODTabState = States(Child("LODTab", go), "Easy", "Normal", "Hard", "VeryHard");
-		return board;
-	}
-
 	// The tip board of the stage the player is at: a tip written there is filtered and posted in
 	// the player's language and shows with the writer's name and level; the writer can delete it
 	// but not like it.
@@ -567,15 +529,14 @@ public class MiscJobsTests : IDisposable
 	{
 		Start();
 		Assert.True(host.RunToLobby(3000));
-		UITipBoard board = TipBoard(3);
-		board.gameObject.SetActive(true);
+		UITipBoard board = UIWindowManager.Instance.OnShowUIWindow("TipBoard").GetComponent<UITipBoard>();
 		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonBoardService.getDungeonBoards") && Idle(), 300));
 		Assert.Equal(Tip.LODTab.Easy, board.CurrentLODTab);
 		Transform row = board.GetControlGameObject("list").transform.GetChild(0);
 		Assert.False(row.gameObject.activeSelf);
 
 		board.GetControlComponent<UIInput>("imgTypeSqure").label.text = "Kill the archers first";
-		board.SendMessage("OnClickPosting", board.gameObject);
+		board.GetControlGameObject("btnPosting").SendMessage("OnClick");
 		Assert.True(EngineLoop.RunUntil(Idle, 300));
 		Assert.True(row.gameObject.activeSelf);
 		Assert.Equal("Kill the archers first", board.GetControlComponent<UILabel>("labelDesc", row.gameObject).text);
@@ -584,7 +545,7 @@ public class MiscJobsTests : IDisposable
 		Assert.True(board.GetControlGameObject("btnDelete", row.gameObject).activeSelf);
 		Assert.Contains(serverLog, line => line.Contains("DungeonBoardService.posting(") && line.Contains(", ko, Kill the archers first)"));
 
-		board.SendMessage("OnClickDelete", board.GetControlGameObject("btnDelete", row.gameObject));
+		board.GetControlGameObject("btnDelete", row.gameObject).SendMessage("OnClick");
 		Answer(1);
 		Assert.True(EngineLoop.RunUntil(Idle, 300));
 		Assert.False(row.gameObject.activeSelf);
