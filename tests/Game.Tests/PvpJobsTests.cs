@@ -31,6 +31,7 @@ public class PvpJobsTests : IDisposable
 		EngineLoop.RunFrame();
 		// The lobby scene's windows, as the lobby scene holds them (the lobby's own start does not run here).
 		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Windows.txt"));
+		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Tournament.txt"));
 	}
 
 	public void Dispose()
@@ -98,14 +99,6 @@ public class PvpJobsTests : IDisposable
 		if (parent != null)
 			go.transform.parent = parent.transform;
 		return go.AddComponent<T>();
-	}
-
-	static GameObject Child(string name, GameObject parent, bool active = true)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(active);
-		go.transform.parent = parent.transform;
-		return go;
 	}
 
 	static void Invoke(object target, string method, params object[] args)
@@ -179,56 +172,6 @@ public class PvpJobsTests : IDisposable
 		{
 			return EngineLoop.RunUntil(() => { Link.Update(); return done(); }, maxFrames);
 		}
-	}
-
-	/// <summary>A hero frame with its state part (element), which Setup switches unchecked.</summary>
-	static UICharacterFrameLow Frame(string name, GameObject parent)
-	{
-		UICharacterFrameLow frame = Part<UICharacterFrameLow>(name, parent);
-		frame.element = Part<XSUIState>("Element", frame.gameObject);
-		return frame;
-	}
-
-	static UITournamentPartySlot TournamentSlot(string name, GameObject parent)
-	{
-		UITournamentPartySlot slot = Part<UITournamentPartySlot>(name, parent);
-		slot.goInfo = Child("Info", slot.gameObject);
-		slot.labelAttackPowerValue = Part<UILabel>("labelAttackPowerValue", slot.gameObject);
-		slot.uiCharacterFrame = Enumerable.Range(0, 5).Select(f => Frame(f.ToString(), slot.goInfo)).ToArray();
-		return slot;
-	}
-
-	/// <summary>
-	/// The hero tournament window (not shown; its tournament info as its Awake takes it) with the
-	/// match preparation popup it opens.
-	/// </summary>
-	static UIHeroTournament TournamentWindow()
-	{
-		UIHeroTournament window = Part<UIHeroTournament>("HeroTournament", null, false);
-		Set(window, "myTournamentInfo", GameDataManager.Instance.GetTouramentInfo());
-		// The popups stand apart: the window itself is never shown here.
-		window.popupState = Part<XSUIState>("PopupState");
-		UIHeroTournamentBattleReady ready = Part<UIHeroTournamentBattleReady>("BattleReady", window.popupState.gameObject, false);
-		ready.myPartyInfoSlots = Enumerable.Range(0, 3).Select(i => TournamentSlot("My" + i, ready.gameObject)).ToArray();
-		ready.targetPartyInfoSlots = Enumerable.Range(0, 3).Select(i => TournamentSlot("Target" + i, ready.gameObject)).ToArray();
-		ready.labelMyNickname = Part<UILabel>("labelMyNickname", ready.gameObject);
-		ready.labelMyRank = Part<UILabel>("labelMyRank", ready.gameObject);
-		ready.labelTargetNickname = Part<UILabel>("labelTargetNickname", ready.gameObject);
-		ready.labelTargetRank = Part<UILabel>("labelTargetRank", ready.gameObject);
-		return window;
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
-
-	/// <summary>A button two levels under a list row named name, as the lists name their rows.</summary>
-	static GameObject RowButton(string name)
-	{
-		GameObject row = new GameObject(name);
-		GameObject button = Child("Button", Child("Frame", row));
-		return button;
 	}
 
 	/// <summary>Calls a service and waits for its answer.</summary>
@@ -385,30 +328,24 @@ public class PvpJobsTests : IDisposable
 			parties[p] = info.defensePartyInfos[p].GetCharacterKeysString();
 		}
 		Call(r => { }, "HeroTournamentService.updateHeroTournamentDefenseDeck", parties[0], parties[1], parties[2], "100,100,100");
-		Call(r => info.SetTournamentInfo((Hashtable)r["myHeroTournamentInfo"], true, true), "HeroTournamentService.getMyHeroTournament");
-		Assert.Equal(4, info.rank);
-		Call(r =>
-		{
-			info.ClearEnemyInfo();
-			foreach (Hashtable enemy in (ArrayList)r["enemyInfos"])
-				info.AddEnemyInfo(enemy);
-			info.SortByRank();
-		}, "HeroTournamentService.getEnemyInfos", info.rank);
-		Assert.Equal(new[] { 1, 2, 3 }, Enumerable.Range(0, info.GetEnemyInfoCount()).Select(i => info.GetEnemyInfoByIndex(i).rank));
-		TournamentInfo target = info.GetEnemyInfoByIndex(2);
-
 		// The offense deck the formation popup saved: one strong hero a party.
 		SettingPrefs.Instance.HERO_TOUNAMENT_DECK = string.Join(";", me.Characters.Take(3).Select(c => c.Key + ",0,0,0,0"));
-		UIHeroTournament window = TournamentWindow();
-		Invoke(window, "OnClickChallengeTarget", RowButton(target.userKey.ToString()));
+		UIHeroTournament window = UIWindowManager.Instance.OnShowUIWindow("HeroTournament").GetComponent<UIHeroTournament>();
+		RunUntilIdle();
+		Assert.Equal(4, info.rank);
+		window.GetControlGameObject("btnSelectTarget").SendMessage("OnClick");
+		RunUntilIdle();
+		Assert.Equal(new[] { 1, 2, 3 }, Enumerable.Range(0, info.GetEnemyInfoCount()).Select(i => info.GetEnemyInfoByIndex(i).rank));
+		TournamentInfo target = info.GetEnemyInfoByIndex(2);
+		window.GetControlGameObject("listTarget").transform.Find(target.userKey + "/Challenge/btnChallengeTarget").SendMessage("OnClick");
 		RunUntilIdle();
 		Assert.Same(target, info.GetCurrentTargetTournamentInfo());
 		Assert.Equal(1, me.AreaEntries[700102].EnterCount);
 		Assert.Equal(1, Root.Instance.UserInfo.GetDungeonEnterCount(700102));
 		Assert.NotEqual(0u, target.defensePartyInfos[0].GetCharInfo(0).ID);
 
-		UIHeroTournamentBattleReady ready = window.popupState.GetComponentInChildren<UIHeroTournamentBattleReady>(true);
-		Invoke(ready, "OnClickChallenge", ready.gameObject);
+		Assert.Equal("BattleReady", window.popupState.GetActive().name);
+		window.popupState.GetActive().transform.Find("btnChallenge").SendMessage("OnClick");
 		RunUntilPlaySceneIsReady();
 		List<bool> ends = new List<bool>();
 		Callback<bool> onEnd = isWin => ends.Add(isWin);
