@@ -93,6 +93,8 @@ public class BattleSystem : MonoBehaviour
 	protected float battlePlayTime;
 	protected bool isEndBattle;
 	protected bool isSimulate;
+	// A battle on the dungeon map starts with its HUD's OnStartBattle (Play leaves it to the battle).
+	protected bool isDungeonBattle;
 
 	public bool IsPlayableBattle { get; set; }
 	public bool IsPauseBattle { get; set; }
@@ -144,6 +146,11 @@ public class BattleSystem : MonoBehaviour
 		Messenger.AddListener("OnSummonAlly", OnSummonAlly);
 		Messenger.AddListener("OnUnsummonAlly", OnUnsummonAlly);
 		Messenger.AddListener("OnContinueBattle", OnContinueBattle);
+		isDungeonBattle = DungeonSystem.Instance != null;
+		if (isDungeonBattle)
+		{
+			Messenger.AddListener("OnStartBattle", OnStartBattleActors);
+		}
 	}
 
 	protected virtual void OnDisable()
@@ -156,6 +163,10 @@ public class BattleSystem : MonoBehaviour
 		Messenger.RemoveListener("OnSummonAlly", OnSummonAlly);
 		Messenger.RemoveListener("OnUnsummonAlly", OnUnsummonAlly);
 		Messenger.RemoveListener("OnContinueBattle", OnContinueBattle);
+		if (isDungeonBattle)
+		{
+			Messenger.RemoveListener("OnStartBattle", OnStartBattleActors);
+		}
 	}
 
 	/// <summary>

@@ -177,6 +177,17 @@ namespace GameServerStandIn
 				if (body == null)
 					status = 404;
 			}
+			else if (path.StartsWith("/patch/dungeon/"))
+			{
+				// A dungeon map's file (DataDungeon IMPORT_FILE_NAME), or its .txt sibling holding the
+				// file's MD5 in hex.
+				string name = path.Substring("/patch/".Length);
+				body = PatchFile(Path.ChangeExtension(name, "bytes"));
+				if (body != null && name.EndsWith(".txt"))
+					body = Encoding.ASCII.GetBytes(Convert.ToHexString(MD5.HashData(body)).ToLowerInvariant());
+				if (body == null)
+					status = 404;
+			}
 			else
 			{
 				body = null;

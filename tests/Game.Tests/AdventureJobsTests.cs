@@ -41,6 +41,7 @@ public class AdventureJobsTests : IDisposable
 		"Prefab/Character/Human/Human_Rachel01", "Prefab/Character/Human/Human_Baraka01", "Prefab/Character/Goblin/Goblin_Warrior01", "Prefab/Character/Goblin/Goblin_Boss01",
 		"Prefab/Effect/UI/Eff_DamageAmountUI", "Prefab/Effect/UI/Eff_DamageAmountCriticalUI", "Prefab/Effect/UI/Eff_DamageAmountSkillUI",
 		"Prefab/Effect/Play/Eff_DropItem", "Prefab/Effect/Play/Eff_DropGold", "Prefab/Effect/UI/Eff_DropItemUI", "Prefab/Effect/UI/Eff_DropGoldUI",
+		"Prefab/Dungeon/DungeonActor", "Prefab/Dungeon/DungeonMonster", "Prefab/Dungeon/Block/Tile_Stone01", "Prefab/Dungeon/Prop/Prop_Monster01", "Prefab/Dungeon/Prop/Prop_Clear01", "Prefab/UI/Emoticon",
 	};
 
 	internal User ToLobby()
@@ -202,6 +203,116 @@ DungeonEvent/View/Detail -";
 
 		Home();
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
+	}
+
+	// The dungeon map's art: the walker with its shadow, the monster, the emoticon over their
+	// heads, and the tile and props whose Collision child takes the player's taps (the monster's
+	// prop with the spot it stands on and its shadow).
+	static void BuildDungeonArt()
+	{
+		GameObject walker = (GameObject)Resources.Load("Prefab/Dungeon/DungeonActor");
+		ArtChild(walker, "Resize");
+		ArtChild(walker, "Eff_Shadow");
+		ArtChild((GameObject)Resources.Load("Prefab/Dungeon/DungeonMonster"), "Resize");
+		GameObject emoticon = (GameObject)Resources.Load("Prefab/UI/Emoticon");
+		UIEmoticon face = emoticon.AddComponent<UIEmoticon>();
+		face.imgEmotion = ArtChild(emoticon, "imgEmotion").AddComponent<UISprite>();
+		face.state = ArtChild(emoticon, "State").AddComponent<XSUIState>();
+		ArtChild(face.state.gameObject, "None");
+		foreach (string part in new[] { "Block/Tile_Stone01", "Prop/Prop_Monster01", "Prop/Prop_Clear01" })
+		{
+			GameObject collision = ArtChild((GameObject)Resources.Load("Prefab/Dungeon/" + part), "Collision");
+			collision.AddComponent<BoxCollider>();
+			collision.AddComponent<UIButtonMessage>();
+		}
+		// The tile's show and hide animations: each plays a moment and reports its end.
+		GameObject trigger = ArtChild((GameObject)Resources.Load("Prefab/Dungeon/Block/Tile_Stone01"), "Trigger");
+		ArtChild(trigger, "Enable");
+		foreach (string name in new[] { "Show", "Hide" })
+		{
+			GameObject animation = ArtChild(trigger, name);
+			Script_ObjectActiveSet play = animation.AddComponent<Script_ObjectActiveSet>();
+			play.finishDelay = 0.3f;
+			play.DisableAtFinish = true;
+			animation.SetActive(false);
+		}
+		GameObject monsterProp = (GameObject)Resources.Load("Prefab/Dungeon/Prop/Prop_Monster01");
+		ArtChild(monsterProp, "Tween");
+		ArtChild(monsterProp, "Eff_Shadow");
+	}
+
+	static GameObject ArtChild(GameObject parent, string name)
+	{
+		GameObject child = (GameObject)Resources.Load("AdventureJobsTests/" + parent.name + "/" + name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+
+	// The HUD of the map's battles: each phase, once shown, sends the HUD what its animation ends
+	// with; the victory's returns the party to the map.
+	void PlayDungeonHud()
+	{
+		UIDungeonBattleMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonBattleMain>("DungeonBattleMain");
+		GameObject phase = hud == null || !hud.gameObject.activeSelf ? null : hud.battleState.GetActive();
+		if (phase == null || phase == playedPhase)
+			return;
+		playedPhase = phase;
+		string[] messages = null;
+		switch (phase.name)
+		{
+		case "01.Ready": messages = new[] { "OnEnableBattleSystem", "OnReadyStartBattle" }; break;
+		case "02.StartBattle": messages = new[] { "OnStartBattle" }; break;
+		case "Victory": messages = new[] { "OnReturnDungeon" }; break;
+		}
+		// The ready phase's tween reports its own end (UIDungeonBattleMain.OnReadyStartBattle).
+		foreach (string message in messages ?? new string[0])
+			hud.SendMessage(message, message == "OnReadyStartBattle" ? null : phase);
+	}
+
+	// Job 6, the dungeon map: the stage's entry downloads its dungeon file and loads the map; the
+	// party walks the blocks to the monster, wins its battle, which opens the clear block, and the
+	// clear block's prop ends the run with the clear's result.
+	[Fact]
+	public void DungeonMapIsWalkedFoughtAndCleared()
+	{
+		User user = ToLobby();
+		BuildArt();
+		BuildDungeonArt();
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		// The stage screen's enter sets the ally screen on the stage and opens it (as it does when
+		// the user has allies); its enter button downloads the map and enters.
+		ally.Set(800007);
+		ally.gameObject.SetActive(true);
+		Assert.True(EngineLoop.RunUntil(() => ally.CurrentState == UISelectAlly.State.Idle, 300));
+		Tap(ally, "btnEnter");
+		// The download asks first (a mobile network warning); the player confirms.
+		Assert.True(EngineLoop.RunUntil(() => Box().gameObject.activeSelf, 300));
+		CloseBox();
+		Assert.True(EngineLoop.RunUntil(() => DungeonSystem.Instance != null && DungeonSystem.Instance.IsPlayable(), 600));
+		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "E_PD_01_02_2_3.bytes")));
+		Assert.Equal(800007u, user.PlayingDungeonID);
+		DungeonSystem map = DungeonSystem.Instance;
+		Assert.Equal(map.GetBlockByID(1), map.PlayerActor.CurrentBlock);
+
+		// The start shows the block next to it; walked to, that one shows the monster's.
+		Assert.True(EngineLoop.RunUntil(() => map.GetBlockByID(2).CurrState == EBlockState.Active, 300));
+		map.GetBlockByID(2).transform.Find("Tile_Stone01/Collision").gameObject.SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => map.PlayerActor.CurrentBlock == map.GetBlockByID(2) && !map.PlayerActor.IsExistPathList() && map.GetBlockByID(3).CurrState == EBlockState.Active, 30 * 60));
+		map.GetBlockByID(3).transform.Find("Tile_Stone01/Collision").gameObject.SendMessage("OnClick");
+		Play play = UnityEngine.Object.FindObjectOfType<Play>();
+		Assert.True(EngineLoop.RunUntil(() => play.GetCurrentState() == Play.EPlayState.Battle, 30 * 60));
+		Assert.True(EngineLoop.RunUntil(() => { PlayDungeonHud(); return play.GetCurrentState() == Play.EPlayState.Dungeon; }, 30 * 60));
+		Assert.True(map.GetBlockByID(4).isOpened);
+
+		map.GetBlockByID(4).transform.Find("Prop_Clear01/Collision").gameObject.SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("DungeonResult"), 300));
+		Assert.Equal(0u, user.PlayingDungeonID);
+		Assert.Equal(22, user.Exp);
+		Assert.Equal(user.Gold, Root.Instance.UserInfo.Gold);
+		Assert.Equal(29, user.Stamina);
+
+		UIWindowManager.Instance.GetUIWindow("DungeonResult").SendMessage("OnClickHome");
+		Assert.True(host.RunToLobby(600));
 	}
 
 	// The player's tap on a button below a screen.
