@@ -181,6 +181,8 @@ namespace GameServerStandIn
 			{
 				// A dungeon map's file (DataDungeon IMPORT_FILE_NAME), or its .txt sibling holding the
 				// file's MD5 in hex.
+				lock (Files)
+					Files.Add(path);
 				string name = path.Substring("/patch/".Length);
 				body = PatchFile(Path.ChangeExtension(name, "bytes"));
 				if (body != null && name.EndsWith(".txt"))

@@ -278,18 +278,12 @@ DungeonEvent/View/Detail -";
 		User user = ToLobby();
 		BuildArt();
 		BuildDungeonArt();
-		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		// The stage screen's enter sets the ally screen on the stage and opens it (as it does when
-		// the user has allies); its enter button downloads the map and enters.
-		ally.Set(800007);
-		ally.gameObject.SetActive(true);
-		Assert.True(EngineLoop.RunUntil(() => ally.CurrentState == UISelectAlly.State.Idle, 300));
-		Tap(ally, "btnEnter");
+		TapEnterOnTheMapStage();
 		// The download asks first (a mobile network warning); the player confirms.
 		Assert.True(EngineLoop.RunUntil(() => Box().gameObject.activeSelf, 300));
 		CloseBox();
 		Assert.True(EngineLoop.RunUntil(() => DungeonSystem.Instance != null && DungeonSystem.Instance.IsPlayable(), 600));
-		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "E_PD_01_02_2_3.bytes")));
+		Assert.Contains("/patch/dungeon/E_PD_01_02_2_3.bytes", host.Server.Files);
 		Assert.Equal(800007u, user.PlayingDungeonID);
 		DungeonSystem map = DungeonSystem.Instance;
 		Assert.Equal(map.GetBlockByID(1), map.PlayerActor.CurrentBlock);
@@ -313,6 +307,33 @@ DungeonEvent/View/Detail -";
 
 		UIWindowManager.Instance.GetUIWindow("DungeonResult").SendMessage("OnClickHome");
 		Assert.True(host.RunToLobby(600));
+	}
+
+	// The stage screen's enter sets the ally screen on the dungeon map stage and opens it (as it
+	// does when the user has allies); the ally screen's enter button fetches the map and enters.
+	void TapEnterOnTheMapStage()
+	{
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		ally.Set(800007);
+		ally.gameObject.SetActive(true);
+		Assert.True(EngineLoop.RunUntil(() => ally.CurrentState == UISelectAlly.State.Idle, 300));
+		Tap(ally, "btnEnter");
+	}
+
+	// A dungeon file downloaded before and unchanged on the server is used again: its MD5 is
+	// checked against the server's and the map loads without asking for a download.
+	[Fact]
+	public void DownloadedDungeonFileIsUsedAgain()
+	{
+		ToLobby();
+		BuildArt();
+		BuildDungeonArt();
+		File.Copy(Path.Combine(host.Server.DataDirectory, "patch", "dungeon", "E_PD_01_02_2_3.bytes"), Path.Combine(Application.persistentDataPath, "E_PD_01_02_2_3.bytes"));
+		TapEnterOnTheMapStage();
+		Assert.True(EngineLoop.RunUntil(() => DungeonSystem.Instance != null && DungeonSystem.Instance.IsPlayable(), 600));
+		Assert.Contains(host.Server.Files, f => f.StartsWith("/patch/dungeon/E_PD_01_02_2_3.txt"));
+		Assert.DoesNotContain("/patch/dungeon/E_PD_01_02_2_3.bytes", host.Server.Files);
+		Assert.False(Box().gameObject.activeSelf);
 	}
 
 	// The player's tap on a button below a screen.
