@@ -79,89 +79,61 @@ public class HeroesJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 2000));
 	}
 
-	/// <summary>A component on a new object under parent, the object inactive when asked (no Awake or OnEnable yet).</summary>
-	static T Part<T>(string name, GameObject parent = null, bool active = true) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(active);
-		if (parent != null)
-			go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
-	}
-
-	/// <summary>A hero frame with its state part (element), which Setup switches unchecked.</summary>
-	static UICharacterFrameLow Frame(string name, GameObject parent)
-	{
-		UICharacterFrameLow frame = Part<UICharacterFrameLow>(name, parent);
-		frame.element = Part<XSUIState>("Element", frame.gameObject);
-		frame.labelLevel = Part<UILabel>("labelLevel", frame.gameObject);
-		frame.labelEnchant = Part<UILabel>("labelEnchant", frame.gameObject);
-		return frame;
-	}
-
-	/// <summary>A large hero frame with the slot its model goes in and no element marks.</summary>
-	static UICharacterFrameMid MidFrame(string name, GameObject parent)
-	{
-		UICharacterFrameMid frame = Part<UICharacterFrameMid>(name, parent);
-		frame.slot = new GameObject("Slot").transform;
-		frame.slot.parent = frame.transform;
-		frame.goElement = new GameObject[0];
-		frame.itemFrame = new UIItemFrame[0];
-		frame.skillFrame = new UISkillFrame[0];
-		return frame;
-	}
-
-	/// <summary>An item frame with the frame and icon sprites and the state part its Setup draws on.</summary>
-	static UIItemFrame ItemFrame(string name, GameObject parent)
-	{
-		UIItemFrame frame = Part<UIItemFrame>(name, parent);
-		frame.spriteFrame = Part<UISprite>("spriteFrame", frame.gameObject);
-		frame.spriteIcon = Part<UISprite>("spriteIcon", frame.gameObject);
-		frame.spriteNew = Part<UISprite>("spriteNew", frame.gameObject);
-		frame.stateCurrent = Part<XSUIState>("stateCurrent", frame.gameObject);
-		frame.stateLevel = Part<XSUIState>("stateLevel", frame.gameObject);
-		frame.listStar = Part<XSUIList>("listStar", frame.gameObject);
-		return frame;
-	}
-
 	/// <summary>Runs a screen's handler on a screen whose prefab parts are not built (SendMessage reaches active objects only).</summary>
 	static void Call(object target, string method, params object[] args)
 	{
 		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
 	}
 
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
-
-	/// <summary>An inventory list with no items, as the screens' lists before their rows load.</summary>
-	static XSUIDraggablePanelInventory EmptyList(GameObject parent)
-	{
-		XSUIDraggablePanelInventory list = Part<XSUIDraggablePanelInventory>("List", parent);
-		Part<UIGrid>("Grid", list.gameObject);
-		return list;
-	}
-
-	/// <summary>
-	/// What the player taps in a list: an object depth levels below the row, which the lists name
-	/// after the key or index the row shows.
-	/// </summary>
-	static GameObject Cell(uint key, int depth = 2)
-	{
-		GameObject go = new GameObject(key.ToString());
-		for (int i = 0; i < depth; i++)
-		{
-			GameObject child = new GameObject("Part" + i);
-			child.transform.parent = go.transform;
-			go = child;
-		}
-		return go;
-	}
-
 	CharInfo Hero(Character c)
 	{
 		return Root.Instance.UserInfo.GetCharInfoByKey(c.Key);
+	}
+
+	/// <summary>
+	/// The heroes window opened (on top it loads its deck cache and hero list), the hero's row in
+	/// its list tapped.
+	/// </summary>
+	static UIUnit Heroes(CharInfo pick = null)
+	{
+		UIUnit unit = UIWindowManager.Instance.OnShowUIWindow("Unit").GetComponent<UIUnit>();
+		if (pick != null)
+			Tap(unit, pick.Key);
+		return unit;
+	}
+
+	/// <summary>The player's tap on the heroes list's row of the hero with that key.</summary>
+	static void Tap(UIUnit unit, uint key)
+	{
+		Tap(unit.panelInventory, key.ToString());
+	}
+
+	/// <summary>The player's tap on a list's row (by the name the list gave it) or a part of it.</summary>
+	static void Tap(Component list, string row)
+	{
+		list.GetComponentInChildren<UIGrid>().transform.Find(row).SendMessage("OnClick");
+	}
+
+	/// <summary>The material craft window on a material, as the lobby opens it for a material's craft.</summary>
+	static UIMaterialCraft Craft(uint id)
+	{
+		UIMaterialCraft craft = UIWindowManager.Instance.GetUIWindowComponent<UIMaterialCraft>("MaterialCraft");
+		craft.targetID = id;
+		UIWindowManager.Instance.OnShowUIWindow("MaterialCraft");
+		return craft;
+	}
+
+	/// <summary>The hero's enchant tab, opened with the formation's enchant button.</summary>
+	static UICharacterEnchant EnchantTab(CharInfo hero)
+	{
+		Press(Heroes(hero), "BottomButtons/btnChangeEnchant");
+		return UIWindowManager.Instance.GetUIWindow("CharacterDetailInfo").GetComponentInChildren<UICharacterEnchant>();
+	}
+
+	/// <summary>The player's tap on one of the formation panel's buttons.</summary>
+	static void Press(UIUnit unit, string button)
+	{
+		unit.uiFormation.transform.Find(button).SendMessage("OnClick");
 	}
 
 	// Enchanting: the hero's enchant tab takes two material heroes; the server spends them and the
@@ -172,30 +144,12 @@ public class HeroesJobsTests : IDisposable
 		Character first = null, second = null;
 		User u = LogIn(user => { first = user.AddHero(100009); second = user.AddHero(100017); });
 		CharInfo target = Hero(u.Characters[0]);
-		UICharacterDetailInfo detail = Part<UICharacterDetailInfo>("CharacterDetailInfo", null, false);
-		Set(detail, "current_info", target);
-		UICharacterEnchant enchant = Part<UICharacterEnchant>("Enchant");
-		enchant.uiCharDetailInfo = detail;
-		enchant.uiSelectCharacter = Part<UIInventorySelectCharacter>("SelectCharacter", enchant.gameObject, false);
-		enchant.invenList = EmptyList(enchant.gameObject);
-		enchant.materialFrames = new UICharacterFrameLow[6];
-		for (int i = 0; i < 6; i++)
-			enchant.materialFrames[i] = Frame("Material" + i, enchant.gameObject);
-		enchant.labelCost = Part<UILabel>("labelCost", enchant.gameObject);
-		enchant.labelPlusLv = Part<UILabel>("labelPlusLv", enchant.gameObject);
-		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
-		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
-		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
-		enchant.imgSuccessType = Part<UISprite>("imgSuccessType", enchant.gameObject);
-		enchant.enchantSeq = new GameObject("EnchantSeq");
-		new GameObject("2").transform.parent = enchant.enchantSeq.transform;
-		enchant.expSliderSeq = new GameObject("ExpSliderSeq");
+		UICharacterEnchant enchant = EnchantTab(target);
 
-		Messenger.Broadcast("OnCharacterEnchantInit");
-		enchant.SendMessage("OnClickInvenItem", Cell(first.Key));
-		enchant.SendMessage("OnClickInvenItem", Cell(second.Key));
+		Tap(enchant.invenList, first.Key + "/Line/CharacterFrame");
+		Tap(enchant.invenList, second.Key + "/Line/CharacterFrame");
 		Assert.Equal("240", enchant.labelCost.text);
-		enchant.SendMessage("OnClickEnchantCharacter", enchant.gameObject);
+		enchant.transform.Find("btnEnchant").SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(1, target.LvEnchant);
@@ -218,26 +172,14 @@ public class HeroesJobsTests : IDisposable
 			user.AddItem(2200226, 1);
 		});
 		CharInfo hero = Hero(u.Characters[0]);
-		UIUnit unit = Part<UIUnit>("Unit", null, false);
-		unit.SelectedCharacterInfo = hero;
-		UIUpgrade upgrade = Part<UIUpgrade>("Upgrade", null, false);
-		upgrade.uiUnit = unit;
-		upgrade.sequence = new GameObject("Sequence");
-		upgrade.disableGameObject = new GameObject[0];
-		upgrade.material = new GameObject[0];
-		upgrade.materialTable = Part<UITable>("MaterialTable", upgrade.gameObject);
-		upgrade.labelDoUpgrade = Part<UILabel>("labelDoUpgrade", upgrade.gameObject);
-		upgrade.uiTargetCharacterFrame = MidFrame("Target", upgrade.gameObject);
-		upgrade.uiResultCharacterFrame = MidFrame("Result", upgrade.gameObject);
-		upgrade.btnMemorizeCombine = new GameObject("btnMemorizeCombine");
-		upgrade.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
-		upgrade.gameObject.SetActive(true);
+		UIUnit unit = Heroes(hero);
 		List<UIUnit.State> unitStates = new List<UIUnit.State>();
 		Listen<UIUnit.State>("OnChangeState", unitStates.Add);
+		Press(unit, "BottomButtons/btnChangeUpgrade");
 		EngineLoop.RunFrames(2);
-		Assert.Equal("1000", upgrade.labelDoUpgrade.text);
+		Assert.Equal("1000", unit.uiUpgrade.labelDoUpgrade.text);
 
-		upgrade.SendMessage("OnClickUpgrade", upgrade.gameObject);
+		unit.uiUpgrade.labelDoUpgrade.transform.parent.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(100018u, hero.ID);
@@ -246,7 +188,7 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemByID(2200226).bundleCount);
 		Assert.Equal(100018u, u.Characters[0].ID);
 		EngineLoop.RunFrames(2);
-		Assert.Equal(new[] { UIUnit.State.UPGRADE_RESULT }, unitStates);
+		Assert.Equal(new[] { UIUnit.State.UPGRADE_SELECT_MATERIAL, UIUnit.State.UPGRADE_RESULT }, unitStates);
 	}
 
 	// Super enchant: a second S-grade copy of the hero opens its first extra equipment slot.
@@ -255,25 +197,15 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character target = null, material = null;
 		LogIn(user => { target = user.AddHero(100021); material = user.AddHero(100021); });
-		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
 		Listen("OnRefreshTopMenu", () => { });
-		UIUnit unit = Part<UIUnit>("Unit", null, false);
-		unit.SelectedCharacterInfo = Hero(target);
-		UISuperEnchant superEnchant = Part<UISuperEnchant>("SuperEnchant", null, false);
-		superEnchant.uiUnit = unit;
-		superEnchant.labelDoEnchant = Part<UILabel>("labelDoEnchant", superEnchant.gameObject);
-		superEnchant.uiTargetCharacterFrame = Frame("Target", superEnchant.gameObject);
-		superEnchant.uiMaterialCharacterFrame = Frame("Material", superEnchant.gameObject);
-		superEnchant.state = Part<XSUIState>("State", superEnchant.gameObject);
-		superEnchant.sequence = new GameObject("Sequence");
-		superEnchant.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
-		superEnchant.gameObject.SetActive(true);
+		UIUnit unit = Heroes(Hero(target));
+		Press(unit, "BottomButtons/btnChangeSuperEnchant");
 		EngineLoop.RunFrames(2);
 
-		Assert.True(superEnchant.CanBeMaterial(Hero(material)));
-		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Hero(material));
+		Tap(unit, material.Key);
+		UISuperEnchant superEnchant = unit.uiSuperEnchant;
 		Assert.Equal("2000", superEnchant.labelDoEnchant.text);
-		superEnchant.SendMessage("OnClickSuperEnchant", superEnchant.gameObject);
+		superEnchant.labelDoEnchant.transform.parent.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal("100", Hero(target).OpenEquipmentSlot);
@@ -293,25 +225,12 @@ public class HeroesJobsTests : IDisposable
 			material = user.AddHero(100009);
 			target.EnchantCount = material.EnchantCount = 5;
 		});
-		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
-		UIUnit unit = Part<UIUnit>("Unit", null, false);
-		unit.SelectedCharacterInfo = Hero(target);
-		Assert.True(UICombine.CanBeMaterialFirst(Hero(target)));
-		UICombine combine = Part<UICombine>("Combine", null, false);
-		combine.uiUnit = unit;
-		combine.labelDoCombine = Part<UILabel>("labelDoCombine", combine.gameObject);
-		combine.labelDesc1Value = Part<UILabel>("labelDesc1Value", combine.gameObject);
-		combine.labelDesc2Value = Part<UILabel>("labelDesc2Value", combine.gameObject);
-		combine.uiTargetCharacterFrame = Frame("Target", combine.gameObject);
-		combine.uiMaterialCharacterFrame = Frame("Material", combine.gameObject);
-		combine.sequence = new GameObject("Sequence");
-		combine.popupResult = Part<UIResultPopup>("ResultPopup", null, false);
-		combine.gameObject.SetActive(true);
+		UIUnit unit = Heroes(Hero(target));
+		Press(unit, "BottomButtons/btnChangeCombine");
 		EngineLoop.RunFrames(2);
 
-		Assert.True(combine.CanBeMaterialSecond(Hero(material)));
-		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Hero(material));
-		combine.SendMessage("OnClickCombine", combine.gameObject);
+		Tap(unit, material.Key);
+		unit.uiCombine.labelDoCombine.transform.parent.SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
 
@@ -327,23 +246,17 @@ public class HeroesJobsTests : IDisposable
 	[Fact]
 	public void MemorizeCombineMakesTheUpgradeMemory()
 	{
-		LogIn(user => { user.AddItem(2200223, 2); user.AddItem(2200220, 1); });
-		UIUnitMemofizeCombine memorize = Part<UIUnitMemofizeCombine>("UnitMemorizeCombine", null, false);
-		memorize.listTargetItem = EmptyList(memorize.gameObject);
-		memorize.listMaterialItem = EmptyList(memorize.gameObject);
-		memorize.materialSelectState = Part<XSUIState>("MaterialSelectState", memorize.gameObject);
-		memorize.TargetItemFrame = ItemFrame("Target", memorize.gameObject);
-		for (int i = 0; i < 3; i++)
-			memorize.MaterialItemFrame[i] = ItemFrame("Material" + i, memorize.gameObject);
-		memorize.btnCombine = new GameObject("btnCombine");
-		memorize.labelCost = Part<UILabel>("labelCost", memorize.gameObject);
-		memorize.selectTargetID = 2200226;
-		memorize.gameObject.SetActive(true);
+		User u = LogIn(user => { user.AddItem(2200223, 2); user.AddItem(2200220, 1); });
+		UIUnit unit = Heroes(Hero(u.Characters[0]));
+		Press(unit, "BottomButtons/btnChangeUpgrade");
+		EngineLoop.RunFrames(2);
+		unit.uiUpgrade.btnMemorizeCombine.SendMessage("OnClick");
+		UIUnitMemofizeCombine memorize = unit.uiUpgrade.unitMemorizeCombine.GetComponent<UIUnitMemofizeCombine>();
 
 		foreach (uint id in new uint[] { 2200223, 2200223, 2200220 })
-			memorize.SendMessage("OnClickSelectMaterial", Cell(id, 1));
+			Tap(memorize.listMaterialItem, id + "/Frame");
 		Assert.Equal("300", memorize.labelCost.text);
-		memorize.SendMessage("OnClickCraft", memorize.btnCombine);
+		memorize.btnCombine.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200226));
@@ -359,18 +272,10 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => user.AddItem(2200129, 1));
 		CharInfo hero = Hero(u.Characters[0]);
-		UISkillUpgradeInfo skills = Part<UISkillUpgradeInfo>("SkillUpgradeInfo", null, false);
-		skills.selectState = Part<XSUIState>("SelectState", skills.gameObject);
-		skills.skipBox = new GameObject("SkipBox");
-		skills.sequence = new GameObject("Sequence");
-		new GameObject("Seq_Skillup1").transform.parent = skills.sequence.transform;
-		skills.gameObject.SetActive(true);
-		// The skill the player picked: RefreshDetailSkill leaves these set for the upgrade button.
-		Set(skills, "currentCharInfo", hero);
-		Set(skills, "currentSkillID", 310001u);
-		Set(skills, "skillSlotNo", 0);
+		UICharacterDetailInfo detail = DetailOf(hero);
+		detail.skill[0].SendMessage("OnClick");
 
-		skills.SendMessage("OnClickUpgradeSkill", skills.gameObject);
+		detail.skillUpgradeInfo.btnUpgradeSkill.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(2, hero.GetSkillLevel(0));
@@ -379,25 +284,21 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal("02000000", u.Characters[0].SkillLevel);
 	}
 
-	// Nation skills: the first skill is learned for cash once the player confirms, then raised a
-	// level for gold. (The panel's redraw after each answer needs its prefab's skill frames; the
-	// state it draws from is checked.)
+	// Nation skills: the first skill, tapped by a user of its level, is learned for cash, then
+	// raised a level for gold with the raise button.
 	[Fact]
 	public void NationSkillIsLearnedThenRaised()
 	{
 		User u = LogIn(user => user.Exp = 4000);
-		UINationSkillInfo nation = Part<UINationSkillInfo>("NationSkillInfo", null, false);
-		Set(nation, "selectedSkillLevelIndex", 0);
-		nation.Awake();
+		UINationSkillInfo nation = UIWindowManager.Instance.OnShowUIWindow("NationSkillInfo").GetComponent<UINationSkillInfo>();
 
-		Call(nation, "OnClickLevelUp", nation.gameObject);
-		Yes();
+		nation.skillFrames[0].SendMessage("OnClick");
 		RunUntilIdle();
 		Assert.Equal(10, Root.Instance.UserInfo.NationSkillUserLevel);
 		Assert.Equal(1, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
 		Assert.Equal(90, Root.Instance.UserInfo.Cash);
 
-		Call(nation, "OnClickLevelUp", nation.gameObject);
+		nation.btnSkillLevelup.SendMessage("OnClick");
 		RunUntilIdle();
 		Assert.Equal(2, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
 		Assert.Equal(9991, Root.Instance.UserInfo.Gold);
@@ -410,14 +311,9 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character low = null, high = null;
 		User u = LogIn(user => { low = user.AddHero(100010); high = user.AddHero(100021); });
-		UIFormation formation = Part<UIFormation>("Formation", null, false);
-		formation.ResetSaveDeckInfo();
-		UIUnit unit = Part<UIUnit>("Unit", null, false);
-		unit.uiFormation = formation;
-		unit.panelInventory = EmptyList(unit.gameObject);
-		unit.labelInvenInfo = Part<UILabel>("labelInvenInfo", unit.gameObject);
+		UIUnit unit = Heroes();
 
-		Call(unit, "BuildInventoryList", ECharacterListAlign.GradeDown);
+		Messenger<ECharacterListAlign>.Broadcast("OnRefreshInventoryList", ECharacterListAlign.GradeDown);
 
 		List<CharInfo> list = (List<CharInfo>)typeof(UIUnit).GetField("listCharInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(unit);
 		Assert.Equal(new[] { u.Characters[0].Key, u.Characters[1].Key, high.Key, low.Key }, list.ConvertAll(c => c.Key));
@@ -430,15 +326,9 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn();
 		CharInfo hero = Hero(u.Characters[0]);
-		UICharacterDetailInfo detail = Part<UICharacterDetailInfo>("CharacterDetailInfo", null, false);
-		Set(detail, "current_info", hero);
-		detail.uiSelectChar = new GameObject("SelectChar");
-		detail.btnRandomExpUp = new GameObject("btnRandomExpUp");
-		detail.btnRandomExpUp.AddComponent<BoxCollider>();
-		detail.randomExpUpSeq = new GameObject("RandomExpUpSeq");
-		detail.characterFrame = MidFrame("CharacterFrame", detail.gameObject);
+		UICharacterDetailInfo detail = DetailOf(hero);
 
-		Call(detail, "OnRandomExpUp", detail.btnRandomExpUp);
+		detail.btnRandomExpUp.SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
 
@@ -454,23 +344,10 @@ public class HeroesJobsTests : IDisposable
 	public void BookShowsCollectedHeroesInColour()
 	{
 		LogIn();
-		UIBookDetailCharacter book = Part<UIBookDetailCharacter>("Character", null, false);
-		book.panelGrid = Part<UIGrid>("Grid", book.gameObject);
-		book.panelGrid.maxPerLine = 3;
-		Call(book, "Awake");
-		XSUIDraggablePanelInventory.Line line = new XSUIDraggablePanelInventory.Line { idx = 1, go = new GameObject[3] };
-		for (int i = 0; i < 3; i++)
-		{
-			UIBookItem item = Part<UIBookItem>("Item" + i, book.gameObject);
-			item.frameCharacter = Frame("Character", item.gameObject);
-			item.frameCharacter.gradeFrame = Part<UISprite>("gradeFrame", item.frameCharacter.gameObject);
-			item.frameEquipment = ItemFrame("Equipment", item.gameObject);
-			item.goTitle = new GameObject("Title");
-			line.go[i] = item.gameObject;
-		}
+		UICharacterBook book = UIWindowManager.Instance.OnShowUIWindow("CollectionBook").GetComponent<UICharacterBook>();
+		EngineLoop.RunFrames(1);
 
-		Call(book, "OnRefreshCharacter", line);
-
+		XSUIDraggablePanelInventory.Line line = book.uiCharacter.panelList.lineList.Find(l => l.idx == 1);
 		UICharacterFrameLow[] frames = Array.ConvertAll(line.go, go => go.GetComponent<UIBookItem>().frameCharacter);
 		Assert.Equal(new[] { "100021", "100010", "100001" }, Array.ConvertAll(frames, f => f.name));
 		Assert.Equal(new[] { Color.white, Color.white, Color.gray }, Array.ConvertAll(frames, f => f.gradeFrame.color));
@@ -483,11 +360,12 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character extra = null;
 		User u = LogIn(user => extra = user.AddHero(100009));
-		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
-		UIUnitSell sell = Part<UIUnitSell>("Sell");
+		UIUnit unit = Heroes();
+		Press(unit, "BottomButtons/btnChangeSell");
+		EngineLoop.RunFrames(2);
 
-		Messenger<CharInfo>.Broadcast("OnSelectedInventoryCharacter", Root.Instance.UserInfo.GetCharInfoByKey(extra.Key));
-		sell.SendMessage("OnClickSell", sell.gameObject);
+		Tap(unit, extra.Key);
+		unit.uiSell.transform.Find("btnSell").SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(extra.Key));
@@ -495,11 +373,12 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(u.Gold, Root.Instance.UserInfo.Gold);
 	}
 
-	/// <summary>The hero detail screen showing a hero, as the item screens read their hero from it.</summary>
-	static UICharacterDetailInfo DetailOf(CharInfo hero)
+	/// <summary>The hero's page opened on a hero, as the lobby's inventory button opens it.</summary>
+	static UICharacterDetailInfo DetailOf(CharInfo hero, UICharacterDetailInfo.ESideInfo tab = UICharacterDetailInfo.ESideInfo.Info)
 	{
-		UICharacterDetailInfo detail = Part<UICharacterDetailInfo>("CharacterDetailInfo", null, false);
-		Set(detail, "current_info", hero);
+		UICharacterDetailInfo detail = UIWindowManager.Instance.GetUIWindowComponent<UICharacterDetailInfo>("CharacterDetailInfo");
+		detail.SetChar(hero, true, tab);
+		UIWindowManager.Instance.OnShowUIWindow("CharacterDetailInfo");
 		return detail;
 	}
 
@@ -511,16 +390,14 @@ public class HeroesJobsTests : IDisposable
 		return sword;
 	}
 
-	/// <summary>The item screen's equip panel with the worn item of a slot type selected.</summary>
-	static UIItemEquip EquipPanel(UICharacterDetailInfo detail, EEquipItemType type, EquipItem worn)
+	/// <summary>The item tab's enchant panel on the hero's weapon: the weapon slot tapped, then the enchant button.</summary>
+	static UIEquipEnchant EquipEnchantPanel(CharInfo hero)
 	{
-		UIItemEquip equip = Part<UIItemEquip>("ItemEquip", null, false);
-		equip.uiCharDetailInfo = detail;
-		equip.selectedEquipType = type;
-		EquipItem[] slots = new EquipItem[3];
-		slots[(int)type - 1] = worn;
-		Set(equip, "equipItem", slots);
-		return equip;
+		UICharacterDetailInfo detail = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item);
+		detail.itemSlot[0].SendMessage("OnClick");
+		UIItem item = detail.uiItem;
+		item.btnEnchant.SendMessage("OnClick");
+		return item.uiEnchant;
 	}
 
 	// The inventory: stacks are listed in bundles of 99 on their tabs and counted against the slots;
@@ -529,20 +406,12 @@ public class HeroesJobsTests : IDisposable
 	public void InventoryCountsBundlesAndBuysSlots()
 	{
 		LogIn(user => { user.AddItem(2200001, 250); user.AddItem(400001, 2); user.AddItem(2200106, 3); });
-		UIItemInventory inventory = Part<UIItemInventory>("ItemInventory", null, false);
-		inventory.charDetailInfo = DetailOf(Hero(account.User.Characters[0]));
-		inventory.charDetailInfo.uiItemEquip = Part<UIItemEquip>("ItemEquip", null, false);
-		inventory.charDetailInfo.uiItemEquip.invenInfo = Part<UIItemDetailInfo>("InvenInfo", null, false);
-		inventory.charDetailInfo.uiItemEquip.invenInfo.selectState = Part<XSUIState>("SelectState", null, false);
-		inventory.invenList = new[] { EmptyList(inventory.gameObject), EmptyList(inventory.gameObject), EmptyList(inventory.gameObject) };
-		inventory.labelInventoryCount = Part<UILabel>("labelInventoryCount", inventory.gameObject);
-		Call(inventory, "Awake");
+		UIItemInventory inventory = DetailOf(Hero(account.User.Characters[0]), UICharacterDetailInfo.ESideInfo.Item).uiInventory;
 
-		Call(inventory, "BuildInventoryAll");
 		Assert.Equal("(5/50)", inventory.labelInventoryCount.text);
 		Assert.Equal(new[] { 99, 99, 52 }, Array.ConvertAll(new[] { 0, 1, 2 }, i => inventory.GetInvenItem(UIItemInventory.Tab.Etc, i).bundleCount));
 
-		Call(inventory, "OnClickExtensionInventory", inventory.gameObject);
+		inventory.btnExtensionInventory.SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
 		Assert.Equal("(5/60)", inventory.labelInventoryCount.text);
@@ -556,11 +425,10 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => user.AddItem(400001, 2));
 		CharInfo hero = Hero(u.Characters[0]);
-		UIItemEquip equip = EquipPanel(DetailOf(hero), EEquipItemType.Weapon, null);
-		equip.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
-		equip.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetDontEquipedItemByID(400001))[0];
+		UIItemEquip equip = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item).uiItemEquip;
+		Messenger<UIItemInventory.Tab, uint>.Broadcast("OnSelectInvenItemByKey", UIItemInventory.Tab.Equip, Root.Instance.UserInfo.GetDontEquipedItemByID(400001).key);
 
-		Call(equip, "OnClickEquip", equip.gameObject);
+		equip.btnEquip.SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
 
@@ -577,25 +445,13 @@ public class HeroesJobsTests : IDisposable
 		User u = LogIn(user => { WearSword(user); user.AddItem(2200001, 2); user.AddItem(2200112, 1); });
 		CharInfo hero = Hero(u.Characters[0]);
 		EquipItem sword = hero.GetEquipItemBySlotNo(0);
-		UIEquipEnchant enchant = Part<UIEquipEnchant>("EquipEnchant", null, false);
-		enchant.uiCharDetailInfo = DetailOf(hero);
-		enchant.uiEquip = EquipPanel(enchant.uiCharDetailInfo, EEquipItemType.Weapon, sword);
-		enchant.invenList = EmptyList(enchant.gameObject);
-		enchant.materialFrame = Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => ItemFrame("Material" + i, enchant.gameObject));
-		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
-		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
-		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
-		enchant.labelEnchantCount = Part<UILabel>("labelEnchantCount", enchant.gameObject);
-		enchant.labelGold = Part<UILabel>("labelGold", enchant.gameObject);
-		Set(enchant, "targetEquip", sword);
-		enchant.ClearMaterial();
-		Call(enchant, "BuildMaterialList", true);
+		UIEquipEnchant enchant = EquipEnchantPanel(hero);
 
 		foreach (int index in new[] { 0, 1, 1 })
-			Call(enchant, "OnClickItemList", Cell((uint)index, 1));
+			Tap(enchant.invenList, index + "/Frame");
 		Assert.Equal("+1", enchant.labelEnchantCount.text);
 		Assert.Equal("300", enchant.labelGold.text);
-		Call(enchant, "OnClickEnchant", enchant.gameObject);
+		enchant.btnEnchant.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(100, sword.EnchantExp);
@@ -613,18 +469,14 @@ public class HeroesJobsTests : IDisposable
 		User u = LogIn(user => { WearSword(user, 200); user.AddItem(2200001, 2); });
 		CharInfo hero = Hero(u.Characters[0]);
 		EquipItem sword = hero.GetEquipItemBySlotNo(0);
-		UIEquipUpgrade upgrade = Part<UIEquipUpgrade>("EquipUpgrade", null, false);
-		upgrade.uiTargetFrame = ItemFrame("Target", upgrade.gameObject);
-		upgrade.uiResultFrame = ItemFrame("Result", upgrade.gameObject);
-		upgrade.labelGold = Part<UILabel>("labelGold", upgrade.gameObject);
-		upgrade.material = new[] { new UIEquipUpgrade.Material { go = new GameObject("Material0"), frame = ItemFrame("Frame", null), label = Part<UILabel>("label") } };
-		Set(upgrade, "targetEquip", sword);
-		Call(upgrade, "RefreshUpgradeInfo", sword);
-		Call(upgrade, "RefreshMaterial");
+		UICharacterDetailInfo detail = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item);
+		detail.itemSlot[0].SendMessage("OnClick");
+		detail.uiItem.btnUpgrade.SendMessage("OnClick");
+		UIEquipUpgrade upgrade = detail.uiItem.uiUpgrade;
 		Assert.Equal("300", upgrade.labelGold.text);
 		Assert.Equal("2 / 2", upgrade.material[0].label.text);
 
-		Call(upgrade, "OnClickUpgrade", upgrade.gameObject);
+		upgrade.btnUpgrade.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(400002u, sword.id);
@@ -639,17 +491,9 @@ public class HeroesJobsTests : IDisposable
 	public void CraftMakesTheNextStepMaterial()
 	{
 		LogIn(user => user.AddItem(2200001, 3));
-		UIMaterialCraft craft = Part<UIMaterialCraft>("MaterialCraft", null, false);
-		craft.targetFrame = ItemFrame("2200002", craft.gameObject);
-		craft.btnCraft = new GameObject("btnCraft");
-		craft.btnCraft.AddComponent<BoxCollider>();
-		// What RefreshMaterialUpgrade leaves for the chosen step: its ingredient and price.
-		object ingredient = Activator.CreateInstance(typeof(UIMaterialCraft).GetNestedType("matarialData", BindingFlags.NonPublic), true);
-		Set(ingredient, "id", 2200001u);
-		((IList)typeof(UIMaterialCraft).GetField("materialIDList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(craft)).Add(ingredient);
-		Set(craft, "costGold", 100);
+		UIMaterialCraft craft = Craft(2200002);
 
-		Call(craft, "OnClickCraft", craft.btnCraft);
+		craft.btnCraft.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200002));
@@ -662,14 +506,14 @@ public class HeroesJobsTests : IDisposable
 	public void MaterialSellPaysPerItem()
 	{
 		LogIn(user => user.AddItem(2200106, 3));
-		UIMaterialSell sell = Part<UIMaterialSell>("MaterialSell", null, false);
-		sell.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
-		sell.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetMaterialItemByID(2200106))[0];
-		sell.btnSell = new GameObject("btnSell");
-		Set(sell, "maxCount", 3);
-		Set(sell, "count", 2);
+		UIItemInventory inventory = DetailOf(Hero(account.User.Characters[0]), UICharacterDetailInfo.ESideInfo.Item).uiInventory;
+		Messenger<UIItemInventory.Tab, uint>.Broadcast("OnSelectInvenItemByKey", UIItemInventory.Tab.Consume, Root.Instance.UserInfo.GetMaterialItemByID(2200106).key);
+		inventory.btnSell.SendMessage("OnClick");
+		UIMaterialSell sell = inventory.uiMaterialSell;
+		sell.btnPlus.SendMessage("OnClick");
+		sell.btnPlus.SendMessage("OnClick");
 
-		Call(sell, "OnClickSell", sell.btnSell);
+		sell.btnSell.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200106));
@@ -683,13 +527,11 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => user.AddItem(2200106, 3));
 		CharInfo hero = Hero(u.Characters[0]);
-		UIMaterialConsume consume = Part<UIMaterialConsume>("MaterialConsume", null, false);
-		consume.uiCharDetailInfo = DetailOf(hero);
-		consume.uiInven = Part<UIItemInventory>("ItemInventory", null, false);
-		consume.uiInven.selectedItem = UIItemInventory.ToBundleList(Root.Instance.UserInfo.GetMaterialItemByID(2200106))[0];
-		consume.btnConsume = new GameObject("btnConsume");
+		UIItemInventory inventory = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item).uiInventory;
+		inventory.ChangeTab(UIItemInventory.Tab.Consume, true);
+		Messenger<UIItemInventory.Tab, uint>.Broadcast("OnSelectInvenItemByKey", UIItemInventory.Tab.Consume, Root.Instance.UserInfo.GetMaterialItemByID(2200106).key);
 
-		Call(consume, "OnClickConsume", consume.btnConsume);
+		inventory.GetComponentInParent<UIItem>().uiNormal.GetComponentInChildren<UIMaterialConsume>().btnConsume.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(100, hero.Exp);
@@ -703,21 +545,13 @@ public class HeroesJobsTests : IDisposable
 	public void NavigateListsTheStagesThatDropTheMaterial()
 	{
 		LogIn();
-		UIMaterialNavigate navigate = Part<UIMaterialNavigate>("MaterialNavigate", null, false);
-		navigate.uiCraft = Part<UIMaterialCraft>("MaterialCraft", null, false);
-		navigate.uiCraft.navigateMaterialID = 2200001;
-		navigate.itemFrame = ItemFrame("Item", navigate.gameObject);
-		navigate.labelName = Part<UILabel>("labelName", navigate.gameObject);
-		navigate.labelDesc = Part<UILabel>("labelDesc", navigate.gameObject);
-		navigate.labelSpecialDesc = Part<UILabel>("labelSpecialDesc", navigate.gameObject);
-		navigate.panelList = EmptyList(navigate.gameObject);
+		UIMaterialNavigate navigate = Craft(2200001).goNavigate.GetComponent<UIMaterialNavigate>();
 
-		navigate.Refresh();
 		List<DataDungeon> stages = (List<DataDungeon>)typeof(UIMaterialNavigate).GetField("dungeonList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigate);
 		Assert.Equal(new uint[] { 800002, 800003, 820001 }, stages.ConvertAll(d => d.GetID()));
 		Assert.Equal(Localization.Localize("UI_LABEL_ITEM_MATERIAL_NAVIGATE_DESC"), navigate.labelDesc.text);
 
-		Call(navigate, "OnClickDungeon", new GameObject("800003"));
+		Tap(navigate.panelList, "800003");
 		MessageBox box = Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
 		Assert.True(box.gameObject.activeSelf);
 		Assert.Equal(Localization.instance.Get("MSG_LOCK_DUNGEON"), box.labelMessage.text);
@@ -731,47 +565,25 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => { WearSword(user); user.AddItem(430000, 1); });
 		CharInfo hero = Hero(u.Characters[0]);
-		UIJewel jewel = Part<UIJewel>("Jewel", null, false);
-		typeof(UIJewel).GetProperty("character").SetValue(jewel, hero);
-		typeof(UIJewel).Assembly.GetType("JewelDef.CallBackBase").GetField("ui").SetValue(null, jewel);
-		Set(jewel, "jewels", Root.Instance.UserInfo.GetJewelItemList());
-		GameObject socketButton = Cell(0, 3);
+		UICharacterDetailInfo detail = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item);
+		detail.itemSlot[0].SendMessage("OnClick");
+		detail.uiItem.btnJewel.SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		UIJewel jewel = UIWindowManager.Instance.GetUIWindowComponent<UIJewel>("Jewel");
 
-		Call(jewel, "OnClickSocket", socketButton);
+		Tap(jewel, "0/Func/Grid/btnSocket");
 		Yes();
 		RunUntilIdle();
 		EquipItem sword = hero.GetEquipItemBySlotNo(0);
 		Assert.Equal(430000u, sword.GetJewel(0).id);
 		Assert.Equal(0, Root.Instance.UserInfo.GetEquipItemCountByID(430000));
 
-		Call(jewel, "OnClickUnSocket", socketButton);
+		jewel.transform.Find("View/Lobby/Func/btnUnSocket").SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
 		Assert.Null(sword.GetJewel(0));
 		Assert.Equal(9900, Root.Instance.UserInfo.Gold);
 		Assert.Equal(new uint[] { 0, 0 }, u.Worn[0].Sockets);
-	}
-
-	/// <summary>
-	/// The formation panel of the unit screen, its deck cache loaded: its mode part (Normal or
-	/// JoinParty) and the join button's label beside its background image, which its label refresh
-	/// reads.
-	/// </summary>
-	static UIFormation FormationPanel(UIUnit unit)
-	{
-		UIFormation formation = Part<UIFormation>("Formation", null, false);
-		formation.uiUnit = unit;
-		formation.panelFormation = EmptyList(formation.gameObject);
-		formation.state = Part<XSUIState>("State", formation.gameObject);
-		new GameObject("Normal").transform.parent = formation.state.transform;
-		new GameObject("JoinParty").transform.parent = formation.state.transform;
-		formation.labelFormationInfo = Part<UILabel>("labelFormationInfo", formation.gameObject);
-		formation.labelDeckPower = Part<UILabel>("labelDeckPower", formation.gameObject);
-		GameObject join = new GameObject("btnJoinDeck");
-		formation.labelJoinDeck = Part<UILabel>("labelJoinDeck", join);
-		Part<UISlicedSprite>("Image", join);
-		formation.ResetSaveDeckInfo();
-		return formation;
 	}
 
 	// Formation: a hero picked in the list joins the shown deck in the slot tapped; the server's
@@ -783,15 +595,11 @@ public class HeroesJobsTests : IDisposable
 		User u = LogIn(user => hero = user.AddHero(100001));
 		List<UIUnit.State> unitStates = new List<UIUnit.State>();
 		Listen<UIUnit.State>("OnChangeState", unitStates.Add);
-		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
-		UIUnit unit = Part<UIUnit>("Unit", null, false);
-		unit.SelectedCharacterInfo = Hero(hero);
-		UIFormation formation = FormationPanel(unit);
-		Set(formation, "selectedCharacterInfo", Hero(hero));
+		UIFormation formation = Heroes(Hero(hero)).uiFormation;
 
-		Call(formation, "OnClickJoinDeck", formation.gameObject);
+		Press(formation.uiUnit, "btnJoinDeck");
 		Assert.Equal("JoinParty", formation.state.GetActive().name);
-		Call(formation, "OnClickCharterFrame", new GameObject("CharacterFrame2"));
+		Tap(formation.panelFormation, "0/CharacterFrame2");
 		RunUntilIdle();
 
 		Assert.Same(Hero(hero), Root.Instance.UserInfo.GetCurrentDeckInfo().GetCharInfo(2));
@@ -807,10 +615,9 @@ public class HeroesJobsTests : IDisposable
 	public void BoughtDeckCanBeSelected()
 	{
 		User u = LogIn();
-		Listen<ECharacterListAlign>("OnRefreshInventoryList", align => { });
-		UIFormation formation = FormationPanel(Part<UIUnit>("Unit", null, false));
+		UIFormation formation = Heroes().uiFormation;
 
-		Call(formation, "OnClickAddDeckCount", formation.gameObject);
+		Press(formation.uiUnit, "btnAddDeckCount");
 		Yes();
 		RunUntilIdle();
 		DeckInfo bought = Root.Instance.UserInfo.GetCurrentDeckInfo(1);
@@ -846,11 +653,12 @@ public class HeroesJobsTests : IDisposable
 	public void UpgradeRefusesAHeroBelowItsTopLevel()
 	{
 		User u = LogIn(user => { user.Characters[0].EnchantCount = 5; user.AddItem(2200226, 1); });
-		UIUpgrade upgrade = Part<UIUpgrade>("Upgrade", null, false);
-		upgrade.targetCharacterInfo = new CharInfo(Hero(u.Characters[0]));
+		UIUnit unit = Heroes(Hero(u.Characters[0]));
+		Press(unit, "BottomButtons/btnChangeUpgrade");
+		EngineLoop.RunFrames(2);
 		int calls = host.Server.Calls.Count;
 
-		Call(upgrade, "OnClickUpgrade", upgrade.gameObject);
+		unit.uiUpgrade.labelDoUpgrade.transform.parent.SendMessage("OnClick");
 
 		MessageBox box = Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
 		Assert.Equal(Localization.Localize("MSG_ERROR_UPGRADE_MAX_LEVEL"), box.labelMessage.text);
@@ -871,25 +679,15 @@ public class HeroesJobsTests : IDisposable
 			for (int i = 0; i < 3; i++)
 				materials[i] = user.AddHero(100009);
 		});
-		UICharacterEnchant enchant = Part<UICharacterEnchant>("Enchant");
-		enchant.uiCharDetailInfo = DetailOf(Hero(u.Characters[0]));
-		enchant.uiSelectCharacter = Part<UIInventorySelectCharacter>("SelectCharacter", enchant.gameObject, false);
-		enchant.invenList = EmptyList(enchant.gameObject);
-		enchant.materialFrames = Array.ConvertAll(new[] { 0, 1, 2, 3, 4, 5 }, i => Frame("Material" + i, enchant.gameObject));
-		enchant.labelCost = Part<UILabel>("labelCost", enchant.gameObject);
-		enchant.labelPlusLv = Part<UILabel>("labelPlusLv", enchant.gameObject);
-		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
-		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
-		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
-		Messenger.Broadcast("OnCharacterEnchantInit");
+		UICharacterEnchant enchant = EnchantTab(Hero(u.Characters[0]));
 
-		enchant.SendMessage("OnClickInvenItem", Cell(materials[0].Key));
+		Tap(enchant.invenList, materials[0].Key + "/Line/CharacterFrame");
 		Assert.Equal("+0", enchant.labelPlusLv.text);
 		Assert.Equal("60%", enchant.labelExp.text);
-		enchant.SendMessage("OnClickInvenItem", Cell(materials[1].Key));
+		Tap(enchant.invenList, materials[1].Key + "/Line/CharacterFrame");
 		Assert.Equal("+1", enchant.labelPlusLv.text);
 		Assert.Equal("MAX", enchant.labelExp.text);
-		enchant.SendMessage("OnClickInvenItem", Cell(materials[2].Key));
+		Tap(enchant.invenList, materials[2].Key + "/Line/CharacterFrame");
 		Assert.Equal(Localization.Localize("MSG_ERROR_MAX_ENCHANT_COUNT_SET_MATERIAL"), Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().labelMessage.text);
 		Assert.Equal("498", enchant.labelCost.text);
 	}
@@ -901,23 +699,10 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => { WearSword(user); user.AddItem(2200112, 4); });
 		((Hashtable)NetworkManager.Instance.ServerProperty.GameExtraInfos<Hashtable>("etc"))["needExpByEnchantEquipment"] = 150L;
-		CharInfo hero = Hero(u.Characters[0]);
-		UIEquipEnchant enchant = Part<UIEquipEnchant>("EquipEnchant", null, false);
-		enchant.uiCharDetailInfo = DetailOf(hero);
-		enchant.uiEquip = EquipPanel(enchant.uiCharDetailInfo, EEquipItemType.Weapon, hero.GetEquipItemBySlotNo(0));
-		enchant.invenList = EmptyList(enchant.gameObject);
-		enchant.materialFrame = Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => ItemFrame("Material" + i, enchant.gameObject));
-		enchant.sliderExp = Part<UISlider>("sliderExp", enchant.gameObject);
-		enchant.sliderExpExpect = Part<UISlider>("sliderExpExpect", enchant.gameObject);
-		enchant.labelExp = Part<UILabel>("labelExp", enchant.gameObject);
-		enchant.labelEnchantCount = Part<UILabel>("labelEnchantCount", enchant.gameObject);
-		enchant.labelGold = Part<UILabel>("labelGold", enchant.gameObject);
-		Set(enchant, "targetEquip", hero.GetEquipItemBySlotNo(0));
-		enchant.ClearMaterial();
-		Call(enchant, "BuildMaterialList", true);
+		UIEquipEnchant enchant = EquipEnchantPanel(Hero(u.Characters[0]));
 
 		for (int i = 0; i < 4; i++)
-			Call(enchant, "OnClickItemList", Cell(0, 1));
+			Tap(enchant.invenList, "0/Frame");
 
 		Assert.Equal("+1", enchant.labelEnchantCount.text);
 		Assert.Equal("33%", enchant.labelExp.text);
@@ -971,8 +756,10 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character target = null, copy = null, other = null;
 		LogIn(user => { target = user.AddHero(100021); copy = user.AddHero(100021); other = user.AddHero(100010); });
-		UISuperEnchant superEnchant = Part<UISuperEnchant>("SuperEnchant", null, false);
-		Set(superEnchant, "targetCharacterInfo", Hero(target));
+		UIUnit unit = Heroes(Hero(target));
+		Press(unit, "BottomButtons/btnChangeSuperEnchant");
+		EngineLoop.RunFrames(2);
+		UISuperEnchant superEnchant = unit.uiSuperEnchant;
 
 		Assert.True(superEnchant.CanBeMaterial(Hero(copy)));
 		Assert.False(superEnchant.CanBeMaterial(Hero(other)));

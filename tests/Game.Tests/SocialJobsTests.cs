@@ -187,19 +187,23 @@ public class SocialJobsTests : IDisposable
 		unlisten.Add(() => Messenger<T, U, V>.RemoveListener(name, callback));
 	}
 
-	/// <summary>A slot named after a key with its button two levels down, as the list screens read the key back.</summary>
-	static GameObject Button(uint key)
+	/// <summary>The player's buy in the shop: the tab, the item's buy button, YES on the question.</summary>
+	static void Buy(UIShop shop, UIShop.Tab tab, uint id)
 	{
-		GameObject slot = new GameObject(key.ToString());
-		GameObject line = SocialLobby_Child(slot, "Line");
-		return SocialLobby_Child(SocialLobby_Child(line, "Item"), "btn");
+		shop.SetShopState(tab);
+		shop.penalList[(int)tab].GetComponentInChildren<UIGrid>().transform.Find(id + "/btnBuy").SendMessage("OnClick");
+		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton2");
 	}
 
-	static GameObject SocialLobby_Child(GameObject parent, string name)
+	/// <summary>
+	/// The player's taps in the allies window: the tab, then the button of the row of the ally with
+	/// that key (the row's state and button), or with no key a button of the window.
+	/// </summary>
+	static void Tap(UIAlly ally, string tab, uint key, string button)
 	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
+		ally.transform.Find("Tabs/" + tab).SendMessage("OnClick");
+		Transform root = key == 0 ? ally.transform : ally.uiState.GetActive().GetComponentInChildren<UIGrid>().transform.Find(key + "/State");
+		root.Find(button).SendMessage("OnClick");
 	}
 
 	// Shop and summons: a summon paid in cash puts the drawn hero in the list as the server
@@ -215,27 +219,17 @@ public class SocialJobsTests : IDisposable
 		Listen("OnCharacterEnchantInit", () => { });
 		Listen("OnSetRebuyItemID", () => { });
 		int cash = Client.Cash;
+		UIShop shop = UIWindowManager.Instance.OnShowUIWindow("Shop").GetComponent<UIShop>();
+		EngineLoop.RunFrames(1);
 
-		UIShopItem summon = Screen<UIShopItem>("1410006");
-		summon.state = (uint)EShopCategory.Character;
-		summon.shopItemID = 1410006;
-		Invoke(summon, "OnMessageBoxCallback_Buy", 1, string.Empty);
+		Buy(shop, UIShop.Tab.Character, 1410006);
 		Answered();
 		Assert.Single(summoned);
 		Assert.Same(summoned[0], Client.GetCharInfoByKey(summoned[0].Key));
 		Assert.Contains(Me.Characters, c => c.Key == summoned[0].Key && c.ID == summoned[0].ID);
 		Assert.Equal(cash - 30, Client.Cash);
 
-		// The shop screen takes the store's answer (UIShop.OnEnable listens to it).
-		UIShop shop = Screen<UIShop>("Shop");
-		Listen<string, string, bool>("OnCompletePay", (data, id, isPackage) => Invoke(shop, "OnCompletePay", data, id, isPackage));
-		Listen("SetVIPSlider", () => { });
-		Listen("SetRebuy", () => { });
-		UIShopItem monthly = Screen<UIShopItem>("1410028");
-		monthly.state = (uint)EShopCategory.Cash;
-		monthly.shopItemID = 1410028;
-		UIShop.selectedItem = monthly;
-		Invoke(monthly, "OnMessageBoxCallback_BuyGeustWarning", 1, string.Empty);
+		Buy(shop, UIShop.Tab.Cash, 1410028);
 		Answered();
 		Assert.Equal(cash - 30, Client.Cash);
 		Assert.Null(Client.GetMonthlyInfo(1410028));
@@ -243,7 +237,7 @@ public class SocialJobsTests : IDisposable
 		Fenvirio.FenvirioSDK.Pay.SetPaidForTest(true);
 		try
 		{
-			Invoke(monthly, "OnMessageBoxCallback_BuyGeustWarning", 1, string.Empty);
+			Buy(shop, UIShop.Tab.Cash, 1410028);
 			Answered();
 		}
 		finally
@@ -265,22 +259,22 @@ public class SocialJobsTests : IDisposable
 		Mail gold = Server.SendMail(Me, Api.MailPresent, Api.GoodsGold, "500", "present", string.Empty);
 		Mail cash = Server.SendMail(Me, Api.MailPresent, Api.GoodsCash, "7", "present", string.Empty);
 		Mail allyPoint = Server.SendMail(Me, Api.MailPresent, Api.GoodsAllyPoint, "30", "present", string.Empty);
-		UIMailBox box = Screen<UIMailBox>("MailBox");
-
-		NetworkManager.Instance.Call(box.OnNetworkCallback_GetMails, "MailService.getMails");
+		UIMailBox box = UIWindowManager.Instance.OnShowUIWindow("MailBox").GetComponent<UIMailBox>();
 		Answered();
+		EngineLoop.RunFrames(2);
 		Assert.Equal(EMailConfirmType.UnConfirm, Client.GetMailInfo(gold.Key).confirm);
 		Assert.Equal((int)EGoodsType.AllyPoint, Client.GetMailInfo(allyPoint.Key).subType);
 
 		int goldBefore = Client.Gold;
-		Invoke(box, "OnClickGet", Button(gold.Key).transform.parent.gameObject);
+		box.GetControlGameObject(gold.Key.ToString()).GetComponent<UIMailBoxItem>().btnGet.SendMessage("OnClick");
 		Answered();
 		Assert.Equal(goldBefore + 500, Client.Gold);
 		Assert.Equal(Me.Gold, Client.Gold);
 		Assert.Null(Client.GetMailInfo(gold.Key));
 
 		int allyPointBefore = Client.AllyPoint;
-		Invoke(box, "MessageBoxCallback_GetAll", 1, string.Empty);
+		box.btnGetAll.SendMessage("OnClick");
+		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton2");
 		Answered();
 		Assert.Equal(Me.Cash, Client.Cash);
 		Assert.Equal(Me.AllyPoint, Client.AllyPoint);
@@ -302,10 +296,7 @@ public class SocialJobsTests : IDisposable
 		int[] levelUp = null;
 		Listen<UILevelUpDialog.ELevelUp, int, int>("OnShowLevelUp", (type, prev, current) => levelUp = new[] { prev, current });
 		Listen("OnRefreshTopMenu", () => { });
-		UIShopItem gold = Screen<UIShopItem>("1410019");
-		gold.state = (uint)EShopCategory.Gold;
-		gold.shopItemID = 1410019;
-		Invoke(gold, "OnMessageBoxCallback_Buy", 1, string.Empty);
+		Buy(UIWindowManager.Instance.OnShowUIWindow("Shop").GetComponent<UIShop>(), UIShop.Tab.VipRecharge, 1410019);
 		Answered();
 		Assert.Equal((int)ECompletionRewardState.즉시실행, Client.GetCompletion(1130001).rewardState);
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMission && m.SubType == Api.GoodsGold && m.Value == "500");
@@ -337,30 +328,32 @@ public class SocialJobsTests : IDisposable
 		GameServerStandIn.User other = host.Server.Accounts.Login("social-other", out created).User;
 		friend.Allies.Add(new AllyLink { AllyKey = 1, UserKey = Me.Key, State = Api.AllyRequest, CreateDate = DateTime.Now });
 		Me.Allies.Add(new AllyLink { AllyKey = 1, UserKey = friend.Key, State = Api.AllyWaitingForAccept, CreateDate = DateTime.Now });
-		UIAlly ally = Screen<UIAlly>("Ally");
-		new GameObject("labelID").AddComponent<UILabel>().transform.parent = ally.transform;
-
-		NetworkManager.Instance.Call(result => Invoke(ally, "OnNetworkCallback_GetAllies", result), "AllyService.getMyAllies");
+		// The window asks for the list again only a second after the lobby's.
+		Assert.True(EngineLoop.RunUntil(() => TimeHelper.GetDiffTimeFromCurrentTime(Client.AllyReceiveTime).TotalSeconds > 1, 600));
+		UIAlly ally = UIWindowManager.Instance.OnShowUIWindow("Ally").GetComponent<UIAlly>();
+		EngineLoop.RunFrames(2);
 		Answered();
 		Assert.Equal(EAllyStateType.WaittingForAccept, Client.GetAlly(friend.Key).State);
-		Invoke(ally, "OnClickAllyConfirm", Button(friend.Key));
+		Tap(ally, "btnTabReceive", friend.Key, "Receive/btnAllyConfirm");
 		Answered();
 		Assert.Equal(EAllyStateType.Allied, Client.GetAlly(friend.Key).State);
 		Assert.Equal(Api.AllyAllied, friend.Allies.Single().State);
 
-		NetworkManager.Instance.Call(result => Invoke(ally, "OnNetworkCallback_FindAlly", result), "UserService.findUser", (int)EFindUserType.NickName, other.Nickname);
+		ally.GetLabel("ID").text = other.Nickname;
+		Tap(ally, "btnTabRecommend", 0, "Find/btnFind");
 		Answered();
-		Invoke(ally, "OnClickApplyAlly", Button(other.Key));
+		Tap(ally, "btnTabRecommend", other.Key, "Recommend/btnApplyAlly");
 		Answered();
 		Assert.Equal(EAllyStateType.Request, Client.GetAlly(other.Key).State);
 		Assert.Equal(Api.AllyWaitingForAccept, other.Allies.Single(a => a.UserKey == Me.Key).State);
 
-		Invoke(ally, "OnClickSendAllyPoint", Button(friend.Key));
+		Tap(ally, "btnTabMyAlly", friend.Key, "MyAlly/btnSendAllyPoint");
 		Answered();
 		Assert.Contains(friend.Mails, m => m.SendUserKey == Me.Key && m.SubType == Api.GoodsAllyPoint);
 		Assert.True((TimeHelper.GetServerCurrentTime() - Client.GetAlly(friend.Key).AllyPointSendTimeWithMessage).TotalMinutes < 1);
 
-		Invoke(ally, "OnMessageBoxCallback_DeleteAlly", 1, friend.Key.ToString());
+		Tap(ally, "btnTabMyAlly", friend.Key, "MyAlly/btnDeleteAlly");
+		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton2");
 		Answered();
 		Assert.Null(Client.GetAlly(friend.Key));
 		Assert.Empty(friend.Allies);
