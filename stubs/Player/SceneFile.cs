@@ -78,6 +78,7 @@ namespace GamePlayer
 				GameObject go;
 				if (objects.TryGetValue(path, out go) && !made.Contains(go))
 				{
+					// An object an earlier file of the scene made: the line adds to its components.
 				}
 				else if (slash < 0)
 				{
