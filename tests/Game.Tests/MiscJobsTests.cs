@@ -277,26 +277,23 @@ public class MiscJobsTests : IDisposable
 
 	#region Mini-game rules
 
-	// The wheel of destiny shows the chat server's count: opening the screen sets the wheel at the
-	// count at once, later counts turn it on from where it stands, always the same way round, past
-	// the top as the count restarts.
+	// The wheel of destiny shows the chat server's count: the lobby's wheel takes the first count
+	// (40 of 100) at once, later counts turn it on from where it stands, always the same way round,
+	// past the top as the count restarts.
 	[Fact]
 	public void WheelSnapsToTheCountThenTurnsOnOneWay()
 	{
-		new GameObject("[Root]").AddComponent<Root>();
-		NetworkManager.ChatInterface.OnKeepAlive(120, 30, string.Empty, string.Empty, false);
-		GameObject go = new GameObject("WheelOfDestiny");
-		go.SetActive(false);
-		UIWheelOfDestiny wheel = go.AddComponent<UIWheelOfDestiny>();
-		wheel.tw = Child("Wheel", go).AddComponent<TweenRotation>();
-		wheel.tw.duration = 0.5f;
-		go.SetActive(true);
+		// The lobby's first keep-alive brings another player's count; the next comes ten seconds later.
+		Start(server => { bool created; server.Accounts.Login("other-buyer", out created).User.BuyCharacterCount = 40; });
+		Assert.True(host.RunToLobby(3000));
+		Assert.True(EngineLoop.RunUntil(() => Root.Instance.Destiny.Current == 40, 30 * 30));
+		UIWheelOfDestiny wheel = Find<UIWheelOfDestiny>("WheelOfDestiny");
 		Transform t = wheel.tw.transform;
 		Assert.True(t.gameObject.activeSelf);
-		Assert.Equal(270f, t.localEulerAngles.z, 2);
+		Assert.Equal(216f, t.localEulerAngles.z, 2);
 
 		NetworkManager.ChatInterface.OnKeepAlive(120, 60, string.Empty, string.Empty, false);
-		Assert.Equal(270f, wheel.tw.from.z, 2);
+		Assert.Equal(216f, wheel.tw.from.z, 2);
 		Assert.Equal(180f, wheel.tw.toForRotation.z, 2);
 		EngineLoop.RunFrames(30);
 		Assert.Equal(180f, t.localEulerAngles.z, 2);
