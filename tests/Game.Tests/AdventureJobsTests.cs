@@ -17,10 +17,6 @@ public class AdventureJobsTests : IDisposable
 	public AdventureJobsTests()
 	{
 		EngineLoop.Reset();
-		DatabaseHelper.bInitDatabaseLoader = true;
-		DatabaseHelper.UnloadDatabase();
-		Root.IsFirstEnterToLobby = true;
-		Root.IsFirstEnterToExos = true;
 	}
 
 	public void Dispose()

@@ -16,10 +16,6 @@ public class LobbyJobsTests : IDisposable
 	public LobbyJobsTests()
 	{
 		EngineLoop.Reset();
-		DatabaseHelper.bInitDatabaseLoader = true;
-		DatabaseHelper.UnloadDatabase();
-		Root.IsFirstEnterToLobby = true;
-		Root.IsFirstEnterToExos = true;
 	}
 
 	public void Dispose()

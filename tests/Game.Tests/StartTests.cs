@@ -13,13 +13,9 @@ public class StartTests : IDisposable
 
 	public StartTests()
 	{
-		EngineLoop.Reset();
 		// As at the app's launch: no data tables loaded (other tests fill some), and the first
 		// lobby entry shows its banner and notices.
-		DatabaseHelper.bInitDatabaseLoader = true;
-		DatabaseHelper.UnloadDatabase();
-		Root.IsFirstEnterToLobby = true;
-		Root.IsFirstEnterToExos = true;
+		EngineLoop.Reset();
 	}
 
 	public void Dispose()
@@ -27,7 +23,6 @@ public class StartTests : IDisposable
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
-		DatabaseHelper.UnloadDatabase();
 	}
 
 	static readonly string[] LoginChain =

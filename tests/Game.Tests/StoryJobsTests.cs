@@ -18,10 +18,6 @@ public class StoryJobsTests : IDisposable
 	{
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
-		DatabaseHelper.bInitDatabaseLoader = true;
-		DatabaseHelper.UnloadDatabase();
-		Root.IsFirstEnterToLobby = true;
-		Root.IsFirstEnterToExos = true;
 	}
 
 	public void Dispose()
@@ -30,7 +26,6 @@ public class StoryJobsTests : IDisposable
 			host.Stop();
 		PvpArt.Clear();
 		EngineLoop.Reset();
-		DatabaseHelper.UnloadDatabase();
 		PlayerPrefs.DeleteAll();
 	}
 
