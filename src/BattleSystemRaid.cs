@@ -99,6 +99,11 @@ public class BattleSystemRaid : BattleSystem
 				parties.Add(party.charInfos);
 			}
 		}
+		else if (raidInfo.mode == RaidInfo.Mode.Guild)
+		{
+			// A guild raid fights with the member's guild raid deck (the raid screen shows its skills).
+			parties.Add(GuildDef.Member.instance.raid.deck.GetCharInfos());
+		}
 		else if (raidInfo.listRaidPartyInfo != null)
 		{
 			foreach (UIRaid.RaidPartyInfo party in raidInfo.listRaidPartyInfo)

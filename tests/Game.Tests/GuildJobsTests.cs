@@ -47,7 +47,7 @@ public class GuildJobsTests : IDisposable
 
 	/// <summary>
 	/// The user of a device comes to the lobby (a first start, then back to the title and in
-	/// again as the next device's user) and opens the guild window from the bottom menu.
+	/// again as the next device's user) and opens the guild window with the bottom menu's guild button.
 	/// </summary>
 	void Login(string user, Action atIdle = null)
 	{
@@ -65,7 +65,7 @@ public class GuildJobsTests : IDisposable
 		}
 		Assert.True(host.RunToLobby(3000));
 
-		UIWindowManager.Instance.OnShowUIWindow("Guild");
+		GameObject.Find("BottomMenu/btnGuild").SendMessage("OnClick");
 		ui = UIWindowManager.Instance.GetUIWindowComponent<UIGuild>("Guild");
 		Assert.True(EngineLoop.RunUntil(() => ui.CurrentState == UIGuild.State.Idle, 300));
 		if (atIdle != null)
@@ -473,22 +473,57 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(150, Root.Instance.UserInfo.Silver);
 	}
 
-	// Entering the guild raid sets up the day's raid in guild mode; the result window sends the
-	// damage dealt. Raid damage adds up per member
-	// against the day's boss and grades the guild; the next day the master opens the reward
-	// dungeon for the time the last day's grade gives.
+	// The guild raid, from the raid tab's enter button: the day's raid loads in guild mode with
+	// the raid deck and is fought in the raid scene; leaving it, the result window (as the raid
+	// screen's exit opens it) sends the damage the boss took, which the server counts as the member's score;
+	// its guild button brings the user back to the guild's raid view.
+	[Fact]
+	public void GuildRaidIsFoughtFromTheRaidTab()
+	{
+		Login("master");
+		uint guildKey = CreateGuild("Knights");
+		PvpArt.BuildArt();
+		bool loaded = false;
+		Callback onLoaded = () => loaded = true;
+		Messenger.AddListener("OnLoadedSceneObject", onLoaded);
+		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
+		Assert.True(EngineLoop.RunUntil(() => loaded, 600));
+		Messenger.RemoveListener("OnLoadedSceneObject", onLoaded);
+		RaidInfo raid = GameDataManager.Instance.GetRaidInfo();
+		Assert.Equal(RaidInfo.Mode.Guild, raid.mode);
+		Assert.Equal((int)DataDungeon.GetIDByEnumID(Today("G_RAID_")), raid.dungeonID);
+		Assert.Equal(Root.Instance.UserInfo.characterList[0].Key, BattleSystem.Instance.allyList[0].GetCharInfo().Key);
+
+		// The raid screen's ready sequence, then the fight until the boss has lost some hp.
+		Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", 0f, MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger<string>.Broadcast("OnChangeRaidMonsterState", "Show", MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger.Broadcast("OnReadyBattle", MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger.Broadcast("OnStartBattle", MessengerMode.DONT_REQUIRE_LISTENER);
+		BattleActor boss = BattleSystem.Instance.enemyList[0];
+		Assert.True(EngineLoop.RunUntil(() => boss.hp < boss.maxHp, 30 * 60));
+
+		// The raid screen's exit in a guild raid opens the result, which sends the damage dealt so far.
+		int dealt = boss.maxHp - boss.hp;
+		UIWindowManager.Instance.OnShowUIWindow("RaidResult", true);
+		Settle();
+		Assert.Equal((uint)dealt, server.Api.Guilds.Get(guildKey).Member(Root.Instance.UserInfo.Key).RaidScore);
+		Assert.Equal((uint)dealt, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));
+		UIWindowManager.Instance.GetUIWindow("RaidResult").SendMessage("OnClickGuild", UIWindowManager.Instance.GetUIWindow("RaidResult").gameObject);
+		Assert.True(host.RunToLobby(600));
+		ui = UIWindowManager.Instance.GetUIWindowComponent<UIGuild>("Guild");
+		Assert.True(EngineLoop.RunUntil(() => ui.gameObject.activeSelf && ui.CurrentView == GuildDef.View.Raid, 300));
+	}
+
+	// Raid damage adds up per member against the day's boss and grades the guild; the next day
+	// the master opens the reward dungeon for the time the last day's grade gives.
 	[Fact]
 	public void RaidDamageAddsUpAndOpensTheRewardDungeon()
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
-		Assert.Equal("10.PlayRaid", SceneManager.Instance.CurrentSceneName);
-		RaidInfo raid = GameDataManager.Instance.GetRaidInfo();
-		Assert.Equal(RaidInfo.Mode.Guild, raid.mode);
-		Assert.Equal((int)DataDungeon.GetIDByEnumID(Today("G_RAID_")), raid.dungeonID);
 		FinishBattle<BattleSystemRaid, UIRaidResult>(2500);
-		Assert.Equal(2500u, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));
 		Login("fighter");
 		Request(guildKey);
 		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");

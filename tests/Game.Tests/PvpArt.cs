@@ -87,9 +87,9 @@ public static class PvpArt
 			{
 				AssetChild(model, "Socket " + socket);
 			}
-			if (data.GetPREFAB_NAME().StartsWith("Raid_"))
+			if (data.GetPREFAB_NAME().StartsWith("Raid_") || data.GetPREFAB_NAME().StartsWith("Guild_Mon"))
 			{
-				// A raid boss: a column of low, mid and high sockets for each party, and its skeleton.
+				// A raid boss (the guild raid's too): a column of low, mid and high sockets for each party, and its skeleton.
 				for (int column = 1; column <= 3; column++)
 				{
 					foreach (string socket in new string[] { "Low", "Mid", "High" })
