@@ -367,30 +367,32 @@ public class GuildJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The end of a guild battle without fighting it: the battle system, the damage a fight would
-	/// have recorded (GuildDef.Siege.Record) and the result window, which sends the result.
+	/// The end of a guild battle entered with Enter, without fighting it: the damage a fight would
+	/// have recorded (GuildDef.Siege.Record) and the battle scene's result window, which sends it.
 	/// </summary>
-	void FinishBattle<TBattle, TResult>(int damage) where TBattle : BattleSystem where TResult : Component
+	void FinishBattle(string resultWindow, int damage)
 	{
-		new GameObject("BattleSystem").AddComponent<TBattle>();
 		object record = Get(Game.GetType("GuildDef.Siege+Record"), "instance");
 		record.GetType().GetMethod("AddDamage").Invoke(record, new object[] { damage });
-		GameObject result = new GameObject(typeof(TResult).Name);
-		result.SetActive(false);
-		result.AddComponent<TResult>();
-		int calls = server.Calls.Count;
-		result.SetActive(true);
-		Assert.True(EngineLoop.RunUntil(() => server.Calls.Count > calls, 300));
+		UIWindowManager.Instance.OnShowUIWindow(resultWindow, true);
 		Settle();
 	}
 
-	/// <summary>Puts the user's first hero in the siege or raid deck, as closing the unit popup sends it, then taps enter on that view.</summary>
+	/// <summary>
+	/// Puts the user's first hero in the siege or raid deck, as closing the unit popup sends it, then
+	/// taps enter on that view and waits until the battle scene has set its battle up.
+	/// </summary>
 	void Enter(GuildDef.View view, string updateDeckCallback, string updateDeckApi)
 	{
 		Send(updateDeckCallback, updateDeckApi, Root.Instance.UserInfo.characterList[0].Key + ";0;0;0;0");
 		ui.SetView(view);
 		Settle();
+		bool loaded = false;
+		Callback onLoaded = () => loaded = true;
+		Messenger.AddListener("OnLoadedSceneObject", onLoaded);
 		Click("OnClickEnterSiege");
+		Assert.True(EngineLoop.RunUntil(() => loaded, 600));
+		Messenger.RemoveListener("OnLoadedSceneObject", onLoaded);
 	}
 
 	GameObject playedPhase;
@@ -453,7 +455,7 @@ public class GuildJobsTests : IDisposable
 		uint fighter = Root.Instance.UserInfo.Key;
 		Request(guildKey);
 		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
-		FinishBattle<BattleSystemSiege, UISiegeResult>(2500);
+		FinishBattle("SiegeResult", 2500);
 		Login("idle");
 		uint idle = Root.Instance.UserInfo.Key;
 		Request(guildKey);
@@ -483,12 +485,7 @@ public class GuildJobsTests : IDisposable
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		PvpArt.BuildArt();
-		bool loaded = false;
-		Callback onLoaded = () => loaded = true;
-		Messenger.AddListener("OnLoadedSceneObject", onLoaded);
 		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
-		Assert.True(EngineLoop.RunUntil(() => loaded, 600));
-		Messenger.RemoveListener("OnLoadedSceneObject", onLoaded);
 		RaidInfo raid = GameDataManager.Instance.GetRaidInfo();
 		Assert.Equal(RaidInfo.Mode.Guild, raid.mode);
 		Assert.Equal((int)DataDungeon.GetIDByEnumID(Today("G_RAID_")), raid.dungeonID);
@@ -523,11 +520,11 @@ public class GuildJobsTests : IDisposable
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
-		FinishBattle<BattleSystemRaid, UIRaidResult>(2500);
+		FinishBattle("RaidResult", 2500);
 		Login("fighter");
 		Request(guildKey);
 		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
-		FinishBattle<BattleSystemRaid, UIRaidResult>(800);
+		FinishBattle("RaidResult", 800);
 
 		Login("master");
 		Assert.Equal(3300u, (uint)Get(MyGuild, "currentRaidScore"));
