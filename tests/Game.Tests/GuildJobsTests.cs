@@ -476,8 +476,8 @@ public class GuildJobsTests : IDisposable
 	}
 
 	// The guild raid, from the raid tab's enter button: the day's raid loads in guild mode with
-	// the raid deck and is fought in the raid scene; leaving it, the result window (as the raid
-	// screen's exit opens it) sends the damage the boss took, which the server counts as the member's score;
+	// the raid deck and is fought in the raid scene; the raid screen's exit opens the result
+	// window, which sends the damage the boss took, which the server counts as the member's score;
 	// its guild button brings the user back to the guild's raid view.
 	[Fact]
 	public void GuildRaidIsFoughtFromTheRaidTab()
@@ -491,18 +491,17 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal((int)DataDungeon.GetIDByEnumID(Today("G_RAID_")), raid.dungeonID);
 		Assert.Equal(Root.Instance.UserInfo.characterList[0].Key, BattleSystem.Instance.allyList[0].GetCharInfo().Key);
 
-		// The raid screen's ready sequence, then the fight until the boss has lost some hp.
-		Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
-		Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", 0f, MessengerMode.DONT_REQUIRE_LISTENER);
-		Messenger<string>.Broadcast("OnChangeRaidMonsterState", "Show", MessengerMode.DONT_REQUIRE_LISTENER);
-		Messenger.Broadcast("OnReadyBattle", MessengerMode.DONT_REQUIRE_LISTENER);
-		Messenger.Broadcast("OnStartBattle", MessengerMode.DONT_REQUIRE_LISTENER);
+		// The raid screen's ready phase, as its animation sends it, then the fight until the boss
+		// has lost some hp; the screen's exit in a guild raid opens the result, which sends the damage.
+		UIRaidMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain");
+		Assert.Equal("01.Ready", hud.raidState.GetActive().name);
+		foreach (string message in new[] { "OnEnableBattleSystem", "OnAllyMoveToPoint", "OnShowRaidMonster", "OnStartBattle" })
+			hud.SendMessage(message, hud.raidState.GetActive());
+		Assert.Equal("03.Play", hud.raidState.GetActive().name);
 		BattleActor boss = BattleSystem.Instance.enemyList[0];
 		Assert.True(EngineLoop.RunUntil(() => boss.hp < boss.maxHp, 30 * 60));
-
-		// The raid screen's exit in a guild raid opens the result, which sends the damage dealt so far.
 		int dealt = boss.maxHp - boss.hp;
-		UIWindowManager.Instance.OnShowUIWindow("RaidResult", true);
+		GameObject.Find("RaidMain/btnExit").SendMessage("OnClick");
 		Settle();
 		Assert.Equal((uint)dealt, server.Api.Guilds.Get(guildKey).Member(Root.Instance.UserInfo.Key).RaidScore);
 		Assert.Equal((uint)dealt, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));
