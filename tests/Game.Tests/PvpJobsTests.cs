@@ -30,8 +30,11 @@ public class PvpJobsTests : IDisposable
 		Application.LoadLevelAdditiveAsync("77.CommonUI");
 		EngineLoop.RunFrame();
 		// The lobby scene's windows, as the lobby scene holds them (the lobby's own start does not run here).
-		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Windows.txt"));
+		Dictionary<string, GameObject> lobby = new Dictionary<string, GameObject>();
+		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Windows.txt"), lobby);
+		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+WindowsRaid.txt"), lobby);
 		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Tournament.txt"));
+		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Arena.txt"));
 	}
 
 	public void Dispose()
@@ -172,6 +175,35 @@ public class PvpJobsTests : IDisposable
 		{
 			return EngineLoop.RunUntil(() => { Link.Update(); return done(); }, maxFrames);
 		}
+	}
+
+	/// <summary>Makes two users allies on the server, as an accepted request leaves them.</summary>
+	static void Befriend(User a, User b)
+	{
+		a.Allies.Add(new AllyLink { AllyKey = 1, UserKey = b.Key, State = Api.AllyAllied, CreateDate = DateTime.Now });
+		b.Allies.Add(new AllyLink { AllyKey = 1, UserKey = a.Key, State = Api.AllyAllied, CreateDate = DateTime.Now });
+	}
+
+	/// <summary>A tap on a button, its screen's requests answered and the answers shown.</summary>
+	static void Tap(Transform button)
+	{
+		button.SendMessage("OnClick");
+		EngineLoop.RunFrame();
+		RunUntilIdle();
+		EngineLoop.RunFrame();
+	}
+
+	/// <summary>The lobby main screen's button handler, run as its button sends it.</summary>
+	static void TapLobby(string handler)
+	{
+		UILobbyMain lobby = Part<UILobbyMain>("LobbyMain", null, false);
+		Invoke(lobby, handler, lobby.gameObject);
+	}
+
+	/// <summary>The rows a list shows: (name, nickname, place) of each active row item.</summary>
+	static List<string> Rows(Component list)
+	{
+		return list.GetComponentsInChildren<UIArenaRankItem>().Select(r => r.labelNickName.text + " " + r.labelRank.text).ToList();
 	}
 
 	/// <summary>Calls a service and waits for its answer.</summary>
@@ -461,5 +493,27 @@ public class PvpJobsTests : IDisposable
 		string[] chest = me.Stacks.Where(st => st.Count > 0).Select(st => st.ID + "," + st.Count).ToArray();
 		Assert.Single(chest);
 		Assert.Equal(uint.Parse(chest[0].Split(',')[0]), choice.rewards[1].chestState.GetActive().GetComponentInChildren<UIItemFrame>().GetID());
+	}
+
+	// Arena ranking: the lobby's arena button opens the arena and its rank button the weekly
+	// ranking, the top list first as the server ranks it; the tabs show the user's own place
+	// among its neighbours and the allies' places.
+	[Fact]
+	public void ArenaRankingListsTheTopTheUsersPlaceAndTheAllies()
+	{
+		Account ally = Other("pvp-friend", u => u.ArenaPoint = 40);
+		User me = LogIn("pvp-ranked", u => { u.LastDungeonID = 900000; u.ArenaPoint = 20; Befriend(u, ally.User); });
+		TapLobby("OnClickArena");
+		UIWindow arena = UIWindowManager.Instance.GetUIWindow("Arena");
+		Assert.True(arena.gameObject.activeSelf);
+		Tap(arena.transform.Find("btnRank"));
+		Transform rank = arena.transform.Find("Popup/Rank");
+		List<string> top = Rows(rank);
+		Assert.Equal(new[] { "Challenger3 1", "Challenger2 2", ally.User.Nickname + " 3", "Challenger1 4", me.Nickname + " 5" }, top.Take(5));
+
+		Tap(rank.Find("Tab/btnMyRank"));
+		Assert.Contains(me.Nickname + " 5", Rows(rank));
+		Tap(rank.Find("Tab/btnAllyRank"));
+		Assert.Equal(new[] { ally.User.Nickname + " 3" }, Rows(rank));
 	}
 }
