@@ -516,4 +516,43 @@ public class PvpJobsTests : IDisposable
 		Tap(rank.Find("Tab/btnAllyRank"));
 		Assert.Equal(new[] { ally.User.Nickname + " 3" }, Rows(rank));
 	}
+
+	// Friendship fight: the arena's ally button lists the allies; the picked ally's deck is
+	// fought in the arena scene and the win is shown at once, with nothing sent to the server
+	// (no points, no pvp stamina).
+	[Fact]
+	public void FriendshipFightAgainstAnAllyIsWonWithoutTheRanking()
+	{
+		Account ally = Other("pvp-sparring", u => u.Decks[0].Slots[1] = 0);
+		User me = LogIn("pvp-sparrer", u => { u.LastDungeonID = 900000; u.Characters.ForEach(c => c.Exp = 1500); Befriend(u, ally.User); });
+		TapLobby("OnClickArena");
+		Transform arena = UIWindowManager.Instance.GetUIWindow("Arena").transform;
+		Tap(arena.Find("btnFriendship"));
+		UISelectAllyItem row = arena.Find("Popup/SelectAlly").GetComponentsInChildren<UISelectAllyItem>().Single();
+		Assert.Equal(ally.User.Nickname, row.labelAllyName.text);
+		Tap(row.btnSelectAlly.transform);
+		arena.Find("Popup/SelectAlly/btnEnter").SendMessage("OnClick");
+		RunUntilPlaySceneIsReady();
+		Assert.True(GameDataManager.Instance.GetArenaInfo().isFriendship);
+		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
+		Assert.Single(BattleSystem.Instance.enemyList);
+
+		List<bool> ends = new List<bool>();
+		Callback<bool> onEnd = isWin => ends.Add(isWin);
+		Messenger<bool>.AddListener("OnArenaEnd", onEnd);
+		try
+		{
+			Messenger.Broadcast("OnStartPlayArena");
+			FightToTheEnd();
+			RunUntilIdle();
+		}
+		finally
+		{
+			Messenger<bool>.RemoveListener("OnArenaEnd", onEnd);
+		}
+		Assert.Equal(new List<bool> { true }, ends);
+		Assert.DoesNotContain("ArenaService.finishArena", server.Calls);
+		Assert.Equal(0, me.ArenaPoint);
+		Assert.Equal(10, me.PStamina);
+	}
 }
