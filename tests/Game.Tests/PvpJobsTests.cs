@@ -518,8 +518,8 @@ public class PvpJobsTests : IDisposable
 	}
 
 	// Friendship fight: the arena's ally button lists the allies; the picked ally's deck is
-	// fought in the arena scene and the win is shown at once, with nothing sent to the server
-	// (no points, no pvp stamina).
+	// fought in the arena scene and the HUD shows the win at once, without the place and points
+	// panel, nothing sent to the server (no points, no pvp stamina).
 	[Fact]
 	public void FriendshipFightAgainstAnAllyIsWonWithoutTheRanking()
 	{
@@ -551,6 +551,9 @@ public class PvpJobsTests : IDisposable
 			Messenger<bool>.RemoveListener("OnArenaEnd", onEnd);
 		}
 		Assert.Equal(new List<bool> { true }, ends);
+		UIArenaMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIArenaMain>("ArenaMain");
+		Assert.Equal("Victory", hud.arenaState.GetActive().name);
+		Assert.False(hud.uiResultInfo[0].newObj.activeSelf);
 		Assert.DoesNotContain("ArenaService.finishArena", server.Calls);
 		Assert.Equal(0, me.ArenaPoint);
 		Assert.Equal(10, me.PStamina);
