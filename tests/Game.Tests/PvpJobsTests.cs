@@ -558,4 +558,35 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(0, me.ArenaPoint);
 		Assert.Equal(10, me.PStamina);
 	}
+
+	// Raid selection: the lobby's raid button opens it on the mode page; single mode and the
+	// cyclops' easy level open the single raid on the easy single raid, whose challenge enters it.
+	[Fact]
+	public void RaidSelectionOpensTheEasySingleRaidAndItsChallengeEntersIt()
+	{
+		User me = LogIn("pvp-selector", u => u.LastDungeonID = 900000);
+		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
+		TapLobby("OnClickRaid");
+		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
+		Assert.Equal("SelectMode", select.state.GetActive().name);
+		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
+		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
+		Assert.True(select.uiSingleRaid.gameObject.activeSelf);
+		Invoke(select.uiSingleRaid, "OnClickChallenge", select.uiSingleRaid.gameObject);
+		RunUntilPlaySceneIsReady();
+		Assert.Equal(1, me.AreaEntries[700100].EnterCount);
+	}
+
+	// A single raid level whose entries are all used today says so and opens nothing.
+	[Fact]
+	public void RaidSelectionKeepsAUsedUpSingleRaidClosed()
+	{
+		LogIn("pvp-used-up", u => { u.LastDungeonID = 900000; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
+		TapLobby("OnClickRaid");
+		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
+		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
+		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
+		Assert.False(select.uiSingleRaid.gameObject.activeSelf);
+		Assert.True(Root.Instance.CommonUIManager.GetUI("MessageBox").activeSelf);
+	}
 }
