@@ -560,7 +560,8 @@ public class PvpJobsTests : IDisposable
 	}
 
 	// Raid selection: the lobby's raid button opens it on the mode page; single mode and the
-	// cyclops' easy level open the single raid on the easy single raid, whose challenge enters it.
+	// cyclops' easy level open the single raid on the easy single raid, whose challenge enters it
+	// and the raid's HUD readies the single parties against the easy boss.
 	[Fact]
 	public void RaidSelectionOpensTheEasySingleRaidAndItsChallengeEntersIt()
 	{
@@ -575,6 +576,10 @@ public class PvpJobsTests : IDisposable
 		Invoke(select.uiSingleRaid, "OnClickChallenge", select.uiSingleRaid.gameObject);
 		RunUntilPlaySceneIsReady();
 		Assert.Equal(1, me.AreaEntries[700100].EnterCount);
+		UIRaidMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain");
+		Assert.Equal("Single", hud.mode.GetActive().name);
+		Assert.Equal("01.Ready", hud.raidState.GetActive().name);
+		Assert.Equal(DataDungeon.GetByID(820001).GetDUNGEON_BOSS_MONSTER_ID().GetNAME(), hud.raidMonsterName.text);
 	}
 
 	// A single raid level whose entries are all used today says so and opens nothing.
