@@ -594,4 +594,18 @@ public class PvpJobsTests : IDisposable
 		Assert.False(select.uiSingleRaid.gameObject.activeSelf);
 		Assert.True(Root.Instance.CommonUIManager.GetUI("MessageBox").activeSelf);
 	}
+
+	// Arena rewards: the arena's reward button shows them; the season tab lists the titles from
+	// the highest down, each with its title's icon.
+	[Fact]
+	public void ArenaRewardsListTheSeasonTitlesFromTheHighest()
+	{
+		LogIn("pvp-rewarded", u => u.LastDungeonID = 900000);
+		TapLobby("OnClickArena");
+		Transform arena = UIWindowManager.Instance.GetUIWindow("Arena").transform;
+		Tap(arena.Find("btnReward"));
+		Tap(arena.Find("Popup/Reward/Tab/btnSeasonReward"));
+		UIArenaRewardItem[] rows = arena.Find("Popup/Reward/State/Season").GetComponentsInChildren<UIArenaRewardItem>();
+		Assert.Equal(new[] { "Rank_15", "Rank_14", "Rank_13" }, rows.Take(3).Select(r => r.reward[1].imgIcon.spriteName));
+	}
 }
