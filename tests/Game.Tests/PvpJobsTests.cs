@@ -200,7 +200,7 @@ public class PvpJobsTests : IDisposable
 		Invoke(lobby, handler, lobby.gameObject);
 	}
 
-	/// <summary>The rows a list shows: (name, nickname, place) of each active row item.</summary>
+	/// <summary>The ranking rows a list shows, each as "nickname place".</summary>
 	static List<string> Rows(Component list)
 	{
 		return list.GetComponentsInChildren<UIArenaRankItem>().Select(r => r.labelNickName.text + " " + r.labelRank.text).ToList();
