@@ -52,6 +52,7 @@ namespace GameServerStandIn
 			RegisterAdventure();
 			RegisterLobby();
 			RegisterStory();
+			RegisterShop2();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)

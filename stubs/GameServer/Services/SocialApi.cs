@@ -212,6 +212,7 @@ namespace GameServerStandIn
 			reply["stamina"] = u.Stamina;
 			reply["pstamina"] = u.PStamina;
 			reply["rebuy"] = RebuyJson(u);
+			reply["specialShop"] = JsonSerializer.Serialize(SpecialShopJson(u));
 			reply["completions"] = CompletionsJson(u);
 			reply["recommendation"] = u.Recommended.Count;
 			reply["getRecommendation"] = u.HasRecommended ? 1 : 0;

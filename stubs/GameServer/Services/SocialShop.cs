@@ -430,6 +430,7 @@ namespace GameServerStandIn
 				return refused;
 			u.VipExp += shop.Int("VIP_POINT");
 			Mail mail = SendMail(u, MailPackageShop, GoodsPackage, shop.Str("VALUE"), shop.Str("NAME"), string.Empty);
+			u.Packages.Add(new BoughtPackage { ShopID = shop.UInt("ID"), Key = mail.Key, Time = DateTime.Now });
 			Bought(shop, p);
 			return Reply("vipExp", u.VipExp, "packageShopKey", mail.Key.ToString(), "serverTime", Now());
 		}
