@@ -24,6 +24,11 @@ public class ShopJobsTests
 
 	static UserInfo Client { get { return Root.Instance.UserInfo; } }
 
+	static MessageBox Box()
+	{
+		return Root.Instance.CommonUIManager.GetControlGameObject("MessageBox").GetComponent<MessageBox>();
+	}
+
 	static void Answered()
 	{
 		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 600), "no answer");
@@ -67,6 +72,68 @@ public class ShopJobsTests
 		Assert.Equal(potions + 5, Client.GetMaterialItemCountByID(2200106));
 		Assert.Equal(potions + 5, Me.CountOf(2200106));
 		Assert.True(Client.GetSpecialShopGoodsList(ESpecialShopType.Normal)[0].sold);
+		shop.gameObject.SetActive(false);
+	}
+
+	// The server's rule: goods the account can't pay for are refused (the client believing it
+	// has the gold), nothing taken or given, the goods still on sale.
+	[Fact]
+	public void SpecialShopRefusesGoodsNotPaidFor()
+	{
+		UISpecialShop shop = OpenNormalShop();
+		int index = Client.GetSpecialShopGoodsList(ESpecialShopType.Normal).First(g => !g.sold).index;
+		uint id = Me.SpecialShops[(int)ESpecialShopType.Normal].Goods[index].ID;
+		Me.Gold = 1;
+		Client.Gold = 100000;
+		int count = Me.CountOf(id);
+		Buy(shop, index);
+		Assert.True(Box().gameObject.activeSelf);
+		Box().SendMessage("OnClickOneButton");
+		Assert.Equal(1, Me.Gold);
+		Assert.Equal(count, Me.CountOf(id));
+		Assert.False(Me.SpecialShops[(int)ESpecialShopType.Normal].Goods[index].Sold);
+		Assert.False(Client.GetSpecialShopGoodsList(ESpecialShopType.Normal)[index].sold);
+		Client.Gold = Me.Gold;
+		UIWindowManager.Instance.GetUIWindowComponent<UIBuyShopItemInfo>("BuyShopItemInfo").gameObject.SetActive(false);
+		shop.gameObject.SetActive(false);
+	}
+
+	// Package shop: the shop's package tab offers the package shop's package. Its store receipt
+	// (sent as the package window sends a paid one) brings the package by mail, and the server's
+	// package list, read as at login, has it bought: the tab shows it sold out and refuses it.
+	[Fact]
+	public void PackageShopListsBoughtPackage()
+	{
+		UnityEngine.Object.FindObjectOfType<UIBottomMenu>().transform.Find("btnShop").SendMessage("OnClick");
+		UIShop shop = UIWindowManager.Instance.GetUIWindowComponent<UIShop>("Shop");
+		shop.SetShopState(UIShop.Tab.Package);
+		Transform row = shop.penalList[(int)UIShop.Tab.Package].GetComponentInChildren<UIGrid>().transform.Find("2600001");
+		Assert.True(Root.Instance.IsShowPackageItem(2600001));
+
+		string receipt = "{\"orderId\":\"" + Guid.NewGuid() + "\",\"productId\":\"package_01\"}";
+		NetworkManager.Instance.Call(r => { }, "ShopService.buyPackage", 1490011u, receipt, "2.99");
+		Answered();
+		Assert.Contains(Me.Mails, m => m.MainType == Api.MailPackageShop && m.Value == "1300069");
+
+		Callback ready = () => { };
+		Messenger.AddListener("OnReadyState", ready);
+		try
+		{
+			NetworkManager.Instance.Call(Intro.OnNetworkCallback_PackageShop, "ShopService.getPackageShop");
+			Answered();
+		}
+		finally
+		{
+			Messenger.RemoveListener("OnReadyState", ready);
+		}
+		Assert.False(Root.Instance.IsShowPackageItem(2600001));
+
+		shop.SetShopState(UIShop.Tab.Package);
+		row = shop.penalList[(int)UIShop.Tab.Package].GetComponentInChildren<UIGrid>().transform.Find("2600001");
+		Assert.Equal(Localization.Localize("UI_LABEL_SHOP_ITEM_SELLOUT"), row.GetComponent<UIShopItem>().labelCost.text);
+		row.Find("btnBuy").SendMessage("OnClick");
+		Assert.True(Box().gameObject.activeSelf);
+		Box().SendMessage("OnClickOneButton");
 		shop.gameObject.SetActive(false);
 	}
 }
