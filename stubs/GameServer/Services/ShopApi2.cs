@@ -20,6 +20,8 @@ namespace GameServerStandIn
 	{
 		public uint ShopID;
 		public int Refresh;
+		/// <summary>The day (turning at specialShopDailyResetHour) the refreshes were counted on.</summary>
+		public DateTime RefreshDay;
 		public DateTime LastUpdate;
 		public List<SpecialShopGoods> Goods = new List<SpecialShopGoods>();
 	}
@@ -59,17 +61,33 @@ namespace GameServerStandIn
 		{
 			Add("ShopService.getSpecialShop", GetSpecialShop);
 			Add("ShopService.buySpecialShopGoods", BuySpecialShopGoods);
+			Add("ShopService.refreshSpecialShop", RefreshSpecialShop);
 			Add("ShopService.getPackageShop", GetPackageShop);
 		}
 
 		/// <summary>The "specialShop" object UserInfo.SpecialShop keeps: one entry a kind, and the day's reset time.</summary>
-		private static Dictionary<string, object> SpecialShopJson(User u)
+		private Dictionary<string, object> SpecialShopJson(User u)
 		{
+			int resetHour = SocialExtraInt("times", "specialShopDailyResetHour");
 			Dictionary<string, object> all = new Dictionary<string, object>();
 			foreach (KeyValuePair<int, SpecialShopState> s in u.SpecialShops)
+			{
+				CountRefreshesToday(s.Value, resetHour);
 				all[s.Key.ToString()] = SpecialShopJson(s.Value);
-			all["lastResetDateTime"] = DateTime.Now.ToString(TimeFormat);
+			}
+			all["lastResetDateTime"] = ResetDay(DateTime.Now, resetHour).AddHours(resetHour).ToString(TimeFormat);
 			return all;
+		}
+
+		/// <summary>Refreshes count again from 0 each day.</summary>
+		private static void CountRefreshesToday(SpecialShopState s, int resetHour)
+		{
+			DateTime today = ResetDay(DateTime.Now, resetHour);
+			if (s.RefreshDay != today)
+			{
+				s.RefreshDay = today;
+				s.Refresh = 0;
+			}
 		}
 
 		private static Dictionary<string, object> SpecialShopJson(SpecialShopState s)
@@ -138,7 +156,8 @@ namespace GameServerStandIn
 			DateTime now = DateTime.Now;
 			if (!u.SpecialShops.TryGetValue(type, out state) || state.ShopID != shop.UInt("ID") || state.LastUpdate < LastRefreshTime(shop, now))
 			{
-				u.SpecialShops[type] = new SpecialShopState { ShopID = shop.UInt("ID"), Refresh = state != null ? state.Refresh : 0, LastUpdate = now, Goods = DrawSpecialGoods(shop) };
+				u.SpecialShops[type] = new SpecialShopState { ShopID = shop.UInt("ID"), Refresh = state != null ? state.Refresh : 0,
+					RefreshDay = state != null ? state.RefreshDay : DateTime.MinValue, LastUpdate = now, Goods = DrawSpecialGoods(shop) };
 			}
 			return Reply("specialShop", SpecialShopJson(u));
 		}
@@ -244,6 +263,37 @@ namespace GameServerStandIn
 			}
 			return Reply("specialShop", SpecialShopJson(state), "goodsType", goodsType, "goods", GetGoods(u, goodsType),
 				"itemID", goods.ID, "itemKey", key, "itemCount", count);
+		}
+
+		// UISpecialShop.OnNetworkCallback_RefreshSpecialShop: new goods for the COST_TABLE balance's
+		// level of the day's refreshes (its last level past the end), paid in the kind's refresh
+		// currency (UISpecialShop.OnClickRefresh); the shops and the currency's new amount.
+		private Dictionary<string, object> RefreshSpecialShop(Call c)
+		{
+			User u = c.Account.User;
+			SocialTables.Record shop = socialTables.Get("DataSpecialShop", ArgUInt(c, 0));
+			if (shop == null || shop.Int("LIMIT_USER_LEVEL") > SocialUserLevel(u) || shop.Int("LAST_DUNGEON_ID") > u.LastDungeonID)
+				return Error(SocialError.ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no such special shop");
+			SocialTables.Record balance = socialTables.Get("DataBalance", shop.UInt("COST_TABLE"));
+			List<string> costs = balance == null ? new List<string>() : balance.List("LEVEL");
+			if (costs.Count == 0)
+				return Error(SocialError.ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no refresh costs");
+			int type = shop.Int("TYPE");
+			SpecialShopState state;
+			if (!u.SpecialShops.TryGetValue(type, out state))
+				u.SpecialShops[type] = state = new SpecialShopState();
+			CountRefreshesToday(state, SocialExtraInt("times", "specialShopDailyResetHour"));
+			int goodsType = SpecialShopCurrency(type);
+			if (goodsType == GoodsGold || goodsType == GoodsMaterial)
+				goodsType = GoodsCash;
+			Dictionary<string, object> refused = PayGoods(u, goodsType, int.Parse(costs[Math.Min(state.Refresh, costs.Count - 1)]));
+			if (refused != null)
+				return refused;
+			state.ShopID = shop.UInt("ID");
+			state.Refresh++;
+			state.LastUpdate = DateTime.Now;
+			state.Goods = DrawSpecialGoods(shop);
+			return Reply("specialShop", SpecialShopJson(u), "goods", GetGoods(u, goodsType));
 		}
 
 		// Intro_Packet.OnNetworkCallback_PackageShop: the packages the account bought, each with its
