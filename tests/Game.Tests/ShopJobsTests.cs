@@ -1,0 +1,139 @@
+using System;
+using System.Linq;
+using GamePlayer;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The special shop as a user runs it: the game in the lobby (SocialLobby) against the game server
+/// stand-in; the lobby's shop button opens the window by name, its rows come from the server's
+/// goods of the DataSpecialShop record, a row's tap opens the buy window and its buy button buys.
+/// </summary>
+[Collection("Social lobby")]
+public class ShopJobsTests
+{
+	readonly GameHost host;
+
+	public ShopJobsTests(SocialLobby lobby)
+	{
+		host = lobby.Host;
+	}
+
+	GameServerStandIn.User Me { get { return host.Server.Accounts.ByUserKey(Root.Instance.UserInfo.Key).User; } }
+
+	static UserInfo Client { get { return Root.Instance.UserInfo; } }
+
+	static MessageBox Box()
+	{
+		return Root.Instance.CommonUIManager.GetControlGameObject("MessageBox").GetComponent<MessageBox>();
+	}
+
+	static void Answered()
+	{
+		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 600), "no answer");
+	}
+
+	/// <summary>The player's tap on the lobby's normal shop button: the special shop it opened, with its goods.</summary>
+	static UISpecialShop OpenNormalShop()
+	{
+		UnityEngine.Object.FindObjectOfType<UILobbyMain>().transform.Find("btnNormalShop").SendMessage("OnClick");
+		Answered();
+		Assert.True(UIWindowManager.Instance.IsShow("SpecialShop"), "SpecialShop did not open");
+		return UIWindowManager.Instance.GetUIWindowComponent<UISpecialShop>("SpecialShop");
+	}
+
+	/// <summary>The player's tap on a goods row, then on the buy window's buy button.</summary>
+	static void Buy(UISpecialShop shop, int index)
+	{
+		shop.listShopItem.transform.Find(index.ToString()).SendMessage("OnClick");
+		Assert.True(UIWindowManager.Instance.IsShow("BuyShopItemInfo"), "BuyShopItemInfo did not open");
+		UIWindowManager.Instance.GetUIWindowComponent<UIBuyShopItemInfo>("BuyShopItemInfo").transform.Find("btnBuy").SendMessage("OnClick");
+		Answered();
+	}
+
+	// Special shop: the lobby's button opens it with the shop's static goods first (5 character
+	// potions, 100 gold each); buying them takes 500 gold and gives the potions, the row sold.
+	[Fact]
+	public void SpecialShopBuyWithGold()
+	{
+		Me.Gold = Math.Max(Me.Gold, 1000);
+		Client.Gold = Me.Gold;
+		UISpecialShop shop = OpenNormalShop();
+		SpecialShopState state = Me.SpecialShops[(int)ESpecialShopType.Normal];
+		Assert.Equal(2, shop.listShopItem.GetItemCount());
+		Assert.Equal(2200106u, state.Goods[0].ID);
+
+		int gold = Client.Gold;
+		int potions = Client.GetMaterialItemCountByID(2200106);
+		Buy(shop, 0);
+		Assert.Equal(gold - 500, Client.Gold);
+		Assert.Equal(Me.Gold, Client.Gold);
+		Assert.Equal(potions + 5, Client.GetMaterialItemCountByID(2200106));
+		Assert.Equal(potions + 5, Me.CountOf(2200106));
+		Assert.True(Client.GetSpecialShopGoodsList(ESpecialShopType.Normal)[0].sold);
+		shop.gameObject.SetActive(false);
+	}
+
+	// The server's rule: goods the account can't pay for are refused (the client believing it
+	// has the gold), nothing taken or given, the goods still on sale.
+	[Fact]
+	public void SpecialShopRefusesGoodsNotPaidFor()
+	{
+		UISpecialShop shop = OpenNormalShop();
+		int index = Client.GetSpecialShopGoodsList(ESpecialShopType.Normal).First(g => !g.sold).index;
+		uint id = Me.SpecialShops[(int)ESpecialShopType.Normal].Goods[index].ID;
+		Me.Gold = 1;
+		Client.Gold = 100000;
+		int count = Me.CountOf(id);
+		Buy(shop, index);
+		Assert.True(Box().gameObject.activeSelf);
+		Box().SendMessage("OnClickOneButton");
+		Assert.Equal(1, Me.Gold);
+		Assert.Equal(count, Me.CountOf(id));
+		Assert.False(Me.SpecialShops[(int)ESpecialShopType.Normal].Goods[index].Sold);
+		Assert.False(Client.GetSpecialShopGoodsList(ESpecialShopType.Normal)[index].sold);
+		Client.Gold = Me.Gold;
+		UIWindowManager.Instance.GetUIWindowComponent<UIBuyShopItemInfo>("BuyShopItemInfo").gameObject.SetActive(false);
+		shop.gameObject.SetActive(false);
+	}
+
+	// Package shop: the shop's package tab offers the package shop's package. Its store receipt
+	// (sent as the package window sends a paid one) brings the package by mail, and the server's
+	// package list, read as at login, has it bought: the tab shows it sold out and refuses it.
+	[Fact]
+	public void PackageShopListsBoughtPackage()
+	{
+		UnityEngine.Object.FindObjectOfType<UIBottomMenu>().transform.Find("btnShop").SendMessage("OnClick");
+		UIShop shop = UIWindowManager.Instance.GetUIWindowComponent<UIShop>("Shop");
+		shop.SetShopState(UIShop.Tab.Package);
+		Transform row = shop.penalList[(int)UIShop.Tab.Package].GetComponentInChildren<UIGrid>().transform.Find("2600001");
+		Assert.True(Root.Instance.IsShowPackageItem(2600001));
+
+		string receipt = "{\"orderId\":\"" + Guid.NewGuid() + "\",\"productId\":\"package_01\"}";
+		NetworkManager.Instance.Call(r => { }, "ShopService.buyPackage", 1490011u, receipt, "2.99");
+		Answered();
+		Assert.Contains(Me.Mails, m => m.MainType == Api.MailPackageShop && m.Value == "1300069");
+
+		Callback ready = () => { };
+		Messenger.AddListener("OnReadyState", ready);
+		try
+		{
+			NetworkManager.Instance.Call(Intro.OnNetworkCallback_PackageShop, "ShopService.getPackageShop");
+			Answered();
+		}
+		finally
+		{
+			Messenger.RemoveListener("OnReadyState", ready);
+		}
+		Assert.False(Root.Instance.IsShowPackageItem(2600001));
+
+		shop.SetShopState(UIShop.Tab.Package);
+		row = shop.penalList[(int)UIShop.Tab.Package].GetComponentInChildren<UIGrid>().transform.Find("2600001");
+		Assert.Equal(Localization.Localize("UI_LABEL_SHOP_ITEM_SELLOUT"), row.GetComponent<UIShopItem>().labelCost.text);
+		row.Find("btnBuy").SendMessage("OnClick");
+		Assert.True(Box().gameObject.activeSelf);
+		Box().SendMessage("OnClickOneButton");
+		shop.gameObject.SetActive(false);
+	}
+}
