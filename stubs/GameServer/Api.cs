@@ -39,7 +39,6 @@ namespace GameServerStandIn
 			handlers["GlobalService.getGameExtraInfos"] = c => ReadJson("gameExtraInfos.json");
 			handlers["UserService.loginUser"] = LoginUser;
 			handlers["DeckService.getMyDecks"] = GetMyDecks;
-			handlers["ShopService.getPackageShop"] = c => Reply("packageShop", new List<object>());
 			handlers["UserService.attendance"] = Attendance;
 			handlers["GlobalService.getNotices"] = c => Reply("notices", new List<object>());
 			handlers["UserService.getBadgeCount"] = c => Reply("badgeCount", Reply("mailCount", 0, "allyCount", 0, "receiveAllyCount", 0));
@@ -52,7 +51,7 @@ namespace GameServerStandIn
 			RegisterAdventure();
 			RegisterLobby();
 			RegisterStory();
-			RegisterShop2();
+			RegisterSpecialShop();
 		}
 
 		public void Add(string api, Func<Call, Dictionary<string, object>> handler)

@@ -57,7 +57,7 @@ namespace GameServerStandIn
 
 		private readonly Random shop2Random = new Random();
 
-		private void RegisterShop2()
+		private void RegisterSpecialShop()
 		{
 			Add("ShopService.getSpecialShop", GetSpecialShop);
 			Add("ShopService.buySpecialShopGoods", BuySpecialShopGoods);
