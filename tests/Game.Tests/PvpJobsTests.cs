@@ -30,8 +30,11 @@ public class PvpJobsTests : IDisposable
 		Application.LoadLevelAdditiveAsync("77.CommonUI");
 		EngineLoop.RunFrame();
 		// The lobby scene's windows, as the lobby scene holds them (the lobby's own start does not run here).
-		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Windows.txt"));
+		Dictionary<string, GameObject> lobby = new Dictionary<string, GameObject>();
+		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Windows.txt"), lobby);
+		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+WindowsRaid.txt"), lobby);
 		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Tournament.txt"));
+		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Arena.txt"));
 	}
 
 	public void Dispose()
@@ -172,6 +175,35 @@ public class PvpJobsTests : IDisposable
 		{
 			return EngineLoop.RunUntil(() => { Link.Update(); return done(); }, maxFrames);
 		}
+	}
+
+	/// <summary>Makes two users allies on the server, as an accepted request leaves them.</summary>
+	static void Befriend(User a, User b)
+	{
+		a.Allies.Add(new AllyLink { AllyKey = 1, UserKey = b.Key, State = Api.AllyAllied, CreateDate = DateTime.Now });
+		b.Allies.Add(new AllyLink { AllyKey = 1, UserKey = a.Key, State = Api.AllyAllied, CreateDate = DateTime.Now });
+	}
+
+	/// <summary>A tap on a button, its screen's requests answered and the answers shown.</summary>
+	static void Tap(Transform button)
+	{
+		button.SendMessage("OnClick");
+		EngineLoop.RunFrame();
+		RunUntilIdle();
+		EngineLoop.RunFrame();
+	}
+
+	/// <summary>The lobby main screen's button handler, run as its button sends it.</summary>
+	static void TapLobby(string handler)
+	{
+		UILobbyMain lobby = Part<UILobbyMain>("LobbyMain", null, false);
+		Invoke(lobby, handler, lobby.gameObject);
+	}
+
+	/// <summary>The ranking rows a list shows, each as "nickname place".</summary>
+	static List<string> Rows(Component list)
+	{
+		return list.GetComponentsInChildren<UIArenaRankItem>().Select(r => r.labelNickName.text + " " + r.labelRank.text).ToList();
 	}
 
 	/// <summary>Calls a service and waits for its answer.</summary>
@@ -461,5 +493,119 @@ public class PvpJobsTests : IDisposable
 		string[] chest = me.Stacks.Where(st => st.Count > 0).Select(st => st.ID + "," + st.Count).ToArray();
 		Assert.Single(chest);
 		Assert.Equal(uint.Parse(chest[0].Split(',')[0]), choice.rewards[1].chestState.GetActive().GetComponentInChildren<UIItemFrame>().GetID());
+	}
+
+	// Arena ranking: the lobby's arena button opens the arena and its rank button the weekly
+	// ranking, the top list first as the server ranks it; the tabs show the user's own place
+	// among its neighbours and the allies' places.
+	[Fact]
+	public void ArenaRankingListsTheTopTheUsersPlaceAndTheAllies()
+	{
+		Account ally = Other("pvp-friend", u => u.ArenaPoint = 40);
+		User me = LogIn("pvp-ranked", u => { u.LastDungeonID = 900000; u.ArenaPoint = 20; Befriend(u, ally.User); });
+		TapLobby("OnClickArena");
+		UIWindow arena = UIWindowManager.Instance.GetUIWindow("Arena");
+		Assert.True(arena.gameObject.activeSelf);
+		Tap(arena.transform.Find("btnRank"));
+		Transform rank = arena.transform.Find("Popup/Rank");
+		List<string> top = Rows(rank);
+		Assert.Equal(new[] { "Challenger3 1", "Challenger2 2", ally.User.Nickname + " 3", "Challenger1 4", me.Nickname + " 5" }, top.Take(5));
+
+		Tap(rank.Find("Tab/btnMyRank"));
+		Assert.Contains(me.Nickname + " 5", Rows(rank));
+		Tap(rank.Find("Tab/btnAllyRank"));
+		Assert.Equal(new[] { ally.User.Nickname + " 3" }, Rows(rank));
+	}
+
+	// Friendship fight: the arena's ally button lists the allies; the picked ally's deck is
+	// fought in the arena scene and the HUD shows the win at once, without the place and points
+	// panel, nothing sent to the server (no points, no pvp stamina).
+	[Fact]
+	public void FriendshipFightAgainstAnAllyIsWonWithoutTheRanking()
+	{
+		Account ally = Other("pvp-sparring", u => u.Decks[0].Slots[1] = 0);
+		User me = LogIn("pvp-sparrer", u => { u.LastDungeonID = 900000; u.Characters.ForEach(c => c.Exp = 1500); Befriend(u, ally.User); });
+		TapLobby("OnClickArena");
+		Transform arena = UIWindowManager.Instance.GetUIWindow("Arena").transform;
+		Tap(arena.Find("btnFriendship"));
+		UISelectAllyItem row = arena.Find("Popup/SelectAlly").GetComponentsInChildren<UISelectAllyItem>().Single();
+		Assert.Equal(ally.User.Nickname, row.labelAllyName.text);
+		Tap(row.btnSelectAlly.transform);
+		arena.Find("Popup/SelectAlly/btnEnter").SendMessage("OnClick");
+		RunUntilPlaySceneIsReady();
+		Assert.True(GameDataManager.Instance.GetArenaInfo().isFriendship);
+		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
+		Assert.Single(BattleSystem.Instance.enemyList);
+
+		List<bool> ends = new List<bool>();
+		Callback<bool> onEnd = isWin => ends.Add(isWin);
+		Messenger<bool>.AddListener("OnArenaEnd", onEnd);
+		try
+		{
+			Messenger.Broadcast("OnStartPlayArena");
+			FightToTheEnd();
+			RunUntilIdle();
+		}
+		finally
+		{
+			Messenger<bool>.RemoveListener("OnArenaEnd", onEnd);
+		}
+		Assert.Equal(new List<bool> { true }, ends);
+		UIArenaMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIArenaMain>("ArenaMain");
+		Assert.Equal("Victory", hud.arenaState.GetActive().name);
+		Assert.False(hud.uiResultInfo[0].newObj.activeSelf);
+		Assert.DoesNotContain("ArenaService.finishArena", server.Calls);
+		Assert.Equal(0, me.ArenaPoint);
+		Assert.Equal(10, me.PStamina);
+	}
+
+	// Raid selection: the lobby's raid button opens it on the mode page; single mode and the
+	// cyclops' easy level open the single raid on the easy single raid, whose challenge enters it
+	// and the raid's HUD readies the single parties against the easy boss.
+	[Fact]
+	public void RaidSelectionOpensTheEasySingleRaidAndItsChallengeEntersIt()
+	{
+		User me = LogIn("pvp-selector", u => u.LastDungeonID = 900000);
+		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
+		TapLobby("OnClickRaid");
+		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
+		Assert.Equal("SelectMode", select.state.GetActive().name);
+		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
+		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
+		Assert.True(select.uiSingleRaid.gameObject.activeSelf);
+		Invoke(select.uiSingleRaid, "OnClickChallenge", select.uiSingleRaid.gameObject);
+		RunUntilPlaySceneIsReady();
+		Assert.Equal(1, me.AreaEntries[700100].EnterCount);
+		UIRaidMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain");
+		Assert.Equal("Single", hud.mode.GetActive().name);
+		Assert.Equal("01.Ready", hud.raidState.GetActive().name);
+		Assert.Equal(DataDungeon.GetByID(820001).GetDUNGEON_BOSS_MONSTER_ID().GetNAME(), hud.raidMonsterName.text);
+	}
+
+	// A single raid level whose entries are all used today says so and opens nothing.
+	[Fact]
+	public void RaidSelectionKeepsAUsedUpSingleRaidClosed()
+	{
+		LogIn("pvp-used-up", u => { u.LastDungeonID = 900000; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
+		TapLobby("OnClickRaid");
+		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
+		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
+		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
+		Assert.False(select.uiSingleRaid.gameObject.activeSelf);
+		Assert.True(Root.Instance.CommonUIManager.GetUI("MessageBox").activeSelf);
+	}
+
+	// Arena rewards: the arena's reward button shows them; the season tab lists the titles from
+	// the highest down, each with its title's icon.
+	[Fact]
+	public void ArenaRewardsListTheSeasonTitlesFromTheHighest()
+	{
+		LogIn("pvp-rewarded", u => u.LastDungeonID = 900000);
+		TapLobby("OnClickArena");
+		Transform arena = UIWindowManager.Instance.GetUIWindow("Arena").transform;
+		Tap(arena.Find("btnReward"));
+		Tap(arena.Find("Popup/Reward/Tab/btnSeasonReward"));
+		UIArenaRewardItem[] rows = arena.Find("Popup/Reward/State/Season").GetComponentsInChildren<UIArenaRewardItem>();
+		Assert.Equal(new[] { "Rank_15", "Rank_14", "Rank_13" }, rows.Take(3).Select(r => r.reward[1].imgIcon.spriteName));
 	}
 }
