@@ -495,6 +495,7 @@ public class GuildJobsTests : IDisposable
 		// has lost some hp; the screen's exit in a guild raid opens the result, which sends the damage.
 		UIRaidMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain");
 		Assert.Equal("01.Ready", hud.raidState.GetActive().name);
+		Assert.True(hud.goScore.activeSelf);
 		foreach (string message in new[] { "OnEnableBattleSystem", "OnAllyMoveToPoint", "OnShowRaidMonster", "OnStartBattle" })
 			hud.SendMessage(message, hud.raidState.GetActive());
 		Assert.Equal("03.Play", hud.raidState.GetActive().name);
