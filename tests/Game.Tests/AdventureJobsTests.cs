@@ -112,15 +112,15 @@ DungeonEvent/View/Detail -";
 		}
 	}
 
-	GameObject playedPhase;
+	static GameObject playedPhase;
 
 	// The HUD's phase animations: each phase, once shown, sends the HUD what its animation ends
 	// with. The camera walk between waves moves the allies on, releases the focus on the next
 	// wave and readies the start.
-	void PlayHud()
+	internal static void PlayHud()
 	{
-		UIBattleMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIBattleMain>("BattleMain");
-		GameObject phase = hud == null ? null : hud.battleState.GetActive();
+		UIBattleMain hud = UIWindowManager.Instance == null ? null : UIWindowManager.Instance.GetUIWindowComponent<UIBattleMain>("BattleMain");
+		GameObject phase = hud == null || !hud.gameObject.activeInHierarchy ? null : hud.battleState.GetActive();
 		if (phase == null || phase == playedPhase)
 			return;
 		playedPhase = phase;

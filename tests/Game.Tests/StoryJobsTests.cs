@@ -83,7 +83,7 @@ public class StoryJobsTests : IDisposable
 		List<string> talks = new List<string>();
 		Assert.True(EngineLoop.RunUntil(() =>
 		{
-			PlayHud();
+			AdventureJobsTests.PlayHud();
 			TapTalk(talks);
 			return GameHost.InLobby();
 		}, 60 * 60));
@@ -184,7 +184,7 @@ public class StoryJobsTests : IDisposable
 		ally.OnQuickStart();
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlayWaveBattle", 300));
 		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
-		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return box.activeSelf; }, 30 * 60));
+		Assert.True(EngineLoop.RunUntil(() => { AdventureJobsTests.PlayHud(); return box.activeSelf; }, 30 * 60));
 		Assert.Equal(new[] { UIGuide.eGuide.Max, UIGuide.eGuide.EquipEquipment }, Root.Instance.CommonUIManager.GetGuide().currentGuideList);
 
 		box.SendMessage("OnClickTwoButton2");
@@ -229,28 +229,6 @@ public class StoryJobsTests : IDisposable
 			child.transform.parent = go.transform;
 		}
 		return go.AddComponent<XSUIState>();
-	}
-
-	GameObject playedPhase;
-
-	// The HUD's phase animations: each phase, once shown, sends the HUD what its animation ends
-	// with (as AdventureJobsTests plays them).
-	void PlayHud()
-	{
-		UIBattleMain hud = UIWindowManager.Instance == null ? null : UIWindowManager.Instance.GetUIWindowComponent<UIBattleMain>("BattleMain");
-		GameObject phase = hud == null || !hud.gameObject.activeInHierarchy ? null : hud.battleState.GetActive();
-		if (phase == null || phase == playedPhase)
-			return;
-		playedPhase = phase;
-		string[] messages = null;
-		switch (phase.name)
-		{
-		case "01.Ready": messages = new[] { "OnEnableBattleSystem", "OnReadyStartBattle" }; break;
-		case "02.CameraWalk": messages = new[] { "OnAllyMoveToPoint", "OnReleaseFocus", "OnReadyStartBattle" }; break;
-		case "03.StartBattle": messages = new[] { "OnStartBattle" }; break;
-		}
-		foreach (string message in messages ?? new string[0])
-			hud.SendMessage(message, phase);
 	}
 
 	// The player's tap on an open talk box: the next line, or the talk's end.
