@@ -124,33 +124,14 @@ namespace GameServerStandIn
 		/// </summary>
 		public void Start()
 		{
-			manager = Listen();
+			manager = Wire.Listen();
 			ManagerPort = ((IPEndPoint)manager.LocalEndpoint).Port;
-			battle = Listen();
+			battle = Wire.Listen();
 			BattlePort = ((IPEndPoint)battle.LocalEndpoint).Port;
 			new Thread(() => Accept(manager, false)) { IsBackground = true, Name = "BattleManager" }.Start();
 			new Thread(() => Accept(battle, true)) { IsBackground = true, Name = "BattleServer" }.Start();
 			searchTimer = new Timer(o => { lock (channels) MatchSearching(); }, null, 250, 250);
 			Log(string.Format("[BattleServer] manager on {0}:{1}, battle on {0}:{2}", IP, ManagerPort, BattlePort));
-		}
-
-		private static TcpListener Listen()
-		{
-			Random random = new Random();
-			for (int attempt = 0; ; ++attempt)
-			{
-				TcpListener listener = new TcpListener(IPAddress.Loopback, random.Next(20000, 32768));
-				try
-				{
-					listener.Start();
-					return listener;
-				}
-				catch (SocketException)
-				{
-					if (attempt >= 50)
-						throw;
-				}
-			}
 		}
 
 		public void Stop()

@@ -86,22 +86,8 @@ namespace GameServerStandIn
 		/// </summary>
 		public void Start()
 		{
-			Random random = new Random();
-			for (int attempt = 0; ; ++attempt)
-			{
-				Port = random.Next(20000, 32768);
-				listener = new TcpListener(IPAddress.Loopback, Port);
-				try
-				{
-					listener.Start();
-					break;
-				}
-				catch (SocketException)
-				{
-					if (attempt >= 50)
-						throw;
-				}
-			}
+			listener = Wire.Listen();
+			Port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			thread = new Thread(Accept) { IsBackground = true, Name = "ChatServer" };
 			thread.Start();
 			Log("[ChatServer] listening on " + IP + ":" + Port);

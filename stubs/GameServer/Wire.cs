@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 
 namespace GameServerStandIn
@@ -24,6 +26,26 @@ namespace GameServerStandIn
 			w.UInt(sequence);
 			w.Bytes(body);
 			return w.ToArray();
+		}
+
+		/// <summary>A listener on 127.0.0.1 and a free port.</summary>
+		public static TcpListener Listen()
+		{
+			Random random = new Random();
+			for (int attempt = 0; ; ++attempt)
+			{
+				TcpListener listener = new TcpListener(IPAddress.Loopback, random.Next(20000, 32768));
+				try
+				{
+					listener.Start();
+					return listener;
+				}
+				catch (SocketException)
+				{
+					if (attempt >= 50)
+						throw;
+				}
+			}
 		}
 
 		public static bool ReadFully(Stream stream, byte[] buffer, int count)

@@ -682,10 +682,10 @@ namespace GameServerStandIn
 
 		// UserInfo.SettingEquipItems (worn equipment, strings) and SettingMaterialItems (stacks of
 		// materials, idle equipment and jewels).
-		private Dictionary<string, object> GetMyItems(Call c)
+		/// <summary>A piece of equipment as the client reads it (UserInfo's equipItems, CharInfo.SetEquipItem).</summary>
+		private static Dictionary<string, object> WornRow(WornItem w)
 		{
-			User u = c.Account.User;
-			List<object> worn = u.Worn.Select(w => (object)Reply(
+			return Reply(
 				"itemKey", w.Key.ToString(),
 				"equipItemID", w.ID.ToString(),
 				"characterKey", w.CharacterKey.ToString(),
@@ -693,7 +693,13 @@ namespace GameServerStandIn
 				"state", w.State.ToString(),
 				"enchantExp", w.EnchantExp.ToString(),
 				"socketID1", w.Sockets[0].ToString(),
-				"socketID2", w.Sockets[1].ToString())).ToList();
+				"socketID2", w.Sockets[1].ToString());
+		}
+
+		private Dictionary<string, object> GetMyItems(Call c)
+		{
+			User u = c.Account.User;
+			List<object> worn = u.Worn.Select(w => (object)WornRow(w)).ToList();
 			List<object> stacks = u.Stacks.Where(s => s.Count > 0).Select(s => (object)Reply(
 				"materialKey", s.Key.ToString(),
 				"materialID", s.ID.ToString(),

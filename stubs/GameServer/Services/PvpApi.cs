@@ -249,15 +249,7 @@ namespace GameServerStandIn
 		private static List<object> EquipRows(User u, IEnumerable<Character> characters)
 		{
 			HashSet<uint> keys = new HashSet<uint>(characters.Select(ch => ch.Key));
-			return u.Worn.Where(w => keys.Contains(w.CharacterKey)).Select(w => (object)Reply(
-				"itemKey", w.Key.ToString(),
-				"equipItemID", w.ID.ToString(),
-				"characterKey", w.CharacterKey.ToString(),
-				"slotNo", w.SlotNo.ToString(),
-				"state", w.State.ToString(),
-				"enchantExp", w.EnchantExp.ToString(),
-				"socketID1", w.Sockets[0].ToString(),
-				"socketID2", w.Sockets[1].ToString())).ToList();
+			return u.Worn.Where(w => keys.Contains(w.CharacterKey)).Select(w => (object)WornRow(w)).ToList();
 		}
 
 		/// <summary>The nation skill levels as the client's NationSkill setters read them: skillNo1..N.</summary>

@@ -180,6 +180,15 @@ namespace GameServerStandIn
 			return shop != null && categories.Contains(shop.Int("CATEGORY")) ? shop : null;
 		}
 
+		/// <summary>
+		/// The shop item's limit checked and count times its price (nothing while it is free) paid in
+		/// its COST_TYPE; the refusal's answer, or null once paid.
+		/// </summary>
+		private Dictionary<string, object> PayShopItem(User u, SocialTables.Record shop, Purchase p, int count)
+		{
+			return CheckLimit(u, shop, p) ?? PayGoods(u, shop.Int("COST_TYPE"), IsFreeNow(shop, p) ? 0 : Price(u, shop, p) * count);
+		}
+
 		#endregion
 
 		// UIShopItem.OnNetworkCallback_BuyCharacter: VALUE heroes drawn, at COST each (nothing for
@@ -190,16 +199,13 @@ namespace GameServerStandIn
 			SocialTables.Record shop = ShopItem(c, ShopCharacter);
 			if (shop == null)
 				return Error(SocialError.ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no such shop item");
-			Purchase p = PurchaseOf(u, shop);
-			Dictionary<string, object> refused = CheckLimit(u, shop, p);
-			if (refused != null)
-				return refused;
 			int draws = Math.Max(1, shop.Int("VALUE"));
 			uint gachaID = shop.UInt("VALUE_TYPE");
 			if (socialTables.Get("DataGacha", gachaID) == null)
 				return Error(SocialError.ERROR_GAME_NOT_EXIST_CHARACTERGACHAGRADE, "no such gacha");
 			int costType = shop.Int("COST_TYPE");
-			refused = PayGoods(u, costType, IsFreeNow(shop, p) ? 0 : Price(u, shop, p) * draws);
+			Purchase p = PurchaseOf(u, shop);
+			Dictionary<string, object> refused = PayShopItem(u, shop, p, draws);
 			if (refused != null)
 				return refused;
 
@@ -224,16 +230,13 @@ namespace GameServerStandIn
 			SocialTables.Record shop = ShopItem(c, ShopEquipItem);
 			if (shop == null)
 				return Error(SocialError.ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no such shop item");
-			Purchase p = PurchaseOf(u, shop);
-			Dictionary<string, object> refused = CheckLimit(u, shop, p);
-			if (refused != null)
-				return refused;
 			int draws = Math.Max(1, shop.Int("VALUE"));
 			uint gachaID = shop.UInt("VALUE_TYPE");
 			if (socialTables.Get("DataGacha", gachaID) == null)
 				return Error(SocialError.ERROR_GAME_NOT_EXIST_CHARACTERGACHAGRADE, "no such gacha");
 			int costType = shop.Int("COST_TYPE");
-			refused = PayGoods(u, costType, IsFreeNow(shop, p) ? 0 : Price(u, shop, p) * draws);
+			Purchase p = PurchaseOf(u, shop);
+			Dictionary<string, object> refused = PayShopItem(u, shop, p, draws);
 			if (refused != null)
 				return refused;
 
@@ -260,13 +263,10 @@ namespace GameServerStandIn
 			SocialTables.Record shop = ShopItem(c, ShopStamina, ShopPStamina);
 			if (shop == null)
 				return Error(SocialError.ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no such shop item");
-			Purchase p = PurchaseOf(u, shop);
-			Dictionary<string, object> refused = CheckLimit(u, shop, p);
-			if (refused != null)
-				return refused;
 			int goodsType = shop.Int("CATEGORY") == ShopStamina ? GoodsStamina : GoodsPStamina;
 			int costType = shop.Int("COST_TYPE");
-			refused = PayGoods(u, costType, IsFreeNow(shop, p) ? 0 : Price(u, shop, p) * shop.Int("VALUE"));
+			Purchase p = PurchaseOf(u, shop);
+			Dictionary<string, object> refused = PayShopItem(u, shop, p, shop.Int("VALUE"));
 			if (refused != null)
 				return refused;
 			SetGoods(u, goodsType, GetGoods(u, goodsType) + shop.Int("VALUE"));
@@ -282,10 +282,7 @@ namespace GameServerStandIn
 			if (shop == null)
 				return Error(SocialError.ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no such shop item");
 			Purchase p = PurchaseOf(u, shop);
-			Dictionary<string, object> refused = CheckLimit(u, shop, p);
-			if (refused != null)
-				return refused;
-			refused = PayGoods(u, shop.Int("COST_TYPE"), IsFreeNow(shop, p) ? 0 : Price(u, shop, p));
+			Dictionary<string, object> refused = PayShopItem(u, shop, p, 1);
 			if (refused != null)
 				return refused;
 			u.Gold += shop.Int("VALUE");
