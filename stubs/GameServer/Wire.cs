@@ -1,4 +1,4 @@
-// The packets of the chat and battle server stand-ins, as the client's PacketWriteStream writes them and its receivers read them.
+// Stand-in for the chat and battle servers' packet layer (the real servers are not available here): packets as the client's PacketWriteStream writes them and its receivers read them, on 127.0.0.1 listeners.
 using System;
 using System.Collections.Generic;
 using System.IO;
