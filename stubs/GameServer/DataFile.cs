@@ -83,13 +83,13 @@ namespace GameServerStandIn
 			return 0;
 		}
 
-		private static int WriteTable(BinaryWriter writer, string path)
+		public static int WriteTable(BinaryWriter writer, string path, string[] lines = null)
 		{
 			List<Field> fields = new List<Field>();
 			List<Dictionary<string, string>> records = new List<Dictionary<string, string>>();
 			string section = null;
 			int lineNo = 0;
-			foreach (string raw in File.ReadAllLines(path))
+			foreach (string raw in lines ?? File.ReadAllLines(path))
 			{
 				lineNo++;
 				string line = raw.Trim();

@@ -53,7 +53,7 @@ namespace GamePlayer
 		/// The battle cameras (named as BattleCameraController looks them up, with spaces, so
 		/// built here rather than in a scene file), the battle system and the battle's spawn pool.
 		/// </summary>
-		private static T BattleRig<T>() where T : BattleSystem
+		public static T BattleRig<T>() where T : BattleSystem
 		{
 			GameObject cameraRoot = Root("BattleCamera");
 			cameraRoot.AddComponent<FollowTargetX>();

@@ -374,7 +374,11 @@ DungeonEvent/View/Detail -";
 		WinTheBattle();
 		ConfirmTheCard();
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
-		Home();
+		// The result's retry: the lobby opens again the windows left for the battle.
+		UIWindowManager.Instance.GetUIWindow("BattleResult").SendMessage("OnClickRetry");
+		Assert.True(host.RunToLobby(600));
+		Assert.True(UIWindowManager.Instance.IsShow("SelectBattleArea"));
+		Assert.True(UIWindowManager.Instance.IsShow("SelectDungeon"));
 	}
 
 	// Opens the stage screen by the taps of the test above and picks the first stage.

@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
-using System.Text;
+using GamePlayer;
 using UnityEngine;
 using Xunit;
 
@@ -70,89 +71,20 @@ public class BattleTests : IDisposable
 		public float cooltime = 1f;
 	}
 
-	static void WriteString(BinaryWriter w, string s)
+	// One row in DataActor's table: a melee human fighter that never misses, blocks or crits, so
+	// each hit takes exactly damage minus the target's defence.
+	static string ActorRecord(ActorRow row)
 	{
-		if (s == null)
-		{
-			w.Write(0u);
-			return;
-		}
-		byte[] bytes = Encoding.UTF8.GetBytes(s);
-		w.Write((uint)(bytes.Length + 1));
-		w.Write(bytes);
-		w.Write((byte)0);
-	}
-
-	// One row in DataActor.Read's layout: a melee human fighter that never misses, blocks or
-	// crits, so each hit takes exactly damage minus the target's defence.
-	static void WriteActor(BinaryWriter w, ActorRow row)
-	{
-		w.Write(DataActor.GetIDByEnumID(row.id));
-		w.Write(1);                 // LEVEL
-		w.Write(10);                // MAX_LEVEL
-		w.Write(1);                 // MAX_ATK_COUNT
-		w.Write(0);                 // ADD_TARGET_COUNT
-		w.Write(100000000);         // HIT_VALUE
-		w.Write(row.damage);        // MIN_DAMAGE
-		w.Write(row.damage);        // MAX_DAMAGE
-		w.Write(row.damage);
-		w.Write(row.damage);
-		w.Write(row.defence);       // DEFENCE
-		w.Write(row.hp);            // MAX_HP
-		w.Write(row.defence);
-		w.Write(row.hp);
-		w.Write(0);                 // DODGE_VALUE
-		w.Write(0);
-		w.Write(1f);                // MOVE_SPEED
-		w.Write(row.cooltime);      // ATK_COOLTIME
-		w.Write(1f);                // ATK_SPEED
-		w.Write(row.range);         // ATK_RANGE
-		for (int i = 0; i < 12; i++)
-		{
-			w.Write(0f);            // splash, crits, knockback, combo, stun, block, reduce, projectile, strong
-		}
-		w.Write(1u);                // STATE
-		w.Write(0u);                // NATION
-		w.Write(0u);                // ELEMENT
-		w.Write((uint)ERole.Dealer);
-		w.Write(0u);                // RACE
-		w.Write(0u);                // GRADE
-		w.Write((uint)EAttackType.Slash);
-		for (int i = 0; i < 8 + 11; i++)
-		{
-			w.Write(0u);            // sockets, graphs, types and the unused columns
-		}
-		WriteString(w, PREFAB);
-		for (int i = 0; i < 5; i++)
-		{
-			WriteString(w, null);   // icon, projectile effects, projectile
-		}
-		w.Write(0u);                // ANIMATION_SOUND count
-		WriteString(w, null);       // FEVER_EFFECT
-		WriteString(w, null);       // PORTRAIT_NAME
-		WriteString(w, "000000000000");
-		w.Write(0u);                // SKILL_ID count
-		for (int i = 0; i < 5; i++)
-		{
-			w.Write(0u);            // linked rows
-		}
-		WriteString(w, row.id);     // DESC
-		WriteString(w, row.id);     // NAME
+		return string.Format(CultureInfo.InvariantCulture, "[record]\nID {0}\nLEVEL 1\nMAX_LEVEL 10\nMAX_ATK_COUNT 1\nHIT_VALUE 100000000\n"
+			+ "MIN_DAMAGE {1}\nMAX_DAMAGE {1}\nFINAL_MIN_DAMAGE {1}\nFINAL_MAX_DAMAGE {1}\nDEFENCE {2}\nFINAL_DEFENCE {2}\nMAX_HP {3}\nFINAL_MAX_HP {3}\n"
+			+ "MOVE_SPEED 1\nATK_COOLTIME {4}\nATK_SPEED 1\nATK_RANGE {5}\nSTATE 1\nROLE {6}\nATK_TYPE {7}\nPREFAB_NAME {8}\nIMM_TYPE 000000000000\nDESC {9}\nNAME {9}\n",
+			DataActor.GetIDByEnumID(row.id), row.damage, row.defence, row.hp, row.cooltime, row.range, (uint)ERole.Dealer, (uint)EAttackType.Slash, PREFAB, row.id);
 	}
 
 	static void LoadActors(params ActorRow[] rows)
 	{
-		MemoryStream stream = new MemoryStream();
-		BinaryWriter w = new BinaryWriter(stream);
-		w.Write((uint)rows.Length);
-		foreach (ActorRow row in rows)
-		{
-			WriteActor(w, row);
-		}
-		stream.Position = 0;
 		DataActor.Unload();
-		Assert.True(DataActor.Read(new BinaryReader(stream)));
-		Assert.Equal(stream.Length, stream.Position);
+		Assert.True(DataActor.Read(CoreRulesTests.Table("DataActor", string.Concat(Array.ConvertAll(rows, ActorRecord)))));
 		DataActor.ResolveDependances();
 	}
 
@@ -228,32 +160,6 @@ public class BattleTests : IDisposable
 		model.AddComponent<UIFaceAnimation>();
 	}
 
-	// The battle system with its cameras, as the battle scene holds them.
-	static T NewBattleSystem<T>() where T : BattleSystem
-	{
-		GameObject cameraRoot = new GameObject("BattleCamera");
-		cameraRoot.SetActive(false);
-		GameObject ground = new GameObject("Camera Ground");
-		ground.transform.parent = cameraRoot.transform;
-		ground.AddComponent<Camera>();
-		cameraRoot.AddComponent<FollowTargetX>();
-		BattleCamera battleCamera = cameraRoot.AddComponent<BattleCamera>();
-		battleCamera.groundCamera = ground.AddComponent<OrthographicCamera>();
-		battleCamera.backCamera = new GameObject("Camera Back").AddComponent<PerspectiveCamera>();
-		battleCamera.frontCamera = new GameObject("Camera Front").AddComponent<PerspectiveCamera>();
-		GameObject skill = new GameObject("Camera Skill");
-		skill.transform.parent = cameraRoot.transform;
-		skill.AddComponent<Camera>();
-		battleCamera.skillOnCamera = skill.AddComponent<OrthographicCamera>();
-		BattleCameraController controller = cameraRoot.AddComponent<BattleCameraController>();
-		cameraRoot.SetActive(true);
-
-		T battleSystem = new GameObject("BattleSystem").AddComponent<T>();
-		battleSystem.cameraController = controller;
-		battleSystem.uiCamera = new GameObject("UICamera").AddComponent<Camera>();
-		return battleSystem;
-	}
-
 	static TestPlayBattle.ActorInfo Info(string id)
 	{
 		TestPlayBattle.ActorInfo info = new TestPlayBattle.ActorInfo();
@@ -276,7 +182,7 @@ public class BattleTests : IDisposable
 	{
 		LoadActors(new ActorRow { id = HERO, hp = 100, damage = 40, defence = 5, cooltime = 1f },
 			new ActorRow { id = FOE, hp = 100, damage = 15, cooltime = 2.5f });
-		BattleSystem battle = NewBattleSystem<BattleSystem>();
+		BattleSystem battle = AdventureScenes.BattleRig<BattleSystem>();
 		battle.InitForTest(null, Infos(HERO), Infos(FOE), null);
 		Assert.Single(battle.allyList);
 		Assert.Single(battle.enemyList);
@@ -309,7 +215,7 @@ public class BattleTests : IDisposable
 	{
 		LoadActors(new ActorRow { id = HERO, hp = 30, damage = 1 },
 			new ActorRow { id = FOE, hp = 100, damage = 10, defence = 10 });
-		BattleSystem battle = NewBattleSystem<BattleSystem>();
+		BattleSystem battle = AdventureScenes.BattleRig<BattleSystem>();
 		battle.InitForTest(null, Infos(HERO), Infos(FOE), null);
 
 		battle.OnStartBattleActors();
@@ -334,7 +240,7 @@ public class BattleTests : IDisposable
 		LoadActors(new ActorRow { id = HERO, hp = 1000, damage = 50 },
 			new ActorRow { id = FOE, hp = 50, damage = 1 },
 			new ActorRow { id = FOE2, hp = 50, damage = 1 });
-		BattleSystem battle = NewBattleSystem<BattleSystem>();
+		BattleSystem battle = AdventureScenes.BattleRig<BattleSystem>();
 		battle.InitForTest(null, Infos(HERO), Infos(FOE, FOE2), null);
 		BattleActor front = battle.enemyList[0];
 		Assert.True(front.position.x < battle.enemyList[1].position.x);
@@ -357,7 +263,7 @@ public class BattleTests : IDisposable
 	[Fact]
 	public void RaidSocketsFollowThePartyColumn()
 	{
-		BattleSystemRaid raid = NewBattleSystem<BattleSystemRaid>();
+		BattleSystemRaid raid = AdventureScenes.BattleRig<BattleSystemRaid>();
 		Assert.Same(raid, BattleSystemRaid.Instance);
 		GameObject go = new GameObject("PartyMember");
 		go.SetActive(false);
@@ -373,30 +279,16 @@ public class BattleTests : IDisposable
 		Assert.Equal(ESocketId.RaidHigh3, raid.GetTargetRaidSocket(member, ESocketId.High));
 	}
 
-	// A monster group row in DataMonsterGroup.Read's layout.
+	// Monster groups of one monster each.
 	static void LoadMonsterGroups(params KeyValuePair<uint, string>[] groups)
 	{
-		MemoryStream stream = new MemoryStream();
-		BinaryWriter w = new BinaryWriter(stream);
-		w.Write((uint)groups.Length);
+		string records = string.Empty;
 		foreach (KeyValuePair<uint, string> group in groups)
 		{
-			w.Write(group.Key);
-			w.Write(0);             // MIN_COIN_COUNT
-			w.Write(0);             // MAX_COIN_COUNT
-			w.Write(0f);            // DROP_CHARACTER_RATE
-			w.Write(1u);            // STATE
-			w.Write(0u);            // DROP_COIN_TYPE
-			w.Write(0u);
-			w.Write(0u);            // DROP_RATIO count
-			WriteString(w, "group" + group.Key);
-			w.Write(1u);            // MONSTER_ID count
-			w.Write(DataActor.GetIDByEnumID(group.Value));
+			records += "[record]\nID " + group.Key + "\nSTATE 1\nNAME group" + group.Key + "\nMONSTER_ID " + DataActor.GetIDByEnumID(group.Value) + "\n";
 		}
-		stream.Position = 0;
 		DataMonsterGroup.Unload();
-		Assert.True(DataMonsterGroup.Read(new BinaryReader(stream)));
-		Assert.Equal(stream.Length, stream.Position);
+		Assert.True(DataMonsterGroup.Read(CoreRulesTests.Table("DataMonsterGroup", records)));
 		DataMonsterGroup.ResolveDependances();
 	}
 
@@ -427,7 +319,7 @@ public class BattleTests : IDisposable
 		Messenger<PlayWave.EPlayState, string, string>.AddListener("OnPlayChangeState", onPlayChangeState);
 		try
 		{
-			BattleSystemWave wave = NewBattleSystem<BattleSystemWave>();
+			BattleSystemWave wave = AdventureScenes.BattleRig<BattleSystemWave>();
 			wave.InitForTest("NO_SUCH_DUNGEON");
 			BattleActor hero = wave.allyList[0];
 			BattleActor first = wave.enemyList[0];
@@ -462,94 +354,25 @@ public class BattleTests : IDisposable
 		}
 	}
 
-	// Battle areas, dungeons (id and battle area) and drop rows (id, type, repeat, ratio, dungeon
-	// and value) in their tables' layouts.
-	static void LoadDungeons(uint[] areas, uint[][] dungeons, object[][] drops)
+	// The served battle areas and dungeons (800001 to 800003 in the first area, 830001 in a daily
+	// area), with the served drop rows or these.
+	static void LoadDungeons(string drops = null)
 	{
-		MemoryStream stream = new MemoryStream();
-		BinaryWriter w = new BinaryWriter(stream);
-		w.Write((uint)areas.Length);
-		foreach (uint area in areas)
-		{
-			w.Write(area);
-			w.Write(0);             // LIMIT_USER_LEVEL
-			w.Write(1u);            // OPEN_FLAG
-			w.Write(1u);            // STATE
-			w.Write(0u);            // TYPE
-			w.Write(0u);            // EVENT_TYPE
-			w.Write(0u);            // LIMIT_DAYS
-			w.Write(0u);
-			w.Write(0u);
-			w.Write(0u);            // REGION_ID
-			WriteString(w, "area" + area);
-			WriteString(w, null);
-		}
-		stream.Position = 0;
 		DataBattleArea.Unload();
-		Assert.True(DataBattleArea.Read(new BinaryReader(stream)));
-		Assert.Equal(stream.Length, stream.Position);
-
-		stream = new MemoryStream();
-		w = new BinaryWriter(stream);
-		w.Write((uint)dungeons.Length);
-		foreach (uint[] dungeon in dungeons)
-		{
-			w.Write(dungeon[0]);
-			for (int i = 0; i < 9; i++)
-			{
-				w.Write(0);         // exp, stamina, block counts, coin values, enter count
-			}
-			for (int i = 0; i < 4; i++)
-			{
-				w.Write(0f);        // heal and trap rates
-			}
-			w.Write(1u);            // STATE
-			w.Write(0u);            // TYPE
-			for (int i = 0; i < 6; i++)
-			{
-				w.Write(0u);
-			}
-			for (int i = 0; i < 4; i++)
-			{
-				WriteString(w, null);   // names of the file, skybox and ground
-			}
-			w.Write(dungeon[1]);    // BATTLEAREA_ID
-			for (int i = 0; i < 4; i++)
-			{
-				w.Write(0u);        // next dungeon, drop group, boss, open trigger
-			}
-			WriteString(w, "dungeon" + dungeon[0]);
-			WriteString(w, null);
-		}
-		stream.Position = 0;
 		DataDungeon.Unload();
-		Assert.True(DataDungeon.Read(new BinaryReader(stream)));
-		Assert.Equal(stream.Length, stream.Position);
-
-		stream = new MemoryStream();
-		w = new BinaryWriter(stream);
-		w.Write((uint)drops.Length);
-		foreach (object[] drop in drops)
-		{
-			w.Write((uint)drop[0]);
-			w.Write((int)drop[2]);  // REPEAT_COUNT
-			w.Write(1u);            // STATE
-			w.Write((uint)(EDropInfoType)drop[1]);
-			w.Write(0u);
-			w.Write(0u);
-			w.Write(0u);
-			WriteString(w, "drop" + drop[0]);
-			WriteString(w, (string)drop[3]);
-			w.Write((uint)drop[4]);
-			WriteString(w, (string)drop[5]);
-		}
-		stream.Position = 0;
 		DataDropInfo.Unload();
-		Assert.True(DataDropInfo.Read(new BinaryReader(stream)));
-		Assert.Equal(stream.Length, stream.Position);
-
+		Assert.True(DataBattleArea.Read(CoreRulesTests.Table("DataBattleArea")));
+		Assert.True(DataDungeon.Read(CoreRulesTests.Table("DataDungeon")));
+		Assert.True(DataDropInfo.Read(CoreRulesTests.Table("DataDropInfo", drops)));
 		DataDungeon.ResolveDependances();
 		DataDropInfo.ResolveDependances();
+	}
+
+	// A drop row (id, type, repeat, dungeon and value) that is always picked.
+	static string Drop(uint id, EDropInfoType type, int repeat, uint dungeon, string value)
+	{
+		return "[record]\nID " + id + "\nREPEAT_COUNT " + repeat + "\nSTATE 1\nTYPE " + (uint)type + "\nNAME drop" + id
+			+ "\nRANDOM_RATIO 1000\nDUNGEON_ID " + dungeon + "\nRANDOM_VALUE " + value + "\n";
 	}
 
 	// Entering a wave dungeon rolls its drops from its own drop rows: the BattleMonster row gives
@@ -561,15 +384,9 @@ public class BattleTests : IDisposable
 	{
 		LoadActors(new ActorRow { id = FOE });
 		LoadMonsterGroups(new KeyValuePair<uint, string>(900000u, FOE));
-		LoadDungeons(new uint[] { 700000u }, new uint[][] { new uint[] { 800001u, 700000u }, new uint[] { 800002u, 700000u } },
-			new object[][]
-			{
-				new object[] { 1u, EDropInfoType.BattleMonster, 2, "1000", 800001u, "AG_E_N_01_01_01" },
-				new object[] { 2u, EDropInfoType.Gold, 1, "1000", 800001u, "300" },
-				new object[] { 3u, EDropInfoType.BattleResultReward, 3, "1000", 800001u, "500" },
-				new object[] { 4u, EDropInfoType.BattleMonsterReward, 1, "1000", 800001u, "120" },
-				new object[] { 5u, EDropInfoType.BattleMonster, 1, "1000", 800002u, "AG_E_N_01_01_01" },
-			});
+		LoadDungeons(Drop(1, EDropInfoType.BattleMonster, 2, 800001, "AG_E_N_01_01_01") + Drop(2, EDropInfoType.Gold, 1, 800001, "300")
+			+ Drop(3, EDropInfoType.BattleResultReward, 3, 800001, "500") + Drop(4, EDropInfoType.BattleMonsterReward, 1, 800001, "120")
+			+ Drop(5, EDropInfoType.BattleMonster, 1, 800002, "AG_E_N_01_01_01"));
 
 		BattleInfo info = new BattleInfo();
 		info.Enter(800001u, new DeckInfo(0), null, null);
@@ -594,18 +411,16 @@ public class BattleTests : IDisposable
 	[Fact]
 	public void AreaClearSequenceStartsOnlyOnANewBattleArea()
 	{
-		LoadDungeons(new uint[] { 700000u, 700001u },
-			new uint[][] { new uint[] { 800001u, 700000u }, new uint[] { 800002u, 700000u }, new uint[] { 800003u, 700001u } },
-			new object[0][]);
+		LoadDungeons();
 		AreaClearSequence.Reset();
 
-		AreaClearSequence.ClearDungeon(800001u, 800002u);
+		AreaClearSequence.ClearDungeon(800002u, 800003u);
 		Assert.False(AreaClearSequence.isShow);
 
-		AreaClearSequence.ClearDungeon(800002u, 800003u);
+		AreaClearSequence.ClearDungeon(800003u, 830001u);
 		Assert.True(AreaClearSequence.isShow);
 		Assert.Equal(700000u, AreaClearSequence.currentID);
-		Assert.Equal(700001u, AreaClearSequence.nextID);
+		Assert.Equal(710004u, AreaClearSequence.nextID);
 
 		AreaClearSequence.Reset();
 		Assert.False(AreaClearSequence.isShow);

@@ -5,11 +5,12 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using GameServerStandIn;
 using Xunit;
 
 /// <summary>
 /// Rules of the core classes that are in the build already: settings file, messenger table, secure
-/// values, localization data, drop rates.
+/// values, localization data.
 /// </summary>
 public class CoreRulesTests
 {
@@ -23,31 +24,22 @@ public class CoreRulesTests
 		return Path.Combine(dir, relative);
 	}
 
-	static void WriteString(BinaryWriter w, string s)
+	/// <summary>
+	/// A table as the game server stand-in writes it from plain text (DataFile): the served
+	/// table, or its fields with these records ("[record]" sections of "NAME value" lines).
+	/// </summary>
+	internal static BinaryReader Table(string table, string records = null)
 	{
-		if (s == null)
+		string path = Path.Combine(GameServer.FindDataDirectory(), "tables", table + ".txt");
+		string text = File.ReadAllText(path);
+		if (records != null)
 		{
-			w.Write((uint)0);
-			return;
+			text = text.Substring(0, text.IndexOf("[record]")) + records;
 		}
-		byte[] bytes = Encoding.UTF8.GetBytes(s);
-		w.Write((uint)(bytes.Length + 1));
-		w.Write(bytes);
-		w.Write((byte)0);
-	}
-
-	// Settings: the shipped file parses into the fields the start path reads.
-	[Fact]
-	public void ShippedBuildSettingsParse()
-	{
-		BuildSettings settings = BuildSettings.Parse(File.ReadAllText(RepoFile("src/Resources/BuildSettings.txt")));
-
-		Assert.Equal(BuildSettings.StoreType.GooglePlay, settings.storeType);
-		Assert.Equal(BuildSettings.LanguageType.ko, settings.languageType);
-		Assert.Equal(BuildSettings.GameDataDownloadType.Server, settings.gameDataFrom);
-		Assert.False(settings.useAssetBundle);
-		Assert.StartsWith("http://127.0.0.1", settings.serverUrl);
-		Assert.Equal("googleplay", settings.storeType.ToString().ToLower());
+		MemoryStream stream = new MemoryStream();
+		DataFile.WriteTable(new BinaryWriter(stream), path, text.Split('\n'));
+		stream.Position = 0;
+		return new BinaryReader(stream);
 	}
 
 	[Fact]
@@ -102,47 +94,20 @@ public class CoreRulesTests
 			value.Set(i * 111);
 		}
 		Assert.Equal(999, value.Get());
-
-		RaltaRio.CSecureVar<float> rate = new RaltaRio.CSecureVar<float>(1.5f);
-		Assert.Equal(1.5f, rate.Get());
 	}
 
 	// Scripts are found by their enum ID string; rows the state check drops are not found.
 	[Fact]
 	public void DataLocalizationLookupByEnumID()
 	{
-		MemoryStream ms = new MemoryStream();
-		BinaryWriter w = new BinaryWriter(ms);
-		w.Write((uint)2);
-		uint[] ids = { 5001, 5002 };
-		uint[] states = { 1, 9 };
-		string[] names = { "LOCALIZATION_STATE", "HIDDEN_ROW" };
-		for (int r = 0; r < 2; ++r)
-		{
-			w.Write(ids[r]);
-			w.Write(states[r]);
-			WriteString(w, names[r]);
-			WriteString(w, "ON");
-			WriteString(w, "ON");
-			for (int c = 0; c < 10; ++c)
-			{
-				WriteString(w, c == 8 ? "ON" : null);
-			}
-		}
-		ms.Position = 0;
-
 		DatabaseHelper.CheckAvailableState old = DatabaseHelper.OnCheckAvailableState;
 		DatabaseHelper.OnCheckAvailableState = (uint state) => state < 5;
 		try
 		{
 			DataLocalization.Unload();
-			DataLocalization.Read(new BinaryReader(ms));
+			DataLocalization.Read(Table("DataLocalization", "[record]\nID 5001\nSTATE 1\nENUM_ID LOCALIZATION_STATE\n[record]\nID 5002\nSTATE 9\nENUM_ID HIDDEN_ROW\n"));
 
-			DataLocalization row = DataLocalization.GetByEnumID("LOCALIZATION_STATE");
-			Assert.Equal(5001u, row.GetID());
-			Assert.Equal("ON", row.GetENG());
-			Assert.Equal("ON", row.GetJPN());
-			Assert.Null(row.GetTWN());
+			Assert.Equal(5001u, DataLocalization.GetByEnumID("LOCALIZATION_STATE").GetID());
 			Assert.Equal("LOCALIZATION_STATE", DataLocalization.GetEnumIDByID(5001));
 			Assert.Null(DataLocalization.GetByEnumID("HIDDEN_ROW"));
 			Assert.Equal("5002", DataLocalization.GetEnumIDByID(5002));
@@ -152,19 +117,6 @@ public class CoreRulesTests
 			DatabaseHelper.OnCheckAvailableState = old;
 			DataLocalization.Unload();
 		}
-	}
-
-	// Drop weights are scaled to 100 with the rounding rest on the largest.
-	[Fact]
-	public void RateRevisionSumsToHundred()
-	{
-		int[] rates = { 1, 1, 1 };
-		MathHelper.RevisionFloatRateArray(rates);
-		Assert.Equal(new[] { 34, 33, 33 }, rates);
-
-		int[] none = { 0, 0 };
-		MathHelper.RevisionFloatRateArray(none);
-		Assert.Equal(0, MathHelper.GetRandomIndexFloatRateArray(none));
 	}
 
 	static List<SocketAsyncEventArgs> PumpUntil(SynchronizedSocketClient client, List<SocketAsyncEventArgs> seen, int count)

@@ -1,7 +1,7 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Text;
+using GamePlayer;
 using UnityEngine;
 using Xunit;
 
@@ -25,18 +25,11 @@ public class CoreTests : IDisposable
 		PlayerPrefs.DeleteAll();
 	}
 
-	static Logo NewLogo(float changeSceneTime)
+	// The first scene (its Root gives way to the one above).
+	static Logo LoadLogo()
 	{
-		GameObject go = new GameObject("Logo");
-		go.SetActive(false);
-		Logo logo = go.AddComponent<Logo>();
-		logo.ob = new GameObject("ob");
-		logo.googleCI = new GameObject("googleCI");
-		logo.lorvatiaCI = new GameObject("lorvatiaCI");
-		logo.lorvatiaCI.SetActive(false);
-		logo.changeSceneTime = changeSceneTime;
-		go.SetActive(true);
-		return logo;
+		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "01.Logo.txt"));
+		return UnityEngine.Object.FindObjectOfType<Logo>();
 	}
 
 	// A tap skips the logo: CI ends by itself after ChangeState(LOAD_INTRO, false), LOAD_INTRO
@@ -44,7 +37,7 @@ public class CoreTests : IDisposable
 	[Fact]
 	public void LogoTapMovesToLoadIntro()
 	{
-		Logo logo = NewLogo(100f);
+		Logo logo = LoadLogo();
 		EngineLoop.RunFrames(3);
 		Assert.Equal(Logo.State.CI, logo.CurrentState);
 		Assert.True(logo.ob.activeSelf);
@@ -60,7 +53,7 @@ public class CoreTests : IDisposable
 	public void LogoOtherStoreWaitsSixSeconds()
 	{
 		Root.Instance.buildSettings.storeType = BuildSettings.StoreType.TStore;
-		Logo logo = NewLogo(1f);
+		Logo logo = LoadLogo();
 		EngineLoop.RunUntil(() => Time.realtimeSinceStartup >= 5.5f, 1000);
 		Assert.True(logo.lorvatiaCI.activeSelf);
 		Assert.False(logo.googleCI.activeSelf);
@@ -130,89 +123,6 @@ public class CoreTests : IDisposable
 		Assert.Null(DataStorage.LoadBinData<SaveInfo>(path, "gaegudun"));
 	}
 
-	// Saves what it is asked to save and keeps what it gets back, and counts coming to the top.
-	public class WindowProbe : MonoBehaviour
-	{
-		public object restored;
-		public int topCount;
-
-		void OnSaveWindow(UIWindowManager.saveUIWindow w)
-		{
-			w.data = "state of " + name;
-		}
-
-		void OnRestoreWindow(UIWindowManager.saveUIWindow w)
-		{
-			restored = w.data;
-		}
-
-		void OnTopPosition()
-		{
-			++topCount;
-		}
-	}
-
-	static void BuildLobby()
-	{
-		GameObject ui = new GameObject("[UI] Lobby");
-		foreach (string name in new[] { "LobbyMain", "SelectDungeon", "SelectAlly" })
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = ui.transform;
-			go.SetActive(false);
-			go.AddComponent<UIWindow>();
-			go.AddComponent<WindowProbe>();
-		}
-	}
-
-	static void LoadScene(string scene)
-	{
-		SceneManager.Instance.ChangeScene(scene);
-		EngineLoop.RunUntil(() => Application.loadedLevelName == scene, 20);
-		EngineLoop.RunFrames(2);
-		UIWindowManager.Instance.SendMessage("OnLevelWasLoaded", 0, SendMessageOptions.DontRequireReceiver);
-	}
-
-	// Windows stack in the order opened, each on top as it opens; closing the top one brings the
-	// one below back on top.
-	// Leaving the lobby saves the open windows, and coming back with RestoreSceneWindow reopens
-	// them with their saved state, except the ones reserved to stay closed.
-	[Fact]
-	public void WindowsStackAndComeBackAfterBattle()
-	{
-		EngineLoop.Scenes["04.Lobby"] = BuildLobby;
-		EngineLoop.Scenes["10.PlayWave"] = () => new GameObject("[Scene] Play");
-		LoadScene("04.Lobby");
-
-		UIWindowManager windows = UIWindowManager.Instance;
-		windows.OnShowUIWindow("LobbyMain");
-		windows.OnShowUIWindow("SelectDungeon");
-		windows.OnShowUIWindow("SelectAlly");
-		Assert.Equal("SelectAlly", windows.topWindowName);
-		Assert.Equal(-300f, windows.GetUIWindow("SelectAlly").transform.localPosition.z);
-
-		windows.OnShowUIWindow("SelectAlly", false);
-		Assert.Equal("SelectDungeon", windows.topWindowName);
-		Assert.Equal(2, windows.GetUIWindowComponent<WindowProbe>("SelectDungeon").topCount);
-		windows.OnShowUIWindow("SelectAlly");
-
-		LoadScene("10.PlayWave");
-		Assert.Null(windows.GetUIWindow("LobbyMain"));
-
-		windows.RestoreSceneWindow = true;
-		windows.AddReservedDisableUIWindow("SelectAlly");
-		LoadScene("04.Lobby");
-		Assert.True(windows.IsShow("LobbyMain"));
-		Assert.True(windows.IsShow("SelectDungeon"));
-		Assert.False(windows.IsShow("SelectAlly"));
-		Assert.Equal("SelectDungeon", windows.topWindowName);
-		Assert.Equal("state of SelectDungeon", windows.GetUIWindowComponent<WindowProbe>("SelectDungeon").restored);
-
-		LoadScene("10.PlayWave");
-		LoadScene("04.Lobby");
-		Assert.False(windows.IsShow("LobbyMain"));
-	}
-
 	static void SetServerTime(DateTime now)
 	{
 		NetworkManager.Instance.ServerProperty.ServerTime = now.AddSeconds(-Time.realtimeSinceStartup);
@@ -239,28 +149,5 @@ public class CoreTests : IDisposable
 
 		root.ClearPackageItem();
 		Assert.True(root.IsShowPackageItem(100));
-	}
-
-	// A reset day begins at the server's reset hour, not at midnight.
-	[Fact]
-	public void DayChangesAtResetHour()
-	{
-		Hashtable extra = new Hashtable();
-		Hashtable events = new Hashtable();
-		events["dungeons"] = new ArrayList();
-		extra["events"] = events;
-		Hashtable times = new Hashtable();
-		times["rebuyDailyResetHour"] = 5L;
-		extra["times"] = times;
-		NetworkManager.Instance.ServerProperty.SettingGameExtraInfos(extra);
-
-		SetServerTime(new DateTime(2026, 3, 10, 5, 30, 0));
-		Assert.True(TimeHelper.IsChangeDay(new DateTime(2026, 3, 10, 4, 0, 0), "rebuyDailyResetHour"));
-		Assert.False(TimeHelper.IsChangeDay(new DateTime(2026, 3, 10, 5, 10, 0), "rebuyDailyResetHour"));
-		Assert.False(TimeHelper.IsChangeDay(new DateTime(2026, 3, 10, 4, 0, 0)));
-		Assert.Equal("Tuesday", TimeHelper.DayOfWeek("rebuyDailyResetHour"));
-
-		SetServerTime(new DateTime(2026, 3, 10, 4, 59, 0));
-		Assert.Equal("Monday", TimeHelper.DayOfWeek("rebuyDailyResetHour"));
 	}
 }

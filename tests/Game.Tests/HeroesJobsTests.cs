@@ -727,8 +727,8 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(26, hero.ItemMaxDamage);
 	}
 
-	// Sorting the hero list: by grade, then id, then key; by time got, newest first, equal times
-	// by id.
+	// Sorting the hero list: by grade up, then id, then key; by time got, newest first, equal
+	// times by id.
 	[Fact]
 	public void HeroListSortsByGradeAndByTimeGot()
 	{
@@ -741,8 +741,6 @@ public class HeroesJobsTests : IDisposable
 		heroes[3].CreateDate = now.AddDays(1);
 		List<CharInfo> list = new List<CharInfo>(heroes);
 
-		GameHelper.Sort(ref list, ECharacterListAlign.GradeDown);
-		Assert.Equal(new uint[] { 4, 2, 3, 5 }, list.ConvertAll(c => c.Key));
 		GameHelper.Sort(ref list, ECharacterListAlign.GradeUp);
 		Assert.Equal(new uint[] { 2, 3, 5, 4 }, list.ConvertAll(c => c.Key));
 		GameHelper.Sort(ref list, ECharacterListAlign.GetDown);

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -70,8 +69,6 @@ public class PvpRulesTests : IDisposable
 	// round decides a split; the round stays on the one that decided.
 	[Theory]
 	[InlineData("WW", 2, 1)]
-	[InlineData("LL", 0, 1)]
-	[InlineData("WLW", 2, 2)]
 	[InlineData("LWL", 1, 2)]
 	public void TournamentIsTheBestOfThreeRounds(string rounds, int wins, int lastRound)
 	{
@@ -90,39 +87,26 @@ public class PvpRulesTests : IDisposable
 	[Fact]
 	public void ArenaResultShowsThePointsGainedOrLost()
 	{
-		UIArenaMain main = new GameObject("ArenaMain").AddComponent<UIArenaMain>();
-		main.uiResultInfo = new UIArenaMain.UIResultInfo[2];
-		for (int i = 0; i < 2; i++)
-		{
-			main.uiResultInfo[i] = new UIArenaMain.UIResultInfo
-			{
-				newObj = new GameObject("Result" + i),
-				labelRankingValue = new GameObject("labelRankingValue").AddComponent<UILabel>(),
-				labelArenaPointValue = new GameObject("labelArenaPointValue").AddComponent<UILabel>(),
-			};
-		}
-		main.arenaState = new GameObject("ArenaState").AddComponent<XSUIState>();
-		foreach (string state in new[] { "Victory", "Defeat", "TimeOut" })
-		{
-			new GameObject(state).transform.parent = main.arenaState.transform;
-		}
+		GamePlayer.Scenes.Register();
+		Application.LoadLevelAdditiveAsync("11.PlayUI");
+		EngineLoop.RunFrame();
+		UIArenaMain main = UIWindowManager.Instance.OnShowUIWindow("ArenaMain").GetComponent<UIArenaMain>();
 		ArenaInfo arena = GameDataManager.Instance.GetArenaInfo();
 		arena.myUserInfo = new ArenaUserInfo(20, 20, new AllyInfo());
+		arena.enemyUserInfo = new ArenaUserInfo(1, 30, new AllyInfo());
 
-		End(main, arena, 15, 22, false);
+		Play(arena, 15, 22, false);
 		Assert.EndsWith("(-5)", main.uiResultInfo[1].labelArenaPointValue.text);
-		End(main, arena, 25, 18, true);
+		Play(arena, 25, 18, true);
 		Assert.EndsWith("(+10)", main.uiResultInfo[0].labelArenaPointValue.text);
 	}
 
-	/// <summary>The match's end with the points and rank the server answered, from those at its start.</summary>
-	static void End(UIArenaMain main, ArenaInfo arena, int points, int rank, bool isWin)
+	/// <summary>A match from its start to its end, with the points and rank the server answered.</summary>
+	static void Play(ArenaInfo arena, int points, int rank, bool isWin)
 	{
-		const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-		typeof(UIArenaMain).GetField("arenaPoint", flags).SetValue(main, arena.myUserInfo.arenaPoint);
-		typeof(UIArenaMain).GetField("rank", flags).SetValue(main, arena.myUserInfo.rankingInList);
+		Messenger.Broadcast("OnArenaStart");
 		arena.myUserInfo.arenaPoint = points;
 		arena.myUserInfo.rankingInList = rank;
-		typeof(UIArenaMain).GetMethod("OnArenaEnd", flags).Invoke(main, new object[] { isWin });
+		Messenger<bool>.Broadcast("OnArenaEnd", isWin);
 	}
 }

@@ -174,11 +174,6 @@ public class StoryJobsTests : IDisposable
 		host.Server.Accounts.Login(SystemInfo.deviceUniqueIdentifier, out created).User.AddItem(400001, 1);
 		Assert.True(host.RunToLobby(3000));
 		BuildArt();
-		// The ally screen the stage's enter button opens (only its enter button).
-		string file = System.IO.Path.GetTempFileName();
-		System.IO.File.WriteAllText(file, "SelectAlly - UIWindow UISelectAlly btnEnter=@./btnEnter\nSelectAlly/btnEnter BoxCollider\n");
-		SceneFile.Load(file);
-		System.IO.File.Delete(file);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800004);
 		ally.OnQuickStart();
