@@ -11,9 +11,8 @@ using Xunit;
 /// <summary>
 /// The guild jobs against the game server stand-in: create, join, members and permissions, board,
 /// skills, ranking, raid and siege entry and result. Each user comes to the lobby through the
-/// Player and opens the guild window; the window's handlers run where the window has their parts,
-/// elsewhere the test sends the call the handler sends, answered by GuildDef.NetworkCallback's own
-/// callback.
+/// Player and opens the guild window; the test taps the window's buttons and rows, elsewhere it
+/// sends the call the handler sends, answered by GuildDef.NetworkCallback's own callback.
 /// </summary>
 public class GuildJobsTests : IDisposable
 {
@@ -120,18 +119,33 @@ public class GuildJobsTests : IDisposable
 		return ((IEnumerable)Get(guild, "members")).Cast<object>().Select(m => (uint)Get(m, "key")).ToList();
 	}
 
-	void Click(string handler)
+	/// <summary>Taps a button of the guild window (its path below the window), or of a row.</summary>
+	void Tap(string path, GameObject parent = null)
 	{
-		ui.SendMessage(handler, ui.gameObject);
+		Part(parent ?? ui.gameObject, path).SendMessage("OnClick");
 		Settle();
+	}
+
+	/// <summary>The yes button of the message box a tap opened.</summary>
+	static void Yes()
+	{
+		Root.Instance.CommonUIManager.GetControlGameObject("MessageBox").SendMessage("OnClickTwoButton2");
+		Settle();
+	}
+
+	/// <summary>A member's row in the manage view's tab (Member or Permission), as the list names it.</summary>
+	GameObject ManageRow(string tab, uint key)
+	{
+		Tap("View/Manage/Tab/btnTab" + tab);
+		return Part(ui.uiManageTabState.gameObject, tab + "/List/Grid/" + key);
 	}
 
 	/// <summary>The create tab: types the guild's name and taps create; returns the new guild's key.</summary>
 	uint CreateGuild(string name)
 	{
-		Click("OnClickTabCreate");
+		Tap("View/Office/Tab/btnTabCreate");
 		Part(ui.uiOfficeTabState.gameObject, "Create/NickName/imgEditbox").GetComponent<UIInput>().text = name;
-		Click("OnClickCreateGuild");
+		Tap("View/Office/State/Create/btnCreateGuild");
 		return (uint)Get(MyGuild, "key");
 	}
 
@@ -140,9 +154,8 @@ public class GuildJobsTests : IDisposable
 	{
 		Transform row = ui.uiOfficeTabState.transform.Search(guildKey.ToString());
 		Assert.NotNull(row);
-		GameObject button = Part(row.gameObject, "Func/btnRequest");
 		int calls = server.Calls.Count;
-		ui.SendMessage("OnClickRequest", button);
+		Part(row.gameObject, "Func/btnRequest").SendMessage("OnClick");
 		EngineLoop.RunUntil(() => server.Calls.Count > calls, 30);
 		Settle();
 	}
@@ -181,8 +194,9 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(new[] { masterKey, Root.Instance.UserInfo.Key }.OrderBy(k => k), MemberKeys(MyGuild).OrderBy(k => k));
 		Assert.False((bool)Get(GuildType, "isMaster"));
 
-		// Leaving: the confirm button of the leave warning.
-		Confirm("OutGuildWarning", string.Empty);
+		// Leaving: the leave button and the yes of its warning.
+		Tap("View/Main/Menu/btnOut");
+		Yes();
 		Assert.False((bool)Get(GuildType, "isExist"));
 		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
 		Assert.Equal(new[] { masterKey }, server.Api.Guilds.Get(guildKey).Members.Select(m => m.UserKey));
@@ -216,16 +230,16 @@ public class GuildJobsTests : IDisposable
 
 		Login("master");
 		Assert.Equal(1, (int)DataRef((int)GuildDef.View.Manage, -1, typeof(int)));
-		ui.SetView(GuildDef.View.Manage, true);
-		ui.SendMessage("OnClickTabPermission", ui.gameObject);
-		Settle();
+		Tap("View/Main/Menu/btnManage");
+		GameObject row = ManageRow("Permission", applicantKey);
 		IList applicants = (IList)Get(MyGuild, "permissionMembers");
 		Assert.Equal(applicantKey, (uint)Get(applicants.Cast<object>().Single(), "key"));
 
-		Send("PermitSignUp", "GuildService.permitSignUp", applicantKey, "applicant");
+		Tap("Func/Permission/btnPermit", row);
 		Assert.Empty(applicants);
 		Assert.Contains(applicantKey, MemberKeys(MyGuild));
-		Send("AssignSubMaster", "GuildService.assignSubMaster", guildKey, applicantKey, "applicant");
+		Tap("Func/Member/btnAssign", ManageRow("Member", applicantKey));
+		Yes();
 		Assert.Contains(applicantKey, (HashSet<uint>)Get(MyGuild, "subMasterKeys"));
 
 		Login("applicant");
@@ -235,8 +249,11 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(2, server.Api.Guilds.Get(guildKey).Members.Count);
 
 		Login("master");
-		Confirm("DismissWarning", applicantKey + ",applicant");
-		Confirm("KickWarning", applicantKey + ",applicant");
+		Tap("View/Main/Menu/btnManage");
+		Tap("Func/Member/btnDismiss", ManageRow("Member", applicantKey));
+		Yes();
+		Tap("Func/Member/btnKick", ManageRow("Member", applicantKey));
+		Yes();
 		Assert.Equal(new[] { masterKey }, MemberKeys(MyGuild));
 
 		bool inGuild = true;
@@ -265,7 +282,9 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(guilds.Take(3), server.Api.Guilds.AppliedBy(Root.Instance.UserInfo.Key).Select(g => g.Key));
 
 		server.Api.Guilds.Get(guilds[3]).MaxMemberCount = 1;
-		Send("CancelSignUp", "GuildService.cancelSignUp", guilds[0]);
+		Tap("View/Office/Tab/btnTabRequest");
+		Tap("View/Office/State/Request/List/Grid/" + guilds[0] + "/Func/btnRequestCancel");
+		Tap("View/Office/Tab/btnTabSearch");
 		Request(guilds[3]);
 		Assert.Equal(4, server.Calls.Count(api => api == "GuildService.applySignUp"));
 		Assert.Equal(guilds.Skip(1).Take(2), server.Api.Guilds.AppliedBy(Root.Instance.UserInfo.Key).Select(g => g.Key));
@@ -275,14 +294,13 @@ public class GuildJobsTests : IDisposable
 	void Post(string text)
 	{
 		EngineLoop.RunFrames(40);
-		ui.SendMessage("OnClickTabBoard", ui.gameObject);
-		Settle();
+		Tap("View/Main/Tab/btnTabBoard");
 		UIInput input = Part(ui.uiMainTabState.gameObject, "Board/Title/imgEditbox").GetComponent<UIInput>();
 		input.text = text;
-		input.onSubmit(input.text);
+		input.SendMessage("OnSelect", true);
+		input.SendMessage("OnInput", "\n");
 		Settle();
-		ui.SendMessage("OnClickMore", ui.gameObject);
-		Settle();
+		Tap("View/Main/State/Board/btnMore");
 	}
 
 	/// <summary>The board table's shown slots: post text, and whether delete and edit show.</summary>
@@ -328,12 +346,11 @@ public class GuildJobsTests : IDisposable
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
-		Click("OnClickAttendance");
-		Click("OnClickAttendance");
+		Tap("View/Main/State/Lobby/btnAttendance");
+		Tap("View/Main/State/Lobby/btnAttendance");
 		Assert.Equal(1, (int)Get(MyGuild, "attendanceCount"));
 
-		ui.SetView(GuildDef.View.Skill);
-		Settle();
+		Tap("View/Main/Menu/btnSkill");
 		Confirm("SkillLevelUp", "AddMember");
 		object skill = Get(MyGuild, "skill");
 		Assert.Equal(1, skill.GetType().GetMethod("GetLevel").Invoke(skill, new object[] { EGuildSkill.AddMember }));
@@ -348,15 +365,15 @@ public class GuildJobsTests : IDisposable
 	{
 		Login("a");
 		uint a = CreateGuild("A");
-		Click("OnClickAttendance");
+		Tap("View/Main/State/Lobby/btnAttendance");
 		Login("b");
 		uint b = CreateGuild("B");
 		Login("c");
 		uint c = CreateGuild("C");
-		Click("OnClickAttendance");
+		Tap("View/Main/State/Lobby/btnAttendance");
 		Login("c2");
 		Request(c);
-		Click("OnClickAttendance");
+		Tap("View/Main/State/Lobby/btnAttendance");
 
 		Login("b");
 		Part(ui.uiMainTabState.gameObject, "Lobby/btnRank").SendMessage("OnClick");
@@ -385,12 +402,11 @@ public class GuildJobsTests : IDisposable
 	void Enter(GuildDef.View view, string updateDeckCallback, string updateDeckApi)
 	{
 		Send(updateDeckCallback, updateDeckApi, Root.Instance.UserInfo.characterList[0].Key + ";0;0;0;0");
-		ui.SetView(view);
-		Settle();
+		Tap("View/Main/Menu/btn" + view);
 		bool loaded = false;
 		Callback onLoaded = () => loaded = true;
 		Messenger.AddListener("OnLoadedSceneObject", onLoaded);
-		Click("OnClickEnterSiege");
+		Tap("View/" + view + "/Battle/btnEnter");
 		Assert.True(EngineLoop.RunUntil(() => loaded, 600));
 		Messenger.RemoveListener("OnLoadedSceneObject", onLoaded);
 	}
@@ -461,8 +477,7 @@ public class GuildJobsTests : IDisposable
 		Request(guildKey);
 
 		Login("master");
-		ui.SetView(GuildDef.View.Siege);
-		Settle();
+		Tap("View/Main/Menu/btnSiege");
 		Dictionary<uint, int> ranks = ((IEnumerable)Get(MyGuild, "members")).Cast<object>().ToDictionary(m => (uint)Get(m, "key"), m => (int)Get(Get(m, "siege"), "rank"));
 		Assert.Equal(new Dictionary<uint, int> { { fighter, 1 }, { master, 2 }, { idle, 0 } }, ranks);
 		Assert.Equal(2560u, (uint)Get(MyGuild, "currentSiegeScore"));
@@ -470,8 +485,9 @@ public class GuildJobsTests : IDisposable
 
 		server.Api.Guilds.Get(guildKey).BeforeSiegeWarfareScore = 3500;
 		Login("master");
-		Click("OnClickSiegeReward");
-		Click("OnClickSiegeReward");
+		Tap("View/Main/Menu/btnSiege");
+		Tap("View/Siege/btnSiegeReward");
+		Tap("View/Siege/btnSiegeReward");
 		Assert.Equal(150, Root.Instance.UserInfo.Silver);
 	}
 
@@ -532,10 +548,9 @@ public class GuildJobsTests : IDisposable
 
 		server.Api.Guilds.Get(guildKey).BeforeRaidScore = 3300;
 		Login("master");
-		ui.SetView(GuildDef.View.Raid);
-		Settle();
-		Click("OnClickOpenDungeon");
-		Confirm("ReceiveRaidRewardWarning", string.Empty);
+		Tap("View/Main/Menu/btnRaid");
+		Tap("View/Raid/Battle/Grade/RewardState/Receive/btnOpenDungeon");
+		Yes();
 		Assert.True((bool)Get(GuildType, "isExistRaidRewardDungeon"));
 		Assert.Equal(TimeSpan.FromMinutes(40), (DateTime)Get(MyGuild, "raidRewardEndDateTime") - (DateTime)Get(MyGuild, "raidRewardDateTime"));
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using GamePlayer;
@@ -10,73 +9,48 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The arena, raid, hero tournament and treasure island jobs, each through the screen code that
-/// runs it, against the game server and battle server stand-ins.
+/// The arena, raid, hero tournament and treasure island jobs in a run started as the Player starts
+/// it, each through the lobby's buttons and the screen code that runs it, against the game server
+/// and battle server stand-ins.
 /// </summary>
 public class PvpJobsTests : IDisposable
 {
-	GameServer server;
+	readonly GameHost host;
+	readonly GameServer server;
+	readonly string device = SystemInfo.deviceUniqueIdentifier;
 
 	public PvpJobsTests()
 	{
-		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
-		Application.dataPath = CoreRulesTests.RepoFile("src");
-		GameObject root = new GameObject("[Root]");
-		root.AddComponent<Root>();
-		new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;
-		server = GameServer.Start();
-		GamePlayer.Scenes.Register();
-		Application.LoadLevelAdditiveAsync("77.CommonUI");
-		EngineLoop.RunFrame();
-		// The lobby scene's windows, as the lobby scene holds them (the lobby's own start does not run here).
-		Dictionary<string, GameObject> lobby = new Dictionary<string, GameObject>();
-		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Windows.txt"), lobby);
-		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+WindowsRaid.txt"), lobby);
-		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Tournament.txt"));
-		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Arena.txt"));
+		DatabaseHelper.bInitDatabaseLoader = true;
+		DatabaseHelper.UnloadDatabase();
+		host = GameHost.Start();
+		server = host.Server;
 	}
 
 	public void Dispose()
 	{
-		server.Stop();
+		host.Stop();
 		PvpArt.Clear();
 		DatabaseHelper.UnloadDatabase();
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
+		SystemInfo.deviceUniqueIdentifier = device;
 	}
 
 	#region Harness
 
 	/// <summary>
-	/// Logs a channel user in through the intro's callback chain (environment first, so the
-	/// battle manager's address comes from the server), after setup has filled its account.
+	/// The game, as the Player starts it, on the device of a channel user whose account setup has
+	/// filled, up to the lobby.
 	/// </summary>
 	User LogIn(string channelUser, Action<User> setup = null)
 	{
-		bool created;
-		Account account = server.Accounts.Login(channelUser, out created);
-		if (setup != null)
-			setup(account.User);
-		// Tables other tests filled one by one go first, as at the app's launch.
-		DatabaseHelper.bInitDatabaseLoader = true;
-		DatabaseHelper.UnloadDatabase();
-		DatabaseHelper.LoadDatabase(new StreamReader(new MemoryStream(server.DataFile.Bytes)));
-		NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ApiUrl;
-		Messenger.AddListener("OnReadyState", () => { });
-		NetworkManager.Instance.Call(env =>
-		{
-			NetworkManager.Instance.ServerProperty.SettingEnvironmentInfos(env);
-			NetworkManager.Instance.Call(r =>
-			{
-				NetworkManager.Instance.ServerProperty.AccountKey = (uint)(long)r["accountKey"];
-				NetworkManager.Instance.ServerProperty.SessionKey = (string)r["sessionKey"];
-				NetworkManager.Instance.CallWithoutProgressUI(Intro.OnNetworkCallback_GetGameExtraInfos, "GlobalService.getGameExtraInfos", "google", "ko", "1");
-			}, "LoginService.login", 1, channelUser);
-		}, "GlobalService.getEnvironmentInfos");
-		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("DungeonService.getMyClearedDungeonIDs") && NetworkManager.Instance.IsEmptyRequest(), 2000));
+		SystemInfo.deviceUniqueIdentifier = channelUser;
+		User user = Other(channelUser, setup).User;
+		Assert.True(host.RunToLobby(3000));
 		PvpArt.BuildArt();
-		return account.User;
+		return user;
 	}
 
 	/// <summary>Another account on the server, with setup applied; it never logs in on this client.</summary>
@@ -92,16 +66,6 @@ public class PvpJobsTests : IDisposable
 	static void RunUntilIdle()
 	{
 		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 2000));
-	}
-
-	/// <summary>A component on a new object under parent, the object inactive when asked (no Awake or OnEnable yet).</summary>
-	static T Part<T>(string name, GameObject parent = null, bool active = true) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(active);
-		if (parent != null)
-			go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
 	}
 
 	static void Invoke(object target, string method, params object[] args)
@@ -193,11 +157,10 @@ public class PvpJobsTests : IDisposable
 		EngineLoop.RunFrame();
 	}
 
-	/// <summary>The lobby main screen's button handler, run as its button sends it.</summary>
-	static void TapLobby(string handler)
+	/// <summary>A tap on a button of the lobby's town.</summary>
+	static void TapTown(string button)
 	{
-		UILobbyMain lobby = Part<UILobbyMain>("LobbyMain", null, false);
-		Invoke(lobby, handler, lobby.gameObject);
+		Tap(GameObject.Find("Town/" + button).transform);
 	}
 
 	/// <summary>The ranking rows a list shows, each as "nickname place".</summary>
@@ -293,7 +256,7 @@ public class PvpJobsTests : IDisposable
 			// Two of three: the party searches for a third, and with no wait set out starts as it is.
 			server.Api.Battle.SearchSeconds = 0;
 			int stamina = me.Stamina;
-			Invoke(room, "OnClickChallenge", room.gameObject);
+			room.transform.Find("btnChallenge").SendMessage("OnClick");
 			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("StartBattle") && NetworkManager.BattleInterface.IsConnectedToBattleServer()));
 			Assert.Equal(stamina - 5, me.Stamina);
 			Assert.Equal(me.Stamina, Root.Instance.UserInfo.Stamina);
@@ -415,9 +378,8 @@ public class PvpJobsTests : IDisposable
 	public void TreasureIslandFirstFightIsWonAndTheIslandMovesOn()
 	{
 		Account rival = Other("pvp-weak", u => { u.Decks[0].Slots[1] = 0; u.ArenaTitle = 2; });
-		User me = LogIn("pvp-islander", u => u.Characters.ForEach(c => c.Exp = 1500));
-		UILobbyMain lobby = Part<UILobbyMain>("LobbyMain", null, false);
-		Call(r => Invoke(lobby, "OnNetworkCallback_GetTreasureIsland", r), "TreasureIslandService.getTreasureIsland");
+		User me = LogIn("pvp-islander", u => { u.LastDungeonID = 900000; u.Characters.ForEach(c => c.Exp = 1500); });
+		TapTown("btnTreasureIsland");
 		TreasureIslandInfo island = Root.Instance.UserInfo.TreasureIslandInfo;
 		Assert.Equal(0, island.Step);
 		TreasureIslandInfo.EnemyUserInfo first = island.GetCurrentEnemyUserInfo();
@@ -468,7 +430,7 @@ public class PvpJobsTests : IDisposable
 		UIWindowManager.Instance.OnShowUIWindow("SingleRaid");
 		Assert.Equal(2, window.partyInfos[0].GetCharCount());
 		int stamina = me.Stamina;
-		Invoke(window, "OnClickChallenge", window.gameObject);
+		window.transform.Find("btnChallenge").SendMessage("OnClick");
 		RunUntilPlaySceneIsReady();
 		Assert.Equal(stamina - 5, me.Stamina);
 		Assert.Equal(me.Stamina, Root.Instance.UserInfo.Stamina);
@@ -503,7 +465,7 @@ public class PvpJobsTests : IDisposable
 	{
 		Account ally = Other("pvp-friend", u => u.ArenaPoint = 40);
 		User me = LogIn("pvp-ranked", u => { u.LastDungeonID = 900000; u.ArenaPoint = 20; Befriend(u, ally.User); });
-		TapLobby("OnClickArena");
+		TapTown("btnArena");
 		UIWindow arena = UIWindowManager.Instance.GetUIWindow("Arena");
 		Assert.True(arena.gameObject.activeSelf);
 		Tap(arena.transform.Find("btnRank"));
@@ -525,12 +487,13 @@ public class PvpJobsTests : IDisposable
 	{
 		Account ally = Other("pvp-sparring", u => u.Decks[0].Slots[1] = 0);
 		User me = LogIn("pvp-sparrer", u => { u.LastDungeonID = 900000; u.Characters.ForEach(c => c.Exp = 1500); Befriend(u, ally.User); });
-		TapLobby("OnClickArena");
+		TapTown("btnArena");
 		Transform arena = UIWindowManager.Instance.GetUIWindow("Arena").transform;
 		Tap(arena.Find("btnFriendship"));
 		UISelectAllyItem row = arena.Find("Popup/SelectAlly").GetComponentsInChildren<UISelectAllyItem>().Single();
 		Assert.Equal(ally.User.Nickname, row.labelAllyName.text);
 		Tap(row.btnSelectAlly.transform);
+		Assert.True(row.btnSelectAlly.GetComponent<UICheckbox>().isChecked);
 		arena.Find("Popup/SelectAlly/btnEnter").SendMessage("OnClick");
 		RunUntilPlaySceneIsReady();
 		Assert.True(GameDataManager.Instance.GetArenaInfo().isFriendship);
@@ -567,13 +530,13 @@ public class PvpJobsTests : IDisposable
 	{
 		User me = LogIn("pvp-selector", u => u.LastDungeonID = 900000);
 		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
-		TapLobby("OnClickRaid");
+		TapTown("btnRaid");
 		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
 		Assert.Equal("SelectMode", select.state.GetActive().name);
 		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
 		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
 		Assert.True(select.uiSingleRaid.gameObject.activeSelf);
-		Invoke(select.uiSingleRaid, "OnClickChallenge", select.uiSingleRaid.gameObject);
+		select.uiSingleRaid.transform.Find("btnChallenge").SendMessage("OnClick");
 		RunUntilPlaySceneIsReady();
 		Assert.Equal(1, me.AreaEntries[700100].EnterCount);
 		UIRaidMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain");
@@ -587,7 +550,7 @@ public class PvpJobsTests : IDisposable
 	public void RaidSelectionKeepsAUsedUpSingleRaidClosed()
 	{
 		LogIn("pvp-used-up", u => { u.LastDungeonID = 900000; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
-		TapLobby("OnClickRaid");
+		TapTown("btnRaid");
 		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
 		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
 		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
@@ -601,7 +564,7 @@ public class PvpJobsTests : IDisposable
 	public void ArenaRewardsListTheSeasonTitlesFromTheHighest()
 	{
 		LogIn("pvp-rewarded", u => u.LastDungeonID = 900000);
-		TapLobby("OnClickArena");
+		TapTown("btnArena");
 		Transform arena = UIWindowManager.Instance.GetUIWindow("Arena").transform;
 		Tap(arena.Find("btnReward"));
 		Tap(arena.Find("Popup/Reward/Tab/btnSeasonReward"));

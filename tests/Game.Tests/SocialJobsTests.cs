@@ -294,8 +294,9 @@ public class SocialJobsTests : IDisposable
 		Assert.Contains(Me.Key, friend.Recommended);
 	}
 
-	// Chat: the lobby's chat client is in a channel of the chat server; a message it sends reaches
-	// another client of that channel (the game's own chat client class).
+	// Chat: the lobby's chat client is in a channel of the chat server; a line typed into the chat
+	// window's input reaches another client of that channel (the game's own chat client class) and
+	// is shown in the window's list.
 	[Fact]
 	public void ChatMessageReachesAnotherClient()
 	{
@@ -318,9 +319,15 @@ public class SocialJobsTests : IDisposable
 		try
 		{
 			Assert.True(RunFrames(() => { other.Update(); return entered == NetworkManager.ChatInterface.ChannelNo; }), "the other client did not enter the channel");
-			Assert.True(NetworkManager.ChatInterface.SendMessage("hello"));
+			GameObject.Find("TopMenu/btnChat").SendMessage("OnClick");
+			UIChatting chat = Root.Instance.CommonUIManager.GetControlGameObject("Chatting").GetComponent<UIChatting>();
+			chat.channelChatInput.SendMessage("OnSelect", true);
+			chat.channelChatInput.SendMessage("OnInput", "hello\n");
 			Assert.True(RunFrames(() => { other.Update(); return heard.Count > 0; }), "the message did not come");
 			Assert.Equal(string.Join("/", Protocol.ChatMessageType.Normal, Client.Key, Client.ArenaTitle + "|" + Client.Nickname, "hello"), heard[0]);
+			Assert.True(RunFrames(() => chat.channelChatList.GetComponentsInChildren<UILabel>().Any(label => label.text.Contains("hello"))), "the message is not shown");
+			chat.transform.Find("Tab/btnGuild").SendMessage("OnClick");
+			Assert.Equal("GuildChatting", chat.uiState.GetActive().name);
 		}
 		finally
 		{

@@ -89,7 +89,8 @@ public class UISlider : MonoBehaviour
 
 /// <summary>
 /// A text field shown through its label (defaultText while empty). Typed characters arrive as
-/// OnInput while selected; a line break submits the text to onSubmit.
+/// OnInput while selected; a line break submits the text to onSubmit and sends functionName to
+/// eventReceiver with it.
 /// </summary>
 public class UIInput : MonoBehaviour
 {
@@ -97,6 +98,8 @@ public class UIInput : MonoBehaviour
 
 	public UILabel label;
 	public OnSubmit onSubmit;
+	public GameObject eventReceiver;
+	public string functionName = "OnSubmit";
 	public bool selected = false;
 
 	string mText = "";
@@ -146,6 +149,8 @@ public class UIInput : MonoBehaviour
 			{
 				UpdateLabel();
 				if (onSubmit != null) onSubmit(mText);
+				if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+					eventReceiver.SendMessage(functionName, mText, SendMessageOptions.DontRequireReceiver);
 				return;
 			}
 			else mText += c;
