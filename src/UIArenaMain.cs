@@ -390,6 +390,7 @@ public class UIArenaMain : UIManager
 	void OnStartBattle(GameObject go)
 	{
 		Messenger.Broadcast("OnStartBattle", MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger.Broadcast("OnStartPlayArena", MessengerMode.DONT_REQUIRE_LISTENER);
 
 		arenaState.SetActive("03.Play");
 

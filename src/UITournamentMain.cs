@@ -355,6 +355,7 @@ public class UITournamentMain : UIManager
 	void OnStartBattle(GameObject go)
 	{
 		Messenger.Broadcast("OnStartBattle", MessengerMode.DONT_REQUIRE_LISTENER);		
+		Messenger.Broadcast("OnStartPlayTournament", MessengerMode.DONT_REQUIRE_LISTENER);
 		
 		// The countdown starts only once the play state is shown, so the ready and start sequences
 		// use no battle time.

@@ -298,6 +298,7 @@ public class UITreasureMain : UIManager
 	private void OnStartBattle(GameObject go)
 	{
 		Messenger.Broadcast("OnStartBattle", MessengerMode.DONT_REQUIRE_LISTENER);
+		Messenger.Broadcast("OnStartPlayTreasure", MessengerMode.DONT_REQUIRE_LISTENER);
 		arenaState.SetActive("03.Play");
 
 		OnStartLimitTime();

@@ -19,7 +19,8 @@ namespace GamePlayer
 	/// gets that object's component of the field's type), "@./path" one below the line's object;
 	/// "@a,@b" fills an array; a plain class (a serializable one, as TestPlayBattle.ActorInfo) is
 	/// written "field:value;field:value"; "field.2.part=value" sets a part of the third item of an
-	/// array of such classes, "field.part=value" a part of one; other values are
+	/// array of such classes, "field.part=value" a part of one; an asset (an animation clip) is
+	/// written as a plain class, by its fields or properties; other values are
 	/// numbers, true/false, enum member names or text. A type named twice on a line adds a second
 	/// component of it (two click handlers on a button). '#' starts a comment line. The roots are
 	/// switched on after the whole scene is built, so Awake and OnEnable see it complete.
@@ -245,16 +246,20 @@ namespace GamePlayer
 					return go.transform;
 				return go.GetComponent(type);
 			}
-			if (type.IsClass && type != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(type))
+			if (type.IsClass && type != typeof(string) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
 			{
 				object item = Activator.CreateInstance(type);
 				foreach (string part in value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					int colon = part.IndexOf(':');
 					FieldInfo field = colon > 0 ? type.GetField(part.Substring(0, colon)) : null;
-					if (field == null)
+					PropertyInfo property = colon > 0 && field == null ? type.GetProperty(part.Substring(0, colon)) : null;
+					if (field != null)
+						field.SetValue(item, Parse(field.FieldType, part.Substring(colon + 1), objects, file));
+					else if (property != null)
+						property.SetValue(item, Parse(property.PropertyType, part.Substring(colon + 1), objects, file));
+					else
 						throw new InvalidDataException(string.Format("{0}: {1} has no field {2}", file, type.Name, part));
-					field.SetValue(item, Parse(field.FieldType, part.Substring(colon + 1), objects, file));
 				}
 				return item;
 			}

@@ -37,6 +37,7 @@ namespace GamePlayer
 			AdventureScenes.Register();
 			PvpScenes.Register();
 			GuildScenes.Register();
+			Art.Register();
 		}
 
 		/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for Unity's legacy Animation: states keep time, wrap and stop; no bones move (the engine is not available here).
+// Stand-in for Unity's legacy Animation: states keep time, wrap and stop, and send their clips' events; no bones move (the engine is not available here).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -8,6 +8,14 @@ namespace UnityEngine
 	{
 		public float length { get; set; }
 		public WrapMode wrapMode { get; set; }
+		public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+	}
+
+	// A function called by name when the playing clip passes time.
+	public sealed class AnimationEvent
+	{
+		public string functionName { get; set; }
+		public float time { get; set; }
 	}
 
 	public sealed class AnimationState
@@ -110,13 +118,6 @@ namespace UnityEngine
 			return s == null ? null : s.clip;
 		}
 
-		// For the start program: gives the animation a state named newName.
-		public void AddClip(AnimationClip clip, string newName)
-		{
-			States.RemoveAll(s => s.name == newName);
-			States.Add(new AnimationState(clip, newName));
-		}
-
 		public bool Play()
 		{
 			return m_Clip != null && Play(m_Clip.name);
@@ -198,11 +199,26 @@ namespace UnityEngine
 			return States.ToArray().GetEnumerator();
 		}
 
-		internal override void EngineAwake()
+		// The default clip plays from its start each time the animation is enabled.
+		internal override void EngineEnable()
 		{
 			if (m_PlayAutomatically && m_Clip != null)
 			{
+				Stop();
 				Play();
+			}
+		}
+
+		// The events from time on to until go to the scripts of this object and of the objects
+		// above it (the screen whose part this animates).
+		private void SendEvents(AnimationClip clip, float time, float until)
+		{
+			foreach (AnimationEvent e in clip == null ? new AnimationEvent[0] : clip.events)
+			{
+				if (e.time >= time && e.time < until)
+				{
+					gameObject.SendMessageUpwards(e.functionName, SendMessageOptions.DontRequireReceiver);
+				}
 			}
 		}
 
@@ -219,7 +235,9 @@ namespace UnityEngine
 				{
 					continue;
 				}
+				float time = s.time;
 				s.time += deltaTime * s.speed;
+				SendEvents(s.clip, time, s.time >= s.length ? float.MaxValue : s.time);
 				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : (m_WrapMode != WrapMode.Default ? m_WrapMode : (s.clip != null ? s.clip.wrapMode : WrapMode.Default));
 				if (s.time >= s.length)
 				{

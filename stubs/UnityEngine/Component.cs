@@ -142,5 +142,10 @@ namespace UnityEngine
 		{
 			get { return enabledState; }
 		}
+
+		// Called each time an engine behaviour (an animation) is enabled with its object active.
+		internal virtual void EngineEnable()
+		{
+		}
 	}
 }

@@ -305,6 +305,10 @@ namespace UnityEngine
 						pendingStart.Add(mb);
 					}
 				}
+				else
+				{
+					b.EngineEnable();
+				}
 			}
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources: files under <dataPath>/Resources, else a blank placeholder of the asked type (the engine is not available here).
+// Stand-in for Unity's Resources: files under <dataPath>/Resources, the player's stand-in art, else a blank placeholder of the asked type (the engine is not available here).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,9 +28,31 @@ namespace UnityEngine
 			{
 				return asset;
 			}
-			asset = LoadFile(path, systemTypeInstance) ?? Placeholder(path, systemTypeInstance);
+			asset = LoadFile(path, systemTypeInstance) ?? LoadArt(path, systemTypeInstance) ?? Placeholder(path, systemTypeInstance);
 			loaded[key] = asset;
 			return asset;
+		}
+
+		// The player's stand-in art: the prefab for a path, built with its root inactive (so none
+		// of it has woken), or null where there is none.
+		public static Func<string, GameObject> Art;
+
+		// The built prefab becomes a template outside the scene, named after its path.
+		private static Object LoadArt(string path, Type type)
+		{
+			GameObject built = Art == null || !(type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) ? null : Art(path);
+			if (built == null)
+			{
+				return null;
+			}
+			foreach (Transform t in built.transform.SelfAndDescendants())
+			{
+				t.gameObject.isAsset = true;
+				EngineLoop.objects.Remove(t.gameObject);
+			}
+			built.m_ActiveSelf = true;
+			built.name = Path.GetFileName(path);
+			return typeof(Component).IsAssignableFrom(type) ? (Object)built.GetComponent(type) : built;
 		}
 
 		private static Object LoadFile(string path, Type type)

@@ -26,19 +26,7 @@ public class AdventureJobsTests : IDisposable
 		EngineLoop.Reset();
 		// No hot time runs on (a dungeon buff would offer automatic play to later tests).
 		HotTime.Sync(new System.Collections.ArrayList());
-		// The art goes back to blank placeholders, as later tests find it.
-		foreach (string path in ArtPaths)
-			UnityEngine.Object.DestroyImmediate(Resources.Load(path), true);
 	}
-
-	static readonly string[] ArtPaths =
-	{
-		PathDefine.BATTLE + "BattleActor", "Prefab/Character/None/TestFighter",
-		"Prefab/Character/Human/Human_Rachel01", "Prefab/Character/Human/Human_Baraka01", "Prefab/Character/Goblin/Goblin_Warrior01", "Prefab/Character/Goblin/Goblin_Boss01",
-		"Prefab/Effect/UI/Eff_DamageAmountUI", "Prefab/Effect/UI/Eff_DamageAmountCriticalUI", "Prefab/Effect/UI/Eff_DamageAmountSkillUI",
-		"Prefab/Effect/Play/Eff_DropItem", "Prefab/Effect/Play/Eff_DropGold", "Prefab/Effect/UI/Eff_DropItemUI", "Prefab/Effect/UI/Eff_DropGoldUI",
-		"Prefab/Dungeon/DungeonActor", "Prefab/Dungeon/DungeonMonster", "Prefab/Dungeon/Block/Tile_Stone01", "Prefab/Dungeon/Prop/Prop_Monster01", "Prefab/Dungeon/Prop/Prop_Clear01", "Prefab/UI/Emoticon",
-	};
 
 	internal User ToLobby()
 	{
@@ -95,46 +83,6 @@ DungeonEvent/View                       XSUIState
 DungeonEvent/View/Lobby -
 DungeonEvent/View/Detail -";
 
-	// The fighters' art (BattleTests' fighter) at the deck's and the goblin's prefab paths, and
-	// the drops a fallen monster leaves.
-	internal static void BuildArt()
-	{
-		BattleTests.BuildPrefabs();
-		foreach (string model in new[] { "Human/Human_Rachel01", "Human/Human_Baraka01", "Goblin/Goblin_Warrior01", "Goblin/Goblin_Boss01" })
-			BattleTests.BuildModel("Prefab/Character/" + model);
-		foreach (string drop in new[] { "Eff_DropItem", "Eff_DropGold" })
-		{
-			((GameObject)Resources.Load("Prefab/Effect/Play/" + drop)).AddComponent<DropBattleItem>();
-			// The copy that flies to the HUD's counters.
-			GameObject flying = (GameObject)Resources.Load("Prefab/Effect/UI/" + drop + "UI");
-			flying.AddComponent<TweenPosition>();
-			flying.AddComponent<UIButtonActivateMessage>();
-		}
-	}
-
-	static GameObject playedPhase;
-
-	// The HUD's phase animations: each phase, once shown, sends the HUD what its animation ends
-	// with. The camera walk between waves moves the allies on, releases the focus on the next
-	// wave and readies the start.
-	internal static void PlayHud()
-	{
-		UIBattleMain hud = UIWindowManager.Instance == null ? null : UIWindowManager.Instance.GetUIWindowComponent<UIBattleMain>("BattleMain");
-		GameObject phase = hud == null || !hud.gameObject.activeInHierarchy ? null : hud.battleState.GetActive();
-		if (phase == null || phase == playedPhase)
-			return;
-		playedPhase = phase;
-		string[] messages = null;
-		switch (phase.name)
-		{
-		case "01.Ready": messages = new[] { "OnEnableBattleSystem", "OnReadyStartBattle" }; break;
-		case "02.CameraWalk": messages = new[] { "OnAllyMoveToPoint", "OnReleaseFocus", "OnReadyStartBattle" }; break;
-		case "03.StartBattle": messages = new[] { "OnStartBattle" }; break;
-		}
-		foreach (string message in messages ?? new string[0])
-			hud.SendMessage(message, phase);
-	}
-
 	static bool InBattleScene()
 	{
 		return Application.loadedLevelName == "10.PlayWaveBattle";
@@ -143,7 +91,7 @@ DungeonEvent/View/Detail -";
 	// Runs the wave battle to its win: the HUD's phases play until the result cards come up.
 	internal void WinTheBattle()
 	{
-		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return UIWindowManager.Instance.IsShow("RewardShellGame"); }, 30 * 60));
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("RewardShellGame"), 30 * 60));
 	}
 
 	// The cards: the ready animation ends, a chest is picked, its opening ends, the pick is
@@ -174,7 +122,6 @@ DungeonEvent/View/Detail -";
 	public void StageIsEnteredWonAndCleared()
 	{
 		User user = ToLobby();
-		BuildArt();
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
 		ally.OnQuickStart();
@@ -201,70 +148,6 @@ DungeonEvent/View/Detail -";
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
 	}
 
-	// The dungeon map's art: the walker with its shadow, the monster, the emoticon over their
-	// heads, and the tile and props whose Collision child takes the player's taps (the monster's
-	// prop with the spot it stands on and its shadow).
-	static void BuildDungeonArt()
-	{
-		GameObject walker = (GameObject)Resources.Load("Prefab/Dungeon/DungeonActor");
-		ArtChild(walker, "Resize");
-		ArtChild(walker, "Eff_Shadow");
-		ArtChild((GameObject)Resources.Load("Prefab/Dungeon/DungeonMonster"), "Resize");
-		GameObject emoticon = (GameObject)Resources.Load("Prefab/UI/Emoticon");
-		UIEmoticon face = emoticon.AddComponent<UIEmoticon>();
-		face.imgEmotion = ArtChild(emoticon, "imgEmotion").AddComponent<UISprite>();
-		face.state = ArtChild(emoticon, "State").AddComponent<XSUIState>();
-		ArtChild(face.state.gameObject, "None");
-		foreach (string part in new[] { "Block/Tile_Stone01", "Prop/Prop_Monster01", "Prop/Prop_Clear01" })
-		{
-			GameObject collision = ArtChild((GameObject)Resources.Load("Prefab/Dungeon/" + part), "Collision");
-			collision.AddComponent<BoxCollider>();
-			collision.AddComponent<UIButtonMessage>();
-		}
-		// The tile's show and hide animations: each plays a moment and reports its end.
-		GameObject trigger = ArtChild((GameObject)Resources.Load("Prefab/Dungeon/Block/Tile_Stone01"), "Trigger");
-		ArtChild(trigger, "Enable");
-		foreach (string name in new[] { "Show", "Hide" })
-		{
-			GameObject animation = ArtChild(trigger, name);
-			Script_ObjectActiveSet play = animation.AddComponent<Script_ObjectActiveSet>();
-			play.finishDelay = 0.3f;
-			play.DisableAtFinish = true;
-			animation.SetActive(false);
-		}
-		GameObject monsterProp = (GameObject)Resources.Load("Prefab/Dungeon/Prop/Prop_Monster01");
-		ArtChild(monsterProp, "Tween");
-		ArtChild(monsterProp, "Eff_Shadow");
-	}
-
-	static GameObject ArtChild(GameObject parent, string name)
-	{
-		GameObject child = (GameObject)Resources.Load("AdventureJobsTests/" + parent.name + "/" + name);
-		child.transform.parent = parent.transform;
-		return child;
-	}
-
-	// The HUD of the map's battles: each phase, once shown, sends the HUD what its animation ends
-	// with; the victory's returns the party to the map.
-	void PlayDungeonHud()
-	{
-		UIDungeonBattleMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonBattleMain>("DungeonBattleMain");
-		GameObject phase = hud == null || !hud.gameObject.activeSelf ? null : hud.battleState.GetActive();
-		if (phase == null || phase == playedPhase)
-			return;
-		playedPhase = phase;
-		string[] messages = null;
-		switch (phase.name)
-		{
-		case "01.Ready": messages = new[] { "OnEnableBattleSystem", "OnReadyStartBattle" }; break;
-		case "02.StartBattle": messages = new[] { "OnStartBattle" }; break;
-		case "Victory": messages = new[] { "OnReturnDungeon" }; break;
-		}
-		// The ready phase's tween reports its own end (UIDungeonBattleMain.OnReadyStartBattle).
-		foreach (string message in messages ?? new string[0])
-			hud.SendMessage(message, message == "OnReadyStartBattle" ? null : phase);
-	}
-
 	// Job 6, the dungeon map: the stage's entry downloads its dungeon file and loads the map; the
 	// party walks the blocks to the monster, wins its battle, which opens the clear block, and the
 	// clear block's prop ends the run with the clear's result.
@@ -272,8 +155,6 @@ DungeonEvent/View/Detail -";
 	public void DungeonMapIsWalkedFoughtAndCleared()
 	{
 		User user = ToLobby();
-		BuildArt();
-		BuildDungeonArt();
 		TapEnterOnTheMapStage();
 		// The download asks first (a mobile network warning); the player confirms.
 		Assert.True(EngineLoop.RunUntil(() => Box().gameObject.activeSelf, 300));
@@ -291,7 +172,7 @@ DungeonEvent/View/Detail -";
 		map.GetBlockByID(3).transform.Find("Tile_Stone01/Collision").gameObject.SendMessage("OnClick");
 		Play play = UnityEngine.Object.FindObjectOfType<Play>();
 		Assert.True(EngineLoop.RunUntil(() => play.GetCurrentState() == Play.EPlayState.Battle, 30 * 60));
-		Assert.True(EngineLoop.RunUntil(() => { PlayDungeonHud(); return play.GetCurrentState() == Play.EPlayState.Dungeon; }, 30 * 60));
+		Assert.True(EngineLoop.RunUntil(() => play.GetCurrentState() == Play.EPlayState.Dungeon, 30 * 60));
 		Assert.True(map.GetBlockByID(4).isOpened);
 
 		map.GetBlockByID(4).transform.Find("Prop_Clear01/Collision").gameObject.SendMessage("OnClick");
@@ -322,8 +203,6 @@ DungeonEvent/View/Detail -";
 	public void DownloadedDungeonFileIsUsedAgain()
 	{
 		ToLobby();
-		BuildArt();
-		BuildDungeonArt();
 		File.Copy(Path.Combine(host.Server.DataDirectory, "patch", "dungeon", "E_PD_01_02_2_3.bytes"), Path.Combine(Application.persistentDataPath, "E_PD_01_02_2_3.bytes"));
 		TapEnterOnTheMapStage();
 		Assert.True(EngineLoop.RunUntil(() => DungeonSystem.Instance != null && DungeonSystem.Instance.IsPlayable(), 600));
@@ -346,7 +225,6 @@ DungeonEvent/View/Detail -";
 	public void StageIsReachedThroughTheSelectScreens()
 	{
 		User user = ToLobby();
-		BuildArt();
 		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
 		UISelectWorld world = UIWindowManager.Instance.GetUIWindowComponent<UISelectWorld>("SelectWorld");
 		Assert.True(world.gameObject.activeSelf);
@@ -434,7 +312,6 @@ DungeonEvent/View/Detail -";
 	public void DungeonHotTimeOpensTheAllyScreen()
 	{
 		User user = ToLobby();
-		BuildArt();
 		string later = TimeHelper.GetServerCurrentTime().AddHours(2).ToString(Api.TimeFormat);
 		host.Server.Api.Chat.Events = "[" + Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "]";
 		NetworkManager.ChatInterface.SendKeepAlive();
@@ -498,7 +375,6 @@ DungeonEvent/View/Detail -";
 	public void TutorialPlayerFightsTheStagesTutorialCopy()
 	{
 		User user = ToLobby();
-		BuildArt();
 		Root.Instance.UserInfo.TutorialPoint = 5;
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
@@ -519,7 +395,6 @@ DungeonEvent/View/Detail -";
 	public void DailyDungeonCountsItsEntries()
 	{
 		User user = ToLobby();
-		BuildArt();
 		LoadWindows(DailyDungeon);
 		UIDailyDungeon daily = UIWindowManager.Instance.GetUIWindowComponent<UIDailyDungeon>("DailyDungeon");
 		daily.gameObject.SetActive(true);
@@ -619,7 +494,6 @@ DungeonEvent/View/Detail -";
 	public void SpecialEventDungeonIsClearedOnceAnEvent()
 	{
 		User user = ToLobby();
-		BuildArt();
 		LoadWindows(DungeonEvent);
 		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
 		events.gameObject.SetActive(true);
@@ -661,7 +535,6 @@ DungeonEvent/View/Detail -";
 	public void ReplayOfAnEarlierStageKeepsTheFurthestStage()
 	{
 		User user = ToLobby();
-		BuildArt();
 		user.LastDungeonID = 800003;
 		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800003);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
@@ -681,12 +554,11 @@ DungeonEvent/View/Detail -";
 	public void LostBattleEndsTheRunWithoutReward()
 	{
 		User user = ToLobby();
-		BuildArt();
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800004);
 		ally.OnQuickStart();
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
-		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return UIWindowManager.Instance.IsShow("BattleDefeat"); }, 30 * 60));
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleDefeat"), 30 * 60));
 		Assert.Equal(800004u, user.PlayingDungeonID);
 
 		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickHome");
@@ -706,12 +578,11 @@ DungeonEvent/View/Detail -";
 	public void LostBattleIsContinuedWithTheAlliesRevived()
 	{
 		User user = ToLobby();
-		BuildArt();
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800004);
 		ally.OnQuickStart();
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
-		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return UIWindowManager.Instance.IsShow("BattleDefeat"); }, 30 * 60));
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleDefeat"), 30 * 60));
 
 		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickContinue");
 		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonService.continueDungeon") && !UIWindowManager.Instance.IsShow("BattleDefeat"), 300));

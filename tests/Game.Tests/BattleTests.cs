@@ -7,8 +7,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Battles run through the game's battle system: fighters from a small actor table, their art
-/// built as prefabs, and the engine stand-in's frame loop driving the fight to its end.
+/// Battles run through the game's battle system: fighters from a small actor table, the Player's
+/// art, and the engine stand-in's frame loop driving the fight to its end.
 /// </summary>
 public class BattleTests : IDisposable
 {
@@ -16,9 +16,6 @@ public class BattleTests : IDisposable
 	const string FOE = "PROLOGUE_BARAKA";
 	const string FOE2 = "PROLOGUE_RACHEL";
 	const string PREFAB = "TestFighter";
-
-	// One clip whose name holds every animation name, so each animation finds it; it lasts 0.5 s.
-	const string CLIP = "IdleAttackIdleRunWalkAttack1DamageNormalDeadWinStandupDodgeBlockKnockback";
 
 	readonly List<bool> battleEnds = new List<bool>();
 
@@ -32,7 +29,7 @@ public class BattleTests : IDisposable
 		GameDataManager.Instance.GetPlayRecordInfo().Reset();
 		new GameObject("GUI").AddComponent<PathologicalGames.SpawnPool>();
 		new GameObject("Battle").AddComponent<PathologicalGames.SpawnPool>();
-		BuildPrefabs();
+		GamePlayer.Art.Register();
 		Messenger<bool>.AddListener("OnBattleEnd", OnBattleEnd);
 	}
 
@@ -159,74 +156,6 @@ public class BattleTests : IDisposable
 	#endregion
 
 	#region Art
-
-	// Resources hands out one template per path; filling it makes it the prefab the game loads.
-	static GameObject Asset(string path)
-	{
-		return (GameObject)Resources.Load(path);
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = Asset("BattleTests/" + parent.name + "/" + name);
-		child.transform.parent = parent.transform;
-		return child;
-	}
-
-	internal static void BuildPrefabs()
-	{
-		GameObject wrapper = Asset(PathDefine.BATTLE + "BattleActor");
-		if (wrapper.transform.childCount > 0)
-		{
-			return;
-		}
-		Child(wrapper, "Scale Factor");
-		Child(wrapper, "Resize");
-		BuildModel("Prefab/Character/" + (ERace)0 + "/" + PREFAB);
-
-		// The damage numbers a hit, a critical hit and a skill show.
-		foreach (string name in new string[] { "Eff_DamageAmountUI", "Eff_DamageAmountCriticalUI", "Eff_DamageAmountSkillUI" })
-		{
-			GameObject number = Asset("Prefab/Effect/UI/" + name);
-			GameObject label = Child(number, "Label");
-			PrintNumber print = number.AddComponent<PrintNumber>();
-			print.label = label.AddComponent<UILabel>();
-			print.label.font = Child(number, "Font").AddComponent<UIFont>();
-			number.AddComponent<SetWorldToScreenPoint>();
-		}
-	}
-
-	// A fighter's art at its prefab path: sockets, one clip for every animation, a hit at 0.1 s.
-	internal static void BuildModel(string path)
-	{
-		GameObject model = Asset(path);
-		if (model.transform.childCount > 0)
-		{
-			return;
-		}
-		foreach (string socket in new string[] { "Low", "Mid", "High", "Attack", "WeaponL", "WeaponR" })
-		{
-			Child(model, "Socket " + socket);
-		}
-		GameObject moveBox = Child(model, "MoveBox");
-		moveBox.AddComponent<Animation>();
-		AnimationClip clip = new AnimationClip();
-		clip.name = CLIP;
-		clip.length = 0.5f;
-		model.AddComponent<Animation>().clip = clip;
-		AnimationPlayer player = model.AddComponent<AnimationPlayer>();
-		player.activeSkillAnimations = new AnimationClip[0];
-		player.jumpAnimations = new AnimationClip[0];
-		player.enableGameObjectOnPlay = new GameObject[0];
-		player.disableGameObjectOnPlay = new GameObject[0];
-		player.moveBox = moveBox.AddComponent<MoveBox>();
-		XSAnimationEvent hit = model.AddComponent<XSAnimationEvent>();
-		hit.eventName = ECharAnimation.Attack1;
-		hit.type = EventFrameType.Hit;
-		hit.time = 0.1f;
-		hit.value = string.Empty;
-		model.AddComponent<UIFaceAnimation>();
-	}
 
 	// The battle system with its cameras, as the battle scene holds them.
 	static T NewBattleSystem<T>() where T : BattleSystem

@@ -36,7 +36,6 @@ public class GuildJobsTests : IDisposable
 
 	public void Dispose()
 	{
-		PvpArt.Clear();
 		if (host != null)
 			host.Stop();
 		EngineLoop.Reset();
@@ -395,30 +394,13 @@ public class GuildJobsTests : IDisposable
 		Messenger.RemoveListener("OnLoadedSceneObject", onLoaded);
 	}
 
-	GameObject playedPhase;
-
 	/// <summary>
-	/// The siege battle, fought as its scene plays it: each phase of the siege HUD, once shown,
-	/// sends the HUD what its animation ends with, until the result comes up.
+	/// The siege battle, fought as its scene plays it, until the result comes up.
 	/// </summary>
 	void FightSiege()
 	{
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlaySiegeBattle", 300));
-		Assert.True(EngineLoop.RunUntil(() =>
-		{
-			UISiegeMain hud = UIWindowManager.Instance.GetUIWindowComponent<UISiegeMain>("SiegeMain");
-			GameObject phase = hud == null ? null : hud.battleState.GetActive();
-			if (phase != null && phase != playedPhase)
-			{
-				playedPhase = phase;
-				string[] messages = phase.name == "01.Ready" ? new[] { "OnEnableBattleSystem", "OnReadyStartBattle" }
-					: phase.name == "02.CameraWalk" ? new[] { "OnAllyMoveToPoint", "OnReleaseFocus", "OnReadyStartBattle" }
-					: phase.name == "03.StartBattle" ? new[] { "OnStartBattle" } : new string[0];
-				foreach (string message in messages)
-					hud.SendMessage(message, phase);
-			}
-			return UIWindowManager.Instance.IsShow("SiegeResult");
-		}, 30 * 60));
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("SiegeResult"), 30 * 60));
 		Settle();
 	}
 
@@ -438,7 +420,6 @@ public class GuildJobsTests : IDisposable
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		uint master = Root.Instance.UserInfo.Key;
-		PvpArt.BuildArt();
 		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
 		BattleInfo battle = GameDataManager.Instance.GetBattleInfo();
 		Assert.Equal(DataDungeon.GetIDByEnumID(Today("GUILD_")), battle.ID);
@@ -484,21 +465,17 @@ public class GuildJobsTests : IDisposable
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
-		PvpArt.BuildArt();
 		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
 		RaidInfo raid = GameDataManager.Instance.GetRaidInfo();
 		Assert.Equal(RaidInfo.Mode.Guild, raid.mode);
 		Assert.Equal((int)DataDungeon.GetIDByEnumID(Today("G_RAID_")), raid.dungeonID);
 		Assert.Equal(Root.Instance.UserInfo.characterList[0].Key, BattleSystem.Instance.allyList[0].GetCharInfo().Key);
 
-		// The raid screen's ready phase, as its animation sends it, then the fight until the boss
-		// has lost some hp; the screen's exit in a guild raid opens the result, which sends the damage.
+		// The raid screen's ready phase plays and starts the fight, until the boss has lost some
+		// hp; the screen's exit in a guild raid opens the result, which sends the damage.
 		UIRaidMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain");
-		Assert.Equal("01.Ready", hud.raidState.GetActive().name);
 		Assert.True(hud.goScore.activeSelf);
-		foreach (string message in new[] { "OnEnableBattleSystem", "OnAllyMoveToPoint", "OnShowRaidMonster", "OnStartBattle" })
-			hud.SendMessage(message, hud.raidState.GetActive());
-		Assert.Equal("03.Play", hud.raidState.GetActive().name);
+		Assert.True(EngineLoop.RunUntil(() => hud.raidState.GetActive().name == "03.Play", 300));
 		BattleActor boss = BattleSystem.Instance.enemyList[0];
 		Assert.True(EngineLoop.RunUntil(() => boss.hp < boss.maxHp, 30 * 60));
 		int dealt = boss.maxHp - boss.hp;

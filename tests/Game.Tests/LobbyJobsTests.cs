@@ -166,7 +166,6 @@ public class LobbyJobsTests : IDisposable
 	{
 		adventure = new AdventureJobsTests();
 		user = adventure.ToLobby();
-		AdventureJobsTests.BuildArt();
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
 		ally.OnQuickStart();

@@ -44,7 +44,6 @@ public class MiscJobsTests : IDisposable
 	{
 		// A new run of the game: its first lobby shows the banner and the notices.
 		Root.IsFirstEnterToLobby = true;
-		EmoticonPrefab();
 		host = GameHost.Start();
 		host.Server.Log = line => { lock (serverLog) serverLog.Add(line); };
 		if (setup != null)
@@ -135,31 +134,6 @@ public class MiscJobsTests : IDisposable
 		return state;
 	}
 
-	// The emoticon a hero frame hangs on a hero's model (Prefab/UI/Emoticon), as PvpArt builds it.
-	static void EmoticonPrefab()
-	{
-		GameObject emoticon = (GameObject)Resources.Load("Prefab/UI/Emoticon");
-		if (emoticon.GetComponent<UIEmoticon>() != null)
-			return;
-		UIEmoticon face = emoticon.AddComponent<UIEmoticon>();
-		face.imgEmotion = Child("imgEmotion", emoticon).AddComponent<UISprite>();
-		face.state = States(Child("State", emoticon), "None", "Show");
-		face.state.transform.Find("Show").gameObject.AddComponent<AutoDeactiveTime>();
-	}
-
-	// The speaker's portrait prefab (Prefab/UI/Portrait_NAME): its active and emotion states.
-	static void PortraitPrefab(string speaker)
-	{
-		GameObject prefab = (GameObject)Resources.Load("Prefab/UI/Portrait_" + speaker);
-		if (prefab.GetComponent<UICharacterPortrait>() != null)
-		{
-			return;
-		}
-		UICharacterPortrait portrait = prefab.AddComponent<UICharacterPortrait>();
-		portrait.activeState = States(Child("Active", prefab), "Active", "Deactive");
-		portrait.emotionState = States(Child("Emotion", prefab), Enum.GetNames(typeof(EPortraitEmotion)));
-	}
-
 	#region Story rules
 
 	// A script in a language other than Korean or English takes only its text from that language:
@@ -171,8 +145,7 @@ public class MiscJobsTests : IDisposable
 		Root.Instance.buildSettings.languageType = BuildSettings.LanguageType.ja;
 		LoadScripts("TUTORIAL_BATTLESCRIPT_START00", "L_Rera:!어서 와{Rera_01};R_Baraka:좋아", "L_Rera:ようこそ;R_Baraka:よし",
 			"TUTORIAL_BATTLESCRIPT_END00", "L_Rera:하나;L_Rera:둘", "L_Rera:ひとつ");
-		PortraitPrefab("Rera");
-		PortraitPrefab("Baraka");
+		Art.Register();
 
 		GameObject go = new GameObject("UIPortraitScript");
 		UIPortraitScript script = go.AddComponent<UIPortraitScript>();
@@ -469,9 +442,6 @@ public class MiscJobsTests : IDisposable
 			new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;
 			NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ConfigUrl;
 			Scenes.Register();
-			BattleTests.BuildPrefabs();
-			BattleTests.BuildModel("Prefab/Character/Human/Human_Rachel01");
-			BattleTests.BuildModel("Prefab/Character/Human/Human_Baraka01");
 
 			GameObject go = new GameObject("Simulator");
 			go.SetActive(false);

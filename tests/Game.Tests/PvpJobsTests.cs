@@ -40,7 +40,6 @@ public class PvpJobsTests : IDisposable
 	public void Dispose()
 	{
 		server.Stop();
-		PvpArt.Clear();
 		DatabaseHelper.UnloadDatabase();
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
@@ -75,7 +74,6 @@ public class PvpJobsTests : IDisposable
 			}, "LoginService.login", 1, channelUser);
 		}, "GlobalService.getEnvironmentInfos");
 		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("DungeonService.getMyClearedDungeonIDs") && NetworkManager.Instance.IsEmptyRequest(), 2000));
-		PvpArt.BuildArt();
 		return account.User;
 	}
 
@@ -125,13 +123,20 @@ public class PvpJobsTests : IDisposable
 		}
 	}
 
-	/// <summary>Runs frames while the battle of the current play scene fights, until it has ended.</summary>
+	/// <summary>Runs frames while the battle of the current play scene starts and fights, until it has ended.</summary>
 	static void FightToTheEnd()
 	{
+		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 10));
+		Assert.True(EngineLoop.RunUntil(() => !BattleSystem.Instance.IsPlayableBattle, 30 * 120));
+	}
+
+	/// <summary>The start a battle screen's animations send, sent here where the scene has no such screen yet.</summary>
+	static void StartByHand(string startPlay)
+	{
+		Messenger.Broadcast(startPlay);
 		Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
 		Messenger.Broadcast("OnReadyBattle", MessengerMode.DONT_REQUIRE_LISTENER);
 		Messenger.Broadcast("OnStartBattle", MessengerMode.DONT_REQUIRE_LISTENER);
-		Assert.True(EngineLoop.RunUntil(() => !BattleSystem.Instance.IsPlayableBattle, 30 * 120));
 	}
 
 	/// <summary>
@@ -243,7 +248,6 @@ public class PvpJobsTests : IDisposable
 		List<bool> ends = new List<bool>();
 		Callback<bool> onEnd = isWin => ends.Add(isWin);
 		Messenger<bool>.AddListener("OnArenaEnd", onEnd);
-		Messenger.Broadcast("OnStartPlayArena");
 		FightToTheEnd();
 		RunUntilIdle();
 		Messenger<bool>.RemoveListener("OnArenaEnd", onEnd);
@@ -306,8 +310,7 @@ public class PvpJobsTests : IDisposable
 			Assert.True(joiner.RunUntil(() => joiner.Link.Socket.IsConnected()));
 			joiner.Send(Protocol.Packet.EnterChannel, w => w.Write(joiner.ChannelID));
 			Assert.True(joiner.RunUntil(() => Application.loadedLevelName == "10.PlayRaid"));
-			// The play waits for both parties.
-			Assert.True(NetworkManager.BattleInterface.SendPlayBattle());
+			// The raid screen's ready phase asks for the play, which waits for both parties.
 			joiner.RunUntil(() => played, 30);
 			Assert.False(played);
 			joiner.Send(Protocol.Packet.PlayBattle, w => { });
@@ -386,10 +389,9 @@ public class PvpJobsTests : IDisposable
 		{
 			for (int round = 0; round < 2; round++)
 			{
-				if (round == 0)
-					Messenger.Broadcast("OnStartPlayTournament");
-				else
+				if (round > 0)
 					Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 5));
+				StartByHand("OnStartPlayTournament");
 				Assert.Equal(round, info.currentRound);
 				FightToTheEnd();
 			}
@@ -437,7 +439,7 @@ public class PvpJobsTests : IDisposable
 		Messenger<bool>.AddListener("OnTreasureEnd", onEnd);
 		try
 		{
-			Messenger.Broadcast("OnStartPlayTreasure");
+			StartByHand("OnStartPlayTreasure");
 			FightToTheEnd();
 			RunUntilIdle();
 		}
@@ -476,10 +478,6 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.IsAssignableFrom<BattleActorRaidMonster>(BattleSystem.Instance.enemyList[0]);
 
-		// The raid screen's ready sequence: the parties walk up, the boss shows, the fight starts.
-		Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
-		Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", 0f, MessengerMode.DONT_REQUIRE_LISTENER);
-		Messenger<string>.Broadcast("OnChangeRaidMonsterState", "Show", MessengerMode.DONT_REQUIRE_LISTENER);
 		FightToTheEnd();
 		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
 
@@ -542,7 +540,6 @@ public class PvpJobsTests : IDisposable
 		Messenger<bool>.AddListener("OnArenaEnd", onEnd);
 		try
 		{
-			Messenger.Broadcast("OnStartPlayArena");
 			FightToTheEnd();
 			RunUntilIdle();
 		}

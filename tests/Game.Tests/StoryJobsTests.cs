@@ -24,7 +24,6 @@ public class StoryJobsTests : IDisposable
 	{
 		if (host != null)
 			host.Stop();
-		PvpArt.Clear();
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
 	}
@@ -56,7 +55,6 @@ public class StoryJobsTests : IDisposable
 			return Application.loadedLevelName == "03.Openning";
 		}, 3000));
 		Assert.Null(Root.Instance.UserInfo);
-		BuildArt();
 
 		UISelectCharacter select = UIWindowManager.Instance.GetUIWindowComponent<UISelectCharacter>("SelectCharacter");
 		Click(select, "SaintWest");
@@ -83,7 +81,6 @@ public class StoryJobsTests : IDisposable
 		List<string> talks = new List<string>();
 		Assert.True(EngineLoop.RunUntil(() =>
 		{
-			AdventureJobsTests.PlayHud();
 			TapTalk(talks);
 			return GameHost.InLobby();
 		}, 60 * 60));
@@ -105,7 +102,6 @@ public class StoryJobsTests : IDisposable
 	{
 		Start();
 		Assert.True(host.RunToLobby(3000));
-		BuildArt();
 		UIScenario scenario = OpenScenarioTab();
 		Assert.Equal("SelectOn", scenario.scenarioState.GetActive().name);
 		Assert.Equal("888888", scenario.scenarioInven.lineList[0].go[0].name);
@@ -121,7 +117,6 @@ public class StoryJobsTests : IDisposable
 	{
 		Start(server => server.Accounts.StartLastDungeonID = 800006);
 		Assert.True(host.RunToLobby(3000));
-		BuildArt();
 		UIScenario scenario = OpenScenarioTab();
 		Item(scenario.regionInven, "600001").SendMessage("OnClick");
 		Item(scenario.scenarioInven, "800005").SendMessage("OnClick");
@@ -173,7 +168,6 @@ public class StoryJobsTests : IDisposable
 		bool created;
 		host.Server.Accounts.Login(SystemInfo.deviceUniqueIdentifier, out created).User.AddItem(400001, 1);
 		Assert.True(host.RunToLobby(3000));
-		BuildArt();
 		// The ally screen the stage's enter button opens (only its enter button).
 		string file = System.IO.Path.GetTempFileName();
 		System.IO.File.WriteAllText(file, "SelectAlly - UIWindow UISelectAlly btnEnter=@./btnEnter\nSelectAlly/btnEnter BoxCollider\n");
@@ -184,7 +178,7 @@ public class StoryJobsTests : IDisposable
 		ally.OnQuickStart();
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlayWaveBattle", 300));
 		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
-		Assert.True(EngineLoop.RunUntil(() => { AdventureJobsTests.PlayHud(); return box.activeSelf; }, 30 * 60));
+		Assert.True(EngineLoop.RunUntil(() => box.activeSelf, 30 * 60));
 		Assert.Equal(new[] { UIGuide.eGuide.Max, UIGuide.eGuide.EquipEquipment }, Root.Instance.CommonUIManager.GetGuide().currentGuideList);
 
 		box.SendMessage("OnClickTwoButton2");
@@ -200,35 +194,6 @@ public class StoryJobsTests : IDisposable
 		Assert.False(guide.effect.activeSelf);
 		Assert.False(SettingPrefs.Instance.EQUIP_EQUIPMENT_GUIDE);
 		Assert.Equal(new[] { UIGuide.eGuide.Max }, Root.Instance.CommonUIManager.GetGuide().currentGuideList);
-	}
-
-	// The fighters' and emoticons' art (PvpArt) and the speakers' portraits (Prefab/UI/Portrait_NAME)
-	// with their active and emotion states.
-	static void BuildArt()
-	{
-		PvpArt.BuildArt();
-		foreach (string speaker in new[] { "Rera", "Rachel" })
-		{
-			GameObject prefab = (GameObject)Resources.Load("Prefab/UI/Portrait_" + speaker);
-			if (prefab.GetComponent<UICharacterPortrait>() != null)
-				continue;
-			UICharacterPortrait portrait = prefab.AddComponent<UICharacterPortrait>();
-			portrait.activeState = States(prefab, "Active", "Active", "Deactive");
-			portrait.emotionState = States(prefab, "Emotion", Enum.GetNames(typeof(EPortraitEmotion)));
-		}
-	}
-
-	static XSUIState States(GameObject parent, string name, params string[] states)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		foreach (string state in states)
-		{
-			GameObject child = new GameObject(state);
-			child.SetActive(false);
-			child.transform.parent = go.transform;
-		}
-		return go.AddComponent<XSUIState>();
 	}
 
 	// The player's tap on an open talk box: the next line, or the talk's end.

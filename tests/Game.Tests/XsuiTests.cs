@@ -27,28 +27,19 @@ public class XsuiTests : IDisposable
 		return go;
 	}
 
-	// An emoticon in random mode: SetEmotion switches its state to Show, the Show state turns
-	// itself off after its time, and its disable message hides the emoticon image.
+	// The Player's emoticon in random mode: SetEmotion switches its state to Show, the Show state
+	// turns itself off after its time, and its disable message hides the emoticon image.
 	[Fact]
 	public void EmoticonShowStateHidesItselfAndTheImage()
 	{
-		GameObject root = new GameObject("Emoticon");
-		root.SetActive(false);
-		UIEmoticon emoticon = root.AddComponent<UIEmoticon>();
-		emoticon.imgEmotion = Child(root, "img").AddComponent<UISprite>();
-		GameObject stateObject = Child(root, "State");
-		emoticon.state = stateObject.AddComponent<XSUIState>();
-		GameObject none = Child(stateObject, "None");
-		GameObject show = Child(stateObject, "Show");
-		show.AddComponent<AutoDeactiveTime>().time = 0.5f;
-		UIButtonActivateMessage message = show.AddComponent<UIButtonActivateMessage>();
-		message.target = root;
-		message.functionName = "OnDisableShowState";
+		GamePlayer.Art.Register();
+		UIEmoticon emoticon = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefab/UI/Emoticon"))).GetComponent<UIEmoticon>();
+		GameObject none = emoticon.state.transform.Find("None").gameObject;
+		GameObject show = emoticon.state.transform.Find("Show").gameObject;
 		emoticon.randomEmoticon = true;
 		emoticon.minChangeTime = emoticon.maxChangeTime = 100f;
-		emoticon.emotion = EEmoticon.ANGRY;
 
-		root.SetActive(true);
+		emoticon.SetEmotion(EEmoticon.ANGRY);
 		Assert.True(show.activeSelf);
 		Assert.False(none.activeSelf);
 		Assert.Same(show, emoticon.state.GetActive());
