@@ -31,7 +31,6 @@ public class PvpJobsTests : IDisposable
 	public void Dispose()
 	{
 		host.Stop();
-		PvpArt.Clear();
 		DatabaseHelper.UnloadDatabase();
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
@@ -49,7 +48,6 @@ public class PvpJobsTests : IDisposable
 		SystemInfo.deviceUniqueIdentifier = channelUser;
 		User user = Other(channelUser, setup).User;
 		Assert.True(host.RunToLobby(3000));
-		PvpArt.BuildArt();
 		return user;
 	}
 
@@ -89,13 +87,20 @@ public class PvpJobsTests : IDisposable
 		}
 	}
 
-	/// <summary>Runs frames while the battle of the current play scene fights, until it has ended.</summary>
+	/// <summary>Runs frames while the battle of the current play scene starts and fights, until it has ended.</summary>
 	static void FightToTheEnd()
 	{
+		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 10));
+		Assert.True(EngineLoop.RunUntil(() => !BattleSystem.Instance.IsPlayableBattle, 30 * 120));
+	}
+
+	/// <summary>The start a battle screen's animations send, sent here where the scene has no such screen yet.</summary>
+	static void StartByHand(string startPlay)
+	{
+		Messenger.Broadcast(startPlay);
 		Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
 		Messenger.Broadcast("OnReadyBattle", MessengerMode.DONT_REQUIRE_LISTENER);
 		Messenger.Broadcast("OnStartBattle", MessengerMode.DONT_REQUIRE_LISTENER);
-		Assert.True(EngineLoop.RunUntil(() => !BattleSystem.Instance.IsPlayableBattle, 30 * 120));
 	}
 
 	/// <summary>
@@ -206,7 +211,6 @@ public class PvpJobsTests : IDisposable
 		List<bool> ends = new List<bool>();
 		Callback<bool> onEnd = isWin => ends.Add(isWin);
 		Messenger<bool>.AddListener("OnArenaEnd", onEnd);
-		Messenger.Broadcast("OnStartPlayArena");
 		FightToTheEnd();
 		RunUntilIdle();
 		Messenger<bool>.RemoveListener("OnArenaEnd", onEnd);
@@ -269,8 +273,7 @@ public class PvpJobsTests : IDisposable
 			Assert.True(joiner.RunUntil(() => joiner.Link.Socket.IsConnected()));
 			joiner.Send(Protocol.Packet.EnterChannel, w => w.Write(joiner.ChannelID));
 			Assert.True(joiner.RunUntil(() => Application.loadedLevelName == "10.PlayRaid"));
-			// The play waits for both parties.
-			Assert.True(NetworkManager.BattleInterface.SendPlayBattle());
+			// The raid screen's ready phase asks for the play, which waits for both parties.
 			joiner.RunUntil(() => played, 30);
 			Assert.False(played);
 			joiner.Send(Protocol.Packet.PlayBattle, w => { });
@@ -349,10 +352,9 @@ public class PvpJobsTests : IDisposable
 		{
 			for (int round = 0; round < 2; round++)
 			{
-				if (round == 0)
-					Messenger.Broadcast("OnStartPlayTournament");
-				else
+				if (round > 0)
 					Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 5));
+				StartByHand("OnStartPlayTournament");
 				Assert.Equal(round, info.currentRound);
 				FightToTheEnd();
 			}
@@ -399,7 +401,7 @@ public class PvpJobsTests : IDisposable
 		Messenger<bool>.AddListener("OnTreasureEnd", onEnd);
 		try
 		{
-			Messenger.Broadcast("OnStartPlayTreasure");
+			StartByHand("OnStartPlayTreasure");
 			FightToTheEnd();
 			RunUntilIdle();
 		}
@@ -438,10 +440,6 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.IsAssignableFrom<BattleActorRaidMonster>(BattleSystem.Instance.enemyList[0]);
 
-		// The raid screen's ready sequence: the parties walk up, the boss shows, the fight starts.
-		Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
-		Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", 0f, MessengerMode.DONT_REQUIRE_LISTENER);
-		Messenger<string>.Broadcast("OnChangeRaidMonsterState", "Show", MessengerMode.DONT_REQUIRE_LISTENER);
 		FightToTheEnd();
 		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
 
@@ -505,7 +503,6 @@ public class PvpJobsTests : IDisposable
 		Messenger<bool>.AddListener("OnArenaEnd", onEnd);
 		try
 		{
-			Messenger.Broadcast("OnStartPlayArena");
 			FightToTheEnd();
 			RunUntilIdle();
 		}
