@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// A raid: up to three parties against the dungeon's raid boss. Each party has its own row of
@@ -16,16 +17,43 @@ public class BattleSystemRaid : BattleSystem
 
 	protected BattleActorRaidMonster raidMonster;
 
+	/// <summary>
+	/// In a multi raid, the party of this user, whose play goes to the other users; -1 otherwise.
+	/// </summary>
+	protected int myPartyIndex = -1;
+	protected List<int> sentStatus = new List<int>();
+
 	protected override void OnEnable()
 	{
 		base.OnEnable();
 		Messenger<string>.AddListener("OnChangeRaidMonsterState", OnChangeRaidMonsterState);
+		Messenger<BattleActor, EquipSkill>.AddListener("OnUsedEqupSkill", OnUsedEqupSkill);
 	}
 
 	protected override void OnDisable()
 	{
 		base.OnDisable();
 		Messenger<string>.RemoveListener("OnChangeRaidMonsterState", OnChangeRaidMonsterState);
+		Messenger<BattleActor, EquipSkill>.RemoveListener("OnUsedEqupSkill", OnUsedEqupSkill);
+	}
+
+	/// <summary>
+	/// In a multi raid, the hp of the user's own party goes to the other users each time it
+	/// changes, with the boss's pattern step and hp.
+	/// </summary>
+	protected override void Update()
+	{
+		base.Update();
+		if (myPartyIndex < 0 || !IsPlayableBattle || raidMonster == null)
+		{
+			return;
+		}
+		List<int> status = allyList.FindAll(actor => actor.partyIndex == myPartyIndex).ConvertAll(actor => actor.hp);
+		if (!status.SequenceEqual(sentStatus))
+		{
+			sentStatus = status;
+			NetworkManager.BattleInterface.SendPlayBattleP2PPacket_Status(status, raidMonster.GetCurrentActionSeq(), raidMonster.hp);
+		}
 	}
 
 	/// <summary>
@@ -91,6 +119,8 @@ public class BattleSystemRaid : BattleSystem
 	public override void InitAllyActor()
 	{
 		RaidInfo raidInfo = GameDataManager.Instance.GetRaidInfo();
+		myPartyIndex = -1;
+		sentStatus.Clear();
 		List<CharInfo[]> parties = new List<CharInfo[]>();
 		if (raidInfo.mode == RaidInfo.Mode.Single)
 		{
@@ -108,6 +138,10 @@ public class BattleSystemRaid : BattleSystem
 		{
 			foreach (UIRaid.RaidPartyInfo party in raidInfo.listRaidPartyInfo)
 			{
+				if (party.userKey == (int)Root.Instance.UserInfo.Key)
+				{
+					myPartyIndex = parties.Count;
+				}
 				parties.Add(party.charInfos);
 			}
 		}
@@ -206,9 +240,27 @@ public class BattleSystemRaid : BattleSystem
 		PlayWinners(allyList);
 	}
 
+	/// <summary>
+	/// A skill used by the user's own party in a multi raid goes to the other users.
+	/// </summary>
+	protected void OnUsedEqupSkill(BattleActor actor, EquipSkill skill)
+	{
+		if (myPartyIndex >= 0 && actor.actorSide == EActorSide.Ally && actor.partyIndex == myPartyIndex)
+		{
+			NetworkManager.BattleInterface.SendPlayBattleP2PPacket_UseSkill((int)actor.GetCharInfo().Key, raidMonster.hp, skill.dataSkill.GetID());
+		}
+	}
+
+	/// <summary>
+	/// The boss killed here is told to the other users of a multi raid before the result.
+	/// </summary>
 	protected override void OnEndBattle(bool isWin)
 	{
 		IsPlayableBattle = false;
+		if (isWin && myPartyIndex >= 0)
+		{
+			NetworkManager.BattleInterface.SendPlayBattleP2PPacket_KilledRaidMonster();
+		}
 		PlayWinners(isWin ? allyList : enemyList);
 		Messenger<PlayRaid.EPlayState, string, string>.Broadcast("OnPlayChangeState", PlayRaid.EPlayState.Result, ((int)(isWin ? EBattleResultType.Win : EBattleResultType.Lose)).ToString(), string.Empty, MessengerMode.DONT_REQUIRE_LISTENER);
 	}

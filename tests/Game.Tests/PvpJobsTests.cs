@@ -147,7 +147,7 @@ public class PvpJobsTests : IDisposable
 		public List<UIRaid.RaidPartyInfo> Members;
 		public string BattleIP;
 		public int BattlePort;
-		public PacketReadStream LastP2P;
+		public List<int> Status;
 
 		public RaidClient(Account account)
 		{
@@ -156,7 +156,16 @@ public class PvpJobsTests : IDisposable
 			Link.OnJoinUser = info => { Heard.Add("JoinUser"); return true; };
 			Link.OnStartBattle = (channel, ip, port, members) => { Heard.Add(port == 0 ? "Search" : "StartBattle"); ChannelID = channel; BattleIP = ip; BattlePort = port; return true; };
 			Link.OnPlayBattle = () => { Heard.Add("PlayBattle"); return true; };
-			Link.OnPlayBattleP2PPacket = stream => { Heard.Add("P2P"); LastP2P = stream; return true; };
+			Link.OnPlayBattleP2PPacket = stream =>
+			{
+				int userKey, type;
+				stream.Read(out userKey);
+				stream.Read(out type);
+				Heard.Add("P2P " + userKey + " " + (Protocol.BattleP2PPacketType)type);
+				if (type == (int)Protocol.BattleP2PPacketType.RaidStatus && Status == null)
+					stream.Read(out Status);
+				return true;
+			};
 			Link.OnFinishBattle = result => { Heard.Add("FinishBattle " + result); return true; };
 			Link.OnError = (code, message) => { Heard.Add("Error " + code); return true; };
 		}
@@ -315,26 +324,22 @@ public class PvpJobsTests : IDisposable
 			Assert.True(raidInfo.isPlay);
 			Assert.Equal(new List<string> { "Search", "StartBattle", "PlayBattle" }, joiner.Heard);
 
-			Assert.True(NetworkManager.BattleInterface.SendPlayBattleP2PPacket_Status(new List<int> { 100, 80 }, 2, 1234));
-			Assert.True(joiner.RunUntil(() => joiner.LastP2P != null));
-			int userKey, type, bossSequence, bossHP;
-			List<int> status;
-			joiner.LastP2P.Read(out userKey);
-			joiner.LastP2P.Read(out type);
-			joiner.LastP2P.Read(out status);
-			joiner.LastP2P.Read(out bossSequence);
-			joiner.LastP2P.Read(out bossHP);
-			Assert.Equal((int)me.Key, userKey);
-			Assert.Equal((int)Protocol.BattleP2PPacketType.RaidStatus, type);
-			Assert.Equal(new List<int> { 100, 80 }, status);
-			Assert.Equal(1234, bossHP);
-
-			// One beaten party waits for the other; the other's win is both parties'.
+			// One beaten party waits for the other; the master's fight goes to the joiner as it
+			// happens: its party's hp, its skills, the boss killed, then the win of both parties.
 			joiner.Send(Protocol.Packet.FinishBattle, w => w.Write((int)EBattleResultType.Lose));
 			joiner.RunUntil(() => joiner.Heard.Exists(h => h.StartsWith("FinishBattle")), 30);
 			Assert.DoesNotContain("FinishBattle Lose", joiner.Heard);
-			Assert.True(NetworkManager.BattleInterface.SendFinishBattle(EBattleResultType.Win));
-			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("FinishBattle Win") && !BattleSystem.Instance.enemyList[0].isAlive));
+			Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", 0f, MessengerMode.DONT_REQUIRE_LISTENER);
+			Messenger<string>.Broadcast("OnChangeRaidMonsterState", "Show", MessengerMode.DONT_REQUIRE_LISTENER);
+			Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
+			UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain").btnCheckAutoPlay.SendMessage("OnClick");
+			FightToTheEnd();
+			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("FinishBattle Win")));
+			string master = "P2P " + me.Key + " ";
+			Assert.Equal(BattleSystem.Instance.allyList.Where(a => a.partyIndex == 0).Select(a => a.maxHp), joiner.Status);
+			Assert.Contains(master + "RaidStatus", joiner.Heard);
+			Assert.Contains(master + "RaidUseSkill", joiner.Heard);
+			Assert.Equal(new[] { master + "RaidKilledRaidMonster", "FinishBattle Win" }, joiner.Heard.Skip(joiner.Heard.Count - 2));
 		}
 		finally
 		{
