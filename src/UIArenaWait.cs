@@ -256,6 +256,7 @@ public class UIArenaWait : FSM<UIArenaWait.State>
         GameDataManager.Instance.GetArenaInfo().enemyKey = userInfo.ally.Key;
         GameDataManager.Instance.GetArenaInfo().enemyUserInfo = userInfo;
         GameDataManager.Instance.GetArenaInfo().isFriendship = false;
+        GameDataManager.Instance.GetArenaInfo().myUserInfo = myArenaInfo == null ? new ArenaUserInfo(Root.Instance.UserInfo, 0) : myArenaInfo;
         // Shown honor is the server's extra points plus the configured victory points.
         GameDataManager.Instance.GetArenaInfo().addPoint = (int)(long)result["addPoint"] + NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("etc", "victoryArenaPoint");
         ArrayList characterList = (ArrayList)result["characters"];

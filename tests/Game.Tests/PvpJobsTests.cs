@@ -232,7 +232,6 @@ public class PvpJobsTests : IDisposable
 	{
 		Account rival = Other("pvp-rival", u => u.Decks[0].Slots[1] = 0);
 		User me = LogIn("pvp-me", u => u.Characters.ForEach(c => c.Exp = 1500));
-		GameDataManager.Instance.GetArenaInfo().myUserInfo = new ArenaUserInfo(Root.Instance.UserInfo, 0);
 
 		UIArenaWait wait = UIWindowManager.Instance.GetUIWindowComponent<UIArenaWait>("ArenaWait");
 		int gold = me.Gold;
