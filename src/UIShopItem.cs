@@ -941,7 +941,7 @@ public class UIShopItem : MonoBehaviour
 
         Messenger.Broadcast("OnRefreshTopMenu");
         Messenger<List<CharInfo>, bool>.Broadcast("OnSummonNewCharacter", characters, false);
-		Messenger.Broadcast("OnCharacterEnchantInit");
+		Messenger.Broadcast("OnCharacterEnchantInit", MessengerMode.DONT_REQUIRE_LISTENER);
 
 		// 구매한 아이템의 rebuyInfo 업데이트
 		Root.Instance.UserInfo.SetRebuyLocalInfo(uint.Parse(this.gameObject.name), ResetRebuyInfoLocal());
@@ -995,7 +995,7 @@ public class UIShopItem : MonoBehaviour
             
         Messenger.Broadcast("OnRefreshTopMenu");
         Messenger<List<InvenItem>, bool>.Broadcast("OnSummonNewItem", items, false);
-        Messenger.Broadcast("OnBuildInventoryAll");
+        Messenger.Broadcast("OnBuildInventoryAll", MessengerMode.DONT_REQUIRE_LISTENER);
 
         // 구매한 아이템의 rebuyInfo 업데이트
         Root.Instance.UserInfo.SetRebuyLocalInfo(uint.Parse(this.gameObject.name), ResetRebuyInfoLocal());

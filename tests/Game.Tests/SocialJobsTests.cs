@@ -136,12 +136,26 @@ public class SocialJobsTests : IDisposable
 	{
 		List<CharInfo> summoned = null;
 		Listen<List<CharInfo>, bool>("OnSummonNewCharacter", (list, fixedReward) => summoned = list);
-		Listen("OnRefreshTopMenu", () => { });
-		Listen("OnCharacterEnchantInit", () => { });
-		Listen("OnSetRebuyItemID", () => { });
 		int cash = Client.Cash;
+		int gold = Client.Gold;
 		UIShop shop = Menu<UIShop>("btnShop", "Shop");
 		EngineLoop.RunFrames(1);
+
+		PvpArt.BuildArt();
+		shop.SetShopState(UIShop.Tab.Character);
+		Transform free = shop.penalList[(int)UIShop.Tab.Character].GetComponentInChildren<UIGrid>().transform.Find("1410007/btnBuy");
+		free.SendMessage("OnClick");
+		Answered();
+		Assert.Single(summoned);
+		Assert.True(UIWindowManager.Instance.IsShow("SummonSequence"));
+		EngineLoop.RunFrames(2);
+		Assert.NotNull(UIWindowManager.Instance.GetUIWindow("SummonSequence").transform.Find("CharacterPosition/" + summoned[0].Key));
+		free.SendMessage("OnClick");
+		Assert.True(Root.Instance.CommonUIManager.GetUI("MessageBox").activeSelf);
+		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton1");
+		Answered();
+		Assert.Equal(gold, Client.Gold);
+		Assert.Equal(Me.Gold, Client.Gold);
 
 		Buy(shop, UIShop.Tab.Character, 1410006);
 		Answered();
@@ -170,6 +184,7 @@ public class SocialJobsTests : IDisposable
 		Assert.Equal(Me.VipExp, Client.VipExp);
 		Assert.NotNull(Client.GetMonthlyInfo(1410028));
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMonthly && m.SubType == Api.GoodsCash && m.Value == "100");
+		PvpArt.Clear();
 	}
 
 	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
