@@ -309,9 +309,11 @@ public class UISelectAlly : FSM<UISelectAlly.State>
 			}
 		}
 		// Types 4 and 6 need their stage file downloaded first. Entry then continues from
-		// OnCompletedDownload instead of here.
+		// OnCompletedDownload instead of here. The download runs on this screen and its end is
+		// heard here, so a quick start from the hidden screen opens it first.
 		if (byID.GetTYPE() == 4 || byID.GetTYPE() == 6)
 		{
+			base.gameObject.SetActive(true);
 			StartCoroutine(DownloadDungeonFile(byID.GetIMPORT_FILE_NAME()));
 		}
 		else

@@ -305,15 +305,17 @@ DungeonEvent/View/Detail -";
 		Assert.True(host.RunToLobby(600));
 	}
 
-	// The stage screen's enter sets the ally screen on the dungeon map stage and opens it (as it
-	// does when the user has allies); the ally screen's enter button fetches the map and enters.
+	// A user with no allies who has reached the dungeon map stage picks it on the stage screen of
+	// its battle area (opened as the lobby main screen opens it) and taps enter: the hidden ally
+	// screen quick-starts the entry, which fetches the map and enters.
 	void TapEnterOnTheMapStage()
 	{
-		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		ally.Set(800007);
-		ally.gameObject.SetActive(true);
-		Assert.True(EngineLoop.RunUntil(() => ally.CurrentState == UISelectAlly.State.Idle, 300));
-		Tap(ally, "btnEnter");
+		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800006);
+		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
+		stages.SetDungeon(700001);
+		stages.gameObject.SetActive(true);
+		Tap(stages, "Dungeons/List/800007");
+		Tap(stages, "btnEnter");
 	}
 
 	// A dungeon file downloaded before and unchanged on the server is used again: its MD5 is
