@@ -141,7 +141,6 @@ public class SocialJobsTests : IDisposable
 		UIShop shop = Menu<UIShop>("btnShop", "Shop");
 		EngineLoop.RunFrames(1);
 
-		PvpArt.BuildArt();
 		shop.SetShopState(UIShop.Tab.Character);
 		Transform free = shop.penalList[(int)UIShop.Tab.Character].GetComponentInChildren<UIGrid>().transform.Find("1410007/btnBuy");
 		free.SendMessage("OnClick");
@@ -184,7 +183,6 @@ public class SocialJobsTests : IDisposable
 		Assert.Equal(Me.VipExp, Client.VipExp);
 		Assert.NotNull(Client.GetMonthlyInfo(1410028));
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMonthly && m.SubType == Api.GoodsCash && m.Value == "100");
-		PvpArt.Clear();
 	}
 
 	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
