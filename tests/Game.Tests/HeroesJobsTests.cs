@@ -71,18 +71,12 @@ public class HeroesJobsTests : IDisposable
 	{
 		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
 		Assert.True(box.activeSelf);
-		box.SendMessage("OnClickTwoButton2");
+		box.GetComponent<MessageBox>().twoButton2.SendMessage("OnClick");
 	}
 
 	void RunUntilIdle()
 	{
 		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 2000));
-	}
-
-	/// <summary>Runs a screen's handler on a screen whose prefab parts are not built (SendMessage reaches active objects only).</summary>
-	static void Call(object target, string method, params object[] args)
-	{
-		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
 	}
 
 	CharInfo Hero(Character c)
@@ -114,13 +108,11 @@ public class HeroesJobsTests : IDisposable
 		list.GetComponentInChildren<UIGrid>().transform.Find(row).SendMessage("OnClick");
 	}
 
-	/// <summary>The material craft window on a material, as the lobby opens it for a material's craft.</summary>
+	/// <summary>The material craft window on a material, as the lobby opens it when a screen asks a material's craft.</summary>
 	static UIMaterialCraft Craft(uint id)
 	{
-		UIMaterialCraft craft = UIWindowManager.Instance.GetUIWindowComponent<UIMaterialCraft>("MaterialCraft");
-		craft.targetID = id;
-		UIWindowManager.Instance.OnShowUIWindow("MaterialCraft");
-		return craft;
+		Messenger<uint, UIMaterialCraft.CallbackFinishCraft>.Broadcast("OnShowAllCraft", id, delegate { });
+		return UIWindowManager.Instance.GetUIWindowComponent<UIMaterialCraft>("MaterialCraft");
 	}
 
 	/// <summary>The hero's enchant tab, opened with the formation's enchant button.</summary>
@@ -272,7 +264,7 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => user.AddItem(2200129, 1));
 		CharInfo hero = Hero(u.Characters[0]);
-		UICharacterDetailInfo detail = DetailOf(hero);
+		UICharacterDetailInfo detail = DetailOf();
 		detail.skill[0].SendMessage("OnClick");
 
 		detail.skillUpgradeInfo.btnUpgradeSkill.SendMessage("OnClick");
@@ -290,7 +282,8 @@ public class HeroesJobsTests : IDisposable
 	public void NationSkillIsLearnedThenRaised()
 	{
 		User u = LogIn(user => user.Exp = 4000);
-		UINationSkillInfo nation = UIWindowManager.Instance.OnShowUIWindow("NationSkillInfo").GetComponent<UINationSkillInfo>();
+		GameObject.Find("BottomMenu/btnNationSkill").SendMessage("OnClick");
+		UINationSkillInfo nation = UIWindowManager.Instance.GetUIWindowComponent<UINationSkillInfo>("NationSkillInfo");
 
 		nation.skillFrames[0].SendMessage("OnClick");
 		RunUntilIdle();
@@ -302,6 +295,7 @@ public class HeroesJobsTests : IDisposable
 		RunUntilIdle();
 		Assert.Equal(2, Root.Instance.UserInfo.GetNationSkillLevelByIndex(0));
 		Assert.Equal(9991, Root.Instance.UserInfo.Gold);
+		Assert.Equal("9991", GameObject.Find("TopMenu/Gold/labelGoldValue").GetComponent<UILabel>().text);
 		Assert.Equal(new[] { 2, 0, 0, 0, 0, 0, 0, 0 }, u.NationSkillLevels);
 	}
 
@@ -326,7 +320,7 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn();
 		CharInfo hero = Hero(u.Characters[0]);
-		UICharacterDetailInfo detail = DetailOf(hero);
+		UICharacterDetailInfo detail = DetailOf();
 
 		detail.btnRandomExpUp.SendMessage("OnClick");
 		Yes();
@@ -373,12 +367,13 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(u.Gold, Root.Instance.UserInfo.Gold);
 	}
 
-	/// <summary>The hero's page opened on a hero, as the lobby's inventory button opens it.</summary>
-	static UICharacterDetailInfo DetailOf(CharInfo hero, UICharacterDetailInfo.ESideInfo tab = UICharacterDetailInfo.ESideInfo.Info)
+	/// <summary>The hero page on the deck's leader, opened by the lobby's inventory button, on the tab tapped.</summary>
+	static UICharacterDetailInfo DetailOf(UICharacterDetailInfo.ESideInfo tab = UICharacterDetailInfo.ESideInfo.Info)
 	{
+		GameObject.Find("BottomMenu/btnInventory").SendMessage("OnClick");
 		UICharacterDetailInfo detail = UIWindowManager.Instance.GetUIWindowComponent<UICharacterDetailInfo>("CharacterDetailInfo");
-		detail.SetChar(hero, true, tab);
-		UIWindowManager.Instance.OnShowUIWindow("CharacterDetailInfo");
+		EngineLoop.RunFrame();
+		detail.sideInfoTab[(int)tab].SendMessage("OnClick");
 		return detail;
 	}
 
@@ -390,10 +385,10 @@ public class HeroesJobsTests : IDisposable
 		return sword;
 	}
 
-	/// <summary>The item tab's enchant panel on the hero's weapon: the weapon slot tapped, then the enchant button.</summary>
-	static UIEquipEnchant EquipEnchantPanel(CharInfo hero)
+	/// <summary>The item tab's enchant panel on the leader's weapon: the weapon slot tapped, then the enchant button.</summary>
+	static UIEquipEnchant EquipEnchantPanel()
 	{
-		UICharacterDetailInfo detail = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item);
+		UICharacterDetailInfo detail = DetailOf(UICharacterDetailInfo.ESideInfo.Item);
 		detail.itemSlot[0].SendMessage("OnClick");
 		UIItem item = detail.uiItem;
 		item.btnEnchant.SendMessage("OnClick");
@@ -406,7 +401,7 @@ public class HeroesJobsTests : IDisposable
 	public void InventoryCountsBundlesAndBuysSlots()
 	{
 		LogIn(user => { user.AddItem(2200001, 250); user.AddItem(400001, 2); user.AddItem(2200106, 3); });
-		UIItemInventory inventory = DetailOf(Hero(account.User.Characters[0]), UICharacterDetailInfo.ESideInfo.Item).uiInventory;
+		UIItemInventory inventory = DetailOf(UICharacterDetailInfo.ESideInfo.Item).uiInventory;
 
 		Assert.Equal("(5/50)", inventory.labelInventoryCount.text);
 		Assert.Equal(new[] { 99, 99, 52 }, Array.ConvertAll(new[] { 0, 1, 2 }, i => inventory.GetInvenItem(UIItemInventory.Tab.Etc, i).bundleCount));
@@ -425,16 +420,29 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => user.AddItem(400001, 2));
 		CharInfo hero = Hero(u.Characters[0]);
-		UIItemEquip equip = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item).uiItemEquip;
-		Messenger<UIItemInventory.Tab, uint>.Broadcast("OnSelectInvenItemByKey", UIItemInventory.Tab.Equip, Root.Instance.UserInfo.GetDontEquipedItemByID(400001).key);
+		UICharacterDetailInfo detail = DetailOf(UICharacterDetailInfo.ESideInfo.Item);
+		PickFirst(detail.uiInventory, UIItemInventory.Tab.Equip);
 
-		equip.btnEquip.SendMessage("OnClick");
+		detail.uiItemEquip.btnEquip.SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
 
 		Assert.Equal(400001u, hero.GetEquipItemBySlotNo(0).id);
 		Assert.Equal(1, Root.Instance.UserInfo.GetDontEquipedItemByID(400001).bundleCount);
 		Assert.Equal(hero.Key, u.Worn[0].CharacterKey);
+
+		detail.uiItem.btnUnEquip.SendMessage("OnClick");
+		Yes();
+		RunUntilIdle();
+		Assert.Null(hero.GetEquipItemBySlotNo(0));
+		Assert.Equal(2, Root.Instance.UserInfo.GetDontEquipedItemByID(400001).bundleCount);
+	}
+
+	/// <summary>The player's taps on an inventory tab and its first row.</summary>
+	static void PickFirst(UIItemInventory inventory, UIItemInventory.Tab tab)
+	{
+		inventory.invenTab[(int)tab].SendMessage("OnClick");
+		Tap(inventory.invenList[(int)tab], "0/Frame");
 	}
 
 	// Equipment enchant: two weapon materials and an enchant potion feed the worn sword 100 exp,
@@ -445,7 +453,7 @@ public class HeroesJobsTests : IDisposable
 		User u = LogIn(user => { WearSword(user); user.AddItem(2200001, 2); user.AddItem(2200112, 1); });
 		CharInfo hero = Hero(u.Characters[0]);
 		EquipItem sword = hero.GetEquipItemBySlotNo(0);
-		UIEquipEnchant enchant = EquipEnchantPanel(hero);
+		UIEquipEnchant enchant = EquipEnchantPanel();
 
 		foreach (int index in new[] { 0, 1, 1 })
 			Tap(enchant.invenList, index + "/Frame");
@@ -469,7 +477,7 @@ public class HeroesJobsTests : IDisposable
 		User u = LogIn(user => { WearSword(user, 200); user.AddItem(2200001, 2); });
 		CharInfo hero = Hero(u.Characters[0]);
 		EquipItem sword = hero.GetEquipItemBySlotNo(0);
-		UICharacterDetailInfo detail = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item);
+		UICharacterDetailInfo detail = DetailOf(UICharacterDetailInfo.ESideInfo.Item);
 		detail.itemSlot[0].SendMessage("OnClick");
 		detail.uiItem.btnUpgrade.SendMessage("OnClick");
 		UIEquipUpgrade upgrade = detail.uiItem.uiUpgrade;
@@ -506,8 +514,8 @@ public class HeroesJobsTests : IDisposable
 	public void MaterialSellPaysPerItem()
 	{
 		LogIn(user => user.AddItem(2200106, 3));
-		UIItemInventory inventory = DetailOf(Hero(account.User.Characters[0]), UICharacterDetailInfo.ESideInfo.Item).uiInventory;
-		Messenger<UIItemInventory.Tab, uint>.Broadcast("OnSelectInvenItemByKey", UIItemInventory.Tab.Consume, Root.Instance.UserInfo.GetMaterialItemByID(2200106).key);
+		UIItemInventory inventory = DetailOf(UICharacterDetailInfo.ESideInfo.Item).uiInventory;
+		PickFirst(inventory, UIItemInventory.Tab.Consume);
 		inventory.btnSell.SendMessage("OnClick");
 		UIMaterialSell sell = inventory.uiMaterialSell;
 		sell.btnPlus.SendMessage("OnClick");
@@ -527,9 +535,8 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => user.AddItem(2200106, 3));
 		CharInfo hero = Hero(u.Characters[0]);
-		UIItemInventory inventory = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item).uiInventory;
-		inventory.ChangeTab(UIItemInventory.Tab.Consume, true);
-		Messenger<UIItemInventory.Tab, uint>.Broadcast("OnSelectInvenItemByKey", UIItemInventory.Tab.Consume, Root.Instance.UserInfo.GetMaterialItemByID(2200106).key);
+		UIItemInventory inventory = DetailOf(UICharacterDetailInfo.ESideInfo.Item).uiInventory;
+		PickFirst(inventory, UIItemInventory.Tab.Consume);
 
 		inventory.GetComponentInParent<UIItem>().uiNormal.GetComponentInChildren<UIMaterialConsume>().btnConsume.SendMessage("OnClick");
 		RunUntilIdle();
@@ -539,13 +546,18 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(100, u.Characters[0].Exp);
 	}
 
-	// Navigation: the material's page lists the stages that drop it (two story stages and a raid's
-	// chest), by stage; a stage the player has not opened yet answers with the lock message.
+	// Navigation: the material the sword's upgrade lacks, tapped, opens its page, which lists the
+	// stages that drop it (two story stages and a raid's chest), by stage; a stage the player has
+	// not opened yet answers with the lock message.
 	[Fact]
 	public void NavigateListsTheStagesThatDropTheMaterial()
 	{
-		LogIn();
-		UIMaterialNavigate navigate = Craft(2200001).goNavigate.GetComponent<UIMaterialNavigate>();
+		LogIn(user => WearSword(user, 200));
+		UICharacterDetailInfo detail = DetailOf(UICharacterDetailInfo.ESideInfo.Item);
+		detail.itemSlot[0].SendMessage("OnClick");
+		detail.uiItem.btnUpgrade.SendMessage("OnClick");
+		detail.uiItem.uiUpgrade.material[0].frame.SendMessage("OnClick");
+		UIMaterialNavigate navigate = UIWindowManager.Instance.GetUIWindowComponent<UIMaterialCraft>("MaterialCraft").goNavigate.GetComponent<UIMaterialNavigate>();
 
 		List<DataDungeon> stages = (List<DataDungeon>)typeof(UIMaterialNavigate).GetField("dungeonList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigate);
 		Assert.Equal(new uint[] { 800002, 800003, 820001 }, stages.ConvertAll(d => d.GetID()));
@@ -565,7 +577,7 @@ public class HeroesJobsTests : IDisposable
 	{
 		User u = LogIn(user => { WearSword(user); user.AddItem(430000, 1); });
 		CharInfo hero = Hero(u.Characters[0]);
-		UICharacterDetailInfo detail = DetailOf(hero, UICharacterDetailInfo.ESideInfo.Item);
+		UICharacterDetailInfo detail = DetailOf(UICharacterDetailInfo.ESideInfo.Item);
 		detail.itemSlot[0].SendMessage("OnClick");
 		detail.uiItem.btnJewel.SendMessage("OnClick");
 		EngineLoop.RunFrames(2);
@@ -586,8 +598,8 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(new uint[] { 0, 0 }, u.Worn[0].Sockets);
 	}
 
-	// Formation: a hero picked in the list joins the shown deck in the slot tapped; the server's
-	// answer fills the slot and the panel goes back to its normal mode.
+	// Formation: a hero picked in the list joins the shown deck in the slot tapped (a cancel first
+	// leaves the pick); the server's answer fills the slot and the panel goes back to its normal mode.
 	[Fact]
 	public void FormationPutsTheHeroInTheTappedSlot()
 	{
@@ -598,6 +610,9 @@ public class HeroesJobsTests : IDisposable
 		UIFormation formation = Heroes(Hero(hero)).uiFormation;
 
 		Press(formation.uiUnit, "btnJoinDeck");
+		Press(formation.uiUnit, "State/JoinParty/btnCancel");
+		Assert.Equal("Normal", formation.state.GetActive().name);
+		Press(formation.uiUnit, "btnJoinDeck");
 		Assert.Equal("JoinParty", formation.state.GetActive().name);
 		Tap(formation.panelFormation, "0/CharacterFrame2");
 		RunUntilIdle();
@@ -605,12 +620,12 @@ public class HeroesJobsTests : IDisposable
 		Assert.Same(Hero(hero), Root.Instance.UserInfo.GetCurrentDeckInfo().GetCharInfo(2));
 		Assert.True(formation.IsExistCharacterInCurrentDeck(Hero(hero)));
 		Assert.Equal("Normal", formation.state.GetActive().name);
-		Assert.Equal(new[] { UIUnit.State.FORMATION_SELECT_DECKSLOT, UIUnit.State.NORMAL }, unitStates);
+		Assert.Equal(new[] { UIUnit.State.FORMATION_SELECT_DECKSLOT, UIUnit.State.NORMAL, UIUnit.State.FORMATION_SELECT_DECKSLOT, UIUnit.State.NORMAL }, unitStates);
 		Assert.Equal(hero.Key, u.Decks[0].Slots[2]);
 	}
 
-	// Decks: a bought deck starts with the selected deck's leader; choosing it makes it the
-	// selected deck on the server and in UserInfo.
+	// Decks: a bought deck starts with the selected deck's leader; paged to and its hero's page
+	// opened, it is the selected deck on the server and in UserInfo.
 	[Fact]
 	public void BoughtDeckCanBeSelected()
 	{
@@ -625,8 +640,9 @@ public class HeroesJobsTests : IDisposable
 		Assert.Same(Root.Instance.UserInfo.GetCurrentDeckInfo(0).GetCharInfo(0), bought.GetCharInfo(0));
 		Assert.Equal(70, Root.Instance.UserInfo.Cash);
 
-		Call(formation, "ChangeDeckIndex", 1);
-		Call(formation, "UpdateSelectedDeckKey");
+		Press(formation.uiUnit, "btnFormationNext");
+		EngineLoop.RunFrames(60);
+		Press(formation.uiUnit, "BottomButtons/btnDetailInfo");
 		RunUntilIdle();
 		Assert.Equal(1, Root.Instance.UserInfo.DeckIndex);
 		Assert.Equal((int)bought.Key, u.SelectedDeckKey);
@@ -697,9 +713,9 @@ public class HeroesJobsTests : IDisposable
 	[Fact]
 	public void EquipEnchantPreviewShowsTheProgressPastAStep()
 	{
-		User u = LogIn(user => { WearSword(user); user.AddItem(2200112, 4); });
+		LogIn(user => { WearSword(user); user.AddItem(2200112, 4); });
 		((Hashtable)NetworkManager.Instance.ServerProperty.GameExtraInfos<Hashtable>("etc"))["needExpByEnchantEquipment"] = 150L;
-		UIEquipEnchant enchant = EquipEnchantPanel(Hero(u.Characters[0]));
+		UIEquipEnchant enchant = EquipEnchantPanel();
 
 		for (int i = 0; i < 4; i++)
 			Tap(enchant.invenList, "0/Frame");
