@@ -40,13 +40,28 @@ public class AdventureJobsTests : IDisposable
 		"Prefab/Dungeon/DungeonActor", "Prefab/Dungeon/DungeonMonster", "Prefab/Dungeon/Block/Tile_Stone01", "Prefab/Dungeon/Prop/Prop_Monster01", "Prefab/Dungeon/Prop/Prop_Clear01", "Prefab/UI/Emoticon",
 	};
 
-	internal User ToLobby()
+	// The game started to the lobby; setup first fills the account this device logs in to.
+	internal User ToLobby(Action<User> setup = null)
 	{
 		host = GameHost.Start();
+		bool created;
+		User user = host.Server.Accounts.Login(SystemInfo.deviceUniqueIdentifier, out created).User;
+		if (setup != null)
+			setup(user);
 		Assert.True(host.RunToLobby(3000));
 		// The lobby's loading screen is done (a player taps nothing below it).
 		Assert.True(EngineLoop.RunUntil(() => !Root.Instance.CommonUIManager.sceneLoading.gameObject.activeSelf, 300));
-		return host.Server.Accounts.All()[0].User;
+		return user;
+	}
+
+	// A user allied with the player on the server (the stage's enter then opens the ally screen).
+	User Friend(User user)
+	{
+		bool created;
+		User friend = host.Server.Accounts.Login("adventure-friend", out created).User;
+		friend.Allies.Add(new AllyLink { AllyKey = 1, UserKey = user.Key, State = Api.AllyAllied, CreateDate = DateTime.Now });
+		user.Allies.Add(new AllyLink { AllyKey = 1, UserKey = friend.Key, State = Api.AllyAllied, CreateDate = DateTime.Now });
+		return friend;
 	}
 
 	// Lobby windows the jobs open, as the lobby scene holds them (only the parts their code
@@ -271,7 +286,7 @@ DungeonEvent/View/Detail -";
 	[Fact]
 	public void DungeonMapIsWalkedFoughtAndCleared()
 	{
-		User user = ToLobby();
+		User user = ToLobby(u => { u.LastDungeonID = 800007; Friend(u); });
 		BuildArt();
 		BuildDungeonArt();
 		TapEnterOnTheMapStage();
@@ -305,13 +320,12 @@ DungeonEvent/View/Detail -";
 		Assert.True(host.RunToLobby(600));
 	}
 
-	// The stage screen's enter sets the ally screen on the dungeon map stage and opens it (as it
-	// does when the user has allies); the ally screen's enter button fetches the map and enters.
+	// The second battle area's dungeon map stage, tapped on the select screens; its enter button
+	// opens the ally screen (the player has an ally), whose enter button fetches the map and enters.
 	void TapEnterOnTheMapStage()
 	{
+		Tap(TapToTheStage(2, 800007), "btnEnter");
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		ally.Set(800007);
-		ally.gameObject.SetActive(true);
 		Assert.True(EngineLoop.RunUntil(() => ally.CurrentState == UISelectAlly.State.Idle, 300));
 		Tap(ally, "btnEnter");
 	}
@@ -321,7 +335,7 @@ DungeonEvent/View/Detail -";
 	[Fact]
 	public void DownloadedDungeonFileIsUsedAgain()
 	{
-		ToLobby();
+		ToLobby(u => { u.LastDungeonID = 800007; Friend(u); });
 		BuildArt();
 		BuildDungeonArt();
 		File.Copy(Path.Combine(host.Server.DataDirectory, "patch", "dungeon", "E_PD_01_02_2_3.bytes"), Path.Combine(Application.persistentDataPath, "E_PD_01_02_2_3.bytes"));
@@ -341,11 +355,13 @@ DungeonEvent/View/Detail -";
 
 	// Job 6 through the screens: the lobby's adventure button opens the world map, the region's
 	// enter button its battle areas, the area's button its stages; the stage tapped and its enter
-	// button start the battle, which is won and cleared.
+	// button open the ally screen, where the player's ally is picked and the battle started with
+	// it; the battle is won and cleared.
 	[Fact]
 	public void StageIsReachedThroughTheSelectScreens()
 	{
-		User user = ToLobby();
+		User friend = null;
+		User user = ToLobby(u => friend = Friend(u));
 		BuildArt();
 		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
 		UISelectWorld world = UIWindowManager.Instance.GetUIWindowComponent<UISelectWorld>("SelectWorld");
@@ -369,23 +385,29 @@ DungeonEvent/View/Detail -";
 		Assert.Equal("1", stages.labelCostStamina.text);
 
 		Tap(stages, "btnEnter");
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		Assert.True(EngineLoop.RunUntil(() => ally.CurrentState == UISelectAlly.State.Idle, 300));
+		Tap(ally, "List/Grid/" + friend.Key + "/Select/btnSelectAlly");
+		Tap(ally, "btnEnter");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.Equal(800001u, user.PlayingDungeonID);
+		Assert.Equal(friend.Key, GameDataManager.Instance.GetBattleInfo().AllyInfo.Key);
 		WinTheBattle();
 		ConfirmTheCard();
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
 		Home();
 	}
 
-	// Opens the stage screen by the taps of the test above and picks the first stage.
-	UISelectDungeonNew TapToTheFirstStage()
+	// Opens the stage screen of the region's battle area by the taps of the test above and picks
+	// the stage.
+	UISelectDungeonNew TapToTheStage(int area = 1, uint stage = 800001)
 	{
 		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
 		Tap(UIWindowManager.Instance.GetUIWindow("SelectWorld"), "Regions/SaintWestSouth/Buttons/btnEnter");
-		Tap(UIWindowManager.Instance.GetUIWindow("SelectBattleArea"), "Region/SAINTWEST_SOUTH/BattleArea/1/BtnState/Active");
+		Tap(UIWindowManager.Instance.GetUIWindow("SelectBattleArea"), "Region/SAINTWEST_SOUTH/BattleArea/" + area + "/BtnState/Active");
 		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
 		CloseBox();
-		Tap(stages, "Dungeons/List/800001");
+		Tap(stages, "Dungeons/List/" + stage);
 		return stages;
 	}
 
@@ -393,7 +415,7 @@ DungeonEvent/View/Detail -";
 	static void CloseBox()
 	{
 		if (Box().gameObject.activeSelf)
-			Box().SendMessage("OnClickOneButton");
+			Box().oneButton.SendMessage("OnClick");
 	}
 
 	// Instant clear: a stage cleared with three stars is cleared again at once for a dungeon
@@ -408,7 +430,7 @@ DungeonEvent/View/Detail -";
 		NetworkManager.Instance.ReturnToIntro();
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
 		Assert.True(host.RunToLobby(3000));
-		UISelectDungeonNew stages = TapToTheFirstStage();
+		UISelectDungeonNew stages = TapToTheStage();
 		Assert.Equal("2", stages.labelDungeonTicketCount.text);
 
 		Tap(stages, "btnGetOnce");
@@ -439,7 +461,7 @@ DungeonEvent/View/Detail -";
 		host.Server.Api.Chat.Events = "[" + Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "]";
 		NetworkManager.ChatInterface.SendKeepAlive();
 		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 300));
-		UISelectDungeonNew stages = TapToTheFirstStage();
+		UISelectDungeonNew stages = TapToTheStage();
 		Tap(stages, "btnEnter");
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		Assert.True(ally.gameObject.activeSelf);
@@ -475,7 +497,7 @@ DungeonEvent/View/Detail -";
 		NetworkManager.Instance.ReturnToIntro();
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
 		Assert.True(host.RunToLobby(3000));
-		UISelectDungeonNew stages = TapToTheFirstStage();
+		UISelectDungeonNew stages = TapToTheStage();
 		Tap(stages, "btnGetOnce");
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.DoesNotContain("DungeonService.instantClearDungeon", host.Server.Calls);

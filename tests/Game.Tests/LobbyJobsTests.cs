@@ -90,7 +90,7 @@ public class LobbyJobsTests : IDisposable
 
 		Tap("AttendanceCheck/btnConfirm");
 		Assert.True(Box().gameObject.activeSelf);
-		Box().SendMessage("OnClickOneButton");
+		Box().oneButton.SendMessage("OnClick");
 		Assert.False(sheet.gameObject.activeSelf);
 
 		Tap("btnAttendanceCheck");
@@ -191,7 +191,7 @@ public class LobbyJobsTests : IDisposable
 		User user;
 		UIRewardShellGame cards = FirstResult(out user);
 		cards.SendMessage("OnClickRetry", cards.gameObject);
-		Box().SendMessage("OnClickTwoButton2");
+		Box().twoButton2.SendMessage("OnClick");
 		Assert.True(EngineLoop.RunUntil(() => cards.state.GetActive().name == "3.Shuffle", 300));
 		Assert.Equal(95, Root.Instance.UserInfo.Cash);
 		Assert.Equal(95, user.Cash);
@@ -258,13 +258,13 @@ public class LobbyJobsTests : IDisposable
 		Root.Instance.UserInfo.SetCash(4);
 		cards.SendMessage("OnClickRetry", cards.gameObject);
 		Assert.Equal("ERROR_GAME_NOTENOUGH_CASH", Box().labelMessage.text);
-		Box().SendMessage("OnClickOneButton");
+		Box().oneButton.SendMessage("OnClick");
 		Assert.Equal(100, user.Cash);
 
 		Root.Instance.UserInfo.SetCash(100);
 		user.Cash = 4;
 		cards.SendMessage("OnClickRetry", cards.gameObject);
-		Box().SendMessage("OnClickTwoButton2");
+		Box().twoButton2.SendMessage("OnClick");
 		EngineLoop.RunFrames(30);
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.Equal(4, user.Cash);

@@ -70,9 +70,9 @@ public class MiscJobsTests : IDisposable
 	/// <summary>The common message box's answer: button 1 (yes) or 0.</summary>
 	static void Answer(int button)
 	{
-		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
-		Assert.True(box.activeSelf);
-		box.SendMessage(button == 1 ? "OnClickTwoButton2" : "OnClickTwoButton1");
+		MessageBox box = Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>();
+		Assert.True(box.gameObject.activeSelf);
+		(button == 1 ? box.twoButton2 : box.twoButton1).SendMessage("OnClick");
 	}
 
 	static bool Idle()
@@ -343,15 +343,18 @@ public class MiscJobsTests : IDisposable
 		Assert.True(page.gameObject.activeSelf);
 	}
 
-	// The language chosen in the options is asked to confirm, kept in the settings file, and the
-	// game goes back to the intro, which loads that language's text and logs in with it.
+	// The options, opened by the lobby's button: the music slider sets the lobby music's volume; the
+	// language chosen is asked to confirm, kept in the settings file, and the game goes back to the
+	// intro, which loads that language's text and logs in with it.
 	[Fact]
 	public void LanguageChosenInTheOptionsIsKeptAndTheGameRestartsInIt()
 	{
 		Start();
 		Assert.True(host.RunToLobby(3000));
+		GameObject.Find("LobbyMain/btnOption").SendMessage("OnClick");
 		UIOption option = Find<UIOption>("Option");
-		option.gameObject.SetActive(true);
+		option.GetControlComponent<UISlider>("SliderMusic").sliderValue = 0.5f;
+		Assert.Equal(0.5f, Root.Instance.transform.Find("BGM/Lobby").GetComponent<AudioSource>().volume);
 		option.GetControlGameObject("btnSelectLanguage").SendMessage("OnClick");
 		EngineLoop.RunFrames(1);
 		GameObject popup = option.popupState.GetActive();
@@ -391,7 +394,7 @@ public class MiscJobsTests : IDisposable
 		GameObject skip = tutorial.GetControlGameObject("btnSkip");
 		Assert.True(skip.activeSelf);
 
-		tutorial.SendMessage("OnClickSkip", skip);
+		skip.SendMessage("OnClick");
 		Answer(1);
 		Assert.True(host.RunToLobby(600));
 		Assert.True(Root.Instance.UserInfo.isCompleteTutorial);

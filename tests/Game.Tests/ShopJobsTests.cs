@@ -88,7 +88,7 @@ public class ShopJobsTests
 		int count = Me.CountOf(id);
 		Buy(shop, index);
 		Assert.True(Box().gameObject.activeSelf);
-		Box().SendMessage("OnClickOneButton");
+		Box().oneButton.SendMessage("OnClick");
 		Assert.Equal(1, Me.Gold);
 		Assert.Equal(count, Me.CountOf(id));
 		Assert.False(Me.SpecialShops[(int)ESpecialShopType.Normal].Goods[index].Sold);
@@ -133,7 +133,7 @@ public class ShopJobsTests
 		Assert.Equal(Localization.Localize("UI_LABEL_SHOP_ITEM_SELLOUT"), row.GetComponent<UIShopItem>().labelCost.text);
 		row.Find("btnBuy").SendMessage("OnClick");
 		Assert.True(Box().gameObject.activeSelf);
-		Box().SendMessage("OnClickOneButton");
+		Box().oneButton.SendMessage("OnClick");
 		shop.gameObject.SetActive(false);
 	}
 }

@@ -108,12 +108,18 @@ public class SocialJobsTests : IDisposable
 		return UIWindowManager.Instance.GetUIWindowComponent<T>(window);
 	}
 
+	/// <summary>The player's YES on the message box.</summary>
+	static void Yes()
+	{
+		Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().twoButton2.SendMessage("OnClick");
+	}
+
 	/// <summary>The player's buy in the shop: the tab, the item's buy button, YES on the question.</summary>
 	static void Buy(UIShop shop, UIShop.Tab tab, uint id)
 	{
-		shop.SetShopState(tab);
+		shop.transform.Find("Tabs/btnTab" + tab).SendMessage("OnClick");
 		shop.penalList[(int)tab].GetComponentInChildren<UIGrid>().transform.Find(id + "/btnBuy").SendMessage("OnClick");
-		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton2");
+		Yes();
 	}
 
 	/// <summary>
@@ -173,13 +179,15 @@ public class SocialJobsTests : IDisposable
 	}
 
 	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
-	// the server answered, and receiving all takes the tab's other presents.
+	// the server answered, and receiving all takes the tab's other presents; a note on the message
+	// tab, tapped, is read and shown.
 	[Fact]
 	public void MailListReceiveAndReceiveAll()
 	{
 		Mail gold = Server.SendMail(Me, Api.MailPresent, Api.GoodsGold, "500", "present", string.Empty);
 		Mail cash = Server.SendMail(Me, Api.MailPresent, Api.GoodsCash, "7", "present", string.Empty);
 		Mail allyPoint = Server.SendMail(Me, Api.MailPresent, Api.GoodsAllyPoint, "30", "present", string.Empty);
+		Mail note = Server.SendMail(Me, Api.MailMessage, Api.GoodsNone, "0", "note", "hello");
 		UIMailBox box = Menu<UIMailBox>("btnMailBox", "MailBox");
 		Answered();
 		EngineLoop.RunFrames(2);
@@ -195,13 +203,19 @@ public class SocialJobsTests : IDisposable
 
 		int allyPointBefore = Client.AllyPoint;
 		box.btnGetAll.SendMessage("OnClick");
-		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton2");
+		Yes();
 		Answered();
 		Assert.Equal(Me.Cash, Client.Cash);
 		Assert.Equal(Me.AllyPoint, Client.AllyPoint);
 		Assert.True(Client.AllyPoint >= allyPointBefore + 30);
 		Assert.Null(Client.GetMailInfo(cash.Key));
 		Assert.Null(Client.GetMailInfo(allyPoint.Key));
+
+		box.transform.Find("Tab/btnTabMessage").SendMessage("OnClick");
+		box.GetControlGameObject(note.Key.ToString()).SendMessage("OnClick");
+		Answered();
+		Assert.Equal(Api.MailConfirmMessage, note.Confirm);
+		Assert.Equal("hello", Root.Instance.CommonUIManager.GetUI("Message").GetComponent<UIMessage>().GetLabel("ChattingMsg").text);
 	}
 
 	// Missions, quests and level-up: buying gold completes the daily mission and the daily quest
@@ -278,7 +292,7 @@ public class SocialJobsTests : IDisposable
 		Assert.True((TimeHelper.GetServerCurrentTime() - Client.GetAlly(friend.Key).AllyPointSendTimeWithMessage).TotalMinutes < 1);
 
 		Tap(ally, "btnTabMyAlly", friend.Key, "MyAlly/btnDeleteAlly");
-		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton2");
+		Yes();
 		Answered();
 		Assert.Null(Client.GetAlly(friend.Key));
 		Assert.Empty(friend.Allies);

@@ -133,8 +133,8 @@ public class StoryJobsTests : IDisposable
 	// The options' scenario tab, as the player opens it.
 	static UIScenario OpenScenarioTab()
 	{
-		UIOption option = (UIOption)Resources.FindObjectsOfTypeAll(typeof(UIOption))[0];
-		option.gameObject.SetActive(true);
+		GameObject.Find("LobbyMain/btnOption").SendMessage("OnClick");
+		UIOption option = (UIOption)UnityEngine.Object.FindObjectOfType(typeof(UIOption));
 		EngineLoop.RunFrame();
 		option.GetControlGameObject("btnTabScenario").SendMessage("OnClick");
 		return option.GetComponentInChildren<UIScenario>();
@@ -187,7 +187,7 @@ public class StoryJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => { AdventureJobsTests.PlayHud(); return box.activeSelf; }, 30 * 60));
 		Assert.Equal(new[] { UIGuide.eGuide.Max, UIGuide.eGuide.EquipEquipment }, Root.Instance.CommonUIManager.GetGuide().currentGuideList);
 
-		box.SendMessage("OnClickTwoButton2");
+		box.GetComponent<MessageBox>().twoButton2.SendMessage("OnClick");
 		Assert.True(host.RunToLobby(600));
 		GuideState guide = GameObject.Find("GuideState").GetComponent<GuideState>();
 		Assert.Equal("EquipEquipment", guide.state.GetActive().name);

@@ -207,7 +207,8 @@ namespace GameServerStandIn
 
 		// UISelectAlly, UIDailyDungeon, UIBattleResult, UIBattleDefeat, UIDungeonEventDef:
 		// params dungeonID, eventKey, allyKey, allyCharacterKey, client hash. Spends the dungeon's
-		// stamina and counts the entry of a limited area; answers dungeonID and restStamina.
+		// stamina and counts the entry of a limited area; answers dungeonID and restStamina, and
+		// with an ally picked its hero, that hero's worn equipment and the ally's nation skills.
 		private Dictionary<string, object> EnterDungeon(Call c)
 		{
 			User u = c.Account.User;
@@ -252,7 +253,19 @@ namespace GameServerStandIn
 			u.Stamina -= cost;
 			u.PlayingDungeonID = id;
 			u.PlayingRetries = 0;
-			return Reply("dungeonID", id, "restStamina", u.Stamina);
+			Dictionary<string, object> reply = Reply("dungeonID", id, "restStamina", u.Stamina);
+			Account ally = c.Arg(2).Length > 0 ? server.Accounts.ByUserKey(uint.Parse(c.Arg(2))) : null;
+			Character helper = ally == null || c.Arg(3).Length == 0 ? null : ally.User.Hero(uint.Parse(c.Arg(3)));
+			if (helper != null)
+			{
+				List<object> worn = EquipRows(ally.User, new[] { helper });
+				foreach (Dictionary<string, object> row in worn)
+					row["userKey"] = ally.User.Key.ToString();
+				reply["allyCharacter"] = CharacterRow(helper);
+				reply["allyEquipItems"] = worn;
+				reply["allyNationSkills"] = NationSkillRow(ally.User);
+			}
+			return reply;
 		}
 
 		// UIRewardShellGame.OnSendPacketClearDungeon: params retry (1 a paid reshuffle), "key,flag;.."
