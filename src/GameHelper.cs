@@ -2338,7 +2338,7 @@ public class GameHelper
 		string fileName = string.Empty;
 		if (type == ECharacterSoundType.Idle || type == ECharacterSoundType.Damaged)
 		{
-			// Victory and Damaged pick variant 1-3, since the int Range upper bound is exclusive.
+			// Idle and Damaged pick variant 1-3, since the int Range upper bound is exclusive.
 			// Other types use 1.
 			index = UnityEngine.Random.Range(1, 4);
 		}

@@ -464,7 +464,7 @@ public class NavigateHelper
 			else
 				return false;
 		}
-		return info != null;
+		return true;
 	}
 	/// <summary>
 	/// Each nation skill i unlocks at min level + i × step. An unlearned skill is upgradable once

@@ -232,7 +232,7 @@ public class PlayRaid : MonoBehaviour
 				EBattleResultType battleResult = (EBattleResultType)int.Parse(wParam);
 				if(this.raidInfo.mode == RaidInfo.Mode.Multi)
 				{
-					// Quick raids leave the outcome to the battle server; Guild raids end at once;
+					// Multi raids leave the outcome to the battle server; Guild raids end at once;
 					// other modes branch on the result here.
 					NetworkManager.BattleInterface.SendFinishBattle(battleResult);
 				}

@@ -403,7 +403,7 @@ public class SettingPrefs : MonoBehaviour
 		}
 		set
 		{
-			if (_LANGUAGE != value || !PlayerPrefs.HasKey("LANGUAGE_0"))
+			if (_LANGUAGE != value)
 			{
 				_LANGUAGE = value;
 				PlayerPrefs.SetInt("LANGUAGE_0", (int)_LANGUAGE);

@@ -25,7 +25,7 @@ public class UIAuth : MonoBehaviour
 			authButton[ (int)eState.Fenvirio ].SetActive( true );
 
 			// Guest login is offered only for server types ordered at or below Dev in
-			// ENetworkServerType.
+			// BuildSettings.ServerType.
 			if( Root.Instance.buildSettings.serverType <= BuildSettings.ServerType.Dev )
 				authButton[ (int)eState.Guest ].SetActive( true );
 			else

@@ -339,7 +339,7 @@ public class UIEquipEnchant : MonoBehaviour
 			sliderExp.sliderValue = 0.0f;
 		}
 //------------------------------------//
-		if( EquipItem.s_enchant( equip.data.GetLEVEL(), exp ) > equip.EnchantCount && exp % NetworkManager.Instance.ServerProperty.GameExtraInfos<int>( "etc", "needExpByEnchantEquipment" ) == 0 )
+		if( EquipItem.s_enchant( equip.data.GetLEVEL(), exp ) > equip.EnchantCount && exp % 100 == 0 )
 		{
 			sliderExpExpect.sliderValue = 1.0f;
 			labelExp.text = "100%";

@@ -482,7 +482,7 @@ public class UIRaid : FSM<UIRaid.State>
     void OnMessageBoxCallback_Error(int buttonIndex, string data)
     {
         // Missing or unknown data is read as ERROR_BATTLESERVER_OUT_OF_CHANNEL. The screen closes
-        // in INIT, or for codes that sort at or below ERROR_BATTLESERVER_UNKOWN in the enum.
+        // in INIT, or for codes that sort at or below ERROR_BATTLESERVER_USER_AUTHORIZE in the enum.
         Protocol.ErrorCode errorCode = (Protocol.ErrorCode)(int)EnumHelper.EnumValue(typeof(Protocol.ErrorCode), data, "ERROR_BATTLESERVER_OUT_OF_CHANNEL");
         if (CurrentState == State.INIT || errorCode <= Protocol.ErrorCode.ERROR_BATTLESERVER_USER_AUTHORIZE)
             ChangeState(State.CLOSE);

@@ -71,7 +71,7 @@ public class UIUnitSell : MonoBehaviour
 		while (iter.MoveNext())
 		{
 			CharInfo info = Root.Instance.UserInfo.GetCharInfoByKey(iter.Current);
-			// Any grade of R or above asks for confirmation before selling.
+			// Any grade of A or above asks for confirmation before selling.
 			if (info.GetGrade() >= EGrade.A)
 				highGradeExist = true;
 

@@ -678,8 +678,8 @@ public class UserInfo
     {
       int min = NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("etc", "nationSkillMinUserLevel");
       int step = NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("etc", "nationSkillUserLevelStep");
-      // Nation_Skill_N is assumed to have the numeric value N, so skill N unlocks at min +
-      // (N-1)*step. Example: min 10, step 5 gives 10, 15, 20 and so on.
+      // NationSkill_N has the numeric value N+1, so skill N unlocks at min +
+      // N*step. Example: min 10, step 5 gives 10, 15, 20 and so on.
       int nationSkillOpenUserLevel = min + ((int)contents - 1) * step;
       // The content is open only while the learned skill level is within one step below this
       // unlock. This keeps older and later skills from being reported together. The first skill
@@ -716,7 +716,7 @@ public class UserInfo
             DataNation nationData = DataNation.GetByEnumID(((ENation)SelectedNation).ToString().ToUpper());
             if (nationData != null)
             {
-              // Enum distance from Nation_Skill_1 gives the nation's zero-based skill index.
+              // Enum distance from NationSkill_0 gives the nation's zero-based skill index.
               DataSkill skillData = nationData.GetSKILL_ID(i - (int)EContentsByUserLevel.NationSkill_0);
               if (skillData != null)
               {

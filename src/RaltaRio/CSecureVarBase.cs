@@ -14,13 +14,7 @@ namespace RaltaRio
 		protected const int STRG_NUM = 4;
 		protected const int CHUNK_NUM = 5;
 
-		protected class SecureStrg
-		{
-			public bool bActive = false;
-			public ulong[] w64ActiveChunk = new ulong[CHUNK_NUM];
-		}
-
-		protected SecureStrg[,] m_pstStrg = new SecureStrg[REGION_NUM, STRG_NUM];
+		protected DATA_BITSTRG[,] m_pstStrg = new DATA_BITSTRG[REGION_NUM, STRG_NUM];
 
 		private static Random rnd = new Random();
 
@@ -33,7 +27,7 @@ namespace RaltaRio
 			{
 				for (int j = 0; j < STRG_NUM; ++j)
 				{
-					m_pstStrg[i, j] = new SecureStrg();
+					m_pstStrg[i, j].w64ActiveChunk = new ulong[CHUNK_NUM];
 				}
 			}
 

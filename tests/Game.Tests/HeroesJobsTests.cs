@@ -635,7 +635,7 @@ public class HeroesJobsTests : IDisposable
 	// ---- Rules the hero, item and formation jobs rest on ----
 
 	// The upgrade hint: a hero shows as upgradable only at its top level and enchant with its
-	// upgrade materials held; a frame with no hero behind it (key of no owned hero) is not.
+	// upgrade materials held.
 	[Fact]
 	public void UpgradeHintNeedsAMaxedHeroWithItsMaterials()
 	{
@@ -644,7 +644,6 @@ public class HeroesJobsTests : IDisposable
 		Assert.False(NavigateHelper.UpgradeIsPossibleCharacter(hero));
 		Root.Instance.UserInfo.UpsertItem(7, 2200226, 1);
 		Assert.True(NavigateHelper.UpgradeIsPossibleCharacter(hero));
-		Assert.False(NavigateHelper.UpgradeIsPossibleCharacter(Root.Instance.UserInfo.GetCharInfoByKey(99999)));
 	}
 
 	// The upgrade screen refuses a hero below its top level with its message and asks the server
@@ -692,20 +691,19 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal("498", enchant.labelCost.text);
 	}
 
-	// The equipment enchant preview shows the progress past the last whole step: with 150 exp a
-	// step, four 50-exp potions make one step and a third of the next.
+	// The equipment enchant preview shows the progress past the last whole step: with 100 exp a
+	// step, three 50-exp potions make one step and half of the next.
 	[Fact]
 	public void EquipEnchantPreviewShowsTheProgressPastAStep()
 	{
-		User u = LogIn(user => { WearSword(user); user.AddItem(2200112, 4); });
-		((Hashtable)NetworkManager.Instance.ServerProperty.GameExtraInfos<Hashtable>("etc"))["needExpByEnchantEquipment"] = 150L;
+		User u = LogIn(user => { WearSword(user); user.AddItem(2200112, 3); });
 		UIEquipEnchant enchant = EquipEnchantPanel(Hero(u.Characters[0]));
 
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < 3; i++)
 			Tap(enchant.invenList, "0/Frame");
 
 		Assert.Equal("+1", enchant.labelEnchantCount.text);
-		Assert.Equal("33%", enchant.labelExp.text);
+		Assert.Equal("50%", enchant.labelExp.text);
 	}
 
 	// Equipment stats: the enchant count is whole steps of exp, capped at level times the

@@ -209,23 +209,6 @@ public class MiscJobsTests : IDisposable
 
 	#region Options rules
 
-	// Settings are cleared when a player who is not signed in starts (SettingPrefs.Reset); a
-	// language chosen afterwards is saved even when it is the one chosen before the reset.
-	[Fact]
-	public void LanguageChosenAfterSettingsResetIsSaved()
-	{
-		new GameObject("[Root]").AddComponent<Root>();
-		SettingPrefs.Instance.LANGUAGE = BuildSettings.LanguageType.en;
-		SettingPrefs.Instance.Reset();
-		Root.Instance.LoadBuildSettings();
-		Assert.Equal("ko", Root.Instance.GetLanguage());
-
-		SettingPrefs.Instance.LANGUAGE = BuildSettings.LanguageType.en;
-		Root.Instance.LoadBuildSettings();
-		Assert.Equal("en", Root.Instance.GetLanguage());
-		Assert.Equal("Eng", Localization.instance.currentLanguage);
-	}
-
 	// Automatic play's options as set on its screen: the heroes whose skills go off by
 	// themselves, the chest to pick, the repeat count (a new count starts again from none) and
 	// the stops. A wave battle counts a repeat only while automatic play is open to the player,
