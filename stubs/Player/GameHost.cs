@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
@@ -11,7 +12,9 @@ namespace GamePlayer
 	/// <summary>
 	/// Starts the game server stand-in on a free loopback port, gives the game a fresh data and
 	/// save folder with the shipped resources (the build settings' server address pointed at that
-	/// server), maps the scenes and loads the first one.
+	/// server) and, as a phone does, the app package that Application.dataPath names (the game's
+	/// code and those resources, which the game hashes for the server), maps the scenes and loads
+	/// the first one.
 	/// </summary>
 	public class GameHost
 	{
@@ -40,11 +43,15 @@ namespace GamePlayer
 			lines.Add("serverUrl = " + host.Server.ConfigUrl);
 			lines.AddRange(settings);
 			File.WriteAllLines(file, lines);
+			string package = Path.Combine(data, "base.apk");
+			ZipFile.CreateFromDirectory(Path.Combine(data, "Resources"), package, CompressionLevel.Optimal, true);
+			using (ZipArchive zip = ZipFile.Open(package, ZipArchiveMode.Update))
+				zip.CreateEntryFromFile(typeof(Root).Assembly.Location, Path.GetFileName(typeof(Root).Assembly.Location));
 
 			host.saved = new object[] { Application.platform, Application.dataPath, Application.persistentDataPath };
 			// A phone: the game signs in through the publisher's SDK only on a mobile platform.
 			Application.platform = RuntimePlatform.Android;
-			Application.dataPath = data;
+			Application.dataPath = package;
 			Application.persistentDataPath = Path.Combine(host.WorkDirectory, "persistent");
 			Directory.CreateDirectory(Application.persistentDataPath);
 

@@ -39,7 +39,9 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			string file = Path.Combine(Application.dataPath, "Resources", path);
+			// On a phone dataPath names the app package; the resources it ships lie beside it.
+			string root = File.Exists(Application.dataPath) ? Path.GetDirectoryName(Application.dataPath) : Application.dataPath;
+			string file = Path.Combine(root, "Resources", path);
 			string dir = Path.GetDirectoryName(file);
 			if (!Directory.Exists(dir))
 			{

@@ -21,7 +21,8 @@ public class PvpJobsTests : IDisposable
 	{
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
-		Application.dataPath = CoreRulesTests.RepoFile("src");
+		// A file as the app package the login hashes, the shipped resources beside it.
+		Application.dataPath = CoreRulesTests.RepoFile("src/Game.csproj");
 		GameObject root = new GameObject("[Root]");
 		root.AddComponent<Root>();
 		new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Security.Cryptography;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
@@ -34,13 +36,19 @@ public class StartTests : IDisposable
 		"UserService.attendance", "DungeonService.getMyClearedDungeonIDs",
 	};
 
-	// A new device: the intro patches the data, signs in, logs in a new user and loads it; the
-	// lobby asks its notices and badges and comes up on the lobby state.
+	// A new device: the intro patches the data, signs in, logs in a new user with the MD5 of its
+	// app package and loads it; the lobby asks its notices and badges (with that MD5) and comes up
+	// on the lobby state.
 	[Fact]
 	public void NewUserGoesFromLogoToLobby()
 	{
 		host = GameHost.Start();
+		string sent = string.Empty;
+		host.Server.Log = line => sent += line.Contains("loginUser(") || line.Contains("getBadgeCount(") ? line : string.Empty;
 		Assert.True(host.RunToLobby(3000));
+		string md5 = Convert.ToHexStringLower(MD5.HashData(File.ReadAllBytes(Application.dataPath)));
+		Assert.Contains("loginUser(PC, , , " + md5 + ")", sent);
+		Assert.Contains("getBadgeCount(" + md5 + ")", sent);
 
 		Assert.Equal(new[] { "GlobalService.getNotices", "UserService.getBadgeCount" },
 			host.Server.Calls.GetRange(LoginChain.Length, host.Server.Calls.Count - LoginChain.Length));
