@@ -30,17 +30,17 @@ static internal class MessengerInternal
 		Delegate d;
 		if (!eventTable.TryGetValue(eventType, out d))
 		{
-			throw new ListenerException(string.Format("Attempting to remove listener for type {0} but Messenger doesn't know about this event type.", eventType));
+			throw new ListenerException("No listener was added for " + eventType);
 		}
 
 		if (d == null)
 		{
-			throw new ListenerException(string.Format("Attempting to remove listener for event type {0} but current listener is null.", eventType));
+			throw new ListenerException("The listeners of " + eventType + " are all removed already");
 		}
 
 		if (d.GetType() != listenerBeingRemoved.GetType())
 		{
-			throw new ListenerException(string.Format("Attempting to remove listener with inconsistent signature for event type {0}. Current listeners have type {1} and listener being removed has type {2}", eventType, d.GetType().Name, listenerBeingRemoved.GetType().Name));
+			throw new ListenerException(string.Format("{0}: the listener to remove is a {1}, the added ones are {2}", eventType, listenerBeingRemoved.GetType().Name, d.GetType().Name));
 		}
 	}
 
@@ -59,13 +59,13 @@ static internal class MessengerInternal
 	{
 		if (mode == MessengerMode.REQUIRE_LISTENER && !eventTable.ContainsKey(eventType))
 		{
-			throw new BroadcastException(string.Format("Broadcasting message {0} but no listener found.", eventType));
+			throw new BroadcastException("Nothing listens to " + eventType);
 		}
 	}
 
 	static public BroadcastException CreateBroadcastSignatureException(string eventType)
 	{
-		return new BroadcastException(string.Format("Broadcasting message {0} but listeners have a different signature than the broadcaster.", eventType));
+		return new BroadcastException(eventType + ": the listeners take other arguments than the broadcast");
 	}
 
 	public class BroadcastException : Exception

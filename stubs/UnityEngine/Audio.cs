@@ -21,11 +21,7 @@ namespace UnityEngine
 		[SerializeField]
 		private float m_Volume = 1f;
 		[SerializeField]
-		private float m_Pitch = 1f;
-		[SerializeField]
 		private bool m_Loop;
-		[SerializeField]
-		private bool m_Mute;
 		[SerializeField]
 		private bool m_PlayOnAwake = true;
 		private bool playing;
@@ -34,9 +30,7 @@ namespace UnityEngine
 
 		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 		public float panLevel { get; set; } = 1f;
 		public float time { get; set; }
@@ -85,7 +79,7 @@ namespace UnityEngine
 
 		internal override void Tick(float deltaTime)
 		{
-			float step = deltaTime * m_Pitch;
+			float step = deltaTime;
 			oneShotLeft -= step;
 			if (!playing)
 			{

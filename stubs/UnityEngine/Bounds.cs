@@ -102,7 +102,7 @@ namespace UnityEngine
 
 		public override int GetHashCode()
 		{
-			return center.GetHashCode() ^ (extents.GetHashCode() << 2);
+			return System.HashCode.Combine(center, extents);
 		}
 
 		public override string ToString()

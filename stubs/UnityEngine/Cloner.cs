@@ -14,7 +14,7 @@ namespace UnityEngine
 		{
 			if (Object.IsNull(original))
 			{
-				throw new ArgumentException("The Object you want to instantiate is null.");
+				throw new ArgumentException("Instantiate: the original is null");
 			}
 			GameObject source = original as GameObject;
 			if (source == null && original is Component)

@@ -71,7 +71,7 @@ namespace UnityEngine
 			}
 			if (Object.IsNull(owner) || Object.IsNull(owner.gameObject) || !owner.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + (Object.IsNull(owner) ? "" : owner.name) + "' is inactive!");
+				Debug.LogError("No coroutine starts on the inactive object '" + (Object.IsNull(owner) ? "" : owner.name) + "'");
 				return null;
 			}
 			Coroutine c = new Coroutine();
@@ -285,7 +285,7 @@ namespace UnityEngine
 				object result;
 				if (!Messages.Call(e.owner, e.methodName, null, false, out result))
 				{
-					Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.methodName + " couldn't be called.");
+					Debug.LogError("Invoke: " + e.owner.GetType().Name + " has no method " + e.methodName);
 				}
 			}
 			all.RemoveAll(e => e.cancelled);

@@ -414,7 +414,7 @@ namespace UnityEngine
 			{
 				if (comp is Transform)
 				{
-					Debug.LogError("Destroying the transform component is not permitted. Destroy the game object instead.");
+					Debug.LogError("Destroy: a Transform goes only with its game object");
 					return;
 				}
 				Deactivate(comp, true);
@@ -474,7 +474,7 @@ namespace UnityEngine
 			Action build;
 			if (name == null || !Scenes.TryGetValue(name, out build))
 			{
-				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+				Debug.LogError("LoadLevel: the scene map has no scene " + name);
 				return;
 			}
 			if (!additive)

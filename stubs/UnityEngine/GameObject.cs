@@ -63,7 +63,7 @@ namespace UnityEngine
 			{
 				if (value < 0 || value > 31)
 				{
-					Debug.LogError("A game object can only be in one layer. The layer needs to be in the range [0...31]");
+					Debug.LogError("layer: " + value + " is not one of the layers 0 to 31");
 					return;
 				}
 				m_Layer = value;
@@ -144,7 +144,7 @@ namespace UnityEngine
 			Type t = Messages.FindType(className);
 			if (t == null)
 			{
-				Debug.LogError("AddComponent asking for invalid class name '" + className + "'");
+				Debug.LogError("AddComponent: no component class " + className);
 				return null;
 			}
 			return AddComponent(t);

@@ -18,7 +18,6 @@ namespace UnityEngine
 		private static readonly HashSet<int> buttonsDown = new HashSet<int>();
 		private static readonly HashSet<int> buttonsUp = new HashSet<int>();
 		private static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
-		private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 		private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
@@ -39,7 +38,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
 		public static bool GetMouseButtonUp(int button) { return buttonsUp.Contains(button); }
 		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
 		public static float GetAxis(string axisName)
@@ -48,41 +46,10 @@ namespace UnityEngine
 			return axes.TryGetValue(axisName, out value) ? value : 0f;
 		}
 
-		// Presses or releases a mouse button; the Down/Up answers hold for the current frame.
-		public static void SetMouseButton(int button, bool pressed)
-		{
-			if (pressed && buttonsHeld.Add(button))
-			{
-				buttonsDown.Add(button);
-			}
-			else if (!pressed && buttonsHeld.Remove(button))
-			{
-				buttonsUp.Add(button);
-			}
-		}
-
-		public static void SetKey(KeyCode key, bool pressed)
-		{
-			if (pressed && keysHeld.Add(key))
-			{
-				keysDown.Add(key);
-			}
-			else if (!pressed && keysHeld.Remove(key))
-			{
-				keysUp.Add(key);
-			}
-		}
-
-		public static void SetAxis(string axisName, float value)
-		{
-			axes[axisName] = value;
-		}
-
 		internal static void EndFrame()
 		{
 			buttonsDown.Clear();
 			buttonsUp.Clear();
-			keysDown.Clear();
 			keysUp.Clear();
 		}
 
@@ -158,20 +125,6 @@ namespace UnityEngine
 				}
 			}
 			return -1;
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer >= 0)
-				{
-					mask |= 1 << layer;
-				}
-			}
-			return mask;
 		}
 	}
 }

@@ -132,7 +132,7 @@ namespace UnityEngine
 		{
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
-				Debug.LogError("SendMessage " + name + " has no receiver!");
+				Debug.LogError("SendMessage: nothing takes " + name);
 			}
 		}
 

@@ -12,11 +12,6 @@ namespace UnityEngine
 		internal Action lateUpdateCall;
 		internal Action fixedUpdateCall;
 
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return Coroutines.Start(this, routine, null);
@@ -32,7 +27,7 @@ namespace UnityEngine
 			object result;
 			if (!Messages.Call(this, methodName, value, value != null, out result))
 			{
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				Debug.LogError("StartCoroutine: " + GetType().Name + " has no coroutine " + methodName);
 				return null;
 			}
 			IEnumerator routine = result as IEnumerator;

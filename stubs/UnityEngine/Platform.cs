@@ -34,10 +34,6 @@ namespace UnityEngine
 		public void Set<FieldType>(string fieldName, FieldType val)
 		{
 		}
-
-		public void SetStatic<FieldType>(string fieldName, FieldType val)
-		{
-		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

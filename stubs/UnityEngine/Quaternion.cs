@@ -18,32 +18,6 @@ namespace UnityEngine
 			this.w = w;
 		}
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-		}
-
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
 		// Unity's order: z first, then x, then y (in degrees).
@@ -199,40 +173,6 @@ namespace UnityEngine
 			return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
 		}
 
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			return LerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
-		private static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			if (Dot(a, b) < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float dot = Dot(a, b);
-			if (dot < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-				dot = -dot;
-			}
-			if (dot > 0.9995f)
-			{
-				return LerpUnclamped(a, b, t);
-			}
-			float theta = Mathf.Acos(dot);
-			float sinTheta = Mathf.Sin(theta);
-			float wa = Mathf.Sin((1f - t) * theta) / sinTheta;
-			float wb = Mathf.Sin(t * theta) / sinTheta;
-			return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-		}
-
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{
 			return new Quaternion(
@@ -269,7 +209,7 @@ namespace UnityEngine
 
 		public override int GetHashCode()
 		{
-			return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
+			return HashCode.Combine(x, y, z, w);
 		}
 
 		public override string ToString()

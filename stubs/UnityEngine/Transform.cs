@@ -112,7 +112,7 @@ namespace UnityEngine
 			{
 				if (ReferenceEquals(t, this))
 				{
-					Debug.LogError("Cannot make a transform the child of itself or its children.");
+					Debug.LogError("SetParent: a transform can't go under itself or its children");
 					return;
 				}
 			}

@@ -9,11 +9,8 @@ public class UIButtonMessage : MonoBehaviour
 	public enum Trigger
 	{
 		OnClick,
-		OnMouseOver,
-		OnMouseOut,
 		OnPress,
 		OnRelease,
-		OnDoubleClick,
 	}
 
 	public GameObject target;
@@ -26,19 +23,9 @@ public class UIButtonMessage : MonoBehaviour
 		if (enabled && trigger == Trigger.OnClick) Send();
 	}
 
-	void OnDoubleClick()
-	{
-		if (enabled && trigger == Trigger.OnDoubleClick) Send();
-	}
-
 	void OnPress(bool isPressed)
 	{
 		if (enabled && ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease))) Send();
-	}
-
-	void OnHover(bool isOver)
-	{
-		if (enabled && ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut))) Send();
 	}
 
 	void Send()
@@ -50,26 +37,19 @@ public class UIButtonMessage : MonoBehaviour
 }
 
 /// <summary>
-/// On its trigger, plays the tweens of tweenGroup on tweenTarget (this object when none; with
-/// includeChildren also below it), activating the target first, and passes its eventReceiver
-/// and callWhenFinished to them.
+/// On its trigger, plays the tweens on this object (with includeChildren also below it),
+/// activating it first, and passes its eventReceiver and callWhenFinished to them.
 /// </summary>
 public class UIButtonTween : MonoBehaviour
 {
 	public enum Trigger
 	{
 		OnClick,
-		OnMouseOver,
-		OnMouseOut,
 		OnPress,
 		OnRelease,
-		OnDoubleClick,
 	}
 
-	public GameObject tweenTarget;
-	public int tweenGroup = 0;
 	public bool includeChildren = false;
-	public bool resetOnPlay = false;
 	public Trigger trigger = Trigger.OnClick;
 	public GameObject eventReceiver;
 	public string callWhenFinished = "";
@@ -87,21 +67,19 @@ public class UIButtonTween : MonoBehaviour
 
 	public void Play(bool forward)
 	{
-		GameObject go = tweenTarget != null ? tweenTarget : gameObject;
+		GameObject go = gameObject;
 		if (!go.activeSelf) go.SetActive(true);
 
 		UITweener[] tweens = includeChildren ? go.GetComponentsInChildren<UITweener>() : go.GetComponents<UITweener>();
 		for (int i = 0; i < tweens.Length; ++i)
 		{
 			UITweener tw = tweens[i];
-			if (tw.tweenGroup != tweenGroup) continue;
 			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
 			{
 				tw.eventReceiver = eventReceiver;
 				tw.callWhenFinished = callWhenFinished;
 			}
 			tw.Play(forward);
-			if (resetOnPlay) tw.Reset();
 		}
 	}
 }

@@ -4,23 +4,15 @@ using UnityEngine;
 
 /// <summary>
 /// Lays out its children in fixed cells, rows of maxPerLine (0: one line), in child order or
-/// sorted by name. Inactive children are skipped when hideInactive is set.
+/// sorted by name. Inactive children are skipped.
 /// </summary>
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement
-	{
-		Horizontal,
-		Vertical,
-	}
-
-	public Arrangement arrangement = Arrangement.Horizontal;
 	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool repositionNow = false;
 	public bool sorted = false;
-	public bool hideInactive = true;
 	public bool skipReposition = false;
 
 	void Start()
@@ -42,16 +34,14 @@ public class UIGrid : MonoBehaviour
 		// Rows placed by hand (see XSUIDraggablePanelInventory) are left where they are.
 		if (skipReposition) return;
 
-		List<Transform> children = UITable.GetChildren(transform, sorted, hideInactive);
+		List<Transform> children = UITable.GetChildren(transform, sorted, true);
 		int x = 0;
 		int y = 0;
 		for (int i = 0; i < children.Count; ++i)
 		{
 			Transform t = children[i];
 			float z = t.localPosition.z;
-			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, z)
-				: new Vector3(cellWidth * y, -cellHeight * x, z);
+			t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, z);
 
 			if (++x >= maxPerLine && maxPerLine > 0)
 			{

@@ -21,7 +21,6 @@ public abstract class UITweener : IgnoreTimeScale
 	public float duration = 1f;
 	public float delay = 0f;
 	public bool ignoreTimeScale = true;
-	public int tweenGroup = 0;
 	public GameObject eventReceiver;
 	public string callWhenFinished = "";
 	public OnFinished onFinished;
