@@ -79,7 +79,7 @@ namespace GameServerStandIn
 				if (created)
 				{
 					account = new Account { AccountKey = nextAccountKey++, ChannelUserID = channelUserID };
-					account.User = UserAtLogin ? NewUser() : null;
+					account.User = UserAtLogin ? NewUser(StartHeroes) : null;
 					byChannelUser[channelUserID] = account;
 					byKey[account.AccountKey] = account;
 				}
@@ -101,7 +101,7 @@ namespace GameServerStandIn
 			}
 		}
 
-		private User NewUser()
+		private User NewUser(uint[] heroes)
 		{
 			User user = new User();
 			user.Key = nextUserKey++;
@@ -110,9 +110,9 @@ namespace GameServerStandIn
 			user.TutorialPoint = StartTutorialPoint;
 			user.LastDungeonID = StartLastDungeonID;
 			Deck deck = new Deck { Key = nextItemKey++ };
-			for (int i = 0; i < StartHeroes.Length; i++)
+			for (int i = 0; i < heroes.Length; i++)
 			{
-				Character c = new Character { Key = nextItemKey++, ID = StartHeroes[i], CreateDate = DateTime.Now };
+				Character c = new Character { Key = nextItemKey++, ID = heroes[i], CreateDate = DateTime.Now };
 				user.Characters.Add(c);
 				if (i < deck.Slots.Length)
 					deck.Slots[i] = c.Key;

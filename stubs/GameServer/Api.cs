@@ -130,8 +130,6 @@ namespace GameServerStandIn
 				"patchGameDataUrl", server.PatchGameDataUrl,
 				"patchAssetBundleUrl", server.BaseUrl + "/patch/assetbundle",
 				"patchClientUrl", server.BaseUrl + "/patch/client",
-				// No chat or battle server runs beside this one: an empty address keeps the
-				// client's chat and battle interfaces from connecting.
 				"chatManagerServerIP", server.ChatManagerServerIP,
 				"chatManagerServerPort", server.ChatManagerServerPort,
 				"battleManagerServerIP", server.BattleManagerServerIP,
@@ -144,20 +142,25 @@ namespace GameServerStandIn
 		}
 
 		// Intro_Packet.OnNetworkCallback_Login: params globalSessionID, channelUserID, storeType,
-		// language, bundleVersion, dataVersion, ...
+		// language, bundleVersion, dataVersion, ... The sign-in's user number (the options' login
+		// ID) is the account key.
 		private Dictionary<string, object> Login(Call c)
 		{
 			bool created;
 			Account account = server.Accounts.Login(c.Arg(1), out created);
 			server.Log(string.Format("[GameServer] {0} account {1} for channel user {2}", created ? "created" : "found", account.AccountKey, c.Arg(1)));
-			return Reply("accountKey", account.AccountKey, "sessionKey", account.SessionKey);
+			return Reply("accountKey", account.AccountKey, "sessionKey", account.SessionKey,
+				"fenvirioAuthData", Reply("SessionToken", Reply("no", account.AccountKey)));
 		}
 
-		// UserInfo(Hashtable) and Intro.OnNetworkCallback_LoginUser.
+		// UserInfo(Hashtable) and Intro.OnNetworkCallback_LoginUser. The ally points others' plays
+		// with the user as their helper gave since the last login are told once.
 		private Dictionary<string, object> LoginUser(Call c)
 		{
 			User u = c.Account.User;
 			string now = Now();
+			int receivedAllyPoint = u.ReceiveAllyPointWithPlay, receivedAllyPointCount = u.ReceiveAllyPointCountWithPlay;
+			u.ReceiveAllyPointWithPlay = u.ReceiveAllyPointCountWithPlay = 0;
 			return Reply(
 				"userKey", u.Key,
 				"nickName", u.Nickname,
@@ -167,55 +170,35 @@ namespace GameServerStandIn
 				"gem", 0,
 				"skullRing", 0,
 				"vipExp", 0,
-				"profile", string.Empty,
+				"profile", u.Profile,
 				"allyPoint", 0,
 				"selectedNation", u.SelectedNation,
 				"nations", 1 << u.SelectedNation,
 				"stamina", u.Stamina,
 				"pstamina", u.PStamina,
-				"arenaTitle", 0,
+				"arenaTitle", u.ArenaTitle,
 				"lastDungeonID", u.LastDungeonID,
 				"staminaUpdatedTime", now,
 				"pstaminaUpdatedTime", now,
 				"selectedDeckKey", u.SelectedDeckKey,
 				"leaderCharacterKey", u.Characters.Count > 0 ? u.Characters[0].Key : 0u,
-				"maxCharacterInventoryCount", 25,
-				"maxItemInventoryCount", 50,
+				"maxCharacterInventoryCount", u.MaxCharacterInventoryCount,
+				"maxItemInventoryCount", u.MaxItemInventoryCount,
 				"maxDeckCount", u.Decks.Count,
-				"receiveAllyPointWithPlay", 0,
-				"receiveAllyPointCountWithPlay", 0,
+				"receiveAllyPointWithPlay", receivedAllyPoint,
+				"receiveAllyPointCountWithPlay", receivedAllyPointCount,
 				"userType", 0,
 				"dungeonRating", string.Empty,
 				"dungeonRetry", "{}",
 				"specialShop", "{}",
 				"gameDBServerID", 1,
-				"countryCode", "KR",
+				"countryCode", u.CountryCode,
 				"countryCodeIndex", 0,
 				"rebuy", string.Empty,
 				"completions", string.Empty,
 				"tutorialPoint", u.TutorialPoint,
 				"gameEvents", new List<object>(),
 				"totalMatchCount", 0);
-		}
-
-		// UserInfo.SettingCharacterInfos and GameHelper.SetCharInfoByHashtable: all strings.
-		private Dictionary<string, object> GetMyCharacters(Call c)
-		{
-			List<object> list = new List<object>();
-			foreach (Character ch in c.Account.User.Characters)
-			{
-				list.Add(Reply(
-					"characterKey", ch.Key.ToString(),
-					"characterID", ch.ID.ToString(),
-					"exp", ch.Exp.ToString(),
-					"enchantCount", "0",
-					"enchantPoint", "0",
-					"skillLevel", "01000000",
-					"openEquipmentSlot", "000",
-					"ultimateCount", "0",
-					"createDate", ch.CreateDate.ToString(TimeFormat)));
-			}
-			return Reply("characters", list);
 		}
 
 		// DeckInfo.UpdateDeckSlot: deckKey and slot1..slot5 as strings.
@@ -230,19 +213,6 @@ namespace GameServerStandIn
 				list.Add(deck);
 			}
 			return Reply("decks", list);
-		}
-
-		// UserInfo.NationSkill: skillNo1..skillNoN, N = (max - min) / step + 1 from the extra infos.
-		private Dictionary<string, object> GetNationSkill(Call c)
-		{
-			JsonElement etc = (JsonElement)ReadJson("gameExtraInfos.json")["etc"];
-			int min = etc.GetProperty("nationSkillMinUserLevel").GetInt32();
-			int max = etc.GetProperty("nationSkillMaxUserLevel").GetInt32();
-			int step = etc.GetProperty("nationSkillUserLevelStep").GetInt32();
-			Dictionary<string, object> skills = new Dictionary<string, object>();
-			for (int i = 0; i < (max - min) / step + 1; i++)
-				skills["skillNo" + (i + 1)] = "0";
-			return Reply("nationSkill", skills);
 		}
 
 		// Intro.OnNetworkCallback_Attendance and Lobby.OnNetworkCallback_Attendance: the first call

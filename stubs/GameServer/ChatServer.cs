@@ -50,6 +50,8 @@ namespace GameServerStandIn
 		public int MaxChannelCount = 1000;
 		/// <summary>Hours between arena (and hero tournament) rank updates; the next one is on the next such hour.</summary>
 		public int RankUpdateHours = 24;
+		/// <summary>Minutes after each rank update during which the keep-alive tells the arena rank is being updated.</summary>
+		public int RankUpdatingMinutes = 1;
 		/// <summary>The running events (hot times, hot-time dungeons) the keep-alive answer carries, a JSON array.</summary>
 		public string Events = string.Empty;
 
@@ -300,13 +302,18 @@ namespace GameServerStandIn
 					break;
 				}
 				case KeepAlive:
-					// The wheel of destiny's count (Accounts.WheelOfDestiny) and the running events; no
-					// game status runs here; the arena rank is not being updated.
+				{
+					// The wheel of destiny's count (Accounts.WheelOfDestiny), the running events and
+					// whether the arena rank is being updated (the client asks its arena reward once
+					// that is over); no game status runs here.
 					r.UInt();
 					int[] wheel = accounts.WheelOfDestiny();
 					string events = Events;
-					Send(client, KeepAlive, w => { w.Int(wheel[0]); w.Int(wheel[1]); w.String(events); w.String(string.Empty); w.Byte(0); });
+					DateTime now = DateTime.Now;
+					byte updating = (byte)(now < NextRankUpdate(now).AddHours(-RankUpdateHours).AddMinutes(RankUpdatingMinutes) ? 1 : 0);
+					Send(client, KeepAlive, w => { w.Int(wheel[0]); w.Int(wheel[1]); w.String(events); w.String(string.Empty); w.Byte(updating); });
 					break;
+				}
 				default:
 					Log("[ChatServer] unknown command " + command);
 					break;

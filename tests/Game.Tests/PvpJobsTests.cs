@@ -488,7 +488,7 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal((int)me.Key, choice.rewards[1].SelectedUserKey);
 		int exp = me.Exp;
 		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("RaidService.finishRaid") && NetworkManager.Instance.IsEmptyRequest(), 30 * 8));
-		Assert.Equal(exp + 5, me.Exp);
+		Assert.Equal(exp + 20, me.Exp);
 		Assert.Equal(me.Exp, Root.Instance.UserInfo.Exp);
 		string[] chest = me.Stacks.Where(st => st.Count > 0).Select(st => st.ID + "," + st.Count).ToArray();
 		Assert.Single(chest);

@@ -27,6 +27,13 @@ namespace GameServerStandIn
 		public Dictionary<uint, DateTime> ClearedAreas = new Dictionary<uint, DateTime>();
 		/// <summary>The best rating of each story stage, one digit a stage from 800001 on (UserInfo.DungeonRating).</summary>
 		public string DungeonRating = string.Empty;
+		/// <summary>The user key of the helper taken into the playing dungeon; 0 when none.</summary>
+		public uint PlayingAllyKey;
+		/// <summary>Ally points others' plays with this user as their helper gave since the last login, and those plays.</summary>
+		public int ReceiveAllyPointWithPlay;
+		public int ReceiveAllyPointCountWithPlay;
+		/// <summary>Characters whose top level the user reached (the book's masters).</summary>
+		public HashSet<uint> MasteredCharacters = new HashSet<uint>();
 	}
 
 	public partial class Api
@@ -40,6 +47,12 @@ namespace GameServerStandIn
 		private const int AREA_EVENT_SPECIAL = 2;
 		private const int AREA_EVENT_GUERRILLA = 3;
 		private const int AREA_EVENT_EVENT = 4;
+
+		/// <summary>EEventMainType of the chat server's running events: hot-time buffs and hot-time dungeons.</summary>
+		private const int EVENT_GAME = 1;
+		private const int EVENT_DUNGEON = 2;
+		/// <summary>ECompletionType of the hot-time buffs.</summary>
+		public const int BuffDungeonUserExp = 34, BuffDungeonCharacterExp = 35, BuffDungeonGold = 36, BuffPurchaseAdd = 37;
 
 		/// <summary>DataDropInfo TYPE values of the rewards (EDropInfoType).</summary>
 		private const int DROP_GOLD = 4;
@@ -126,13 +139,33 @@ namespace GameServerStandIn
 			return Reply("dungeons", dungeons, "lastUpdateDateTime", Now());
 		}
 
+		/// <summary>The chat server's running events (its keep-alive's list) of a main type, started and not ended.</summary>
+		private List<JsonElement> RunningEvents(int mainType)
+		{
+			string events = Chat.Events;
+			if (string.IsNullOrEmpty(events))
+				return new List<JsonElement>();
+			return JsonSerializer.Deserialize<List<JsonElement>>(events).Where(e => e.GetProperty("mainType").GetInt32() == mainType
+				&& DateTime.Parse(e.GetProperty("startDateTime").GetString(), CultureInfo.InvariantCulture) <= DateTime.Now
+				&& DateTime.Parse(e.GetProperty("endDateTime").GetString(), CultureInfo.InvariantCulture) > DateTime.Now).ToList();
+		}
+
+		/// <summary>The rate (percent) of the first running hot-time buff of this ECompletionType; 0 when none runs.</summary>
+		private int BuffRate(int completionType)
+		{
+			foreach (JsonElement e in RunningEvents(EVENT_GAME).Where(e => e.GetProperty("subType").GetInt32() == completionType))
+				using (JsonDocument contents = JsonDocument.Parse(e.GetProperty("contents").GetString()))
+					return int.Parse(contents.RootElement.GetProperty("rewardValue").ToString());
+			return 0;
+		}
+
 		/// <summary>
-		/// The event of the extra infos' events.dungeons with this key on this battle area, while
-		/// it has not ended; null otherwise.
+		/// The event of the extra infos' events.dungeons, or of the chat server's running dungeon
+		/// events, with this key on this battle area, while it has not ended; null otherwise.
 		/// </summary>
 		private JsonElement? ActiveEvent(uint eventKey, uint areaID)
 		{
-			foreach (JsonElement e in Extra("events", "dungeons").EnumerateArray())
+			foreach (JsonElement e in Extra("events", "dungeons").EnumerateArray().Concat(RunningEvents(EVENT_DUNGEON)))
 			{
 				if (e.GetProperty("eventKey").ToString() == eventKey.ToString() && e.GetProperty("contents").ToString() == areaID.ToString()
 					&& DateTime.Parse(e.GetProperty("endDateTime").GetString(), CultureInfo.InvariantCulture) > DateTime.Now)
@@ -206,8 +239,10 @@ namespace GameServerStandIn
 		#endregion
 
 		// UISelectAlly, UIDailyDungeon, UIBattleResult, UIBattleDefeat, UIDungeonEventDef:
-		// params dungeonID, eventKey, allyKey, allyCharacterKey, client hash. Spends the dungeon's
-		// stamina and counts the entry of a limited area; answers dungeonID and restStamina.
+		// params dungeonID, eventKey, allyKey (the helper's user key, 0 for none),
+		// allyCharacterKey, client hash. Spends the dungeon's stamina and counts the entry of a
+		// limited area; answers dungeonID and restStamina, and the helper's character, its worn
+		// equipment and the helper's nation skills.
 		private Dictionary<string, object> EnterDungeon(Call c)
 		{
 			User u = c.Account.User;
@@ -218,6 +253,11 @@ namespace GameServerStandIn
 			if (area == null)
 				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no dungeon " + id);
 			uint areaID = (uint)area.Num("ID");
+			uint allyKey = UInt(c.Arg(2));
+			User helper = allyKey == 0 ? null : UserByKey(allyKey);
+			Character allyCharacter = helper == null ? null : helper.Hero(UInt(c.Arg(3)));
+			if (allyKey != 0 && allyCharacter == null)
+				return Error(SocialError.ERROR_NOT_FOUND_ALLY_BY_USERKEY, "no helper " + allyKey + " with character " + c.Arg(3));
 
 			int cost = (int)dungeon.Num("COST_STAMINA");
 			if (u.Stamina < cost)
@@ -252,15 +292,30 @@ namespace GameServerStandIn
 			u.Stamina -= cost;
 			u.PlayingDungeonID = id;
 			u.PlayingRetries = 0;
-			return Reply("dungeonID", id, "restStamina", u.Stamina);
+			u.PlayingAllyKey = allyKey;
+			Dictionary<string, object> reply = Reply("dungeonID", id, "restStamina", u.Stamina);
+			if (helper != null)
+			{
+				reply["allyCharacter"] = CharacterRow(allyCharacter);
+				reply["allyEquipItems"] = EquipRows(helper, new[] { allyCharacter }).Select(row =>
+				{
+					((Dictionary<string, object>)row)["userKey"] = allyKey.ToString();
+					return row;
+				}).ToList();
+				reply["allyNationSkills"] = NationSkillRow(helper);
+			}
+			return reply;
 		}
 
 		// UIRewardShellGame.OnSendPacketClearDungeon: params retry (1 a paid reshuffle), "key,flag;.."
 		// of the characters gaining exp, the clear gold, acquired materials, acquired equipments,
 		// "index,rating", continue count, play time, attack power, guerrilla shop, ally key, time,
 		// check values. A reshuffle only takes its price; the clear gives the reported gold, the
-		// dungeon's exp to the user and the listed characters, the drop rows' rewards (one result
-		// reward per shuffle), opens the next dungeon and records a cleared event area.
+		// dungeon's exp to the user and the listed characters (each raised by the running hot-time
+		// buff), the drop rows' rewards (one result reward per shuffle), opens the next dungeon and
+		// records a cleared event area. The helper summoned gives both users rewards.allyPointWithPlay
+		// ally points, once in times.sendAllyPointWithPlay minutes; the characters reaching their
+		// top level are named once.
 		private Dictionary<string, object> ClearDungeon(Call c)
 		{
 			User u = c.Account.User;
@@ -271,7 +326,9 @@ namespace GameServerStandIn
 			List<object> characters = new List<object>();
 			List<object> items = new List<object>();
 			List<string> expUpKeys = new List<string>();
+			List<string> mastered = new List<string>();
 			int clearExp = (int)dungeon.Num("CLEAR_EXP");
+			int characterExp = clearExp * (100 + BuffRate(BuffDungeonCharacterExp)) / 100;
 
 			if (c.Arg(0) == "1")
 			{
@@ -280,20 +337,23 @@ namespace GameServerStandIn
 					return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
 				u.Cash -= price;
 				u.PlayingRetries++;
-				clearExp = 0;
+				characterExp = 0;
 			}
 			else
 			{
-				u.Gold += int.Parse(c.Arg(2));
-				u.Exp += clearExp;
+				u.Gold += int.Parse(c.Arg(2)) * (100 + BuffRate(BuffDungeonGold)) / 100;
+				u.Exp += clearExp * (100 + BuffRate(BuffDungeonUserExp)) / 100;
 				foreach (string entry in c.Arg(1).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					Character ch = u.Hero(uint.Parse(entry.Split(',')[0]));
 					if (ch == null)
 						continue;
-					ch.Exp = Math.Min(MaxExp(ch.ID), ch.Exp + clearExp);
+					ch.Exp = Math.Min(MaxExp(ch.ID), ch.Exp + characterExp);
 					expUpKeys.Add(ch.Key.ToString());
+					if (ch.Exp > 0 && ch.Exp == MaxExp(ch.ID) && u.MasteredCharacters.Add(ch.ID))
+						mastered.Add(ch.ID.ToString());
 				}
+				CreditAllyPoint(u, UInt(c.Arg(10)));
 
 				List<Tables.Record> rows = tables.Table("DataDropInfo").Values
 					.Where(r => r.Num("DUNGEON_ID") == dungeon.Num("ID")).OrderBy(r => r.Num("ID")).ToList();
@@ -324,19 +384,36 @@ namespace GameServerStandIn
 			}
 
 			return Reply(
-				"allyPoint", 0,
+				"allyPoint", u.AllyPoint,
 				"rewardCharacterInfos", characters,
 				"rewardItemInfos", items,
 				"expUpCharacterKeysString", string.Join(",", expUpKeys),
-				"maxLevelRewardCharacterIDs", string.Empty,
+				"maxLevelRewardCharacterIDs", string.Join(",", mastered),
 				"nextDungeonID", u.LastDungeonID,
 				"gold", u.Gold,
 				"cash", u.Cash,
 				"stamina", u.Stamina,
 				"dungeonRetry", DungeonRetry(u),
 				"userExp", u.Exp,
-				"rewardCharacterExp", clearExp,
+				"rewardCharacterExp", characterExp,
 				"retryRandomCard", c.Arg(0) == "1" ? u.PlayingRetries : 0);
+		}
+
+		/// <summary>The ally points for the helper taken in and summoned, to the user and the helper.</summary>
+		private void CreditAllyPoint(User u, uint allyKey)
+		{
+			AllyLink link = u.Allies.Find(a => a.UserKey == allyKey && a.State == AllyAllied);
+			User helper = UserByKey(allyKey);
+			if (allyKey == 0 || allyKey != u.PlayingAllyKey || link == null || helper == null
+				|| link.LastWithPlayTime.AddMinutes(ExtraInt("times", "sendAllyPointWithPlay")) > DateTime.Now)
+				return;
+			int points = ExtraInt("rewards", "allyPointWithPlay");
+			int max = ExtraInt("maxes", "allyPoint");
+			u.AllyPoint = Math.Min(max, u.AllyPoint + points);
+			helper.AllyPoint = Math.Min(max, helper.AllyPoint + points);
+			helper.ReceiveAllyPointWithPlay += points;
+			helper.ReceiveAllyPointCountWithPlay++;
+			link.LastWithPlayTime = DateTime.Now;
 		}
 
 		/// <summary>

@@ -662,7 +662,7 @@ namespace GameServerStandIn
 			return Reply("gold", u.Gold, "skillNo", index, "level", levels[index]);
 		}
 
-		// UserInfo.SettingBook: ID, type (1 characters, 2 items) and state of each collected id.
+		// UserInfo.SettingBook: ID, type (1 characters, 2 items) and state (1 a character mastered) of each collected id.
 		private Dictionary<string, object> GetMyCollectionBook(Call c)
 		{
 			User u = c.Account.User;
@@ -670,7 +670,7 @@ namespace GameServerStandIn
 				u.BookCharacters.Add(ch.ID);
 			List<object> book = new List<object>();
 			foreach (uint id in u.BookCharacters)
-				book.Add(Reply("ID", id.ToString(), "type", "1", "state", "0"));
+				book.Add(Reply("ID", id.ToString(), "type", "1", "state", u.MasteredCharacters.Contains(id) ? "1" : "0"));
 			foreach (uint id in u.BookItems)
 				book.Add(Reply("ID", id.ToString(), "type", "2", "state", "0"));
 			return Reply("collectionBook", book);

@@ -147,7 +147,7 @@ namespace GameServerStandIn
 		}
 
 		// UserInfo.SettingVisitUserInfos: userInfo fields as strings, the nation skill table, the
-		// visited user's characters and decks as the user's own load reads them.
+		// visited user's characters, decks and worn equipment as the user's own load reads them.
 		private Dictionary<string, object> MiscGetVisitUserInfos(Call c)
 		{
 			Account other = server.Accounts.ByUserKey(UInt(c.Arg(0)));
@@ -164,10 +164,10 @@ namespace GameServerStandIn
 					"profile", u.Profile,
 					"selectedNation", u.SelectedNation.ToString(),
 					"exp", u.Exp.ToString()),
-				"nationSkill", GetNationSkill(visit)["nationSkill"],
-				"characters", GetMyCharacters(visit)["characters"],
+				"nationSkill", GetNationSkillLevels(visit)["nationSkill"],
+				"characters", GetMyCharactersFull(visit)["characters"],
 				"decks", GetMyDecks(visit)["decks"],
-				"equipItems", new List<object>());
+				"equipItems", u.Worn.Select(w => (object)WornRow(w)).ToList());
 		}
 
 		// The hero event running (Accounts.HeroEvents, ids of shipped DataHeroEvent records), if

@@ -127,7 +127,7 @@ namespace GameServerStandIn
 			Add("ArenaService.getMyRankings", GetArenaMyRankings);
 			Add("ArenaService.getMyRecord", GetArenaMyRecord);
 			Add("ArenaService.getAlliesRanks", GetArenaAlliesRanks);
-			Add("ArenaService.getMyArenaReward", c => Reply());
+			Add("ArenaService.getMyArenaReward", GetMyArenaReward);
 			// The arena matches the user has played (UIArenaWait shows beginners a plain rival).
 			Func<Call, Dictionary<string, object>> loginUser = handlers["UserService.loginUser"];
 			Add("UserService.loginUser", c =>
@@ -388,6 +388,30 @@ namespace GameServerStandIn
 					"consecutiveWin", u.ArenaConsecutiveWin.ToString(),
 					"allyPoint", u.AllyPoint.ToString(),
 					"totalArenaPoint", u.TotalArenaPoint.ToString()));
+		}
+
+		// ChatNetworkInterface.OnNetworkCallback_GetMyArenaReward, once the chat server's keep-alive
+		// tells the rank update is over: the title the user's place earns, by UIArenaReward's
+		// season tiers (1 to 8 the top 100% to 3% of the arena users, 9 to 15 the top 500 to 1
+		// places), and the matches played; nothing for a user who has played none.
+		private Dictionary<string, object> GetMyArenaReward(Call c)
+		{
+			User u = c.Account.User;
+			if (u.ArenaTotalMatchCount == 0)
+				return Reply();
+			int rank = ArenaRank(u);
+			int users = ArenaUsers().Count;
+			int[] rates = { 100, 90, 60, 40, 24, 12, 6, 3 };
+			int[] places = { 500, 250, 100, 30, 10, 3, 1 };
+			int title = 0;
+			for (int i = 0; i < rates.Length; i++)
+				if (rank * 100 <= rates[i] * users)
+					title = i + 1;
+			for (int i = 0; i < places.Length; i++)
+				if (rank <= places[i])
+					title = rates.Length + i + 1;
+			u.ArenaTitle = title;
+			return Reply("rewardArenaTitle", title.ToString(), "totalMatchCount", u.ArenaTotalMatchCount.ToString());
 		}
 
 		// UIArenaRank.OnNetworkCallback_GetTopRankings: page (0 first) of the ranking.
@@ -795,7 +819,7 @@ namespace GameServerStandIn
 				"nickName", e.Nickname,
 				"arenaTitle", e.ArenaTitle.ToString(),
 				"exp", e.Exp.ToString(),
-				"countryCode", "KR",
+				"countryCode", e.CountryCode,
 				"characterID", leader.ID.ToString(),
 				"characterExp", leader.Exp.ToString(),
 				"enchantCount", leader.EnchantCount.ToString(),
@@ -886,16 +910,20 @@ namespace GameServerStandIn
 		}
 
 		// UITreasureIsland.OnNetworkCallback_GetTreasureIslandReward: the chest of the current (odd)
-		// step: 500 gold and one skull ring for each fight won so far; the user moves on to the
+		// step: its row of the extra infos' rewards.treasureIslandChest (the chests past the rows
+		// take the last), "goodsType,amount" entries ';' between them; the user moves on to the
 		// next fight.
 		private Dictionary<string, object> GetTreasureIslandReward(Call c)
 		{
 			User u = c.Account.User;
 			if (u.TreasureStep % 2 != 1)
 				return Error(ERROR_SYSTEM_WRONG_PACKET_PARAMETER, "no chest at step " + u.TreasureStep);
-			int won = u.TreasureStep / 2 + 1;
-			u.Gold += 500 * won;
-			u.SkullRing += won;
+			System.Text.Json.JsonElement rows = Extra("rewards", "treasureIslandChest");
+			foreach (string entry in rows[Math.Min(u.TreasureStep / 2, rows.GetArrayLength() - 1)].GetString().Split(';'))
+			{
+				string[] goods = entry.Split(',');
+				SetGoods(u, Int(goods[0]), GetGoods(u, Int(goods[0])) + Int(goods[1]));
+			}
 			u.TreasureStep++;
 			u.TreasureBestStep = Math.Max(u.TreasureBestStep, u.TreasureStep);
 			return Reply("gold", u.Gold, "skullRing", u.SkullRing, "step", u.TreasureStep);
@@ -1074,7 +1102,7 @@ namespace GameServerStandIn
 
 		// UISelectRewardRaid.OnNetworkCallback_FinishRaid: isBuyRewardExtra, party "userKey,server;..",
 		// characters "key,maxed;..", play time, end time. The user gets its chest (and the extra
-		// chest when bought for prices.raidPremiumItem cash) and the dungeon's COST_STAMINA in exp;
+		// chest when bought for prices.raidPremiumItem cash) and the dungeon's CLEAR_EXP in exp;
 		// a level reached refills the stamina by the new level's cap. The party's chests are
 		// named for display.
 		private Dictionary<string, object> FinishRaid(Call c)
@@ -1105,7 +1133,7 @@ namespace GameServerStandIn
 			}
 
 			int level = UserLevel(u);
-			u.Exp += (int)dungeon.Num("COST_STAMINA");
+			u.Exp += (int)dungeon.Num("CLEAR_EXP");
 			int newLevel = UserLevel(u);
 			int addStamina = 0;
 			if (newLevel > level)

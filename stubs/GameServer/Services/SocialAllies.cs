@@ -79,6 +79,7 @@ namespace GameServerStandIn
 				row["allyState"] = link.State.ToString();
 				row["createDate"] = SocialTime(link.CreateDate);
 				row["allyPointSendTimeWithMessage"] = SocialTime(link.AllyPointSendTime == DateTime.MinValue ? DateTime.Now.AddYears(-1) : link.AllyPointSendTime);
+				row["lastWithPlayTime"] = SocialTime(link.LastWithPlayTime == DateTime.MinValue ? DateTime.Now.AddYears(-1) : link.LastWithPlayTime);
 			}
 			return row;
 		}

@@ -64,6 +64,8 @@ namespace GameServerStandIn
 		public int State;
 		public DateTime CreateDate;
 		public DateTime AllyPointSendTime = DateTime.MinValue;
+		/// <summary>When the user last played with this ally as its helper.</summary>
+		public DateTime LastWithPlayTime = DateTime.MinValue;
 	}
 
 	public partial class User

@@ -368,7 +368,8 @@ namespace GameServerStandIn
 
 		// UIShopItem.OnNetworkCallback_BuyCash: params shop id, the store's purchase data and the
 		// price shown. VALUE cash and BONUS more, VIP_POINT VIP exp; a monthly item also sends
-		// BONUS cash a day for MonthlyDays days.
+		// BONUS cash a day for MonthlyDays days. A running purchase hot time (BuffPurchaseAdd)
+		// adds its rate of VALUE, listed as a bonus.
 		private Dictionary<string, object> BuyCash(Call c)
 		{
 			User u = c.Account.User;
@@ -393,8 +394,15 @@ namespace GameServerStandIn
 			{
 				u.Cash += shop.Int("VALUE") + bonus;
 			}
+			List<object> bonuses = new List<object>();
+			int addBonus = shop.Int("VALUE") * BuffRate(BuffPurchaseAdd) / 100;
+			if (addBonus > 0)
+			{
+				u.Cash += addBonus;
+				bonuses.Add(Reply("type", BuffPurchaseAdd, "addBonus", addBonus));
+			}
 			Bought(shop, p);
-			return Reply("cash", u.Cash, "vipExp", u.VipExp, "bonus", new List<object>());
+			return Reply("cash", u.Cash, "vipExp", u.VipExp, "bonus", bonuses);
 		}
 
 		/// <summary>Today's reward mail of each monthly item still running, once a day.</summary>
