@@ -401,7 +401,7 @@ public class HeroesJobsTests : IDisposable
 	}
 
 	// The inventory: stacks are listed in bundles of 99 on their tabs and counted against the slots;
-	// buying slots spends cash and raises the count.
+	// buying slots spends cash and raises the count, for good.
 	[Fact]
 	public void InventoryCountsBundlesAndBuysSlots()
 	{
@@ -416,6 +416,12 @@ public class HeroesJobsTests : IDisposable
 		RunUntilIdle();
 		Assert.Equal("(5/60)", inventory.labelInventoryCount.text);
 		Assert.Equal(80, Root.Instance.UserInfo.Cash);
+
+		// The slots bought stay at the next login.
+		NetworkManager.Instance.ReturnToIntro();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		Assert.True(host.RunToLobby(3000));
+		Assert.Equal(60, Root.Instance.UserInfo.MaxItemInventoryCount);
 	}
 
 	// Equipping: the sword picked in the inventory goes into the hero's weapon slot once the player

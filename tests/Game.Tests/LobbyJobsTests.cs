@@ -27,9 +27,12 @@ public class LobbyJobsTests : IDisposable
 		EngineLoop.Reset();
 	}
 
-	void ToLobby()
+	void ToLobby(Action<User> setup = null)
 	{
 		host = GameHost.Start();
+		bool created;
+		if (setup != null)
+			setup(host.Server.Accounts.Login(SystemInfo.deviceUniqueIdentifier, out created).User);
 		Assert.True(host.RunToLobby(3000));
 	}
 
@@ -115,6 +118,26 @@ public class LobbyJobsTests : IDisposable
 		Tap("btnDailyDungeon");
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.False(UIWindowManager.Instance.IsShow("DailyDungeon"));
+	}
+
+	// A user at the top level, past the stages that open them, sees the lobby with the top level's
+	// exp bar and the town's daily dungeon, treasure island and hero tournament open; each button
+	// opens its screen.
+	[Fact]
+	public void TopLevelUsersTownOpensItsContents()
+	{
+		ToLobby(u => { u.Exp = 1000000; u.LastDungeonID = 800021; });
+		Assert.Equal(80, Root.Instance.UserInfo.Level);
+		LobbyTown town = UnityEngine.Object.FindObjectOfType(typeof(LobbyTown)) as LobbyTown;
+		foreach (string content in new[] { "btnTreasureIsland", "btnDailyDungeon", "btnHeroTournament" })
+		{
+			Assert.Equal("Open", town.transform.Find(content + "/State").GetComponent<XSUIState>().GetActive().name);
+			Tap(content);
+			Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 300));
+			Assert.False(Box().gameObject.activeSelf);
+		}
+		foreach (string window in new[] { "TreasureIsland", "HeroTournament" })
+			Assert.True(UIWindowManager.Instance.GetUIWindow(window).gameObject.activeSelf);
 	}
 
 	// The chat server's channel entry (once the lobby is up) names the channel in the common

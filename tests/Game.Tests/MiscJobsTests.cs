@@ -343,8 +343,9 @@ public class MiscJobsTests : IDisposable
 		Assert.True(page.gameObject.activeSelf);
 	}
 
-	// The language chosen in the options is asked to confirm, kept in the settings file, and the
-	// game goes back to the intro, which loads that language's text and logs in with it.
+	// The options show the sign-in's user number; the language chosen in them is asked to confirm,
+	// kept in the settings file, and the game goes back to the intro, which loads that language's
+	// text and logs in with it.
 	[Fact]
 	public void LanguageChosenInTheOptionsIsKeptAndTheGameRestartsInIt()
 	{
@@ -352,6 +353,7 @@ public class MiscJobsTests : IDisposable
 		Assert.True(host.RunToLobby(3000));
 		UIOption option = Find<UIOption>("Option");
 		option.gameObject.SetActive(true);
+		Assert.Equal(host.Server.Accounts.All()[0].AccountKey.ToString(), option.labelLoginID.text);
 		option.GetControlGameObject("btnSelectLanguage").SendMessage("OnClick");
 		EngineLoop.RunFrames(1);
 		GameObject popup = option.popupState.GetActive();

@@ -49,6 +49,7 @@ public class StartTests : IDisposable
 		UserInfo user = Root.Instance.UserInfo;
 		Assert.Equal("Player5000", user.Nickname);
 		Assert.Equal(1, user.Level);
+		Assert.Equal("0/100", UnityEngine.Object.FindObjectOfType<UILobbyMain>().transform.Find("UserInfo/sliderUserExp/labelUserExp").GetComponent<UILabel>().text);
 		Assert.Equal(2, user.characterListRef.Count);
 		Assert.Equal(2, user.GetCurrentDeckInfo().GetCharInfoCount());
 		Assert.True(user.IsAttendanceCheck);

@@ -58,12 +58,20 @@ public class StoryJobsTests : IDisposable
 		Assert.Null(Root.Instance.UserInfo);
 		BuildArt();
 
+		// Each nation shows its own leading hero; the last one read is chosen.
 		UISelectCharacter select = UIWindowManager.Instance.GetUIWindowComponent<UISelectCharacter>("SelectCharacter");
-		Click(select, "SaintWest");
-		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("CharacterInfo"), 300));
 		UICharacterInfo info = UIWindowManager.Instance.GetUIWindowComponent<UICharacterInfo>("CharacterInfo");
-		Assert.Equal(ENation.SaintWest, info.nation);
-		Assert.Equal(100017u, (uint)info.charFrame[0].ID);
+		uint[] leaders = { 100001, 100017, 100033, 100009, 100025 };
+		ENation[] nations = { ENation.Green, ENation.SaintWest, ENation.Estoris, ENation.Wasted, ENation.Marinos };
+		for (int i = 0; i < nations.Length; i++)
+		{
+			Click(select, nations[i].ToString());
+			Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("CharacterInfo"), 300));
+			Assert.Equal(nations[i], info.nation);
+			Assert.Equal(leaders[i], (uint)info.charFrame[0].ID);
+			if (i < nations.Length - 1)
+				Click(info, "btnBack");
+		}
 
 		Click(info, "btnSelectCharacter");
 		UICreateNickname nickname = UIWindowManager.Instance.GetUIWindowComponent<UICreateNickname>("CreateNickname");
@@ -73,7 +81,8 @@ public class StoryJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "03.PrologueBattle", 600));
 		User user = host.Server.Accounts.All()[0].User;
 		Assert.Equal("Hero01", user.Nickname);
-		Assert.Equal((int)ENation.SaintWest, user.SelectedNation);
+		Assert.Equal((int)ENation.Marinos, user.SelectedNation);
+		Assert.Equal(100025u, Assert.Single(user.Characters).ID);
 
 		// The prologue's view plays to its end; the battle is the prologue's five heroes against
 		// its four waves, with the talks tapped through, and its last talk leads to the lobby.
