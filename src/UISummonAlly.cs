@@ -67,6 +67,7 @@ public class UISummonAlly : ActiveSkillItem {
 			return;
 		}
 		Messenger.Broadcast("OnSummonAlly", MessengerMode.DONT_REQUIRE_LISTENER);
+		this.ally.IsSummonAlly = true;
 		// Setup is inherited from ActiveSkillItem with a CharInfo, so this binds the button's
 		// cooldown to the ally's main character.
 		this.Setup(this.ally.GetMainCharInfo());

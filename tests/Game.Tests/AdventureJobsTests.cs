@@ -429,7 +429,7 @@ DungeonEvent/View/Detail -";
 	// Job 7's hot time on the adventure: while a dungeon gold buff runs (the chat server's
 	// keep-alive brings it) automatic play is open, so the stage's enter button opens the ally
 	// screen rather than quick-starting; its list comes from the server and its enter button
-	// starts the battle.
+	// starts the battle, whose clear pays the gold raised by the buff's rate.
 	[Fact]
 	public void DungeonHotTimeOpensTheAllyScreen()
 	{
@@ -449,6 +449,68 @@ DungeonEvent/View/Detail -";
 		Tap(ally, "btnEnter");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.Equal(800001u, user.PlayingDungeonID);
+		WinTheBattle();
+		int gold = GameDataManager.Instance.GetBattleInfo().GetTotalClearGold();
+		ConfirmTheCard();
+		Assert.Equal(10000 + gold * 3 / 2, user.Gold);
+	}
+
+	// A stage with a helper: the ally screen lists the allied user, the pick and the enter button
+	// bring his leader as the server has him into the battle; the HUD's summon button sends him
+	// to fight, and the clear gives both users the ally points of a play together.
+	[Fact]
+	public void HelperFightsBesideTheUserAndTheClearPaysAllyPoints()
+	{
+		User user;
+		User helper = ToTheAllyScreen(out user);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		Tap(ally, "List/Grid/" + helper.Key + "/Select/btnSelectAlly");
+		Tap(ally, "btnEnter");
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.Equal(200, GameDataManager.Instance.GetBattleInfo().AllyInfo.GetMainCharInfo().Exp);
+
+		Assert.True(EngineLoop.RunUntil(() => { PlayHud(); return BattleSystem.Instance != null && BattleSystem.Instance.IsPlayableBattle; }, 30 * 60));
+		Tap(UIWindowManager.Instance.GetUIWindow("BattleMain"), "SummonAlly/btnSummon");
+		Assert.True(BattleSystem.Instance.allyList.Exists(a => a.isSummonAlly && a.gameObject.activeSelf));
+		WinTheBattle();
+		ConfirmTheCard();
+		Assert.Equal(10, user.AllyPoint);
+		Assert.Equal(10, helper.AllyPoint);
+		Assert.Equal(10, Root.Instance.UserInfo.AllyPoint);
+	}
+
+	// A user with an allied helper (his first hero at 200 exp) taps the first stage's enter
+	// button; the ally screen lists the helper.
+	User ToTheAllyScreen(out User user)
+	{
+		host = GameHost.Start();
+		bool created;
+		User helper = host.Server.Accounts.Login("helper", out created).User;
+		helper.Characters[0].Exp = 200;
+		user = host.Server.Accounts.Login(SystemInfo.deviceUniqueIdentifier, out created).User;
+		user.Allies.Add(new AllyLink { AllyKey = 1, UserKey = helper.Key, State = Api.AllyAllied });
+		helper.Allies.Add(new AllyLink { AllyKey = 2, UserKey = user.Key, State = Api.AllyAllied });
+		Assert.True(host.RunToLobby(3000));
+		BuildArt();
+		Tap(TapToTheFirstStage(), "btnEnter");
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		Assert.True(EngineLoop.RunUntil(() => ally.CurrentState == UISelectAlly.State.Idle && NetworkManager.Instance.IsEmptyRequest(), 300));
+		return helper;
+	}
+
+	// The helper's visit button shows his lobby with his own heroes and gear.
+	[Fact]
+	public void VisitedHelperShowsHisOwnHeroesAndGear()
+	{
+		User user;
+		User helper = ToTheAllyScreen(out user);
+		helper.Characters[0].EnchantCount = 2;
+		helper.Worn.Add(new WornItem { Key = helper.NewKey(), ID = 400001, CharacterKey = helper.Characters[0].Key });
+		Tap(UIWindowManager.Instance.GetUIWindow("SelectAlly"), "List/Grid/" + helper.Key + "/Visit/btnVisitUser");
+		Assert.True(EngineLoop.RunUntil(() => Root.IsVisitUser && NetworkManager.Instance.IsEmptyRequest(), 300));
+		CharInfo hero = Root.Instance.UserInfo.GetCharInfoByKey(helper.Characters[0].Key);
+		Assert.Equal(2, hero.LvEnchant);
+		Assert.Equal(400001u, Assert.Single(hero.equipList).id);
 	}
 
 	// A region the user has not reached (none of its first area's stages open) shows closed on the
@@ -735,11 +797,12 @@ DungeonEvent/View/Detail -";
 
 	// Hot time: the chat server's keep-alive brings the current events; a dungeon gold buff still
 	// running shows its rate, one already over is dropped, and a dungeon event joins the event
-	// dungeons with its area's stages. The list replaces the events known before.
+	// dungeons with its area's stages, entered from the event screen. The list replaces the
+	// events known before.
 	[Fact]
 	public void HotTimeFollowsTheChatServersEvents()
 	{
-		ToLobby();
+		User user = ToLobby();
 		Assert.NotNull(HotTimeDungeon.GetEvent(1));
 		string later = TimeHelper.GetServerCurrentTime().AddHours(2).ToString(Api.TimeFormat);
 		string earlier = TimeHelper.GetServerCurrentTime().AddHours(-1).ToString(Api.TimeFormat);
@@ -758,6 +821,20 @@ DungeonEvent/View/Detail -";
 		Assert.True(hotTimeDungeon.isValid);
 		Assert.Equal(new uint[] { 840003 }, hotTimeDungeon.dungeons.ConvertAll(d => d.GetID()).ToArray());
 		Assert.Equal(2, hotTimeDungeon.remainCount);
+
+		// The event screen enters the hot-time dungeon with the event's key (through the ally
+		// screen, automatic play being open under the buff).
+		LoadWindows(DungeonEvent);
+		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
+		events.gameObject.SetActive(true);
+		EngineLoop.RunFrames(3);
+		events.SendMessage("OnClickEventItem", new GameObject("503"));
+		events.SendMessage("OnClickEnter", events.gameObject);
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		Assert.True(EngineLoop.RunUntil(() => ally.CurrentState == UISelectAlly.State.Idle, 300));
+		Tap(ally, "btnEnter");
+		AnswerEntry();
+		Assert.Equal(840003u, user.PlayingDungeonID);
 	}
 
 	static string Event(int mainType, int subType, int key, string contents, string end)
