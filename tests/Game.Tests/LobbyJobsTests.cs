@@ -141,15 +141,26 @@ public class LobbyJobsTests : IDisposable
 	}
 
 	// The chat server's channel entry (once the lobby is up) names the channel in the common
-	// UI's chat window and tells it in the one-line strip while the window is closed.
+	// UI's chat window and tells it in the one-line strip while the window is closed. Its
+	// keep-alive tells the arena's rank update; once that is over the game asks the arena reward,
+	// the title the user's place earns.
 	[Fact]
 	public void ChatChannelEntryNamesTheChannel()
 	{
-		ToLobby();
+		User user = null;
+		ToLobby(u => (user = u).ArenaTotalMatchCount = 1);
 		Assert.True(EngineLoop.RunUntil(() => UIChatting.currentChannel == 1, 600));
 		UIChatting chat = Common("Chatting").GetComponent<UIChatting>();
 		Assert.Equal(1, chat.channelChatList.GetItemCount());
 		Assert.True(Common("ChattingOneLine").activeSelf);
+
+		host.Server.Api.Chat.RankUpdatingMinutes = 24 * 60;
+		NetworkManager.ChatInterface.SendKeepAlive();
+		Assert.True(EngineLoop.RunUntil(UIArena.GetIsResetArenaRank, 300));
+		host.Server.Api.Chat.RankUpdatingMinutes = 0;
+		NetworkManager.ChatInterface.SendKeepAlive();
+		Assert.True(EngineLoop.RunUntil(() => Root.Instance.UserInfo.ArenaTitle != 0, 300));
+		Assert.Equal(user.ArenaTitle, Root.Instance.UserInfo.ArenaTitle);
 	}
 
 	// A level up that opens a nation skill pushes its notice, shown in a copy of the common UI's

@@ -129,8 +129,8 @@ public class SocialJobsTests : IDisposable
 
 	// Shop and summons: a summon paid in cash puts the drawn hero in the list as the server
 	// answered; the monthly item, sold for money, is refused while the store answers unpaid and
-	// given once a paid receipt comes back: its cash, VIP exp, the monthly record and the day's
-	// reward by mail.
+	// given once a paid receipt comes back: its cash (and a tenth more under a purchase hot time),
+	// VIP exp, the monthly record and the day's reward by mail.
 	[Fact]
 	public void ShopSummonAndMoneyPurchase()
 	{
@@ -155,6 +155,7 @@ public class SocialJobsTests : IDisposable
 		Assert.Equal(cash - 30, Client.Cash);
 		Assert.Null(Client.GetMonthlyInfo(1410028));
 
+		Server.Chat.Events = "[{\"mainType\":1,\"subType\":37,\"eventKey\":9,\"contents\":\"{\\\"rewardValue\\\":10}\",\"startDateTime\":\"2024-01-01 00:00:00\",\"endDateTime\":\"2099-01-01 00:00:00\"}]";
 		Fenvirio.FenvirioSDK.Pay.SetPaidForTest(true);
 		try
 		{
@@ -165,7 +166,7 @@ public class SocialJobsTests : IDisposable
 		{
 			Fenvirio.FenvirioSDK.Pay.SetPaidForTest(false);
 		}
-		Assert.Equal(cash - 30 + 300, Client.Cash);
+		Assert.Equal(cash - 30 + 330, Client.Cash);
 		Assert.Equal(Me.Cash, Client.Cash);
 		Assert.Equal(Me.VipExp, Client.VipExp);
 		Assert.NotNull(Client.GetMonthlyInfo(1410028));
