@@ -27,9 +27,12 @@ public class LobbyJobsTests : IDisposable
 		EngineLoop.Reset();
 	}
 
-	void ToLobby()
+	void ToLobby(Action<User> setup = null)
 	{
 		host = GameHost.Start();
+		bool created;
+		if (setup != null)
+			setup(host.Server.Accounts.Login(SystemInfo.deviceUniqueIdentifier, out created).User);
 		Assert.True(host.RunToLobby(3000));
 	}
 
@@ -117,16 +120,47 @@ public class LobbyJobsTests : IDisposable
 		Assert.False(UIWindowManager.Instance.IsShow("DailyDungeon"));
 	}
 
+	// A user at the top level, past the stages that open them, sees the lobby with the top level's
+	// exp bar and the town's daily dungeon, treasure island and hero tournament open; each button
+	// opens its screen.
+	[Fact]
+	public void TopLevelUsersTownOpensItsContents()
+	{
+		ToLobby(u => { u.Exp = 1000000; u.LastDungeonID = 800021; });
+		Assert.Equal(80, Root.Instance.UserInfo.Level);
+		LobbyTown town = UnityEngine.Object.FindObjectOfType(typeof(LobbyTown)) as LobbyTown;
+		foreach (string content in new[] { "btnTreasureIsland", "btnDailyDungeon", "btnHeroTournament" })
+		{
+			Assert.Equal("Open", town.transform.Find(content + "/State").GetComponent<XSUIState>().GetActive().name);
+			Tap(content);
+			Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 300));
+			Assert.False(Box().gameObject.activeSelf);
+		}
+		foreach (string window in new[] { "TreasureIsland", "HeroTournament" })
+			Assert.True(UIWindowManager.Instance.GetUIWindow(window).gameObject.activeSelf);
+	}
+
 	// The chat server's channel entry (once the lobby is up) names the channel in the common
-	// UI's chat window and tells it in the one-line strip while the window is closed.
+	// UI's chat window and tells it in the one-line strip while the window is closed. Its
+	// keep-alive tells the arena's rank update; once that is over the game asks the arena reward,
+	// the title the user's place earns.
 	[Fact]
 	public void ChatChannelEntryNamesTheChannel()
 	{
-		ToLobby();
+		User user = null;
+		ToLobby(u => (user = u).ArenaTotalMatchCount = 1);
 		Assert.True(EngineLoop.RunUntil(() => UIChatting.currentChannel == 1, 600));
 		UIChatting chat = Common("Chatting").GetComponent<UIChatting>();
 		Assert.Equal(1, chat.channelChatList.GetItemCount());
 		Assert.True(Common("ChattingOneLine").activeSelf);
+
+		host.Server.Api.Chat.RankUpdatingMinutes = 24 * 60;
+		NetworkManager.ChatInterface.SendKeepAlive();
+		Assert.True(EngineLoop.RunUntil(UIArena.GetIsResetArenaRank, 300));
+		host.Server.Api.Chat.RankUpdatingMinutes = 0;
+		NetworkManager.ChatInterface.SendKeepAlive();
+		Assert.True(EngineLoop.RunUntil(() => Root.Instance.UserInfo.ArenaTitle != 0, 300));
+		Assert.Equal(user.ArenaTitle, Root.Instance.UserInfo.ArenaTitle);
 	}
 
 	// A level up that opens a nation skill pushes its notice, shown in a copy of the common UI's
