@@ -49,52 +49,6 @@ public class AdventureJobsTests : IDisposable
 		return host.Server.Accounts.All()[0].User;
 	}
 
-	// Lobby windows the jobs open, as the lobby scene holds them (only the parts their code
-	// reads), described as Player's scene files are.
-	static void LoadWindows(string description)
-	{
-		string file = Path.GetTempFileName();
-		File.WriteAllText(file, description);
-		SceneFile.Load(file);
-		File.Delete(file);
-	}
-
-	// The daily dungeon screen: the title, count and cost labels, the three level buttons (each
-	// with its dungeon's description), the reward and monster lists with the rows they copy.
-	const string DailyDungeon = @"
-DailyDungeon -                          UIWindow UIDailyDungeon labelTitle=@./labelTitle labelEnterCount=@./labelEnterCount labelStamina=@./labelStamina rewardItemList=@./Reward/List monsterItemList=@./Monster/List btnRefreshEnterCount=@./btnRefreshEnterCount levelBtns=@./Levels/btnEasy,@./Levels/btnNormal,@./Levels/btnHard
-DailyDungeon/labelTitle                 UILabel
-DailyDungeon/labelEnterCount            UILabel
-DailyDungeon/labelStamina               UILabel
-DailyDungeon/btnRefreshEnterCount -     BoxCollider
-DailyDungeon/Levels
-DailyDungeon/Levels/btnEasy             UICheckbox radioButtonRoot=@DailyDungeon/Levels eventReceiver=@DailyDungeon functionName=OnCheckLevel
-DailyDungeon/Levels/btnEasy/labelDesc   UILabel
-DailyDungeon/Levels/btnNormal           UICheckbox radioButtonRoot=@DailyDungeon/Levels eventReceiver=@DailyDungeon functionName=OnCheckLevel
-DailyDungeon/Levels/btnNormal/labelDesc UILabel
-DailyDungeon/Levels/btnHard             UICheckbox radioButtonRoot=@DailyDungeon/Levels eventReceiver=@DailyDungeon functionName=OnCheckLevel
-DailyDungeon/Levels/btnHard/labelDesc   UILabel
-DailyDungeon/Reward                     UIPanel
-DailyDungeon/Reward/List                XSUIList listItem=@DailyDungeon/RewardItem
-DailyDungeon/RewardItem -
-DailyDungeon/RewardItem/Type            XSUIState
-DailyDungeon/RewardItem/Type/Item -     UIItemFrame spriteFrame=@./spriteFrame spriteIcon=@./spriteIcon stateCurrent=@./State
-DailyDungeon/RewardItem/Type/Item/spriteFrame   UISprite
-DailyDungeon/RewardItem/Type/Item/spriteIcon    UISprite
-DailyDungeon/RewardItem/Type/Item/State         XSUIState
-DailyDungeon/Monster                    UIPanel
-DailyDungeon/Monster/List               XSUIList listItem=@DailyDungeon/MonsterItem
-DailyDungeon/MonsterItem -
-DailyDungeon/MonsterItem/Frame          UICharacterFrameLow element=@./Element
-DailyDungeon/MonsterItem/Frame/Element  XSUIState";
-
-	// The event dungeon screen: its list and detail views.
-	const string DungeonEvent = @"
-DungeonEvent -                          UIWindow UIDungeonEvent uiViewState=@./View
-DungeonEvent/View                       XSUIState
-DungeonEvent/View/Lobby -
-DungeonEvent/View/Detail -";
-
 	// The fighters' art (BattleTests' fighter) at the deck's and the goblin's prefab paths, and
 	// the drops a fallen monster leaves.
 	internal static void BuildArt()
@@ -164,6 +118,25 @@ DungeonEvent/View/Detail -";
 	{
 		UIWindowManager.Instance.GetUIWindow("BattleResult").SendMessage("OnClickHome");
 		Assert.True(host.RunToLobby(600));
+	}
+
+	// The town's daily dungeon button: the screen it opens.
+	static UIDailyDungeon OpenDaily()
+	{
+		GameObject.Find("Town/btnDailyDungeon").SendMessage("OnClick");
+		Assert.True(UIWindowManager.Instance.IsShow("DailyDungeon"));
+		return UIWindowManager.Instance.GetUIWindowComponent<UIDailyDungeon>("DailyDungeon");
+	}
+
+	// The lobby's event dungeon button, then a tap on the event's row of the list it opens.
+	static UIDungeonEvent OpenEvent(uint eventKey)
+	{
+		GameObject.Find("LobbyMain/Quest").transform.Find("DungeonEvent").SendMessage("OnClick");
+		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
+		EngineLoop.RunFrames(3);
+		events.uiViewState.GetActive().GetComponentInChildren<UIGrid>().transform.Find(eventKey.ToString()).SendMessage("OnClick");
+		Assert.Equal("Detail", events.uiViewState.GetActive().name);
+		return events;
 	}
 
 	// Job 6: the stage's enter button with no ally to pick quick-starts the entry: the deck is
@@ -520,15 +493,15 @@ DungeonEvent/View/Detail -";
 	{
 		User user = ToLobby();
 		BuildArt();
-		LoadWindows(DailyDungeon);
-		UIDailyDungeon daily = UIWindowManager.Instance.GetUIWindowComponent<UIDailyDungeon>("DailyDungeon");
-		daily.gameObject.SetActive(true);
+		user.LastDungeonID = 800014;
+		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800014);
+		UIDailyDungeon daily = OpenDaily();
 		string today = TimeHelper.DayOfWeek("dungeonRetryDailyResetHour").ToUpper();
 		Assert.Equal("DAILY_" + today + "01_1_3", DataDungeon.GetEnumIDByID(daily.currentDungeonID));
 		Assert.Equal(3, daily.remainEnterCount);
 		Assert.Equal("2", daily.labelStamina.text);
 
-		daily.SendMessage("OnClickEnter", daily.gameObject);
+		daily.transform.Find("btnEnter").SendMessage("OnClick");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.Equal(28, user.Stamina);
 		WinTheBattle();
@@ -536,11 +509,15 @@ DungeonEvent/View/Detail -";
 		Assert.Equal(1, Root.Instance.UserInfo.GetDungeonEnterCount((int)DataDungeon.GetByID(daily.currentDungeonID).GetBATTLEAREA_ID().GetID()));
 		Home();
 
-		LoadWindows(DailyDungeon);
-		daily = UIWindowManager.Instance.GetUIWindowComponent<UIDailyDungeon>("DailyDungeon");
-		daily.gameObject.SetActive(true);
+		daily = OpenDaily();
 		Assert.Equal(2, daily.remainEnterCount);
 		Assert.Equal(28, Root.Instance.UserInfo.Stamina);
+	}
+
+	// The event screen's enter button.
+	static void Enter(UIDungeonEvent events)
+	{
+		events.uiViewState.GetActive().transform.Find("btnEnter").SendMessage("OnClick");
 	}
 
 	static MessageBox Box()
@@ -590,21 +567,17 @@ DungeonEvent/View/Detail -";
 		NetworkManager.Instance.ReturnToIntro();
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
 		Assert.True(host.RunToLobby(3000));
-		LoadWindows(DungeonEvent);
-		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
-		events.gameObject.SetActive(true);
-		EngineLoop.RunFrames(3);
-		events.SendMessage("OnClickEventItem", new GameObject("1"));
+		UIDungeonEvent events = OpenEvent(1);
 		Assert.Equal(840003u, events.CurrentDungeonID);
 		Assert.Equal(0, events.CurrentGameDungeonInfo.remainCount);
-		events.SendMessage("OnClickEnter", events.gameObject);
+		Enter(events);
 		EngineLoop.RunFrames(10);
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.DoesNotContain("DungeonService.enterDungeon", host.Server.Calls);
 
 		Box().gameObject.SetActive(false);
 		Root.Instance.UserInfo.DungeonRetry = null;
-		events.SendMessage("OnClickEnter", events.gameObject);
+		Enter(events);
 		AnswerEntry();
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.Equal("04.Lobby", Application.loadedLevelName);
@@ -620,13 +593,9 @@ DungeonEvent/View/Detail -";
 	{
 		User user = ToLobby();
 		BuildArt();
-		LoadWindows(DungeonEvent);
-		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
-		events.gameObject.SetActive(true);
-		EngineLoop.RunFrames(3);
-		events.SendMessage("OnClickEventItem", new GameObject("2"));
+		UIDungeonEvent events = OpenEvent(2);
 		Assert.Equal(1, events.CurrentGameDungeonInfo.remainCount);
-		events.SendMessage("OnClickEnter", events.gameObject);
+		Enter(events);
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.Equal(2u, GameDataManager.Instance.GetBattleInfo().eventDungeon.eventKey);
 		WinTheBattle();
@@ -634,20 +603,16 @@ DungeonEvent/View/Detail -";
 		Assert.True(user.ClearedAreas.ContainsKey(710001));
 		Home();
 
-		LoadWindows(DungeonEvent);
-		events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
-		events.gameObject.SetActive(true);
-		EngineLoop.RunFrames(3);
-		events.SendMessage("OnClickEventItem", new GameObject("2"));
+		events = OpenEvent(2);
 		Assert.Equal(0, events.CurrentGameDungeonInfo.remainCount);
-		events.SendMessage("OnClickEnter", events.gameObject);
+		Enter(events);
 		EngineLoop.RunFrames(10);
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.Single(host.Server.Calls, "DungeonService.enterDungeon");
 
 		Box().gameObject.SetActive(false);
 		GameDataManager.Instance.SettingClearedDungeonIDs(new System.Collections.Hashtable { { "clearedDungeonIDs", new System.Collections.ArrayList() } });
-		events.SendMessage("OnClickEnter", events.gameObject);
+		Enter(events);
 		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.FindAll(c => c == "DungeonService.enterDungeon").Count == 2 && NetworkManager.Instance.IsEmptyRequest(), 300));
 		EngineLoop.RunFrames(10);
 		Assert.True(Box().gameObject.activeSelf);

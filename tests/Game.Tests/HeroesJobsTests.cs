@@ -338,19 +338,32 @@ public class HeroesJobsTests : IDisposable
 		Assert.True(detail.btnRandomExpUp.GetComponent<BoxCollider>().enabled);
 	}
 
-	// The book: each main hero is listed once, at its highest grade; heroes the player has
-	// collected (any grade) are drawn in full colour, the others greyed.
+	// The book (the lobby's book button): each main hero is listed once, at its highest grade;
+	// heroes the player has collected (any grade) are drawn in full colour, the others greyed. A
+	// collected hero's rating board takes the user's posting.
 	[Fact]
 	public void BookShowsCollectedHeroesInColour()
 	{
 		LogIn();
-		UICharacterBook book = UIWindowManager.Instance.OnShowUIWindow("CollectionBook").GetComponent<UICharacterBook>();
+		GameObject.Find("LobbyMain/btnCollectionBook").SendMessage("OnClick");
+		UICharacterBook book = UIWindowManager.Instance.GetUIWindowComponent<UICharacterBook>("CollectionBook");
 		EngineLoop.RunFrames(1);
 
 		XSUIDraggablePanelInventory.Line line = book.uiCharacter.panelList.lineList.Find(l => l.idx == 1);
 		UICharacterFrameLow[] frames = Array.ConvertAll(line.go, go => go.GetComponent<UIBookItem>().frameCharacter);
 		Assert.Equal(new[] { "100021", "100010", "100001" }, Array.ConvertAll(frames, f => f.name));
 		Assert.Equal(new[] { Color.white, Color.white, Color.gray }, Array.ConvertAll(frames, f => f.gradeFrame.color));
+
+		frames[0].SendMessage("OnClick");
+		book.uiCharacter.transform.Find("btnRatingBoard").SendMessage("OnClick");
+		Transform board = UIWindowManager.Instance.GetUIWindow("RatingBoard").transform;
+		RunUntilIdle();
+		Assert.Equal(DataActor.GetByID(100021).GetNAME(), board.Find("Info/CharacterInfo/labelName").GetComponent<UILabel>().text);
+		board.Find("Posting/Input").SendMessage("OnSelect", true);
+		board.Find("Posting/Input").SendMessage("OnInput", "Strong");
+		board.Find("Posting/btnPosting").SendMessage("OnClick");
+		RunUntilIdle();
+		Assert.Equal("Strong", board.GetComponentInChildren<UITable>().transform.GetChild(0).Find("labelDesc").GetComponent<UILabel>().text);
 	}
 
 	// Selling: the sell screen totals the picked heroes and the server pays their price by grade;

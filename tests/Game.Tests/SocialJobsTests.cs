@@ -147,6 +147,11 @@ public class SocialJobsTests : IDisposable
 		Answered();
 		Assert.Single(summoned);
 		Assert.Same(summoned[0], Client.GetCharInfoByKey(summoned[0].Key));
+		// The summon's result shows the hero on its spot.
+		UISummonSequence sequence = UIWindowManager.Instance.GetUIWindowComponent<UISummonSequence>("SummonSequence");
+		Assert.True(EngineLoop.RunUntil(() => sequence.characterPosition.transform.childCount > 0, 10));
+		Assert.Equal(summoned[0].Key.ToString(), sequence.characterPosition.transform.GetChild(0).name);
+		sequence.transform.Find("btnConfirm").SendMessage("OnClick");
 		Assert.Contains(Me.Characters, c => c.Key == summoned[0].Key && c.ID == summoned[0].ID);
 		Assert.Equal(cash - 30, Client.Cash);
 
@@ -172,11 +177,13 @@ public class SocialJobsTests : IDisposable
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMonthly && m.SubType == Api.GoodsCash && m.Value == "100");
 	}
 
-	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
-	// the server answered, and receiving all takes the tab's other presents.
+	// Mail: the mailbox lists what the server holds; a message read opens the message popup with
+	// its text; receiving a present adds it to the account as the server answered, and receiving
+	// all takes the tab's other presents.
 	[Fact]
 	public void MailListReceiveAndReceiveAll()
 	{
+		Mail note = Server.SendMail(Me, Api.MailMessage, Api.GoodsNone, "0", "note", "see you");
 		Mail gold = Server.SendMail(Me, Api.MailPresent, Api.GoodsGold, "500", "present", string.Empty);
 		Mail cash = Server.SendMail(Me, Api.MailPresent, Api.GoodsCash, "7", "present", string.Empty);
 		Mail allyPoint = Server.SendMail(Me, Api.MailPresent, Api.GoodsAllyPoint, "30", "present", string.Empty);
@@ -185,6 +192,14 @@ public class SocialJobsTests : IDisposable
 		EngineLoop.RunFrames(2);
 		Assert.Equal(EMailConfirmType.UnConfirm, Client.GetMailInfo(gold.Key).confirm);
 		Assert.Equal((int)EGoodsType.AllyPoint, Client.GetMailInfo(allyPoint.Key).subType);
+		box.transform.Find("Tab/btnTabMessage").SendMessage("OnClick");
+		box.GetControlGameObject(note.Key.ToString()).SendMessage("OnClick");
+		Answered();
+		UIMessage message = Root.Instance.CommonUIManager.GetControlGameObject("Message").GetComponent<UIMessage>();
+		Assert.True(message.gameObject.activeSelf);
+		Assert.Equal("see you", message.GetLabel("ChattingMsg").text);
+		message.transform.Find("btnClose").SendMessage("OnClick");
+		box.transform.Find("Tab/btnTabPresent").SendMessage("OnClick");
 
 		int goldBefore = Client.Gold;
 		box.GetControlGameObject(gold.Key.ToString()).GetComponent<UIMailBoxItem>().btnGet.SendMessage("OnClick");
@@ -230,6 +245,11 @@ public class SocialJobsTests : IDisposable
 		Assert.True(Client.Level > levelBefore);
 		Assert.Equal(new[] { levelBefore, Client.Level }, levelUp);
 		Assert.Equal("User Lv. " + Client.Level, Root.Instance.CommonUIManager.GetUI("LevelUpDialog").GetComponent<UILevelUpDialog>().GetLabel("Level").text);
+		UIMission missions = Menu<UIMission>("btnMission", "Mission");
+		EngineLoop.RunFrames(1);
+		UIMissionItem daily = missions.GetControlGameObject("1130001").GetComponent<UIMissionItem>();
+		Assert.Equal(Client.GetCompletion(1130001).title, daily.labeTitle.text);
+		Assert.True(daily.imgComplete.gameObject.activeSelf);
 
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailAttendance && m.Title == "ATTENDANCE_DAY_1" && m.Value == "1000");
 		Me.LastAttendance = DateTime.Now.AddDays(-20);
@@ -239,6 +259,9 @@ public class SocialJobsTests : IDisposable
 		Answered();
 		Assert.Equal(1, Client.ReturnCount);
 		Assert.True(Client.IsAttendanceCheck);
+		Transform comeback = UIWindowManager.Instance.GetUIWindow("Comeback").transform;
+		Assert.True(comeback.gameObject.activeSelf);
+		Assert.Equal("ToDay", comeback.Find("list/0").GetComponent<UIAttendanceItem>().stampState.GetActive().name);
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailReturnAttendance && m.SubType == Api.GoodsGold && m.Value == "3000");
 	}
 
