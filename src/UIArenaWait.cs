@@ -136,6 +136,8 @@ public class UIArenaWait : FSM<UIArenaWait.State>
 
     void RefreshEnemy()
     {
+        // Before the first refresh there is no rival to show.
+        if (GameDataManager.Instance.GetArenaInfo().enemyUserInfo == null) return;
         Debug.LogError("COUNT l " + Root.Instance.UserInfo.ArenaRecord.totalMatchCount);
         // This rewrites the stored enemy data itself, not just the display, so the altered values
         // are what the match later uses.

@@ -31,10 +31,8 @@ public class PvpJobsTests : IDisposable
 		EngineLoop.RunFrame();
 		// The lobby scene's windows, as the lobby scene holds them (the lobby's own start does not run here).
 		Dictionary<string, GameObject> lobby = new Dictionary<string, GameObject>();
-		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Windows.txt"), lobby);
-		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+WindowsRaid.txt"), lobby);
-		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Tournament.txt"));
-		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+Arena.txt"));
+		foreach (string part in new[] { "Arena", "Tournament", "Windows", "WindowsPvp", "WindowsRaid" })
+			SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "04.Lobby+" + part + ".txt"), lobby);
 	}
 
 	public void Dispose()
@@ -215,20 +213,26 @@ public class PvpJobsTests : IDisposable
 
 	#endregion
 
-	// Arena: the wait screen's paid refresh matches the other account nearest in points; the
-	// challenge loads the arena, the user's two heroes beat the rival's lone hero, and the points
-	// and rank the server gives are the ones the arena shows.
+	// Arena: the arena's battle button opens the wait screen, whose paid refresh matches the other
+	// account nearest in points; the challenge loads the arena,
+	// the user's two heroes beat the rival's lone hero, and the points and rank the server gives
+	// are the ones the arena shows.
 	[Fact]
 	public void ArenaFightAgainstAnotherAccountIsWonAndThePointsFollow()
 	{
 		Account rival = Other("pvp-rival", u => u.Decks[0].Slots[1] = 0);
-		User me = LogIn("pvp-me", u => u.Characters.ForEach(c => c.Exp = 1500));
+		User me = LogIn("pvp-me", u => { u.LastDungeonID = 900000; u.Characters.ForEach(c => c.Exp = 1500); });
 		GameDataManager.Instance.GetArenaInfo().myUserInfo = new ArenaUserInfo(Root.Instance.UserInfo, 0);
 
 		UIArenaWait wait = UIWindowManager.Instance.GetUIWindowComponent<UIArenaWait>("ArenaWait");
 		int gold = me.Gold;
-		Invoke(wait, "OnMessageBoxCallback_RefreshMatchUser", 1, "100");
+		TapLobby("OnClickArena");
+		UIWindowManager.Instance.GetUIWindow("Arena").transform.Find("btnBattle").SendMessage("OnClick");
+		Assert.Equal(me.Nickname, wait.nickAlly.text);
+		wait.btnRefreshMatchUser.SendMessage("OnClick");
+		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton2");
 		RunUntilIdle();
+		Assert.Equal(rival.User.Nickname, wait.nickEnemy.text);
 
 		ArenaInfo arena = GameDataManager.Instance.GetArenaInfo();
 		Assert.Equal(rival.User.Key, arena.enemyKey);
@@ -236,7 +240,7 @@ public class PvpJobsTests : IDisposable
 		Assert.NotNull(arena.GetEnemyInfo(0));
 		Assert.Null(arena.GetEnemyInfo(1));
 
-		Invoke(wait, "OnClickChallenge", wait.gameObject);
+		wait.transform.Find("btnChallenge").SendMessage("OnClick");
 		RunUntilPlaySceneIsReady();
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.Single(BattleSystem.Instance.enemyList);
@@ -343,28 +347,38 @@ public class PvpJobsTests : IDisposable
 		}
 	}
 
-	// Hero tournament: the user's three defense parties enter it at the last place; the targets
-	// are the places above; the challenge enters against the weakest of them, the saved offense
-	// deck wins the first two rounds in the tournament scene, and the user takes the target's
-	// place as the server swapped them.
+	// Hero tournament: the user's three defense parties (the first's new hero picked in the hero
+	// picker) enter it at the last place; the targets are the places above; the challenge enters
+	// against the weakest of them, the saved offense deck wins the first two rounds in the
+	// tournament scene, and the user takes the target's place as the server swapped them.
 	[Fact]
 	public void HeroTournamentChallengeWinsTwoRoundsAndTakesTheTargetsPlace()
 	{
-		User me = LogIn("pvp-hero", u => { u.AddHero(100001); u.Characters.ForEach(c => c.Exp = 1500); });
-		TournamentInfo info = GameDataManager.Instance.GetTouramentInfo();
-		string[] parties = new string[3];
-		for (int p = 0; p < 3; p++)
+		Character veteran = null;
+		User me = LogIn("pvp-hero", u =>
 		{
-			CharInfo hero = Root.Instance.UserInfo.GetCharInfoByKey(me.Characters[p].Key);
-			Assert.True(info.defensePartyInfos[p].AddCharInfo(hero));
-			parties[p] = info.defensePartyInfos[p].GetCharacterKeysString();
-		}
-		Call(r => { }, "HeroTournamentService.updateHeroTournamentDefenseDeck", parties[0], parties[1], parties[2], "100,100,100");
+			u.AddHero(100001);
+			u.Characters.ForEach(c => c.Exp = 1500);
+			u.HeroTournamentDefense[0][0] = u.Characters[1].Key;
+			u.HeroTournamentDefense[1][0] = u.Characters[2].Key;
+			u.HeroTournamentDefense[2][0] = u.AddHero(100010).Key;
+			veteran = u.AddHero(100022);
+			veteran.Exp = 30000;
+		});
+		TournamentInfo info = GameDataManager.Instance.GetTouramentInfo();
 		// The offense deck the formation popup saved: one strong hero a party.
 		SettingPrefs.Instance.HERO_TOUNAMENT_DECK = string.Join(";", me.Characters.Take(3).Select(c => c.Key + ",0,0,0,0"));
 		UIHeroTournament window = UIWindowManager.Instance.OnShowUIWindow("HeroTournament").GetComponent<UIHeroTournament>();
 		RunUntilIdle();
-		Assert.Equal(4, info.rank);
+		// The first defense party picked, the veteran (level 40 and up) added in the hero picker;
+		// closing the picker sends the parties, which enters the user at the last place.
+		window.transform.Find("Parties/0").SendMessage("OnClick");
+		window.transform.Find("btnFormation").SendMessage("OnClick");
+		Tap(window.SelectEnterCharacter.listInventory.transform.Find(veteran.Key + "/btnSelectCharacter"));
+		Tap(window.SelectEnterCharacter.transform.Find("Close/btnClosePopup"));
+		Assert.Equal(veteran.Key, me.HeroTournamentDefense[0][1]);
+		// The window's half-minute poll shows the place.
+		Assert.True(EngineLoop.RunUntil(() => info.rank == 4, 30 * 40));
 		window.GetControlGameObject("btnSelectTarget").SendMessage("OnClick");
 		RunUntilIdle();
 		Assert.Equal(new[] { 1, 2, 3 }, Enumerable.Range(0, info.GetEnemyInfoCount()).Select(i => info.GetEnemyInfoByIndex(i).rank));
@@ -455,17 +469,22 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(me.TreasureMyCharacters.Count, island.GetUsedMyCharacterInfoList().Count);
 	}
 
-	// Single raid: the saved deck fills the parties, the challenge enters the raid (its stamina
+	// Single raid: the hero picker fills the first party, the challenge enters the raid (its stamina
 	// spent), the parties beat the boss in the raid scene, the chest picked in the reward choice is
 	// the one the server gives, and the user's exp and items follow the server's answer.
 	[Fact]
 	public void SingleRaidIsClearedAndTheChosenChestIsGiven()
 	{
 		User me = LogIn("pvp-raider", u => u.Characters.ForEach(c => c.Exp = 1500));
-		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
 		UISingleRaid window = UIWindowManager.Instance.GetUIWindowComponent<UISingleRaid>("SingleRaid");
 		window.Set(820001);
 		UIWindowManager.Instance.OnShowUIWindow("SingleRaid");
+		// The first party picked, both heroes picked in the hero picker.
+		Tap(window.transform.Find("Party0"));
+		Tap(window.transform.Find("btnFormation"));
+		foreach (Character c in me.Characters)
+			Tap(window.SelectEnterCharacter.transform.Find("listInventory/" + c.Key + "/btnSelectCharacter"));
+		Tap(window.SelectEnterCharacter.transform.Find("btnClosePopup"));
 		Assert.Equal(2, window.partyInfos[0].GetCharCount());
 		int stamina = me.Stamina;
 		Invoke(window, "OnClickChallenge", window.gameObject);
