@@ -379,18 +379,27 @@ public class GuildJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// Puts the user's first hero in the siege or raid deck, as closing the unit popup sends it, then
-	/// taps enter on that view and waits until the battle scene has set its battle up.
+	/// Puts the user's first hero in the siege or raid deck, as closing the unit popup sends it (the
+	/// popup lists heroes above grade 1 only, which these users lack); the view's ready button shows
+	/// it in the popup's first slot, back closes the popup unchanged. Then taps enter on that view
+	/// and waits until the battle scene has set its battle up.
 	/// </summary>
 	void Enter(GuildDef.View view, string updateDeckCallback, string updateDeckApi)
 	{
 		Send(updateDeckCallback, updateDeckApi, Root.Instance.UserInfo.characterList[0].Key + ";0;0;0;0");
 		ui.SetView(view);
 		Settle();
+		Transform battle = ui.uiViewState.GetActive().transform.Find("Battle");
+		battle.Find(view == GuildDef.View.Siege ? "btnReadySiege" : "btnReadyRaid").SendMessage("OnClick");
+		Transform unit = ui.transform.Find("Popup/Unit");
+		Assert.Equal(Root.Instance.UserInfo.characterList[0].ID, unit.Find("Deck/Grid/0/CharacterFrameLow").GetComponent<UICharacterFrameLow>().ID);
+		unit.Find("btnBack").SendMessage("OnClick");
+		Assert.False(unit.gameObject.activeSelf);
 		bool loaded = false;
 		Callback onLoaded = () => loaded = true;
 		Messenger.AddListener("OnLoadedSceneObject", onLoaded);
-		Click("OnClickEnterSiege");
+		battle.Find("btnEnterSiege").SendMessage("OnClick");
+		Settle();
 		Assert.True(EngineLoop.RunUntil(() => loaded, 600));
 		Messenger.RemoveListener("OnLoadedSceneObject", onLoaded);
 	}
