@@ -18,7 +18,8 @@ namespace GamePlayer
 			EngineLoop.Scenes["10.PlayArena"] = () => Play<PlayArena, BattleSystemArena>("PlayArena", (p, b) => p.battleSystem = b);
 			// PlayRaid builds the raid on a battle system already on, and switches it off after.
 			EngineLoop.Scenes["10.PlayRaid"] = () => Play<PlayRaid, BattleSystemRaid>("PlayRaid", (p, b) => { p.battleSystem = b; b.gameObject.SetActive(true); });
-			EngineLoop.Scenes["10.PlayTournament"] = () => Play<PlayTournament, BattleSystemTournament>("PlayTournament", (p, b) => p.battleSystem = b);
+			// PlayTournament alone loads no play UI: its scene holds the play UI's screens.
+			EngineLoop.Scenes["10.PlayTournament"] = () => { Play<PlayTournament, BattleSystemTournament>("PlayTournament", (p, b) => p.battleSystem = b); EngineLoop.Scenes["11.PlayUI"](); };
 			EngineLoop.Scenes["10.PlayTreasure"] = () => Play<PlayTreasure, BattleSystemTreasure>("PlayTreasure", (p, b) => p.battleSystem = b);
 		}
 

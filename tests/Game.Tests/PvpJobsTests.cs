@@ -420,6 +420,10 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(3, info.rank);
 		Assert.Equal(4, target.rank);
 		Assert.Equal(me.HeroTournamentHistory[0].Target.HeroTournamentRank, target.rank);
+		// The HUD named the target; the result comes up on the win.
+		Assert.Equal(target.nickName, UIWindowManager.Instance.GetUIWindowComponent<UITournamentMain>("TournamentMain").uiReadyTournamentInfo[1].labelUserNickName.text);
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("TournamentResult"), 30 * 10));
+		Assert.Equal("Win", UIWindowManager.Instance.GetUIWindowComponent<UITournamentResult>("TournamentResult").resultState.GetActive().name);
 	}
 
 	// Treasure island: the lobby's first look matches the island's fights, weakest deck first;
@@ -446,6 +450,7 @@ public class PvpJobsTests : IDisposable
 		Invoke(window, "OnClickEnterBattle", window.gameObject);
 		RunUntilPlaySceneIsReady();
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
+		Assert.Equal(rival.User.Nickname, UIWindowManager.Instance.GetUIWindowComponent<UITreasureMain>("TreasureMain").uiReadyTreasureInfo[1].labelUserNickName.text);
 		List<bool> ends = new List<bool>();
 		Callback<bool> onEnd = isWin => ends.Add(isWin);
 		Messenger<bool>.AddListener("OnTreasureEnd", onEnd);
