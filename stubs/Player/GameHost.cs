@@ -26,6 +26,14 @@ namespace GamePlayer
 		/// </summary>
 		public static GameHost Start(params string[] settings)
 		{
+			return StartAt(FirstScene, settings);
+		}
+
+		/// <summary>
+		/// As Start, with scene loaded first (the battle simulator's "Simulator" in place of the logo).
+		/// </summary>
+		public static GameHost StartAt(string scene, params string[] settings)
+		{
 			// A new launch of the app: nothing of a run before in this process is left.
 			EngineLoop.Reset();
 
@@ -49,7 +57,7 @@ namespace GamePlayer
 			Directory.CreateDirectory(Application.persistentDataPath);
 
 			Scenes.Register();
-			Application.LoadLevel(FirstScene);
+			Application.LoadLevel(scene);
 			return host;
 		}
 

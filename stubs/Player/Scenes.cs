@@ -40,6 +40,23 @@ namespace GamePlayer
 		}
 
 		/// <summary>
+		/// The player's taps on the battle simulator's screen for a versus: a new group and the
+		/// first hero of the heroes' list in it, a second group with the second hero, then the
+		/// battle page (its default options) and start.
+		/// </summary>
+		public static void TapSimulatorVersus(UISimulator ui)
+		{
+			UICharacterFrameLow[] heroes = ui.panelCharacterList.GetComponentsInChildren<UICharacterFrameLow>();
+			for (int i = 0; i < 2; i++)
+			{
+				ui.GetControlGameObject("btnNewGroup").SendMessage("OnClick");
+				heroes[i].SendMessage("OnClick");
+			}
+			ui.GetControlGameObject("btnBattle").SendMessage("OnClick");
+			ui.GetControlGameObject("btnStartSimulate").SendMessage("OnClick");
+		}
+
+		/// <summary>
 		/// The player's tap: a screen waiting for a touch (the intro's TouchScreen window) gets
 		/// one click.
 		/// </summary>

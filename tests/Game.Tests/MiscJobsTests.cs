@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using GamePlayer;
 using GameServerStandIn;
@@ -374,7 +375,7 @@ public class MiscJobsTests : IDisposable
 		Assert.Contains(serverLog, line => line.Contains("LoginService.login(") && line.Contains(", en, "));
 	}
 
-	// A new player's tutorial comes up in the lobby and holds it; the skip (offered by the server)
+	// A new player's tutorial comes up in the lobby on its first point and holds it; the skip (offered by the server)
 	// saves the last tutorial point and the lobby goes on.
 	[Fact]
 	public void NewPlayersTutorialHoldsTheLobbyUntilSkipped()
@@ -388,6 +389,9 @@ public class MiscJobsTests : IDisposable
 		UITutorial tutorial = Root.Instance.tutorialUIManager;
 		EngineLoop.RunFrames(30);
 		Assert.Equal(Lobby.State.TUTORIAL, (UnityEngine.Object.FindObjectOfType(typeof(Lobby)) as Lobby).CurrentState);
+		// The first point is up, waiting for the stage's ally screen.
+		Assert.Equal("1", tutorial.currentPoint.name);
+		Assert.Equal("ReadyAlly", tutorial.currentPoint.CurrentStep.code);
 		GameObject skip = tutorial.GetControlGameObject("btnSkip");
 		Assert.True(skip.activeSelf);
 
@@ -426,70 +430,33 @@ public class MiscJobsTests : IDisposable
 	}
 
 
-	// The simulator screen's parts the battle run uses: its main and battle states (the versus
-	// and result boards with a home and an away grid each), the stage name, clock and hp bars.
-	static UISimulator SimulatorScreen(GameObject simulator)
-	{
-		GameObject holder = Child("Screens", simulator, false);
-		GameObject go = Child("UISimulator", holder, false);
-		UISimulator ui = go.AddComponent<UISimulator>();
-		ui.uiMainState = States(Child("MainState", go), "Simulator", "Simulate");
-		ui.uiBattleState = States(Child("BattleState", go), "Versus", "Result");
-		foreach (Transform board in ui.uiBattleState.transform)
-		{
-			foreach (string side in new[] { "Home", "Away" })
-				Child("Grid", Child(side, board.gameObject)).AddComponent<UIGrid>();
-		}
-		ui.labelStageName = Child("labelStageName", go).AddComponent<UILabel>();
-		ui.labelStageName.text = "Battle_Forest01";
-		ui.playTime = Child("labelPlayTime", go).AddComponent<UILabel>();
-		ui.homeHP = Child("HomeHP", go).AddComponent<UITotalHPSlider>();
-		ui.awayHp = Child("AwayHP", go).AddComponent<UITotalHPSlider>();
-		ui.matchCount = 1;
-		return ui;
-	}
-
-	// The battle simulator loads the server's config, data and values by itself, then plays the
-	// groups against each other in the wave battle scene; each versus adds its testers' records to
-	// the group totals, counts the winner and saves both groups' files.
+	// The battle simulator, started as the Player starts it (its own scene): it loads the server's
+	// config, data and values by itself; the player's taps make two one-hero groups and start,
+	// which plays the groups against each other in the wave battle scene; the versus adds its
+	// testers' records to the group totals, counts the winner and saves both groups' files, and
+	// the result board shows it.
 	[Fact]
 	public void SimulatorPlaysAVersusAndSavesTheGroupsRecords()
 	{
 		string saved = Environment.CurrentDirectory;
-		string work = Path.Combine(Path.GetTempPath(), "MiscJobsTests_" + Guid.NewGuid().ToString("N"));
-		GameServer server = GameServer.Start();
-		server.Log = line => { };
+		host = GameHost.StartAt(Program.SimulatorScene);
 		try
 		{
-			Directory.CreateDirectory(work);
-			Environment.CurrentDirectory = work;
-			Application.persistentDataPath = work;
-			GameObject root = new GameObject("[Root]");
-			root.AddComponent<Root>();
-			new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;
-			NetworkManager.Instance.ServerProperty.ApiServerUrl = server.ConfigUrl;
-			Scenes.Register();
+			Environment.CurrentDirectory = host.WorkDirectory;
 			BattleTests.BuildPrefabs();
 			BattleTests.BuildModel("Prefab/Character/Human/Human_Rachel01");
 			BattleTests.BuildModel("Prefab/Character/Human/Human_Baraka01");
+			Simulator sim = null;
+			Assert.True(EngineLoop.RunUntil(() => (sim = UnityEngine.Object.FindObjectOfType<Simulator>()) != null && sim.uiSimulator.gameObject.activeInHierarchy, 600));
+			UISimulator ui = sim.uiSimulator;
+			Assert.Equal(new[] { "GlobalService.getEnvironmentInfos", "GlobalService.getGameExtraInfos" }, host.Server.Calls.ToArray());
 
-			GameObject go = new GameObject("Simulator");
-			go.SetActive(false);
-			Simulator sim = go.AddComponent<Simulator>();
-			UISimulator ui = sim.uiSimulator = SimulatorScreen(go);
-			go.SetActive(true);
-			Assert.True(EngineLoop.RunUntil(() => ui.gameObject.activeSelf, 600));
-			Assert.Equal(new[] { "GlobalService.getEnvironmentInfos", "GlobalService.getGameExtraInfos" }, server.Calls.ToArray());
-			Assert.NotNull(DataActor.GetByID(100017));
-
-			simulator.Group home = new simulator.Group();
-			home.AddMember(DataActor.GetByID(100017));
-			simulator.Group away = new simulator.Group();
-			away.AddMember(DataActor.GetByID(100009));
-			ui.dicGroups[home.key] = home;
-			ui.dicGroups[away.key] = away;
-			Messenger.Broadcast("OnStartSimulate");
+			Scenes.TapSimulatorVersus(ui);
 			Assert.Equal("Simulate", ui.uiMainState.GetActive().name);
+			simulator.Group home = ui.dicGroups.Values.OrderBy(g => g.key).First();
+			simulator.Group away = ui.dicGroups.Values.OrderBy(g => g.key).Last();
+			Assert.Equal(100017u, home.list[0].info.ID);
+			Assert.Equal(100009u, away.list[0].info.ID);
 			Assert.True(EngineLoop.RunUntil(() => home.battleCount > 0, 30 * 120));
 
 			Assert.Equal(1u, away.battleCount);
@@ -498,19 +465,19 @@ public class MiscJobsTests : IDisposable
 			Assert.Equal(1u, tester.battleCount);
 			Assert.True(tester.accumulateDamage[0] > 0);
 			Assert.Equal(tester.accumulateDamage[0], away.list[0].accumulateDamage[1]);
-			Hashtable file = LitJson.JsonMapper.ToObject<Hashtable>(File.ReadAllText(Path.Combine(work, "Simulator", "Save", home.key + ".txt")));
+			Hashtable file = LitJson.JsonMapper.ToObject<Hashtable>(File.ReadAllText(Path.Combine(host.WorkDirectory, "Simulator", "Save", home.key + ".txt")));
 			simulator.Group reloaded = new simulator.Group();
 			reloaded.LoadFromHashTable(file);
 			Assert.Equal(home.winCount, reloaded.winCount);
 			Assert.Equal(tester.accumulateDamage[0], reloaded.list[0].accumulateDamage[0]);
 
+			Assert.True(EngineLoop.RunUntil(() => ui.uiBattleState.GetActive() != null && ui.uiBattleState.GetActive().name == "Result", 30 * 10));
+			Assert.Equal(home.winCount > 0 ? "W" : "L", ui.uiBattleState.GetActive().transform.Find("Home/labelResult").GetComponent<UILabel>().text);
 			Assert.True(EngineLoop.RunUntil(() => ui.uiMainState.GetActive().name == "Simulator", 30 * 30));
 		}
 		finally
 		{
 			Environment.CurrentDirectory = saved;
-			server.Stop();
-			Directory.Delete(work, true);
 		}
 	}
 
