@@ -398,7 +398,7 @@ public class GuildJobsTests : IDisposable
 		bool loaded = false;
 		Callback onLoaded = () => loaded = true;
 		Messenger.AddListener("OnLoadedSceneObject", onLoaded);
-		battle.Find("btnEnterSiege").SendMessage("OnClick");
+		battle.Find("btnEnter").SendMessage("OnClick");
 		Settle();
 		Assert.True(EngineLoop.RunUntil(() => loaded, 600));
 		Messenger.RemoveListener("OnLoadedSceneObject", onLoaded);
