@@ -154,10 +154,13 @@ public class SocialJobsTests : IDisposable
 		Assert.Single(summoned);
 		Assert.True(UIWindowManager.Instance.IsShow("SummonSequence"));
 		EngineLoop.RunFrames(2);
-		Assert.NotNull(UIWindowManager.Instance.GetUIWindow("SummonSequence").transform.Find("CharacterPosition/" + summoned[0].Key));
+		// The summon's result shows the hero on its spot.
+		Transform sequence = UIWindowManager.Instance.GetUIWindow("SummonSequence").transform;
+		Assert.NotNull(sequence.Find("CharacterPosition/" + summoned[0].Key));
+		sequence.Find("btnConfirm").SendMessage("OnClick");
 		free.SendMessage("OnClick");
 		Assert.True(Root.Instance.CommonUIManager.GetUI("MessageBox").activeSelf);
-		Root.Instance.CommonUIManager.GetUI("MessageBox").SendMessage("OnClickTwoButton1");
+		Root.Instance.CommonUIManager.GetUI("MessageBox").transform.Find("twoButton1").SendMessage("OnClick");
 		Answered();
 		Assert.Equal(gold, Client.Gold);
 		Assert.Equal(Me.Gold, Client.Gold);
@@ -258,6 +261,11 @@ public class SocialJobsTests : IDisposable
 		Assert.True(Client.Level > levelBefore);
 		Assert.Equal(new[] { levelBefore, Client.Level }, levelUp);
 		Assert.Equal("User Lv. " + Client.Level, Root.Instance.CommonUIManager.GetUI("LevelUpDialog").GetComponent<UILevelUpDialog>().GetLabel("Level").text);
+		UIMission missions = Menu<UIMission>("btnMission", "Mission");
+		EngineLoop.RunFrames(1);
+		UIMissionItem daily = missions.GetControlGameObject("1130001").GetComponent<UIMissionItem>();
+		Assert.Equal(Client.GetCompletion(1130001).title, daily.labeTitle.text);
+		Assert.True(daily.imgComplete.gameObject.activeSelf);
 
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailAttendance && m.Title == "ATTENDANCE_DAY_1" && m.Value == "1000");
 		Me.LastAttendance = DateTime.Now.AddDays(-20);
@@ -267,6 +275,9 @@ public class SocialJobsTests : IDisposable
 		Answered();
 		Assert.Equal(1, Client.ReturnCount);
 		Assert.True(Client.IsAttendanceCheck);
+		Transform comeback = UIWindowManager.Instance.GetUIWindow("Comeback").transform;
+		Assert.True(comeback.gameObject.activeSelf);
+		Assert.Equal("ToDay", comeback.Find("list/0").GetComponent<UIAttendanceItem>().stampState.GetActive().name);
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailReturnAttendance && m.SubType == Api.GoodsGold && m.Value == "3000");
 	}
 
