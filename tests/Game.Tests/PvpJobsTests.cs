@@ -94,15 +94,6 @@ public class PvpJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => !BattleSystem.Instance.IsPlayableBattle, 30 * 120));
 	}
 
-	/// <summary>The start a battle screen's animations send, sent here where the scene has no such screen yet.</summary>
-	static void StartByHand(string startPlay)
-	{
-		Messenger.Broadcast(startPlay);
-		Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
-		Messenger.Broadcast("OnReadyBattle", MessengerMode.DONT_REQUIRE_LISTENER);
-		Messenger.Broadcast("OnStartBattle", MessengerMode.DONT_REQUIRE_LISTENER);
-	}
-
 	/// <summary>
 	/// A second client of the raid, on its own connection: the game's battle server client, its
 	/// packets written as BattleSender writes them but under this client's user key.
@@ -372,9 +363,6 @@ public class PvpJobsTests : IDisposable
 		{
 			for (int round = 0; round < 2; round++)
 			{
-				if (round > 0)
-					Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 5));
-				StartByHand("OnStartPlayTournament");
 				Assert.Equal(round, info.currentRound);
 				FightToTheEnd();
 			}
@@ -426,7 +414,6 @@ public class PvpJobsTests : IDisposable
 		Messenger<bool>.AddListener("OnTreasureEnd", onEnd);
 		try
 		{
-			StartByHand("OnStartPlayTreasure");
 			FightToTheEnd();
 			RunUntilIdle();
 		}
