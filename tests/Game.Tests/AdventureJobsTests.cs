@@ -64,16 +64,20 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("RewardShellGame"), 30 * 60));
 	}
 
-	// The cards: the ready animation ends, a chest is picked, its opening ends, the pick is
-	// confirmed and the clear reported; the result comes up.
-	static void ConfirmTheCard()
+	// The cards: once the ready animation ends a chest is tapped; its opening ends on the first result.
+	internal static UIRewardShellGame PickACard(int chest)
 	{
 		UIRewardShellGame cards = UIWindowManager.Instance.GetUIWindowComponent<UIRewardShellGame>("RewardShellGame");
-		EngineLoop.RunFrame();
-		cards.SendMessage("OnFinishedReady", cards.gameObject);
-		cards.SendMessage("OnSelectChest1", cards.collisionSelect1[1].gameObject);
-		cards.SendMessage("OnFinishedSelect1", cards.gameObject);
-		cards.SendMessage("OnClickConfirmSelect", cards.btnConfirms[0]);
+		Assert.True(EngineLoop.RunUntil(() => cards.collisionSelect1[chest].gameObject.activeInHierarchy, 30));
+		cards.collisionSelect1[chest].SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => cards.btnConfirms[0].activeInHierarchy, 30));
+		return cards;
+	}
+
+	// The picked card confirmed and the clear reported; the result comes up.
+	static void ConfirmTheCard()
+	{
+		PickACard(1).btnConfirms[0].SendMessage("OnClick");
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
 	}
 

@@ -46,6 +46,12 @@ public class LobbyJobsTests : IDisposable
 		return Common("MessageBox").GetComponent<MessageBox>();
 	}
 
+	// A tap on the first result's reshuffle.
+	static void Retry(UIRewardShellGame cards)
+	{
+		cards.transform.Find("State/2.Result1/btnRetry").SendMessage("OnClick");
+	}
+
 	// Job 2, banner and notices: the first lobby entry opens the full banner (its back collider
 	// holds the taps until the banner closes) and keeps the notices of the player's language;
 	// a later entry shows neither again and asks only the badges.
@@ -205,14 +211,7 @@ public class LobbyJobsTests : IDisposable
 		ally.OnQuickStart();
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlayWaveBattle", 300));
 		adventure.WinTheBattle();
-
-		UIRewardShellGame cards = UIWindowManager.Instance.GetUIWindowComponent<UIRewardShellGame>("RewardShellGame");
-		EngineLoop.RunFrame();
-		cards.SendMessage("OnFinishedReady", cards.gameObject);
-		cards.SendMessage("OnSelectChest1", cards.collisionSelect1[0].gameObject);
-		cards.SendMessage("OnFinishedSelect1", cards.gameObject);
-		Assert.Equal("2.Result1", cards.state.GetActive().name);
-		return cards;
+		return AdventureJobsTests.PickACard(0);
 	}
 
 	// Job 20, the shell game: after the first pick the paid reshuffle takes its cash, the chests
@@ -223,18 +222,16 @@ public class LobbyJobsTests : IDisposable
 	{
 		User user;
 		UIRewardShellGame cards = FirstResult(out user);
-		cards.SendMessage("OnClickRetry", cards.gameObject);
+		Retry(cards);
 		Box().twoButton2.SendMessage("OnClick");
-		Assert.True(EngineLoop.RunUntil(() => cards.state.GetActive().name == "3.Shuffle", 300));
+		Assert.True(EngineLoop.RunUntil(() => cards.state.GetActive().name == "4.Select2", 300));
 		Assert.Equal(95, Root.Instance.UserInfo.Cash);
 		Assert.Equal(95, user.Cash);
 
-		cards.SendMessage("OnFinishedShuffle", cards.gameObject);
 		Assert.False(cards.collisionSelect2[0].gameObject.activeSelf);
-		cards.SendMessage("OnSelectChest2", cards.collisionSelect2[2].gameObject);
-		cards.SendMessage("OnFinishedSelect2", cards.gameObject);
-		Assert.Equal("5.Result2", cards.state.GetActive().name);
-		cards.SendMessage("OnClickConfirmSelect", cards.gameObject);
+		cards.collisionSelect2[2].SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => cards.state.GetActive().name == "5.Result2", 30));
+		cards.state.GetActive().transform.Find("btnConfirmSelect").SendMessage("OnClick");
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
 		Assert.Equal(4, Root.Instance.UserInfo.GetMaterialItemCountByID(2200112));
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
@@ -289,14 +286,14 @@ public class LobbyJobsTests : IDisposable
 		User user;
 		UIRewardShellGame cards = FirstResult(out user);
 		Root.Instance.UserInfo.SetCash(4);
-		cards.SendMessage("OnClickRetry", cards.gameObject);
+		Retry(cards);
 		Assert.Equal("ERROR_GAME_NOTENOUGH_CASH", Box().labelMessage.text);
 		Box().oneButton.SendMessage("OnClick");
 		Assert.Equal(100, user.Cash);
 
 		Root.Instance.UserInfo.SetCash(100);
 		user.Cash = 4;
-		cards.SendMessage("OnClickRetry", cards.gameObject);
+		Retry(cards);
 		Box().twoButton2.SendMessage("OnClick");
 		EngineLoop.RunFrames(30);
 		Assert.True(Box().gameObject.activeSelf);
