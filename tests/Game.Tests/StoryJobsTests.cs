@@ -86,7 +86,6 @@ public class StoryJobsTests : IDisposable
 		// its four waves, with the talks tapped through, and its last talk leads to the lobby.
 		EngineLoop.RunFrame();
 		Assert.Equal("Test Ningen", Root.Instance.UserInfo.Nickname);
-		GameObject.Find("Prologue").SendMessage("OnFinishedPrologue");
 		List<string> talks = new List<string>();
 		Assert.True(EngineLoop.RunUntil(() =>
 		{
