@@ -291,9 +291,6 @@ public class PvpJobsTests : IDisposable
 			joiner.Send(Protocol.Packet.FinishBattle, w => w.Write((int)EBattleResultType.Lose));
 			joiner.RunUntil(() => joiner.Heard.Exists(h => h.StartsWith("FinishBattle")), 30);
 			Assert.DoesNotContain("FinishBattle Lose", joiner.Heard);
-			Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", 0f, MessengerMode.DONT_REQUIRE_LISTENER);
-			Messenger<string>.Broadcast("OnChangeRaidMonsterState", "Show", MessengerMode.DONT_REQUIRE_LISTENER);
-			Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
 			UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain").btnCheckAutoPlay.SendMessage("OnClick");
 			FightToTheEnd();
 			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("FinishBattle Win")));
@@ -460,8 +457,9 @@ public class PvpJobsTests : IDisposable
 		FightToTheEnd();
 		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
 
-		UISelectRewardRaid choice = UIWindowManager.Instance.OnShowUIWindow("SelectRewardRaid").GetComponent<UISelectRewardRaid>();
-		Invoke(choice, "OnSelectChest", choice.rewards[1].gameObject);
+		Assert.True(UIWindowManager.Instance.IsShow("SelectRewardRaid"));
+		UISelectRewardRaid choice = UIWindowManager.Instance.GetUIWindowComponent<UISelectRewardRaid>("SelectRewardRaid");
+		choice.rewards[1].SendMessage("OnClick");
 		Assert.Equal((int)me.Key, choice.rewards[1].SelectedUserKey);
 		int exp = me.Exp;
 		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("RaidService.finishRaid") && NetworkManager.Instance.IsEmptyRequest(), 30 * 8));
