@@ -129,7 +129,7 @@ namespace UnityEngine
 			AnimationState state = this[animation];
 			if (state == null)
 			{
-				Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!");
+				Debug.LogWarning("Animation.Play: " + name + " has no clip " + animation);
 				return false;
 			}
 			foreach (AnimationState s in States)
