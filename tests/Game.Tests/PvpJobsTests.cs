@@ -200,7 +200,7 @@ public class PvpJobsTests : IDisposable
 	public void ArenaFightAgainstAnotherAccountIsWonAndThePointsFollow()
 	{
 		Account rival = Other("pvp-rival", u => u.Decks[0].Slots[1] = 0);
-		User me = LogIn("pvp-me", u => { u.LastDungeonID = 900000; u.Characters.ForEach(c => c.Exp = 1500); });
+		User me = LogIn("pvp-me", u => { u.LastDungeonID = 800021; u.Characters.ForEach(c => c.Exp = 1500); });
 
 		UIArenaWait wait = UIWindowManager.Instance.GetUIWindowComponent<UIArenaWait>("ArenaWait");
 		int gold = me.Gold;
@@ -404,7 +404,7 @@ public class PvpJobsTests : IDisposable
 	public void TreasureIslandFirstFightIsWonAndTheIslandMovesOn()
 	{
 		Account rival = Other("pvp-weak", u => { u.Decks[0].Slots[1] = 0; u.ArenaTitle = 2; });
-		User me = LogIn("pvp-islander", u => { u.LastDungeonID = 900000; u.Characters.ForEach(c => c.Exp = 1500); });
+		User me = LogIn("pvp-islander", u => { u.LastDungeonID = 800021; u.Characters.ForEach(c => c.Exp = 1500); });
 		TapTown("btnTreasureIsland");
 		TreasureIslandInfo island = Root.Instance.UserInfo.TreasureIslandInfo;
 		Assert.Equal(0, island.Step);
@@ -442,6 +442,17 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(0, island.GetEnemyUserInfoByIndex(0).enemyCharacterInfo[0].hp);
 		Assert.Equal(2, island.GetMyCharInfoInDeck().Count);
 		Assert.Equal(me.TreasureMyCharacters.Count, island.GetUsedMyCharacterInfoList().Count);
+		// Back on the island, the chest gives its first reward row (500 gold, 1 skull ring).
+		int gold = me.Gold;
+		Tap(GameObject.Find("TreasureMain/State/Victory/btnExit").transform);
+		Assert.True(host.RunToLobby(600));
+		window = UIWindowManager.Instance.GetUIWindowComponent<UITreasureIsland>("TreasureIsland");
+		Tap(window.listBattleArea.GetItemByName("1").transform);
+		EngineLoop.RunFrames(60);
+		Assert.Equal(gold + 500, me.Gold);
+		Assert.True(window.RewardPopup.activeSelf);
+		Assert.Equal("500", window.RewardPopup.transform.Find("labelGoldValue").GetComponent<UILabel>().text);
+		Assert.Equal("1", window.RewardPopup.transform.Find("labelSkullRingValue").GetComponent<UILabel>().text);
 	}
 
 	// Single raid: the hero picker fills the first party, the challenge enters the raid (its stamina
@@ -492,7 +503,7 @@ public class PvpJobsTests : IDisposable
 	public void ArenaRankingListsTheTopTheUsersPlaceAndTheAllies()
 	{
 		Account ally = Other("pvp-friend", u => u.ArenaPoint = 40);
-		User me = LogIn("pvp-ranked", u => { u.LastDungeonID = 900000; u.ArenaPoint = 20; Befriend(u, ally.User); });
+		User me = LogIn("pvp-ranked", u => { u.LastDungeonID = 800021; u.ArenaPoint = 20; Befriend(u, ally.User); });
 		TapTown("btnArena");
 		UIWindow arena = UIWindowManager.Instance.GetUIWindow("Arena");
 		Assert.True(arena.gameObject.activeSelf);
@@ -514,7 +525,7 @@ public class PvpJobsTests : IDisposable
 	public void FriendshipFightAgainstAnAllyIsWonWithoutTheRanking()
 	{
 		Account ally = Other("pvp-sparring", u => u.Decks[0].Slots[1] = 0);
-		User me = LogIn("pvp-sparrer", u => { u.LastDungeonID = 900000; u.Characters.ForEach(c => c.Exp = 1500); Befriend(u, ally.User); });
+		User me = LogIn("pvp-sparrer", u => { u.LastDungeonID = 800021; u.Characters.ForEach(c => c.Exp = 1500); Befriend(u, ally.User); });
 		TapTown("btnArena");
 		Transform arena = UIWindowManager.Instance.GetUIWindow("Arena").transform;
 		Tap(arena.Find("btnFriendship"));
@@ -555,7 +566,7 @@ public class PvpJobsTests : IDisposable
 	[Fact]
 	public void RaidSelectionOpensTheEasySingleRaidAndItsChallengeEntersIt()
 	{
-		User me = LogIn("pvp-selector", u => u.LastDungeonID = 900000);
+		User me = LogIn("pvp-selector", u => u.LastDungeonID = 800021);
 		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
 		TapTown("btnRaid");
 		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
@@ -576,7 +587,7 @@ public class PvpJobsTests : IDisposable
 	[Fact]
 	public void RaidSelectionKeepsAUsedUpSingleRaidClosed()
 	{
-		LogIn("pvp-used-up", u => { u.LastDungeonID = 900000; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
+		LogIn("pvp-used-up", u => { u.LastDungeonID = 800021; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
 		TapTown("btnRaid");
 		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
 		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
@@ -590,7 +601,7 @@ public class PvpJobsTests : IDisposable
 	[Fact]
 	public void ArenaRewardsListTheSeasonTitlesFromTheHighest()
 	{
-		LogIn("pvp-rewarded", u => u.LastDungeonID = 900000);
+		LogIn("pvp-rewarded", u => u.LastDungeonID = 800021);
 		TapTown("btnArena");
 		Transform arena = UIWindowManager.Instance.GetUIWindow("Arena").transform;
 		Tap(arena.Find("btnReward"));
