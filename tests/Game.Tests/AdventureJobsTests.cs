@@ -110,7 +110,7 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void StageIsEnteredWonAndCleared()
 	{
-		User user = ToLobby();
+		User user = ToLobby(u => u.Characters[1].Exp = 1490);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
 		ally.OnQuickStart();
@@ -131,6 +131,8 @@ public class AdventureJobsTests : IDisposable
 		// The deck's heroes gain the stage's clear exp on both sides.
 		Assert.Equal(10, user.Characters[0].Exp);
 		Assert.Equal(10, info.GetCurrentDeckInfo().GetCharInfo(0).Exp);
+		// The second reaches its top level (1500): the master's reward the popup shows comes by mail.
+		Assert.Contains(user.Mails, m => m.MainType == Api.MailMasterSystem && m.SubType == Api.GoodsCash && m.Value == "10");
 		Assert.Equal(0u, user.PlayingDungeonID);
 
 		Home();

@@ -350,7 +350,7 @@ namespace GameServerStandIn
 						continue;
 					ch.Exp = Math.Min(MaxExp(ch.ID), ch.Exp + characterExp);
 					expUpKeys.Add(ch.Key.ToString());
-					if (ch.Exp > 0 && ch.Exp == MaxExp(ch.ID) && u.MasteredCharacters.Add(ch.ID))
+					if (ch.Exp > 0 && ch.Exp == MaxExp(ch.ID) && Master(u, ch.ID))
 						mastered.Add(ch.ID.ToString());
 				}
 				CreditAllyPoint(u, UInt(c.Arg(10)));
@@ -397,6 +397,19 @@ namespace GameServerStandIn
 				"userExp", u.Exp,
 				"rewardCharacterExp", characterExp,
 				"retryRandomCard", c.Arg(0) == "1" ? u.PlayingRetries : 0);
+		}
+
+		/// <summary>
+		/// A character at its top level becomes the book's master the first time; its reward, the
+		/// rewards.characterMaster cash the client's popup shows, comes by mail (the popup counts it).
+		/// </summary>
+		private bool Master(User u, uint characterID)
+		{
+			if (!u.MasteredCharacters.Add(characterID))
+				return false;
+			SendMail(u, MailMasterSystem, GoodsCash, ExtraInt("rewards", "characterMaster").ToString(),
+				"UI_LABEL_CHARACTER_MASTER_SYSTEM_REWARD_TITLE", "UI_LABEL_CHARACTER_MASTER_SYSTEM_REWARD_DESC");
+			return true;
 		}
 
 		/// <summary>The ally points for the helper taken in and summoned, to the user and the helper.</summary>

@@ -572,7 +572,7 @@ namespace GameServerStandIn
 
 		// UICharacterDetailInfo.OnMessageBoxCallback_RandomCharacterExp: characterKey. For
 		// randomCharacterExp cash the character gains 100, 200 or 400 exp (flag 0, 1, 2) up to its top
-		// level; isMaster 1 when it reaches that level now.
+		// level; isMaster 1 when it reaches that level now (Master: the book's master, its reward by mail).
 		private Dictionary<string, object> RandomCharacterExp(Call c)
 		{
 			User u = c.Account.User;
@@ -586,7 +586,7 @@ namespace GameServerStandIn
 			u.Cash -= price;
 			int flag = heroesRandom.Next(3);
 			ch.Exp = Math.Min(max, ch.Exp + (100 << flag));
-			return Reply("cash", u.Cash, "exp", ch.Exp, "flag", flag, "isMaster", ch.Exp >= max ? 1 : 0);
+			return Reply("cash", u.Cash, "exp", ch.Exp, "flag", flag, "isMaster", ch.Exp >= max && Master(u, ch.ID) ? 1 : 0);
 		}
 
 		#endregion
@@ -892,7 +892,7 @@ namespace GameServerStandIn
 		}
 
 		// MaterialItem.Consume: characterKey, potionID. The potion gives characterPotionExpByGrade[grade]
-		// exp, up to the character's top level; isMaster 1 when it reaches that level now.
+		// exp, up to the character's top level; isMaster 1 when it reaches that level now (Master).
 		private Dictionary<string, object> UseCharacterPotion(Call c)
 		{
 			User u = c.Account.User;
@@ -905,7 +905,7 @@ namespace GameServerStandIn
 			bool wasMax = ch.Exp >= max;
 			ch.Exp = Math.Min(max, ch.Exp + HeroesExtraInt("etc", "characterPotionExpByGrade", (int)potion.Num("GRADE")));
 			ItemStack s = u.AddItem(id, -1);
-			return Reply("itemKey", s.Key, "remainCount", s.Count, "exp", ch.Exp, "isMaster", !wasMax && ch.Exp >= max ? 1 : 0);
+			return Reply("itemKey", s.Key, "remainCount", s.Count, "exp", ch.Exp, "isMaster", !wasMax && ch.Exp >= max && Master(u, ch.ID) ? 1 : 0);
 		}
 
 		// UIUnitMemofizeCombine.OnClickCraft: targetID, "id,id,id". Three materials of the target's

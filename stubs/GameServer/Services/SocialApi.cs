@@ -137,7 +137,7 @@ namespace GameServerStandIn
 			GoodsPackage = 24, GoodsSelectCharacter = 25, GoodsSelectItem = 26, GoodsDollar = 101;
 
 		// EMailType
-		public const int MailMessage = 0, MailPresent = 1, MailMission = 2, MailEvent = 5, MailAttendance = 6, MailMonthly = 9,
+		public const int MailMessage = 0, MailPresent = 1, MailMission = 2, MailEvent = 5, MailAttendance = 6, MailMasterSystem = 7, MailMonthly = 9,
 			MailPartySystem = 10, MailPackageShop = 13, MailQuest = 14, MailGuildAttendance = 18, MailReturnAttendance = 20;
 
 		/// <summary>The localization key a system mail names as its sender.</summary>
