@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using GamePlayer;
 using GameServerStandIn;
 using UnityEngine;
@@ -80,41 +79,16 @@ public class MiscJobsTests : IDisposable
 		return NetworkManager.Instance.IsEmptyRequest();
 	}
 
-	static void WriteString(BinaryWriter w, string s)
-	{
-		if (s == null)
-		{
-			w.Write(0u);
-			return;
-		}
-		byte[] bytes = Encoding.UTF8.GetBytes(s);
-		w.Write((uint)(bytes.Length + 1));
-		w.Write(bytes);
-		w.Write((byte)0);
-	}
-
-	// Localization rows (DataLocalization.Read's layout) holding only a Korean and a Japanese text.
+	// Localization rows holding only a Korean and a Japanese text.
 	static void LoadScripts(params string[] idKorJpn)
 	{
-		MemoryStream stream = new MemoryStream();
-		BinaryWriter w = new BinaryWriter(stream);
-		w.Write((uint)(idKorJpn.Length / 3));
+		string records = string.Empty;
 		for (int i = 0; i < idKorJpn.Length; i += 3)
 		{
-			w.Write((uint)(i + 1));
-			w.Write(1u);
-			WriteString(w, idKorJpn[i]);
-			WriteString(w, idKorJpn[i + 1]);
-			for (int column = 0; column < 9; column++)
-			{
-				WriteString(w, null);
-			}
-			WriteString(w, idKorJpn[i + 2]);
-			WriteString(w, null);
+			records += string.Format("[record]\nID {0}\nSTATE 1\nENUM_ID {1}\nKOR {2}\nJPN {3}\n", i + 1, idKorJpn[i], idKorJpn[i + 1], idKorJpn[i + 2]);
 		}
-		stream.Position = 0;
 		DataLocalization.Unload();
-		Assert.True(DataLocalization.Read(new BinaryReader(stream)));
+		Assert.True(DataLocalization.Read(CoreRulesTests.Table("DataLocalization", records)));
 	}
 
 	static GameObject Child(string name, GameObject parent, bool active = true)
