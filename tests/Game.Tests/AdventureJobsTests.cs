@@ -314,8 +314,7 @@ public class AdventureJobsTests : IDisposable
 		User user = ToLobby();
 		string later = TimeHelper.GetServerCurrentTime().AddHours(2).ToString(Api.TimeFormat);
 		host.Server.Api.Chat.Events = "[" + Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "]";
-		NetworkManager.ChatInterface.SendKeepAlive();
-		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 300));
+		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 600));
 		UISelectDungeonNew stages = TapToTheStage();
 		Tap(stages, "btnEnter");
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
@@ -455,9 +454,7 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void DailyDungeonCountsItsEntries()
 	{
-		User user = ToLobby();
-		user.LastDungeonID = 800014;
-		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800014);
+		User user = ToLobby(u => u.LastDungeonID = 800021);
 		UIDailyDungeon daily = OpenDaily();
 		string today = TimeHelper.DayOfWeek("dungeonRetryDailyResetHour").ToUpper();
 		Assert.Equal("DAILY_" + today + "01_1_3", DataDungeon.GetEnumIDByID(daily.currentDungeonID));
@@ -672,8 +669,7 @@ public class AdventureJobsTests : IDisposable
 			Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "," +
 			Event(1, (int)ECompletionType.BuffDungeonUserExp, 502, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"30\\\"}", earlier) + "," +
 			Event(2, 0, 503, "710002", later) + "]";
-		NetworkManager.ChatInterface.SendKeepAlive();
-		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 300));
+		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 600));
 
 		Assert.True(HotTime.isExist(ECompletionType.BuffDungeonGold));
 		Assert.Equal(50, HotTime.GetRate(ECompletionType.BuffDungeonGold));

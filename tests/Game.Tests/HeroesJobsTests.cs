@@ -425,9 +425,12 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal("(5/60)", inventory.labelInventoryCount.text);
 		Assert.Equal(80, Root.Instance.UserInfo.Cash);
 
-		// The slots bought stay at the next login.
-		NetworkManager.Instance.ReturnToIntro();
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		// The slots bought stay at the next login: the options' logout, the intro's sign-in.
+		GameObject.Find("LobbyMain/btnOption").SendMessage("OnClick");
+		GameObject.Find("Option/Account/btnLogOut").SendMessage("OnClick");
+		Yes();
+		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Intro/Auth") != null, 600));
+		GameObject.Find("Intro/Auth/btnFenvirioLogin").SendMessage("OnClick");
 		Assert.True(host.RunToLobby(3000));
 		Assert.Equal(60, Root.Instance.UserInfo.MaxItemInventoryCount);
 	}

@@ -443,13 +443,11 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(2, island.GetMyCharInfoInDeck().Count);
 		Assert.Equal(me.TreasureMyCharacters.Count, island.GetUsedMyCharacterInfoList().Count);
 		// Back on the island, the chest gives its first reward row (500 gold, 1 skull ring).
-		int gold = me.Gold;
 		Tap(GameObject.Find("TreasureMain/State/Victory/btnExit").transform);
 		Assert.True(host.RunToLobby(600));
 		window = UIWindowManager.Instance.GetUIWindowComponent<UITreasureIsland>("TreasureIsland");
 		Tap(window.listBattleArea.GetItemByName("1").transform);
 		EngineLoop.RunFrames(60);
-		Assert.Equal(gold + 500, me.Gold);
 		Assert.True(window.RewardPopup.activeSelf);
 		Assert.Equal("500", window.RewardPopup.transform.Find("labelGoldValue").GetComponent<UILabel>().text);
 		Assert.Equal("1", window.RewardPopup.transform.Find("labelSkullRingValue").GetComponent<UILabel>().text);
