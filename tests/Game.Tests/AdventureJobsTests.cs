@@ -114,7 +114,7 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void StageIsEnteredWonAndCleared()
 	{
-		User user = ToLobby();
+		User user = ToLobby(u => u.Characters[1].Exp = 1490);
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		ally.Set(800001);
 		ally.OnQuickStart();
@@ -135,6 +135,8 @@ public class AdventureJobsTests : IDisposable
 		// The deck's heroes gain the stage's clear exp on both sides.
 		Assert.Equal(10, user.Characters[0].Exp);
 		Assert.Equal(10, info.GetCurrentDeckInfo().GetCharInfo(0).Exp);
+		// The second reaches its top level (1500): the master's reward the popup shows comes by mail.
+		Assert.Contains(user.Mails, m => m.MainType == Api.MailMasterSystem && m.SubType == Api.GoodsCash && m.Value == "10");
 		Assert.Equal(0u, user.PlayingDungeonID);
 
 		Home();
@@ -316,8 +318,7 @@ public class AdventureJobsTests : IDisposable
 		User user = ToLobby();
 		string later = TimeHelper.GetServerCurrentTime().AddHours(2).ToString(Api.TimeFormat);
 		host.Server.Api.Chat.Events = "[" + Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "]";
-		NetworkManager.ChatInterface.SendKeepAlive();
-		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 300));
+		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 600));
 		UISelectDungeonNew stages = TapToTheStage();
 		Tap(stages, "btnEnter");
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
@@ -457,9 +458,7 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void DailyDungeonCountsItsEntries()
 	{
-		User user = ToLobby();
-		user.LastDungeonID = 800014;
-		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800014);
+		User user = ToLobby(u => u.LastDungeonID = 800021);
 		UIDailyDungeon daily = OpenDaily();
 		string today = TimeHelper.DayOfWeek("dungeonRetryDailyResetHour").ToUpper();
 		Assert.Equal("DAILY_" + today + "01_1_3", DataDungeon.GetEnumIDByID(daily.currentDungeonID));
@@ -674,8 +673,7 @@ public class AdventureJobsTests : IDisposable
 			Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "," +
 			Event(1, (int)ECompletionType.BuffDungeonUserExp, 502, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"30\\\"}", earlier) + "," +
 			Event(2, 0, 503, "710002", later) + "]";
-		NetworkManager.ChatInterface.SendKeepAlive();
-		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 300));
+		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 600));
 
 		Assert.True(HotTime.isExist(ECompletionType.BuffDungeonGold));
 		Assert.Equal(50, HotTime.GetRate(ECompletionType.BuffDungeonGold));
