@@ -85,12 +85,13 @@ public class HeroesJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The heroes window opened (on top it loads its deck cache and hero list), the hero's row in
-	/// its list tapped.
+	/// The heroes window opened by the bottom menu's button (on top it loads its deck cache and hero
+	/// list), the hero's row in its list tapped.
 	/// </summary>
 	static UIUnit Heroes(CharInfo pick = null)
 	{
-		UIUnit unit = UIWindowManager.Instance.OnShowUIWindow("Unit").GetComponent<UIUnit>();
+		GameObject.Find("BottomMenu/btnUnit").SendMessage("OnClick");
+		UIUnit unit = UIWindowManager.Instance.GetUIWindowComponent<UIUnit>("Unit");
 		if (pick != null)
 			Tap(unit, pick.Key);
 		return unit;
@@ -106,13 +107,6 @@ public class HeroesJobsTests : IDisposable
 	static void Tap(Component list, string row)
 	{
 		list.GetComponentInChildren<UIGrid>().transform.Find(row).SendMessage("OnClick");
-	}
-
-	/// <summary>The material craft window on a material, as the lobby opens it when a screen asks a material's craft.</summary>
-	static UIMaterialCraft Craft(uint id)
-	{
-		Messenger<uint, UIMaterialCraft.CallbackFinishCraft>.Broadcast("OnShowAllCraft", id, delegate { });
-		return UIWindowManager.Instance.GetUIWindowComponent<UIMaterialCraft>("MaterialCraft");
 	}
 
 	/// <summary>The hero's enchant tab, opened with the formation's enchant button.</summary>
@@ -512,13 +506,15 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(400002u, u.Worn[0].ID);
 	}
 
-	// Material craft: three weapon materials of the lower step make one of the next step for its
-	// gold price.
+	// Material craft: three weapon materials of the lower step, picked in the inventory, make one
+	// of the next step for its gold price.
 	[Fact]
 	public void CraftMakesTheNextStepMaterial()
 	{
 		LogIn(user => user.AddItem(2200001, 3));
-		UIMaterialCraft craft = Craft(2200002);
+		PickFirst(DetailOf(UICharacterDetailInfo.ESideInfo.Item).uiInventory, UIItemInventory.Tab.Etc);
+		GameObject.Find("MaterialEtc/btnCraft").SendMessage("OnClick");
+		UIMaterialCraft craft = UIWindowManager.Instance.GetUIWindowComponent<UIMaterialCraft>("MaterialCraft");
 
 		craft.btnCraft.SendMessage("OnClick");
 		RunUntilIdle();
