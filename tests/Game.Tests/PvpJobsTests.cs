@@ -177,6 +177,16 @@ public class PvpJobsTests : IDisposable
 		Tap(GameObject.Find("Town/" + button).transform);
 	}
 
+	/// <summary>The town's raid button, the mode's button and the cyclops' easy level: the raid selection.</summary>
+	static UISelectRaid RaidLevel(string mode)
+	{
+		TapTown("btnRaid");
+		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
+		Tap(select.transform.Find("State/SelectMode/btnSelect" + mode));
+		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
+		return select;
+	}
+
 	/// <summary>The ranking rows a list shows, each as "nickname place".</summary>
 	static List<string> Rows(Component list)
 	{
@@ -247,8 +257,8 @@ public class PvpJobsTests : IDisposable
 	public void TwoClientsJoinAMultiRaidRoomAndBothSeeTheStart()
 	{
 		RaidClient joiner = new RaidClient(Other("pvp-joiner", u => u.Characters[0].Exp = 200));
-		User me = LogIn("pvp-master");
-		UIRaid room = UIWindowManager.Instance.OnShowUIWindow("Raid").GetComponent<UIRaid>();
+		User me = LogIn("pvp-master", u => u.LastDungeonID = 900000);
+		UIRaid room = RaidLevel("Multi").uiRaid;
 		Assert.True(EngineLoop.RunUntil(() => room.CurrentState == UIRaid.State.READY, 600));
 		Assert.True(UIRaid.isMaster);
 		Assert.Equal(820004, UIRaid.DungeonID);
@@ -450,10 +460,8 @@ public class PvpJobsTests : IDisposable
 	[Fact]
 	public void SingleRaidIsClearedAndTheChosenChestIsGiven()
 	{
-		User me = LogIn("pvp-raider", u => u.Characters.ForEach(c => c.Exp = 1500));
-		UISingleRaid window = UIWindowManager.Instance.GetUIWindowComponent<UISingleRaid>("SingleRaid");
-		window.Set(820001);
-		UIWindowManager.Instance.OnShowUIWindow("SingleRaid");
+		User me = LogIn("pvp-raider", u => { u.LastDungeonID = 900000; u.Characters.ForEach(c => c.Exp = 1500); });
+		UISingleRaid window = RaidLevel("Single").uiSingleRaid;
 		// The first party picked, both heroes picked in the hero picker.
 		Tap(window.transform.Find("Party0"));
 		Tap(window.transform.Find("btnFormation"));
@@ -577,11 +585,7 @@ public class PvpJobsTests : IDisposable
 	public void RaidSelectionKeepsAUsedUpSingleRaidClosed()
 	{
 		LogIn("pvp-used-up", u => { u.LastDungeonID = 900000; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
-		TapTown("btnRaid");
-		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
-		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
-		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
-		Assert.False(select.uiSingleRaid.gameObject.activeSelf);
+		Assert.False(RaidLevel("Single").uiSingleRaid.gameObject.activeSelf);
 		Assert.True(Root.Instance.CommonUIManager.GetUI("MessageBox").activeSelf);
 	}
 
