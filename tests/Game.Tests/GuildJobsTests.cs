@@ -92,13 +92,6 @@ public class GuildJobsTests : IDisposable
 		Settle();
 	}
 
-	/// <summary>The confirm button of a guild message box: its GuildDef.MessageBoxCallback with button 1.</summary>
-	static void Confirm(string callback, string data)
-	{
-		Game.GetType("GuildDef.MessageBoxCallback").GetMethod(callback).Invoke(null, new object[] { 1, data });
-		Settle();
-	}
-
 	/// <summary>A property or field of a GuildDef object (internal to the game, so read by reflection); a type for a static one.</summary>
 	static object Get(object target, string name)
 	{
@@ -146,6 +139,14 @@ public class GuildJobsTests : IDisposable
 		Part(ui.uiOfficeTabState.gameObject, "Create/NickName/imgEditbox").GetComponent<UIInput>().text = name;
 		Tap("View/Office/State/Create/btnCreateGuild");
 		return (uint)Get(MyGuild, "key");
+	}
+
+	/// <summary>The master's manage view, guild tab: the sign-up by permission chosen.</summary>
+	void AskPermission()
+	{
+		Tap("View/Main/Menu/btnManage");
+		Tap("View/Manage/Tab/btnTabGuild");
+		Tap("View/Manage/State/Guild/SignUp/btnPermit");
 	}
 
 	/// <summary>Taps the request button of a guild's row in the office search list (the list names each row after its guild).</summary>
@@ -217,7 +218,7 @@ public class GuildJobsTests : IDisposable
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		uint masterKey = Root.Instance.UserInfo.Key;
-		Send("UpdateGuildSignUpType", "GuildService.updateGuildSignUpType", guildKey, (int)EGuildSignUpType.Permit);
+		AskPermission();
 		Assert.Equal(EGuildSignUpType.Permit, (EGuildSignUpType)Get(MyGuild, "signUpType"));
 
 		Login("applicant");
@@ -271,7 +272,7 @@ public class GuildJobsTests : IDisposable
 		{
 			Login("master" + i);
 			guilds.Add(CreateGuild("Guild" + i));
-			Send("UpdateGuildSignUpType", "GuildService.updateGuildSignUpType", guilds[i], (int)EGuildSignUpType.Permit);
+			AskPermission();
 		}
 
 		Login("applicant");
@@ -338,8 +339,8 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(new[] { "thanks delete edit", "welcome", "hello from a member delete edit" }, BoardSlots());
 	}
 
-	// Attendance brings the guild GP once a day; the master spends it on the AddMember skill,
-	// which raises the member limit.
+	// Attendance brings the guild GP once a day (seen at the next entry); the master spends it on
+	// the AddMember skill's first level, tapped in the skill view, which raises the member limit.
 	[Fact]
 	public void AttendanceGpOpensGuildSkill()
 	{
@@ -349,8 +350,11 @@ public class GuildJobsTests : IDisposable
 		Tap("View/Main/State/Lobby/btnAttendance");
 		Assert.Equal(1, (int)Get(MyGuild, "attendanceCount"));
 
+		Login("master");
 		Tap("View/Main/Menu/btnSkill");
-		Confirm("SkillLevelUp", "AddMember");
+		Tap("View/Skill/Skills/AddMember/0");
+		Tap("View/Skill/GP/btnSkillLevelUp");
+		Yes();
 		object skill = Get(MyGuild, "skill");
 		Assert.Equal(1, skill.GetType().GetMethod("GetLevel").Invoke(skill, new object[] { EGuildSkill.AddMember }));
 		Assert.Equal(0, (int)Get(MyGuild, "gp"));
