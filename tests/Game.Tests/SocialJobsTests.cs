@@ -303,7 +303,8 @@ public class SocialJobsTests : IDisposable
 		Assert.Equal(EAllyStateType.Allied, Client.GetAlly(friend.Key).State);
 		Assert.Equal(Api.AllyAllied, friend.Allies.Single().State);
 
-		ally.GetLabel("ID").text = other.Nickname;
+		ally.transform.Find("Find").SendMessage("OnSelect", true);
+		ally.transform.Find("Find").SendMessage("OnInput", other.Nickname);
 		Tap(ally, "btnTabRecommend", 0, "Find/btnFind");
 		Answered();
 		Tap(ally, "btnTabRecommend", other.Key, "Recommend/btnApplyAlly");
