@@ -34,20 +34,11 @@ public class HeroesJobsTests : IDisposable
 
 	readonly List<Action> listeners = new List<Action>();
 
-	/// <summary>
-	/// Stands in for a screen of the lobby that listens to a message the screen under test sends
-	/// (the unit screen's list and state, the top menu); removed when the test ends.
-	/// </summary>
+	/// <summary>Listens to a message the screen under test sends (the unit screen's state), until the test ends.</summary>
 	void Listen<T>(string message, Callback<T> handler)
 	{
 		Messenger<T>.AddListener(message, handler);
 		listeners.Add(() => Messenger<T>.RemoveListener(message, handler));
-	}
-
-	void Listen(string message, Callback handler)
-	{
-		Messenger.AddListener(message, handler);
-		listeners.Add(() => Messenger.RemoveListener(message, handler));
 	}
 
 	/// <summary>
@@ -183,7 +174,6 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character target = null, material = null;
 		LogIn(user => { target = user.AddHero(100021); material = user.AddHero(100021); });
-		Listen("OnRefreshTopMenu", () => { });
 		UIUnit unit = Heroes(Hero(target));
 		Press(unit, "BottomButtons/btnChangeSuperEnchant");
 		EngineLoop.RunFrames(2);

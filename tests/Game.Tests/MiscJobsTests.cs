@@ -300,9 +300,10 @@ public class MiscJobsTests : IDisposable
 		Assert.True(page.gameObject.activeSelf);
 	}
 
-	// The options, opened by the lobby's button, show the sign-in's user number; the music slider
-	// sets the lobby music's volume; the language chosen is asked to confirm, kept in the settings
-	// file, and the game goes back to the intro, which loads that language's text and logs in with it.
+	// The options, opened by the lobby's button, show the sign-in's user number; the music and
+	// effects sliders set the music's and the effects' volume; the language chosen is asked to
+	// confirm, kept in the settings file, and the game goes back to the intro, which loads that
+	// language's text and logs in with it.
 	[Fact]
 	public void LanguageChosenInTheOptionsIsKeptAndTheGameRestartsInIt()
 	{
@@ -312,6 +313,8 @@ public class MiscJobsTests : IDisposable
 		UIOption option = Find<UIOption>("Option");
 		option.GetControlComponent<UISlider>("SliderMusic").sliderValue = 0.5f;
 		Assert.Equal(0.5f, Root.Instance.transform.Find("BGM/Lobby").GetComponent<AudioSource>().volume);
+		option.GetControlComponent<UISlider>("SliderFX").sliderValue = 0.25f;
+		Assert.Equal(0.25f, Root.Instance.transform.Find("FX").GetComponent<AudioSource>().volume);
 		Assert.Equal(host.Server.Accounts.All()[0].AccountKey.ToString(), option.labelLoginID.text);
 		option.GetControlGameObject("btnSelectLanguage").SendMessage("OnClick");
 		EngineLoop.RunFrames(1);

@@ -81,13 +81,7 @@ public class SocialJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 600), "no answer");
 	}
 
-	/// <summary>Listens to a message the screens around would listen to, until the test ends.</summary>
-	void Listen(string name, Callback callback)
-	{
-		Messenger.AddListener(name, callback);
-		unlisten.Add(() => Messenger.RemoveListener(name, callback));
-	}
-
+	/// <summary>Listens to a message the screens send, until the test ends.</summary>
 	void Listen<T, U>(string name, Callback<T, U> callback)
 	{
 		Messenger<T, U>.AddListener(name, callback);
@@ -250,7 +244,6 @@ public class SocialJobsTests : IDisposable
 		int levelBefore = Client.Level;
 		int[] levelUp = null;
 		Listen<UILevelUpDialog.ELevelUp, int, int>("OnShowLevelUp", (type, prev, current) => levelUp = new[] { prev, current });
-		Listen("OnRefreshTopMenu", () => { });
 		Buy(Menu<UIShop>("btnShop", "Shop"), UIShop.Tab.VipRecharge, 1410019);
 		Answered();
 		Assert.Equal((int)ECompletionRewardState.즉시실행, Client.GetCompletion(1130001).rewardState);
