@@ -283,16 +283,14 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(new[] { 2, 0, 0, 0, 0, 0, 0, 0 }, u.NationSkillLevels);
 	}
 
-	// The hero list: the heroes of the shown deck first, in slot order, then the others by grade.
+	// The hero list, as the heroes button opens it: the heroes of the shown deck first, in slot
+	// order, then the others by grade (the default order).
 	[Fact]
 	public void HeroListPutsTheDeckFirstThenSortsByGrade()
 	{
 		Character low = null, high = null;
 		User u = LogIn(user => { low = user.AddHero(100010); high = user.AddHero(100021); });
 		UIUnit unit = Heroes();
-
-		Messenger<ECharacterListAlign>.Broadcast("OnRefreshInventoryList", ECharacterListAlign.GradeDown);
-
 		List<CharInfo> list = (List<CharInfo>)typeof(UIUnit).GetField("listCharInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(unit);
 		Assert.Equal(new[] { u.Characters[0].Key, u.Characters[1].Key, high.Key, low.Key }, list.ConvertAll(c => c.Key));
 	}
