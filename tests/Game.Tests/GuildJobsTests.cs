@@ -455,7 +455,7 @@ public class GuildJobsTests : IDisposable
 		FightSiege();
 		uint fought = server.Api.Guilds.Get(guildKey).Member(master).SiegeWarfareScore;
 		Assert.Equal(60u, fought);
-		UIWindowManager.Instance.GetUIWindow("SiegeResult").SendMessage("OnClickSiege", UIWindowManager.Instance.GetUIWindow("SiegeResult").gameObject);
+		GameObject.Find("SiegeResult/btnSiege").SendMessage("OnClick");
 		Assert.True(host.RunToLobby(600));
 		ui = UIWindowManager.Instance.GetUIWindowComponent<UIGuild>("Guild");
 		Assert.True(EngineLoop.RunUntil(() => ui.gameObject.activeSelf && ui.CurrentView == GuildDef.View.Siege, 300));
@@ -511,7 +511,7 @@ public class GuildJobsTests : IDisposable
 		Settle();
 		Assert.Equal((uint)dealt, server.Api.Guilds.Get(guildKey).Member(Root.Instance.UserInfo.Key).RaidScore);
 		Assert.Equal((uint)dealt, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));
-		UIWindowManager.Instance.GetUIWindow("RaidResult").SendMessage("OnClickGuild", UIWindowManager.Instance.GetUIWindow("RaidResult").gameObject);
+		GameObject.Find("RaidResult/btnGuild").SendMessage("OnClick");
 		Assert.True(host.RunToLobby(600));
 		ui = UIWindowManager.Instance.GetUIWindowComponent<UIGuild>("Guild");
 		Assert.True(EngineLoop.RunUntil(() => ui.gameObject.activeSelf && ui.CurrentView == GuildDef.View.Raid, 300));
