@@ -34,20 +34,11 @@ public class HeroesJobsTests : IDisposable
 
 	readonly List<Action> listeners = new List<Action>();
 
-	/// <summary>
-	/// Stands in for a screen of the lobby that listens to a message the screen under test sends
-	/// (the unit screen's list and state, the top menu); removed when the test ends.
-	/// </summary>
+	/// <summary>Listens to a message the screen under test sends (the unit screen's state), until the test ends.</summary>
 	void Listen<T>(string message, Callback<T> handler)
 	{
 		Messenger<T>.AddListener(message, handler);
 		listeners.Add(() => Messenger<T>.RemoveListener(message, handler));
-	}
-
-	void Listen(string message, Callback handler)
-	{
-		Messenger.AddListener(message, handler);
-		listeners.Add(() => Messenger.RemoveListener(message, handler));
 	}
 
 	/// <summary>
@@ -85,12 +76,13 @@ public class HeroesJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The heroes window opened (on top it loads its deck cache and hero list), the hero's row in
-	/// its list tapped.
+	/// The heroes window opened by the bottom menu's button (on top it loads its deck cache and hero
+	/// list), the hero's row in its list tapped.
 	/// </summary>
 	static UIUnit Heroes(CharInfo pick = null)
 	{
-		UIUnit unit = UIWindowManager.Instance.OnShowUIWindow("Unit").GetComponent<UIUnit>();
+		GameObject.Find("BottomMenu/btnUnit").SendMessage("OnClick");
+		UIUnit unit = UIWindowManager.Instance.GetUIWindowComponent<UIUnit>("Unit");
 		if (pick != null)
 			Tap(unit, pick.Key);
 		return unit;
@@ -106,13 +98,6 @@ public class HeroesJobsTests : IDisposable
 	static void Tap(Component list, string row)
 	{
 		list.GetComponentInChildren<UIGrid>().transform.Find(row).SendMessage("OnClick");
-	}
-
-	/// <summary>The material craft window on a material, as the lobby opens it when a screen asks a material's craft.</summary>
-	static UIMaterialCraft Craft(uint id)
-	{
-		Messenger<uint, UIMaterialCraft.CallbackFinishCraft>.Broadcast("OnShowAllCraft", id, delegate { });
-		return UIWindowManager.Instance.GetUIWindowComponent<UIMaterialCraft>("MaterialCraft");
 	}
 
 	/// <summary>The hero's enchant tab, opened with the formation's enchant button.</summary>
@@ -189,7 +174,6 @@ public class HeroesJobsTests : IDisposable
 	{
 		Character target = null, material = null;
 		LogIn(user => { target = user.AddHero(100021); material = user.AddHero(100021); });
-		Listen("OnRefreshTopMenu", () => { });
 		UIUnit unit = Heroes(Hero(target));
 		Press(unit, "BottomButtons/btnChangeSuperEnchant");
 		EngineLoop.RunFrames(2);
@@ -299,16 +283,14 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(new[] { 2, 0, 0, 0, 0, 0, 0, 0 }, u.NationSkillLevels);
 	}
 
-	// The hero list: the heroes of the shown deck first, in slot order, then the others by grade.
+	// The hero list, as the heroes button opens it: the heroes of the shown deck first, in slot
+	// order, then the others by grade (the default order).
 	[Fact]
 	public void HeroListPutsTheDeckFirstThenSortsByGrade()
 	{
 		Character low = null, high = null;
 		User u = LogIn(user => { low = user.AddHero(100010); high = user.AddHero(100021); });
 		UIUnit unit = Heroes();
-
-		Messenger<ECharacterListAlign>.Broadcast("OnRefreshInventoryList", ECharacterListAlign.GradeDown);
-
 		List<CharInfo> list = (List<CharInfo>)typeof(UIUnit).GetField("listCharInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(unit);
 		Assert.Equal(new[] { u.Characters[0].Key, u.Characters[1].Key, high.Key, low.Key }, list.ConvertAll(c => c.Key));
 	}
@@ -515,13 +497,15 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(400002u, u.Worn[0].ID);
 	}
 
-	// Material craft: three weapon materials of the lower step make one of the next step for its
-	// gold price.
+	// Material craft: three weapon materials of the lower step, picked in the inventory, make one
+	// of the next step for its gold price.
 	[Fact]
 	public void CraftMakesTheNextStepMaterial()
 	{
 		LogIn(user => user.AddItem(2200001, 3));
-		UIMaterialCraft craft = Craft(2200002);
+		PickFirst(DetailOf(UICharacterDetailInfo.ESideInfo.Item).uiInventory, UIItemInventory.Tab.Etc);
+		GameObject.Find("MaterialEtc/btnCraft").SendMessage("OnClick");
+		UIMaterialCraft craft = UIWindowManager.Instance.GetUIWindowComponent<UIMaterialCraft>("MaterialCraft");
 
 		craft.btnCraft.SendMessage("OnClick");
 		RunUntilIdle();

@@ -81,13 +81,7 @@ public class SocialJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 600), "no answer");
 	}
 
-	/// <summary>Listens to a message the screens around would listen to, until the test ends.</summary>
-	void Listen(string name, Callback callback)
-	{
-		Messenger.AddListener(name, callback);
-		unlisten.Add(() => Messenger.RemoveListener(name, callback));
-	}
-
+	/// <summary>Listens to a message the screens send, until the test ends.</summary>
 	void Listen<T, U>(string name, Callback<T, U> callback)
 	{
 		Messenger<T, U>.AddListener(name, callback);
@@ -147,7 +141,7 @@ public class SocialJobsTests : IDisposable
 		UIShop shop = Menu<UIShop>("btnShop", "Shop");
 		EngineLoop.RunFrames(1);
 
-		shop.SetShopState(UIShop.Tab.Character);
+		shop.transform.Find("Tabs/btnTabCharacter").SendMessage("OnClick");
 		Transform free = shop.penalList[(int)UIShop.Tab.Character].GetComponentInChildren<UIGrid>().transform.Find("1410007/btnBuy");
 		free.SendMessage("OnClick");
 		Answered();
@@ -250,7 +244,6 @@ public class SocialJobsTests : IDisposable
 		int levelBefore = Client.Level;
 		int[] levelUp = null;
 		Listen<UILevelUpDialog.ELevelUp, int, int>("OnShowLevelUp", (type, prev, current) => levelUp = new[] { prev, current });
-		Listen("OnRefreshTopMenu", () => { });
 		Buy(Menu<UIShop>("btnShop", "Shop"), UIShop.Tab.VipRecharge, 1410019);
 		Answered();
 		Assert.Equal((int)ECompletionRewardState.즉시실행, Client.GetCompletion(1130001).rewardState);
@@ -303,7 +296,8 @@ public class SocialJobsTests : IDisposable
 		Assert.Equal(EAllyStateType.Allied, Client.GetAlly(friend.Key).State);
 		Assert.Equal(Api.AllyAllied, friend.Allies.Single().State);
 
-		ally.GetLabel("ID").text = other.Nickname;
+		ally.transform.Find("Find").SendMessage("OnSelect", true);
+		ally.transform.Find("Find").SendMessage("OnInput", other.Nickname);
 		Tap(ally, "btnTabRecommend", 0, "Find/btnFind");
 		Answered();
 		Tap(ally, "btnTabRecommend", other.Key, "Recommend/btnApplyAlly");
