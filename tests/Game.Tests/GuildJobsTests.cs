@@ -55,6 +55,7 @@ public class GuildJobsTests : IDisposable
 			host = GameHost.Start();
 			server = host.Server;
 			server.Log = line => { };
+			server.Accounts.StartHeroes[0] = 100018;
 		}
 		else
 		{
@@ -395,20 +396,19 @@ public class GuildJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// Puts the user's first hero in the siege or raid deck, as closing the unit popup sends it (the
-	/// popup lists heroes above grade 1 only, which these users lack); the view's ready button shows
-	/// it in the popup's first slot, back closes the popup unchanged. Then taps enter on that view
-	/// and waits until the battle scene has set its battle up.
+	/// Puts the user's first hero (grade 2: the popup lists heroes above grade 1 only) in the siege
+	/// or raid team: the view's ready button opens the unit popup, the hero's row fills the first
+	/// slot, back sends the team. Then taps enter on that view and waits until the battle scene has
+	/// set its battle up.
 	/// </summary>
-	void Enter(GuildDef.View view, string updateDeckCallback, string updateDeckApi)
+	void Enter(GuildDef.View view)
 	{
-		Send(updateDeckCallback, updateDeckApi, Root.Instance.UserInfo.characterList[0].Key + ";0;0;0;0");
 		Tap("View/Main/Menu/btn" + view);
-		Transform battle = ui.uiViewState.GetActive().transform.Find("Battle");
-		battle.Find(view == GuildDef.View.Siege ? "btnReadySiege" : "btnReadyRaid").SendMessage("OnClick");
+		Tap("View/" + view + "/Battle/btnReady" + view);
+		Tap("Popup/Unit/Inventory/List/Grid/0/Func/btnUnitItem");
 		Transform unit = ui.transform.Find("Popup/Unit");
 		Assert.Equal(Root.Instance.UserInfo.characterList[0].ID, unit.Find("Deck/Grid/0/CharacterFrameLow").GetComponent<UICharacterFrameLow>().ID);
-		unit.Find("btnBack").SendMessage("OnClick");
+		Tap("Popup/Unit/btnBack");
 		Assert.False(unit.gameObject.activeSelf);
 		bool loaded = false;
 		Callback onLoaded = () => loaded = true;
@@ -444,7 +444,7 @@ public class GuildJobsTests : IDisposable
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		uint master = Root.Instance.UserInfo.Key;
-		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
+		Enter(GuildDef.View.Siege);
 		BattleInfo battle = GameDataManager.Instance.GetBattleInfo();
 		Assert.Equal(DataDungeon.GetIDByEnumID(Today("GUILD_")), battle.ID);
 		Assert.Equal(Root.Instance.UserInfo.characterList[0].Key, battle.DeckInfo.GetCharInfo(0).Key);
@@ -459,7 +459,7 @@ public class GuildJobsTests : IDisposable
 		Login("fighter");
 		uint fighter = Root.Instance.UserInfo.Key;
 		Request(guildKey);
-		Enter(GuildDef.View.Siege, "UpdateSiegeWarfareDeck", "GuildService.updateSiegeWarfareDeck");
+		Enter(GuildDef.View.Siege);
 		FinishBattle("SiegeResult", 2500);
 		Login("idle");
 		uint idle = Root.Instance.UserInfo.Key;
@@ -489,7 +489,7 @@ public class GuildJobsTests : IDisposable
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
-		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
+		Enter(GuildDef.View.Raid);
 		RaidInfo raid = GameDataManager.Instance.GetRaidInfo();
 		Assert.Equal(RaidInfo.Mode.Guild, raid.mode);
 		Assert.Equal((int)DataDungeon.GetIDByEnumID(Today("G_RAID_")), raid.dungeonID);
@@ -520,11 +520,11 @@ public class GuildJobsTests : IDisposable
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
-		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
+		Enter(GuildDef.View.Raid);
 		FinishBattle("RaidResult", 2500);
 		Login("fighter");
 		Request(guildKey);
-		Enter(GuildDef.View.Raid, "UpdateRaidDeck", "GuildService.updateRaidDeck");
+		Enter(GuildDef.View.Raid);
 		FinishBattle("RaidResult", 800);
 
 		Login("master");
