@@ -195,12 +195,12 @@ public class PvpJobsTests : IDisposable
 	// Arena: the arena's battle button opens the wait screen, whose paid refresh matches the other
 	// account nearest in points; the challenge loads the arena,
 	// the user's two heroes beat the rival's lone hero, and the points and rank the server gives
-	// are the ones the arena shows.
+	// are the ones the arena and its result show.
 	[Fact]
 	public void ArenaFightAgainstAnotherAccountIsWonAndThePointsFollow()
 	{
 		Account rival = Other("pvp-rival", u => u.Decks[0].Slots[1] = 0);
-		User me = LogIn("pvp-me", u => { u.LastDungeonID = 900000; u.Characters.ForEach(c => c.Exp = 1500); });
+		User me = LogIn("pvp-me", u => { u.LastDungeonID = 800021; u.Characters.ForEach(c => c.Exp = 1500); });
 
 		UIArenaWait wait = UIWindowManager.Instance.GetUIWindowComponent<UIArenaWait>("ArenaWait");
 		int gold = me.Gold;
@@ -237,6 +237,7 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(4, arena.rank);
 		Assert.Equal(4, arena.myUserInfo.rankingInList);
 		Assert.Equal(9, me.PStamina);
+		Assert.EndsWith("> 4(-)", UIWindowManager.Instance.GetUIWindowComponent<UIArenaMain>("ArenaMain").uiResultInfo[0].labelRankingValue.text);
 	}
 
 	// Multi raid: the master's room opens on the battle manager; a second client joins it and the
@@ -492,7 +493,7 @@ public class PvpJobsTests : IDisposable
 	public void ArenaRankingListsTheTopTheUsersPlaceAndTheAllies()
 	{
 		Account ally = Other("pvp-friend", u => u.ArenaPoint = 40);
-		User me = LogIn("pvp-ranked", u => { u.LastDungeonID = 900000; u.ArenaPoint = 20; Befriend(u, ally.User); });
+		User me = LogIn("pvp-ranked", u => { u.LastDungeonID = 800021; u.ArenaPoint = 20; Befriend(u, ally.User); });
 		TapTown("btnArena");
 		UIWindow arena = UIWindowManager.Instance.GetUIWindow("Arena");
 		Assert.True(arena.gameObject.activeSelf);
@@ -514,7 +515,7 @@ public class PvpJobsTests : IDisposable
 	public void FriendshipFightAgainstAnAllyIsWonWithoutTheRanking()
 	{
 		Account ally = Other("pvp-sparring", u => u.Decks[0].Slots[1] = 0);
-		User me = LogIn("pvp-sparrer", u => { u.LastDungeonID = 900000; u.Characters.ForEach(c => c.Exp = 1500); Befriend(u, ally.User); });
+		User me = LogIn("pvp-sparrer", u => { u.LastDungeonID = 800021; u.Characters.ForEach(c => c.Exp = 1500); Befriend(u, ally.User); });
 		TapTown("btnArena");
 		Transform arena = UIWindowManager.Instance.GetUIWindow("Arena").transform;
 		Tap(arena.Find("btnFriendship"));
@@ -555,7 +556,7 @@ public class PvpJobsTests : IDisposable
 	[Fact]
 	public void RaidSelectionOpensTheEasySingleRaidAndItsChallengeEntersIt()
 	{
-		User me = LogIn("pvp-selector", u => u.LastDungeonID = 900000);
+		User me = LogIn("pvp-selector", u => u.LastDungeonID = 800021);
 		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
 		TapTown("btnRaid");
 		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
@@ -576,7 +577,7 @@ public class PvpJobsTests : IDisposable
 	[Fact]
 	public void RaidSelectionKeepsAUsedUpSingleRaidClosed()
 	{
-		LogIn("pvp-used-up", u => { u.LastDungeonID = 900000; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
+		LogIn("pvp-used-up", u => { u.LastDungeonID = 800021; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
 		TapTown("btnRaid");
 		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
 		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
@@ -590,7 +591,7 @@ public class PvpJobsTests : IDisposable
 	[Fact]
 	public void ArenaRewardsListTheSeasonTitlesFromTheHighest()
 	{
-		LogIn("pvp-rewarded", u => u.LastDungeonID = 900000);
+		LogIn("pvp-rewarded", u => u.LastDungeonID = 800021);
 		TapTown("btnArena");
 		Transform arena = UIWindowManager.Instance.GetUIWindow("Arena").transform;
 		Tap(arena.Find("btnReward"));
