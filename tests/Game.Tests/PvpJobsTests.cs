@@ -177,6 +177,15 @@ public class PvpJobsTests : IDisposable
 		Tap(GameObject.Find("Town/" + button).transform);
 	}
 
+	/// <summary>The lobby's raid button, then a mode and the cyclops' easy level in the raid selection.</summary>
+	static void TapRaid(string mode)
+	{
+		TapTown("btnRaid");
+		Transform select = UIWindowManager.Instance.GetUIWindow("SelectRaid").transform;
+		Tap(select.Find("State/SelectMode/btnSelect" + mode));
+		Tap(select.Find("State/SelectLevel/Levels/Cyclop/Easy"));
+	}
+
 	/// <summary>The ranking rows a list shows, each as "nickname place".</summary>
 	static List<string> Rows(Component list)
 	{
@@ -240,16 +249,18 @@ public class PvpJobsTests : IDisposable
 		Assert.EndsWith("> 4(-)", UIWindowManager.Instance.GetUIWindowComponent<UIArenaMain>("ArenaMain").uiResultInfo[0].labelRankingValue.text);
 	}
 
-	// Multi raid: the master's room opens on the battle manager; a second client joins it and the
-	// master loads the joiner's heroes; the master's challenge starts both, each reaches the
-	// battle server, the play begins once both ask for it, a party's status packet reaches the
-	// other party unchanged, and the master's win is the joiner's too.
+	// Multi raid: the master's room (the raid selection's multi easy level) opens on the battle
+	// manager; a second client joins it and the master loads the joiner's heroes; the master's
+	// challenge starts both, each reaches the battle server, the play begins once both ask for it, a
+	// party's status packet reaches the other party unchanged, and the master's win is the joiner's
+	// too.
 	[Fact]
 	public void TwoClientsJoinAMultiRaidRoomAndBothSeeTheStart()
 	{
 		RaidClient joiner = new RaidClient(Other("pvp-joiner", u => u.Characters[0].Exp = 200));
-		User me = LogIn("pvp-master");
-		UIRaid room = UIWindowManager.Instance.OnShowUIWindow("Raid").GetComponent<UIRaid>();
+		User me = LogIn("pvp-master", u => u.LastDungeonID = 800021);
+		TapRaid("Multi");
+		UIRaid room = UIWindowManager.Instance.GetUIWindowComponent<UIRaid>("Raid");
 		Assert.True(EngineLoop.RunUntil(() => room.CurrentState == UIRaid.State.READY, 600));
 		Assert.True(UIRaid.isMaster);
 		Assert.Equal(820004, UIRaid.DungeonID);
@@ -301,9 +312,6 @@ public class PvpJobsTests : IDisposable
 			joiner.Send(Protocol.Packet.FinishBattle, w => w.Write((int)EBattleResultType.Lose));
 			joiner.RunUntil(() => joiner.Heard.Exists(h => h.StartsWith("FinishBattle")), 30);
 			Assert.DoesNotContain("FinishBattle Lose", joiner.Heard);
-			Messenger<float>.Broadcast("OnAllyMoveToBattlePoint", 0f, MessengerMode.DONT_REQUIRE_LISTENER);
-			Messenger<string>.Broadcast("OnChangeRaidMonsterState", "Show", MessengerMode.DONT_REQUIRE_LISTENER);
-			Messenger.Broadcast("OnEnableBattleSystem", MessengerMode.DONT_REQUIRE_LISTENER);
 			UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain").btnCheckAutoPlay.SendMessage("OnClick");
 			FightToTheEnd();
 			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("FinishBattle Win")));
@@ -445,16 +453,16 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(me.TreasureMyCharacters.Count, island.GetUsedMyCharacterInfoList().Count);
 	}
 
-	// Single raid: the hero picker fills the first party, the challenge enters the raid (its stamina
-	// spent), the parties beat the boss in the raid scene, the chest picked in the reward choice is
-	// the one the server gives, and the user's exp and items follow the server's answer.
+	// Single raid (the raid selection's single easy level): the hero picker fills the first party, the
+	// challenge enters the raid (its stamina spent), the parties beat the boss in the raid scene, the
+	// chest picked in the reward choice is the one the server gives, and the user's exp and items
+	// follow the server's answer.
 	[Fact]
 	public void SingleRaidIsClearedAndTheChosenChestIsGiven()
 	{
-		User me = LogIn("pvp-raider", u => u.Characters.ForEach(c => c.Exp = 1500));
+		User me = LogIn("pvp-raider", u => { u.LastDungeonID = 800021; u.Characters.ForEach(c => c.Exp = 1500); });
+		TapRaid("Single");
 		UISingleRaid window = UIWindowManager.Instance.GetUIWindowComponent<UISingleRaid>("SingleRaid");
-		window.Set(820001);
-		UIWindowManager.Instance.OnShowUIWindow("SingleRaid");
 		// The first party picked, both heroes picked in the hero picker.
 		Tap(window.transform.Find("Party0"));
 		Tap(window.transform.Find("btnFormation"));
