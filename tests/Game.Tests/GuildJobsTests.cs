@@ -538,5 +538,8 @@ public class GuildJobsTests : IDisposable
 		Yes();
 		Assert.True((bool)Get(GuildType, "isExistRaidRewardDungeon"));
 		Assert.Equal(TimeSpan.FromMinutes(40), (DateTime)Get(MyGuild, "raidRewardEndDateTime") - (DateTime)Get(MyGuild, "raidRewardDateTime"));
+		// Open, the reward dungeon is entered from the event dungeons' screen.
+		Tap("View/Raid/Battle/Grade/RewardState/Open/btnEnterDungeon");
+		Assert.True(UIWindowManager.Instance.IsShow("DungeonEvent"));
 	}
 }

@@ -147,7 +147,7 @@ public class SocialJobsTests : IDisposable
 		UIShop shop = Menu<UIShop>("btnShop", "Shop");
 		EngineLoop.RunFrames(1);
 
-		shop.SetShopState(UIShop.Tab.Character);
+		shop.transform.Find("Tabs/btnTabCharacter").SendMessage("OnClick");
 		Transform free = shop.penalList[(int)UIShop.Tab.Character].GetComponentInChildren<UIGrid>().transform.Find("1410007/btnBuy");
 		free.SendMessage("OnClick");
 		Answered();
