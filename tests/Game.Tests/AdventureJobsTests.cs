@@ -453,9 +453,7 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void DailyDungeonCountsItsEntries()
 	{
-		User user = ToLobby();
-		user.LastDungeonID = 800014;
-		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800014);
+		User user = ToLobby(u => u.LastDungeonID = 800021);
 		UIDailyDungeon daily = OpenDaily();
 		string today = TimeHelper.DayOfWeek("dungeonRetryDailyResetHour").ToUpper();
 		Assert.Equal("DAILY_" + today + "01_1_3", DataDungeon.GetEnumIDByID(daily.currentDungeonID));

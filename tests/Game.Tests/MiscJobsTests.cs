@@ -335,8 +335,8 @@ public class MiscJobsTests : IDisposable
 		Assert.Contains(serverLog, line => line.Contains("LoginService.login(") && line.Contains(", en, "));
 	}
 
-	// A new player's tutorial comes up in the lobby on its first point and holds it; the skip (offered by the server)
-	// saves the last tutorial point and the lobby goes on.
+	// A new player's tutorial comes up in the lobby on its first point and holds it, the player's taps
+	// moving it on; the skip (offered by the server) saves the last tutorial point and the lobby goes on.
 	[Fact]
 	public void NewPlayersTutorialHoldsTheLobbyUntilSkipped()
 	{
@@ -349,9 +349,10 @@ public class MiscJobsTests : IDisposable
 		UITutorial tutorial = Root.Instance.tutorialUIManager;
 		EngineLoop.RunFrames(30);
 		Assert.Equal(Lobby.State.TUTORIAL, (UnityEngine.Object.FindObjectOfType(typeof(Lobby)) as Lobby).CurrentState);
-		// The first point is up, waiting for the stage's ally screen.
+		// The first point is up, framing the adventure button, whose tap moves it on to the battle's step.
 		Assert.Equal("1", tutorial.currentPoint.name);
-		Assert.Equal("ReadyAlly", tutorial.currentPoint.CurrentStep.code);
+		GameObject.Find("BottomMenu/btnSelectWorld").SendMessage("OnClick");
+		Assert.Equal("ActiveSkill", tutorial.currentPoint.CurrentStep.code);
 		GameObject skip = tutorial.GetControlGameObject("btnSkip");
 		Assert.True(skip.activeSelf);
 
