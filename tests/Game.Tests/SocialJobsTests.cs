@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GamePlayer;
 using GameServerStandIn;
 using UnityEngine;
@@ -69,11 +68,6 @@ public class SocialJobsTests : IDisposable
 	GameServerStandIn.User Me { get { return host.Server.Accounts.ByUserKey(Root.Instance.UserInfo.Key).User; } }
 
 	static UserInfo Client { get { return Root.Instance.UserInfo; } }
-
-	static object Invoke(object target, string method, params object[] args)
-	{
-		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
-	}
 
 	/// <summary>Runs frames until every call sent has been answered.</summary>
 	static void Answered()
@@ -238,7 +232,8 @@ public class SocialJobsTests : IDisposable
 	// Missions, quests and level-up: buying gold completes the daily mission and the daily quest
 	// (the quest list empties); their rewards come by mail and their exp levels the user up (the
 	// level-up dialog opens). Attendance: the login brought day one of the month's sheet by mail;
-	// back after a long absence, the user is on its first comeback day, whose reward comes by mail.
+	// logging in again after a long absence, the user is on its first comeback day, whose sheet the
+	// lobby shows and whose reward comes by mail.
 	[Fact]
 	public void MissionQuestLevelUpAttendanceAndComeback()
 	{
@@ -270,9 +265,9 @@ public class SocialJobsTests : IDisposable
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailAttendance && m.Title == "ATTENDANCE_DAY_1" && m.Value == "1000");
 		Me.LastAttendance = DateTime.Now.AddDays(-20);
 		Me.LastAttendanceRewardDay = DateTime.Now.Date.AddDays(-20);
-		Lobby lobby = UnityEngine.Object.FindObjectOfType(typeof(Lobby)) as Lobby;
-		NetworkManager.Instance.CallNoRetry(result => Invoke(lobby, "OnNetworkCallback_Attendance", result), "UserService.attendance");
-		Answered();
+		NetworkManager.Instance.ReturnToIntro();
+		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
+		Assert.True(host.RunToLobby(3000));
 		Assert.Equal(1, Client.ReturnCount);
 		Assert.True(Client.IsAttendanceCheck);
 		Transform comeback = UIWindowManager.Instance.GetUIWindow("Comeback").transform;
@@ -282,8 +277,9 @@ public class SocialJobsTests : IDisposable
 	}
 
 	// Allies and friends: another user's request is in the list and accepted; a user found by
-	// nickname gets a request; an ally point present reaches the ally's mailbox; the ally is
-	// removed from both lists; a friend code names who brought the user to the game.
+	// nickname gets a request; an ally point present reaches the ally's mailbox, a note to the ally
+	// is addressed to him; the ally is removed from both lists; a friend code names who brought the
+	// user to the game.
 	[Fact]
 	public void AlliesAcceptSearchPresentRemoveAndRecommend()
 	{
@@ -315,6 +311,10 @@ public class SocialJobsTests : IDisposable
 		Answered();
 		Assert.Contains(friend.Mails, m => m.SendUserKey == Me.Key && m.SubType == Api.GoodsAllyPoint);
 		Assert.True((TimeHelper.GetServerCurrentTime() - Client.GetAlly(friend.Key).AllyPointSendTimeWithMessage).TotalMinutes < 1);
+		Tap(ally, "btnTabMyAlly", friend.Key, "MyAlly/btnSendMessage");
+		UIMessage note = Root.Instance.CommonUIManager.GetUI("Message").GetComponent<UIMessage>();
+		Assert.Equal("TO. " + friend.Nickname, note.GetLabel("Title").text);
+		note.transform.Find("btnClose").SendMessage("OnClick");
 
 		Tap(ally, "btnTabMyAlly", friend.Key, "MyAlly/btnDeleteAlly");
 		Yes();
