@@ -328,8 +328,8 @@ public class PvpJobsTests : IDisposable
 		}
 	}
 
-	// Hero tournament: the user's three defense parties (the first's new hero picked in the hero
-	// picker) enter it at the last place; the targets are the places above; the challenge enters
+	// Hero tournament (the town's button, the user past its level): the user's three defense
+	// parties (the first's new hero picked in the hero picker) enter it at the last place; the targets are the places above; the challenge enters
 	// against the weakest of them, the saved offense deck wins the first two rounds in the
 	// tournament scene, and the user takes the target's place as the server swapped them.
 	[Fact]
@@ -338,6 +338,7 @@ public class PvpJobsTests : IDisposable
 		Character veteran = null;
 		User me = LogIn("pvp-hero", u =>
 		{
+			u.Exp = 1000000;
 			u.AddHero(100001);
 			u.Characters.ForEach(c => c.Exp = 1500);
 			u.HeroTournamentDefense[0][0] = u.Characters[1].Key;
@@ -349,7 +350,8 @@ public class PvpJobsTests : IDisposable
 		TournamentInfo info = GameDataManager.Instance.GetTouramentInfo();
 		// The offense deck the formation popup saved: one strong hero a party.
 		SettingPrefs.Instance.HERO_TOUNAMENT_DECK = string.Join(";", me.Characters.Take(3).Select(c => c.Key + ",0,0,0,0"));
-		UIHeroTournament window = UIWindowManager.Instance.OnShowUIWindow("HeroTournament").GetComponent<UIHeroTournament>();
+		TapTown("btnHeroTournament");
+		UIHeroTournament window = UIWindowManager.Instance.GetUIWindowComponent<UIHeroTournament>("HeroTournament");
 		RunUntilIdle();
 		// The first defense party picked, the veteran (level 40 and up) added in the hero picker;
 		// closing the picker sends the parties, which enters the user at the last place.
