@@ -328,10 +328,11 @@ public class PvpJobsTests : IDisposable
 		}
 	}
 
-	// Hero tournament (the town's button, the user past its level): the user's three defense
-	// parties (the first's new hero picked in the hero picker) enter it at the last place; the targets are the places above; the challenge enters
-	// against the weakest of them, the saved offense deck wins the first two rounds in the
-	// tournament scene, and the user takes the target's place as the server swapped them.
+	// Hero tournament (the town's button, the user past its level): the user's three defense parties
+	// (the first's new hero picked in the hero picker) enter it at the last place; the targets are the
+	// places above; the challenge enters against the weakest of them, the saved offense deck wins the
+	// first two rounds in the tournament scene, and the user takes the target's place as the server
+	// swapped them.
 	[Fact]
 	public void HeroTournamentChallengeWinsTwoRoundsAndTakesTheTargetsPlace()
 	{
