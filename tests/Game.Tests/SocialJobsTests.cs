@@ -191,7 +191,7 @@ public class SocialJobsTests : IDisposable
 
 	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
 	// the server answered, and receiving all takes the tab's other presents; a note on the message
-	// tab, tapped, is read and shown.
+	// tab, tapped, is read and shown; a package's item, received, is shown by the summons' result.
 	[Fact]
 	public void MailListReceiveAndReceiveAll()
 	{
@@ -199,6 +199,7 @@ public class SocialJobsTests : IDisposable
 		Mail cash = Server.SendMail(Me, Api.MailPresent, Api.GoodsCash, "7", "present", string.Empty);
 		Mail allyPoint = Server.SendMail(Me, Api.MailPresent, Api.GoodsAllyPoint, "30", "present", string.Empty);
 		Mail note = Server.SendMail(Me, Api.MailMessage, Api.GoodsNone, "0", "note", "hello");
+		Mail package = Server.SendMail(Me, Api.MailPresent, Api.GoodsPackage, "1300069", "package", string.Empty);
 		UIMailBox box = Menu<UIMailBox>("btnMailBox", "MailBox");
 		Answered();
 		EngineLoop.RunFrames(2);
@@ -227,6 +228,14 @@ public class SocialJobsTests : IDisposable
 		Answered();
 		Assert.Equal(Api.MailConfirmMessage, note.Confirm);
 		Assert.Equal("hello", Root.Instance.CommonUIManager.GetUI("Message").GetComponent<UIMessage>().GetLabel("ChattingMsg").text);
+
+		box.transform.Find("Tab/btnTabGacha").SendMessage("OnClick");
+		box.GetControlGameObject(package.Key.ToString()).GetComponent<UIMailBoxItem>().btnGet.SendMessage("OnClick");
+		Answered();
+		Transform sequence = UIWindowManager.Instance.GetUIWindow("SummonSequence").transform;
+		Assert.True(EngineLoop.RunUntil(() => sequence.Find("Complete").gameObject.activeSelf, 30));
+		Assert.Equal(DataMaterial.GetByID(2200106).GetICON(), sequence.Find("Items/0/Frame/spriteIcon").GetComponent<UISprite>().spriteName);
+		sequence.Find("btnConfirm").SendMessage("OnClick");
 	}
 
 	// Missions, quests and level-up: buying gold completes the daily mission and the daily quest
