@@ -456,10 +456,10 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(me.TreasureMyCharacters.Count, island.GetUsedMyCharacterInfoList().Count);
 	}
 
-	// Single raid (the raid selection's single easy level): the hero picker fills the first party, the
-	// challenge enters the raid (its stamina spent), the parties beat the boss in the raid scene, the
-	// chest picked in the reward choice is the one the server gives, and the user's exp and items
-	// follow the server's answer.
+	// Single raid: the lobby's raid button, single mode and the cyclops' easy level open it; the hero
+	// picker fills the first party, the challenge enters the raid (its stamina spent) against the easy
+	// boss, the parties beat it in the raid scene, the chest picked in the reward choice is the one the
+	// server gives, and the user's exp and items follow the server's answer.
 	[Fact]
 	public void SingleRaidIsClearedAndTheChosenChestIsGiven()
 	{
@@ -481,6 +481,7 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(1, me.AreaEntries[700100].EnterCount);
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.IsAssignableFrom<BattleActorRaidMonster>(BattleSystem.Instance.enemyList[0]);
+		Assert.Equal(DataDungeon.GetByID(820001).GetDUNGEON_BOSS_MONSTER_ID().GetNAME(), UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain").raidMonsterName.text);
 
 		FightToTheEnd();
 		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
@@ -561,39 +562,13 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(10, me.PStamina);
 	}
 
-	// Raid selection: the lobby's raid button opens it on the mode page; single mode and the
-	// cyclops' easy level open the single raid on the easy single raid, whose challenge enters it
-	// and the raid's HUD readies the single parties against the easy boss.
-	[Fact]
-	public void RaidSelectionOpensTheEasySingleRaidAndItsChallengeEntersIt()
-	{
-		User me = LogIn("pvp-selector", u => u.LastDungeonID = 800021);
-		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
-		TapTown("btnRaid");
-		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
-		Assert.Equal("SelectMode", select.state.GetActive().name);
-		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
-		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
-		Assert.True(select.uiSingleRaid.gameObject.activeSelf);
-		select.uiSingleRaid.transform.Find("btnChallenge").SendMessage("OnClick");
-		RunUntilPlaySceneIsReady();
-		Assert.Equal(1, me.AreaEntries[700100].EnterCount);
-		UIRaidMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain");
-		Assert.Equal("Single", hud.mode.GetActive().name);
-		Assert.Equal("01.Ready", hud.raidState.GetActive().name);
-		Assert.Equal(DataDungeon.GetByID(820001).GetDUNGEON_BOSS_MONSTER_ID().GetNAME(), hud.raidMonsterName.text);
-	}
-
 	// A single raid level whose entries are all used today says so and opens nothing.
 	[Fact]
 	public void RaidSelectionKeepsAUsedUpSingleRaidClosed()
 	{
 		LogIn("pvp-used-up", u => { u.LastDungeonID = 800021; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
-		TapTown("btnRaid");
-		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
-		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
-		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
-		Assert.False(select.uiSingleRaid.gameObject.activeSelf);
+		TapRaid("Single");
+		Assert.False(UIWindowManager.Instance.IsShow("SingleRaid"));
 		Assert.True(Root.Instance.CommonUIManager.GetUI("MessageBox").activeSelf);
 	}
 

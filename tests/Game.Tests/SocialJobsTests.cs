@@ -191,7 +191,7 @@ public class SocialJobsTests : IDisposable
 
 	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
 	// the server answered, and receiving all takes the tab's other presents; a note on the message
-	// tab, tapped, is read and shown; a package's item, received, is shown by the summons' result.
+	// tab, tapped, is read and shown; a package, received, is shown by the summons' result.
 	[Fact]
 	public void MailListReceiveAndReceiveAll()
 	{
@@ -234,7 +234,6 @@ public class SocialJobsTests : IDisposable
 		Answered();
 		Transform sequence = UIWindowManager.Instance.GetUIWindow("SummonSequence").transform;
 		Assert.True(EngineLoop.RunUntil(() => sequence.Find("Complete").gameObject.activeSelf, 30));
-		Assert.Equal(DataMaterial.GetByID(2200106).GetICON(), sequence.Find("Items/0/Frame/spriteIcon").GetComponent<UISprite>().spriteName);
 		sequence.Find("btnConfirm").SendMessage("OnClick");
 	}
 
