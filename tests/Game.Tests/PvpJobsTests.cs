@@ -196,7 +196,7 @@ public class PvpJobsTests : IDisposable
 	// Arena: the arena's battle button opens the wait screen, whose paid refresh matches the other
 	// account nearest in points; the challenge loads the arena,
 	// the user's two heroes beat the rival's lone hero, and the points and rank the server gives
-	// are the ones the arena shows.
+	// are the ones the arena and its result show.
 	[Fact]
 	public void ArenaFightAgainstAnotherAccountIsWonAndThePointsFollow()
 	{
@@ -238,12 +238,14 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(4, arena.rank);
 		Assert.Equal(4, arena.myUserInfo.rankingInList);
 		Assert.Equal(9, me.PStamina);
+		Assert.EndsWith("> 4(-)", UIWindowManager.Instance.GetUIWindowComponent<UIArenaMain>("ArenaMain").uiResultInfo[0].labelRankingValue.text);
 	}
 
-	// Multi raid: the master's room opens on the battle manager; a second client joins it and the
-	// master loads the joiner's heroes; the master's challenge starts both, each reaches the
-	// battle server, the play begins once both ask for it, a party's status packet reaches the
-	// other party unchanged, and the master's win is the joiner's too.
+	// Multi raid: the master's room (the raid selection's multi easy level) opens on the battle
+	// manager; a second client joins it and the master loads the joiner's heroes; the master's
+	// challenge starts both, each reaches the battle server, the play begins once both ask for it, a
+	// party's status packet reaches the other party unchanged, and the master's win is the joiner's
+	// too.
 	[Fact]
 	public void TwoClientsJoinAMultiRaidRoomAndBothSeeTheStart()
 	{
@@ -317,16 +319,18 @@ public class PvpJobsTests : IDisposable
 		}
 	}
 
-	// Hero tournament: the user's three defense parties (the first's new hero picked in the hero
-	// picker) enter it at the last place; the targets are the places above; the challenge enters
-	// against the weakest of them, the saved offense deck wins the first two rounds in the
-	// tournament scene, and the user takes the target's place as the server swapped them.
+	// Hero tournament (the town's button, the user past its level): the user's three defense parties
+	// (the first's new hero picked in the hero picker) enter it at the last place; the targets are the
+	// places above; the challenge enters against the weakest of them, the saved offense deck wins the
+	// first two rounds in the tournament scene, and the user takes the target's place as the server
+	// swapped them.
 	[Fact]
 	public void HeroTournamentChallengeWinsTwoRoundsAndTakesTheTargetsPlace()
 	{
 		Character veteran = null;
 		User me = LogIn("pvp-hero", u =>
 		{
+			u.Exp = 1000000;
 			u.AddHero(100001);
 			u.Characters.ForEach(c => c.Exp = 1500);
 			u.HeroTournamentDefense[0][0] = u.Characters[1].Key;
@@ -338,7 +342,8 @@ public class PvpJobsTests : IDisposable
 		TournamentInfo info = GameDataManager.Instance.GetTouramentInfo();
 		// The offense deck the formation popup saved: one strong hero a party.
 		SettingPrefs.Instance.HERO_TOUNAMENT_DECK = string.Join(";", me.Characters.Take(3).Select(c => c.Key + ",0,0,0,0"));
-		UIHeroTournament window = UIWindowManager.Instance.OnShowUIWindow("HeroTournament").GetComponent<UIHeroTournament>();
+		TapTown("btnHeroTournament");
+		UIHeroTournament window = UIWindowManager.Instance.GetUIWindowComponent<UIHeroTournament>("HeroTournament");
 		RunUntilIdle();
 		// The first defense party picked, the veteran (level 40 and up) added in the hero picker;
 		// closing the picker sends the parties, which enters the user at the last place.
@@ -447,9 +452,10 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal("1", window.RewardPopup.transform.Find("labelSkullRingValue").GetComponent<UILabel>().text);
 	}
 
-	// Single raid: the hero picker fills the first party, the challenge enters the raid (its stamina
-	// spent), the parties beat the boss in the raid scene, the chest picked in the reward choice is
-	// the one the server gives, and the user's exp and items follow the server's answer.
+	// Single raid: the lobby's raid button, single mode and the cyclops' easy level open it; the hero
+	// picker fills the first party, the challenge enters the raid (its stamina spent) against the easy
+	// boss, the parties beat it in the raid scene, the chest picked in the reward choice is the one the
+	// server gives, and the user's exp and items follow the server's answer.
 	[Fact]
 	public void SingleRaidIsClearedAndTheChosenChestIsGiven()
 	{
@@ -470,6 +476,7 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(1, me.AreaEntries[700100].EnterCount);
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.IsAssignableFrom<BattleActorRaidMonster>(BattleSystem.Instance.enemyList[0]);
+		Assert.Equal(DataDungeon.GetByID(820001).GetDUNGEON_BOSS_MONSTER_ID().GetNAME(), UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain").raidMonsterName.text);
 
 		FightToTheEnd();
 		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
@@ -549,29 +556,6 @@ public class PvpJobsTests : IDisposable
 		Assert.DoesNotContain("ArenaService.finishArena", server.Calls);
 		Assert.Equal(0, me.ArenaPoint);
 		Assert.Equal(10, me.PStamina);
-	}
-
-	// Raid selection: the lobby's raid button opens it on the mode page; single mode and the
-	// cyclops' easy level open the single raid on the easy single raid, whose challenge enters it
-	// and the raid's HUD readies the single parties against the easy boss.
-	[Fact]
-	public void RaidSelectionOpensTheEasySingleRaidAndItsChallengeEntersIt()
-	{
-		User me = LogIn("pvp-selector", u => u.LastDungeonID = 800021);
-		SettingPrefs.Instance.SINGLE_RAID_DECK = string.Join(",", me.Characters.Select(c => c.Key.ToString()));
-		TapTown("btnRaid");
-		UISelectRaid select = UIWindowManager.Instance.GetUIWindowComponent<UISelectRaid>("SelectRaid");
-		Assert.Equal("SelectMode", select.state.GetActive().name);
-		Tap(select.transform.Find("State/SelectMode/btnSelectSingle"));
-		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
-		Assert.True(select.uiSingleRaid.gameObject.activeSelf);
-		select.uiSingleRaid.transform.Find("btnChallenge").SendMessage("OnClick");
-		RunUntilPlaySceneIsReady();
-		Assert.Equal(1, me.AreaEntries[700100].EnterCount);
-		UIRaidMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain");
-		Assert.Equal("Single", hud.mode.GetActive().name);
-		Assert.Equal("01.Ready", hud.raidState.GetActive().name);
-		Assert.Equal(DataDungeon.GetByID(820001).GetDUNGEON_BOSS_MONSTER_ID().GetNAME(), hud.raidMonsterName.text);
 	}
 
 	// A single raid level whose entries are all used today says so and opens nothing.
