@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GamePlayer;
 using GameServerStandIn;
 using UnityEngine;
@@ -64,11 +62,6 @@ public class PvpJobsTests : IDisposable
 	static void RunUntilIdle()
 	{
 		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 2000));
-	}
-
-	static void Invoke(object target, string method, params object[] args)
-	{
-		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
 	}
 
 	/// <summary>Runs frames until a play scene has set its battle up (OnLoadedSceneObject).</summary>
@@ -182,13 +175,6 @@ public class PvpJobsTests : IDisposable
 	static List<string> Rows(Component list)
 	{
 		return list.GetComponentsInChildren<UIArenaRankItem>().Select(r => r.labelNickName.text + " " + r.labelRank.text).ToList();
-	}
-
-	/// <summary>Calls a service and waits for its answer.</summary>
-	static void Call(Action<Hashtable> callback, string api, params object[] args)
-	{
-		NetworkManager.Instance.Call(callback, api, args);
-		RunUntilIdle();
 	}
 
 	#endregion
@@ -398,13 +384,15 @@ public class PvpJobsTests : IDisposable
 	}
 
 	// Treasure island: the lobby's first look matches the island's fights, weakest deck first;
-	// the island deck beats the first enemy in the treasure scene, the server moves the user on to
-	// the chest, and the beaten enemy and the deck's wounds come back as the fight left them.
+	// the first fight's target popup readies it, the deck pick takes the user's hero of level 21
+	// and up, which beats the enemy in the treasure scene; the server moves the user on to the
+	// chest, and the beaten enemy and the deck's wounds come back as the fight left them.
 	[Fact]
 	public void TreasureIslandFirstFightIsWonAndTheIslandMovesOn()
 	{
 		Account rival = Other("pvp-weak", u => { u.Decks[0].Slots[1] = 0; u.ArenaTitle = 2; });
-		User me = LogIn("pvp-islander", u => { u.LastDungeonID = 800021; u.Characters.ForEach(c => c.Exp = 1500); });
+		Character hero = null;
+		User me = LogIn("pvp-islander", u => { u.LastDungeonID = 800021; hero = u.AddHero(100022); hero.Exp = 6450; });
 		TapTown("btnTreasureIsland");
 		TreasureIslandInfo island = Root.Instance.UserInfo.TreasureIslandInfo;
 		Assert.Equal(0, island.Step);
@@ -413,13 +401,15 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(2, first.arenaTitle);
 		Assert.NotNull(island.GetEnemyUserInfoByIndex(TreasureIslandInfo.MAX_BATTLE_COUNT - 1));
 
-		foreach (Character c in me.Characters)
-			Assert.True(island.SetIntoDeck(Root.Instance.UserInfo.GetCharInfoByKey(c.Key)));
 		UITreasureIsland window = UIWindowManager.Instance.GetUIWindowComponent<UITreasureIsland>("TreasureIsland");
-		Assert.True(window.gameObject.activeSelf);
-		Invoke(window, "OnClickEnterBattle", window.gameObject);
+		Transform popup = window.popupState.transform;
+		Tap(window.listBattleArea.GetItemByName("0").transform);
+		Assert.Equal(rival.User.Nickname, popup.Find("TargetDeckInfo/labelName").GetComponent<UILabel>().text);
+		Tap(popup.Find("TargetDeckInfo/btnReadyBattle"));
+		Tap(popup.Find("SelectEnterDeck/listInventory/" + hero.Key + "/Frame/btnSelectDeck"));
+		popup.Find("SelectEnterDeck/btnEnterBattle").SendMessage("OnClick");
 		RunUntilPlaySceneIsReady();
-		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
+		Assert.Single(BattleSystem.Instance.allyList);
 		Assert.Equal(rival.User.Nickname, UIWindowManager.Instance.GetUIWindowComponent<UITreasureMain>("TreasureMain").uiReadyTreasureInfo[1].labelUserNickName.text);
 		List<bool> ends = new List<bool>();
 		Callback<bool> onEnd = isWin => ends.Add(isWin);
@@ -439,7 +429,7 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(1, island.Step);
 		Assert.True(island.IsClearedEnemyUser(island.GetEnemyUserInfoByIndex(0)));
 		Assert.Equal(0, island.GetEnemyUserInfoByIndex(0).enemyCharacterInfo[0].hp);
-		Assert.Equal(2, island.GetMyCharInfoInDeck().Count);
+		Assert.Single(island.GetMyCharInfoInDeck());
 		Assert.Equal(me.TreasureMyCharacters.Count, island.GetUsedMyCharacterInfoList().Count);
 		// Back on the island, the chest gives its first reward row (500 gold, 1 skull ring).
 		Tap(GameObject.Find("TreasureMain/State/Victory/btnExit").transform);
