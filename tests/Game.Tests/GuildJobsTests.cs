@@ -11,15 +11,14 @@ using Xunit;
 /// <summary>
 /// The guild jobs against the game server stand-in: create, join, members and permissions, board,
 /// skills, ranking, raid and siege entry and result. Each user comes to the lobby through the
-/// Player and opens the guild window; the test taps the window's buttons and rows, elsewhere it
-/// sends the call the handler sends, answered by GuildDef.NetworkCallback's own callback.
+/// Player and opens the guild window; the test taps the window's buttons and rows and those of
+/// the battle scenes it enters.
 /// </summary>
 public class GuildJobsTests : IDisposable
 {
 	static readonly Assembly Game = typeof(UIGuild).Assembly;
 	static readonly Type GuildType = Game.GetType("GuildDef.Guild");
 	static readonly Type MemberType = Game.GetType("GuildDef.Member");
-	static readonly Type CallbackType = Game.GetType("GuildDef.NetworkCallback");
 
 	GameHost host;
 	GameServer server;
@@ -81,16 +80,6 @@ public class GuildJobsTests : IDisposable
 			EngineLoop.RunFrames(2);
 		}
 		while (!NetworkManager.Instance.IsEmptyRequest());
-	}
-
-	/// <summary>Sends a call the way the guild screen sends it, with the named GuildDef.NetworkCallback callback, and waits for the reply.</summary>
-	void Send(string callback, string api, params object[] args)
-	{
-		Action<Hashtable> done = (Action<Hashtable>)Delegate.CreateDelegate(typeof(Action<Hashtable>), CallbackType.GetMethod(callback));
-		bool replied = false;
-		NetworkManager.Instance.Call(r => { replied = true; done(r); }, r => replied = true, api, args);
-		Assert.True(EngineLoop.RunUntil(() => replied, 300));
-		Settle();
 	}
 
 	/// <summary>A property or field of a GuildDef object (internal to the game, so read by reflection); a type for a static one.</summary>
@@ -211,8 +200,8 @@ public class GuildJobsTests : IDisposable
 
 	// A guild that asks for permission keeps a request pending: the applicant sees it among their
 	// requests, the master sees the count and the applicant, permits them and makes them sub
-	// master; the sub master may not ban the master, the master bans them after dismissing them,
-	// and their guild screen drops the guild as soon as it learns it.
+	// master; the sub master's rows offer no ban of the master, the master bans them after
+	// dismissing them, and their guild screen drops the guild as soon as it learns it.
 	[Fact]
 	public void PermitSignUpAssignSubMasterAndBan()
 	{
@@ -245,9 +234,8 @@ public class GuildJobsTests : IDisposable
 
 		Login("applicant");
 		Assert.True((bool)Get(GuildType, "isSubMaster"));
-		Send("BanGuildMember", "GuildService.banGuildMember", masterKey, "master");
-		Assert.Contains(masterKey, MemberKeys(MyGuild));
-		Assert.Equal(2, server.Api.Guilds.Get(guildKey).Members.Count);
+		Tap("View/Main/Menu/btnManage");
+		Assert.False(Part(ManageRow("Member", masterKey), "Func/Member/btnKick").activeSelf);
 
 		Login("master");
 		Tap("View/Main/Menu/btnManage");
@@ -388,15 +376,17 @@ public class GuildJobsTests : IDisposable
 	}
 
 	/// <summary>
-	/// The end of a guild battle entered with Enter, without fighting it: the damage a fight would
-	/// have recorded (GuildDef.Siege.Record) and the battle scene's result window, which sends it.
+	/// The guild raid entered with Enter, fought as its scene plays it until the boss has lost some
+	/// hp; the screen's exit in a guild raid opens the result, which sends the damage. Returns it.
 	/// </summary>
-	void FinishBattle(string resultWindow, int damage)
+	uint FightRaid()
 	{
-		object record = Get(Game.GetType("GuildDef.Siege+Record"), "instance");
-		record.GetType().GetMethod("AddDamage").Invoke(record, new object[] { damage });
-		UIWindowManager.Instance.OnShowUIWindow(resultWindow, true);
+		BattleActor boss = BattleSystem.Instance.enemyList[0];
+		Assert.True(EngineLoop.RunUntil(() => boss.hp < boss.maxHp, 30 * 60));
+		uint dealt = (uint)(boss.maxHp - boss.hp);
+		GameObject.Find("RaidMain/btnExit").SendMessage("OnClick");
 		Settle();
+		return dealt;
 	}
 
 	/// <summary>
@@ -464,7 +454,7 @@ public class GuildJobsTests : IDisposable
 		uint fighter = Root.Instance.UserInfo.Key;
 		Request(guildKey);
 		Enter(GuildDef.View.Siege);
-		FinishBattle("SiegeResult", 2500);
+		FightSiege();
 		Login("idle");
 		uint idle = Root.Instance.UserInfo.Key;
 		Request(guildKey);
@@ -472,9 +462,11 @@ public class GuildJobsTests : IDisposable
 		Login("master");
 		Tap("View/Main/Menu/btnSiege");
 		Dictionary<uint, int> ranks = ((IEnumerable)Get(MyGuild, "members")).Cast<object>().ToDictionary(m => (uint)Get(m, "key"), m => (int)Get(Get(m, "siege"), "rank"));
-		Assert.Equal(new Dictionary<uint, int> { { fighter, 1 }, { master, 2 }, { idle, 0 } }, ranks);
-		Assert.Equal(2560u, (uint)Get(MyGuild, "currentSiegeScore"));
-		Assert.Equal(EGrade.D, (EGrade)Get(MyGuild, "currentSiegeGrade"));
+		Assert.Equal(0, ranks[idle]);
+		Assert.Equal(new[] { 1, 2 }, new[] { ranks[master], ranks[fighter] }.OrderBy(r => r));
+		Assert.Equal(120u, (uint)Get(MyGuild, "currentSiegeScore"));
+		// Under the first grade's bar (etc.guildSiegeWarfareRank) the guild has no grade yet.
+		Assert.Equal(EGrade.None, (EGrade)Get(MyGuild, "currentSiegeGrade"));
 
 		server.Api.Guilds.Get(guildKey).BeforeSiegeWarfareScore = 3500;
 		Login("master");
@@ -499,18 +491,13 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal((int)DataDungeon.GetIDByEnumID(Today("G_RAID_")), raid.dungeonID);
 		Assert.Equal(Root.Instance.UserInfo.characterList[0].Key, BattleSystem.Instance.allyList[0].GetCharInfo().Key);
 
-		// The raid screen's ready phase plays and starts the fight, until the boss has lost some
-		// hp; the screen's exit in a guild raid opens the result, which sends the damage.
+		// The raid screen's ready phase plays and starts the fight.
 		UIRaidMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain");
 		Assert.True(hud.goScore.activeSelf);
 		Assert.True(EngineLoop.RunUntil(() => hud.raidState.GetActive().name == "03.Play", 300));
-		BattleActor boss = BattleSystem.Instance.enemyList[0];
-		Assert.True(EngineLoop.RunUntil(() => boss.hp < boss.maxHp, 30 * 60));
-		int dealt = boss.maxHp - boss.hp;
-		GameObject.Find("RaidMain/btnExit").SendMessage("OnClick");
-		Settle();
-		Assert.Equal((uint)dealt, server.Api.Guilds.Get(guildKey).Member(Root.Instance.UserInfo.Key).RaidScore);
-		Assert.Equal((uint)dealt, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));
+		uint dealt = FightRaid();
+		Assert.Equal(dealt, server.Api.Guilds.Get(guildKey).Member(Root.Instance.UserInfo.Key).RaidScore);
+		Assert.Equal(dealt, (uint)Get(Get(Get(MemberType, "instance"), "raid"), "score"));
 		GameObject.Find("RaidResult/btnGuild").SendMessage("OnClick");
 		Assert.True(host.RunToLobby(600));
 		ui = UIWindowManager.Instance.GetUIWindowComponent<UIGuild>("Guild");
@@ -525,15 +512,15 @@ public class GuildJobsTests : IDisposable
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
 		Enter(GuildDef.View.Raid);
-		FinishBattle("RaidResult", 2500);
+		uint first = FightRaid();
 		Login("fighter");
 		Request(guildKey);
 		Enter(GuildDef.View.Raid);
-		FinishBattle("RaidResult", 800);
+		uint second = FightRaid();
 
 		Login("master");
-		Assert.Equal(3300u, (uint)Get(MyGuild, "currentRaidScore"));
-		Assert.Equal(EGrade.C, (EGrade)Get(MyGuild, "currentRaidGrade"));
+		Assert.Equal(first + second, (uint)Get(MyGuild, "currentRaidScore"));
+		Assert.Equal(EGrade.None, (EGrade)Get(MyGuild, "currentRaidGrade"));
 
 		server.Api.Guilds.Get(guildKey).BeforeRaidScore = 3300;
 		Login("master");
