@@ -368,8 +368,7 @@ public class GuildJobsTests : IDisposable
 		Tap("View/Main/State/Lobby/btnAttendance");
 
 		Login("b");
-		Part(ui.uiMainTabState.gameObject, "Lobby/btnRank").SendMessage("OnClick");
-		Settle();
+		Tap("View/Main/State/Lobby/btnRank");
 		IList top = (IList)DataRef((int)GuildDef.View.Main, (int)GuildDef.RankTab.Top, typeof(List<>).MakeGenericType(GuildType));
 		Assert.Equal(new[] { c, a, b }, top.Cast<object>().Select(g => (uint)Get(g, "key")));
 		Assert.Equal(new[] { 1, 2, 3 }, top.Cast<object>().Select(g => (int)Get(g, "rank")));
