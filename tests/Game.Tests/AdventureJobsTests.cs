@@ -84,7 +84,7 @@ public class AdventureJobsTests : IDisposable
 	// The result's home button: back to the lobby.
 	void Home()
 	{
-		UIWindowManager.Instance.GetUIWindow("BattleResult").SendMessage("OnClickHome");
+		Tap(UIWindowManager.Instance.GetUIWindow("BattleResult"), "btnHome");
 		Assert.True(host.RunToLobby(600));
 	}
 
@@ -115,9 +115,7 @@ public class AdventureJobsTests : IDisposable
 	public void StageIsEnteredWonAndCleared()
 	{
 		User user = ToLobby(u => u.Characters[1].Exp = 1490);
-		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		ally.Set(800001);
-		ally.OnQuickStart();
+		Tap(TapToTheStage(), "btnEnter");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.Equal(29, Root.Instance.UserInfo.Stamina);
 		Assert.Equal(29, user.Stamina);
@@ -177,7 +175,7 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(user.Gold, Root.Instance.UserInfo.Gold);
 		Assert.Equal(29, user.Stamina);
 
-		UIWindowManager.Instance.GetUIWindow("DungeonResult").SendMessage("OnClickHome");
+		Tap(UIWindowManager.Instance.GetUIWindow("DungeonResult"), "btnHome");
 		Assert.True(host.RunToLobby(600));
 	}
 
@@ -204,7 +202,7 @@ public class AdventureJobsTests : IDisposable
 	}
 
 	// The player's tap on a button below a screen.
-	static void Tap(Component screen, string button)
+	internal static void Tap(Component screen, string button)
 	{
 		screen.transform.Find(button).gameObject.SendMessage("OnClick");
 		EngineLoop.RunFrames(3);
@@ -252,7 +250,7 @@ public class AdventureJobsTests : IDisposable
 		ConfirmTheCard();
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
 		// The result's retry: the lobby opens again the windows left for the battle.
-		UIWindowManager.Instance.GetUIWindow("BattleResult").SendMessage("OnClickRetry");
+		Tap(UIWindowManager.Instance.GetUIWindow("BattleResult"), "btnRetryBattle");
 		Assert.True(host.RunToLobby(600));
 		Assert.True(UIWindowManager.Instance.IsShow("SelectBattleArea"));
 		Assert.True(UIWindowManager.Instance.IsShow("SelectDungeon"));
@@ -260,7 +258,7 @@ public class AdventureJobsTests : IDisposable
 
 	// Opens the stage screen of the region's battle area by the taps of the test above and picks
 	// the stage.
-	UISelectDungeonNew TapToTheStage(int area = 1, uint stage = 800001)
+	internal static UISelectDungeonNew TapToTheStage(int area = 1, uint stage = 800001)
 	{
 		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
 		Tap(UIWindowManager.Instance.GetUIWindow("SelectWorld"), "Regions/SaintWestSouth/Buttons/btnEnter");
@@ -361,7 +359,7 @@ public class AdventureJobsTests : IDisposable
 
 	// A user with an allied helper (his first hero at 200 exp) taps the first stage's enter
 	// button; the ally screen lists the helper.
-	User ToTheAllyScreen(out User user)
+	internal User ToTheAllyScreen(out User user)
 	{
 		host = GameHost.Start();
 		bool created;
@@ -421,7 +419,7 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.DoesNotContain("DungeonService.instantClearDungeon", host.Server.Calls);
 
-		Box().gameObject.SetActive(false);
+		CloseBox();
 		Root.Instance.UserInfo.SetDungeonRating(0, 3);
 		Tap(stages, "btnGetOnce");
 		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonService.instantClearDungeon") && NetworkManager.Instance.IsEmptyRequest(), 300));
@@ -433,16 +431,21 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(10000, user.Gold);
 	}
 
-	// A player still in the tutorial enters the tutorial's copy of the stage (its id + 50000); its
-	// clear moves the story on to the next story stage, not to the copy's next.
+	// A player still in the tutorial (on its first point in the lobby) enters the tutorial's copy
+	// of the stage (its id + 50000); its clear moves the story on to the next story stage, not to
+	// the copy's next.
 	[Fact]
 	public void TutorialPlayerFightsTheStagesTutorialCopy()
 	{
-		User user = ToLobby();
-		Root.Instance.UserInfo.TutorialPoint = 5;
-		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		ally.Set(800001);
-		ally.OnQuickStart();
+		host = GameHost.Start();
+		host.Server.Accounts.StartTutorialPoint = 0;
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			Scenes.TapWaitingScreen();
+			return Root.Instance != null && Root.Instance.tutorialUIManager != null && Root.Instance.tutorialUIManager.isWorking;
+		}, 3000));
+		User user = host.Server.Accounts.All()[0].User;
+		Tap(TapToTheStage(), "btnEnter");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.Equal(850001u, user.PlayingDungeonID);
 		Assert.Equal(850001u, GameDataManager.Instance.GetBattleInfo().ID);
@@ -501,19 +504,15 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void EntryNeedsTheStageStamina()
 	{
-		User user = ToLobby();
-		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		Root.Instance.UserInfo.Stamina = 0;
-		ally.Set(800001);
-		ally.OnQuickStart();
-		EngineLoop.RunFrames(10);
+		User user = ToLobby(u => u.Stamina = 0);
+		UISelectDungeonNew stages = TapToTheStage();
+		Tap(stages, "btnEnter");
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.DoesNotContain("DungeonService.enterDungeon", host.Server.Calls);
 
-		Box().gameObject.SetActive(false);
+		Box().twoButton1.SendMessage("OnClick");
 		Root.Instance.UserInfo.Stamina = 30;
-		user.Stamina = 0;
-		ally.OnQuickStart();
+		Tap(stages, "btnEnter");
 		AnswerEntry();
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.Equal("04.Lobby", Application.loadedLevelName);
@@ -539,7 +538,7 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.DoesNotContain("DungeonService.enterDungeon", host.Server.Calls);
 
-		Box().gameObject.SetActive(false);
+		CloseBox();
 		Root.Instance.UserInfo.DungeonRetry = null;
 		Enter(events);
 		AnswerEntry();
@@ -573,7 +572,7 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.Single(host.Server.Calls, "DungeonService.enterDungeon");
 
-		Box().gameObject.SetActive(false);
+		CloseBox();
 		GameDataManager.Instance.SettingClearedDungeonIDs(new System.Collections.Hashtable { { "clearedDungeonIDs", new System.Collections.ArrayList() } });
 		Enter(events);
 		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.FindAll(c => c == "DungeonService.enterDungeon").Count == 2 && NetworkManager.Instance.IsEmptyRequest(), 300));
@@ -588,12 +587,8 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void ReplayOfAnEarlierStageKeepsTheFurthestStage()
 	{
-		User user = ToLobby();
-		user.LastDungeonID = 800003;
-		Root.Instance.UserInfo.SetLastDungeonIDWithoutAreaClearSequence(800003);
-		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		ally.Set(800001);
-		ally.OnQuickStart();
+		User user = ToLobby(u => u.LastDungeonID = 800003);
+		Tap(TapToTheStage(), "btnEnter");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		WinTheBattle();
 		ConfirmTheCard();
@@ -607,15 +602,13 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void LostBattleEndsTheRunWithoutReward()
 	{
-		User user = ToLobby();
-		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		ally.Set(800004);
-		ally.OnQuickStart();
+		User user = ToLobby(u => u.LastDungeonID = 800004);
+		Tap(TapToTheStage(1, 800004), "btnEnter");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleDefeat"), 30 * 60));
 		Assert.Equal(800004u, user.PlayingDungeonID);
 
-		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickHome");
+		Tap(UIWindowManager.Instance.GetUIWindow("BattleDefeat"), "btnHome");
 		Assert.True(host.RunToLobby(600));
 		Assert.Contains("DungeonService.exitDungeon", host.Server.Calls);
 		Assert.Equal(0u, user.PlayingDungeonID);
@@ -631,14 +624,12 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void LostBattleIsContinuedWithTheAlliesRevived()
 	{
-		User user = ToLobby();
-		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		ally.Set(800004);
-		ally.OnQuickStart();
+		User user = ToLobby(u => u.LastDungeonID = 800004);
+		Tap(TapToTheStage(1, 800004), "btnEnter");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleDefeat"), 30 * 60));
 
-		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickContinue");
+		Tap(UIWindowManager.Instance.GetUIWindow("BattleDefeat"), "btnContinue");
 		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonService.continueDungeon") && !UIWindowManager.Instance.IsShow("BattleDefeat"), 300));
 		Assert.Equal(90, user.Cash);
 		Assert.Equal(90, Root.Instance.UserInfo.Cash);
@@ -648,7 +639,7 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(BattleSystem.Instance.IsPlayableBattle);
 
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleDefeat"), 30 * 60));
-		UIWindowManager.Instance.GetUIWindow("BattleDefeat").SendMessage("OnClickSelectBattle");
+		Tap(UIWindowManager.Instance.GetUIWindow("BattleDefeat"), "btnSelectBattle");
 		Assert.True(host.RunToLobby(600));
 		EngineLoop.RunFrames(10);
 		Assert.Equal(0u, user.PlayingDungeonID);

@@ -42,7 +42,7 @@ public class CoreTests : IDisposable
 		Assert.Equal(Logo.State.CI, logo.CurrentState);
 		Assert.True(logo.ob.activeSelf);
 
-		logo.SendMessage("OnClickAlviriaCI", logo.gameObject);
+		logo.ob.SendMessage("OnClick");
 		Assert.True(EngineLoop.RunUntil(() => !logo.ob.activeSelf, 10));
 		Assert.Equal(Logo.State.LOAD_INTRO, logo.CurrentState);
 		Assert.Equal("02.Intro", SceneManager.Instance.CurrentSceneName);

@@ -206,9 +206,7 @@ public class LobbyJobsTests : IDisposable
 	{
 		adventure = new AdventureJobsTests();
 		user = adventure.ToLobby();
-		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		ally.Set(800001);
-		ally.OnQuickStart();
+		AdventureJobsTests.Tap(AdventureJobsTests.TapToTheStage(), "btnEnter");
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlayWaveBattle", 300));
 		adventure.WinTheBattle();
 		return AdventureJobsTests.PickACard(0);

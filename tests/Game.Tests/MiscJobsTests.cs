@@ -74,6 +74,13 @@ public class MiscJobsTests : IDisposable
 		(button == 1 ? box.twoButton2 : box.twoButton1).SendMessage("OnClick");
 	}
 
+	// A player's tap on an object shown.
+	static void Tap(string path)
+	{
+		GameObject.Find(path).SendMessage("OnClick");
+		EngineLoop.RunFrames(3);
+	}
+
 	static bool Idle()
 	{
 		return NetworkManager.Instance.IsEmptyRequest();
@@ -91,24 +98,6 @@ public class MiscJobsTests : IDisposable
 		Assert.True(DataLocalization.Read(CoreRulesTests.Table("DataLocalization", records)));
 	}
 
-	static GameObject Child(string name, GameObject parent, bool active = true)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(active);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
-	static XSUIState States(GameObject go, params string[] names)
-	{
-		XSUIState state = go.AddComponent<XSUIState>();
-		foreach (string name in names)
-		{
-			Child(name, go, false);
-		}
-		return state;
-	}
-
 	#region Story rules
 
 	// A script in a language other than Korean or English takes only its text from that language:
@@ -116,35 +105,30 @@ public class MiscJobsTests : IDisposable
 	[Fact]
 	public void ScriptInAnotherLanguageKeepsKoreanSpeakersMarksAndVoice()
 	{
-		new GameObject("[Root]").AddComponent<Root>();
+		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "01.Logo.txt"));
 		Root.Instance.buildSettings.languageType = BuildSettings.LanguageType.ja;
 		LoadScripts("TUTORIAL_BATTLESCRIPT_START00", "L_Rera:!어서 와{Rera_01};R_Baraka:좋아", "L_Rera:ようこそ;R_Baraka:よし",
 			"TUTORIAL_BATTLESCRIPT_END00", "L_Rera:하나;L_Rera:둘", "L_Rera:ひとつ");
 		Art.Register();
 
-		GameObject go = new GameObject("UIPortraitScript");
-		UIPortraitScript script = go.AddComponent<UIPortraitScript>();
-		script.portraitTransform = new[] { Child("Left", go), Child("Right", go) };
-		script.rootResource = Child("Resources", go);
-		script.labelName = Child("labelName", go).AddComponent<UILabel>();
-		script.labelScript = Child("labelScript", go).AddComponent<UILabel>();
-		List<string> ended = new List<string>();
-		script.callbackScriptEnd = ended.Add;
-
+		// The prologue's talks box, as its scene holds it (no frame run: its battle stays unstarted).
+		SceneFile.Load(Path.Combine(AppContext.BaseDirectory, "Scenes", "03.PrologueBattle.txt"));
+		UIPortraitScript script = Find<UIPortraitScript>("UIPortraitScript");
+		GameObject go = script.gameObject;
+		go.SetActive(true);
 		script.Set("TUTORIAL_BATTLESCRIPT_START00");
 		Assert.Equal("ようこそ", script.labelScript.text);
 		UICharacterPortrait rera = script.currentPortrait[0];
 		Assert.Equal("Portrait_Rera", rera.name);
 		Assert.Equal("Angry", rera.emotionState.GetActive().name);
 
-		go.SendMessage("OnClickNextScript", go);
+		go.SendMessage("OnClick");
 		Assert.Equal("よし", script.labelScript.text);
 		Assert.Equal("Portrait_Baraka", script.currentPortrait[1].name);
 		Assert.Equal("Deactive", rera.activeState.GetActive().name);
 
-		go.SendMessage("OnClickNextScript", go);
+		go.SendMessage("OnClick");
 		Assert.False(go.activeSelf);
-		Assert.Equal(new[] { "TUTORIAL_BATTLESCRIPT_START00" }, ended);
 
 		// A translation with another number of lines than the Korean script is not shown.
 		go.SetActive(true);
@@ -164,9 +148,12 @@ public class MiscJobsTests : IDisposable
 	[Fact]
 	public void AutomaticPlayOptionsCountRepeatsOnlyWhileAPassRuns()
 	{
-		Start();
-		Assert.True(host.RunToLobby(3000));
-		UIAutomaticOption screen = UIWindowManager.Instance.OnShowUIWindow("AutomaticOption").GetComponent<UIAutomaticOption>();
+		// Opened by the option button of the ally screen a stage's enter opens.
+		using AdventureJobsTests adventure = new AdventureJobsTests();
+		User user;
+		adventure.ToTheAllyScreen(out user);
+		Tap("Automatic/btnAutomaticOption");
+		UIAutomaticOption screen = UIWindowManager.Instance.GetUIWindowComponent<UIAutomaticOption>("AutomaticOption");
 		EngineLoop.RunFrames(2);
 		Assert.Equal("Wave", screen.uiViewState.GetActive().name);
 
@@ -269,8 +256,10 @@ public class MiscJobsTests : IDisposable
 		Assert.True(lobbyMain.goTempHeroEvent.activeSelf);
 		Assert.Equal(user.Key.ToString(), PlayerPrefs.GetString("TempHeroEvent"));
 
-		page.gameObject.SetActive(false);
-		lobbyMain.SendMessage("OnClickHeroEvent", lobbyMain.gameObject);
+		page.GetControlGameObject("btnClose").SendMessage("OnClick");
+		Assert.False(page.gameObject.activeSelf);
+		Assert.True(lobbyMain.btnHeroEvent.activeSelf);
+		lobbyMain.btnHeroEvent.SendMessage("OnClick");
 		Assert.True(page.gameObject.activeSelf);
 	}
 
@@ -428,7 +417,11 @@ public class MiscJobsTests : IDisposable
 	{
 		Start();
 		Assert.True(host.RunToLobby(3000));
-		UITipBoard board = UIWindowManager.Instance.OnShowUIWindow("TipBoard").GetComponent<UITipBoard>();
+		// Opened from the battle areas of the region the player has reached.
+		Tap("BottomMenu/btnSelectWorld");
+		Tap("SaintWestSouth/Buttons/btnEnter");
+		Tap("SelectBattleArea/btnTipBoard");
+		UITipBoard board = UIWindowManager.Instance.GetUIWindowComponent<UITipBoard>("TipBoard");
 		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("DungeonBoardService.getDungeonBoards") && Idle(), 300));
 		Assert.Equal(Tip.LODTab.Easy, board.CurrentLODTab);
 		Transform row = board.GetControlGameObject("list").transform.GetChild(0);

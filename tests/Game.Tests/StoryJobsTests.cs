@@ -174,11 +174,11 @@ public class StoryJobsTests : IDisposable
 	{
 		Start();
 		bool created;
-		host.Server.Accounts.Login(SystemInfo.deviceUniqueIdentifier, out created).User.AddItem(400001, 1);
+		User user = host.Server.Accounts.Login(SystemInfo.deviceUniqueIdentifier, out created).User;
+		user.AddItem(400001, 1);
+		user.LastDungeonID = 800004;
 		Assert.True(host.RunToLobby(3000));
-		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		ally.Set(800004);
-		ally.OnQuickStart();
+		AdventureJobsTests.Tap(AdventureJobsTests.TapToTheStage(1, 800004), "btnEnter");
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlayWaveBattle", 300));
 		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
 		Assert.True(EngineLoop.RunUntil(() => box.activeSelf, 30 * 60));
