@@ -455,14 +455,27 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
 	}
 
-	// Job 7: the daily screen shows today's dungeon of the chosen level with its three entries;
-	// entering spends its stamina, the clear counts the entry, and the screen opened again shows
-	// one entry fewer.
+	// Job 7: the stage that opens the daily dungeons cleared, the daily screen's first visit shows
+	// their talk, which holds the game until it is tapped through; the screen shows today's
+	// dungeon of the chosen level with its three entries; entering spends its stamina, the clear
+	// counts the entry, and the screen opened again shows one entry fewer.
 	[Fact]
 	public void DailyDungeonCountsItsEntries()
 	{
-		User user = ToLobby(u => u.LastDungeonID = 800021);
+		User user = ToLobby(u => u.LastDungeonID = 800011);
+		Tap(TapToTheStage(2, 800011), "btnEnter");
+		WinTheBattle();
+		ConfirmTheCard();
+		Home();
 		UIDailyDungeon daily = OpenDaily();
+		UIScriptPortrait talk = daily.scriptPortrait;
+		Assert.Equal("UIScriptPortrait", UIWindowManager.Instance.topWindowName);
+		Assert.Equal(0, Time.timeScale);
+		talk.SendMessage("OnClick");
+		Assert.True(talk.goPortrait[1].activeSelf);
+		talk.SendMessage("OnClick");
+		Assert.False(talk.gameObject.activeSelf);
+		Assert.Equal(1, Time.timeScale);
 		string today = TimeHelper.DayOfWeek("dungeonRetryDailyResetHour").ToUpper();
 		Assert.Equal("DAILY_" + today + "01_1_3", DataDungeon.GetEnumIDByID(daily.currentDungeonID));
 		Assert.Equal(3, daily.remainEnterCount);
@@ -470,7 +483,7 @@ public class AdventureJobsTests : IDisposable
 
 		daily.transform.Find("btnEnter").SendMessage("OnClick");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
-		Assert.Equal(28, user.Stamina);
+		Assert.Equal(27, user.Stamina);
 		WinTheBattle();
 		ConfirmTheCard();
 		Assert.Equal(1, Root.Instance.UserInfo.GetDungeonEnterCount((int)DataDungeon.GetByID(daily.currentDungeonID).GetBATTLEAREA_ID().GetID()));
@@ -478,7 +491,7 @@ public class AdventureJobsTests : IDisposable
 
 		daily = OpenDaily();
 		Assert.Equal(2, daily.remainEnterCount);
-		Assert.Equal(28, Root.Instance.UserInfo.Stamina);
+		Assert.Equal(27, Root.Instance.UserInfo.Stamina);
 	}
 
 	// The event screen's enter button.

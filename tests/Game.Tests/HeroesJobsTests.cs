@@ -407,7 +407,8 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal("(5/60)", inventory.labelInventoryCount.text);
 		Assert.Equal(80, Root.Instance.UserInfo.Cash);
 
-		// The slots bought stay at the next login: the options' logout, the intro's sign-in.
+		// The slots bought stay at the next login: the page closed, the options' logout, the intro's sign-in.
+		GameObject.Find("CharacterDetailInfo/btnBack").SendMessage("OnClick");
 		GameObject.Find("LobbyMain/btnOption").SendMessage("OnClick");
 		GameObject.Find("Option/Account/btnLogOut").SendMessage("OnClick");
 		Yes();
