@@ -282,12 +282,7 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void ThreeStarStageIsClearedInstantlyForATicket()
 	{
-		User user = ToLobby();
-		user.DungeonRating = "3";
-		user.AddItem(Api.DungeonTicketID, 2);
-		NetworkManager.Instance.ReturnToIntro();
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
-		Assert.True(host.RunToLobby(3000));
+		User user = ToLobby(u => { u.DungeonRating = "3"; u.AddItem(Api.DungeonTicketID, 2); });
 		UISelectDungeonNew stages = TapToTheStage();
 		Assert.Equal("2", stages.labelDungeonTicketCount.text);
 
@@ -409,11 +404,7 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void InstantClearNeedsTheStagesThreeStars()
 	{
-		User user = ToLobby();
-		user.AddItem(Api.DungeonTicketID, 1);
-		NetworkManager.Instance.ReturnToIntro();
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
-		Assert.True(host.RunToLobby(3000));
+		User user = ToLobby(u => u.AddItem(Api.DungeonTicketID, 1));
 		UISelectDungeonNew stages = TapToTheStage();
 		Tap(stages, "btnGetOnce");
 		Assert.True(Box().gameObject.activeSelf);
@@ -538,11 +529,7 @@ public class AdventureJobsTests : IDisposable
 	[Fact]
 	public void EventDungeonStopsAtItsDailyEntries()
 	{
-		User user = ToLobby();
-		user.AreaEntries[710002] = new AreaEntries { EnterCount = 2, Updated = DateTime.Now };
-		NetworkManager.Instance.ReturnToIntro();
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
-		Assert.True(host.RunToLobby(3000));
+		User user = ToLobby(u => u.AreaEntries[710002] = new AreaEntries { EnterCount = 2, Updated = DateTime.Now });
 		UIDungeonEvent events = OpenEvent(1);
 		Assert.Equal(840003u, events.CurrentDungeonID);
 		Assert.Equal(0, events.CurrentGameDungeonInfo.remainCount);
