@@ -433,25 +433,6 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(10000, user.Gold);
 	}
 
-	// A player still in the tutorial enters the tutorial's copy of the stage (its id + 50000); its
-	// clear moves the story on to the next story stage, not to the copy's next.
-	[Fact]
-	public void TutorialPlayerFightsTheStagesTutorialCopy()
-	{
-		User user = ToLobby();
-		Root.Instance.UserInfo.TutorialPoint = 5;
-		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
-		ally.Set(800001);
-		ally.OnQuickStart();
-		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
-		Assert.Equal(850001u, user.PlayingDungeonID);
-		Assert.Equal(850001u, GameDataManager.Instance.GetBattleInfo().ID);
-		WinTheBattle();
-		ConfirmTheCard();
-		Assert.Equal(800002, user.LastDungeonID);
-		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
-	}
-
 	// Job 7: the daily screen shows today's dungeon of the chosen level with its three entries;
 	// entering spends its stamina, the clear counts the entry, and the screen opened again shows
 	// one entry fewer.

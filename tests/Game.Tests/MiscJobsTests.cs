@@ -313,7 +313,8 @@ public class MiscJobsTests : IDisposable
 	}
 
 	// A new player's tutorial comes up in the lobby on its first point and holds it, the player's taps
-	// moving it on; the skip (offered by the server) saves the last tutorial point and the lobby goes on.
+	// moving it on: the first stage's tutorial copy won, a card, home, and the shop's tutorial summon,
+	// whose hero saves the point; the skip (offered by the server) saves the last point.
 	[Fact]
 	public void NewPlayersTutorialHoldsTheLobbyUntilSkipped()
 	{
@@ -328,8 +329,27 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal(Lobby.State.TUTORIAL, (UnityEngine.Object.FindObjectOfType(typeof(Lobby)) as Lobby).CurrentState);
 		// The first point is up, framing the adventure button, whose tap moves it on to the battle's step.
 		Assert.Equal("1", tutorial.currentPoint.name);
-		GameObject.Find("BottomMenu/btnSelectWorld").SendMessage("OnClick");
+		foreach (string tap in new[] { "BottomMenu/btnSelectWorld", "SaintWestSouth/Buttons/btnEnter", "SAINTWEST_SOUTH/BattleArea/1/BtnState/Active", "MessageBox/oneButton", "Dungeons/List/800001", "SelectDungeon/btnEnter" })
+		{
+			GameObject.Find(tap).SendMessage("OnClick");
+			EngineLoop.RunFrames(3);
+		}
 		Assert.Equal("ActiveSkill", tutorial.currentPoint.CurrentStep.code);
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("RewardShellGame"), 30 * 60));
+		Assert.Equal(850001u, GameDataManager.Instance.GetBattleInfo().ID);
+		AdventureJobsTests.PickACard(1).btnConfirms[0].SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
+		GameObject.Find("BattleResult/btnHome").SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => tutorial.currentPoint.CurrentStep.code == "ShowSequence", 600));
+		GameObject.Find("BottomMenu/btnShop").SendMessage("OnClick");
+		EngineLoop.RunFrames(3);
+		GameObject.Find("1420001/btnBuy").SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(Idle, 300));
+		GameObject.Find("SummonSequence/btnConfirm").SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => tutorial.currentPoint.name == "2", 300));
+		Assert.Equal(1, ServerUser().TutorialPoint);
+		Assert.Equal(800002, ServerUser().LastDungeonID);
+		Assert.NotNull(Root.Instance.UserInfo.GetCharInfoByID(100585));
 		GameObject skip = tutorial.GetControlGameObject("btnSkip");
 		Assert.True(skip.activeSelf);
 
