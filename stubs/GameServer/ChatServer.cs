@@ -52,8 +52,10 @@ namespace GameServerStandIn
 		public int RankUpdateHours = 24;
 		/// <summary>Minutes after each rank update during which the keep-alive tells the arena rank is being updated.</summary>
 		public int RankUpdatingMinutes = 1;
-		/// <summary>The running events (hot times, hot-time dungeons) the keep-alive answer carries, a JSON array.</summary>
+		/// <summary>The running events (hot times, hot-time dungeons), a JSON array.</summary>
 		public string Events = string.Empty;
+		/// <summary>The events open to a user, the JSON array its keep-alive answer carries (the game server adds its own).</summary>
+		public Func<uint, string> EventsOf;
 
 		private readonly Accounts accounts;
 		private TcpListener listener;
@@ -80,6 +82,7 @@ namespace GameServerStandIn
 		public ChatServer(Accounts accounts)
 		{
 			this.accounts = accounts;
+			EventsOf = userKey => Events;
 		}
 
 		/// <summary>
@@ -303,12 +306,12 @@ namespace GameServerStandIn
 				}
 				case KeepAlive:
 				{
-					// The wheel of destiny's count (Accounts.WheelOfDestiny), the running events and
+					// The wheel of destiny's count (Accounts.WheelOfDestiny), the user's open events and
 					// whether the arena rank is being updated (the client asks its arena reward once
 					// that is over); no game status runs here.
 					r.UInt();
 					int[] wheel = accounts.WheelOfDestiny();
-					string events = Events;
+					string events = EventsOf(client.UserKey);
 					DateTime now = DateTime.Now;
 					byte updating = (byte)(now < NextRankUpdate(now).AddHours(-RankUpdateHours).AddMinutes(RankUpdatingMinutes) ? 1 : 0);
 					Send(client, KeepAlive, w => { w.Int(wheel[0]); w.Int(wheel[1]); w.String(events); w.String(string.Empty); w.Byte(updating); });

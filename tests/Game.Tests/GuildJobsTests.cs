@@ -542,8 +542,11 @@ public class GuildJobsTests : IDisposable
 		Yes();
 		Assert.True((bool)Get(GuildType, "isExistRaidRewardDungeon"));
 		Assert.Equal(TimeSpan.FromMinutes(40), (DateTime)Get(MyGuild, "raidRewardEndDateTime") - (DateTime)Get(MyGuild, "raidRewardDateTime"));
-		// Open, the reward dungeon is entered from the event dungeons' screen.
+		// Open, the reward dungeon comes with the chat's keep-alive and opens on the event dungeons' screen.
+		Assert.True(EngineLoop.RunUntil(() => HotTimeDungeon.GetEvent(0) != null, 600));
 		Tap("View/Raid/Battle/Grade/RewardState/Open/btnEnterDungeon");
-		Assert.True(UIWindowManager.Instance.IsShow("DungeonEvent"));
+		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
+		Tap("0", events.uiViewState.GetActive().GetComponentInChildren<UIGrid>().gameObject);
+		Assert.Equal(840087u, events.CurrentDungeonID);
 	}
 }

@@ -139,10 +139,26 @@ namespace GameServerStandIn
 			return Reply("dungeons", dungeons, "lastUpdateDateTime", Now());
 		}
 
-		/// <summary>The chat server's running events (its keep-alive's list) of a main type, started and not ended.</summary>
-		private List<JsonElement> RunningEvents(int mainType)
+		/// <summary>
+		/// The events open to a user, the list of its chat keep-alive: the chat server's running
+		/// events and, while its guild's master has it open, the guild raid's reward dungeon (a
+		/// dungeon event of key 0 on its battle area, as GuildDef.RaidRewardDungeon keys it).
+		/// </summary>
+		private string OpenEvents(uint userKey)
 		{
-			string events = Chat.Events;
+			Guild guild = Guilds.Get((uint)Chat.GuildKeyOf(userKey));
+			if (guild == null || guild.RaidRewardEndDateTime <= DateTime.Now)
+				return Chat.Events;
+			List<object> events = string.IsNullOrEmpty(Chat.Events) ? new List<object>() : JsonSerializer.Deserialize<List<object>>(Chat.Events);
+			events.Add(Reply("mainType", EVENT_DUNGEON, "subType", 1, "eventKey", 0, "contents", guild.RaidRewardID.ToString(),
+				"startDateTime", guild.RaidRewardStartDateTime.ToString(TimeFormat), "endDateTime", guild.RaidRewardEndDateTime.ToString(TimeFormat)));
+			return JsonSerializer.Serialize(events);
+		}
+
+		/// <summary>The running events of a main type open to a user (any user: 0), started and not ended.</summary>
+		private List<JsonElement> RunningEvents(int mainType, uint userKey = 0)
+		{
+			string events = userKey == 0 ? Chat.Events : OpenEvents(userKey);
 			if (string.IsNullOrEmpty(events))
 				return new List<JsonElement>();
 			return JsonSerializer.Deserialize<List<JsonElement>>(events).Where(e => e.GetProperty("mainType").GetInt32() == mainType
@@ -160,12 +176,12 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>
-		/// The event of the extra infos' events.dungeons, or of the chat server's running dungeon
-		/// events, with this key on this battle area, while it has not ended; null otherwise.
+		/// The event of the extra infos' events.dungeons, or of the user's open dungeon events, with
+		/// this key on this battle area, while it has not ended; null otherwise.
 		/// </summary>
-		private JsonElement? ActiveEvent(uint eventKey, uint areaID)
+		private JsonElement? ActiveEvent(uint userKey, uint eventKey, uint areaID)
 		{
-			foreach (JsonElement e in Extra("events", "dungeons").EnumerateArray().Concat(RunningEvents(EVENT_DUNGEON)))
+			foreach (JsonElement e in Extra("events", "dungeons").EnumerateArray().Concat(RunningEvents(EVENT_DUNGEON, userKey)))
 			{
 				if (e.GetProperty("eventKey").ToString() == eventKey.ToString() && e.GetProperty("contents").ToString() == areaID.ToString()
 					&& DateTime.Parse(e.GetProperty("endDateTime").GetString(), CultureInfo.InvariantCulture) > DateTime.Now)
@@ -270,7 +286,7 @@ namespace GameServerStandIn
 			int eventType = (int)area.Num("EVENT_TYPE");
 			if (eventType == AREA_EVENT_SPECIAL || eventType == AREA_EVENT_GUERRILLA || eventType == AREA_EVENT_EVENT)
 			{
-				JsonElement? active = ActiveEvent(eventKey, areaID);
+				JsonElement? active = ActiveEvent(u.Key, eventKey, areaID);
 				if (active == null)
 					return Error(ERROR_GAME_DUNGEON_ENTER_TIME, "no event " + eventKey + " on battle area " + areaID);
 				DateTime cleared;

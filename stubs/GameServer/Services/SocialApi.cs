@@ -170,6 +170,7 @@ namespace GameServerStandIn
 					return 0;
 				}
 			};
+			Chat.EventsOf = OpenEvents;
 			Chat.Start();
 			server.ChatManagerServerIP = Chat.IP;
 			server.ChatManagerServerPort = Chat.Port;
