@@ -137,7 +137,9 @@ public class GuildJobsTests : IDisposable
 	uint CreateGuild(string name)
 	{
 		Tap("View/Office/Tab/btnTabCreate");
-		Part(ui.uiOfficeTabState.gameObject, "Create/NickName/imgEditbox").GetComponent<UIInput>().text = name;
+		GameObject input = Part(ui.uiOfficeTabState.gameObject, "Create/NickName/imgEditbox");
+		input.SendMessage("OnSelect", true);
+		input.SendMessage("OnInput", name);
 		Tap("View/Office/State/Create/btnCreateGuild");
 		return (uint)Get(MyGuild, "key");
 	}
@@ -296,10 +298,9 @@ public class GuildJobsTests : IDisposable
 	{
 		EngineLoop.RunFrames(40);
 		Tap("View/Main/Tab/btnTabBoard");
-		UIInput input = Part(ui.uiMainTabState.gameObject, "Board/Title/imgEditbox").GetComponent<UIInput>();
-		input.text = text;
+		GameObject input = Part(ui.uiMainTabState.gameObject, "Board/Title/imgEditbox");
 		input.SendMessage("OnSelect", true);
-		input.SendMessage("OnInput", "\n");
+		input.SendMessage("OnInput", text + "\n");
 		Settle();
 		Tap("View/Main/State/Board/btnMore");
 	}

@@ -88,9 +88,11 @@ public class UISlider : MonoBehaviour
 }
 
 /// <summary>
-/// A text field shown through its label (defaultText while empty). Typed characters arrive as
-/// OnInput while selected; a line break submits the text to onSubmit and sends functionName to
-/// eventReceiver with it.
+/// A text field shown through its label (defaultText while empty). The text the game writes while
+/// the field is not selected is its default text too (the game writes its hints so, and empties
+/// defaultText after writing a value to edit); selecting the field clears the default text, so
+/// typing starts afresh. Typed characters arrive as OnInput while selected; a line break ends the
+/// selection and submits the text to onSubmit and sends functionName to eventReceiver with it.
 /// </summary>
 public class UIInput : MonoBehaviour
 {
@@ -121,6 +123,7 @@ public class UIInput : MonoBehaviour
 		set
 		{
 			mText = value ?? "";
+			if (!selected) mDefaultText = mText;
 			UpdateLabel();
 		}
 	}
@@ -133,6 +136,8 @@ public class UIInput : MonoBehaviour
 	void OnSelect(bool isSelected)
 	{
 		selected = isSelected;
+		if (selected && mText == mDefaultText) mText = "";
+		UpdateLabel();
 	}
 
 	void OnInput(string input)
@@ -147,6 +152,7 @@ public class UIInput : MonoBehaviour
 			}
 			else if (c == '\r' || c == '\n')
 			{
+				selected = false;
 				UpdateLabel();
 				if (onSubmit != null) onSubmit(mText);
 				if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
@@ -160,6 +166,6 @@ public class UIInput : MonoBehaviour
 
 	void UpdateLabel()
 	{
-		if (label != null) label.text = mText.Length > 0 ? mText : mDefaultText;
+		if (label != null) label.text = mText.Length > 0 || selected ? mText : mDefaultText;
 	}
 }
