@@ -314,7 +314,8 @@ public class MiscJobsTests : IDisposable
 
 	// A new player's tutorial comes up in the lobby on its first point and holds it, the player's taps
 	// moving it on: the first stage's tutorial copy won, a card, home, and the shop's tutorial summon,
-	// whose hero saves the point; the skip (offered by the server) saves the last point.
+	// whose hero saves the point; the hero the point's quest mails joins the deck of four, which
+	// saves the second; the skip (offered by the server) saves the last point.
 	[Fact]
 	public void NewPlayersTutorialHoldsTheLobbyUntilSkipped()
 	{
@@ -329,11 +330,7 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal(Lobby.State.TUTORIAL, (UnityEngine.Object.FindObjectOfType(typeof(Lobby)) as Lobby).CurrentState);
 		// The first point is up, framing the adventure button, whose tap moves it on to the battle's step.
 		Assert.Equal("1", tutorial.currentPoint.name);
-		foreach (string tap in new[] { "BottomMenu/btnSelectWorld", "SaintWestSouth/Buttons/btnEnter", "SAINTWEST_SOUTH/BattleArea/1/BtnState/Active", "MessageBox/oneButton", "Dungeons/List/800001", "SelectDungeon/btnEnter" })
-		{
-			GameObject.Find(tap).SendMessage("OnClick");
-			EngineLoop.RunFrames(3);
-		}
+		Taps("BottomMenu/btnSelectWorld", "SaintWestSouth/Buttons/btnEnter", "SAINTWEST_SOUTH/BattleArea/1/BtnState/Active", "MessageBox/oneButton", "Dungeons/List/800001", "SelectDungeon/btnEnter");
 		Assert.Equal("ActiveSkill", tutorial.currentPoint.CurrentStep.code);
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("RewardShellGame"), 30 * 60));
 		Assert.Equal(850001u, GameDataManager.Instance.GetBattleInfo().ID);
@@ -341,15 +338,14 @@ public class MiscJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
 		GameObject.Find("BattleResult/btnHome").SendMessage("OnClick");
 		Assert.True(EngineLoop.RunUntil(() => tutorial.currentPoint.CurrentStep.code == "ShowSequence", 600));
-		GameObject.Find("BottomMenu/btnShop").SendMessage("OnClick");
-		EngineLoop.RunFrames(3);
-		GameObject.Find("1420001/btnBuy").SendMessage("OnClick");
-		Assert.True(EngineLoop.RunUntil(Idle, 300));
-		GameObject.Find("SummonSequence/btnConfirm").SendMessage("OnClick");
-		Assert.True(EngineLoop.RunUntil(() => tutorial.currentPoint.name == "2", 300));
-		Assert.Equal(1, ServerUser().TutorialPoint);
+		Taps("BottomMenu/btnShop", "1420001/btnBuy", "SummonSequence/btnConfirm");
+		Assert.Equal("2", tutorial.currentPoint.name);
 		Assert.Equal(800002, ServerUser().LastDungeonID);
-		Assert.NotNull(Root.Instance.UserInfo.GetCharInfoByID(100585));
+		string seis = "List/Grid/" + Root.Instance.UserInfo.GetCharInfoByID(100585).Key;
+		Taps("BottomMenu/btnMailBox", "Tab/btnTabGacha", ServerUser().Mails.Last().Key + "/Func/btnGet", "SummonSequence/btnConfirm", "BottomMenu/btnUnit",
+			seis, "Formation/btnJoinDeck", "Decks/Grid/0/CharacterFrame2");
+		Taps("List/Grid/" + Root.Instance.UserInfo.GetCharInfoByID(100001).Key, "Formation/btnJoinDeck", "Decks/Grid/0/CharacterFrame3", "BottomMenu/btnSelectWorld");
+		Assert.Equal(2, ServerUser().TutorialPoint);
 		GameObject skip = tutorial.GetControlGameObject("btnSkip");
 		Assert.True(skip.activeSelf);
 
@@ -359,6 +355,17 @@ public class MiscJobsTests : IDisposable
 		Assert.True(Root.Instance.UserInfo.isCompleteTutorial);
 		Assert.Equal(6, ServerUser().TutorialPoint);
 		Assert.False(tutorial.gameObject.activeSelf);
+	}
+
+	/// <summary>The player's taps on the scene's objects (by their paths' ends), each answered.</summary>
+	static void Taps(params string[] paths)
+	{
+		foreach (string tap in paths)
+		{
+			GameObject.Find(tap).SendMessage("OnClick");
+			Assert.True(EngineLoop.RunUntil(Idle, 300));
+			EngineLoop.RunFrames(3);
+		}
 	}
 
 	// The wheel of destiny turns to the share of its places the heroes bought by everyone fill, as

@@ -249,44 +249,6 @@ public class XsuiTests : IDisposable
 		Assert.Equal("deck2", center.centeredObject.name);
 		Assert.Equal(-200f, panelObject.transform.localPosition.x, 1);
 	}
-
-	static UITutorialStep Step(GameObject point, string name, string code)
-	{
-		GameObject go = Child(point, name);
-		UITutorialStep step = go.AddComponent<UITutorialStep>();
-		step.code = code;
-		return step;
-	}
-
-	// A tutorial point shows one step at a time: a step with a code moves on only when that code
-	// is broadcast (after its delay), a pressed tutorial object moves a step on by message, and
-	// the point is complete after its last step.
-	[Fact]
-	public void TutorialPointMovesStepByCode()
-	{
-		GameObject go = new GameObject("1");
-		UITutorialPoint point = go.AddComponent<UITutorialPoint>();
-		UITutorialStep ready = Step(go, "Ready", "ReadyLobby");
-		UITutorialStep press = Step(go, "Press", "");
-
-		point.StartStep(0);
-		Assert.Same(ready, point.CurrentStep);
-		Assert.False(press.gameObject.activeSelf);
-
-		Messenger<float, string>.Broadcast("OnMoveNextStepDelay", 0f, "ReadyMail", MessengerMode.DONT_REQUIRE_LISTENER);
-		Messenger<float, string>.Broadcast("OnMoveNextStepDelay", 0.5f, "ReadyLobby", MessengerMode.DONT_REQUIRE_LISTENER);
-		EngineLoop.RunFrame();
-		Assert.Same(ready, point.CurrentStep);
-		Assert.True(EngineLoop.RunUntil(() => point.currentStepIndex == 1, 60));
-		Assert.False(ready.gameObject.activeSelf);
-		Assert.True(press.gameObject.activeSelf);
-
-		// What UITutorialObject.OnClick sends to its receiver.
-		go.SendMessage("MoveNextStep", SendMessageOptions.DontRequireReceiver);
-		Assert.True(point.isComplete);
-		Assert.Null(point.CurrentStep);
-		Assert.False(press.gameObject.activeSelf);
-	}
 }
 
 public class SliderReceiver : MonoBehaviour

@@ -197,11 +197,21 @@ namespace GameServerStandIn
 			return Reply("totalUser", all.Count, "buyCharacterCount", bought, "rank", rank);
 		}
 
-		// UserInfo's tutorial calls: the point reached (and the seconds it took).
+		// UserInfo's tutorial calls: the point reached (and the seconds it took). The tutorial's
+		// quests (DataCompletion of TYPE Tutorial, COUNT the point each asks) the point reaches are
+		// done once, their rewards mailed as tutorial mails.
 		private Dictionary<string, object> MiscSaveTutorial(Call c)
 		{
 			User u = c.Account.User;
 			u.TutorialPoint = Int(c.Arg(0));
+			foreach (SocialTables.Record data in socialTables.Table("DataCompletion").Values)
+			{
+				if (data.Int("TYPE") == CompletionTutorial && data.Int("COUNT") <= u.TutorialPoint && !u.FinishedCompletions.ContainsKey(data.UInt("ID")))
+				{
+					u.FinishedCompletions[data.UInt("ID")] = DateTime.MinValue;
+					Complete(u, data);
+				}
+			}
 			return Reply("tutorialPoint", u.TutorialPoint);
 		}
 

@@ -138,7 +138,7 @@ namespace GameServerStandIn
 
 		// EMailType
 		public const int MailMessage = 0, MailPresent = 1, MailMission = 2, MailEvent = 5, MailAttendance = 6, MailMasterSystem = 7, MailMonthly = 9,
-			MailPartySystem = 10, MailPackageShop = 13, MailQuest = 14, MailGuildAttendance = 18, MailReturnAttendance = 20;
+			MailPartySystem = 10, MailTutorial = 11, MailPackageShop = 13, MailQuest = 14, MailGuildAttendance = 18, MailReturnAttendance = 20;
 
 		/// <summary>The localization key a system mail names as its sender.</summary>
 		public const string SystemSender = "MAIL_SENDER_SYSTEM";

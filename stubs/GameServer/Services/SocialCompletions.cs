@@ -24,6 +24,8 @@ namespace GameServerStandIn
 		public const int CategoryMission = 1, CategoryEvent = 2, CategoryPartySystem = 3, CategoryQuest = 4;
 		// ECompletionTermType
 		public const int TermOnce = 0, TermDaily = 1, TermWeekly = 2, TermMonthly = 3;
+		/// <summary>ECompletionType of the tutorial's quests.</summary>
+		public const int CompletionTutorial = 31;
 
 		/// <summary>Days away after which a user's attendance counts as a comeback, and how many comeback days there are.</summary>
 		public int ComebackAbsentDays = 15;
@@ -149,6 +151,8 @@ namespace GameServerStandIn
 				case CategoryQuest: mainType = MailQuest; break;
 				default: mainType = MailMission; break;
 			}
+			if (data.Int("TYPE") == CompletionTutorial)
+				mainType = MailTutorial;
 			SendMail(u, mainType, rewardType, data.Str("REWARD_VALUE"), data.Str("NAME"), data.Str("DESC"));
 		}
 
