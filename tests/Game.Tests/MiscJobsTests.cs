@@ -314,8 +314,9 @@ public class MiscJobsTests : IDisposable
 
 	// A new player's tutorial comes up in the lobby on its first point and holds it, the player's taps
 	// moving it on: the first stage's tutorial copy won, a card, home, and the shop's tutorial summon,
-	// whose hero saves the point; the hero the point's quest mails joins the deck of four, which
-	// saves the second; the skip (offered by the server) saves the last point.
+	// whose hero saves the point; the hero the point's quest mails joins the deck of four; the second
+	// stage's copy beside the tutorial's ally, and the weapon and potion its quest mails; the skip
+	// (offered by the server) saves the last point.
 	[Fact]
 	public void NewPlayersTutorialHoldsTheLobbyUntilSkipped()
 	{
@@ -330,22 +331,32 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal(Lobby.State.TUTORIAL, (UnityEngine.Object.FindObjectOfType(typeof(Lobby)) as Lobby).CurrentState);
 		// The first point is up, framing the adventure button, whose tap moves it on to the battle's step.
 		Assert.Equal("1", tutorial.currentPoint.name);
-		Taps("BottomMenu/btnSelectWorld", "SaintWestSouth/Buttons/btnEnter", "SAINTWEST_SOUTH/BattleArea/1/BtnState/Active", "MessageBox/oneButton", "Dungeons/List/800001", "SelectDungeon/btnEnter");
-		Assert.Equal("ActiveSkill", tutorial.currentPoint.CurrentStep.code);
-		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("RewardShellGame"), 30 * 60));
-		Assert.Equal(850001u, GameDataManager.Instance.GetBattleInfo().ID);
-		AdventureJobsTests.PickACard(1).btnConfirms[0].SendMessage("OnClick");
-		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
-		GameObject.Find("BattleResult/btnHome").SendMessage("OnClick");
-		Assert.True(EngineLoop.RunUntil(() => tutorial.currentPoint.CurrentStep.code == "ShowSequence", 600));
+		void Stage(int stage, params string[] ally)
+		{
+			Taps("BottomMenu/btnSelectWorld", "SaintWestSouth/Buttons/btnEnter", "SAINTWEST_SOUTH/BattleArea/1/BtnState/Active", "MessageBox/oneButton", "List/" + stage, "SelectDungeon/btnEnter");
+			Taps(ally);
+			Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("RewardShellGame"), 30 * 60));
+			Assert.Equal(stage + 50000, (int)GameDataManager.Instance.GetBattleInfo().ID);
+			AdventureJobsTests.PickACard(1).btnConfirms[0].SendMessage("OnClick");
+			Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
+			GameObject.Find("BattleResult/btnHome").SendMessage("OnClick");
+			Assert.True(EngineLoop.RunUntil(() => tutorial.currentPoint.CurrentStep.code != "ReadyLobby", 600));
+			Assert.Equal(stage + 1, ServerUser().LastDungeonID);
+		}
+		void Mail(params string[] taps)
+		{
+			Taps("BottomMenu/btnMailBox", "Tab/btnTabGacha", ServerUser().Mails.Last().Key + "/Func/btnGet", "SummonSequence/btnConfirm");
+			Taps(taps);
+		}
+		Stage(800001);
 		Taps("BottomMenu/btnShop", "1420001/btnBuy", "SummonSequence/btnConfirm");
 		Assert.Equal("2", tutorial.currentPoint.name);
-		Assert.Equal(800002, ServerUser().LastDungeonID);
-		string seis = "List/Grid/" + Root.Instance.UserInfo.GetCharInfoByID(100585).Key;
-		Taps("BottomMenu/btnMailBox", "Tab/btnTabGacha", ServerUser().Mails.Last().Key + "/Func/btnGet", "SummonSequence/btnConfirm", "BottomMenu/btnUnit",
-			seis, "Formation/btnJoinDeck", "Decks/Grid/0/CharacterFrame2");
-		Taps("List/Grid/" + Root.Instance.UserInfo.GetCharInfoByID(100001).Key, "Formation/btnJoinDeck", "Decks/Grid/0/CharacterFrame3", "BottomMenu/btnSelectWorld");
+		Mail("BottomMenu/btnUnit", "List/Grid/" + Root.Instance.UserInfo.GetCharInfoByID(100585).Key, "Formation/btnJoinDeck", "Decks/Grid/0/CharacterFrame2");
+		Taps("List/Grid/" + Root.Instance.UserInfo.GetCharInfoByID(100001).Key, "Formation/btnJoinDeck", "Decks/Grid/0/CharacterFrame3");
+		Stage(800002, "List/Grid/0/Select/btnSelectAlly", "SelectAlly/btnEnter");
 		Assert.Equal(2, ServerUser().TutorialPoint);
+		Mail();
+		Assert.Equal(3, ServerUser().TutorialPoint);
 		GameObject skip = tutorial.GetControlGameObject("btnSkip");
 		Assert.True(skip.activeSelf);
 
