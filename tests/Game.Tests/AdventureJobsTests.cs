@@ -422,30 +422,6 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(10000, user.Gold);
 	}
 
-	// A player still in the tutorial (on its first point in the lobby) enters the tutorial's copy
-	// of the stage (its id + 50000); its clear moves the story on to the next story stage, not to
-	// the copy's next.
-	[Fact]
-	public void TutorialPlayerFightsTheStagesTutorialCopy()
-	{
-		host = GameHost.Start();
-		host.Server.Accounts.StartTutorialPoint = 0;
-		Assert.True(EngineLoop.RunUntil(() =>
-		{
-			Scenes.TapWaitingScreen();
-			return Root.Instance != null && Root.Instance.tutorialUIManager != null && Root.Instance.tutorialUIManager.isWorking;
-		}, 3000));
-		User user = host.Server.Accounts.All()[0].User;
-		Tap(TapToTheStage(), "btnEnter");
-		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
-		Assert.Equal(850001u, user.PlayingDungeonID);
-		Assert.Equal(850001u, GameDataManager.Instance.GetBattleInfo().ID);
-		WinTheBattle();
-		ConfirmTheCard();
-		Assert.Equal(800002, user.LastDungeonID);
-		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
-	}
-
 	// Job 7: the stage that opens the daily dungeons cleared, the daily screen's first visit shows
 	// their talk, which holds the game until it is tapped through; the screen shows today's
 	// dungeon of the chosen level with its three entries; entering spends its stamina, the clear

@@ -126,7 +126,9 @@ public class GuildJobsTests : IDisposable
 	uint CreateGuild(string name)
 	{
 		Tap("View/Office/Tab/btnTabCreate");
-		Part(ui.uiOfficeTabState.gameObject, "Create/NickName/imgEditbox").GetComponent<UIInput>().text = name;
+		GameObject input = Part(ui.uiOfficeTabState.gameObject, "Create/NickName/imgEditbox");
+		input.SendMessage("OnSelect", true);
+		input.SendMessage("OnInput", name);
 		Tap("View/Office/State/Create/btnCreateGuild");
 		return (uint)Get(MyGuild, "key");
 	}
@@ -284,10 +286,9 @@ public class GuildJobsTests : IDisposable
 	{
 		EngineLoop.RunFrames(40);
 		Tap("View/Main/Tab/btnTabBoard");
-		UIInput input = Part(ui.uiMainTabState.gameObject, "Board/Title/imgEditbox").GetComponent<UIInput>();
-		input.text = text;
+		GameObject input = Part(ui.uiMainTabState.gameObject, "Board/Title/imgEditbox");
 		input.SendMessage("OnSelect", true);
-		input.SendMessage("OnInput", "\n");
+		input.SendMessage("OnInput", text + "\n");
 		Settle();
 		Tap("View/Main/State/Board/btnMore");
 	}
@@ -528,8 +529,11 @@ public class GuildJobsTests : IDisposable
 		Yes();
 		Assert.True((bool)Get(GuildType, "isExistRaidRewardDungeon"));
 		Assert.Equal(TimeSpan.FromMinutes(40), (DateTime)Get(MyGuild, "raidRewardEndDateTime") - (DateTime)Get(MyGuild, "raidRewardDateTime"));
-		// Open, the reward dungeon is entered from the event dungeons' screen.
+		// Open, the reward dungeon comes with the chat's keep-alive and opens on the event dungeons' screen.
+		Assert.True(EngineLoop.RunUntil(() => HotTimeDungeon.GetEvent(0) != null, 600));
 		Tap("View/Raid/Battle/Grade/RewardState/Open/btnEnterDungeon");
-		Assert.True(UIWindowManager.Instance.IsShow("DungeonEvent"));
+		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
+		Tap("0", events.uiViewState.GetActive().GetComponentInChildren<UIGrid>().gameObject);
+		Assert.Equal(840087u, events.CurrentDungeonID);
 	}
 }
