@@ -158,7 +158,7 @@ namespace GameServerStandIn
 
 		/// <summary>
 		/// The completions JSON UserInfo.SetCompletionByJson reads: each term's counts by key, and
-		/// the update date.
+		/// the update date (as UserInfo.IsChangeDayByCompletion parses it).
 		/// </summary>
 		private string CompletionsJson(User u)
 		{
@@ -176,7 +176,7 @@ namespace GameServerStandIn
 			}
 			if (json.Count == 0)
 				return string.Empty;
-			json["updateDate"] = Now();
+			json["updateDate"] = DateTime.Now.ToString("yyyyMMddHHmmss");
 			return JsonSerializer.Serialize(json);
 		}
 
