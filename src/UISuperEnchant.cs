@@ -64,7 +64,7 @@ public class UISuperEnchant: FSM<UISuperEnchant.State>
 		
 		Messenger<CharInfo>.RemoveListener("OnSelectedInventoryCharacter", OnSelectedInventoryCharacter);		
 		ResetCharacterInfo();
-		Messenger<ECharacterListAlign>.Broadcast("OnRefreshInventoryList", SettingPrefs.Instance.CharacterListAlign);
+		Messenger<ECharacterListAlign>.Broadcast("OnRefreshInventoryList", SettingPrefs.Instance.CharacterListAlign, MessengerMode.DONT_REQUIRE_LISTENER);
 		
 		if (uiUnit != null)
 		{
