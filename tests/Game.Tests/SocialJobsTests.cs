@@ -247,8 +247,10 @@ public class SocialJobsTests : IDisposable
 		int levelBefore = Client.Level;
 		int[] levelUp = null;
 		Listen<UILevelUpDialog.ELevelUp, int, int>("OnShowLevelUp", (type, prev, current) => levelUp = new[] { prev, current });
-		Buy(Menu<UIShop>("btnShop", "Shop"), UIShop.Tab.VipRecharge, 1410019);
+		UIShop shop = Menu<UIShop>("btnShop", "Shop");
+		Buy(shop, UIShop.Tab.VipRecharge, 1410019);
 		Answered();
+		shop.transform.Find("btnBack").SendMessage("OnClick");
 		Assert.Equal((int)ECompletionRewardState.즉시실행, Client.GetCompletion(1130001).rewardState);
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMission && m.SubType == Api.GoodsGold && m.Value == "500");
 		Assert.Equal(0, quests.GetServeQuestCount());
