@@ -16,7 +16,7 @@ public class CoreTests : IDisposable
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
 		Application.dataPath = CoreRulesTests.RepoFile("src");
-		new GameObject("[Root]").AddComponent<Root>();
+		new GameObject("[Root]", typeof(Root), typeof(GameDataManager));
 	}
 
 	public void Dispose()

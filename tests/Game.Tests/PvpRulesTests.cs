@@ -14,9 +14,7 @@ public class PvpRulesTests : IDisposable
 	public PvpRulesTests()
 	{
 		EngineLoop.Reset();
-		GameObject root = new GameObject("[Root]");
-		root.AddComponent<Root>();
-		new GameObject("[Manager] GameData").AddComponent<GameDataManager>().transform.parent = root.transform;
+		new GameObject("[Root]", typeof(Root), typeof(GameDataManager));
 		Root.Instance.UserInfo = new UserInfo("me");
 	}
 
