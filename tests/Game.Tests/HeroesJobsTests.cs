@@ -327,7 +327,7 @@ public class HeroesJobsTests : IDisposable
 
 		XSUIDraggablePanelInventory.Line line = book.uiCharacter.panelList.lineList.Find(l => l.idx == 1);
 		UICharacterFrameLow[] frames = Array.ConvertAll(line.go, go => go.GetComponent<UIBookItem>().frameCharacter);
-		Assert.Equal(new[] { "100021", "100010", "100001" }, Array.ConvertAll(frames, f => f.name));
+		Assert.Equal(new[] { "100021", "100010", "100586" }, Array.ConvertAll(frames, f => f.name));
 		Assert.Equal(new[] { Color.white, Color.white, Color.gray }, Array.ConvertAll(frames, f => f.gradeFrame.color));
 
 		frames[0].SendMessage("OnClick");

@@ -304,10 +304,13 @@ public class MiscJobsTests : IDisposable
 	// A new player's tutorial comes up in the lobby on its first point and holds it, the player's taps
 	// moving it on: the first stage's tutorial copy won, a card, home, and the shop's tutorial summon,
 	// whose hero saves the point; the hero the point's quest mails joins the deck of four; the second
-	// stage's copy beside the tutorial's ally, and the weapon and potion its quest mails; the skip
-	// (offered by the server) saves the last point.
+	// stage's copy beside the tutorial's ally, and the weapon and potion its quest mails; the third
+	// stage's copy, whose cards give the weapon's materials, the weapon equipped, enchanted and upgraded
+	// a grade; the fourth stage's copy and the quest's enchant material hero, hero potion and material;
+	// the summoned hero given the potion, enchanted and upgraded ends the tutorial (its skip offered
+	// all along).
 	[Fact]
-	public void NewPlayersTutorialHoldsTheLobbyUntilSkipped()
+	public void NewPlayersTutorialHoldsTheLobbyToItsEnd()
 	{
 		Start(server => server.Accounts.StartTutorialPoint = 0);
 		Assert.True(EngineLoop.RunUntil(() =>
@@ -322,7 +325,8 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal("1", tutorial.currentPoint.name);
 		void Stage(int stage, params string[] ally)
 		{
-			Taps("BottomMenu/btnSelectWorld", "SaintWestSouth/Buttons/btnEnter", "SAINTWEST_SOUTH/BattleArea/1/BtnState/Active", "MessageBox/oneButton", "List/" + stage, "SelectDungeon/btnEnter");
+			// The stage list opens on the stage past the last one reached, locked before the fourth.
+			Taps("BottomMenu/btnSelectWorld", "SaintWestSouth/Buttons/btnEnter", "SAINTWEST_SOUTH/BattleArea/1/BtnState/Active", stage < 800004 ? "MessageBox/oneButton" : "List/" + stage, "List/" + stage, "SelectDungeon/btnEnter");
 			Taps(ally);
 			Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("RewardShellGame"), 30 * 60));
 			Assert.Equal(stage + 50000, (int)GameDataManager.Instance.GetBattleInfo().ID);
@@ -337,23 +341,32 @@ public class MiscJobsTests : IDisposable
 			Taps("BottomMenu/btnMailBox", "Tab/btnTabGacha", ServerUser().Mails.Last().Key + "/Func/btnGet", "SummonSequence/btnConfirm");
 			Taps(taps);
 		}
+		uint Key(uint id) => Root.Instance.UserInfo.GetCharInfoByID(id).Key;
 		Stage(800001);
 		Taps("BottomMenu/btnShop", "1420001/btnBuy", "SummonSequence/btnConfirm");
 		Assert.Equal("2", tutorial.currentPoint.name);
-		Mail("BottomMenu/btnUnit", "List/Grid/" + Root.Instance.UserInfo.GetCharInfoByID(100585).Key, "Formation/btnJoinDeck", "Decks/Grid/0/CharacterFrame2");
-		Taps("List/Grid/" + Root.Instance.UserInfo.GetCharInfoByID(100001).Key, "Formation/btnJoinDeck", "Decks/Grid/0/CharacterFrame3");
+		Mail("BottomMenu/btnUnit", "List/Grid/" + Key(100585), "Formation/btnJoinDeck", "Decks/Grid/0/CharacterFrame2");
+		Taps("List/Grid/" + Key(100001), "Formation/btnJoinDeck", "Decks/Grid/0/CharacterFrame3");
 		Stage(800002, "List/Grid/0/Select/btnSelectAlly", "SelectAlly/btnEnter");
 		Assert.Equal(2, ServerUser().TutorialPoint);
 		Mail();
 		Assert.Equal(3, ServerUser().TutorialPoint);
-		GameObject skip = tutorial.GetControlGameObject("btnSkip");
-		Assert.True(skip.activeSelf);
-
-		skip.SendMessage("OnClick");
-		Answer(1);
+		Assert.True(tutorial.GetControlGameObject("btnSkip").activeSelf);
+		Stage(800003);
+		Taps("BottomMenu/btnInventory", "CharacterDetailInfo/Tabs/Item", "Equip/List/Grid/0/Frame", "Buttons/btnEquip", "Buttons/btnEnchant", "EquipEnchant/List/Grid/0/Frame", "EquipEnchant/btnEnchant", "Buttons/btnEquipUpgrade", "EquipUpgrade/btnUpgrade");
+		Assert.True(EngineLoop.RunUntil(() => tutorial.currentPointIndex == 4, 60));
+		Assert.Equal(400049u, ServerUser().Worn.Single().ID);
+		Stage(800004);
+		Mail("SummonSequence/btnConfirm");
+		Assert.True(EngineLoop.RunUntil(() => tutorial.currentPointIndex == 5, 60));
+		uint she = Key(100585);
+		Taps("BottomMenu/btnUnit", "List/Grid/" + she, "BottomButtons/btnDetailInfo", "CharacterDetailInfo/Tabs/Item", "Tabs/btnTabConsume", "Consume/List/Grid/0/Frame", "MaterialConsume/btnConsume", "CharacterDetailInfo/btnBack", "BottomButtons/btnChangeEnchant",
+			"Enchant/List/Grid/" + Key(100289) + "/Line/CharacterFrame", "Enchant/btnEnchant", "CharacterDetailInfo/btnBack", "BottomButtons/btnChangeUpgrade", "Upgrade/btnUpgrade");
+		Assert.True(EngineLoop.RunUntil(() => !tutorial.isWorking, 300));
 		Assert.True(host.RunToLobby(600));
 		Assert.True(Root.Instance.UserInfo.isCompleteTutorial);
 		Assert.Equal(6, ServerUser().TutorialPoint);
+		Assert.Equal(100586u, Root.Instance.UserInfo.GetCharInfoByKey(she).ID);
 		Assert.False(tutorial.gameObject.activeSelf);
 	}
 
