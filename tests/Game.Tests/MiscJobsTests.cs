@@ -312,13 +312,7 @@ public class MiscJobsTests : IDisposable
 	[Fact]
 	public void NewPlayersTutorialHoldsTheLobbyToItsEnd()
 	{
-		Start(server => server.Accounts.StartTutorialPoint = 0);
-		Assert.True(EngineLoop.RunUntil(() =>
-		{
-			Scenes.TapWaitingScreen();
-			return Root.Instance != null && Root.Instance.tutorialUIManager != null && Root.Instance.tutorialUIManager.isWorking;
-		}, 3000));
-		UITutorial tutorial = Root.Instance.tutorialUIManager;
+		UITutorial tutorial = NewPlayersTutorial();
 		EngineLoop.RunFrames(30);
 		Assert.Equal(Lobby.State.TUTORIAL, (UnityEngine.Object.FindObjectOfType(typeof(Lobby)) as Lobby).CurrentState);
 		// The first point is up, framing the adventure button, whose tap moves it on to the battle's step.
@@ -368,6 +362,31 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal(6, ServerUser().TutorialPoint);
 		Assert.Equal(100586u, Root.Instance.UserInfo.GetCharInfoByKey(she).ID);
 		Assert.False(tutorial.gameObject.activeSelf);
+	}
+
+	// A new player's skip, offered from the first point, asks first; its YES saves the last point
+	// and closes the tutorial.
+	[Fact]
+	public void NewPlayersTutorialIsSkipped()
+	{
+		UITutorial tutorial = NewPlayersTutorial();
+		Taps("Resources/btnSkip");
+		Answer(1);
+		Assert.True(host.RunToLobby(600));
+		Assert.True(Root.Instance.UserInfo.isCompleteTutorial);
+		Assert.Equal(6, ServerUser().TutorialPoint);
+		Assert.False(tutorial.gameObject.activeSelf);
+	}
+
+	UITutorial NewPlayersTutorial()
+	{
+		Start(server => server.Accounts.StartTutorialPoint = 0);
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			Scenes.TapWaitingScreen();
+			return Root.Instance != null && Root.Instance.tutorialUIManager != null && Root.Instance.tutorialUIManager.isWorking;
+		}, 3000));
+		return Root.Instance.tutorialUIManager;
 	}
 
 	/// <summary>The player's taps on the scene's objects (by their paths' ends), each answered.</summary>
