@@ -61,8 +61,9 @@ public class UISelectDungeonNew : UIManager
     void OnEnable()
     {
         // A zero area id means no area was chosen by the caller before the window opened, so the
-        // area of the most recent battle is set up and its dungeon becomes the opening selection.
-        if (battleAreaID == 0)
+        // area of the most recent battle, if one was played, is set up and its dungeon becomes the
+        // opening selection.
+        if (battleAreaID == 0 && GameDataManager.Instance.GetBattleInfo().ID > 0)
         {
             BattleInfo battleInfo = GameDataManager.Instance.GetBattleInfo();
             firstDungeonID = battleInfo.DataDungeon.GetID();
