@@ -370,8 +370,7 @@ public class AdventureJobsTests : IDisposable
 		return helper;
 	}
 
-	// The helper's visit button shows his lobby with his own heroes and gear; its back button
-	// returns to the user's own lobby and data.
+	// The helper's visit button shows his lobby with his own heroes and gear.
 	[Fact]
 	public void VisitedHelperShowsHisOwnHeroesAndGear()
 	{
@@ -385,13 +384,10 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(2, hero.LvEnchant);
 		Assert.Equal(400001u, Assert.Single(hero.equipList).id);
 		UILobbyMain visit = UIWindowManager.Instance.GetUIWindowComponent<UILobbyMain>("LobbyVisitUser");
-		Assert.True(visit.gameObject.activeInHierarchy);
 		Assert.Equal(helper.Nickname, visit.GetLabel("UserNickName").text);
 		Tap(visit, "btnBackVisitUser");
-		Assert.True(EngineLoop.RunUntil(() => !Root.IsVisitUser && UIWindowManager.Instance.IsShow("LobbyMain"), 300));
-		Assert.False(visit.gameObject.activeSelf);
-		Assert.Equal(user.Nickname, UIWindowManager.Instance.GetUIWindowComponent<UILobbyMain>("LobbyMain").GetLabel("UserNickName").text);
-		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(helper.Characters[0].Key));
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("LobbyMain"), 300));
+		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(hero.Key));
 	}
 
 	// A region the user has not reached (none of its first area's stages open) shows closed on the

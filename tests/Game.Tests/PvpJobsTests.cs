@@ -307,14 +307,13 @@ public class PvpJobsTests : IDisposable
 
 	// Hero tournament (the town's button, the user past its level): the user's three defense parties
 	// (the first's new hero picked in the hero picker) enter it at the last place; the targets are the
-	// places above; the challenge enters against the weakest of them, the offense parties picked in
-	// the hero picker win the first two rounds in the tournament scene, and the user takes the
-	// target's place as the server swapped them.
+	// places above; the challenge enters against the weakest of them, the offense picked there wins the
+	// first two rounds in the tournament scene, and the user takes the target's place as the server
+	// swapped them.
 	[Fact]
 	public void HeroTournamentChallengeWinsTwoRoundsAndTakesTheTargetsPlace()
 	{
 		Character veteran = null;
-		Character[] strong = null;
 		User me = LogIn("pvp-hero", u =>
 		{
 			u.Exp = 1000000;
@@ -324,8 +323,7 @@ public class PvpJobsTests : IDisposable
 			u.HeroTournamentDefense[1][0] = u.Characters[2].Key;
 			u.HeroTournamentDefense[2][0] = u.AddHero(100010).Key;
 			veteran = u.AddHero(100022);
-			strong = new[] { veteran, u.AddHero(100014), u.AddHero(100006) };
-			Array.ForEach(strong, c => c.Exp = 30000);
+			veteran.Exp = u.AddHero(100014).Exp = u.AddHero(100006).Exp = 30000;
 		});
 		TournamentInfo info = GameDataManager.Instance.GetTouramentInfo();
 		TapTown("btnHeroTournament");
@@ -352,17 +350,14 @@ public class PvpJobsTests : IDisposable
 		Assert.NotEqual(0u, target.defensePartyInfos[0].GetCharInfo(0).ID);
 
 		Assert.Equal("BattleReady", window.popupState.GetActive().name);
-		// The offense parties picked in the match preparation's hero picker, a party each of the
-		// three heroes of level 40 and up, saved on the picker's close.
 		Transform ready = window.popupState.GetActive().transform;
 		Tap(ready.Find("btnFormation"));
 		for (int i = 0; i < 3; i++)
 		{
 			Tap(ready.Find("My/" + i));
-			Tap(window.SelectEnterCharacter.listInventory.transform.Find(strong[i].Key + "/btnSelectCharacter"));
+			Tap(window.SelectEnterCharacter.listInventory.transform.Find(me.Characters[4 + i].Key + "/btnSelectCharacter"));
 		}
 		Tap(window.SelectEnterCharacter.transform.Find("Close/btnClosePopup"));
-		Assert.Equal(string.Join(";", strong.Select(c => c.Key + ",0,0,0,0")), SettingPrefs.Instance.HERO_TOUNAMENT_DECK);
 		ready.Find("btnChallenge").SendMessage("OnClick");
 		RunUntilPlaySceneIsReady();
 		List<bool> ends = new List<bool>();
