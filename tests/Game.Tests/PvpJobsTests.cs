@@ -87,6 +87,24 @@ public class PvpJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => !BattleSystem.Instance.IsPlayableBattle, 30 * 120));
 	}
 
+	/// <summary>Fights the battle to its end (FightToTheEnd), and gives the results the screen broadcast as message.</summary>
+	static List<bool> FightToTheEnd(string message)
+	{
+		List<bool> ends = new List<bool>();
+		Callback<bool> onEnd = isWin => ends.Add(isWin);
+		Messenger<bool>.AddListener(message, onEnd);
+		try
+		{
+			FightToTheEnd();
+			RunUntilIdle();
+		}
+		finally
+		{
+			Messenger<bool>.RemoveListener(message, onEnd);
+		}
+		return ends;
+	}
+
 	/// <summary>
 	/// A second client of the raid, on its own connection: the game's battle server client, its
 	/// packets written as BattleSender writes them but under this client's user key.
@@ -209,14 +227,7 @@ public class PvpJobsTests : IDisposable
 		RunUntilPlaySceneIsReady();
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.Single(BattleSystem.Instance.enemyList);
-		List<bool> ends = new List<bool>();
-		Callback<bool> onEnd = isWin => ends.Add(isWin);
-		Messenger<bool>.AddListener("OnArenaEnd", onEnd);
-		FightToTheEnd();
-		RunUntilIdle();
-		Messenger<bool>.RemoveListener("OnArenaEnd", onEnd);
-
-		Assert.Equal(new List<bool> { true }, ends);
+		Assert.Equal(new List<bool> { true }, FightToTheEnd("OnArenaEnd"));
 		Assert.Equal(10, me.ArenaPoint);
 		Assert.Equal(me.ArenaPoint, arena.myUserInfo.arenaPoint);
 		Assert.Equal(1u, arena.battleResult);
@@ -417,20 +428,7 @@ public class PvpJobsTests : IDisposable
 		RunUntilPlaySceneIsReady();
 		Assert.Single(BattleSystem.Instance.allyList);
 		Assert.Equal(rival.User.Nickname, UIWindowManager.Instance.GetUIWindowComponent<UITreasureMain>("TreasureMain").uiReadyTreasureInfo[1].labelUserNickName.text);
-		List<bool> ends = new List<bool>();
-		Callback<bool> onEnd = isWin => ends.Add(isWin);
-		Messenger<bool>.AddListener("OnTreasureEnd", onEnd);
-		try
-		{
-			FightToTheEnd();
-			RunUntilIdle();
-		}
-		finally
-		{
-			Messenger<bool>.RemoveListener("OnTreasureEnd", onEnd);
-		}
-
-		Assert.Equal(new List<bool> { true }, ends);
+		Assert.Equal(new List<bool> { true }, FightToTheEnd("OnTreasureEnd"));
 		Assert.Equal(1, me.TreasureStep);
 		Assert.Equal(1, island.Step);
 		Assert.True(island.IsClearedEnemyUser(island.GetEnemyUserInfoByIndex(0)));
@@ -533,19 +531,7 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.Single(BattleSystem.Instance.enemyList);
 
-		List<bool> ends = new List<bool>();
-		Callback<bool> onEnd = isWin => ends.Add(isWin);
-		Messenger<bool>.AddListener("OnArenaEnd", onEnd);
-		try
-		{
-			FightToTheEnd();
-			RunUntilIdle();
-		}
-		finally
-		{
-			Messenger<bool>.RemoveListener("OnArenaEnd", onEnd);
-		}
-		Assert.Equal(new List<bool> { true }, ends);
+		Assert.Equal(new List<bool> { true }, FightToTheEnd("OnArenaEnd"));
 		UIArenaMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIArenaMain>("ArenaMain");
 		Assert.Equal("Victory", hud.arenaState.GetActive().name);
 		Assert.False(hud.uiResultInfo[0].newObj.activeSelf);
