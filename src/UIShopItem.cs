@@ -568,9 +568,7 @@ public class UIShopItem : MonoBehaviour
                 break;
             case EGoodsType.Gem:
                 cost += Localization.instance.Get("MSG_GEM");
-                // Unlike the other currencies, the Gem case formats with MSG_GEM, not a _COLOR
-                // key.
-                cost = string.Format(Localization.instance.Get("MSG_GEM"), cost); ;
+                cost = string.Format(Localization.instance.Get("MSG_GEM_COLOR"), cost); ;
                 break;
         }
 
