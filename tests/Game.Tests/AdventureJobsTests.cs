@@ -450,7 +450,7 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(1, Time.timeScale);
 		string today = TimeHelper.DayOfWeek("dungeonRetryDailyResetHour").ToUpper();
 		Assert.Equal("DAILY_" + today + "01_1_3", DataDungeon.GetEnumIDByID(daily.currentDungeonID));
-		Assert.Equal(3, daily.remainEnterCount);
+		Assert.Equal("입장 3/3", daily.labelEnterCount.text);
 		Assert.Equal("2", daily.labelStamina.text);
 
 		daily.transform.Find("btnEnter").SendMessage("OnClick");
@@ -462,7 +462,7 @@ public class AdventureJobsTests : IDisposable
 		Home();
 
 		daily = OpenDaily();
-		Assert.Equal(2, daily.remainEnterCount);
+		Assert.Equal("입장 2/3", daily.labelEnterCount.text);
 		Assert.Equal(27, Root.Instance.UserInfo.Stamina);
 	}
 
