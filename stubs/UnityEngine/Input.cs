@@ -46,6 +46,13 @@ namespace UnityEngine
 			return axes.TryGetValue(axisName, out value) ? value : 0f;
 		}
 
+		// The Player's press of a key (the phone's back key is Escape): let go at once, so GetKeyUp
+		// answers it in the next frame.
+		public static void PressKey(KeyCode key)
+		{
+			keysUp.Add(key);
+		}
+
 		internal static void EndFrame()
 		{
 			buttonsDown.Clear();

@@ -82,6 +82,50 @@ public class LobbyJobsTests : IDisposable
 		GameObject.Find(path).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
+	// A press of the phone's back key (the Player's Escape, up in the next frame).
+	static void Back()
+	{
+		Input.PressKey(KeyCode.Escape);
+		EngineLoop.RunFrames(10);
+	}
+
+	// Job 2, the phone's back key: it closes the first entry's full banner, then the top window,
+	// by the window's own back (the heroes window's sell panel back to the formation, then the
+	// window closed) or else by closing it (the attendance sheet, the mail box); on the lobby
+	// itself it asks to quit, and the lobby stays when the answer is no.
+	[Fact]
+	public void BackKeyLeavesTheTopWindowAndAsksToQuitOnTheLobby()
+	{
+		ToLobby();
+		Back();
+		Assert.False(Common("BannerBackCollider").activeSelf);
+		Assert.True(UIWindowManager.Instance.IsShow("AttendanceCheck"));
+		Back();
+		Assert.False(UIWindowManager.Instance.IsShow("AttendanceCheck"));
+
+		Tap("BottomMenu/btnUnit");
+		UIUnit unit = UIWindowManager.Instance.GetUIWindowComponent<UIUnit>("Unit");
+		unit.uiFormation.transform.Find("BottomButtons/btnChangeSell").SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		Assert.Equal(UIUnit.State.SELL, unit.CurrentState);
+		Back();
+		Assert.Equal("Formation", unit.uiState.GetActive().name);
+		Back();
+		Assert.False(unit.gameObject.activeSelf);
+
+		Tap("BottomMenu/btnMailBox");
+		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 300));
+		Back();
+		Assert.False(UIWindowManager.Instance.IsShow("MailBox"));
+		Assert.False(SceneManager.ShowPopup);
+
+		Back();
+		Assert.True(SceneManager.ShowPopup);
+		EngineLoop.RunFrames(10);
+		Assert.True(GameHost.InLobby());
+		Assert.Equal("LobbyMain", UIWindowManager.Instance.topWindowName);
+	}
+
 	// Job 2, a lobby menu: the first entry of the day opens the month's attendance sheet on day
 	// one; its confirm tells today's reward once. The lobby's attendance button opens the sheet
 	// again, whose confirm now just closes it.
