@@ -479,7 +479,8 @@ public class GuildJobsTests : IDisposable
 	// The guild raid, from the raid tab's enter button: the day's raid loads in guild mode with
 	// the raid deck and is fought in the raid scene; the raid screen's exit opens the result
 	// window, which sends the damage the boss took, which the server counts as the member's score;
-	// its guild button brings the user back to the guild's raid view.
+	// its guild button brings the user back to the guild's raid view. The window's back steps to
+	// the main view, then closes the window.
 	[Fact]
 	public void GuildRaidIsFoughtFromTheRaidTab()
 	{
@@ -502,6 +503,10 @@ public class GuildJobsTests : IDisposable
 		Assert.True(host.RunToLobby(600));
 		ui = UIWindowManager.Instance.GetUIWindowComponent<UIGuild>("Guild");
 		Assert.True(EngineLoop.RunUntil(() => ui.gameObject.activeSelf && ui.CurrentView == GuildDef.View.Raid, 300));
+		Tap("btnBack");
+		Assert.Equal(GuildDef.View.Main, ui.CurrentView);
+		Tap("btnBack");
+		Assert.False(ui.gameObject.activeSelf);
 	}
 
 	// Raid damage adds up per member against the day's boss and grades the guild; the next day

@@ -138,7 +138,8 @@ public class HeroesJobsTests : IDisposable
 	}
 
 	// Upgrading: a hero at its top level and enchant becomes its next form for gold and its
-	// upgrade material, as the upgrade screen asks.
+	// upgrade material, as the upgrade screen asks. The result's confirm goes back to the
+	// formation, whose back closes the heroes window.
 	[Fact]
 	public void UpgradeTurnsAMaxedHeroIntoItsNextForm()
 	{
@@ -166,6 +167,15 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(100018u, u.Characters[0].ID);
 		EngineLoop.RunFrames(2);
 		Assert.Equal(new[] { UIUnit.State.UPGRADE_SELECT_MATERIAL, UIUnit.State.UPGRADE_RESULT }, unitStates);
+
+		Assert.True(EngineLoop.RunUntil(() => unit.uiResultPopup.gameObject.activeSelf, 30 * 5));
+		unit.uiResultPopup.transform.Find("btnConfirm").SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		Assert.False(unit.uiResultPopup.gameObject.activeSelf);
+		Assert.Equal("Formation", unit.uiState.GetActive().name);
+		unit.transform.Find("btnBack").SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		Assert.False(unit.gameObject.activeSelf);
 	}
 
 	// Super enchant: a second S-grade copy of the hero opens its first extra equipment slot.
@@ -218,7 +228,8 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(9500, Root.Instance.UserInfo.Gold);
 	}
 
-	// Memorize combine: three hero memories of one tier make the memory the upgrade asks for.
+	// Memorize combine: three hero memories of one tier make the memory the upgrade asks for; the
+	// panel's back closes it.
 	[Fact]
 	public void MemorizeCombineMakesTheUpgradeMemory()
 	{
@@ -239,6 +250,9 @@ public class HeroesJobsTests : IDisposable
 		Assert.Null(Root.Instance.UserInfo.GetMaterialItemByID(2200223));
 		Assert.Null(Root.Instance.UserInfo.GetMaterialItemByID(2200220));
 		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
+
+		memorize.transform.Find("btnBack").SendMessage("OnClick");
+		Assert.False(memorize.gameObject.activeSelf);
 	}
 
 	// Skills: the skill panel raises the chosen skill one level for gold and the level's material;
@@ -261,7 +275,7 @@ public class HeroesJobsTests : IDisposable
 	}
 
 	// Nation skills: the first skill, tapped by a user of its level, is learned for cash, then
-	// raised a level for gold with the raise button.
+	// raised a level for gold with the raise button; the back closes the window.
 	[Fact]
 	public void NationSkillIsLearnedThenRaised()
 	{
@@ -281,6 +295,9 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(9991, Root.Instance.UserInfo.Gold);
 		Assert.Equal("9991", GameObject.Find("TopMenu/Gold/labelGoldValue").GetComponent<UILabel>().text);
 		Assert.Equal(new[] { 2, 0, 0, 0, 0, 0, 0, 0 }, u.NationSkillLevels);
+
+		nation.transform.Find("btnBack").SendMessage("OnClick");
+		Assert.False(nation.gameObject.activeSelf);
 	}
 
 	// The hero list, as the heroes button opens it: the heroes of the shown deck first, in slot
@@ -343,7 +360,7 @@ public class HeroesJobsTests : IDisposable
 	}
 
 	// Selling: the sell screen totals the picked heroes and the server pays their price by grade;
-	// the heroes leave the list.
+	// the heroes leave the list. The back goes back to the formation.
 	[Fact]
 	public void SellPaysForThePickedHeroes()
 	{
@@ -360,6 +377,10 @@ public class HeroesJobsTests : IDisposable
 		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(extra.Key));
 		Assert.Equal(10050, Root.Instance.UserInfo.Gold);
 		Assert.Equal(u.Gold, Root.Instance.UserInfo.Gold);
+
+		unit.transform.Find("btnBack").SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		Assert.Equal("Formation", unit.uiState.GetActive().name);
 	}
 
 	/// <summary>The hero page on the deck's leader, opened by the lobby's inventory button, on the tab tapped.</summary>
@@ -578,7 +599,7 @@ public class HeroesJobsTests : IDisposable
 	}
 
 	// Jewels: a ruby goes into the worn sword's first socket once confirmed, and comes out again
-	// for gold.
+	// for gold; the back closes the window.
 	[Fact]
 	public void JewelSocketsIntoTheSwordAndComesOut()
 	{
@@ -603,6 +624,9 @@ public class HeroesJobsTests : IDisposable
 		Assert.Null(sword.GetJewel(0));
 		Assert.Equal(9900, Root.Instance.UserInfo.Gold);
 		Assert.Equal(new uint[] { 0, 0 }, u.Worn[0].Sockets);
+
+		jewel.transform.Find("btnBack").SendMessage("OnClick");
+		Assert.False(jewel.gameObject.activeSelf);
 	}
 
 	// Formation: a hero picked in the list joins the shown deck in the slot tapped (a cancel first

@@ -264,7 +264,8 @@ public class MiscJobsTests : IDisposable
 	}
 
 	// The options, opened by the lobby's button, show the sign-in's user number; the music and
-	// effects sliders set the music's and the effects' volume; the language chosen is asked to
+	// effects sliders set the music's and the effects' volume, which the options' back (nothing
+	// confirmed) gives back as it closes them; the language chosen is asked to
 	// confirm, kept in the settings file, and the game goes back to the intro, which loads that
 	// language's text and logs in with it.
 	[Fact]
@@ -278,6 +279,11 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal(0.5f, Root.Instance.transform.Find("BGM/Lobby").GetComponent<AudioSource>().volume);
 		option.GetControlComponent<UISlider>("SliderFX").sliderValue = 0.25f;
 		Assert.Equal(0.25f, Root.Instance.transform.Find("FX").GetComponent<AudioSource>().volume);
+		option.transform.Find("btnBack").SendMessage("OnClick");
+		Assert.False(option.gameObject.activeSelf);
+		Assert.Equal(1f, Root.Instance.transform.Find("BGM/Lobby").GetComponent<AudioSource>().volume);
+		Assert.Equal(1f, Root.Instance.transform.Find("FX").GetComponent<AudioSource>().volume);
+		GameObject.Find("LobbyMain/btnOption").SendMessage("OnClick");
 		Assert.Equal(host.Server.Accounts.All()[0].AccountKey.ToString(), option.labelLoginID.text);
 		option.GetControlGameObject("btnSelectLanguage").SendMessage("OnClick");
 		EngineLoop.RunFrames(1);

@@ -200,7 +200,7 @@ public class PvpJobsTests : IDisposable
 	// Arena: the arena's battle button opens the wait screen, whose paid refresh matches the other
 	// account nearest in points; the challenge loads the arena,
 	// the user's two heroes beat the rival's lone hero, and the points and rank the server gives
-	// are the ones the arena and its result show.
+	// are the ones the arena and its result show; the result's exit goes back to the lobby's arena.
 	[Fact]
 	public void ArenaFightAgainstAnotherAccountIsWonAndThePointsFollow()
 	{
@@ -236,6 +236,10 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(4, arena.myUserInfo.rankingInList);
 		Assert.Equal(9, me.PStamina);
 		Assert.EndsWith("> 4(-)", UIWindowManager.Instance.GetUIWindowComponent<UIArenaMain>("ArenaMain").uiResultInfo[0].labelRankingValue.text);
+
+		GameObject.Find("ArenaMain/State/Victory/btnExit").SendMessage("OnClick");
+		Assert.True(host.RunToLobby(600));
+		Assert.True(UIWindowManager.Instance.IsShow("Arena"));
 	}
 
 	// Multi raid: the master's room (the raid selection's multi easy level) opens on the battle
@@ -320,7 +324,7 @@ public class PvpJobsTests : IDisposable
 	// (the first's new hero picked in the hero picker) enter it at the last place; the targets are the
 	// places above; the challenge enters against the weakest of them, the offense picked there wins the
 	// first two rounds in the tournament scene, and the user takes the target's place as the server
-	// swapped them.
+	// swapped them. The result's tournament button goes back to the window, whose back closes it.
 	[Fact]
 	public void HeroTournamentChallengeWinsTwoRoundsAndTakesTheTargetsPlace()
 	{
@@ -398,12 +402,20 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(target.nickName, UIWindowManager.Instance.GetUIWindowComponent<UITournamentMain>("TournamentMain").uiReadyTournamentInfo[1].labelUserNickName.text);
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("TournamentResult"), 30 * 10));
 		Assert.Equal("Win", UIWindowManager.Instance.GetUIWindowComponent<UITournamentResult>("TournamentResult").resultState.GetActive().name);
+
+		GameObject.Find("TournamentResult/btnTournament").SendMessage("OnClick");
+		Assert.True(host.RunToLobby(600));
+		window = UIWindowManager.Instance.GetUIWindowComponent<UIHeroTournament>("HeroTournament");
+		Assert.True(window.gameObject.activeSelf);
+		Tap(window.transform.Find("btnBack"));
+		Assert.False(window.gameObject.activeSelf);
 	}
 
 	// Treasure island: the lobby's first look matches the island's fights, weakest deck first;
 	// the first fight's target popup readies it, the deck pick takes the user's hero of level 21
 	// and up, which beats the enemy in the treasure scene; the server moves the user on to the
-	// chest, and the beaten enemy and the deck's wounds come back as the fight left them.
+	// chest, and the beaten enemy and the deck's wounds come back as the fight left them. The
+	// island's back sends the deck's state and closes it.
 	[Fact]
 	public void TreasureIslandFirstFightIsWonAndTheIslandMovesOn()
 	{
@@ -444,6 +456,11 @@ public class PvpJobsTests : IDisposable
 		Assert.True(window.RewardPopup.activeSelf);
 		Assert.Equal("500", window.RewardPopup.transform.Find("labelGoldValue").GetComponent<UILabel>().text);
 		Assert.Equal("1", window.RewardPopup.transform.Find("labelSkullRingValue").GetComponent<UILabel>().text);
+
+		Tap(window.RewardPopup.transform.Find("btnConfirm"));
+		Tap(window.transform.Find("btnBack"));
+		Assert.Contains("TreasureIslandService.updateMyCharacterInfos", server.Calls);
+		Assert.False(window.gameObject.activeSelf);
 	}
 
 	// Single raid: the lobby's raid button, single mode and the cyclops' easy level open it; the hero
@@ -454,7 +471,12 @@ public class PvpJobsTests : IDisposable
 	public void SingleRaidIsClearedAndTheChosenChestIsGiven()
 	{
 		User me = LogIn("pvp-raider", u => { u.LastDungeonID = 800021; u.Characters.ForEach(c => c.Exp = 1500); });
-		UISingleRaid window = RaidLevel("Single").uiSingleRaid;
+		UISelectRaid select = RaidLevel("Single");
+		UISingleRaid window = select.uiSingleRaid;
+		// Its back leaves it for the levels, whose level opens it again.
+		Tap(window.transform.Find("btnBack"));
+		Assert.False(window.gameObject.activeSelf);
+		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
 		// The first party picked, both heroes picked in the hero picker.
 		Tap(window.transform.Find("Party0"));
 		Tap(window.transform.Find("btnFormation"));
@@ -540,13 +562,29 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(10, me.PStamina);
 	}
 
-	// A single raid level whose entries are all used today says so and opens nothing.
+	// A single raid level whose entries are all used today says so and opens nothing. The
+	// selection's back goes to the modes; the multi raid's room opened from there is left by its
+	// back (the battle manager puts the user out), and the selection's back closes it.
 	[Fact]
 	public void RaidSelectionKeepsAUsedUpSingleRaidClosed()
 	{
 		LogIn("pvp-used-up", u => { u.LastDungeonID = 800021; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
-		Assert.False(RaidLevel("Single").uiSingleRaid.gameObject.activeSelf);
-		Assert.True(Root.Instance.CommonUIManager.GetUI("MessageBox").activeSelf);
+		UISelectRaid select = RaidLevel("Single");
+		Assert.False(select.uiSingleRaid.gameObject.activeSelf);
+		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
+		Assert.True(box.activeSelf);
+
+		Tap(box.transform.Find("oneButton"));
+		Tap(select.transform.Find("btnBack"));
+		Assert.Equal("SelectMode", select.state.GetActive().name);
+		Tap(select.transform.Find("State/SelectMode/btnSelectMulti"));
+		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
+		Assert.True(EngineLoop.RunUntil(() => select.uiRaid.CurrentState == UIRaid.State.READY, 600));
+		select.uiRaid.transform.Find("btnBack").SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => !select.uiRaid.gameObject.activeSelf, 600));
+		Tap(select.transform.Find("btnBack"));
+		Tap(select.transform.Find("btnBack"));
+		Assert.False(select.gameObject.activeSelf);
 	}
 
 	// Arena rewards: the arena's reward button shows them; the season tab lists the titles from
