@@ -444,6 +444,12 @@ public class PvpJobsTests : IDisposable
 		Assert.True(window.RewardPopup.activeSelf);
 		Assert.Equal("500", window.RewardPopup.transform.Find("labelGoldValue").GetComponent<UILabel>().text);
 		Assert.Equal("1", window.RewardPopup.transform.Find("labelSkullRingValue").GetComponent<UILabel>().text);
+		// The island's shop button opens the special shop as the treasure shop, its goods from the server.
+		Tap(window.transform.Find("btnTreasureShop"));
+		UISpecialShop shop = UIWindowManager.Instance.GetUIWindowComponent<UISpecialShop>("SpecialShop");
+		Assert.True(shop.gameObject.activeSelf);
+		Assert.Equal("Treasure", shop.stateType[1].GetActive().name);
+		Assert.Equal(me.SpecialShops[(int)ESpecialShopType.Treasure].Goods.Count, shop.listShopItem.GetItemCount());
 	}
 
 	// Single raid: the lobby's raid button, single mode and the cyclops' easy level open it; the hero
@@ -479,13 +485,17 @@ public class PvpJobsTests : IDisposable
 		UISelectRewardRaid choice = UIWindowManager.Instance.GetUIWindowComponent<UISelectRewardRaid>("SelectRewardRaid");
 		choice.rewards[1].SendMessage("OnClick");
 		Assert.Equal((int)me.Key, choice.rewards[1].SelectedUserKey);
-		int exp = me.Exp;
+		// The extra chest bought for the account's cash.
+		choice.btnBuyExtraReward.SendMessage("OnClick");
+		Assert.False(choice.btnBuyExtraReward.activeSelf);
+		int exp = me.Exp, cash = me.Cash;
 		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("RaidService.finishRaid") && NetworkManager.Instance.IsEmptyRequest(), 30 * 8));
 		Assert.Equal(exp + 20, me.Exp);
 		Assert.Equal(me.Exp, Root.Instance.UserInfo.Exp);
-		string[] chest = me.Stacks.Where(st => st.Count > 0).Select(st => st.ID + "," + st.Count).ToArray();
-		Assert.Single(chest);
-		Assert.Equal(uint.Parse(chest[0].Split(',')[0]), choice.rewards[1].chestState.GetActive().GetComponentInChildren<UIItemFrame>().GetID());
+		Assert.Equal(cash - 50, me.Cash);
+		Assert.Equal(me.Cash, Root.Instance.UserInfo.Cash);
+		uint[] chests = { choice.rewards[1].chestState.GetActive().GetComponentInChildren<UIItemFrame>().GetID(), choice.extraChestState.GetActive().GetComponentInChildren<UIItemFrame>().GetID() };
+		Assert.Equal(chests.Distinct().OrderBy(id => id), me.Stacks.Where(st => st.Count > 0).Select(st => st.ID).OrderBy(id => id));
 	}
 
 	// Arena ranking: the lobby's arena button opens the arena and its rank button the weekly
