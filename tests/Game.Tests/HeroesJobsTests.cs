@@ -216,6 +216,19 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(EGrade.C, result.GetGrade());
 		Assert.Same(result, Root.Instance.UserInfo.GetCharInfoByKey(result.Key));
 		Assert.Equal(9500, Root.Instance.UserInfo.Gold);
+
+		// The result popup offers to draw the new hero again, for its grade's cash price.
+		Transform recombine = unit.uiResultPopup.btnRecombine.transform;
+		Assert.True(EngineLoop.RunUntil(() => recombine.gameObject.activeInHierarchy, 30 * 5));
+		Assert.Equal("10", recombine.Find("labelCashValue").GetComponent<UILabel>().text);
+		Assert.Equal("100", recombine.Find("labelRemainCashValue").GetComponent<UILabel>().text);
+		recombine.SendMessage("OnClick");
+		Yes();
+		RunUntilIdle();
+		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(result.Key));
+		Assert.Equal(EGrade.C, unit.SelectedCharacterInfo.GetGrade());
+		Assert.Equal(90, Root.Instance.UserInfo.Cash);
+		Assert.Equal(90, account.User.Cash);
 	}
 
 	// Memorize combine: three hero memories of one tier make the memory the upgrade asks for.

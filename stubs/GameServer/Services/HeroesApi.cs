@@ -239,6 +239,7 @@ namespace GameServerStandIn
 			Add("CharacterService.upgradeCharacter", UpgradeCharacter);
 			Add("CharacterService.openEquipmentSlot", OpenEquipmentSlot);
 			Add("CharacterService.combineCharacter", CombineCharacter);
+			Add("CharacterService.reCombineCharacter", ReCombineCharacter);
 			Add("CharacterService.sellCharacter", SellCharacter);
 			Add("CharacterService.upgradeCharacterSkillLevel", UpgradeCharacterSkillLevel);
 			Add("CharacterService.resetCharacterSkillLevel", ResetCharacterSkillLevel);
@@ -488,6 +489,27 @@ namespace GameServerStandIn
 			u.Characters.Remove(target);
 			u.Characters.Remove(material);
 			return Reply("gold", u.Gold, "combineCharacterID", result.ID, "combineCharacterKey", result.Key);
+		}
+
+		// UIResultPopup.OnMessageBoxCallback_ReCombineCharacter: characterKey, characterID. The hero
+		// a combine gave is drawn again among the heroes of its grade, for
+		// reCombineCharacterByGrade[grade - 1] cash.
+		private Dictionary<string, object> ReCombineCharacter(Call c)
+		{
+			User u = c.Account.User;
+			Character ch = u.Hero(uint.Parse(c.Arg(0)));
+			if (ch == null || ch.ID != uint.Parse(c.Arg(1)) || u.InDeck(ch.Key))
+				return Error(ERROR_GAME_CHARACTER_ADD, "not recombinable");
+			int grade = Grade(ch);
+			List<Tables.Record> results = tables.Table("DataActor").Values.Where(a => a.Num("GRADE") == grade && a.Num("ID") <= 199990).ToList();
+			int price = HeroesExtraInt("prices", "reCombineCharacterByGrade", Math.Max(grade - 1, 0));
+			if (u.Cash < price)
+				return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
+
+			u.Cash -= price;
+			Character result = u.AddHero((uint)results[heroesRandom.Next(results.Count)].Num("ID"));
+			u.Characters.Remove(ch);
+			return Reply("cash", u.Cash, "combineCharacterID", result.ID, "combineCharacterKey", result.Key);
 		}
 
 		// UIUnitSell.OnClickSell: "key,key,...". Each character sells for sellCharacter[grade].
