@@ -353,6 +353,18 @@ public class HeroesJobsTests : IDisposable
 		board.Find("Posting/btnPosting").SendMessage("OnClick");
 		RunUntilIdle();
 		Assert.Equal("Strong", board.GetComponentInChildren<UITable>().transform.GetChild(0).Find("labelDesc").GetComponent<UILabel>().text);
+
+		// The item tab lists each weapon line once, at its top grade; a tapped one shows its page and
+		// what upgrades into it.
+		book.bookTab[1].SendMessage("OnClick");
+		Assert.Equal("Item", book.uiState.GetActive().name);
+		line = book.uiEquipment.panelList.lineList.Find(l => l.idx == 1);
+		UIItemFrame[] items = Array.ConvertAll(line.go, go => go.GetComponent<UIBookItem>().frameEquipment);
+		Assert.Equal(new[] { "400049", "400002", "400001" }, Array.ConvertAll(items, f => f.name));
+		items[1].SendMessage("OnClick");
+		Assert.Equal(400002u, book.uiEquipment.targetID);
+		Assert.Contains(DataEquipment.GetByID(400002).GetNAME(), book.uiEquipment.detailItem.labelName.text);
+		Assert.Equal("400001", book.uiEquipment.upgradeMaterial[0].name);
 	}
 
 	// Selling: the sell screen totals the picked heroes and the server pays their price by grade;
