@@ -497,6 +497,14 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
 		Assert.Null(Root.Instance.UserInfo.GetMaterialItemByID(2200001));
 		Assert.Equal(100, u.Worn[0].EnchantExp);
+		// The result plays by itself: the three materials' effect, the spent materials taken off the
+		// panel, the exp bar counted up to the new enchant, the effect off again.
+		UIEquipEnchantResult result = enchant.uiEnchantResult;
+		GameObject effect = result.sequence.transform.Find("03").gameObject;
+		Assert.True(effect.activeSelf);
+		Assert.Equal("0", enchant.labelGold.text);
+		Assert.True(EngineLoop.RunUntil(() => !effect.activeSelf && !result.goSuccessType.activeSelf, 30 * 3));
+		Assert.Equal(sword.EnchantCountToString, result.exp[1].labelCount.text);
 	}
 
 	// Equipment upgrade: the fully enchanted sword becomes its next level for gold and its upgrade
@@ -516,6 +524,12 @@ public class HeroesJobsTests : IDisposable
 
 		upgrade.btnUpgrade.SendMessage("OnClick");
 		RunUntilIdle();
+		// The upgrade's effect (its one material's) plays until the skip box's tap; the result shows the new sword.
+		Assert.True(upgrade.sequence.transform.Find("02").gameObject.activeSelf);
+		upgrade.skipBox.SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		Assert.False(upgrade.skipBox.activeSelf);
+		Assert.Equal(400002u, upgrade.uiUpgradeResult.detailInfo.itemFrame.GetID());
 
 		Assert.Equal(400002u, sword.id);
 		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemCountByID(2200001));
