@@ -56,6 +56,11 @@ namespace GamePlayer
 			using (ZipArchive zip = ZipFile.Open(package, ZipArchiveMode.Update))
 				zip.CreateEntryFromFile(typeof(Root).Assembly.Location, Path.GetFileName(typeof(Root).Assembly.Location));
 
+			// The battle simulator, an editor scene, runs in the editor's project: it lists the battle
+			// grounds of the project's folder as its stages.
+			if (scene == Program.SimulatorScene)
+				CopyDirectory(Path.Combine(AppContext.BaseDirectory, "Project"), host.WorkDirectory);
+
 			host.saved = new object[] { Application.platform, Application.dataPath, Application.persistentDataPath };
 			// A phone: the game signs in through the publisher's SDK only on a mobile platform.
 			Application.platform = RuntimePlatform.Android;

@@ -41,17 +41,20 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// The player's taps on the battle simulator's screen for a versus: a new group and the
-		/// first hero of the heroes' list in it, a second group with the second hero, then the
-		/// battle page (its default options) and start.
+		/// The player's taps on the battle simulator's screen for a versus: two new groups, then each
+		/// group's add member button and a hero of the heroes' list (the first hero into the first
+		/// group, the second into the second), then the battle page (its default options) and start.
 		/// </summary>
 		public static void TapSimulatorVersus(UISimulator ui)
 		{
 			UICharacterFrameLow[] heroes = ui.panelCharacterList.GetComponentsInChildren<UICharacterFrameLow>();
-			for (int i = 0; i < 2; i++)
+			ui.GetControlGameObject("btnNewGroup").SendMessage("OnClick");
+			ui.GetControlGameObject("btnNewGroup").SendMessage("OnClick");
+			int i = 0;
+			foreach (string group in ui.dicGroups.Keys)
 			{
-				ui.GetControlGameObject("btnNewGroup").SendMessage("OnClick");
-				heroes[i].SendMessage("OnClick");
+				ui.panelGroups.transform.Find("Grid/" + group + "/Menu/btnAddMember").SendMessage("OnClick");
+				heroes[i++].SendMessage("OnClick");
 			}
 			ui.GetControlGameObject("btnBattle").SendMessage("OnClick");
 			ui.GetControlGameObject("btnStartSimulate").SendMessage("OnClick");

@@ -428,10 +428,10 @@ public class MiscJobsTests : IDisposable
 
 
 	// The battle simulator, started as the Player starts it (its own scene): it loads the server's
-	// config, data and values by itself; the player's taps make two one-hero groups and start,
+	// config, data and values by itself; the player's taps make two groups, add a hero to each and start,
 	// which plays the groups against each other in the wave battle scene; the versus adds its
 	// testers' records to the group totals, counts the winner and saves both groups' files, and
-	// the result board shows it.
+	// the boards show it, a frame a member.
 	[Fact]
 	public void SimulatorPlaysAVersusAndSavesTheGroupsRecords()
 	{
@@ -451,6 +451,9 @@ public class MiscJobsTests : IDisposable
 			simulator.Group away = ui.dicGroups.Values.OrderBy(g => g.key).Last();
 			Assert.Equal(100017u, home.list[0].info.ID);
 			Assert.Equal(100009u, away.list[0].info.ID);
+			// The versus board shows a frame a member.
+			Assert.True(EngineLoop.RunUntil(() => ui.uiBattleState.GetActive() != null && ui.uiBattleState.GetActive().name == "Versus", 30 * 10));
+			Assert.Equal(new[] { home.list[0].info.Key.ToString() }, ui.transform.Find("BattleState/Versus/Home/Grid").GetComponentsInChildren<ActiveSkillItem>().Select(f => f.name));
 			Assert.True(EngineLoop.RunUntil(() => home.battleCount > 0, 30 * 120));
 
 			Assert.Equal(1u, away.battleCount);
@@ -467,7 +470,34 @@ public class MiscJobsTests : IDisposable
 
 			Assert.True(EngineLoop.RunUntil(() => ui.uiBattleState.GetActive() != null && ui.uiBattleState.GetActive().name == "Result", 30 * 10));
 			Assert.Equal(home.winCount > 0 ? "W" : "L", ui.uiBattleState.GetActive().transform.Find("Home/labelResult").GetComponent<UILabel>().text);
+			Assert.Single(ui.uiBattleState.GetActive().transform.Find("Away/Grid").GetComponentsInChildren<UICharacterFrameLow>());
 			Assert.True(EngineLoop.RunUntil(() => ui.uiMainState.GetActive().name == "Simulator", 30 * 30));
+
+			// The first group's buttons: a hero added to it, its page (record, members), renamed and
+			// saved; the second deleted once confirmed; the battle page's match count and stage list.
+			Action<string> tap = path => { ui.transform.Find(path).SendMessage("OnClick"); EngineLoop.RunFrames(2); };
+			tap("Groups/Grid/" + home.key + "/Menu/btnAddMember");
+			ui.panelCharacterList.GetComponentsInChildren<UICharacterFrameLow>()[2].SendMessage("OnClick");
+			Assert.Equal(2, home.list.Count);
+			tap("Groups/Grid/" + home.key + "/Menu/btnDetail");
+			Transform page = ui.uiSimulatorState.GetActive().transform;
+			Assert.Equal(home.key, ui.labelGroupNickName.text);
+			Assert.EndsWith(" " + home.battleCount, page.Find("labelRecord").GetComponent<UILabel>().text);
+			Assert.Equal(2, page.Find("Members").GetComponentsInChildren<UICharacterFrameLow>().Length);
+			ui.labelGroupNickName.SendMessage("OnSelect", true);
+			ui.labelGroupNickName.SendMessage("OnInput", "Knights\n");
+			tap("SimulatorState/Group/btnSaveGroup");
+			reloaded.LoadFromHashTable(LitJson.JsonMapper.ToObject<Hashtable>(File.ReadAllText(Path.Combine(host.WorkDirectory, "Simulator", "Save", "Knights.txt"))));
+			Assert.Equal(2, reloaded.list.Count);
+			tap("Groups/Grid/" + away.key + "/Menu/btnDeleteGroup");
+			tap("MessageBox/twoButton2");
+			Assert.Equal(new[] { "Knights" }, ui.dicGroups.Keys);
+			tap("MainState/Simulator/btnBattle");
+			tap("SimulatorState/Battle/MatchCount/btnUp_MatchCount");
+			Assert.Equal("2", ui.transform.Find("SimulatorState/Battle/MatchCount/labelCount").GetComponent<UILabel>().text);
+			tap("SimulatorState/Battle/btnShowStageList");
+			tap("SimulatorState/Battle/Stage/List/Grid/BattleGround_Forest.prefab");
+			Assert.Equal("BattleGround_Forest", ui.labelStageName.text);
 		}
 		finally
 		{
