@@ -226,6 +226,19 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(EGrade.C, result.GetGrade());
 		Assert.Same(result, Root.Instance.UserInfo.GetCharInfoByKey(result.Key));
 		Assert.Equal(9500, Root.Instance.UserInfo.Gold);
+
+		// The result popup offers to draw the new hero again, for its grade's cash price.
+		Transform recombine = unit.uiResultPopup.btnRecombine.transform;
+		Assert.True(EngineLoop.RunUntil(() => recombine.gameObject.activeInHierarchy, 30 * 5));
+		Assert.Equal("10", recombine.Find("labelCashValue").GetComponent<UILabel>().text);
+		Assert.Equal("100", recombine.Find("labelRemainCashValue").GetComponent<UILabel>().text);
+		recombine.SendMessage("OnClick");
+		Yes();
+		RunUntilIdle();
+		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(result.Key));
+		Assert.Equal(EGrade.C, unit.SelectedCharacterInfo.GetGrade());
+		Assert.Equal(90, Root.Instance.UserInfo.Cash);
+		Assert.Equal(90, account.User.Cash);
 	}
 
 	// Memorize combine: three hero memories of one tier make the memory the upgrade asks for; the
@@ -357,6 +370,18 @@ public class HeroesJobsTests : IDisposable
 		board.Find("Posting/btnPosting").SendMessage("OnClick");
 		RunUntilIdle();
 		Assert.Equal("Strong", board.GetComponentInChildren<UITable>().transform.GetChild(0).Find("labelDesc").GetComponent<UILabel>().text);
+
+		// The item tab lists each weapon line once, at its top grade; a tapped one shows its page and
+		// what upgrades into it.
+		book.bookTab[1].SendMessage("OnClick");
+		Assert.Equal("Item", book.uiState.GetActive().name);
+		line = book.uiEquipment.panelList.lineList.Find(l => l.idx == 1);
+		UIItemFrame[] items = Array.ConvertAll(line.go, go => go.GetComponent<UIBookItem>().frameEquipment);
+		Assert.Equal(new[] { "400049", "400002", "400001" }, Array.ConvertAll(items, f => f.name));
+		items[1].SendMessage("OnClick");
+		Assert.Equal(400002u, book.uiEquipment.targetID);
+		Assert.Contains(DataEquipment.GetByID(400002).GetNAME(), book.uiEquipment.detailItem.labelName.text);
+		Assert.Equal("400001", book.uiEquipment.upgradeMaterial[0].name);
 	}
 
 	// Selling: the sell screen totals the picked heroes and the server pays their price by grade;
@@ -493,6 +518,14 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
 		Assert.Null(Root.Instance.UserInfo.GetMaterialItemByID(2200001));
 		Assert.Equal(100, u.Worn[0].EnchantExp);
+		// The result plays by itself: the three materials' effect, the spent materials taken off the
+		// panel, the exp bar counted up to the new enchant, the effect off again.
+		UIEquipEnchantResult result = enchant.uiEnchantResult;
+		GameObject effect = result.sequence.transform.Find("03").gameObject;
+		Assert.True(effect.activeSelf);
+		Assert.Equal("0", enchant.labelGold.text);
+		Assert.True(EngineLoop.RunUntil(() => !effect.activeSelf && !result.goSuccessType.activeSelf, 30 * 3));
+		Assert.Equal(sword.EnchantCountToString, result.exp[1].labelCount.text);
 	}
 
 	// Equipment upgrade: the fully enchanted sword becomes its next level for gold and its upgrade
@@ -512,6 +545,12 @@ public class HeroesJobsTests : IDisposable
 
 		upgrade.btnUpgrade.SendMessage("OnClick");
 		RunUntilIdle();
+		// The upgrade's effect (its one material's) plays until the skip box's tap; the result shows the new sword.
+		Assert.True(upgrade.sequence.transform.Find("02").gameObject.activeSelf);
+		upgrade.skipBox.SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		Assert.False(upgrade.skipBox.activeSelf);
+		Assert.Equal(400002u, upgrade.uiUpgradeResult.detailInfo.itemFrame.GetID());
 
 		Assert.Equal(400002u, sword.id);
 		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemCountByID(2200001));
