@@ -655,6 +655,11 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(hotTimeDungeon.isValid);
 		Assert.Equal(new uint[] { 840003 }, hotTimeDungeon.dungeons.ConvertAll(d => d.GetID()).ToArray());
 		Assert.Equal(2, hotTimeDungeon.remainCount);
+		// The lobby shows the running gold buff with its time left, not the one over.
+		Transform buffs = GameObject.Find("LobbyMain/Buff").transform;
+		Assert.True(EngineLoop.RunUntil(() => buffs.Find("BuffDungeonGold").gameObject.activeSelf, 300));
+		Assert.Equal(HotTime.GetRemainTimeToString(ECompletionType.BuffDungeonGold, 0), buffs.Find("BuffDungeonGold/labelTime").GetComponent<UILabel>().text);
+		Assert.False(buffs.Find("BuffDungeonUserExp").gameObject.activeSelf);
 
 		// The event screen enters the hot-time dungeon with the event's key (through the ally
 		// screen, automatic play being open under the buff).

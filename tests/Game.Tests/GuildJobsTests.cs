@@ -152,6 +152,12 @@ public class GuildJobsTests : IDisposable
 		Settle();
 	}
 
+	/// <summary>The text a label of the guild window shows.</summary>
+	static string Label(GameObject parent, string path)
+	{
+		return Part(parent, path).GetComponent<UILabel>().text;
+	}
+
 	/// <summary>A part of the guild window (see the lobby scene).</summary>
 	static GameObject Part(GameObject parent, string path)
 	{
@@ -178,13 +184,35 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(masterKey, (uint)Get(MyGuild, "masterKey"));
 		Assert.True((bool)Get(GuildType, "isMaster"));
 
+		string masterName = Root.Instance.UserInfo.Nickname;
+
 		Login("member");
 		IList found = (IList)DataRef((int)GuildDef.View.Office, (int)GuildDef.OfficeTab.Search, typeof(List<>).MakeGenericType(GuildType));
 		Assert.Equal("Knights", (string)Get(found.Cast<object>().Single(), "name"));
+		// The office's search box, submitted, asks the server for the guild of that name.
+		GameObject search = Part(ui.uiOfficeTabState.gameObject, "Search/Title/imgEditbox");
+		search.SendMessage("OnSelect", true);
+		search.SendMessage("OnInput", "Knights\n");
+		Settle();
+		Assert.Contains("GuildService.findGuildByName", server.Calls);
+		Assert.Equal("Knights", Label(ui.uiOfficeTabState.gameObject, "Search/List/Grid/" + guildKey + "/labelName"));
 		Request(guildKey);
 		Assert.Equal(GuildDef.View.Main, ui.CurrentView);
 		Assert.Equal(new[] { masterKey, Root.Instance.UserInfo.Key }.OrderBy(k => k), MemberKeys(MyGuild).OrderBy(k => k));
 		Assert.False((bool)Get(GuildType, "isMaster"));
+
+		// The lobby tab shows the guild; the member tab's rows the members, the master's titled.
+		GameObject lobby = ui.uiMainTabState.GetActive();
+		Assert.Equal("Knights", Label(lobby, "Main/NickName/labelTitle"));
+		Assert.Equal(string.Format(Localization.Localize("UI_LABEL_GUILD_MAIN_LOBBY_CHIEF_TITLE"), masterName), Label(lobby, "Main/Info/labelChief"));
+		Assert.Equal(string.Format(Localization.Localize("UI_LABEL_GUILD_MANAGE_MEMBER_COUNT"), "2/20"), Label(lobby, "Main/Info/labelMembers"));
+		Assert.Equal("Lv.1", Label(lobby, "Main/Info/Exp/labelLevel"));
+		Tap("View/Main/Tab/btnTabMember");
+		GameObject masterRow = Part(ui.uiMainTabState.gameObject, "Member/List/Grid/" + masterKey);
+		Assert.Equal("Lv.1 " + masterName, Label(masterRow, "labelName"));
+		Assert.Equal(Localization.Localize("UI_LABEL_GUILD_CHIEF_TITLE"), Label(masterRow, "Chief/labelName"));
+		Assert.True(Part(masterRow, "Chief/Ribbon").activeSelf);
+		Assert.False(Part(ui.uiMainTabState.gameObject, "Member/List/Grid/" + Root.Instance.UserInfo.Key + "/Chief").activeSelf);
 
 		// Leaving: the leave button and the yes of its warning.
 		Tap("View/Main/Menu/btnOut");
@@ -236,7 +264,11 @@ public class GuildJobsTests : IDisposable
 
 		Login("applicant");
 		Assert.True((bool)Get(GuildType, "isSubMaster"));
+		Assert.Equal(string.Format(Localization.Localize("UI_LABEL_GUILD_MAIN_LOBBY_SUBCHIEF_TITLE"), Root.Instance.UserInfo.Nickname), Label(ui.uiMainTabState.GetActive(), "Main/Info/labelSubChief"));
 		Tap("View/Main/Menu/btnManage");
+		GameObject own = ManageRow("Member", applicantKey);
+		Assert.Equal(Localization.Localize("UI_LABEL_GUILD_SUBCHIEF_TITLE"), Label(own, "Chief/labelName"));
+		Assert.False(Part(own, "Chief/Ribbon").activeSelf);
 		Assert.False(Part(ManageRow("Member", masterKey), "Func/Member/btnKick").activeSelf);
 
 		Login("master");
@@ -373,6 +405,9 @@ public class GuildJobsTests : IDisposable
 		IList top = (IList)DataRef((int)GuildDef.View.Main, (int)GuildDef.RankTab.Top, typeof(List<>).MakeGenericType(GuildType));
 		Assert.Equal(new[] { c, a, b }, top.Cast<object>().Select(g => (uint)Get(g, "key")));
 		Assert.Equal(new[] { 1, 2, 3 }, top.Cast<object>().Select(g => (int)Get(g, "rank")));
+		// The popup's top list shows them so, a row a guild.
+		GameObject list = Part(ui.gameObject, "View/Main/State/Lobby/Popup/Rank/State/Top/List/Grid");
+		Assert.Equal(new[] { "1 C", "2 A", "3 B" }, new[] { c, a, b }.Select(k => Label(list, k + "/labelRank") + " " + Label(list, k + "/labelName").Split(' ')[1]));
 	}
 
 	/// <summary>
