@@ -278,6 +278,9 @@ public class PvpJobsTests : IDisposable
 			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("StartBattle") && NetworkManager.BattleInterface.IsConnectedToBattleServer()));
 			Assert.Equal(stamina - 5, me.Stamina);
 			Assert.Equal(me.Stamina, Root.Instance.UserInfo.Stamina);
+			// Entered, the raid hides the invite notice; no server fault shows.
+			Assert.False(Root.Instance.CommonUIManager.IsShowMessageBox());
+			Assert.False(Root.Instance.CommonUIManager.GetUI("RaidInvite").activeSelf);
 			RaidInfo raidInfo = GameDataManager.Instance.GetRaidInfo();
 			Assert.Equal(RaidInfo.Mode.Multi, raidInfo.mode);
 			Assert.Equal(joiner.ChannelID, raidInfo.channelID);

@@ -319,6 +319,13 @@ public class SocialJobsTests : IDisposable
 		UIMessage note = Root.Instance.CommonUIManager.GetUI("Message").GetComponent<UIMessage>();
 		Assert.Equal("TO. " + friend.Nickname, note.GetLabel("Title").text);
 		note.transform.Find("btnClose").SendMessage("OnClick");
+		// The row's visit button shows the ally's lobby; its back button the user's again.
+		Tap(ally, "btnTabMyAlly", friend.Key, "MyAlly/btnVisitAlly");
+		Assert.True(EngineLoop.RunUntil(() => Root.IsVisitUser && NetworkManager.Instance.IsEmptyRequest(), 300));
+		UILobbyMain visit = UIWindowManager.Instance.GetUIWindowComponent<UILobbyMain>("LobbyVisitUser");
+		Assert.Equal(friend.Nickname, visit.GetLabel("UserNickName").text);
+		visit.transform.Find("btnBackVisitUser").SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("LobbyMain") && NetworkManager.Instance.IsEmptyRequest(), 300));
 
 		Tap(ally, "btnTabMyAlly", friend.Key, "MyAlly/btnDeleteAlly");
 		Yes();
@@ -369,6 +376,16 @@ public class SocialJobsTests : IDisposable
 			Assert.True(RunFrames(() => { other.Update(); return heard.Count > 0; }), "the message did not come");
 			Assert.Equal(string.Join("/", Protocol.ChatMessageType.Normal, Client.Key, Client.ArenaTitle + "|" + Client.Nickname, "hello"), heard[0]);
 			Assert.True(RunFrames(() => chat.channelChatList.GetComponentsInChildren<UILabel>().Any(label => label.text.Contains("hello"))), "the message is not shown");
+			// The other's line is shown too; his name, tapped, asks the server for him and opens his card.
+			other.Sender.SendMessage(friend.User.Key, "0|" + friend.User.Nickname, "hi", Protocol.ChatMessageType.Normal);
+			UILabel name = null;
+			Assert.True(RunFrames(() => { other.Update(); return (name = chat.channelChatList.GetComponentsInChildren<UILabel>().FirstOrDefault(label => label.name == "labelID" && label.text.StartsWith(friend.User.Nickname + " "))) != null; }), "the other's line is not shown");
+			name.SendMessage("OnClick");
+			Answered();
+			UIAllyRequest card = Root.Instance.CommonUIManager.GetUI("AllyRequest").GetComponent<UIAllyRequest>();
+			Assert.True(card.gameObject.activeSelf);
+			Assert.Equal(friend.User.Nickname, card.GetLabel("AllyName").text);
+			card.transform.Find("btnClose").SendMessage("OnClick");
 			chat.transform.Find("Tab/btnGuild").SendMessage("OnClick");
 			Assert.Equal("GuildChatting", chat.uiState.GetActive().name);
 		}
