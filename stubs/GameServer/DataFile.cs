@@ -48,7 +48,8 @@ namespace GameServerStandIn
 			public int Repeat = 1;
 		}
 
-		public static DataFile Build(string dataDirectory)
+		/// <summary>Writes the file from the tables, where $BASE_URL$ names the server's address (the package images').</summary>
+		public static DataFile Build(string dataDirectory, string baseUrl)
 		{
 			DataFile file = new DataFile();
 			Dictionary<string, string> header = ReadPairs(Path.Combine(dataDirectory, "datafile.txt"));
@@ -64,7 +65,7 @@ namespace GameServerStandIn
 			foreach (string table in TableOrder)
 			{
 				string path = Path.Combine(dataDirectory, "tables", table + ".txt");
-				int count = File.Exists(path) ? WriteTable(writer, path) : WriteEmpty(writer);
+				int count = File.Exists(path) ? WriteTable(writer, path, Array.ConvertAll(File.ReadAllLines(path), line => line.Replace("$BASE_URL$", baseUrl))) : WriteEmpty(writer);
 				file.RecordCounts[table] = count;
 			}
 			writer.Flush();

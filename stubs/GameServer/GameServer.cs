@@ -57,9 +57,10 @@ namespace GameServerStandIn
 			GameServer server = new GameServer();
 			server.DataDirectory = dataDirectory ?? FindDataDirectory();
 			server.Accounts = new Accounts();
-			server.DataFile = DataFile.Build(server.DataDirectory);
-			server.Api = new Api(server);
+			// The port first: the data file names the server's address.
 			server.Listen(port);
+			server.DataFile = DataFile.Build(server.DataDirectory, server.BaseUrl);
+			server.Api = new Api(server);
 			return server;
 		}
 

@@ -110,6 +110,23 @@ public class ShopJobsTests
 		Transform row = shop.penalList[(int)UIShop.Tab.Package].GetComponentInChildren<UIGrid>().transform.Find("2600001");
 		Assert.True(Root.Instance.IsShowPackageItem(2600001));
 
+		// The row's buy button opens the package popup; its background come, the item's slot,
+		// tapped and confirmed, asks the server and the store, which answers unpaid: nothing is bought.
+		row.Find("btnBuy").SendMessage("OnClick");
+		Transform popup = Root.Instance.CommonUIManager.GetUI("PackagePopupList").transform.Find("2600001");
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.True(EngineLoop.RunUntil(() => popup.Find("ItemCount/1/Grid/1490011") != null, 300), "the package popup did not load");
+		Assert.Equal(DataPackageShop.GetByID(2600001).GetNAME(), popup.Find("Info/labelTitle").GetComponent<UILabel>().text);
+		int mails = Me.Mails.Count;
+		popup.Find("ItemCount/1/Grid/1490011").SendMessage("OnClick");
+		Box().twoButton2.SendMessage("OnClick");
+		Answered();
+		Assert.Equal("ShopService.checkBuyPackage", host.Server.Calls.Last());
+		Assert.Equal(mails, Me.Mails.Count);
+		Assert.True(Root.Instance.IsShowPackageItem(2600001));
+		popup.Find("Func/btnBack").SendMessage("OnClick");
+		Assert.False(popup.gameObject.activeSelf);
+
 		string receipt = "{\"orderId\":\"" + Guid.NewGuid() + "\",\"productId\":\"package_01\"}";
 		NetworkManager.Instance.Call(r => { }, "ShopService.buyPackage", 1490011u, receipt, "2.99");
 		Answered();
