@@ -107,7 +107,7 @@ public class AdventureJobsTests : IDisposable
 		return events;
 	}
 
-	// Job 6: the stage's enter button with no ally to pick quick-starts the entry: the deck is
+	// Job 6: the stage's enter button, then the ally screen's with no helper picked: the deck is
 	// refreshed, the dungeon entered for its stamina and the wave battle loaded; the battle is
 	// won wave by wave, the result card confirmed and the clear reported; the user comes back to
 	// the lobby with the reward and the next stage open.
@@ -115,7 +115,7 @@ public class AdventureJobsTests : IDisposable
 	public void StageIsEnteredWonAndCleared()
 	{
 		User user = ToLobby(u => u.Characters[1].Exp = 1490);
-		Tap(TapToTheStage(), "btnEnter");
+		EnterTheStage(TapToTheStage());
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.Equal(29, Root.Instance.UserInfo.Stamina);
 		Assert.Equal(29, user.Stamina);
@@ -179,12 +179,11 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(host.RunToLobby(600));
 	}
 
-	// A user with no allies who has reached the second battle area's dungeon map stage taps it on
-	// the select screens and taps enter: the hidden ally screen quick-starts the entry, which
-	// fetches the map and enters.
+	// A user who has reached the second battle area's dungeon map stage taps it on the select
+	// screens and enters with no helper: the ally screen fetches the map and enters.
 	void TapEnterOnTheMapStage()
 	{
-		Tap(TapToTheStage(2, 800007), "btnEnter");
+		EnterTheStage(TapToTheStage(2, 800007));
 	}
 
 	// A dungeon file downloaded before and unchanged on the server is used again: its MD5 is
@@ -269,6 +268,22 @@ public class AdventureJobsTests : IDisposable
 		return stages;
 	}
 
+	// The stage screen's enter button; the ally screen it opens (the game's built-in helpers are
+	// always there to pick) enters with no helper.
+	internal static void EnterTheStage(UISelectDungeonNew stages)
+	{
+		Tap(stages, "btnEnter");
+		EnterWithNoHelper();
+	}
+
+	// The ally screen's enter button once its list is up, no helper picked.
+	internal static void EnterWithNoHelper()
+	{
+		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
+		Assert.True(EngineLoop.RunUntil(() => ally.CurrentState == UISelectAlly.State.Idle && NetworkManager.Instance.IsEmptyRequest(), 300));
+		Tap(ally, "btnEnter");
+	}
+
 	// The player's confirm on a message box, when one is up.
 	static void CloseBox()
 	{
@@ -302,9 +317,9 @@ public class AdventureJobsTests : IDisposable
 	}
 
 	// Job 7's hot time on the adventure: while a dungeon gold buff runs (the chat server's
-	// keep-alive brings it) automatic play is open, so the stage's enter button opens the ally
-	// screen rather than quick-starting; its list comes from the server and its enter button
-	// starts the battle, whose clear pays the gold raised by the buff's rate.
+	// keep-alive brings it) automatic play is open on the ally screen the stage's enter button
+	// opens; its list, from the server, holds the game's built-in helpers (a user with no allies),
+	// and its enter button starts the battle, whose clear pays the gold raised by the buff's rate.
 	[Fact]
 	public void DungeonHotTimeOpensTheAllyScreen()
 	{
@@ -317,7 +332,8 @@ public class AdventureJobsTests : IDisposable
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		Assert.True(ally.gameObject.activeSelf);
 		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("AllyService.getAlliesOnlyAlly") && ally.CurrentState == UISelectAlly.State.Idle, 300));
-		Assert.Equal("0/" + Root.Instance.UserInfo.MaxAllyCount, ally.labelAllyCount.text);
+		Assert.Equal("3/" + Root.Instance.UserInfo.MaxAllyCount, ally.labelAllyCount.text);
+		Assert.Equal("HUMAN_RACHEL01", ally.listAlly.transform.Find("Exos_0").GetComponent<UISelectAllyItem>().labelAllyName.text);
 
 		Tap(ally, "btnEnter");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
@@ -435,7 +451,7 @@ public class AdventureJobsTests : IDisposable
 	public void DailyDungeonCountsItsEntries()
 	{
 		User user = ToLobby(u => u.LastDungeonID = 800011);
-		Tap(TapToTheStage(2, 800011), "btnEnter");
+		EnterTheStage(TapToTheStage(2, 800011));
 		WinTheBattle();
 		ConfirmTheCard();
 		Home();
@@ -497,7 +513,7 @@ public class AdventureJobsTests : IDisposable
 
 		Box().twoButton1.SendMessage("OnClick");
 		Root.Instance.UserInfo.Stamina = 30;
-		Tap(stages, "btnEnter");
+		EnterTheStage(stages);
 		AnswerEntry();
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.Equal("04.Lobby", Application.loadedLevelName);
@@ -522,6 +538,7 @@ public class AdventureJobsTests : IDisposable
 		CloseBox();
 		Root.Instance.UserInfo.DungeonRetry = null;
 		Enter(events);
+		EnterWithNoHelper();
 		AnswerEntry();
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.Equal("04.Lobby", Application.loadedLevelName);
@@ -539,6 +556,7 @@ public class AdventureJobsTests : IDisposable
 		UIDungeonEvent events = OpenEvent(2);
 		Assert.Equal(1, events.CurrentGameDungeonInfo.remainCount);
 		Enter(events);
+		EnterWithNoHelper();
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.Equal(2u, GameDataManager.Instance.GetBattleInfo().eventDungeon.eventKey);
 		WinTheBattle();
@@ -556,6 +574,7 @@ public class AdventureJobsTests : IDisposable
 		CloseBox();
 		GameDataManager.Instance.SettingClearedDungeonIDs(new System.Collections.Hashtable { { "clearedDungeonIDs", new System.Collections.ArrayList() } });
 		Enter(events);
+		EnterWithNoHelper();
 		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.FindAll(c => c == "DungeonService.enterDungeon").Count == 2 && NetworkManager.Instance.IsEmptyRequest(), 300));
 		EngineLoop.RunFrames(10);
 		Assert.True(Box().gameObject.activeSelf);
@@ -569,7 +588,7 @@ public class AdventureJobsTests : IDisposable
 	public void ReplayOfAnEarlierStageKeepsTheFurthestStage()
 	{
 		User user = ToLobby(u => u.LastDungeonID = 800003);
-		Tap(TapToTheStage(), "btnEnter");
+		EnterTheStage(TapToTheStage());
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		WinTheBattle();
 		ConfirmTheCard();
@@ -584,7 +603,7 @@ public class AdventureJobsTests : IDisposable
 	public void LostBattleEndsTheRunWithoutReward()
 	{
 		User user = ToLobby(u => u.LastDungeonID = 800004);
-		Tap(TapToTheStage(1, 800004), "btnEnter");
+		EnterTheStage(TapToTheStage(1, 800004));
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleDefeat"), 30 * 60));
 		Assert.Equal(800004u, user.PlayingDungeonID);
@@ -606,7 +625,7 @@ public class AdventureJobsTests : IDisposable
 	public void LostBattleIsContinuedWithTheAlliesRevived()
 	{
 		User user = ToLobby(u => u.LastDungeonID = 800004);
-		Tap(TapToTheStage(1, 800004), "btnEnter");
+		EnterTheStage(TapToTheStage(1, 800004));
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleDefeat"), 30 * 60));
 

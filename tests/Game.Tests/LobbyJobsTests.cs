@@ -206,7 +206,7 @@ public class LobbyJobsTests : IDisposable
 	{
 		adventure = new AdventureJobsTests();
 		user = adventure.ToLobby();
-		AdventureJobsTests.Tap(AdventureJobsTests.TapToTheStage(), "btnEnter");
+		AdventureJobsTests.EnterTheStage(AdventureJobsTests.TapToTheStage());
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlayWaveBattle", 300));
 		adventure.WinTheBattle();
 		return AdventureJobsTests.PickACard(0);

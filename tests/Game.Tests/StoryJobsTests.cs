@@ -178,7 +178,7 @@ public class StoryJobsTests : IDisposable
 		user.AddItem(400001, 1);
 		user.LastDungeonID = 800004;
 		Assert.True(host.RunToLobby(3000));
-		AdventureJobsTests.Tap(AdventureJobsTests.TapToTheStage(1, 800004), "btnEnter");
+		AdventureJobsTests.EnterTheStage(AdventureJobsTests.TapToTheStage(1, 800004));
 		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "10.PlayWaveBattle", 300));
 		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
 		Assert.True(EngineLoop.RunUntil(() => box.activeSelf, 30 * 60));
