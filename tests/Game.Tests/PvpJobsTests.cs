@@ -549,15 +549,19 @@ public class PvpJobsTests : IDisposable
 		Assert.True(Root.Instance.CommonUIManager.GetUI("MessageBox").activeSelf);
 	}
 
-	// Arena rewards: the arena's reward button shows them; the season tab lists the titles from
+	// Arena rewards: the arena's reward button shows them; the weekly tab lists each title's
+	// package from the highest title down, with its cash; the season tab lists the titles from
 	// the highest down, each with its title's icon.
 	[Fact]
-	public void ArenaRewardsListTheSeasonTitlesFromTheHighest()
+	public void ArenaRewardsListTheWeeklyPackagesAndSeasonTitlesFromTheHighest()
 	{
 		LogIn("pvp-rewarded", u => u.LastDungeonID = 800021);
 		TapTown("btnArena");
 		Transform arena = UIWindowManager.Instance.GetUIWindow("Arena").transform;
 		Tap(arena.Find("btnReward"));
+		UIMailBoxItem[] weekly = arena.Find("Popup/Reward/State/Weekly").GetComponentsInChildren<UIMailBoxItem>();
+		Assert.Equal(new[] { "1300041", "1300042" }, weekly.Take(2).Select(r => r.name));
+		Assert.Equal("150", weekly[0].listRewardItem.transform.Find("0/Cash/labelValue").GetComponent<UILabel>().text);
 		Tap(arena.Find("Popup/Reward/Tab/btnSeasonReward"));
 		UIArenaRewardItem[] rows = arena.Find("Popup/Reward/State/Season").GetComponentsInChildren<UIArenaRewardItem>();
 		Assert.Equal(new[] { "Rank_15", "Rank_14", "Rank_13" }, rows.Take(3).Select(r => r.reward[1].imgIcon.spriteName));
