@@ -505,7 +505,7 @@ public class GuildJobsTests : IDisposable
 	}
 
 	// Raid damage adds up per member against the day's boss and grades the guild; the next day
-	// the master opens the reward dungeon for the time the last day's grade gives.
+	// the master opens the reward dungeon for the time the last day's grade gives, and wins it.
 	[Fact]
 	public void RaidDamageAddsUpAndOpensTheRewardDungeon()
 	{
@@ -535,5 +535,10 @@ public class GuildJobsTests : IDisposable
 		UIDungeonEvent events = UIWindowManager.Instance.GetUIWindowComponent<UIDungeonEvent>("DungeonEvent");
 		Tap("0", events.uiViewState.GetActive().GetComponentInChildren<UIGrid>().gameObject);
 		Assert.Equal(840087u, events.CurrentDungeonID);
+		Tap("btnEnter", events.uiViewState.GetActive());
+		AdventureJobsTests.EnterWithNoHelper();
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("RewardShellGame"), 30 * 60));
+		AdventureJobsTests.PickACard(1).btnConfirms[0].SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
 	}
 }
