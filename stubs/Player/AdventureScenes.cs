@@ -86,7 +86,7 @@ namespace GamePlayer
 		/// Each dungeon description dungeon/NAME.txt of the server's data becomes the dungeon file
 		/// patch/dungeon/NAME.bytes the server serves, written by the game's DungeonData.Save. A
 		/// description names the dungeon, its start block and floors, then its blocks, one a line:
-		/// "block ID TYPE X Y LINKED SHAPE PROP [monster=GROUP] [clear=BLOCK]".
+		/// "block ID TYPE X Y LINKED SHAPE PROP [monster=GROUP] [clear=BLOCK] [companion=ACTOR,MIN,MAX]".
 		/// </summary>
 		private static void WriteDungeonFiles(string dataDirectory)
 		{
@@ -141,6 +141,11 @@ namespace GamePlayer
 					monsters.Add(new DropMonsterGroup { id = setting[1], ratio = 100 });
 				else if (setting[0] == "clear")
 					block.clearTriggerBlockID = int.Parse(setting[1]);
+				else if (setting[0] == "companion")
+				{
+					string[] companion = setting[1].Split(',');
+					block.dropCharacter = new[] { new DropCharacter { id = companion[0], ratio = 100, minLevel = int.Parse(companion[1]), maxLevel = int.Parse(companion[2]) } };
+				}
 			}
 			block.dropMonsterGroup = monsters.ToArray();
 			return block;

@@ -142,8 +142,9 @@ public class AdventureJobsTests : IDisposable
 	}
 
 	// Job 6, the dungeon map: the stage's entry downloads its dungeon file and loads the map; the
-	// party walks the blocks to the monster, wins its battle, which opens the clear block, and the
-	// clear block's prop ends the run with the clear's result.
+	// party walks the blocks, meets a companion on the way to the monster, wins its battle, which
+	// opens the clear block, and the clear block's prop ends the run with the clear's result: the
+	// deck's heroes gain the clear exp and the companion joins the heroes, on both sides.
 	[Fact]
 	public void DungeonMapIsWalkedFoughtAndCleared()
 	{
@@ -162,6 +163,7 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => map.GetBlockByID(2).CurrState == EBlockState.Active, 300));
 		map.GetBlockByID(2).transform.Find("Tile_Stone01/Collision").gameObject.SendMessage("OnClick");
 		Assert.True(EngineLoop.RunUntil(() => map.PlayerActor.CurrentBlock == map.GetBlockByID(2) && !map.PlayerActor.IsExistPathList() && map.GetBlockByID(3).CurrState == EBlockState.Active, 30 * 60));
+		Assert.True(EngineLoop.RunUntil(() => GameDataManager.Instance.GetDungeonInfo().GetCharacterCount() == 1, 300));
 		map.GetBlockByID(3).transform.Find("Tile_Stone01/Collision").gameObject.SendMessage("OnClick");
 		Play play = UnityEngine.Object.FindObjectOfType<Play>();
 		Assert.True(EngineLoop.RunUntil(() => play.GetCurrentState() == Play.EPlayState.Battle, 30 * 60));
@@ -174,6 +176,11 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(22, user.Exp);
 		Assert.Equal(user.Gold, Root.Instance.UserInfo.Gold);
 		Assert.Equal(29, user.Stamina);
+		Assert.Equal(22, user.Characters[0].Exp);
+		Assert.Equal(22, Root.Instance.UserInfo.GetCurrentDeckInfo().GetCharInfo(0).Exp);
+		Character companion = Assert.Single(user.Characters, ch => ch.ID == 100025);
+		Assert.Equal(210, companion.Exp);
+		Assert.Equal(210, Root.Instance.UserInfo.GetCharInfoByKey(companion.Key).Exp);
 
 		Tap(UIWindowManager.Instance.GetUIWindow("DungeonResult"), "btnHome");
 		Assert.True(host.RunToLobby(600));

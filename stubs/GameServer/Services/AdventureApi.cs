@@ -332,6 +332,11 @@ namespace GameServerStandIn
 		// records a cleared event area. The helper summoned gives both users rewards.allyPointWithPlay
 		// ally points, once in times.sendAllyPointWithPlay minutes; the characters reaching their
 		// top level are named once.
+		// Play (the dungeon map, DataDungeon TYPE 4 and 6) sends its own layout: 0, an empty
+		// string, the gold found, "id,level;.." of the companions met, the equipment ids found,
+		// continue count, play time, attack power, 0, ally key, time, check values. Its clear
+		// gives the exp to the selected deck's characters, and the companions and items found in
+		// place of the drop rows.
 		private Dictionary<string, object> ClearDungeon(Call c)
 		{
 			User u = c.Account.User;
@@ -346,6 +351,7 @@ namespace GameServerStandIn
 			int clearExp = (int)dungeon.Num("CLEAR_EXP");
 			int characterExp = clearExp * (100 + BuffRate(BuffDungeonCharacterExp)) / 100;
 
+			bool map = dungeon.Num("TYPE") == 4 || dungeon.Num("TYPE") == 6;
 			if (c.Arg(0) == "1")
 			{
 				int price = ExtraInt("prices", "retryRandomCard");
@@ -359,9 +365,10 @@ namespace GameServerStandIn
 			{
 				u.Gold += int.Parse(c.Arg(2)) * (100 + BuffRate(BuffDungeonGold)) / 100;
 				u.Exp += clearExp * (100 + BuffRate(BuffDungeonUserExp)) / 100;
-				foreach (string entry in c.Arg(1).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+				IEnumerable<Character> heroes = map ? DeckCharacters(u)
+					: c.Arg(1).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(entry => u.Hero(uint.Parse(entry.Split(',')[0])));
+				foreach (Character ch in heroes)
 				{
-					Character ch = u.Hero(uint.Parse(entry.Split(',')[0]));
 					if (ch == null)
 						continue;
 					ch.Exp = Math.Min(MaxExp(ch.ID), ch.Exp + characterExp);
@@ -369,22 +376,26 @@ namespace GameServerStandIn
 					if (ch.Exp > 0 && ch.Exp == MaxExp(ch.ID) && Master(u, ch.ID))
 						mastered.Add(ch.ID.ToString());
 				}
-				CreditAllyPoint(u, UInt(c.Arg(10)));
+				CreditAllyPoint(u, UInt(c.Arg(map ? 9 : 10)));
 
-				List<Tables.Record> rows = tables.Table("DataDropInfo").Values
-					.Where(r => r.Num("DUNGEON_ID") == dungeon.Num("ID")).OrderBy(r => r.Num("ID")).ToList();
-				foreach (Tables.Record row in rows)
+				if (map)
+					GiveFound(u, c.Arg(3), c.Arg(4), characters, items);
+				else
 				{
-					List<string> picks = DropPicks(row);
-					if (row.Num("TYPE") == DROP_BATTLE_RESULT_REWARD)
-						picks = picks.Take(u.PlayingRetries + 1).ToList();
-					else if (row.Num("TYPE") != DROP_BATTLE_MONSTER_REWARD)
-						continue;
-					foreach (string pick in picks)
-						GiveReward(u, pick, characters, items);
+					List<Tables.Record> rows = tables.Table("DataDropInfo").Values
+						.Where(r => r.Num("DUNGEON_ID") == dungeon.Num("ID")).OrderBy(r => r.Num("ID")).ToList();
+					foreach (Tables.Record row in rows)
+					{
+						List<string> picks = DropPicks(row);
+						if (row.Num("TYPE") == DROP_BATTLE_RESULT_REWARD)
+							picks = picks.Take(u.PlayingRetries + 1).ToList();
+						else if (row.Num("TYPE") != DROP_BATTLE_MONSTER_REWARD)
+							continue;
+						foreach (string pick in picks)
+							GiveReward(u, pick, characters, items);
+					}
+					SetRating(u, c.Arg(5));
 				}
-
-				SetRating(u, c.Arg(5));
 
 				uint next = (uint)dungeon.Num("NEXT_DUNGEON_ID");
 				// A tutorial copy (the story stage's id + 50000, UISelectAlly) moves the story on.
@@ -413,6 +424,36 @@ namespace GameServerStandIn
 				"userExp", u.Exp,
 				"rewardCharacterExp", characterExp,
 				"retryRandomCard", c.Arg(0) == "1" ? u.PlayingRetries : 0);
+		}
+
+		/// <summary>
+		/// What the dungeon map's party found: each companion ("id,level;..") a new character with
+		/// the exp of its level (its exp table's entry level - 1, as the clear's callback reads it),
+		/// answered "key,id,level"; each equipment id found (comma separated) one item, answered
+		/// "key,id,count".
+		/// </summary>
+		private void GiveFound(User u, string companions, string equipments, List<object> characters, List<object> items)
+		{
+			foreach (string entry in companions.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] parts = entry.Split(',');
+				uint id = uint.Parse(parts[0]);
+				int level = int.Parse(parts[1]);
+				Tables.Record actor = tables.Get("DataActor", id);
+				Tables.Record table = actor == null ? null : tables.Get("DataBalance", (uint)actor.Num("EXP_TABLE"));
+				if (table == null)
+					continue;
+				List<string> levels = table.List("LEVEL");
+				Character ch = u.AddHero(id);
+				ch.Exp = level >= 1 && level <= levels.Count ? int.Parse(levels[level - 1]) : 0;
+				characters.Add(string.Format("{0},{1},{2}", ch.Key, id, level));
+			}
+			foreach (string entry in equipments.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				uint id = uint.Parse(entry);
+				ItemStack s = u.AddItem(id, 1);
+				items.Add(string.Format("{0},{1},{2}", s.Key, id, 1));
+			}
 		}
 
 		/// <summary>
