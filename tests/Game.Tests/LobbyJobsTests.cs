@@ -215,7 +215,7 @@ public class LobbyJobsTests : IDisposable
 
 	// A level up that opens a nation skill pushes its notice, shown in a copy of the common UI's
 	// notice, and reminds of the nation skills; a notice pushed while one shows (the clear's
-	// guerrilla shop) waits until that one is closed, then shows with its own character.
+	// guerrilla shop) waits until the back key closes that one, then shows with its own character.
 	[Fact]
 	public void ContentNoticesShowOneAtATime()
 	{
@@ -233,12 +233,15 @@ public class LobbyJobsTests : IDisposable
 		Messenger.Broadcast("OnShowNotice");
 		Assert.Same(first, UIGameNotice.current);
 
-		first.SetActive(false);
+		// The back key closes the first entry's full banner first, then the notice.
+		Back();
+		Assert.Same(first, UIGameNotice.current);
+		Back();
 		GameObject second = UIGameNotice.current;
 		Assert.NotSame(first, second);
 		Assert.Equal("UI_LABEL_GUERRILLA_TITLE", second.GetComponentInChildren<UILabel>().text);
 		Assert.Equal("Carlos", second.GetComponentInChildren<XSUIState>().GetActive().name);
-		second.SetActive(false);
+		Back();
 		Assert.Null(UIGameNotice.current);
 	}
 

@@ -52,6 +52,12 @@ public class ShopJobsTests
 		Answered();
 	}
 
+	/// <summary>The player's tap on a window's back button.</summary>
+	static void Back(Component window)
+	{
+		window.transform.Find("btnBack").SendMessage("OnClick");
+	}
+
 	// Special shop: the lobby's button opens it with the shop's static goods first (5 character
 	// potions, 100 gold each); buying them takes 500 gold and gives the potions, the row sold.
 	[Fact]
@@ -72,7 +78,8 @@ public class ShopJobsTests
 		Assert.Equal(potions + 5, Client.GetMaterialItemCountByID(2200106));
 		Assert.Equal(potions + 5, Me.CountOf(2200106));
 		Assert.True(Client.GetSpecialShopGoodsList(ESpecialShopType.Normal)[0].sold);
-		shop.gameObject.SetActive(false);
+		Back(shop);
+		Assert.False(UIWindowManager.Instance.IsShow("SpecialShop"));
 	}
 
 	// The server's rule: goods the account can't pay for are refused (the client believing it
@@ -94,8 +101,11 @@ public class ShopJobsTests
 		Assert.False(Me.SpecialShops[(int)ESpecialShopType.Normal].Goods[index].Sold);
 		Assert.False(Client.GetSpecialShopGoodsList(ESpecialShopType.Normal)[index].sold);
 		Client.Gold = Me.Gold;
-		UIWindowManager.Instance.GetUIWindowComponent<UIBuyShopItemInfo>("BuyShopItemInfo").gameObject.SetActive(false);
-		shop.gameObject.SetActive(false);
+		Back(UIWindowManager.Instance.GetUIWindowComponent<UIBuyShopItemInfo>("BuyShopItemInfo"));
+		Assert.False(UIWindowManager.Instance.IsShow("BuyShopItemInfo"));
+		Assert.True(UIWindowManager.Instance.IsShow("SpecialShop"));
+		Back(shop);
+		Assert.False(UIWindowManager.Instance.IsShow("SpecialShop"));
 	}
 
 	// Package shop: the shop's package tab offers the package shop's package. Its store receipt
@@ -151,6 +161,7 @@ public class ShopJobsTests
 		row.Find("btnBuy").SendMessage("OnClick");
 		Assert.True(Box().gameObject.activeSelf);
 		Box().oneButton.SendMessage("OnClick");
-		shop.gameObject.SetActive(false);
+		Back(shop);
+		Assert.False(UIWindowManager.Instance.IsShow("Shop"));
 	}
 }
