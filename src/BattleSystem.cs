@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// The battle in progress. Actors, skills, projectiles and events ask it for sides, targets,
@@ -89,6 +90,9 @@ public class BattleSystem : MonoBehaviour
 	protected GameObject battleGround;
 	protected BattleActor summonAlly;
 
+	// The sides' hp and max hp last broadcast with OnRefreshHP (ally hp, ally max, enemy hp, enemy max).
+	protected int[] shownHp = new int[] { -1, -1, -1, -1 };
+
 	protected float battleTimeScale = 1f;
 	protected float battlePlayTime;
 	protected bool isEndBattle;
@@ -176,6 +180,7 @@ public class BattleSystem : MonoBehaviour
 	{
 		battleMessenger.Process();
 		CheckDeadActors();
+		RefreshHP();
 
 		if (!IsPlayableBattle || isEndBattle)
 		{
@@ -227,6 +232,24 @@ public class BattleSystem : MonoBehaviour
 			{
 				OnActorDead(actors[i]);
 			}
+		}
+	}
+
+	/// <summary>
+	/// The HUDs' hp totals follow the fighters: a change of either side's hp or max hp is
+	/// broadcast with "OnRefreshHP".
+	/// </summary>
+	protected void RefreshHP()
+	{
+		int[] hp = new int[]
+		{
+			GetBattleActorTotalHp(EActorSide.Ally), GetBattleActorTotalMaxHp(EActorSide.Ally),
+			GetBattleActorTotalHp(EActorSide.Enemy), GetBattleActorTotalMaxHp(EActorSide.Enemy)
+		};
+		if (!hp.SequenceEqual(shownHp))
+		{
+			shownHp = hp;
+			Messenger.Broadcast("OnRefreshHP", MessengerMode.DONT_REQUIRE_LISTENER);
 		}
 	}
 

@@ -176,6 +176,7 @@ public class BattleSystemWave : BattleSystem
 		}
 		battleMessenger.Process();
 		CheckDeadActors();
+		RefreshHP();
 
 		if (!IsPlayableBattle || isEndBattle || battleInfo == null)
 		{

@@ -121,6 +121,16 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(29, user.Stamina);
 		Assert.Equal(800001u, user.PlayingDungeonID);
 
+		// The HUD's total of the enemies' hp drops as they are hit (from one frame to the next, its max the same).
+		UITotalHPSlider enemyHp = UIWindowManager.Instance.GetUIWindowComponent<UIBattleMain>("BattleMain").totalEnemyHPSlider;
+		string shown = "";
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			string[] before = shown.Split('/');
+			shown = enemyHp.labelHp.text;
+			string[] now = shown.Split('/');
+			return now.Length == 2 && before.Length == 2 && now[1] == before[1] && int.Parse(now[0]) < int.Parse(before[0]);
+		}, 30 * 30));
 		WinTheBattle();
 		Assert.Equal(2, (int)GameDataManager.Instance.GetBattleInfo().CurrentWave);
 		ConfirmTheCard();
