@@ -17,9 +17,9 @@ namespace GamePlayer
 	/// name followed by its field=value settings.
 	/// A value "@path" names an object of the scene (a GameObject field gets it, a component field
 	/// gets that object's component of the field's type), "@./path" one below the line's object;
-	/// "@a,@b" fills an array; a plain class (a serializable one, as TestPlayBattle.ActorInfo) is
+	/// "@a,@b" fills an array (or a list); a plain class (a serializable one, as TestPlayBattle.ActorInfo) is
 	/// written "field:value;field:value"; "field.2.part=value" sets a part of the third item of an
-	/// array of such classes, "field.part=value" a part of one; an asset (an animation clip) is
+	/// array of such classes, "field.part=value" a part of one; an asset (an animation clip, skeleton data) is
 	/// written as a plain class, by its fields or properties; other values are
 	/// numbers, true/false, enum member names or text. A type named twice on a line adds a second
 	/// component of it (two click handlers on a button). '#' starts a comment line. The roots are
@@ -235,6 +235,13 @@ namespace GamePlayer
 					array.SetValue(Parse(type.GetElementType(), items[i], objects, file), i);
 				return array;
 			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(type);
+				foreach (object item in (Array)Parse(type.GetGenericArguments()[0].MakeArrayType(), value, objects, file))
+					list.Add(item);
+				return list;
+			}
 			if (value.StartsWith("@"))
 			{
 				GameObject go;
@@ -248,7 +255,7 @@ namespace GamePlayer
 			}
 			if (type.IsClass && type != typeof(string) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
 			{
-				object item = Activator.CreateInstance(type);
+				object item = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				foreach (string part in value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					int colon = part.IndexOf(':');

@@ -472,7 +472,12 @@ public class PvpJobsTests : IDisposable
 		Assert.IsAssignableFrom<BattleActorRaidMonster>(BattleSystem.Instance.enemyList[0]);
 		Assert.Equal(DataDungeon.GetByID(820001).GetDUNGEON_BOSS_MONSTER_ID().GetNAME(), UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain").raidMonsterName.text);
 
-		FightToTheEnd();
+		// The boss fights back: the allies' total hp the HUD shows drops more than once.
+		UILabel allyHp = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain").totalAllyHPSlider.labelHp;
+		HashSet<string> shown = new HashSet<string>();
+		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 10));
+		Assert.True(EngineLoop.RunUntil(() => { shown.Add(allyHp.text); return !BattleSystem.Instance.IsPlayableBattle; }, 30 * 120));
+		Assert.True(shown.Count(t => t.Split('/')[0] != t.Split('/')[1]) > 1);
 		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
 
 		Assert.True(UIWindowManager.Instance.IsShow("SelectRewardRaid"));

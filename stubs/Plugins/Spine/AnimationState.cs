@@ -8,7 +8,8 @@ namespace Spine
 
 	/// <summary>
 	/// The animation playing on each track; Update advances the tracks' time and fires Start when an
-	/// animation is set, End when it is replaced or cleared, and Complete each time it reaches its end.
+	/// animation is set, End when it is replaced or cleared, and Complete each time it reaches its end;
+	/// a track that does not loop is cleared on the update after the one that reached its end.
 	/// </summary>
 	public class AnimationState
 	{
@@ -77,6 +78,11 @@ namespace Spine
 				if (loopCount > 0 && Complete != null)
 				{
 					Complete(this, i, loopCount);
+				}
+				// A non-looping track whose last update reached its end is cleared (End is sent).
+				if (!entry.loop && lastTime >= duration)
+				{
+					ClearTrack(i);
 				}
 			}
 		}

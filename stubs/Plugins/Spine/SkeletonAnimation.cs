@@ -11,9 +11,9 @@ public delegate void UpdateBonesDelegate(SkeletonAnimation skeletonAnimation);
 public class SkeletonAnimation : MonoBehaviour
 {
 	/// <summary>
-	/// The skeleton's data; empty where the art is missing.
+	/// The skeleton's data; none where the art is missing (the skeleton is then empty).
 	/// </summary>
-	public SkeletonData skeletonData = new SkeletonData();
+	public SkeletonDataAsset skeletonDataAsset;
 	public string initialSkinName;
 	public bool loop;
 	public float timeScale = 1;
@@ -65,6 +65,7 @@ public class SkeletonAnimation : MonoBehaviour
 	/// </summary>
 	public void Reset()
 	{
+		SkeletonData skeletonData = skeletonDataAsset != null ? skeletonDataAsset.GetSkeletonData(false) : new SkeletonData();
 		skeleton = new Skeleton(skeletonData);
 		state = new Spine.AnimationState(skeletonData);
 		if (!string.IsNullOrEmpty(initialSkinName))
