@@ -197,21 +197,23 @@ public class PvpJobsTests : IDisposable
 
 	#endregion
 
-	// Arena: the arena's battle button opens the wait screen, whose paid refresh matches the other
-	// account nearest in points; the challenge loads the arena,
-	// the user's two heroes beat the rival's lone hero, and the points and rank the server gives
-	// are the ones the arena and its result show.
+	// Arena: the arena's battle button opens the wait screen with the user's place the arena
+	// window loaded, whose paid refresh matches the other account nearest in points; the
+	// challenge loads the arena, the user's two heroes beat the rival's lone hero, and the points
+	// and rank the server gives are the ones the arena and its result show, from the place and
+	// points before.
 	[Fact]
 	public void ArenaFightAgainstAnotherAccountIsWonAndThePointsFollow()
 	{
-		Account rival = Other("pvp-rival", u => u.Decks[0].Slots[1] = 0);
-		User me = LogIn("pvp-me", u => { u.LastDungeonID = 800021; u.Characters.ForEach(c => c.Exp = 1500); });
+		Account rival = Other("pvp-rival", u => { u.Decks[0].Slots[1] = 0; u.ArenaPoint = 20; });
+		User me = LogIn("pvp-me", u => { u.LastDungeonID = 800021; u.ArenaPoint = 15; u.Characters.ForEach(c => c.Exp = 1500); });
 
 		UIArenaWait wait = UIWindowManager.Instance.GetUIWindowComponent<UIArenaWait>("ArenaWait");
 		int gold = me.Gold;
 		TapTown("btnArena");
 		UIWindowManager.Instance.GetUIWindow("Arena").transform.Find("btnBattle").SendMessage("OnClick");
 		Assert.Equal(me.Nickname, wait.nickAlly.text);
+		Assert.Equal("5", wait.rankAlly.text);
 		wait.btnRefreshMatchUser.SendMessage("OnClick");
 		Root.Instance.CommonUIManager.GetUI("MessageBox").transform.Find("twoButton2").SendMessage("OnClick");
 		RunUntilIdle();
@@ -228,14 +230,16 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(2, BattleSystem.Instance.allyList.Count);
 		Assert.Single(BattleSystem.Instance.enemyList);
 		Assert.Equal(new List<bool> { true }, FightToTheEnd("OnArenaEnd"));
-		Assert.Equal(10, me.ArenaPoint);
+		Assert.Equal(25, me.ArenaPoint);
 		Assert.Equal(me.ArenaPoint, arena.myUserInfo.arenaPoint);
 		Assert.Equal(1u, arena.battleResult);
-		// Ten points pass the fresh rival; the generated users at 30, 60 and 90 stay ahead.
+		// Ten points pass the rival; the generated users at 30, 60 and 90 stay ahead.
 		Assert.Equal(4, arena.rank);
 		Assert.Equal(4, arena.myUserInfo.rankingInList);
 		Assert.Equal(9, me.PStamina);
-		Assert.EndsWith("> 4(-)", UIWindowManager.Instance.GetUIWindowComponent<UIArenaMain>("ArenaMain").uiResultInfo[0].labelRankingValue.text);
+		UIArenaMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIArenaMain>("ArenaMain");
+		Assert.Contains(" 5 > 4", hud.uiResultInfo[0].labelRankingValue.text);
+		Assert.EndsWith(" 15 > 25(+10)", hud.uiResultInfo[0].labelArenaPointValue.text);
 	}
 
 	// Multi raid: the master's room (the raid selection's multi easy level) opens on the battle
