@@ -61,9 +61,8 @@ public class UISelectDungeonNew : UIManager
     void OnEnable()
     {
         // A zero area id means no area was chosen by the caller before the window opened, so the
-        // area of the most recent battle, if one was played, is set up and its dungeon becomes the
-        // opening selection.
-        if (battleAreaID == 0 && GameDataManager.Instance.GetBattleInfo().ID > 0)
+        // area of the most recent battle is set up and its dungeon becomes the opening selection.
+        if (battleAreaID == 0)
         {
             BattleInfo battleInfo = GameDataManager.Instance.GetBattleInfo();
             firstDungeonID = battleInfo.DataDungeon.GetID();
@@ -88,9 +87,10 @@ public class UISelectDungeonNew : UIManager
 
     void OnDisable()
     {
-        // When SetDungeon was called with disableResetIDs false, the area and selection survive a
-        // hide, so reopening the window keeps the same stage.
-        if (disalbleResetIDs)
+        // When SetDungeon was called with disableResetIDs false, or the window is hidden for a
+        // visit to another user, the area and selection survive a hide, so reopening the window
+        // keeps the same stage.
+        if (disalbleResetIDs && !Root.IsVisitUser)
         {
             battleAreaID = 0;
             selelectDungeonID = 0;

@@ -380,7 +380,8 @@ public class AdventureJobsTests : IDisposable
 		return helper;
 	}
 
-	// The helper's visit button shows his lobby with his own heroes and gear.
+	// The helper's visit button shows his lobby with his own heroes and gear; back from it, the
+	// stage screen shows the stage picked before and enters it.
 	[Fact]
 	public void VisitedHelperShowsHisOwnHeroesAndGear()
 	{
@@ -398,6 +399,12 @@ public class AdventureJobsTests : IDisposable
 		Tap(visit, "btnBackVisitUser");
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("LobbyMain"), 300));
 		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(hero.Key));
+		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
+		Assert.Equal(800001u, stages.selelectDungeonID);
+		Tap(stages, "btnEnter");
+		Tap(UIWindowManager.Instance.GetUIWindow("SelectAlly"), "btnEnter");
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.Equal(800001u, user.PlayingDungeonID);
 	}
 
 	// A region the user has not reached (none of its first area's stages open) shows closed on the
