@@ -17,9 +17,10 @@ namespace GamePlayer
 	/// name followed by its field=value settings.
 	/// A value "@path" names an object of the scene (a GameObject field gets it, a component field
 	/// gets that object's component of the field's type), "@./path" one below the line's object;
-	/// "@a,@b" fills an array (or a list); a plain class (a serializable one, as TestPlayBattle.ActorInfo) is
-	/// written "field:value;field:value"; "field.2.part=value" sets a part of the third item of an
-	/// array of such classes, "field.part=value" a part of one; an asset (an animation clip, skeleton data) is
+	/// "@a,@b" fills an array (or a list); a plain class (a serializable one, as
+	/// TestPlayBattle.ActorInfo) is written "field:value;field:value"; "field.2.part=value" sets a
+	/// part of the third item of an array of such classes, "field.part=value" a part of one (a field
+	/// or a property); an asset (an animation clip, skeleton data) is
 	/// written as a plain class, by its fields or properties; other values are
 	/// numbers, true/false, enum member names or text. A type named twice on a line adds a second
 	/// component of it (two click handlers on a button). '#' starts a comment line. The roots are
@@ -187,33 +188,41 @@ namespace GamePlayer
 		/// </summary>
 		private static void SetPart(object target, string[] parts, int i, string value, Dictionary<string, GameObject> objects, string file)
 		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			FieldInfo field = null;
-			for (Type type = target.GetType(); type != null && field == null; type = type.BaseType)
-				field = type.GetField(parts[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field == null)
+			PropertyInfo property = null;
+			for (Type type = target.GetType(); type != null && field == null && property == null; type = type.BaseType)
+			{
+				field = type.GetField(parts[i], flags);
+				property = field == null ? type.GetProperty(parts[i], flags) : null;
+			}
+			if (field == null && property == null)
 				throw new InvalidDataException(string.Format("{0}: {1} has no field {2}", file, target.GetType().Name, parts[i]));
+			Type memberType = field != null ? field.FieldType : property.PropertyType;
+			Func<object> get = () => field != null ? field.GetValue(target) : property.GetValue(target);
+			Action<object> set = v => { if (field != null) field.SetValue(target, v); else property.SetValue(target, v); };
 			if (i == parts.Length - 1)
 			{
-				field.SetValue(target, Parse(field.FieldType, value, objects, file));
+				set(Parse(memberType, value, objects, file));
 				return;
 			}
-			if (!field.FieldType.IsArray)
+			if (!memberType.IsArray)
 			{
-				object part = field.GetValue(target) ?? Activator.CreateInstance(field.FieldType);
+				object part = get() ?? Activator.CreateInstance(memberType);
 				SetPart(part, parts, i + 1, value, objects, file);
-				field.SetValue(target, part);
+				set(part);
 				return;
 			}
-			Type itemType = field.FieldType.GetElementType();
+			Type itemType = memberType.GetElementType();
 			int index = int.Parse(parts[i + 1], CultureInfo.InvariantCulture);
-			Array items = (Array)field.GetValue(target);
+			Array items = (Array)get();
 			if (items == null || items.Length <= index)
 			{
 				Array grown = Array.CreateInstance(itemType, index + 1);
 				if (items != null)
 					Array.Copy(items, grown, items.Length);
 				items = grown;
-				field.SetValue(target, items);
+				set(items);
 			}
 			if (i + 2 == parts.Length)
 			{

@@ -82,10 +82,12 @@ public class StoryJobsTests : IDisposable
 		Assert.Equal((int)ENation.Marinos, user.SelectedNation);
 		Assert.Equal(100025u, Assert.Single(user.Characters).ID);
 
-		// The prologue's view plays to its end; the battle is the prologue's five heroes against
-		// its four waves, with the talks tapped through, and its last talk leads to the lobby.
-		EngineLoop.RunFrame();
+		// The prologue's view is still up a second in, and its skip starts the battle: the
+		// prologue's five heroes against its four waves, with the talks tapped through, and its
+		// last talk leads to the lobby.
+		EngineLoop.RunFrames(30);
 		Assert.Equal("Test Ningen", Root.Instance.UserInfo.Nickname);
+		GameObject.Find("Prologue/btnPrologueSkip").SendMessage("OnClick");
 		List<string> talks = new List<string>();
 		Assert.True(EngineLoop.RunUntil(() =>
 		{
