@@ -121,6 +121,16 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(29, user.Stamina);
 		Assert.Equal(800001u, user.PlayingDungeonID);
 
+		// The HUD's total of the enemies' hp drops as they are hit (from one frame to the next, its max the same).
+		UITotalHPSlider enemyHp = UIWindowManager.Instance.GetUIWindowComponent<UIBattleMain>("BattleMain").totalEnemyHPSlider;
+		string shown = "";
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			string[] before = shown.Split('/');
+			shown = enemyHp.labelHp.text;
+			string[] now = shown.Split('/');
+			return now.Length == 2 && before.Length == 2 && now[1] == before[1] && int.Parse(now[0]) < int.Parse(before[0]);
+		}, 30 * 30));
 		WinTheBattle();
 		Assert.Equal(2, (int)GameDataManager.Instance.GetBattleInfo().CurrentWave);
 		ConfirmTheCard();
@@ -393,7 +403,8 @@ public class AdventureJobsTests : IDisposable
 		return helper;
 	}
 
-	// The helper's visit button shows his lobby with his own heroes and gear.
+	// The helper's visit button shows his lobby with his own heroes and gear; back from it, the
+	// stage screen shows the stage picked before and enters it.
 	[Fact]
 	public void VisitedHelperShowsHisOwnHeroesAndGear()
 	{
@@ -411,6 +422,12 @@ public class AdventureJobsTests : IDisposable
 		Tap(visit, "btnBackVisitUser");
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("LobbyMain"), 300));
 		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(hero.Key));
+		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
+		Assert.Equal(800001u, stages.selelectDungeonID);
+		Tap(stages, "btnEnter");
+		Tap(UIWindowManager.Instance.GetUIWindow("SelectAlly"), "btnEnter");
+		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		Assert.Equal(800001u, user.PlayingDungeonID);
 	}
 
 	// A region the user has not reached (none of its first area's stages open) shows closed on the
