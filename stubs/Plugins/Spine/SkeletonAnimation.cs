@@ -65,7 +65,7 @@ public class SkeletonAnimation : MonoBehaviour
 	/// </summary>
 	public void Reset()
 	{
-		SkeletonData skeletonData = skeletonDataAsset != null ? skeletonDataAsset.GetSkeletonData(false) : new SkeletonData();
+		SkeletonData skeletonData = skeletonDataAsset != null ? skeletonDataAsset.skeletonData : new SkeletonData();
 		skeleton = new Skeleton(skeletonData);
 		state = new Spine.AnimationState(skeletonData);
 		if (!string.IsNullOrEmpty(initialSkinName))

@@ -9,9 +9,4 @@ using Spine;
 public class SkeletonDataAsset : UnityEngine.Object
 {
 	public SkeletonData skeletonData = new SkeletonData();
-
-	public SkeletonData GetSkeletonData(bool quiet)
-	{
-		return skeletonData;
-	}
 }
