@@ -480,7 +480,8 @@ public class MiscJobsTests : IDisposable
 			Assert.True(EngineLoop.RunUntil(() => ui.uiMainState.GetActive().name == "Simulator", 30 * 30));
 
 			// The first group's buttons: a hero added to it, its page (record, members), renamed and
-			// saved; the second deleted once confirmed; the battle page's match count and stage list.
+			// saved; the second deleted once confirmed; the battle page's match count and stage list; a
+			// member's page.
 			Action<string> tap = path => { ui.transform.Find(path).SendMessage("OnClick"); EngineLoop.RunFrames(2); };
 			tap("Groups/Grid/" + home.key + "/Menu/btnAddMember");
 			ui.panelCharacterList.GetComponentsInChildren<UICharacterFrameLow>()[2].SendMessage("OnClick");
@@ -504,6 +505,9 @@ public class MiscJobsTests : IDisposable
 			tap("SimulatorState/Battle/btnShowStageList");
 			tap("SimulatorState/Battle/Stage/List/Grid/BattleGround_Forest.prefab");
 			Assert.Equal("BattleGround_Forest", ui.labelStageName.text);
+			// A member of the group's row: a tap opens its page.
+			tap("Groups/Grid/Knights/Grid/" + tester.info.Key);
+			Assert.Equal("in Knights", ui.uiSimulatorState.GetActive().transform.Find("labelGroup").GetComponent<UILabel>().text);
 		}
 		finally
 		{
