@@ -74,9 +74,9 @@ public class UITournamentResult : UIManager
 
 		if(isError == false)
 		{
-			// A lower rank number is a better place, so a negative difference means the rank
-			// number went up. When isError is set the change is shown as "(-)".
-			int rankResult = tournamentInfo.prevRank - tournamentInfo.rank;
+			// A lower rank number is a better place: going from 4 to 3 gives -1, shown as a
+			// rank-up of 1. When isError is set the change is shown as "(-)".
+			int rankResult = tournamentInfo.rank - tournamentInfo.prevRank;
 
 			if(rankResult < 0)
 				addString = string.Format(Localization.instance.Get("UI_LABEL_ARENA_RANK_UP"), Mathf.Abs(rankResult));

@@ -409,6 +409,8 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(target.nickName, UIWindowManager.Instance.GetUIWindowComponent<UITournamentMain>("TournamentMain").uiReadyTournamentInfo[1].labelUserNickName.text);
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("TournamentResult"), 30 * 10));
 		Assert.Equal("Win", UIWindowManager.Instance.GetUIWindowComponent<UITournamentResult>("TournamentResult").resultState.GetActive().name);
+		// The climb from 4 to 3 is shown as up 1.
+		Assert.EndsWith(string.Format(Localization.instance.Get("UI_LABEL_ARENA_RANK_UP"), 1), UIWindowManager.Instance.GetUIWindowComponent<UITournamentResult>("TournamentResult").labelMyRank.text);
 
 		GameObject.Find("TournamentResult/btnTournament").SendMessage("OnClick");
 		Assert.True(host.RunToLobby(600));
