@@ -450,8 +450,9 @@ public class HeroesJobsTests : IDisposable
 		inventory.btnExtensionInventory.SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
-		Assert.Equal("(5/60)", inventory.labelInventoryCount.text);
+		Assert.Equal("(5/55)", inventory.labelInventoryCount.text);
 		Assert.Equal(80, Root.Instance.UserInfo.Cash);
+		Assert.Equal(string.Format(Localization.instance.Get("MSG_BUY_ITEM_INVENTORY"), 5, 50, 55), Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().labelMessage.text);
 
 		// The slots bought stay at the next login: the page closed, the options' logout, the intro's sign-in.
 		GameObject.Find("CharacterDetailInfo/btnBack").SendMessage("OnClick");
@@ -461,7 +462,7 @@ public class HeroesJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Intro/Auth") != null, 600));
 		GameObject.Find("Intro/Auth/btnFenvirioLogin").SendMessage("OnClick");
 		Assert.True(host.RunToLobby(3000));
-		Assert.Equal(60, Root.Instance.UserInfo.MaxItemInventoryCount);
+		Assert.Equal(55, Root.Instance.UserInfo.MaxItemInventoryCount);
 	}
 
 	// Equipping: the sword picked in the inventory goes into the hero's weapon slot once the player
