@@ -119,6 +119,8 @@ public class ShopJobsTests
 		shop.SetShopState(UIShop.Tab.Package);
 		Transform row = shop.penalList[(int)UIShop.Tab.Package].GetComponentInChildren<UIGrid>().transform.Find("2600001");
 		Assert.True(Root.Instance.IsShowPackageItem(2600001));
+		// The row's icon comes from the served address.
+		Assert.True(EngineLoop.RunUntil(() => row.GetComponent<UIShopItem>().downTexPackage.isLoadedTexture, 300), "the package icon did not load");
 
 		// The row's buy button opens the package popup; its background come, the item's slot,
 		// tapped and confirmed, asks the server and the store, which answers unpaid: nothing is bought.
