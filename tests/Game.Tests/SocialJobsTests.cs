@@ -251,6 +251,12 @@ public class SocialJobsTests : IDisposable
 		Buy(shop, UIShop.Tab.VipRecharge, 1410019);
 		Answered();
 		shop.transform.Find("btnBack").SendMessage("OnClick");
+		// The mission's popup closes by its back button and the quest's shows.
+		GameObject popup = UIMissionPopup.head, next = popup.GetComponent<UIMissionPopup>().next;
+		popup.transform.Find("btnBack").SendMessage("OnClick");
+		Assert.False(popup.activeSelf);
+		Assert.Same(next, UIMissionPopup.head);
+		Assert.True(next.activeSelf);
 		Assert.Equal((int)ECompletionRewardState.즉시실행, Client.GetCompletion(1130001).rewardState);
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMission && m.SubType == Api.GoodsGold && m.Value == "500");
 		Assert.Equal(0, quests.GetServeQuestCount());
