@@ -481,7 +481,7 @@ public class MiscJobsTests : IDisposable
 
 			// The first group's buttons: a hero added to it, its page (record, members), renamed and
 			// saved; the second deleted once confirmed; the battle page's match count and stage list; a
-			// member's page.
+			// member's page and an item picked into its slot.
 			Action<string> tap = path => { ui.transform.Find(path).SendMessage("OnClick"); EngineLoop.RunFrames(2); };
 			tap("Groups/Grid/" + home.key + "/Menu/btnAddMember");
 			ui.panelCharacterList.GetComponentsInChildren<UICharacterFrameLow>()[2].SendMessage("OnClick");
@@ -508,6 +508,12 @@ public class MiscJobsTests : IDisposable
 			// A member of the group's row: a tap opens its page.
 			tap("Groups/Grid/Knights/Grid/" + tester.info.Key);
 			Assert.Equal("in Knights", ui.uiSimulatorState.GetActive().transform.Find("labelGroup").GetComponent<UILabel>().text);
+			// Its weapon slot: a tap opens the picker; a tap on the list's first item and select put it in the slot.
+			tap("SimulatorState/Edit/Items/Weapon/0");
+			UIItemFrame picked = ui.transform.Find("ItemPopup/Items/Weapon/Grid").GetComponentsInChildren<UIItemFrame>()[0];
+			picked.SendMessage("OnClick");
+			tap("ItemPopup/Info/btnSelectItem");
+			Assert.Equal(picked.spriteIcon.spriteName, ui.transform.Find("SimulatorState/Edit/Items/Weapon/0/spriteIcon").GetComponent<UISprite>().spriteName);
 		}
 		finally
 		{
