@@ -155,7 +155,8 @@ public class LobbyJobsTests : IDisposable
 
 	// Job 2, the town: a new user's town shows the contents still closed (their stages not
 	// reached, the hero tournament's level not either) and the shop's rebuy slot for sale; the
-	// daily dungeon's button tells why and opens nothing.
+	// daily dungeon's button tells why and opens nothing. Its gold button opens the shop's VIP
+	// recharge tab.
 	[Fact]
 	public void NewUsersTownKeepsItsContentsClosed()
 	{
@@ -168,6 +169,8 @@ public class LobbyJobsTests : IDisposable
 		Tap("btnDailyDungeon");
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.False(UIWindowManager.Instance.IsShow("DailyDungeon"));
+		Tap("Town/btnGold");
+		Assert.Equal("VipRecharge", UIWindowManager.Instance.GetUIWindowComponent<UIShop>("Shop").uiState.GetActive().name);
 	}
 
 	// A user at the top level, past the stages that open them, sees the lobby with the top level's
@@ -302,7 +305,9 @@ public class LobbyJobsTests : IDisposable
 	// Job 2, the lobby's menus: the top menu shows the user's goods and stamina, the bottom menu
 	// the badge counts the lobby asked (the mail of the day's attendance); the top menu's chat
 	// button opens the chat window over the one-line strip, the bottom menu's guild button the
-	// guild window.
+	// guild window, the top menu's cash charge the shop's cash tab; the user info's party skill
+	// button opens the party skills on their completed tab; a hero of the square tapped attacks
+	// or cheers.
 	[Fact]
 	public void LobbyMenusShowTheUserAndOpenTheirScreens()
 	{
@@ -320,6 +325,18 @@ public class LobbyJobsTests : IDisposable
 		Assert.False(Common("ChattingOneLine").activeSelf);
 		Tap("BottomMenu/btnGuild");
 		Assert.True(UIWindowManager.Instance.IsShow("Guild"));
+
+		Tap("TopMenu/Cash/btnChargeCash");
+		Assert.Equal("Cash", UIWindowManager.Instance.GetUIWindowComponent<UIShop>("Shop").uiState.GetActive().name);
+		Tap("UserInfo/btnPartySkill");
+		UIPartySkillInfo party = UIWindowManager.Instance.GetUIWindowComponent<UIPartySkillInfo>("PartySkillInfo");
+		Assert.Equal("PartySkillInfo", UIWindowManager.Instance.topWindowName);
+		party.transform.Find("Tab/btnViewCompleted").SendMessage("OnClick");
+		Assert.Equal("Completed", party.uiState.GetActive().name);
+		LobbyActor hero = GameObject.Find("Square/Slot0").GetComponentInChildren<LobbyActor>();
+		hero.gameObject.SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		Assert.Contains(hero.anim.GetCurrentAnimation(), new[] { ECharAnimation.Attack1, ECharAnimation.Win });
 	}
 
 	// The reshuffle's price: with less cash than it the client offers none and asks nothing; a
