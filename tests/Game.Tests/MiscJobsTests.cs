@@ -263,11 +263,11 @@ public class MiscJobsTests : IDisposable
 		Assert.True(page.gameObject.activeSelf);
 	}
 
-	// The options, opened by the lobby's button, show the sign-in's user number; the music and
-	// effects sliders set the music's and the effects' volume, which the options' back (nothing
-	// confirmed) gives back as it closes them; the language chosen is asked to
-	// confirm, kept in the settings file, and the game goes back to the intro, which loads that
-	// language's text and logs in with it.
+	// The options, opened by the lobby's button, show the sign-in's user number and, asked, the
+	// user's recommend code (the user key in Base64); the music and effects sliders set the
+	// music's and the effects' volume, which the options' back (nothing confirmed) gives back as
+	// it closes them; the language chosen is asked to confirm, kept in the settings file, and the
+	// game goes back to the intro, which loads that language's text and logs in with it.
 	[Fact]
 	public void LanguageChosenInTheOptionsIsKeptAndTheGameRestartsInIt()
 	{
@@ -285,6 +285,8 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal(1f, Root.Instance.transform.Find("FX").GetComponent<AudioSource>().volume);
 		GameObject.Find("LobbyMain/btnOption").SendMessage("OnClick");
 		Assert.Equal(host.Server.Accounts.All()[0].AccountKey.ToString(), option.labelLoginID.text);
+		option.transform.Find("Account/RecommendCode").SendMessage("OnClick");
+		Assert.Equal(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(Root.Instance.UserInfo.Key.ToString())), option.popupState.GetActive().GetComponentInChildren<UILabel>().text);
 		option.GetControlGameObject("btnSelectLanguage").SendMessage("OnClick");
 		EngineLoop.RunFrames(1);
 		GameObject popup = option.popupState.GetActive();
