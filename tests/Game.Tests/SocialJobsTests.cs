@@ -280,7 +280,8 @@ public class SocialJobsTests : IDisposable
 	}
 
 	// Allies and friends: another user's request is in the list and accepted; a user found by
-	// nickname gets a request; an ally point present reaches the ally's mailbox, a note to the ally
+	// nickname gets a request; an ally point present reaches the ally's mailbox (the presents to
+	// all then reach only the other ally, whose wait is over), a note to the ally
 	// is addressed to him; the ally is removed from both lists; a friend code names who brought the
 	// user to the game.
 	[Fact]
@@ -289,8 +290,11 @@ public class SocialJobsTests : IDisposable
 		bool created;
 		GameServerStandIn.User friend = host.Server.Accounts.Login("social-friend", out created).User;
 		GameServerStandIn.User other = host.Server.Accounts.Login("social-other", out created).User;
+		GameServerStandIn.User third = host.Server.Accounts.Login("social-third", out created).User;
 		friend.Allies.Add(new AllyLink { AllyKey = 1, UserKey = Me.Key, State = Api.AllyRequest, CreateDate = DateTime.Now });
 		Me.Allies.Add(new AllyLink { AllyKey = 1, UserKey = friend.Key, State = Api.AllyWaitingForAccept, CreateDate = DateTime.Now });
+		third.Allies.Add(new AllyLink { AllyKey = 2, UserKey = Me.Key, State = Api.AllyAllied, CreateDate = DateTime.Now });
+		Me.Allies.Add(new AllyLink { AllyKey = 2, UserKey = third.Key, State = Api.AllyAllied, CreateDate = DateTime.Now });
 		// The window asks for the list again only a second after the lobby's.
 		Assert.True(EngineLoop.RunUntil(() => TimeHelper.GetDiffTimeFromCurrentTime(Client.AllyReceiveTime).TotalSeconds > 1, 600));
 		UIAlly ally = Menu<UIAlly>("btnAlly", "Ally");
@@ -315,6 +319,11 @@ public class SocialJobsTests : IDisposable
 		Answered();
 		Assert.Contains(friend.Mails, m => m.SendUserKey == Me.Key && m.SubType == Api.GoodsAllyPoint);
 		Assert.True((TimeHelper.GetServerCurrentTime() - Client.GetAlly(friend.Key).AllyPointSendTimeWithMessage).TotalMinutes < 1);
+		Tap(ally, "btnTabMyAlly", 0, "State/My/btnSendAllyPointToAll");
+		UILabel sending = ally.transform.Find("State/My/Sending/labelMessage").GetComponent<UILabel>();
+		Assert.True(EngineLoop.RunUntil(() => sending.text.StartsWith(third.Nickname + "\n"), 300));
+		Assert.Contains(third.Mails, m => m.SendUserKey == Me.Key && m.SubType == Api.GoodsAllyPoint);
+		Assert.Single(friend.Mails, m => m.SendUserKey == Me.Key);
 		Tap(ally, "btnTabMyAlly", friend.Key, "MyAlly/btnSendMessage");
 		UIMessage note = Root.Instance.CommonUIManager.GetUI("Message").GetComponent<UIMessage>();
 		Assert.Equal("TO. " + friend.Nickname, note.GetLabel("Title").text);
