@@ -519,7 +519,7 @@ public class MiscJobsTests : IDisposable
 
 	// The tip board of the stage the player is at: a tip written there is filtered and posted in
 	// the player's language and shows with the writer's name and level; the writer can delete it
-	// but not like it.
+	// but not like it. Four tips make two pages of three, paged on and back.
 	[Fact]
 	public void TipWrittenOnTheStageBoardShowsAndIsDeletedByItsWriter()
 	{
@@ -550,6 +550,19 @@ public class MiscJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(Idle, 300));
 		Assert.False(row.gameObject.activeSelf);
 		Assert.Contains(serverLog, line => line.Contains("DungeonBoardService.deletePosting(") && line.Contains("dungeonBoardKey"));
+
+		for (int i = 0; i < 4; i++)
+		{
+			board.GetControlComponent<UIInput>("imgTypeSqure").label.text = "Tip " + i;
+			board.GetControlGameObject("btnPosting").SendMessage("OnClick");
+			Assert.True(EngineLoop.RunUntil(Idle, 300));
+		}
+		UILabel page = board.GetControlComponent<UILabel>("labelPage");
+		Assert.Equal("1 / 2", page.text);
+		board.GetControlGameObject("btnNext").SendMessage("OnClick");
+		Assert.Equal("2 / 2", page.text);
+		board.GetControlGameObject("btnPrev").SendMessage("OnClick");
+		Assert.Equal("1 / 2", page.text);
 	}
 
 	#endregion
