@@ -194,6 +194,15 @@ public class StoryJobsTests : IDisposable
 		GameObject target = guide.effect.transform.parent.gameObject;
 		Assert.Equal("btnHero", target.name);
 
+		// The heroes' screens left by their back button take the guide back to its first step, the
+		// hero button marked.
+		GameObject.Find("BottomMenu/btnUnit").SendMessage("OnClick");
+		UIWindowManager.Instance.GetUIWindow("Unit").transform.Find("btnBack").SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		Assert.Equal(GuideState.eStep.STEP1, guide.CurrentState);
+		Assert.Same(target, guide.effect.transform.parent.gameObject);
+		Assert.True(guide.effect.activeSelf);
+
 		target.SendMessage("OnClick");
 		Assert.Equal("Max", guide.state.GetActive().name);
 		Assert.False(guide.effect.activeSelf);
