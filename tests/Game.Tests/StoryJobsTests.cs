@@ -71,6 +71,13 @@ public class StoryJobsTests : IDisposable
 				Click(info, "btnBack");
 		}
 
+		// The leader's skill frame held shows the skill's detail, let go hides it.
+		info.SkillInfo[0].gameObject.SendMessage("OnPress", true);
+		GameObject detail = Root.Instance.CommonUIManager.GetControlGameObject("SkillDetail");
+		Assert.Equal(DataSkill.GetByID(info.SkillInfo[0].id).GetNAME() + " Lv 1", detail.GetComponent<UISkillDetailInfo>().labelTitle.text);
+		info.SkillInfo[0].gameObject.SendMessage("OnPress", false);
+		Assert.False(detail.activeSelf);
+
 		Click(info, "btnSelectCharacter");
 		UICreateNickname nickname = UIWindowManager.Instance.GetUIWindowComponent<UICreateNickname>("CreateNickname");
 		Assert.True(nickname.gameObject.activeSelf);
