@@ -263,11 +263,11 @@ public class MiscJobsTests : IDisposable
 		Assert.True(page.gameObject.activeSelf);
 	}
 
-	// The options, opened by the lobby's button, show the sign-in's user number; the music and
-	// effects sliders set the music's and the effects' volume, which the options' back (nothing
-	// confirmed) gives back as it closes them; the language chosen is asked to
-	// confirm, kept in the settings file, and the game goes back to the intro, which loads that
-	// language's text and logs in with it.
+	// The options, opened by the lobby's button, show the sign-in's user number and, asked, the
+	// user's recommend code (the user key in Base64); the music and effects sliders set the
+	// music's and the effects' volume, which the options' back (nothing confirmed) gives back as
+	// it closes them; the language chosen is asked to confirm, kept in the settings file, and the
+	// game goes back to the intro, which loads that language's text and logs in with it.
 	[Fact]
 	public void LanguageChosenInTheOptionsIsKeptAndTheGameRestartsInIt()
 	{
@@ -285,6 +285,8 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal(1f, Root.Instance.transform.Find("FX").GetComponent<AudioSource>().volume);
 		GameObject.Find("LobbyMain/btnOption").SendMessage("OnClick");
 		Assert.Equal(host.Server.Accounts.All()[0].AccountKey.ToString(), option.labelLoginID.text);
+		option.transform.Find("Account/RecommendCode").SendMessage("OnClick");
+		Assert.Equal(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(Root.Instance.UserInfo.Key.ToString())), option.popupState.GetActive().GetComponentInChildren<UILabel>().text);
 		option.GetControlGameObject("btnSelectLanguage").SendMessage("OnClick");
 		EngineLoop.RunFrames(1);
 		GameObject popup = option.popupState.GetActive();
@@ -527,7 +529,7 @@ public class MiscJobsTests : IDisposable
 
 	// The tip board of the stage the player is at: a tip written there is filtered and posted in
 	// the player's language and shows with the writer's name and level; the writer can delete it
-	// but not like it.
+	// but not like it. Four tips make two pages of three, paged on and back.
 	[Fact]
 	public void TipWrittenOnTheStageBoardShowsAndIsDeletedByItsWriter()
 	{
@@ -558,6 +560,19 @@ public class MiscJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(Idle, 300));
 		Assert.False(row.gameObject.activeSelf);
 		Assert.Contains(serverLog, line => line.Contains("DungeonBoardService.deletePosting(") && line.Contains("dungeonBoardKey"));
+
+		for (int i = 0; i < 4; i++)
+		{
+			board.GetControlComponent<UIInput>("imgTypeSqure").label.text = "Tip " + i;
+			board.GetControlGameObject("btnPosting").SendMessage("OnClick");
+			Assert.True(EngineLoop.RunUntil(Idle, 300));
+		}
+		UILabel page = board.GetControlComponent<UILabel>("labelPage");
+		Assert.Equal("1 / 2", page.text);
+		board.GetControlGameObject("btnNext").SendMessage("OnClick");
+		Assert.Equal("2 / 2", page.text);
+		board.GetControlGameObject("btnPrev").SendMessage("OnClick");
+		Assert.Equal("1 / 2", page.text);
 	}
 
 	#endregion

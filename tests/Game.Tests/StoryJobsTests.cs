@@ -71,6 +71,13 @@ public class StoryJobsTests : IDisposable
 				Click(info, "btnBack");
 		}
 
+		// The leader's skill frame held shows the skill's detail, let go hides it.
+		info.SkillInfo[0].gameObject.SendMessage("OnPress", true);
+		GameObject detail = Root.Instance.CommonUIManager.GetControlGameObject("SkillDetail");
+		Assert.Equal(DataSkill.GetByID(info.SkillInfo[0].id).GetNAME() + " Lv 1", detail.GetComponent<UISkillDetailInfo>().labelTitle.text);
+		info.SkillInfo[0].gameObject.SendMessage("OnPress", false);
+		Assert.False(detail.activeSelf);
+
 		Click(info, "btnSelectCharacter");
 		UICreateNickname nickname = UIWindowManager.Instance.GetUIWindowComponent<UICreateNickname>("CreateNickname");
 		Assert.True(nickname.gameObject.activeSelf);
@@ -193,6 +200,15 @@ public class StoryJobsTests : IDisposable
 		Assert.True(guide.effect.activeSelf);
 		GameObject target = guide.effect.transform.parent.gameObject;
 		Assert.Equal("btnHero", target.name);
+
+		// The heroes' screens left by their back button take the guide back to its first step, the
+		// hero button marked.
+		GameObject.Find("BottomMenu/btnUnit").SendMessage("OnClick");
+		UIWindowManager.Instance.GetUIWindow("Unit").transform.Find("btnBack").SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		Assert.Equal(GuideState.eStep.STEP1, guide.CurrentState);
+		Assert.Same(target, guide.effect.transform.parent.gameObject);
+		Assert.True(guide.effect.activeSelf);
 
 		target.SendMessage("OnClick");
 		Assert.Equal("Max", guide.state.GetActive().name);
