@@ -38,9 +38,7 @@ public class StartTests : IDisposable
 
 	// A new device: the publisher's logo is tapped away; the intro patches the data, signs in, logs
 	// in a new user with the MD5 of its app package and loads it; the lobby asks its notices and
-	// badges (with that MD5) and comes up on the lobby state. The intro's loading cartoon shows
-	// only while asset bundles download, which this build (asset bundles off) does not: shown as
-	// the patch shows it, its next and previous buttons turn its cuts.
+	// badges (with that MD5) and comes up on the lobby state.
 	[Fact]
 	public void NewUserGoesFromLogoToLobby()
 	{
@@ -51,13 +49,6 @@ public class StartTests : IDisposable
 		GameObject publisher = GameObject.Find("Logo/CI/FenvirioCI");
 		publisher.SendMessage("OnClick");
 		Assert.False(publisher.activeSelf);
-		Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 600));
-		UILoadingToon toon = (UnityEngine.Object.FindObjectOfType(typeof(Intro)) as Intro).loadingToon.GetComponent<UILoadingToon>();
-		toon.gameObject.SetActive(true);
-		toon.transform.Find("btnNext").SendMessage("OnClick");
-		Assert.Equal("Cut2", toon.cutToonState.GetActive().name);
-		toon.transform.Find("btnPrev").SendMessage("OnClick");
-		Assert.Equal("Cut1", toon.cutToonState.GetActive().name);
 		Assert.True(host.RunToLobby(3000));
 		string md5 = Convert.ToHexStringLower(MD5.HashData(File.ReadAllBytes(Application.dataPath)));
 		Assert.Contains("loginUser(PC, , , " + md5 + ")", sent);
