@@ -335,7 +335,7 @@ public class GuildJobsTests : IDisposable
 			GameObject slot = table.GetChild(i).gameObject;
 			if (slot.activeSelf)
 				slots.Add(server.Api.Guilds.ByKey.Values.SelectMany(g => g.Boards).Single(b => b.Key.ToString() == slot.name).Message
-					+ (Part(slot, "btnDelete").activeSelf ? " delete" : string.Empty) + (Part(slot, "btnEdit").activeSelf ? " edit" : string.Empty));
+					+ (Part(slot, "Func/btnDelete").activeSelf ? " delete" : string.Empty) + (Part(slot, "Func/btnEdit").activeSelf ? " edit" : string.Empty));
 		}
 		return slots;
 	}
@@ -408,6 +408,9 @@ public class GuildJobsTests : IDisposable
 		// The popup's top list shows them so, a row a guild.
 		GameObject list = Part(ui.gameObject, "View/Main/State/Lobby/Popup/Rank/State/Top/List/Grid");
 		Assert.Equal(new[] { "1 C", "2 A", "3 B" }, new[] { c, a, b }.Select(k => Label(list, k + "/labelRank") + " " + Label(list, k + "/labelName").Split(' ')[1]));
+		// Its My tab lists the guilds around the user's own.
+		Tap("View/Main/State/Lobby/Popup/Rank/Tab/btnTabMy");
+		Assert.Equal("3", Label(ui.gameObject, "View/Main/State/Lobby/Popup/Rank/State/My/List/Grid/" + b + "/labelRank"));
 	}
 
 	/// <summary>
