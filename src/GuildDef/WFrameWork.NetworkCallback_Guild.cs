@@ -183,7 +183,8 @@ internal class NetworkCallback : CallBackBase
         if ( data["guildSignUpKey"] != null )
         {
             // A sign-up key of 0 means no pending application was made, so the main screen is
-            // shown, as for immediate membership.
+            // shown, as for immediate membership; forced, so that its lobby tab is loaded even
+            // when the request came from a guild's detail view (no main tab chosen yet).
             uint guildSignUpKey = (uint)(long)data["guildSignUpKey"];
             if ( guildSignUpKey > 0 )
             {
@@ -213,7 +214,7 @@ internal class NetworkCallback : CallBackBase
                 }                
             }
             else
-                ui.SetView( View.Main );
+                ui.SetView( View.Main , true );
         }
     }
 
