@@ -332,7 +332,7 @@ public class LobbyJobsTests : IDisposable
 		UIRewardShellGame cards = FirstResult(out user);
 		Root.Instance.UserInfo.SetCash(4);
 		Retry(cards);
-		Assert.Equal("ERROR_GAME_NOTENOUGH_CASH", Box().labelMessage.text);
+		Assert.Equal(Localization.Localize("ERROR_GAME_NOTENOUGH_CASH"), Box().labelMessage.text);
 		Box().oneButton.SendMessage("OnClick");
 		Assert.Equal(100, user.Cash);
 
