@@ -224,7 +224,7 @@ public class LobbyJobsTests : IDisposable
 		Assert.Equal(10, Root.Instance.UserInfo.Level);
 		UIRemind remind = Common("NoticeRemindPopup").GetComponent<UIRemind>();
 		Assert.True(remind.gameObject.activeSelf);
-		Assert.Equal("UI_LABEL_REMIND_TITLE_NationSkill", remind.labelTitle.text);
+		Assert.Equal(Localization.Localize("UI_LABEL_REMIND_TITLE_NationSkill"), remind.labelTitle.text);
 		GameObject first = UIGameNotice.current;
 		Assert.Equal("국가 스킬 열림: NATION_COMMON_LV10", first.GetComponentInChildren<UILabel>().text);
 		Assert.Equal("Default", first.GetComponentInChildren<XSUIState>().GetActive().name);
