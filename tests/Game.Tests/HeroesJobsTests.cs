@@ -119,9 +119,11 @@ public class HeroesJobsTests : IDisposable
 	public void EnchantSpendsMaterialHeroesAndGold()
 	{
 		Character first = null, second = null;
-		User u = LogIn(user => { first = user.AddHero(100009); second = user.AddHero(100017); });
+		User u = LogIn(user => { first = user.AddHero(100009); second = user.AddHero(100017); second.CreateDate = second.CreateDate.AddDays(1); });
 		CharInfo target = Hero(u.Characters[0]);
 		UICharacterEnchant enchant = EnchantTab(target);
+		enchant.transform.Find("btnAlignGet").SendMessage("OnClick");
+		Assert.Equal(second.Key.ToString(), enchant.invenList.GetComponentInChildren<UIGrid>().transform.GetChild(0).name);
 
 		Tap(enchant.invenList, first.Key + "/Line/CharacterFrame");
 		Tap(enchant.invenList, second.Key + "/Line/CharacterFrame");
