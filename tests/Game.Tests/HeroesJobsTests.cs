@@ -694,6 +694,10 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal("Normal", formation.state.GetActive().name);
 		Assert.Equal(new[] { UIUnit.State.FORMATION_SELECT_DECKSLOT, UIUnit.State.NORMAL, UIUnit.State.FORMATION_SELECT_DECKSLOT, UIUnit.State.NORMAL }, unitStates);
 		Assert.Equal(hero.Key, u.Decks[0].Slots[2]);
+		Press(formation.uiUnit, "btnAlign");
+		Assert.Equal("Align", formation.state.GetActive().name);
+		Press(formation.uiUnit, "State/Align/btnCloseAlign");
+		Assert.Equal("Normal", formation.state.GetActive().name);
 	}
 
 	// Decks: a bought deck starts with the selected deck's leader; paged to and its hero's page
