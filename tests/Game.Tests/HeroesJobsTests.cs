@@ -344,6 +344,13 @@ public class HeroesJobsTests : IDisposable
 		Assert.Contains(hero.Exp, new[] { 100, 200, 400 });
 		Assert.Equal(u.Characters[0].Exp, hero.Exp);
 		Assert.True(detail.btnRandomExpUp.GetComponent<BoxCollider>().enabled);
+
+		// The hero picker (the hero's frame button) shows the tapped hero; the previous hero goes back.
+		detail.btnSelectCharacter.SendMessage("OnClick");
+		Tap(detail.uiSelectChar.GetComponent<UIInventorySelectCharacter>().panelInventory, u.Characters[1].Key + "/Line/CharacterFrame");
+		Assert.Same(Hero(u.Characters[1]), detail.GetCharInfo());
+		detail.transform.Find("btnPrevCharacter").SendMessage("OnClick");
+		Assert.Same(hero, detail.GetCharInfo());
 	}
 
 	// The book (the lobby's book button): each main hero is listed once, at its highest grade;
