@@ -551,6 +551,8 @@ public class HeroesJobsTests : IDisposable
 		UIEquipUpgrade upgrade = detail.uiItem.uiUpgrade;
 		Assert.Equal("300", upgrade.labelGold.text);
 		Assert.Equal("2 / 2", upgrade.material[0].label.text);
+		upgrade.treeItemFrame[0].SendMessage("OnClick");
+		Assert.Equal(400001u, upgrade.detailInfo.itemFrame.GetID());
 
 		upgrade.btnUpgrade.SendMessage("OnClick");
 		RunUntilIdle();
@@ -565,6 +567,15 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemCountByID(2200001));
 		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
 		Assert.Equal(400002u, u.Worn[0].ID);
+
+		// The result's re-roll draws the new sword's stat anew, within its range, and shows it.
+		EquipItem rerolled = null;
+		Listen<EquipItem>("OnCompleteReassginStat", e => rerolled = e);
+		upgrade.uiUpgradeResult.transform.Find("btnReAssign").SendMessage("OnClick");
+		RunUntilIdle();
+		Assert.Same(sword, rerolled);
+		Assert.InRange(sword.StatValues[0], 20f, 40f);
+		Assert.Equal(sword.StatValues[0].ToString(), upgrade.uiUpgradeResult.detailInfo.stat.stat[0].labelValue.text);
 	}
 
 	// Material craft: three weapon materials of the lower step, picked in the inventory, make one

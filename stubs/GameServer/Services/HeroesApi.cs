@@ -254,6 +254,7 @@ namespace GameServerStandIn
 			Add("ItemService.unEquipItem", UnEquipItem);
 			Add("ItemService.enchantEquipItem", EnchantEquipItem);
 			Add("ItemService.upgradeEquipItem", UpgradeEquipItem);
+			Add("ItemService.reAssignEquipItemStatValues", ReAssignEquipItemStatValues);
 			Add("ItemService.upgradeMaterial", UpgradeMaterial);
 			Add("ItemService.sellMaterial", SellMaterial);
 			Add("ItemService.useCharacterPotion", UseCharacterPotion);
@@ -835,6 +836,22 @@ namespace GameServerStandIn
 			w.ID = (uint)data.Num("UPGRADE_ITEM_ID");
 			u.BookItems.Add(w.ID);
 			return Reply("gold", u.Gold, "upgradeItemID", w.ID, "enchantExp", w.EnchantExp, "resultMaterials", TakeGroup(u, group));
+		}
+
+		// UIEquipUpgradeResult.OnClickReAssign through EquipItem.ReassignStat: itemKey of worn
+		// equipment. Each of its stats is drawn anew between MIN_APPLY_VALUE and MAX_APPLY_VALUE
+		// (whole numbers); no price is among the extra infos, so the cash stays.
+		private Dictionary<string, object> ReAssignEquipItemStatValues(Call c)
+		{
+			User u = c.Account.User;
+			WornItem w = u.WornByKey(uint.Parse(c.Arg(0)));
+			Tables.Record data = w == null ? null : tables.Get("DataEquipment", w.ID);
+			if (data == null)
+				return Error(ERROR_NOT_FOUND_EQUIPITEM, "no such equipment");
+			List<string> min = data.List("MIN_APPLY_VALUE"), max = data.List("MAX_APPLY_VALUE");
+			string values = string.Join(",", max.Select((m, i) => heroesRandom.Next((int)double.Parse(min[i], CultureInfo.InvariantCulture),
+				(int)double.Parse(m, CultureInfo.InvariantCulture) + 1)));
+			return Reply("statValues", values, "cash", u.Cash);
 		}
 
 		// UIMaterialCraft.OnClickCraft through EquipItem.Craft and MaterialItem.Uprade: the id of the
