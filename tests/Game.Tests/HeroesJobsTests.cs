@@ -184,8 +184,16 @@ public class HeroesJobsTests : IDisposable
 	[Fact]
 	public void SuperEnchantOpensAnEquipmentSlot()
 	{
-		Character target = null, material = null;
-		LogIn(user => { target = user.AddHero(100021); material = user.AddHero(100021); });
+		Character target = null, material = null, ultimate = null, copy = null;
+		LogIn(user =>
+		{
+			target = user.AddHero(100021);
+			material = user.AddHero(100021);
+			ultimate = user.AddHero(100022);
+			ultimate.Exp = 53250;
+			ultimate.EnchantCount = 5;
+			copy = user.AddHero(100022);
+		});
 		UIUnit unit = Heroes(Hero(target));
 		Press(unit, "BottomButtons/btnChangeSuperEnchant");
 		EngineLoop.RunFrames(2);
@@ -199,6 +207,22 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal("100", Hero(target).OpenEquipmentSlot);
 		Assert.Null(Hero(material));
 		Assert.Equal(8000, Root.Instance.UserInfo.Gold);
+
+		// The ultimate: a grade 6 hero at its top level and enchant takes a copy of itself (picked in
+		// the list) for its price, once the player confirms.
+		unit.transform.Find("btnBack").SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		Tap(unit, ultimate.Key);
+		Press(unit, "BottomButtons/btnChangeUltimate");
+		EngineLoop.RunFrames(2);
+		Tap(unit, copy.Key);
+		Assert.Equal("3000", unit.uiUltimate.transform.Find("btnUltimate/labelGoldValue").GetComponent<UILabel>().text);
+		unit.uiUltimate.transform.Find("btnUltimate").SendMessage("OnClick");
+		Yes();
+		RunUntilIdle();
+		Assert.Equal(1, Hero(ultimate).ultimate);
+		Assert.Null(Hero(copy));
+		Assert.Equal(5000, Root.Instance.UserInfo.Gold);
 	}
 
 	// Combining: two fully enchanted heroes of one grade make a hero of the next grade, once the

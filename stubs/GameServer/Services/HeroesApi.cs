@@ -238,6 +238,7 @@ namespace GameServerStandIn
 			Add("CharacterService.enchantCharacter", EnchantCharacter);
 			Add("CharacterService.upgradeCharacter", UpgradeCharacter);
 			Add("CharacterService.openEquipmentSlot", OpenEquipmentSlot);
+			Add("CharacterService.ultimateEnchant", UltimateEnchant);
 			Add("CharacterService.combineCharacter", CombineCharacter);
 			Add("CharacterService.reCombineCharacter", ReCombineCharacter);
 			Add("CharacterService.sellCharacter", SellCharacter);
@@ -465,6 +466,24 @@ namespace GameServerStandIn
 			target.OpenEquipmentSlot = new string(open);
 			u.Characters.Remove(material);
 			return Reply("gold", u.Gold, "openEquipmentSlot", target.OpenEquipmentSlot, "materialKey", material.Key);
+		}
+
+		// UIUltimate.MessageBoxCallback_Ultimate: targetKey, materialKey. The material (same scenario
+		// and grade, not in a deck) raises the target's ultimate count, up to
+		// characterUltimateEnchantCountByGrade, for characterUltimateEnchant[count] gold.
+		private Dictionary<string, object> UltimateEnchant(Call c)
+		{
+			User u = c.Account.User;
+			Character target = u.Hero(uint.Parse(c.Arg(0)));
+			Character material = u.Hero(uint.Parse(c.Arg(1)));
+			if (target == null || material == null || target == material || u.InDeck(material.Key) || Grade(target) != Grade(material)
+				|| Actor(target).Num("SCENARIO") != Actor(material).Num("SCENARIO") || target.UltimateCount >= HeroesExtraInt("maxes", "characterUltimateEnchantCountByGrade", Grade(target)))
+				return Error(ERROR_GAME_ENCHANT_FAILED, "not an ultimate material");
+			if (!Spend(u, HeroesExtraInt("prices", "characterUltimateEnchant", target.UltimateCount)))
+				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
+			target.UltimateCount++;
+			u.Characters.Remove(material);
+			return Reply("gold", u.Gold, "materialKey", material.Key, "ultimateCount", target.UltimateCount);
 		}
 
 		// UICombine.Combine: targetKey, materialKey. Two characters of one grade at their top enchant
