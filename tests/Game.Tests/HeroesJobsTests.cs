@@ -629,6 +629,13 @@ public class HeroesJobsTests : IDisposable
 		PickFirst(inventory, UIItemInventory.Tab.Consume);
 		inventory.btnSell.SendMessage("OnClick");
 		UIMaterialSell sell = inventory.uiMaterialSell;
+		// Held, plus counts up to the stack and minus back down to none.
+		sell.btnPlus.SendMessage("OnPress", true);
+		Assert.True(EngineLoop.RunUntil(() => sell.labelTotalPrice.text == "30", 100));
+		sell.btnPlus.SendMessage("OnPress", false);
+		sell.btnMinus.SendMessage("OnPress", true);
+		Assert.True(EngineLoop.RunUntil(() => sell.labelTotalPrice.text == "0", 100));
+		sell.btnMinus.SendMessage("OnPress", false);
 		sell.btnPlus.SendMessage("OnClick");
 		sell.btnPlus.SendMessage("OnClick");
 
@@ -655,6 +662,16 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(100, hero.Exp);
 		Assert.Equal(2, Root.Instance.UserInfo.GetMaterialItemCountByID(2200106));
 		Assert.Equal(100, u.Characters[0].Exp);
+
+		// Held, the consume button goes on feeding potions until released.
+		GameObject consume = inventory.GetComponentInParent<UIItem>().uiNormal.GetComponentInChildren<UIMaterialConsume>().btnConsume;
+		consume.SendMessage("OnPress", true);
+		Assert.True(EngineLoop.RunUntil(() => hero.Exp == 200, 200));
+		consume.SendMessage("OnPress", false);
+		RunUntilIdle();
+		EngineLoop.RunFrames(30);
+		Assert.Equal(200, u.Characters[0].Exp);
+		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200106));
 	}
 
 	// Navigation: the material the sword's upgrade lacks, tapped, opens its page, which lists the
