@@ -403,6 +403,12 @@ public class HeroesJobsTests : IDisposable
 		board.Find("Posting/btnPosting").SendMessage("OnClick");
 		RunUntilIdle();
 		Assert.Equal("Strong", board.GetComponentInChildren<UITable>().transform.GetChild(0).Find("labelDesc").GetComponent<UILabel>().text);
+		// The grade buttons step through the hero's forms; the stat button shows its detailed stats.
+		frames[1].SendMessage("OnClick");
+		book.uiCharacter.transform.Find("btnGradeDown").SendMessage("OnClick");
+		Assert.Equal(100009u, book.uiCharacter.targetID);
+		book.uiCharacter.transform.Find("btnStatDetail").SendMessage("OnClick");
+		Assert.True(book.uiCharacter.statDetail.gameObject.activeSelf);
 
 		// The item tab lists each weapon line once, at its top grade; a tapped one shows its page and
 		// what upgrades into it.
@@ -415,6 +421,10 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(400002u, book.uiEquipment.targetID);
 		Assert.Contains(DataEquipment.GetByID(400002).GetNAME(), book.uiEquipment.detailItem.labelName.text);
 		Assert.Equal("400001", book.uiEquipment.upgradeMaterial[0].name);
+		// The axe's grade down shows the lower grade of its line.
+		items[0].SendMessage("OnClick");
+		book.uiEquipment.transform.Find("btnGradeDown").SendMessage("OnClick");
+		Assert.Equal(400043u, book.uiEquipment.targetID);
 	}
 
 	// Selling: the sell screen totals the picked heroes and the server pays their price by grade;
