@@ -181,6 +181,15 @@ public class SocialJobsTests : IDisposable
 		Assert.Equal(Me.VipExp, Client.VipExp);
 		Assert.NotNull(Client.GetMonthlyInfo(1410028));
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMonthly && m.SubType == Api.GoodsCash && m.Value == "100");
+
+		// The VIP benefits page opens over the lists and its arrow shows the next level's; the events
+		// popup has no unclaimed purchase bonus to list.
+		shop.transform.Find("btnVIPBenefit").SendMessage("OnClick");
+		Assert.False(shop.uiState.gameObject.activeSelf);
+		shop.transform.Find("VIPBenefit/btnBenefitRight").SendMessage("OnClick");
+		Assert.Equal("VIP" + (Client.VipLevel + 2) + " >>", shop.transform.Find("VIPBenefit/btnBenefitRight/labelVIPBenefit").GetComponent<UILabel>().text);
+		shop.transform.Find("btnEvent").SendMessage("OnClick");
+		Assert.True(shop.labelEmptyEvent.gameObject.activeSelf);
 	}
 
 	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
