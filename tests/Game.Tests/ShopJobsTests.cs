@@ -78,6 +78,10 @@ public class ShopJobsTests
 		Assert.Equal(potions + 5, Client.GetMaterialItemCountByID(2200106));
 		Assert.Equal(potions + 5, Me.CountOf(2200106));
 		Assert.True(Client.GetSpecialShopGoodsList(ESpecialShopType.Normal)[0].sold);
+		// The other row's item frame opens its buy window too.
+		shop.listShopItem.transform.Find("1/Type/Item/ItemFrame/spriteFrame").SendMessage("OnClick");
+		Assert.True(UIWindowManager.Instance.IsShow("BuyShopItemInfo"));
+		Back(UIWindowManager.Instance.GetUIWindowComponent<UIBuyShopItemInfo>("BuyShopItemInfo"));
 		Back(shop);
 		Assert.False(UIWindowManager.Instance.IsShow("SpecialShop"));
 	}
