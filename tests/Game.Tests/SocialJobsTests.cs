@@ -182,12 +182,14 @@ public class SocialJobsTests : IDisposable
 		Assert.NotNull(Client.GetMonthlyInfo(1410028));
 		Assert.Contains(Me.Mails, m => m.MainType == Api.MailMonthly && m.SubType == Api.GoodsCash && m.Value == "100");
 
-		// The VIP benefits page opens over the lists and its arrow shows the next level's; the events
-		// popup has no unclaimed purchase bonus to list.
+		// The VIP benefits page opens over the lists (and closes again), its arrow showing the next
+		// level's; the events popup has no unclaimed purchase bonus to list.
 		shop.transform.Find("btnVIPBenefit").SendMessage("OnClick");
 		Assert.False(shop.uiState.gameObject.activeSelf);
 		shop.transform.Find("VIPBenefit/btnBenefitRight").SendMessage("OnClick");
 		Assert.Equal("VIP" + (Client.VipLevel + 2) + " >>", shop.transform.Find("VIPBenefit/btnBenefitRight/labelVIPBenefit").GetComponent<UILabel>().text);
+		shop.transform.Find("btnVIPBenefit").SendMessage("OnClick");
+		Assert.True(shop.uiState.gameObject.activeSelf);
 		shop.transform.Find("btnEvent").SendMessage("OnClick");
 		Assert.True(shop.labelEmptyEvent.gameObject.activeSelf);
 	}
@@ -203,6 +205,7 @@ public class SocialJobsTests : IDisposable
 		Mail allyPoint = Server.SendMail(Me, Api.MailPresent, Api.GoodsAllyPoint, "30", "present", string.Empty);
 		Mail note = Server.SendMail(Me, Api.MailMessage, Api.GoodsNone, "0", "note", "hello");
 		Mail package = Server.SendMail(Me, Api.MailPresent, Api.GoodsPackage, "1300069", "package", string.Empty);
+		Mail pick = Server.SendMail(Me, Api.MailPresent, Api.GoodsPackage, "1300070", "package", string.Empty);
 		UIMailBox box = Menu<UIMailBox>("btnMailBox", "MailBox");
 		Answered();
 		EngineLoop.RunFrames(2);
@@ -237,6 +240,20 @@ public class SocialJobsTests : IDisposable
 		Answered();
 		Transform sequence = UIWindowManager.Instance.GetUIWindow("SummonSequence").transform;
 		Assert.True(EngineLoop.RunUntil(() => sequence.Find("Complete").gameObject.activeSelf, 30));
+		sequence.Find("btnConfirm").SendMessage("OnClick");
+
+		// A package of one hero of two opens the catalogue window; the hero tapped, its select
+		// receives the mail with that hero.
+		box.GetControlGameObject(pick.Key.ToString()).GetComponent<UIMailBoxItem>().btnGet.SendMessage("OnClick");
+		Transform catalogue = UIWindowManager.Instance.GetUIWindow("SelectCatalogue").transform;
+		catalogue.Find("List/Grid/100025/CharacterFrameLow").SendMessage("OnClick");
+		Assert.Equal(DataActor.GetByID(100025).GetNAME(), catalogue.Find("labelName").GetComponent<UILabel>().text);
+		catalogue.Find("btnSelect").SendMessage("OnClick");
+		Answered();
+		Assert.Contains(Me.Characters, c => c.ID == 100025);
+		Assert.False(UIWindowManager.Instance.IsShow("SelectCatalogue"));
+		Assert.True(UIWindowManager.Instance.IsShow("SummonSequence"));
+		EngineLoop.RunFrames(2);
 		sequence.Find("btnConfirm").SendMessage("OnClick");
 	}
 
