@@ -119,9 +119,11 @@ public class HeroesJobsTests : IDisposable
 	public void EnchantSpendsMaterialHeroesAndGold()
 	{
 		Character first = null, second = null;
-		User u = LogIn(user => { first = user.AddHero(100009); second = user.AddHero(100017); });
+		User u = LogIn(user => { first = user.AddHero(100009); second = user.AddHero(100017); second.CreateDate = second.CreateDate.AddDays(1); });
 		CharInfo target = Hero(u.Characters[0]);
 		UICharacterEnchant enchant = EnchantTab(target);
+		enchant.transform.Find("btnAlignGet").SendMessage("OnClick");
+		Assert.Equal(second.Key.ToString(), enchant.invenList.GetComponentInChildren<UIGrid>().transform.GetChild(0).name);
 
 		Tap(enchant.invenList, first.Key + "/Line/CharacterFrame");
 		Tap(enchant.invenList, second.Key + "/Line/CharacterFrame");
@@ -182,8 +184,16 @@ public class HeroesJobsTests : IDisposable
 	[Fact]
 	public void SuperEnchantOpensAnEquipmentSlot()
 	{
-		Character target = null, material = null;
-		LogIn(user => { target = user.AddHero(100021); material = user.AddHero(100021); });
+		Character target = null, material = null, ultimate = null, copy = null;
+		LogIn(user =>
+		{
+			target = user.AddHero(100021);
+			material = user.AddHero(100021);
+			ultimate = user.AddHero(100022);
+			ultimate.Exp = 53250;
+			ultimate.EnchantCount = 5;
+			copy = user.AddHero(100022);
+		});
 		UIUnit unit = Heroes(Hero(target));
 		Press(unit, "BottomButtons/btnChangeSuperEnchant");
 		EngineLoop.RunFrames(2);
@@ -197,6 +207,22 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal("100", Hero(target).OpenEquipmentSlot);
 		Assert.Null(Hero(material));
 		Assert.Equal(8000, Root.Instance.UserInfo.Gold);
+
+		// The ultimate: a grade 6 hero at its top level and enchant takes a copy of itself (picked in
+		// the list) for its price, once the player confirms.
+		unit.transform.Find("btnBack").SendMessage("OnClick");
+		EngineLoop.RunFrames(2);
+		Tap(unit, ultimate.Key);
+		Press(unit, "BottomButtons/btnChangeUltimate");
+		EngineLoop.RunFrames(2);
+		Tap(unit, copy.Key);
+		Assert.Equal("3000", unit.uiUltimate.transform.Find("btnUltimate/labelGoldValue").GetComponent<UILabel>().text);
+		unit.uiUltimate.transform.Find("btnUltimate").SendMessage("OnClick");
+		Yes();
+		RunUntilIdle();
+		Assert.Equal(1, Hero(ultimate).ultimate);
+		Assert.Null(Hero(copy));
+		Assert.Equal(5000, Root.Instance.UserInfo.Gold);
 	}
 
 	// Combining: two fully enchanted heroes of one grade make a hero of the next grade, once the
@@ -342,6 +368,13 @@ public class HeroesJobsTests : IDisposable
 		Assert.Contains(hero.Exp, new[] { 100, 200, 400 });
 		Assert.Equal(u.Characters[0].Exp, hero.Exp);
 		Assert.True(detail.btnRandomExpUp.GetComponent<BoxCollider>().enabled);
+
+		// The hero picker (the hero's frame button) shows the tapped hero; the previous hero goes back.
+		detail.btnSelectCharacter.SendMessage("OnClick");
+		Tap(detail.uiSelectChar.GetComponent<UIInventorySelectCharacter>().panelInventory, u.Characters[1].Key + "/Line/CharacterFrame");
+		Assert.Same(Hero(u.Characters[1]), detail.GetCharInfo());
+		detail.transform.Find("btnPrevCharacter").SendMessage("OnClick");
+		Assert.Same(hero, detail.GetCharInfo());
 	}
 
 	// The book (the lobby's book button): each main hero is listed once, at its highest grade;
@@ -370,6 +403,12 @@ public class HeroesJobsTests : IDisposable
 		board.Find("Posting/btnPosting").SendMessage("OnClick");
 		RunUntilIdle();
 		Assert.Equal("Strong", board.GetComponentInChildren<UITable>().transform.GetChild(0).Find("labelDesc").GetComponent<UILabel>().text);
+		// The grade buttons step through the hero's forms; the stat button shows its detailed stats.
+		frames[1].SendMessage("OnClick");
+		book.uiCharacter.transform.Find("btnGradeDown").SendMessage("OnClick");
+		Assert.Equal(100009u, book.uiCharacter.targetID);
+		book.uiCharacter.transform.Find("btnStatDetail").SendMessage("OnClick");
+		Assert.True(book.uiCharacter.statDetail.gameObject.activeSelf);
 
 		// The item tab lists each weapon line once, at its top grade; a tapped one shows its page and
 		// what upgrades into it.
@@ -382,6 +421,10 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(400002u, book.uiEquipment.targetID);
 		Assert.Contains(DataEquipment.GetByID(400002).GetNAME(), book.uiEquipment.detailItem.labelName.text);
 		Assert.Equal("400001", book.uiEquipment.upgradeMaterial[0].name);
+		// The axe's grade down shows the lower grade of its line.
+		items[0].SendMessage("OnClick");
+		book.uiEquipment.transform.Find("btnGradeDown").SendMessage("OnClick");
+		Assert.Equal(400043u, book.uiEquipment.targetID);
 	}
 
 	// Selling: the sell screen totals the picked heroes and the server pays their price by grade;
@@ -543,6 +586,8 @@ public class HeroesJobsTests : IDisposable
 		UIEquipUpgrade upgrade = detail.uiItem.uiUpgrade;
 		Assert.Equal("300", upgrade.labelGold.text);
 		Assert.Equal("2 / 2", upgrade.material[0].label.text);
+		upgrade.treeItemFrame[0].SendMessage("OnClick");
+		Assert.Equal(400001u, upgrade.detailInfo.itemFrame.GetID());
 
 		upgrade.btnUpgrade.SendMessage("OnClick");
 		RunUntilIdle();
@@ -557,6 +602,15 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemCountByID(2200001));
 		Assert.Equal(9700, Root.Instance.UserInfo.Gold);
 		Assert.Equal(400002u, u.Worn[0].ID);
+
+		// The result's re-roll draws the new sword's stat anew, within its range, and shows it.
+		EquipItem rerolled = null;
+		Listen<EquipItem>("OnCompleteReassginStat", e => rerolled = e);
+		upgrade.uiUpgradeResult.transform.Find("btnReAssign").SendMessage("OnClick");
+		RunUntilIdle();
+		Assert.Same(sword, rerolled);
+		Assert.InRange(sword.StatValues[0], 20f, 40f);
+		Assert.Equal(sword.StatValues[0].ToString(), upgrade.uiUpgradeResult.detailInfo.stat.stat[0].labelValue.text);
 	}
 
 	// Material craft: three weapon materials of the lower step, picked in the inventory, make one
@@ -586,6 +640,13 @@ public class HeroesJobsTests : IDisposable
 		PickFirst(inventory, UIItemInventory.Tab.Consume);
 		inventory.btnSell.SendMessage("OnClick");
 		UIMaterialSell sell = inventory.uiMaterialSell;
+		// Held, plus counts up to the stack and minus back down to none.
+		sell.btnPlus.SendMessage("OnPress", true);
+		Assert.True(EngineLoop.RunUntil(() => sell.labelTotalPrice.text == "30", 100));
+		sell.btnPlus.SendMessage("OnPress", false);
+		sell.btnMinus.SendMessage("OnPress", true);
+		Assert.True(EngineLoop.RunUntil(() => sell.labelTotalPrice.text == "0", 100));
+		sell.btnMinus.SendMessage("OnPress", false);
 		sell.btnPlus.SendMessage("OnClick");
 		sell.btnPlus.SendMessage("OnClick");
 
@@ -612,6 +673,16 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(100, hero.Exp);
 		Assert.Equal(2, Root.Instance.UserInfo.GetMaterialItemCountByID(2200106));
 		Assert.Equal(100, u.Characters[0].Exp);
+
+		// Held, the consume button goes on feeding potions until released.
+		GameObject consume = inventory.GetComponentInParent<UIItem>().uiNormal.GetComponentInChildren<UIMaterialConsume>().btnConsume;
+		consume.SendMessage("OnPress", true);
+		Assert.True(EngineLoop.RunUntil(() => hero.Exp == 200, 200));
+		consume.SendMessage("OnPress", false);
+		RunUntilIdle();
+		EngineLoop.RunFrames(30);
+		Assert.Equal(200, u.Characters[0].Exp);
+		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200106));
 	}
 
 	// Navigation: the material the sword's upgrade lacks, tapped, opens its page, which lists the
@@ -693,6 +764,10 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal("Normal", formation.state.GetActive().name);
 		Assert.Equal(new[] { UIUnit.State.FORMATION_SELECT_DECKSLOT, UIUnit.State.NORMAL, UIUnit.State.FORMATION_SELECT_DECKSLOT, UIUnit.State.NORMAL }, unitStates);
 		Assert.Equal(hero.Key, u.Decks[0].Slots[2]);
+		Press(formation.uiUnit, "btnAlign");
+		Assert.Equal("Align", formation.state.GetActive().name);
+		Press(formation.uiUnit, "State/Align/btnCloseAlign");
+		Assert.Equal("Normal", formation.state.GetActive().name);
 	}
 
 	// Decks: a bought deck starts with the selected deck's leader; paged to and its hero's page

@@ -238,6 +238,7 @@ namespace GameServerStandIn
 			Add("CharacterService.enchantCharacter", EnchantCharacter);
 			Add("CharacterService.upgradeCharacter", UpgradeCharacter);
 			Add("CharacterService.openEquipmentSlot", OpenEquipmentSlot);
+			Add("CharacterService.ultimateEnchant", UltimateEnchant);
 			Add("CharacterService.combineCharacter", CombineCharacter);
 			Add("CharacterService.reCombineCharacter", ReCombineCharacter);
 			Add("CharacterService.sellCharacter", SellCharacter);
@@ -254,6 +255,7 @@ namespace GameServerStandIn
 			Add("ItemService.unEquipItem", UnEquipItem);
 			Add("ItemService.enchantEquipItem", EnchantEquipItem);
 			Add("ItemService.upgradeEquipItem", UpgradeEquipItem);
+			Add("ItemService.reAssignEquipItemStatValues", ReAssignEquipItemStatValues);
 			Add("ItemService.upgradeMaterial", UpgradeMaterial);
 			Add("ItemService.sellMaterial", SellMaterial);
 			Add("ItemService.useCharacterPotion", UseCharacterPotion);
@@ -464,6 +466,24 @@ namespace GameServerStandIn
 			target.OpenEquipmentSlot = new string(open);
 			u.Characters.Remove(material);
 			return Reply("gold", u.Gold, "openEquipmentSlot", target.OpenEquipmentSlot, "materialKey", material.Key);
+		}
+
+		// UIUltimate.MessageBoxCallback_Ultimate: targetKey, materialKey. The material (same scenario
+		// and grade, not in a deck) raises the target's ultimate count, up to
+		// characterUltimateEnchantCountByGrade, for characterUltimateEnchant[count] gold.
+		private Dictionary<string, object> UltimateEnchant(Call c)
+		{
+			User u = c.Account.User;
+			Character target = u.Hero(uint.Parse(c.Arg(0)));
+			Character material = u.Hero(uint.Parse(c.Arg(1)));
+			if (target == null || material == null || target == material || u.InDeck(material.Key) || Grade(target) != Grade(material)
+				|| Actor(target).Num("SCENARIO") != Actor(material).Num("SCENARIO") || target.UltimateCount >= HeroesExtraInt("maxes", "characterUltimateEnchantCountByGrade", Grade(target)))
+				return Error(ERROR_GAME_ENCHANT_FAILED, "not an ultimate material");
+			if (!Spend(u, HeroesExtraInt("prices", "characterUltimateEnchant", target.UltimateCount)))
+				return Error(ERROR_GAME_NOTENOUGH_GOLD, "not enough gold");
+			target.UltimateCount++;
+			u.Characters.Remove(material);
+			return Reply("gold", u.Gold, "materialKey", material.Key, "ultimateCount", target.UltimateCount);
 		}
 
 		// UICombine.Combine: targetKey, materialKey. Two characters of one grade at their top enchant
@@ -835,6 +855,22 @@ namespace GameServerStandIn
 			w.ID = (uint)data.Num("UPGRADE_ITEM_ID");
 			u.BookItems.Add(w.ID);
 			return Reply("gold", u.Gold, "upgradeItemID", w.ID, "enchantExp", w.EnchantExp, "resultMaterials", TakeGroup(u, group));
+		}
+
+		// UIEquipUpgradeResult.OnClickReAssign through EquipItem.ReassignStat: itemKey of worn
+		// equipment. Each of its stats is drawn anew between MIN_APPLY_VALUE and MAX_APPLY_VALUE
+		// (whole numbers); no price is among the extra infos, so the cash stays.
+		private Dictionary<string, object> ReAssignEquipItemStatValues(Call c)
+		{
+			User u = c.Account.User;
+			WornItem w = u.WornByKey(uint.Parse(c.Arg(0)));
+			Tables.Record data = w == null ? null : tables.Get("DataEquipment", w.ID);
+			if (data == null)
+				return Error(ERROR_NOT_FOUND_EQUIPITEM, "no such equipment");
+			List<string> min = data.List("MIN_APPLY_VALUE"), max = data.List("MAX_APPLY_VALUE");
+			string values = string.Join(",", max.Select((m, i) => heroesRandom.Next((int)double.Parse(min[i], CultureInfo.InvariantCulture),
+				(int)double.Parse(m, CultureInfo.InvariantCulture) + 1)));
+			return Reply("statValues", values, "cash", u.Cash);
 		}
 
 		// UIMaterialCraft.OnClickCraft through EquipItem.Craft and MaterialItem.Uprade: the id of the
