@@ -414,6 +414,9 @@ public class PvpJobsTests : IDisposable
 		Assert.True(host.RunToLobby(600));
 		window = UIWindowManager.Instance.GetUIWindowComponent<UIHeroTournament>("HeroTournament");
 		Assert.True(window.gameObject.activeSelf);
+		// The record lists the match: one place won from the target.
+		Tap(window.transform.Find("btnViewRecord"));
+		Assert.Equal("1", window.transform.Find("Popup/Record/listHistory/" + target.userKey + "/State/MyWin/labelRankValue").GetComponent<UILabel>().text);
 		Tap(window.transform.Find("btnBack"));
 		Assert.False(window.gameObject.activeSelf);
 	}
