@@ -247,19 +247,52 @@ public class PvpJobsTests : IDisposable
 	}
 
 	// Multi raid: the master's room (the raid selection's multi easy level) opens on the battle
-	// manager; a second client joins it and the master loads the joiner's heroes; the master's
-	// challenge starts both, each reaches the battle server, the play begins once both ask for it, a
-	// party's status packet reaches the other party unchanged, and the master's win is the joiner's
-	// too.
+	// manager; the master invites an ally online in chat, whose second client joins it, and the
+	// master loads the joiner's heroes; the master's challenge starts both, each reaches the battle
+	// server, the play begins once both ask for it, a party's status packet reaches the other party
+	// unchanged, and the master's win is the joiner's too.
 	[Fact]
 	public void TwoClientsJoinAMultiRaidRoomAndBothSeeTheStart()
 	{
 		RaidClient joiner = new RaidClient(Other("pvp-joiner", u => u.Characters[0].Exp = 200));
-		User me = LogIn("pvp-master", u => u.LastDungeonID = 800021);
+		User me = LogIn("pvp-master", u => { u.LastDungeonID = 800021; Befriend(u, joiner.Account.User); });
 		UIRaid room = RaidLevel("Multi").uiRaid;
 		Assert.True(EngineLoop.RunUntil(() => room.CurrentState == UIRaid.State.READY, 600));
 		Assert.True(UIRaid.isMaster);
 		Assert.Equal(820004, UIRaid.DungeonID);
+
+		// The joiner, an ally in the chat's channel, is picked in the room's invite popup: the invite
+		// reaches his chat client and his slot waits for him.
+		global::ChatServer chat = new global::ChatServer();
+		List<string> invites = new List<string>();
+		int entered = 0;
+		chat.OnConnect = () => chat.Sender.Authorize(joiner.Account.AccountKey, joiner.Account.User.Key, joiner.Account.SessionKey, 1);
+		chat.OnAuthorize += (channelNo, ip, port, max, now, arena, tournament) =>
+		{
+			chat.OnConnect = () => chat.Sender.EnterChannel(joiner.Account.User.Key, channelNo);
+			return chat.Connect(ip, port);
+		};
+		chat.OnEnterChannel += result => { entered = result; return true; };
+		chat.OnInviteUser += (key, nick, dungeon, channel) => { invites.Add(key + " " + dungeon + " " + channel); return true; };
+		chat.Connect(server.ChatManagerServerIP, server.ChatManagerServerPort);
+		try
+		{
+			Assert.True(EngineLoop.RunUntil(() => { chat.Update(); return entered != 0 && NetworkManager.ChatInterface.CanSendToChatServer(); }, 600));
+			Tap(room.transform.Find("btnInvite"));
+			Assert.True(EngineLoop.RunUntil(() => room.popupInvite.gameObject.activeSelf, 300));
+			EngineLoop.RunFrame();
+			UISelectAllyItem row = room.popupInvite.GetComponentsInChildren<UISelectAllyItem>().Single();
+			Assert.Equal(joiner.Account.User.Nickname, row.labelAllyName.text);
+			Tap(row.btnSelectAlly.transform);
+			Tap(room.popupInvite.transform.Find("btnInvite"));
+			Assert.True(EngineLoop.RunUntil(() => { chat.Update(); return invites.Count > 0; }, 300));
+			Assert.Equal(me.Key + " 820004 " + UIRaid.ChannelID, invites[0]);
+			Assert.True(room.partyInfoSlots[1].IsInviting());
+		}
+		finally
+		{
+			chat.Shutdown();
+		}
 
 		Assert.True(joiner.Link.Connect(server.Api.Battle.IP, server.Api.Battle.ManagerPort));
 		Assert.True(joiner.RunUntil(() => joiner.Link.Socket.IsConnected()));
