@@ -531,6 +531,11 @@ public class PvpJobsTests : IDisposable
 		Tap(window.transform.Find("btnFormation"));
 		foreach (Character c in me.Characters)
 			Tap(window.SelectEnterCharacter.transform.Find("listInventory/" + c.Key + "/btnSelectCharacter"));
+		// The party's second slot, tapped, takes its hero out; picked again, he is back.
+		uint second = window.partyInfos[0].GetCharInfo(1).Key;
+		Tap(window.transform.Find("Party0/Info/1/1"));
+		Assert.Equal(1, window.partyInfos[0].GetCharCount());
+		Tap(window.SelectEnterCharacter.transform.Find("listInventory/" + second + "/btnSelectCharacter"));
 		Tap(window.SelectEnterCharacter.transform.Find("btnClosePopup"));
 		Assert.Equal(2, window.partyInfos[0].GetCharCount());
 		int stamina = me.Stamina;
@@ -620,19 +625,25 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(10, me.PStamina);
 	}
 
-	// A single raid level whose entries are all used today says so and opens nothing. The
-	// selection's back goes to the modes; the multi raid's room opened from there is left by its
+	// A single raid level whose entries are all used today says so and opens nothing, until its
+	// recharge is bought. The selection's back goes to the modes; the multi raid's room opened from there is left by its
 	// back (the battle manager puts the user out), and the selection's back closes it.
 	[Fact]
 	public void RaidSelectionKeepsAUsedUpSingleRaidClosed()
 	{
-		LogIn("pvp-used-up", u => { u.LastDungeonID = 800021; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
+		User me = LogIn("pvp-used-up", u => { u.LastDungeonID = 800021; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
 		UISelectRaid select = RaidLevel("Single");
 		Assert.False(select.uiSingleRaid.gameObject.activeSelf);
 		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
 		Assert.True(box.activeSelf);
 
 		Tap(box.transform.Find("oneButton"));
+		// The cyclops' recharge, confirmed, buys the day's entries again for its cash.
+		Transform entries = select.transform.Find("State/SelectLevel/Monsters/Cyclop/Stamina");
+		Tap(entries.Find("btnChargeStamina"));
+		Tap(box.transform.Find("twoButton2"));
+		Assert.Equal(50, me.Cash);
+		Assert.StartsWith("3[", entries.Find("labelStaminaValue").GetComponent<UILabel>().text);
 		Tap(select.transform.Find("btnBack"));
 		Assert.Equal("SelectMode", select.state.GetActive().name);
 		Tap(select.transform.Find("State/SelectMode/btnSelectMulti"));

@@ -588,8 +588,10 @@ namespace GameServerStandIn
 			User u = c.Account.User;
 			Tables.Record dungeon = Dungeon(uint.Parse(c.Arg(0)));
 			Tables.Record area = dungeon == null ? null : AreaOf(dungeon);
-			Tables.Record limit = BalanceByEnum("USER_VIP_DAILY_LIMITED_COUNT");
-			Tables.Record cost = BalanceByEnum("USER_VIP_DAILY_BUY_COST");
+			// The single raid's resets have their own balances (UISelectRaid), the others the daily dungeons'.
+			string kind = area != null && area.Str("NAME") == "SINGLE_RAID" ? "SINGLE_RAID" : "DAILY";
+			Tables.Record limit = BalanceByEnum("USER_VIP_" + kind + "_LIMITED_COUNT");
+			Tables.Record cost = BalanceByEnum("USER_VIP_" + kind + "_BUY_COST");
 			if (area == null || limit == null || cost == null)
 				return Error(ERROR_GAME_STATICDATA_NOT_FOUND_ID, "no dungeon or balance for " + c.Arg(0));
 
