@@ -479,6 +479,10 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(rival.User.Nickname, popup.Find("TargetDeckInfo/labelName").GetComponent<UILabel>().text);
 		Tap(popup.Find("TargetDeckInfo/btnReadyBattle"));
 		Tap(popup.Find("SelectEnterDeck/listInventory/" + hero.Key + "/Frame/btnSelectDeck"));
+		// The deck's slot takes the hero out again; picked once more, he is back.
+		Tap(popup.Find("SelectEnterDeck/SelectedDeck/0/btnRemoveDeck"));
+		Assert.Empty(island.GetMyCharInfoInDeck());
+		Tap(popup.Find("SelectEnterDeck/listInventory/" + hero.Key + "/Frame/btnSelectDeck"));
 		popup.Find("SelectEnterDeck/btnEnterBattle").SendMessage("OnClick");
 		RunUntilPlaySceneIsReady();
 		Assert.Single(BattleSystem.Instance.allyList);
