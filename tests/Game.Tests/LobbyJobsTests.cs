@@ -259,9 +259,9 @@ public class LobbyJobsTests : IDisposable
 		return AdventureJobsTests.PickACard(0);
 	}
 
-	// Job 20, the shell game: after the first pick the paid reshuffle takes its cash, the chests
-	// shuffle and the first-picked one is out of the second pick; the confirm gives both picked
-	// cards' rewards.
+	// Job 20, the shell game: after the first pick the paid reshuffle takes its cash and clears
+	// with both picked cards' rewards, the chests shuffle and the first-picked one is out of the
+	// second pick; the result's confirm shows the battle result.
 	[Fact]
 	public void ShellGameReshuffleGivesASecondCardForItsCash()
 	{
@@ -276,8 +276,8 @@ public class LobbyJobsTests : IDisposable
 		Assert.False(cards.collisionSelect2[0].gameObject.activeSelf);
 		cards.collisionSelect2[2].SendMessage("OnClick");
 		Assert.True(EngineLoop.RunUntil(() => cards.state.GetActive().name == "5.Result2", 30));
-		cards.state.GetActive().transform.Find("btnConfirmSelect").SendMessage("OnClick");
-		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleResult"), 300));
+		cards.state.GetActive().transform.Find("btnConfirmResult").SendMessage("OnClick");
+		Assert.True(UIWindowManager.Instance.IsShow("BattleResult"));
 		Assert.Equal(4, Root.Instance.UserInfo.GetMaterialItemCountByID(2200112));
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
 	}

@@ -326,9 +326,9 @@ namespace GameServerStandIn
 		// UIRewardShellGame.OnSendPacketClearDungeon: params retry (1 a paid reshuffle), "key,flag;.."
 		// of the characters gaining exp, the clear gold, acquired materials, acquired equipments,
 		// "index,rating", continue count, play time, attack power, guerrilla shop, ally key, time,
-		// check values. A reshuffle only takes its price; the clear gives the reported gold, the
-		// dungeon's exp to the user and the listed characters (each raised by the running hot-time
-		// buff), the drop rows' rewards (one result reward per shuffle), opens the next dungeon and
+		// check values. A reshuffle takes its price and clears as a confirm does: the clear gives the
+		// reported gold, the dungeon's exp to the user and the listed characters (each raised by the
+		// running hot-time buff), the drop rows' rewards (one result reward more per reshuffle), opens the next dungeon and
 		// records a cleared event area. The helper summoned gives both users rewards.allyPointWithPlay
 		// ally points, once in times.sendAllyPointWithPlay minutes; the characters reaching their
 		// top level are named once.
@@ -352,6 +352,8 @@ namespace GameServerStandIn
 			int characterExp = clearExp * (100 + BuffRate(BuffDungeonCharacterExp)) / 100;
 
 			bool map = dungeon.Num("TYPE") == 4 || dungeon.Num("TYPE") == 6;
+			// The shell game takes the reshuffle's answer as the clear's; its second pick's confirm
+			// only shows the result.
 			if (c.Arg(0) == "1")
 			{
 				int price = ExtraInt("prices", "retryRandomCard");
@@ -359,56 +361,53 @@ namespace GameServerStandIn
 					return Error(ERROR_GAME_NOTENOUGH_CASH, "not enough cash");
 				u.Cash -= price;
 				u.PlayingRetries++;
-				characterExp = 0;
 			}
+
+			u.Gold += int.Parse(c.Arg(2)) * (100 + BuffRate(BuffDungeonGold)) / 100;
+			u.Exp += clearExp * (100 + BuffRate(BuffDungeonUserExp)) / 100;
+			IEnumerable<Character> heroes = map ? DeckCharacters(u)
+				: c.Arg(1).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(entry => u.Hero(uint.Parse(entry.Split(',')[0])));
+			foreach (Character ch in heroes)
+			{
+				if (ch == null)
+					continue;
+				ch.Exp = Math.Min(MaxExp(ch.ID), ch.Exp + characterExp);
+				expUpKeys.Add(ch.Key.ToString());
+				if (ch.Exp > 0 && ch.Exp == MaxExp(ch.ID) && Master(u, ch.ID))
+					mastered.Add(ch.ID.ToString());
+			}
+			CreditAllyPoint(u, UInt(c.Arg(map ? 9 : 10)));
+
+			if (map)
+				GiveFound(u, c.Arg(3), c.Arg(4), characters, items);
 			else
 			{
-				u.Gold += int.Parse(c.Arg(2)) * (100 + BuffRate(BuffDungeonGold)) / 100;
-				u.Exp += clearExp * (100 + BuffRate(BuffDungeonUserExp)) / 100;
-				IEnumerable<Character> heroes = map ? DeckCharacters(u)
-					: c.Arg(1).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(entry => u.Hero(uint.Parse(entry.Split(',')[0])));
-				foreach (Character ch in heroes)
+				List<Tables.Record> rows = tables.Table("DataDropInfo").Values
+					.Where(r => r.Num("DUNGEON_ID") == dungeon.Num("ID")).OrderBy(r => r.Num("ID")).ToList();
+				foreach (Tables.Record row in rows)
 				{
-					if (ch == null)
+					List<string> picks = DropPicks(row);
+					if (row.Num("TYPE") == DROP_BATTLE_RESULT_REWARD)
+						picks = picks.Take(u.PlayingRetries + 1).ToList();
+					else if (row.Num("TYPE") != DROP_BATTLE_MONSTER_REWARD)
 						continue;
-					ch.Exp = Math.Min(MaxExp(ch.ID), ch.Exp + characterExp);
-					expUpKeys.Add(ch.Key.ToString());
-					if (ch.Exp > 0 && ch.Exp == MaxExp(ch.ID) && Master(u, ch.ID))
-						mastered.Add(ch.ID.ToString());
+					foreach (string pick in picks)
+						GiveReward(u, pick, characters, items);
 				}
-				CreditAllyPoint(u, UInt(c.Arg(map ? 9 : 10)));
-
-				if (map)
-					GiveFound(u, c.Arg(3), c.Arg(4), characters, items);
-				else
-				{
-					List<Tables.Record> rows = tables.Table("DataDropInfo").Values
-						.Where(r => r.Num("DUNGEON_ID") == dungeon.Num("ID")).OrderBy(r => r.Num("ID")).ToList();
-					foreach (Tables.Record row in rows)
-					{
-						List<string> picks = DropPicks(row);
-						if (row.Num("TYPE") == DROP_BATTLE_RESULT_REWARD)
-							picks = picks.Take(u.PlayingRetries + 1).ToList();
-						else if (row.Num("TYPE") != DROP_BATTLE_MONSTER_REWARD)
-							continue;
-						foreach (string pick in picks)
-							GiveReward(u, pick, characters, items);
-					}
-					SetRating(u, c.Arg(5));
-				}
-
-				uint next = (uint)dungeon.Num("NEXT_DUNGEON_ID");
-				// A tutorial copy (the story stage's id + 50000, UISelectAlly) moves the story on.
-				if (u.PlayingDungeonID >= START_TUTORIAL_DUNGEON_ID)
-					next -= TUTORIAL_DUNGEON_OFFSET;
-				if (next > u.LastDungeonID && Dungeon(next) != null)
-					u.LastDungeonID = (int)next;
-
-				Tables.Record area = AreaOf(dungeon);
-				if (area != null && area.Num("EVENT_TYPE") == AREA_EVENT_SPECIAL)
-					u.ClearedAreas[(uint)area.Num("ID")] = DateTime.Now;
-				u.PlayingDungeonID = 0;
+				SetRating(u, c.Arg(5));
 			}
+
+			uint next = (uint)dungeon.Num("NEXT_DUNGEON_ID");
+			// A tutorial copy (the story stage's id + 50000, UISelectAlly) moves the story on.
+			if (u.PlayingDungeonID >= START_TUTORIAL_DUNGEON_ID)
+				next -= TUTORIAL_DUNGEON_OFFSET;
+			if (next > u.LastDungeonID && Dungeon(next) != null)
+				u.LastDungeonID = (int)next;
+
+			Tables.Record area = AreaOf(dungeon);
+			if (area != null && area.Num("EVENT_TYPE") == AREA_EVENT_SPECIAL)
+				u.ClearedAreas[(uint)area.Num("ID")] = DateTime.Now;
+			u.PlayingDungeonID = 0;
 
 			return Reply(
 				"allyPoint", u.AllyPoint,
