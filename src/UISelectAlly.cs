@@ -346,7 +346,7 @@ public class UISelectAlly : FSM<UISelectAlly.State>
 
 	private void OnClickUnit(GameObject go)
 	{
-		UIWindowManager.Instance.OnShowUIWindow("UnitNew");
+		UIWindowManager.Instance.OnShowUIWindow("Unit");
 	}
 
 	private void OnCheckSelectAlly(UICheckbox check)

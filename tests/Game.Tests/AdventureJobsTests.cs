@@ -242,6 +242,15 @@ public class AdventureJobsTests : IDisposable
 		UISelectBattleArea area = UIWindowManager.Instance.GetUIWindowComponent<UISelectBattleArea>("SelectBattleArea");
 		Assert.True(area.gameObject.activeSelf);
 		Assert.Equal(700000u, area.currentDistrictBattleAreaID);
+		// The region's special dungeon opens its window, whose slot holds its stage back until the
+		// story reaches it.
+		Tap(area, "Region/SAINTWEST_SOUTH/SpecialDungeon");
+		UISelectSpecialDungeon special = UIWindowManager.Instance.GetUIWindowComponent<UISelectSpecialDungeon>("SelectSpecialDungeon");
+		Assert.Equal(DataDungeon.GetByID(840001).GetNAME(), special.labelName.text);
+		Tap(special, "SelectBattleItem1");
+		Assert.True(Box().gameObject.activeSelf);
+		Assert.False(UIWindowManager.Instance.IsShow("SelectAlly"));
+		CloseBox();
 
 		Tap(area, "Region/SAINTWEST_SOUTH/BattleArea/1/BtnState/Active");
 		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
@@ -257,6 +266,9 @@ public class AdventureJobsTests : IDisposable
 		Tap(stages, "btnEnter");
 		UISelectAlly ally = UIWindowManager.Instance.GetUIWindowComponent<UISelectAlly>("SelectAlly");
 		Assert.True(EngineLoop.RunUntil(() => ally.CurrentState == UISelectAlly.State.Idle, 300));
+		// Its heroes button shows the heroes window.
+		Tap(ally, "btnUnit");
+		Assert.True(UIWindowManager.Instance.IsShow("Unit"));
 		Tap(ally, "List/Grid/" + friend.Key + "/Select/btnSelectAlly");
 		Tap(ally, "btnEnter");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
@@ -442,6 +454,10 @@ public class AdventureJobsTests : IDisposable
 		Tap(world, "Regions/Phedas/Buttons/btnEnter");
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.False(UIWindowManager.Instance.IsShow("SelectBattleArea"));
+		// Its select button still shows the region: its emblem.
+		CloseBox();
+		Tap(world, "Regions/Phedas/Buttons/btnSelectRegion");
+		Assert.Equal("Phedas", world.selectedRegionInfo.GetComponentInChildren<UISprite>().spriteName);
 	}
 
 	// Instant clear needs the stage's three stars: below them the button holds the clear back; a
@@ -465,6 +481,9 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(1, user.CountOf(Api.DungeonTicketID));
 		Assert.Equal(30, user.Stamina);
 		Assert.Equal(10000, user.Gold);
+		// The stage screen's nation skill button opens the nation skills.
+		Tap(stages, "btnNationSkill");
+		Assert.True(UIWindowManager.Instance.IsShow("NationSkillInfo"));
 	}
 
 	// Job 7: the stage that opens the daily dungeons cleared, the daily screen's first visit shows
@@ -554,6 +573,9 @@ public class AdventureJobsTests : IDisposable
 		UIDungeonEvent events = OpenEvent(1);
 		Assert.Equal(840003u, events.CurrentDungeonID);
 		Assert.Equal(0, events.CurrentGameDungeonInfo.remainCount);
+		// The event screen's heroes button shows the heroes window.
+		Tap(events, "btnUnit");
+		Assert.True(UIWindowManager.Instance.IsShow("Unit"));
 		Enter(events);
 		EngineLoop.RunFrames(10);
 		Assert.True(Box().gameObject.activeSelf);
