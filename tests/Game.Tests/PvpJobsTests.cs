@@ -556,6 +556,15 @@ public class PvpJobsTests : IDisposable
 		UILabel allyHp = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain").totalAllyHPSlider.labelHp;
 		HashSet<string> shown = new HashSet<string>();
 		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 10));
+		// The first hero's skill button, held while the skill cools, shows the skill's detail; let
+		// go, it hides.
+		ActiveSkillItem skill = GameObject.Find("RaidMain/Mode/Single/Party0/ActiveSkillItem0").GetComponent<ActiveSkillItem>();
+		Assert.True(EngineLoop.RunUntil(() => skill.charInfo.CooldownRate(0) > 0, 30 * 10));
+		skill.SendMessage("OnPress", true);
+		UISkillDetailInfo detail = Root.Instance.CommonUIManager.GetControlComponent<UISkillDetailInfo>("SkillDetail");
+		Assert.StartsWith(skill.charInfo.CharacterData.GetSKILL_ID(0).GetNAME(), detail.labelTitle.text);
+		skill.SendMessage("OnPress", false);
+		Assert.False(detail.gameObject.activeSelf);
 		Assert.True(EngineLoop.RunUntil(() => { shown.Add(allyHp.text); return !BattleSystem.Instance.IsPlayableBattle; }, 30 * 120));
 		Assert.True(shown.Count(t => t.Split('/')[0] != t.Split('/')[1]) > 1);
 		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
