@@ -247,19 +247,52 @@ public class PvpJobsTests : IDisposable
 	}
 
 	// Multi raid: the master's room (the raid selection's multi easy level) opens on the battle
-	// manager; a second client joins it and the master loads the joiner's heroes; the master's
-	// challenge starts both, each reaches the battle server, the play begins once both ask for it, a
-	// party's status packet reaches the other party unchanged, and the master's win is the joiner's
-	// too.
+	// manager; the master invites an ally online in chat, whose second client joins it, and the
+	// master loads the joiner's heroes; the master's challenge starts both, each reaches the battle
+	// server, the play begins once both ask for it, a party's status packet reaches the other party
+	// unchanged, and the master's win is the joiner's too.
 	[Fact]
 	public void TwoClientsJoinAMultiRaidRoomAndBothSeeTheStart()
 	{
 		RaidClient joiner = new RaidClient(Other("pvp-joiner", u => u.Characters[0].Exp = 200));
-		User me = LogIn("pvp-master", u => u.LastDungeonID = 800021);
+		User me = LogIn("pvp-master", u => { u.LastDungeonID = 800021; Befriend(u, joiner.Account.User); });
 		UIRaid room = RaidLevel("Multi").uiRaid;
 		Assert.True(EngineLoop.RunUntil(() => room.CurrentState == UIRaid.State.READY, 600));
 		Assert.True(UIRaid.isMaster);
 		Assert.Equal(820004, UIRaid.DungeonID);
+
+		// The joiner, an ally in the chat's channel, is picked in the room's invite popup: the invite
+		// reaches his chat client and his slot waits for him.
+		global::ChatServer chat = new global::ChatServer();
+		List<string> invites = new List<string>();
+		int entered = 0;
+		chat.OnConnect = () => chat.Sender.Authorize(joiner.Account.AccountKey, joiner.Account.User.Key, joiner.Account.SessionKey, 1);
+		chat.OnAuthorize += (channelNo, ip, port, max, now, arena, tournament) =>
+		{
+			chat.OnConnect = () => chat.Sender.EnterChannel(joiner.Account.User.Key, channelNo);
+			return chat.Connect(ip, port);
+		};
+		chat.OnEnterChannel += result => { entered = result; return true; };
+		chat.OnInviteUser += (key, nick, dungeon, channel) => { invites.Add(key + " " + dungeon + " " + channel); return true; };
+		chat.Connect(server.ChatManagerServerIP, server.ChatManagerServerPort);
+		try
+		{
+			Assert.True(EngineLoop.RunUntil(() => { chat.Update(); return entered != 0 && NetworkManager.ChatInterface.CanSendToChatServer(); }, 600));
+			Tap(room.transform.Find("btnInvite"));
+			Assert.True(EngineLoop.RunUntil(() => room.popupInvite.gameObject.activeSelf, 300));
+			EngineLoop.RunFrame();
+			UISelectAllyItem row = room.popupInvite.GetComponentsInChildren<UISelectAllyItem>().Single();
+			Assert.Equal(joiner.Account.User.Nickname, row.labelAllyName.text);
+			Tap(row.btnSelectAlly.transform);
+			Tap(room.popupInvite.transform.Find("btnInvite"));
+			Assert.True(EngineLoop.RunUntil(() => { chat.Update(); return invites.Count > 0; }, 300));
+			Assert.Equal(me.Key + " 820004 " + UIRaid.ChannelID, invites[0]);
+			Assert.True(room.partyInfoSlots[1].IsInviting());
+		}
+		finally
+		{
+			chat.Shutdown();
+		}
 
 		Assert.True(joiner.Link.Connect(server.Api.Battle.IP, server.Api.Battle.ManagerPort));
 		Assert.True(joiner.RunUntil(() => joiner.Link.Socket.IsConnected()));
@@ -416,6 +449,9 @@ public class PvpJobsTests : IDisposable
 		Assert.True(host.RunToLobby(600));
 		window = UIWindowManager.Instance.GetUIWindowComponent<UIHeroTournament>("HeroTournament");
 		Assert.True(window.gameObject.activeSelf);
+		// The record lists the match: one place won from the target.
+		Tap(window.transform.Find("btnViewRecord"));
+		Assert.Equal("1", window.transform.Find("Popup/Record/listHistory/" + target.userKey + "/State/MyWin/labelRankValue").GetComponent<UILabel>().text);
 		Tap(window.transform.Find("btnBack"));
 		Assert.False(window.gameObject.activeSelf);
 	}
@@ -444,6 +480,10 @@ public class PvpJobsTests : IDisposable
 		Tap(window.listBattleArea.GetItemByName("0").transform);
 		Assert.Equal(rival.User.Nickname, popup.Find("TargetDeckInfo/labelName").GetComponent<UILabel>().text);
 		Tap(popup.Find("TargetDeckInfo/btnReadyBattle"));
+		Tap(popup.Find("SelectEnterDeck/listInventory/" + hero.Key + "/Frame/btnSelectDeck"));
+		// The deck's slot takes the hero out again; picked once more, he is back.
+		Tap(popup.Find("SelectEnterDeck/SelectedDeck/0/btnRemoveDeck"));
+		Assert.Empty(island.GetMyCharInfoInDeck());
 		Tap(popup.Find("SelectEnterDeck/listInventory/" + hero.Key + "/Frame/btnSelectDeck"));
 		popup.Find("SelectEnterDeck/btnEnterBattle").SendMessage("OnClick");
 		RunUntilPlaySceneIsReady();
@@ -497,6 +537,11 @@ public class PvpJobsTests : IDisposable
 		Tap(window.transform.Find("btnFormation"));
 		foreach (Character c in me.Characters)
 			Tap(window.SelectEnterCharacter.transform.Find("listInventory/" + c.Key + "/btnSelectCharacter"));
+		// The party's second slot, tapped, takes its hero out; picked again, he is back.
+		uint second = window.partyInfos[0].GetCharInfo(1).Key;
+		Tap(window.transform.Find("Party0/Info/1/1"));
+		Assert.Equal(1, window.partyInfos[0].GetCharCount());
+		Tap(window.SelectEnterCharacter.transform.Find("listInventory/" + second + "/btnSelectCharacter"));
 		Tap(window.SelectEnterCharacter.transform.Find("btnClosePopup"));
 		Assert.Equal(2, window.partyInfos[0].GetCharCount());
 		int stamina = me.Stamina;
@@ -513,6 +558,15 @@ public class PvpJobsTests : IDisposable
 		UILabel allyHp = UIWindowManager.Instance.GetUIWindowComponent<UIRaidMain>("RaidMain").totalAllyHPSlider.labelHp;
 		HashSet<string> shown = new HashSet<string>();
 		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 10));
+		// The first hero's skill button, held while the skill cools, shows the skill's detail; let
+		// go, it hides.
+		ActiveSkillItem skill = GameObject.Find("RaidMain/Mode/Single/Party0/ActiveSkillItem0").GetComponent<ActiveSkillItem>();
+		Assert.True(EngineLoop.RunUntil(() => skill.charInfo.CooldownRate(0) > 0, 30 * 10));
+		skill.SendMessage("OnPress", true);
+		UISkillDetailInfo detail = Root.Instance.CommonUIManager.GetControlComponent<UISkillDetailInfo>("SkillDetail");
+		Assert.StartsWith(skill.charInfo.CharacterData.GetSKILL_ID(0).GetNAME(), detail.labelTitle.text);
+		skill.SendMessage("OnPress", false);
+		Assert.False(detail.gameObject.activeSelf);
 		Assert.True(EngineLoop.RunUntil(() => { shown.Add(allyHp.text); return !BattleSystem.Instance.IsPlayableBattle; }, 30 * 120));
 		Assert.True(shown.Count(t => t.Split('/')[0] != t.Split('/')[1]) > 1);
 		Assert.False(BattleSystem.Instance.enemyList[0].isAlive);
@@ -586,19 +640,25 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(10, me.PStamina);
 	}
 
-	// A single raid level whose entries are all used today says so and opens nothing. The
-	// selection's back goes to the modes; the multi raid's room opened from there is left by its
+	// A single raid level whose entries are all used today says so and opens nothing, until its
+	// recharge is bought. The selection's back goes to the modes; the multi raid's room opened from there is left by its
 	// back (the battle manager puts the user out), and the selection's back closes it.
 	[Fact]
 	public void RaidSelectionKeepsAUsedUpSingleRaidClosed()
 	{
-		LogIn("pvp-used-up", u => { u.LastDungeonID = 800021; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
+		User me = LogIn("pvp-used-up", u => { u.LastDungeonID = 800021; u.AreaEntries[700100] = new AreaEntries { EnterCount = 3, Updated = DateTime.Now }; });
 		UISelectRaid select = RaidLevel("Single");
 		Assert.False(select.uiSingleRaid.gameObject.activeSelf);
 		GameObject box = Root.Instance.CommonUIManager.GetUI("MessageBox");
 		Assert.True(box.activeSelf);
 
 		Tap(box.transform.Find("oneButton"));
+		// The cyclops' recharge, confirmed, buys the day's entries again for its cash.
+		Transform entries = select.transform.Find("State/SelectLevel/Monsters/Cyclop/Stamina");
+		Tap(entries.Find("btnChargeStamina"));
+		Tap(box.transform.Find("twoButton2"));
+		Assert.Equal(50, me.Cash);
+		Assert.StartsWith("3[", entries.Find("labelStaminaValue").GetComponent<UILabel>().text);
 		Tap(select.transform.Find("btnBack"));
 		Assert.Equal("SelectMode", select.state.GetActive().name);
 		Tap(select.transform.Find("State/SelectMode/btnSelectMulti"));
