@@ -368,6 +368,9 @@ public class PvpJobsTests : IDisposable
 	[Fact]
 	public void HeroTournamentChallengeWinsTwoRoundsAndTakesTheTargetsPlace()
 	{
+		// The tournament takes no challenge from half an hour before to half an hour after its
+		// ranks' update (the chat server's, each midnight): this run's is half a day off.
+		server.Api.Chat.RankUpdateHours = DateTime.Now.Hour + 12;
 		Character veteran = null;
 		User me = LogIn("pvp-hero", u =>
 		{
