@@ -382,6 +382,12 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(0, (int)Get(MyGuild, "gp"));
 		Assert.Equal(22, (int)Get(MyGuild, "maxMemberCount"));
 		Assert.Equal(22, server.Api.Guilds.Get(guildKey).MaxMemberCount);
+
+		// With the last day's attendance counted, the attendance's reward button mails its reward.
+		server.Api.Guilds.Get(guildKey).LastAttendanceCount = 1;
+		Login("master");
+		Tap("View/Main/State/Lobby/Attendance/btnReceiveReward");
+		Assert.Equal(Localization.Localize("UI_LABEL_GUILD_SUCCESS_RECEIVE_ATTENDANCE_REWARD_DESC"), Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().labelMessage.text);
 	}
 
 	// The rank popup lists guilds by rank, the one with the most experience (attendance) first.

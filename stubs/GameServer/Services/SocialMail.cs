@@ -270,7 +270,8 @@ namespace GameServerStandIn
 
 		// UIAlly / UIAllyDetailInfo / UIMessage: params allyUserKey, count, goodsType, title,
 		// message. A present of ally points reaches an ally once per sendAllyPointWithMessage
-		// minutes (remainTime the seconds left); a message (goods 0) any time.
+		// minutes (remainTime the seconds left); a message (goods 0) any time, to an ally or a
+		// member of the user's guild (UIGuild's note button).
 		private Dictionary<string, object> SendPresentToAlly(Call c)
 		{
 			User u = c.Account.User;
@@ -281,7 +282,8 @@ namespace GameServerStandIn
 			User to = UserByKey(allyUserKey);
 			if (to == null)
 				return Error(SocialError.ERROR_GAME_MAIL_NOT_EXIST_RECV_USER, "no such user");
-			if (link == null)
+			Guild guild = Guilds.OfUser(u.Key);
+			if (link == null && !(goodsType == GoodsNone && guild != null && guild.Member(allyUserKey) != null))
 				return Error(SocialError.ERROR_NOT_FOUND_ALLY_BY_USERKEY, "not an ally");
 
 			if (goodsType == GoodsNone)
