@@ -306,8 +306,9 @@ public class LobbyJobsTests : IDisposable
 	// the badge counts the lobby asked (the mail of the day's attendance); the top menu's chat
 	// button opens the chat window over the one-line strip, the bottom menu's guild button the
 	// guild window, the top menu's cash charge the shop's cash tab; the user info's party skill
-	// button opens the party skills on their completed tab; a hero of the square tapped attacks
-	// or cheers.
+	// (applied: the starting deck's two heroes make a group) opens the party skills, the deck's
+	// group active under all, and their completed tab; a hero of the square tapped attacks or
+	// cheers.
 	[Fact]
 	public void LobbyMenusShowTheUserAndOpenTheirScreens()
 	{
@@ -328,9 +329,13 @@ public class LobbyJobsTests : IDisposable
 
 		Tap("TopMenu/Cash/btnChargeCash");
 		Assert.Equal("Cash", UIWindowManager.Instance.GetUIWindowComponent<UIShop>("Shop").uiState.GetActive().name);
+		Assert.Equal("Applied", GameObject.Find("UserInfo/btnPartySkill/State").GetComponent<XSUIState>().GetActive().name);
 		Tap("UserInfo/btnPartySkill");
 		UIPartySkillInfo party = UIWindowManager.Instance.GetUIWindowComponent<UIPartySkillInfo>("PartySkillInfo");
 		Assert.Equal("PartySkillInfo", UIWindowManager.Instance.topWindowName);
+		UILabel group = Array.Find(party.transform.Find("State/All/List").GetComponentsInChildren<UILabel>(), l => l.name == "labelPartyName");
+		Assert.Equal(DataPartySkillGroup.GetByID(Root.Instance.UserInfo.GetCurrentDeckInfo().PartySkillID).GetNAME(), group.text);
+		Assert.Equal("Active", group.transform.parent.Find("State").GetComponent<XSUIState>().GetActive().name);
 		party.transform.Find("Tab/btnViewCompleted").SendMessage("OnClick");
 		Assert.Equal("Completed", party.uiState.GetActive().name);
 		LobbyActor hero = GameObject.Find("Square/Slot0").GetComponentInChildren<LobbyActor>();
