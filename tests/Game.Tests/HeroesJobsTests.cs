@@ -311,6 +311,9 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(9717, Root.Instance.UserInfo.Gold);
 		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemByID(2200129).bundleCount);
 		Assert.Equal("02000000", u.Characters[0].SkillLevel);
+		// The panel's help button opens the talks window with the skill upgrade's help.
+		detail.skillUpgradeInfo.transform.Find("btnHelp").SendMessage("OnClick");
+		Assert.Equal(Localization.Localize("HELP_SKILLUP").Split(';'), UIWindowManager.Instance.GetUIWindowComponent<UIScriptPortrait>("UIScriptPortrait").scriptList);
 	}
 
 	// Nation skills: the first skill, tapped by a user of its level, is learned for cash, then
