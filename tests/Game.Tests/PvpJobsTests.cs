@@ -455,6 +455,13 @@ public class PvpJobsTests : IDisposable
 		// The record lists the match: one place won from the target.
 		Tap(window.transform.Find("btnViewRecord"));
 		Assert.Equal("1", window.transform.Find("Popup/Record/listHistory/" + target.userKey + "/State/MyWin/labelRankValue").GetComponent<UILabel>().text);
+		Tap(window.transform.Find("Popup/Record/Close/btnClosePopup"));
+		Assert.Null(window.popupState.GetActive());
+		// The ranking's my rank tab asks the places around the user's.
+		Tap(window.transform.Find("btnViewRank"));
+		Tap(window.transform.Find("Popup/Rank/Tab/btnMyRank"));
+		Assert.Equal(UITournamentRank.State.MyRank, window.transform.Find("Popup/Rank").GetComponent<UITournamentRank>().CurrentState);
+		Assert.Equal("HeroTournamentService.getMyRankings", server.Calls.Last());
 		Tap(window.transform.Find("btnBack"));
 		Assert.False(window.gameObject.activeSelf);
 	}
