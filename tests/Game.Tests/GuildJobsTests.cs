@@ -108,6 +108,14 @@ public class GuildJobsTests : IDisposable
 		Settle();
 	}
 
+	/// <summary>The lobby tab's menu button (the lobby tab tapped first), then a button of the menu it opens.</summary>
+	void Menu(string button)
+	{
+		Tap("View/Main/Tab/btnTabLobby");
+		Tap("View/Main/State/Lobby/btnMenu");
+		Tap("View/Main/Menu/" + button);
+	}
+
 	/// <summary>The yes button of the message box a tap opened.</summary>
 	static void Yes()
 	{
@@ -136,7 +144,7 @@ public class GuildJobsTests : IDisposable
 	/// <summary>The master's manage view, guild tab: the sign-up by permission chosen.</summary>
 	void AskPermission()
 	{
-		Tap("View/Main/Menu/btnManage");
+		Menu("btnManage");
 		Tap("View/Manage/Tab/btnTabGuild");
 		Tap("View/Manage/State/Guild/SignUp/btnPermit");
 	}
@@ -181,6 +189,7 @@ public class GuildJobsTests : IDisposable
 		uint guildKey = CreateGuild("Knights");
 		Assert.Equal(10000 - 1000, Root.Instance.UserInfo.Gold);
 		Assert.Equal(GuildDef.View.Main, ui.CurrentView);
+		Assert.False(Part(ui.gameObject, "View/Main/Menu").activeSelf);
 		Assert.Equal(masterKey, (uint)Get(MyGuild, "masterKey"));
 		Assert.True((bool)Get(GuildType, "isMaster"));
 
@@ -215,7 +224,7 @@ public class GuildJobsTests : IDisposable
 		Assert.False(Part(ui.uiMainTabState.gameObject, "Member/List/Grid/" + Root.Instance.UserInfo.Key + "/Chief").activeSelf);
 
 		// Leaving: the leave button and the yes of its warning.
-		Tap("View/Main/Menu/btnOut");
+		Menu("btnOut");
 		Yes();
 		Assert.False((bool)Get(GuildType, "isExist"));
 		Assert.Equal(GuildDef.View.Office, ui.CurrentView);
@@ -250,7 +259,7 @@ public class GuildJobsTests : IDisposable
 
 		Login("master");
 		Assert.Equal(1, (int)DataRef((int)GuildDef.View.Manage, -1, typeof(int)));
-		Tap("View/Main/Menu/btnManage");
+		Menu("btnManage");
 		GameObject row = ManageRow("Permission", applicantKey);
 		IList applicants = (IList)Get(MyGuild, "permissionMembers");
 		Assert.Equal(applicantKey, (uint)Get(applicants.Cast<object>().Single(), "key"));
@@ -265,14 +274,14 @@ public class GuildJobsTests : IDisposable
 		Login("applicant");
 		Assert.True((bool)Get(GuildType, "isSubMaster"));
 		Assert.Equal(string.Format(Localization.Localize("UI_LABEL_GUILD_MAIN_LOBBY_SUBCHIEF_TITLE"), Root.Instance.UserInfo.Nickname), Label(ui.uiMainTabState.GetActive(), "Main/Info/labelSubChief"));
-		Tap("View/Main/Menu/btnManage");
+		Menu("btnManage");
 		GameObject own = ManageRow("Member", applicantKey);
 		Assert.Equal(Localization.Localize("UI_LABEL_GUILD_SUBCHIEF_TITLE"), Label(own, "Chief/labelName"));
 		Assert.False(Part(own, "Chief/Ribbon").activeSelf);
 		Assert.False(Part(ManageRow("Member", masterKey), "Func/Member/btnKick").activeSelf);
 
 		Login("master");
-		Tap("View/Main/Menu/btnManage");
+		Menu("btnManage");
 		Tap("Func/Member/btnDismiss", ManageRow("Member", applicantKey));
 		Yes();
 		Tap("Func/Member/btnKick", ManageRow("Member", applicantKey));
@@ -373,7 +382,7 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(1, (int)Get(MyGuild, "attendanceCount"));
 
 		Login("master");
-		Tap("View/Main/Menu/btnSkill");
+		Menu("btnSkill");
 		Tap("View/Skill/Skills/AddMember/0");
 		Tap("View/Skill/GP/btnSkillLevelUp");
 		Yes();
@@ -441,7 +450,7 @@ public class GuildJobsTests : IDisposable
 	/// </summary>
 	void Enter(GuildDef.View view)
 	{
-		Tap("View/Main/Menu/btn" + view);
+		Menu("btn" + view);
 		Tap("View/" + view + "/Battle/btnReady" + view);
 		Tap("Popup/Unit/Inventory/List/Grid/0/Func/btnUnitItem");
 		Transform unit = ui.transform.Find("Popup/Unit");
@@ -504,7 +513,7 @@ public class GuildJobsTests : IDisposable
 		Request(guildKey);
 
 		Login("master");
-		Tap("View/Main/Menu/btnSiege");
+		Menu("btnSiege");
 		Dictionary<uint, int> ranks = ((IEnumerable)Get(MyGuild, "members")).Cast<object>().ToDictionary(m => (uint)Get(m, "key"), m => (int)Get(Get(m, "siege"), "rank"));
 		Assert.Equal(0, ranks[idle]);
 		Assert.Equal(new[] { 1, 2 }, new[] { ranks[master], ranks[fighter] }.OrderBy(r => r));
@@ -514,7 +523,7 @@ public class GuildJobsTests : IDisposable
 
 		server.Api.Guilds.Get(guildKey).BeforeSiegeWarfareScore = 3500;
 		Login("master");
-		Tap("View/Main/Menu/btnSiege");
+		Menu("btnSiege");
 		Tap("View/Siege/btnSiegeReward");
 		Tap("View/Siege/btnSiegeReward");
 		Assert.Equal(150, Root.Instance.UserInfo.Silver);
@@ -573,7 +582,7 @@ public class GuildJobsTests : IDisposable
 
 		server.Api.Guilds.Get(guildKey).BeforeRaidScore = 3300;
 		Login("master");
-		Tap("View/Main/Menu/btnRaid");
+		Menu("btnRaid");
 		Tap("View/Raid/Battle/Grade/RewardState/Receive/btnOpenDungeon");
 		Yes();
 		Assert.True((bool)Get(GuildType, "isExistRaidRewardDungeon"));
