@@ -251,6 +251,10 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(Box().gameObject.activeSelf);
 		Assert.False(UIWindowManager.Instance.IsShow("SelectAlly"));
 		CloseBox();
+		// Its back closes it over the battle areas.
+		Tap(special, "btnBack");
+		Assert.False(special.gameObject.activeSelf);
+		Assert.Equal("SelectBattleArea", UIWindowManager.Instance.topWindowName);
 
 		Tap(area, "Region/SAINTWEST_SOUTH/BattleArea/1/BtnState/Active");
 		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
@@ -709,7 +713,8 @@ public class AdventureJobsTests : IDisposable
 		host.Server.Api.Chat.Events = "[" +
 			Event(1, (int)ECompletionType.BuffDungeonGold, 501, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"50\\\"}", later) + "," +
 			Event(1, (int)ECompletionType.BuffDungeonUserExp, 502, "{\\\"rewardType\\\":0,\\\"rewardValue\\\":\\\"30\\\"}", earlier) + "," +
-			Event(2, 0, 503, "710002", later) + "]";
+			Event(2, 0, 503, "710002", later) + "," +
+			Event(3, 0, 504, "{\\\"materialID\\\":2200106,\\\"eventShopID\\\":2500037}", later) + "]";
 		Assert.True(EngineLoop.RunUntil(() => HotTime.isExist(ECompletionType.BuffDungeonGold), 600));
 
 		Assert.True(HotTime.isExist(ECompletionType.BuffDungeonGold));
@@ -725,6 +730,14 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => buffs.Find("BuffDungeonGold").gameObject.activeSelf, 300));
 		Assert.Equal(HotTime.GetRemainTimeToString(ECompletionType.BuffDungeonGold, 0), buffs.Find("BuffDungeonGold/labelTime").GetComponent<UILabel>().text);
 		Assert.False(buffs.Find("BuffDungeonUserExp").gameObject.activeSelf);
+		// The shop event shows the side menu's event shop button, which opens the event's shop.
+		Transform eventShop = GameObject.Find("LobbyMain/SideMenu/btnEventShop").transform;
+		eventShop.SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => NetworkManager.Instance.IsEmptyRequest(), 300));
+		UISpecialShop shop = UIWindowManager.Instance.GetUIWindowComponent<UISpecialShop>("SpecialShop");
+		Assert.Equal(ESpecialShopType.Event, shop.currentShopType);
+		Assert.Equal(DataSpecialShop.GetByID(2500037).GetNAME(), shop.transform.Find("StateNPC/Event/labelTitle").GetComponent<UILabel>().text);
+		Tap(shop, "btnBack");
 
 		// The event screen enters the hot-time dungeon with the event's key (through the ally
 		// screen, automatic play being open under the buff).
