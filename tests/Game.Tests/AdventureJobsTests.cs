@@ -121,8 +121,21 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(29, user.Stamina);
 		Assert.Equal(800001u, user.PlayingDungeonID);
 
+		// The HUD's first skill button, held while its skill cools, shows the skill's detail, let go
+		// it hides; the automatic play checkbox turns the heroes' automatic skills on.
+		UIBattleMain hud = UIWindowManager.Instance.GetUIWindowComponent<UIBattleMain>("BattleMain");
+		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 60));
+		ActiveSkillItem skill = hud.transform.Find("ActiveSkillList/0").GetComponent<ActiveSkillItem>();
+		skill.SendMessage("OnPress", true);
+		UISkillDetailInfo detail = Root.Instance.CommonUIManager.GetControlComponent<UISkillDetailInfo>("SkillDetail");
+		Assert.StartsWith(skill.charInfo.CharacterData.GetSKILL_ID(0).GetNAME(), detail.labelTitle.text);
+		skill.SendMessage("OnPress", false);
+		Assert.False(detail.gameObject.activeSelf);
+		Tap(hud, "Menu/btnAuto");
+		Assert.True(BattleSystem.Instance.allyList.TrueForAll(a => a.autoReadySkill));
+
 		// The HUD's total of the enemies' hp drops as they are hit (from one frame to the next, its max the same).
-		UITotalHPSlider enemyHp = UIWindowManager.Instance.GetUIWindowComponent<UIBattleMain>("BattleMain").totalEnemyHPSlider;
+		UITotalHPSlider enemyHp = hud.totalEnemyHPSlider;
 		string shown = "";
 		Assert.True(EngineLoop.RunUntil(() =>
 		{
