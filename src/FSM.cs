@@ -53,10 +53,11 @@ public class FSM<T> : UIManager where T : struct
 	}
 
 	/// <summary>
-	/// With stopCurrentState (the default) the current state coroutine is left at its next yield
-	/// and the new state starts right there. With false the current coroutine runs on until it
-	/// ends by itself (usually on seeing IsNotChangedState turn false), and the new state follows
-	/// then. Before StartFSM this only sets the state to begin with.
+	/// With stopCurrentState (the default) the current state coroutine runs once more, from the
+	/// wait it is at to its next yield (so its code after a wait on IsNotChangedState runs), is
+	/// left there and the new state starts right then. With false the current coroutine runs on
+	/// until it ends by itself (usually on seeing IsNotChangedState turn false), and the new state
+	/// follows then. Before StartFSM this only sets the state to begin with.
 	/// </summary>
 	public void ChangeState(T state, bool stopCurrentState = true)
 	{
@@ -86,7 +87,7 @@ public class FSM<T> : UIManager where T : struct
 			isStopCurrentState = false;
 
 			IEnumerator routine = GetStateRoutine(currentState);
-			while (routine != null && !isStopCurrentState && routine.MoveNext())
+			while (routine != null && routine.MoveNext())
 			{
 				if (myGeneration != generation)
 				{

@@ -644,8 +644,9 @@ public class PvpJobsTests : IDisposable
 	}
 
 	// A single raid level whose entries are all used today says so and opens nothing, until its
-	// recharge is bought. The selection's back goes to the modes; the multi raid's room opened from there is left by its
-	// back (the battle manager puts the user out), and the selection's back closes it.
+	// recharge is bought. The selection's back goes to the modes; the multi raid's room opened from there, once ready,
+	// keeps no loading overlay, so the back key closes its options; it is left by its back (the battle manager puts the
+	// user out), and the selection's back closes it.
 	[Fact]
 	public void RaidSelectionKeepsAUsedUpSingleRaidClosed()
 	{
@@ -667,6 +668,17 @@ public class PvpJobsTests : IDisposable
 		Tap(select.transform.Find("State/SelectMode/btnSelectMulti"));
 		Tap(select.transform.Find("State/SelectLevel/Levels/Cyclop/Easy"));
 		Assert.True(EngineLoop.RunUntil(() => select.uiRaid.CurrentState == UIRaid.State.READY, 600));
+		Tap(select.uiRaid.transform.Find("Automatic/btnAutomaticOption"));
+		Assert.False(Root.Instance.CommonUIManager.GetUI("ServerLoading").activeSelf);
+		Assert.True(UIWindowManager.Instance.IsShow("AutomaticOption"));
+		// The first back closes the lobby's full banner.
+		for (int i = 0; i < 2; i++)
+		{
+			Input.PressKey(KeyCode.Escape);
+			EngineLoop.RunFrames(2);
+		}
+		Assert.False(UIWindowManager.Instance.IsShow("AutomaticOption"));
+		Assert.True(select.uiRaid.gameObject.activeSelf);
 		select.uiRaid.transform.Find("btnBack").SendMessage("OnClick");
 		Assert.True(EngineLoop.RunUntil(() => !select.uiRaid.gameObject.activeSelf, 600));
 		Tap(select.transform.Find("btnBack"));
