@@ -1038,7 +1038,7 @@ namespace GameServerStandIn
 
 		// UIRaid / UISingleRaid.OnNetworkCallback_EnterRaid: channelID (0 single), dungeonID, the
 		// other members' characterKeys and userKeys. Entering takes the dungeon's COST_STAMINA and,
-		// where it has an ENTER_COUNT, one of the day's entries.
+		// where it has an ENTER_COUNT, one of the day's entries; the day's entries are sent back.
 		private Dictionary<string, object> EnterRaid(Call c)
 		{
 			User u = c.Account.User;
@@ -1062,6 +1062,7 @@ namespace GameServerStandIn
 			u.RaidChannelID = Int(c.Arg(0));
 			Dictionary<string, object> reply = RaidParty(c.Arg(2), c.Arg(3));
 			reply["restStamina"] = u.Stamina;
+			reply["dungeonRetry"] = DungeonRetry(u);
 			return reply;
 		}
 
@@ -1104,7 +1105,7 @@ namespace GameServerStandIn
 		// characters "key,maxed;..", play time, end time. The user gets its chest (and the extra
 		// chest when bought for prices.raidPremiumItem cash) and the dungeon's CLEAR_EXP in exp;
 		// a level reached refills the stamina by the new level's cap. The party's chests are
-		// named for display.
+		// named for display, and the day's entries sent.
 		private Dictionary<string, object> FinishRaid(Call c)
 		{
 			User u = c.Account.User;
@@ -1158,7 +1159,8 @@ namespace GameServerStandIn
 				"userExp", u.Exp,
 				"addStamina", addStamina,
 				"myRewardItemIDs", chests,
-				"partyRewardItemIDs", party);
+				"partyRewardItemIDs", party,
+				"dungeonRetry", DungeonRetry(u));
 		}
 
 		#endregion
