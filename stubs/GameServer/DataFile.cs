@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace GameServerStandIn
 {
@@ -17,7 +18,7 @@ namespace GameServerStandIn
 	/// Data/tables/NAME.txt describes a table: a [fields] section, one "NAME TYPE" a line in Read's
 	/// order (TYPE u32, i32, f32 or str; a trailing * for a list written as a count and the items;
 	/// xN for N values in a row), then [record] sections of "NAME value" lines (lists comma
-	/// separated). Fields a record leaves out are 0 or the empty string; a string given as (null)
+	/// separated; a comma inside an item, as a material's "id,count", written \,). Fields a record leaves out are 0 or the empty string; a string given as (null)
 	/// is written with length 0, which the tables read as null. A table with no file is
 	/// written with no records.
 	/// </summary>
@@ -128,10 +129,10 @@ namespace GameServerStandIn
 					record.TryGetValue(field.Name, out value);
 					if (field.IsList)
 					{
-						string[] items = string.IsNullOrEmpty(value) ? new string[0] : value.Split(',');
+						string[] items = string.IsNullOrEmpty(value) ? new string[0] : Regex.Split(value, @"(?<!\\),");
 						writer.Write((uint)items.Length);
 						foreach (string item in items)
-							WriteValue(writer, field.Type, item.Trim());
+							WriteValue(writer, field.Type, item.Trim().Replace("\\,", ","));
 					}
 					else
 					{

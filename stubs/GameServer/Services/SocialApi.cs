@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 
 namespace GameServerStandIn
 {
@@ -402,10 +403,10 @@ namespace GameServerStandIn
 				return (uint)Int(name);
 			}
 
-			/// <summary>A list field: comma separated (as DataFile writes lists); a string of ids may use ';'.</summary>
+			/// <summary>A list field: comma separated (as DataFile writes lists, \, a comma in an item); a string of ids may use ';'.</summary>
 			public List<string> List(string name)
 			{
-				return Str(name).Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).ToList();
+				return Regex.Split(Str(name), @"(?<!\\)[,;]").Where(s => s.Trim().Length > 0).Select(s => s.Trim().Replace("\\,", ",")).ToList();
 			}
 		}
 
