@@ -350,13 +350,12 @@ public class UIMailBoxItem : MonoBehaviour {
 
 	void OnPressShowSimpleInfo(GameObject go)
 	{
-		// The pressed object's parent name is the reward index set in RefreshRewardItem; a
-		// non-numeric name throws.
-		int rewardIdx = int.Parse(go.transform.parent.name);
-
 		// package item simple info
 		if (currentMailInfo.subType == 24)
 		{
+			// The pressed object's parent name is the reward index set in RefreshRewardItem (a
+			// single reward's is its type's name, so it is read for a package only).
+			int rewardIdx = int.Parse(go.transform.parent.name);
 			DataPackage package = null;
 			if (DataPackage.GetDicDataPackage().TryGetValue((uint)currentMailInfo.value, out package))
 			{

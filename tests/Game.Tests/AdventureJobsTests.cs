@@ -224,8 +224,8 @@ public class AdventureJobsTests : IDisposable
 		EngineLoop.RunFrames(3);
 	}
 
-	// Job 6 through the screens: the lobby's adventure button opens the world map, the region's
-	// enter button its battle areas, the area's button its stages; the stage tapped and its enter
+	// Job 6 through the screens: the lobby's adventure button opens the world map (a region tapped
+	// on its globe is selected there), the region's enter button its battle areas, the area's button its stages; the stage tapped and its enter
 	// button open the ally screen, where the player's ally is picked and the battle started with
 	// it; the battle is won and cleared.
 	[Fact]
@@ -237,6 +237,9 @@ public class AdventureJobsTests : IDisposable
 		UISelectWorld world = UIWindowManager.Instance.GetUIWindowComponent<UISelectWorld>("SelectWorld");
 		Assert.True(world.gameObject.activeSelf);
 		Assert.Equal("Open", world.tableRegion.transform.Find("SaintWestSouth/State").GetComponent<XSUIState>().GetActive().name);
+		// The region tapped on the globe is selected there.
+		Tap(world, "Earth/User/SaintWestSouth");
+		Assert.True(world.earth.transform.Find("Trigger/SaintWestSouth").gameObject.activeSelf);
 
 		Tap(world, "Regions/SaintWestSouth/Buttons/btnEnter");
 		UISelectBattleArea area = UIWindowManager.Instance.GetUIWindowComponent<UISelectBattleArea>("SelectBattleArea");
@@ -415,8 +418,9 @@ public class AdventureJobsTests : IDisposable
 		return helper;
 	}
 
-	// The helper's visit button shows his lobby with his own heroes and gear; back from it, the
-	// stage screen shows the stage picked before and enters it.
+	// The helper's visit button shows his lobby with his own heroes and gear (the inventory button
+	// his first hero's page, whose skill held shows its detail); back from it, the stage screen
+	// shows the stage picked before and enters it.
 	[Fact]
 	public void VisitedHelperShowsHisOwnHeroesAndGear()
 	{
@@ -431,6 +435,13 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(400001u, Assert.Single(hero.equipList).id);
 		UILobbyMain visit = UIWindowManager.Instance.GetUIWindowComponent<UILobbyMain>("LobbyVisitUser");
 		Assert.Equal(helper.Nickname, visit.GetLabel("UserNickName").text);
+		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnInventory");
+		UICharacterDetailInfo page = UIWindowManager.Instance.GetUIWindowComponent<UICharacterDetailInfo>("CharacterDetailInfo");
+		Assert.Same(hero, page.GetCharInfo());
+		page.skill[0].SendMessage("OnPress", true);
+		Assert.True(Root.Instance.CommonUIManager.GetUI("SkillDetail").activeSelf);
+		page.skill[0].SendMessage("OnPress", false);
+		Tap(page, "btnBack");
 		Tap(visit, "btnBackVisitUser");
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("LobbyMain"), 300));
 		Assert.Null(Root.Instance.UserInfo.GetCharInfoByKey(hero.Key));

@@ -294,21 +294,27 @@ public class HeroesJobsTests : IDisposable
 		Assert.False(memorize.gameObject.activeSelf);
 	}
 
-	// Skills: the skill panel raises the chosen skill one level for gold and the level's material;
-	// the hero's skill levels come from the server's answer.
+	// Skills: a skill at its top level offers its reset, which takes it back to its first level
+	// for gold once confirmed; the skill panel then raises it one level for gold and the level's
+	// material; the hero's skill levels come from the server's answers.
 	[Fact]
 	public void SkillUpgradeRaisesTheSkillLevel()
 	{
-		User u = LogIn(user => user.AddItem(2200129, 1));
+		User u = LogIn(user => { user.AddItem(2200129, 1); user.Characters[0].SkillLevel = "45000000"; });
 		CharInfo hero = Hero(u.Characters[0]);
 		UICharacterDetailInfo detail = DetailOf();
 		detail.skill[0].SendMessage("OnClick");
+		detail.skillUpgradeInfo.transform.Find("Upgrade/State/MaxLevel/btnResetSkill").SendMessage("OnClick");
+		Yes();
+		RunUntilIdle();
+		Assert.Equal(1, hero.GetSkillLevel(0));
+		Assert.Equal(9500, Root.Instance.UserInfo.Gold);
 
 		detail.skillUpgradeInfo.btnUpgradeSkill.SendMessage("OnClick");
 		RunUntilIdle();
 
 		Assert.Equal(2, hero.GetSkillLevel(0));
-		Assert.Equal(9717, Root.Instance.UserInfo.Gold);
+		Assert.Equal(9217, Root.Instance.UserInfo.Gold);
 		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemByID(2200129).bundleCount);
 		Assert.Equal("02000000", u.Characters[0].SkillLevel);
 	}
@@ -379,7 +385,7 @@ public class HeroesJobsTests : IDisposable
 
 	// The book (the lobby's book button): each main hero is listed once, at its highest grade;
 	// heroes the player has collected (any grade) are drawn in full colour, the others greyed. A
-	// collected hero's rating board takes the user's posting.
+	// hero's skill held shows its detail. A collected hero's rating board takes the user's posting.
 	[Fact]
 	public void BookShowsCollectedHeroesInColour()
 	{
@@ -394,6 +400,12 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(new[] { Color.white, Color.white, Color.gray }, Array.ConvertAll(frames, f => f.gradeFrame.color));
 
 		frames[0].SendMessage("OnClick");
+		// A skill held shows its detail; let go it hides.
+		Transform skill = book.uiCharacter.transform.Find("Skills/0");
+		skill.SendMessage("OnPress", true);
+		Assert.True(Root.Instance.CommonUIManager.GetUI("SkillDetail").activeSelf);
+		skill.SendMessage("OnPress", false);
+		Assert.False(Root.Instance.CommonUIManager.GetUI("SkillDetail").activeSelf);
 		book.uiCharacter.transform.Find("btnRatingBoard").SendMessage("OnClick");
 		Transform board = UIWindowManager.Instance.GetUIWindow("RatingBoard").transform;
 		RunUntilIdle();
@@ -710,7 +722,7 @@ public class HeroesJobsTests : IDisposable
 	}
 
 	// Jewels: a ruby goes into the worn sword's first socket once confirmed, and comes out again
-	// for gold; the back closes the window.
+	// for gold; a socket tapped is picked; the back closes the window.
 	[Fact]
 	public void JewelSocketsIntoTheSwordAndComesOut()
 	{
@@ -735,6 +747,9 @@ public class HeroesJobsTests : IDisposable
 		Assert.Null(sword.GetJewel(0));
 		Assert.Equal(9900, Root.Instance.UserInfo.Gold);
 		Assert.Equal(new uint[] { 0, 0 }, u.Worn[0].Sockets);
+		// The second socket, tapped, is picked.
+		jewel.transform.Find("View/Lobby/Jewel/Socket/1").SendMessage("OnClick");
+		Assert.Equal(1, jewel.jewelSocketIndex);
 
 		jewel.transform.Find("btnBack").SendMessage("OnClick");
 		Assert.False(jewel.gameObject.activeSelf);

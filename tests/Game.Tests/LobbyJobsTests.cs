@@ -217,8 +217,9 @@ public class LobbyJobsTests : IDisposable
 	}
 
 	// A level up that opens a nation skill pushes its notice, shown in a copy of the common UI's
-	// notice, and reminds of the nation skills; a notice pushed while one shows (the clear's
-	// guerrilla shop) waits until the back key closes that one, then shows with its own character.
+	// notice, and reminds of the nation skills (the reminder's button opens them); a notice pushed
+	// while one shows (the clear's guerrilla shop) waits until the back key closes that one, then
+	// shows with its own character.
 	[Fact]
 	public void ContentNoticesShowOneAtATime()
 	{
@@ -246,6 +247,9 @@ public class LobbyJobsTests : IDisposable
 		Assert.Equal("Carlos", second.GetComponentInChildren<XSUIState>().GetActive().name);
 		Back();
 		Assert.Null(UIGameNotice.current);
+		// The reminder's button opens the nation skills.
+		remind.transform.Find("btnShow").SendMessage("OnClick");
+		Assert.True(UIWindowManager.Instance.IsShow("NationSkillInfo"));
 	}
 
 	AdventureJobsTests adventure;

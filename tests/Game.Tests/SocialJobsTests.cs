@@ -196,7 +196,8 @@ public class SocialJobsTests : IDisposable
 
 	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
 	// the server answered, and receiving all takes the tab's other presents; a note on the message
-	// tab, tapped, is read and shown; a package, received, is shown by the summons' result.
+	// tab, tapped, is read and shown; a summons' icon held shows the summons; a package, received,
+	// is shown by the summons' result.
 	[Fact]
 	public void MailListReceiveAndReceiveAll()
 	{
@@ -206,6 +207,7 @@ public class SocialJobsTests : IDisposable
 		Mail note = Server.SendMail(Me, Api.MailMessage, Api.GoodsNone, "0", "note", "hello");
 		Mail package = Server.SendMail(Me, Api.MailPresent, Api.GoodsPackage, "1300069", "package", string.Empty);
 		Mail pick = Server.SendMail(Me, Api.MailPresent, Api.GoodsPackage, "1300070", "package", string.Empty);
+		Mail summons = Server.SendMail(Me, Api.MailPresent, Api.GoodsCharacterGacha, "1510002", "summons", string.Empty);
 		UIMailBox box = Menu<UIMailBox>("btnMailBox", "MailBox");
 		Answered();
 		EngineLoop.RunFrames(2);
@@ -255,6 +257,10 @@ public class SocialJobsTests : IDisposable
 		Assert.True(UIWindowManager.Instance.IsShow("SummonSequence"));
 		EngineLoop.RunFrames(2);
 		sequence.Find("btnConfirm").SendMessage("OnClick");
+		Transform icon = box.GetControlGameObject(summons.Key.ToString()).transform.Find("Rewards/CharacterGacha/CharacterGacha");
+		icon.SendMessage("OnPress", true);
+		Assert.Equal(DataGacha.GetByID(1510002).GetNAME(), Root.Instance.CommonUIManager.GetUI("OtherItemSimpleInfo").GetComponent<UIItemDetailInfo>().labelName.text);
+		icon.SendMessage("OnPress", false);
 	}
 
 	// Missions, quests and level-up: buying gold completes the daily mission and the daily quest
@@ -387,7 +393,7 @@ public class SocialJobsTests : IDisposable
 
 	// Chat: the lobby's chat client is in a channel of the chat server; a line typed into the chat
 	// window's input reaches another client of that channel (the game's own chat client class) and
-	// is shown in the window's list.
+	// is shown in the window's list. The other's line of a hero summoned, tapped, shows that hero.
 	[Fact]
 	public void ChatMessageReachesAnotherClient()
 	{
@@ -427,6 +433,11 @@ public class SocialJobsTests : IDisposable
 			Assert.True(card.gameObject.activeSelf);
 			Assert.Equal(friend.User.Nickname, card.GetLabel("AllyName").text);
 			card.transform.Find("btnClose").SendMessage("OnClick");
+			other.Sender.SendMessage(friend.User.Key, "0|" + friend.User.Nickname, "100021", Protocol.ChatMessageType.GachaCharacter);
+			UILabel summoned = null;
+			Assert.True(RunFrames(() => { other.Update(); return (summoned = chat.channelChatList.GetComponentsInChildren<UILabel>().FirstOrDefault(label => label.text.Contains(DataActor.GetByID(100021).GetNAME()))) != null; }), "the summons' line is not shown");
+			summoned.SendMessage("OnClick");
+			Assert.Equal(DataActor.GetByID(100021).GetDESC(), Root.Instance.CommonUIManager.GetUI("CharacterSimpleInfo").GetComponent<UICharacterSimpleInfo>().labelDesc.text);
 			chat.transform.Find("Tab/btnGuild").SendMessage("OnClick");
 			Assert.Equal("GuildChatting", chat.uiState.GetActive().name);
 		}
