@@ -338,6 +338,7 @@ public class PvpJobsTests : IDisposable
 			Assert.True(joiner.RunUntil(() => played && joiner.Heard.Contains("PlayBattle")));
 			Assert.True(raidInfo.isPlay);
 			Assert.Equal(new List<string> { "Search", "StartBattle", "PlayBattle" }, joiner.Heard);
+			List<int> hp = BattleSystem.Instance.allyList.Where(a => a.partyIndex == 0).Select(a => a.hp).ToList();
 
 			// One beaten party waits for the other; the master's fight goes to the joiner as it
 			// happens: its party's hp, its skills, the boss killed, then the win of both parties.
@@ -348,7 +349,7 @@ public class PvpJobsTests : IDisposable
 			FightToTheEnd();
 			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("FinishBattle Win")));
 			string master = "P2P " + me.Key + " ";
-			Assert.Equal(BattleSystem.Instance.allyList.Where(a => a.partyIndex == 0).Select(a => a.maxHp), joiner.Status);
+			Assert.Equal(hp, joiner.Status);
 			Assert.Contains(master + "RaidStatus", joiner.Heard);
 			Assert.Contains(master + "RaidUseSkill", joiner.Heard);
 			Assert.Equal(new[] { master + "RaidKilledRaidMonster", "FinishBattle Win" }, joiner.Heard.Skip(joiner.Heard.Count - 2));
