@@ -1283,7 +1283,7 @@ public class BattleSystem : MonoBehaviour
 	protected List<KeyValuePair<DataSkill, int>> enemyBuffSkills = new List<KeyValuePair<DataSkill, int>>();
 
 	/// <summary>
-	/// Collects the user's nation skills and the deck's party skill for the allies.
+	/// Collects the user's nation skills for the allies and each side's party skill.
 	/// </summary>
 	public virtual void SetNationAndPartySkills()
 	{
@@ -1304,11 +1304,17 @@ public class BattleSystem : MonoBehaviour
 			}
 		}
 
-		DeckInfo deckInfo = userInfo.GetCurrentDeckInfo();
-		DataPartySkillGroup party = deckInfo == null ? null : DataPartySkillGroup.GetByID(deckInfo.PartySkillID);
-		if (party != null && party.GetSKILL_ID() != null)
+		// Each side's party skill is the group its own fighters make (the raid's parties, the island's
+		// deck, a rival's heroes), so the fighters are spawned first.
+		DataSkill party = DataSkill.GetByID(GameHelper.GetAppliedPartySkillIDByBattleActorList(allyList));
+		if (party != null)
 		{
-			allyBuffSkills.Add(new KeyValuePair<DataSkill, int>(party.GetSKILL_ID(), 1));
+			allyBuffSkills.Add(new KeyValuePair<DataSkill, int>(party, 1));
+		}
+		party = DataSkill.GetByID(GameHelper.GetAppliedPartySkillIDByBattleActorList(enemyList));
+		if (party != null)
+		{
+			enemyBuffSkills.Add(new KeyValuePair<DataSkill, int>(party, 1));
 		}
 	}
 

@@ -348,7 +348,8 @@ public class PvpJobsTests : IDisposable
 			FightToTheEnd();
 			Assert.True(joiner.RunUntil(() => joiner.Heard.Contains("FinishBattle Win")));
 			string master = "P2P " + me.Key + " ";
-			Assert.Equal(BattleSystem.Instance.allyList.Where(a => a.partyIndex == 0).Select(a => a.maxHp), joiner.Status);
+			// The first status is the party's full hp as the play begins, before its party buff's max hp.
+			Assert.Equal(BattleSystem.Instance.allyList.Where(a => a.partyIndex == 0).Select(a => a.GetCharInfo().FinalMaxHP), joiner.Status);
 			Assert.Contains(master + "RaidStatus", joiner.Heard);
 			Assert.Contains(master + "RaidUseSkill", joiner.Heard);
 			Assert.Equal(new[] { master + "RaidKilledRaidMonster", "FinishBattle Win" }, joiner.Heard.Skip(joiner.Heard.Count - 2));
