@@ -660,16 +660,26 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(10300, user.Gold);
 	}
 
-	// A lost battle: the defeat screen comes up, leaving it ends the run on the server with the
-	// stamina spent and no reward, back in the lobby.
+	// A lost battle: the defeat screen comes up with its popup, leaving it ends the run on the
+	// server with the stamina spent and no reward, back in the lobby.
 	[Fact]
 	public void LostBattleEndsTheRunWithoutReward()
 	{
 		User user = ToLobby(u => u.LastDungeonID = 800004);
 		EnterTheStage(TapToTheStage(1, 800004));
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
+		// The HUD's exit asks first; NO takes the fight on.
+		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 60));
+		Tap(UIWindowManager.Instance.GetUIWindow("BattleMain"), "Menu/btnMenu");
+		Box().twoButton1.SendMessage("OnClick");
+		Assert.True(BattleSystem.Instance.IsPlayableBattle);
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleDefeat"), 30 * 60));
 		Assert.Equal(800004u, user.PlayingDungeonID);
+		// The defeat popup follows the defeat screen; its confirm closes it.
+		GameObject popup = Root.Instance.CommonUIManager.GetUI("DefeatPopup");
+		Assert.True(EngineLoop.RunUntil(() => popup.activeSelf, 30 * 3));
+		popup.transform.Find("btnConfirm").SendMessage("OnClick");
+		Assert.False(popup.activeSelf);
 
 		Tap(UIWindowManager.Instance.GetUIWindow("BattleDefeat"), "btnHome");
 		Assert.True(host.RunToLobby(600));
