@@ -294,19 +294,18 @@ public class BattleSystemWave : BattleSystem
 	}
 
 	/// <summary>
-	/// The simulator hears the end as "OnBattleEnd"; a wave scene as PlayWave's Win or Defeat.
+	/// The HUD hears the end as "OnBattleEnd" (its Victory or Defeat, the boss's end talk, the
+	/// timeout mark the defeat screen reads), as the simulator does; then a wave scene takes it as
+	/// PlayWave's Win or Defeat.
 	/// </summary>
 	protected override void OnEndBattle(bool isWin)
 	{
 		Messenger.Broadcast("OnStopLimitTime", MessengerMode.DONT_REQUIRE_LISTENER);
-		if (isSimulate)
+		base.OnEndBattle(isWin);
+		if (!isSimulate)
 		{
-			base.OnEndBattle(isWin);
-			return;
+			ReportEnd(isWin);
 		}
-		IsPlayableBattle = false;
-		PlayWinners(isWin ? allyList : enemyList);
-		ReportEnd(isWin);
 	}
 
 	protected virtual void ReportEnd(bool isWin)
