@@ -18,9 +18,9 @@ namespace GameServerStandIn
 	/// Data/tables/NAME.txt describes a table: a [fields] section, one "NAME TYPE" a line in Read's
 	/// order (TYPE u32, i32, f32 or str; a trailing * for a list written as a count and the items;
 	/// xN for N values in a row), then [record] sections of "NAME value" lines (lists comma
-	/// separated; a comma inside an item, as a material's "id,count", written \,). Fields a record leaves out are 0 or the empty string; a string given as (null)
-	/// is written with length 0, which the tables read as null. A table with no file is
-	/// written with no records.
+	/// separated; a comma inside an item, as a material's "id,count", written \,). Fields a
+	/// record leaves out are 0 or the empty string; a string given as (null) is written with
+	/// length 0, which the tables read as null. A table with no file is written with no records.
 	/// </summary>
 	public class DataFile
 	{
