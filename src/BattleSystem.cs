@@ -767,6 +767,8 @@ public class BattleSystem : MonoBehaviour
 	{
 		RemoveAllActors();
 		isSimulate = true;
+		// The simulator sets its speed-up choice after this system woke: each of its fights takes it here.
+		battleTimeScale = GameDataManager.Instance.IsSpeedUp() ? SPEEDUP_TIME_SCALE : 1f;
 
 		PlayRecordInfo record = GameDataManager.Instance.GetPlayRecordInfo();
 		for (int i = 0; i < record.simulateGroups.Length; i++)

@@ -516,6 +516,15 @@ public class MiscJobsTests : IDisposable
 			picked.SendMessage("OnClick");
 			tap("ItemPopup/Info/btnSelectItem");
 			Assert.Equal(picked.spriteIcon.spriteName, ui.transform.Find("SimulatorState/Edit/Items/Weapon/0/spriteIcon").GetComponent<UISprite>().spriteName);
+			// The data files page: a double-click on the deleted group's file loads it back; with speed up
+			// their versus plays at the battle's speed-up scale.
+			tap("MainState/Simulator/btnFile");
+			ui.transform.Find("SimulatorState/File/List/Grid/" + away.key + ".txt").SendMessage("OnDoubleClick");
+			Assert.Contains(away.key, ui.dicGroups.Keys);
+			tap("MainState/Simulator/btnBattle");
+			tap("SimulatorState/Battle/SpeedUp/Checkbox");
+			tap("SimulatorState/Battle/btnStartSimulate");
+			Assert.True(EngineLoop.RunUntil(() => Time.timeScale == 2f, 30 * 10));
 		}
 		finally
 		{

@@ -11,6 +11,7 @@ public class UIButtonMessage : MonoBehaviour
 		OnClick,
 		OnPress,
 		OnRelease,
+		OnDoubleClick,
 	}
 
 	public GameObject target;
@@ -26,6 +27,12 @@ public class UIButtonMessage : MonoBehaviour
 	void OnPress(bool isPressed)
 	{
 		if (enabled && ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease))) Send();
+	}
+
+	// NGUI sends it for a second click on the same object soon after the first.
+	void OnDoubleClick()
+	{
+		if (enabled && trigger == Trigger.OnDoubleClick) Send();
 	}
 
 	void Send()
