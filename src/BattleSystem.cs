@@ -811,7 +811,7 @@ public class BattleSystem : MonoBehaviour
 		}
 	}
 
-	public void OnReadyBattleActors()
+	public virtual void OnReadyBattleActors()
 	{
 		ForceChangeStateAll("Ready");
 	}

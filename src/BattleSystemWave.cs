@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// The wave battle of the adventure, prologue and test scenes. The monster group of each wave
 /// stands at its own battle point, two point offsets further along x than the one before; the
 /// allies walk on after each cleared wave. The last wave won is a win for PlayWave, all allies
-/// down is a defeat.
+/// down or the HUD's time limit run out is a defeat.
 /// </summary>
 public class BattleSystemWave : BattleSystem
 {
@@ -305,6 +305,19 @@ public class BattleSystemWave : BattleSystem
 		if (!isSimulate)
 		{
 			ReportEnd(isWin);
+		}
+	}
+
+	/// <summary>
+	/// In a wave or siege scene only the HUD's time limit run out readies the fighters (the fight
+	/// stopped, the timeout marked for the defeat screen): the scene takes it as its defeat.
+	/// </summary>
+	public override void OnReadyBattleActors()
+	{
+		base.OnReadyBattleActors();
+		if (!isSimulate)
+		{
+			ReportEnd(false);
 		}
 	}
 
