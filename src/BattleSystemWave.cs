@@ -309,13 +309,13 @@ public class BattleSystemWave : BattleSystem
 	}
 
 	/// <summary>
-	/// In a wave or siege scene only the HUD's time limit run out readies the fighters (the fight
-	/// stopped, the timeout marked for the defeat screen): the scene takes it as its defeat.
+	/// The HUD's time limit run out readies the fighters (the fight stopped, the timeout marked for
+	/// the defeat screen): the scene takes it as its defeat.
 	/// </summary>
 	public override void OnReadyBattleActors()
 	{
 		base.OnReadyBattleActors();
-		if (!isSimulate)
+		if (!isSimulate && battleInfo != null && battleInfo.isTimeout)
 		{
 			ReportEnd(false);
 		}
