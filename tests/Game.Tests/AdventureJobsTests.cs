@@ -238,9 +238,9 @@ public class AdventureJobsTests : IDisposable
 	}
 
 	// Job 6 through the screens: the lobby's adventure button opens the world map (a region tapped
-	// on its globe is selected there), the region's enter button its battle areas, the area's button its stages; the stage tapped and its enter
-	// button open the ally screen, where the player's ally is picked and the battle started with
-	// it; the battle is won and cleared.
+	// on its globe is selected there), the region's enter button its battle areas, the area's
+	// button its stages; the stage tapped and its enter button open the ally screen, where the
+	// player's ally is picked and the battle started with it; the battle is won and cleared.
 	[Fact]
 	public void StageIsReachedThroughTheSelectScreens()
 	{
