@@ -162,6 +162,18 @@ public class AdventureJobsTests : IDisposable
 
 		Home();
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
+
+		// The stage opened is cleared in turn: the furthest stage moves on to the one after it, which
+		// the battle areas' progress counts and the stage screen opens.
+		EnterTheStage(TapToTheStage(1, 800002));
+		WinTheBattle();
+		ConfirmTheCard();
+		Assert.Equal(800003, user.LastDungeonID);
+		Home();
+		Assert.Equal(800003, Root.Instance.UserInfo.LastDungeonID);
+		Assert.Equal(800003u, TapToTheStage(1, 800003).selelectDungeonID);
+		Assert.False(Box().gameObject.activeSelf);
+		Assert.Equal("2 / 5", GameObject.Find("SelectBattleArea/Quest/Slider/labelSliderValue").GetComponent<UILabel>().text);
 	}
 
 	// Job 6, the dungeon map: the stage's entry downloads its dungeon file and loads the map; the
