@@ -670,7 +670,9 @@ public class BattleSystem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Spawns the monsters of a dungeon block's group, the first MAX_MONSTERSLOT_COUNT of them.
+	/// Spawns the monsters of a dungeon block's group, the first MAX_MONSTERSLOT_COUNT of them; the
+	/// map's battle, set up after the allies, then takes each side's buffs and the speed-up choice
+	/// (this system woke with the map, before the player chose).
 	/// </summary>
 	public virtual void InitMonsterActor(uint monsterGroupID, BlockDropInfo blockDropInfo)
 	{
@@ -681,6 +683,8 @@ public class BattleSystem : MonoBehaviour
 			return;
 		}
 		SpawnMonsterGroup(group, battleBound.center);
+		SetNationAndPartySkills();
+		battleTimeScale = GameDataManager.Instance.IsSpeedUp() ? SPEEDUP_TIME_SCALE : 1f;
 	}
 
 	protected List<BattleActor> SpawnMonsterGroup(DataMonsterGroup group, Vector3 center)

@@ -78,6 +78,8 @@ namespace UnityEngine
 			}
 			Coroutines.RunFrame();
 			Invokes.RunFrame();
+			// What Update, its coroutines and invokes enabled starts before the frame ends, as in Unity.
+			RunStarts();
 			foreach (MonoBehaviour mb in Live())
 			{
 				Call(mb, mb.lateUpdateCall);

@@ -181,6 +181,9 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(800007u, user.PlayingDungeonID);
 		DungeonSystem map = DungeonSystem.Instance;
 		Assert.Equal(map.GetBlockByID(1), map.PlayerActor.CurrentBlock);
+		// The screen's speed-up, tapped as the map comes up, is saved for the battles.
+		Tap(UIWindowManager.Instance.GetUIWindow("DungeonMain"), "btnSpeedUp");
+		Assert.True(GameDataManager.Instance.IsSpeedUp());
 
 		// The start shows the block next to it; walked to, that one shows the monster's.
 		Assert.True(EngineLoop.RunUntil(() => map.GetBlockByID(2).CurrState == EBlockState.Active, 300));
@@ -190,6 +193,13 @@ public class AdventureJobsTests : IDisposable
 		map.GetBlockByID(3).transform.Find("Tile_Stone01/Collision").gameObject.SendMessage("OnClick");
 		Play play = UnityEngine.Object.FindObjectOfType<Play>();
 		Assert.True(EngineLoop.RunUntil(() => play.GetCurrentState() == Play.EPlayState.Battle, 30 * 60));
+		// The monster's battle starts at the speed-up scale; the deck's heroes, given its party skill
+		// (PARTYSKILL_01: 30 max hp) at the ready phase, have it once they fight.
+		Assert.True(EngineLoop.RunUntil(() => BattleSystem.Instance.IsPlayableBattle, 30 * 60));
+		Assert.Equal(2f, Time.timeScale);
+		List<BattleActor> heroes = BattleSystem.Instance.allyList;
+		Assert.Equal(2, heroes.Count);
+		Assert.True(EngineLoop.RunUntil(() => heroes.TrueForAll(a => a.maxHp == a.GetCharInfo().FinalMaxHP + 30), 30));
 		Assert.True(EngineLoop.RunUntil(() => play.GetCurrentState() == Play.EPlayState.Dungeon, 30 * 60));
 		Assert.True(map.GetBlockByID(4).isOpened);
 
