@@ -382,7 +382,7 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(ally.gameObject.activeSelf);
 		Assert.True(EngineLoop.RunUntil(() => host.Server.Calls.Contains("AllyService.getAlliesOnlyAlly") && ally.CurrentState == UISelectAlly.State.Idle, 300));
 		Assert.Equal("3/" + Root.Instance.UserInfo.MaxAllyCount, ally.labelAllyCount.text);
-		Assert.Equal("HUMAN_RACHEL01", ally.listAlly.transform.Find("Exos_0").GetComponent<UISelectAllyItem>().labelAllyName.text);
+		Assert.Equal("레이첼", ally.listAlly.transform.Find("Exos_0").GetComponent<UISelectAllyItem>().labelAllyName.text);
 
 		Tap(ally, "btnEnter");
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));

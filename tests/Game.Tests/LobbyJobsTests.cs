@@ -230,7 +230,7 @@ public class LobbyJobsTests : IDisposable
 		Assert.True(remind.gameObject.activeSelf);
 		Assert.Equal(Localization.Localize("UI_LABEL_REMIND_TITLE_NationSkill"), remind.labelTitle.text);
 		GameObject first = UIGameNotice.current;
-		Assert.Equal("국가 스킬 열림: NATION_COMMON_LV10", first.GetComponentInChildren<UILabel>().text);
+		Assert.Equal("국가 스킬 열림: 활력의 가호", first.GetComponentInChildren<UILabel>().text);
 		Assert.Equal("Default", first.GetComponentInChildren<XSUIState>().GetActive().name);
 
 		Messenger<string>.Broadcast("OnPushNotice", "UI_LABEL_GUERRILLA_TITLE;Carlos");
