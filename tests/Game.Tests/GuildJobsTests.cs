@@ -484,7 +484,7 @@ public class GuildJobsTests : IDisposable
 	// and its result window sends the damage dealt as the score; the siege button brings the user
 	// back to the guild's siege view. The results rank the members who fought (those who did not
 	// get no rank) and grade the guild by its total; the next day's reward pays silver by the
-	// grade the day before reached, once.
+	// grade the day before reached, and a draw of that grade's gachas, once.
 	[Fact]
 	public void SiegeIsFoughtAndItsScoresRankMembersAndGradeTheReward()
 	{
@@ -527,6 +527,24 @@ public class GuildJobsTests : IDisposable
 		Tap("View/Siege/btnSiegeReward");
 		Tap("View/Siege/btnSiegeReward");
 		Assert.Equal(150, Root.Instance.UserInfo.Silver);
+		// With the silver comes one draw of the grade's gachas (C: CHAR_SIEGE_D_C, ITEM_SIEGE_N_M_EQUIPMENT
+		// and ITEM_SIEGE_N_M_MATERIAL), a hero or an item, added and shown in the result popup.
+		Transform result = ui.transform.Find("View/Siege/Popup/Result");
+		Assert.True(result.gameObject.activeSelf);
+		Assert.Equal("150", result.Find("Silver/labelValue").GetComponent<UILabel>().text);
+		GameObject drawn = result.Find("Item").GetComponent<XSUIState>().GetActive();
+		if (drawn.name == "Character")
+		{
+			uint hero = drawn.GetComponent<UICharacterFrameLow>().ID;
+			Assert.Contains(hero, new uint[] { 100009, 100017 });
+			Assert.Contains(Root.Instance.UserInfo.characterList, c => (uint)c.ID == hero);
+		}
+		else
+		{
+			uint item = drawn.GetComponent<UIItemFrame>().GetID();
+			Assert.Contains(item, new uint[] { 400001, 400002, 2200001, 2200112 });
+			Assert.Equal(1, item < 2200000 ? Root.Instance.UserInfo.GetEquipItemCountByID(item) : Root.Instance.UserInfo.GetMaterialItemCountByID(item));
+		}
 	}
 
 	// The guild raid, from the raid tab's enter button: the day's raid loads in guild mode with

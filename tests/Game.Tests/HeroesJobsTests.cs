@@ -725,11 +725,12 @@ public class HeroesJobsTests : IDisposable
 	}
 
 	// Jewels: a ruby goes into the worn sword's first socket once confirmed, and comes out again
-	// for gold; a socket tapped is picked; the back closes the window.
+	// for gold; a socket tapped is picked; the ruby's upgrade crafts E_JE_RUBY_MAGIC of three
+	// rubies and gold; the back closes the window.
 	[Fact]
 	public void JewelSocketsIntoTheSwordAndComesOut()
 	{
-		User u = LogIn(user => { WearSword(user); user.AddItem(430000, 1); });
+		User u = LogIn(user => { WearSword(user); user.AddItem(430000, 3); });
 		CharInfo hero = Hero(u.Characters[0]);
 		UICharacterDetailInfo detail = DetailOf(UICharacterDetailInfo.ESideInfo.Item);
 		detail.itemSlot[0].SendMessage("OnClick");
@@ -742,7 +743,7 @@ public class HeroesJobsTests : IDisposable
 		RunUntilIdle();
 		EquipItem sword = hero.GetEquipItemBySlotNo(0);
 		Assert.Equal(430000u, sword.GetJewel(0).id);
-		Assert.Equal(0, Root.Instance.UserInfo.GetEquipItemCountByID(430000));
+		Assert.Equal(2, Root.Instance.UserInfo.GetEquipItemCountByID(430000));
 
 		jewel.transform.Find("View/Lobby/Func/btnUnSocket").SendMessage("OnClick");
 		Yes();
@@ -753,6 +754,28 @@ public class HeroesJobsTests : IDisposable
 		// The second socket, tapped, is picked.
 		jewel.transform.Find("View/Lobby/Jewel/Socket/1").SendMessage("OnClick");
 		Assert.Equal(1, jewel.jewelSocketIndex);
+
+		// The ruby's upgrade opens the craft of the next ruby: its three rubies and their gold.
+		Tap(jewel, "0/Func/Grid/btnUpgrade");
+		UIMaterialCraft craft = UIWindowManager.Instance.GetUIWindowComponent<UIMaterialCraft>("MaterialCraft");
+		Assert.Equal("430001", craft.targetFrame.name);
+		Assert.Equal("430000", craft.materialFrame[0].name);
+		Assert.Equal("3/3", craft.labelOwnCount[0].text);
+		Assert.Equal("300", craft.labelCost.text);
+		craft.btnCraft.SendMessage("OnClick");
+		RunUntilIdle();
+		Assert.Equal(1, Root.Instance.UserInfo.GetEquipItemCountByID(430001));
+		Assert.Equal(0, Root.Instance.UserInfo.GetEquipItemCountByID(430000));
+		Assert.Equal(9600, Root.Instance.UserInfo.Gold);
+		Assert.Equal(1, u.CountOf(430001));
+		Assert.Equal(0, u.CountOf(430000));
+		// The back key (its first press closes the lobby's full banner) closes the craft window.
+		for (int i = 0; i < 2; i++)
+		{
+			Input.PressKey(KeyCode.Escape);
+			EngineLoop.RunFrames(10);
+		}
+		Assert.False(craft.gameObject.activeSelf);
 
 		jewel.transform.Find("btnBack").SendMessage("OnClick");
 		Assert.False(jewel.gameObject.activeSelf);

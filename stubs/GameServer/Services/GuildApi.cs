@@ -904,8 +904,18 @@ namespace GameServerStandIn
 			});
 		}
 
+		// The siege reward's gachas of each pair of grades (D and C, B and A, S and SS), as
+		// UIGuild.OnClickShowRewardDetail lists them: the hero's, the equipment's, the material's.
+		private static readonly uint[][] SiegeRewardGachas =
+		{
+			new uint[] { 1510083, 1520017, 1520018 },
+			new uint[] { 1510082, 1520015, 1520016 },
+			new uint[] { 1510081, 1520013, 1520014 }
+		};
+
 		// UIGuild.OnClickSiegeReward: once a reward day, silver by the last day's grade
-		// (rewards.guildSiegeWarfareSilverBase times the grade's multiplier).
+		// (rewards.guildSiegeWarfareSilverBase times the grade's multiplier) and one draw of one of
+		// the grade's gachas, a hero or an item.
 		private Dictionary<string, object> ReceiveSiegeWarfareReward(Call c)
 		{
 			User u = c.Account.User;
@@ -918,7 +928,18 @@ namespace GameServerStandIn
 				JsonElement multiply = GuildExtra("rewards", "guildSiegeWarfareSilverMultiplyOfRank");
 				u.Silver += (int)(GuildExtraInt("rewards", "guildSiegeWarfareSilverBase") * multiply[Math.Min(grade, multiply.GetArrayLength() - 1)].GetDouble());
 				m.SiegeWarfareRewardDateTime = DateTime.Now;
-				return Reply("silver", u.Silver, "characterID", 0, "materialID", 0);
+				uint[] gachas = SiegeRewardGachas[(grade - 1) / 2];
+				int pick;
+				lock (socialRandom)
+					pick = socialRandom.Next(gachas.Length);
+				uint drawn = DrawGacha(gachas[pick]);
+				if (pick == 0)
+				{
+					Character hero = u.AddHero(drawn);
+					return Reply("silver", u.Silver, "characterID", hero.ID, "resultKey", hero.Key);
+				}
+				ItemStack item = u.AddItem(drawn, 1);
+				return Reply("silver", u.Silver, "characterID", 0, "materialID", item.ID, "materialCount", 1, "resultKey", item.Key);
 			});
 		}
 

@@ -874,7 +874,8 @@ namespace GameServerStandIn
 		}
 
 		// UIMaterialCraft.OnClickCraft through EquipItem.Craft and MaterialItem.Uprade: the id of the
-		// lower step. Equipment takes one of itself and its UPGRADE_MATERIAL_GROUP for
+		// lower step. Equipment takes one of itself (a jewel not: its group names the jewels, as the
+		// craft window shows) and its UPGRADE_MATERIAL_GROUP for
 		// prices.equipment.upgrade[level][grade]; a material takes materialUpgradeNeedCount of itself for
 		// prices.upgradeMaterial. Either gives one of its UPGRADE_ITEM_ID.
 		private Dictionary<string, object> UpgradeMaterial(Call c)
@@ -889,7 +890,8 @@ namespace GameServerStandIn
 			if (equipment != null)
 			{
 				group = tables.Group((uint)equipment.Num("UPGRADE_MATERIAL_GROUP"));
-				group.Add(new KeyValuePair<uint, int>(id, 1));
+				if (equipment.Num("TYPE") < 6 || equipment.Num("TYPE") > 8)
+					group.Add(new KeyValuePair<uint, int>(id, 1));
 				price = HeroesExtraInt("prices", "equipment", "upgrade", equipment.Num("LEVEL").ToString(), (int)equipment.Num("GRADE"));
 				result = (uint)equipment.Num("UPGRADE_ITEM_ID");
 			}

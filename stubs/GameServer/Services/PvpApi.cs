@@ -721,14 +721,14 @@ namespace GameServerStandIn
 			return Reply("myHeroTournamentHistory", list);
 		}
 
-		/// <summary>A character's level: the thresholds of its exp table its exp has passed, plus one.</summary>
+		/// <summary>A character's level: LEVEL[i] of its exp table is the exp of level i + 1 (GameHelper.CalculateLevel).</summary>
 		private int CharacterLevel(Character ch)
 		{
 			Tables.Record actor = tables.Get("DataActor", ch.ID);
 			Tables.Record balance = actor == null ? null : tables.Get("DataBalance", (uint)actor.Num("EXP_TABLE"));
 			List<string> levels = balance == null ? new List<string>() : balance.List("LEVEL");
 			int level = 1;
-			while (level < levels.Count && ch.Exp >= int.Parse(levels[level - 1]))
+			while (level < levels.Count && ch.Exp >= int.Parse(levels[level]))
 				level++;
 			return level;
 		}
