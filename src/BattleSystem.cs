@@ -202,20 +202,33 @@ public class BattleSystem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A continue bought on the defeat screen: the fallen allies stand up again at full health
-	/// (their Revival state) and the fight goes on.
+	/// A continue bought on the defeat screen: the allies and the living enemies stand on their
+	/// points again (where they last walked to or were placed), the fallen allies stand up there at
+	/// full health (their Revival state), the others leave their win or ready pose, each side picks
+	/// its front target anew and the fight goes on.
 	/// </summary>
 	protected virtual void OnContinueBattle()
 	{
-		foreach (BattleActor ally in allyList)
+		List<BattleActor> fighters = actorList.FindAll(x => x != null && x.gameObject.activeInHierarchy && (x.isAlive || x.actorSide == EActorSide.Ally));
+		foreach (BattleActor actor in fighters)
 		{
-			if (ally != null && !ally.isAlive && ally.gameObject.activeInHierarchy)
-			{
-				ally.revivalHealth = 1f;
-				ally.ForceChangeState("Revival");
-				deadActors.Remove(ally);
-			}
+			actor.position = actor.movePoint * scaleFactor;
+			actor.RotateFrontDirection();
+			actor.isReadyForBattle = false;
 		}
+		foreach (BattleActor actor in fighters)
+		{
+			if (actor.isAlive)
+			{
+				actor.ForceChangeState("Idle");
+				continue;
+			}
+			actor.revivalHealth = 1f;
+			actor.ForceChangeState("Revival");
+			deadActors.Remove(actor);
+		}
+		PickCommonTarget(EActorSide.Ally);
+		PickCommonTarget(EActorSide.Enemy);
 		isEndBattle = false;
 		IsPlayableBattle = true;
 	}

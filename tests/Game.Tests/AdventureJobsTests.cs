@@ -702,13 +702,14 @@ public class AdventureJobsTests : IDisposable
 	}
 
 	// A lost battle continued: the defeat screen's continue pays its cash on both sides, the
-	// fallen allies stand up at full health, the run counts the continue and the fight goes on. Lost again, the select-battle
+	// fallen allies stand up at full health, the run counts the continue and the fight goes on
+	// (four heroes: the boss ends the first fight among them) to its end. Lost again, the select-battle
 	// button leaves the run and the lobby opens the world map and the battle areas on the region
 	// and district of the stage just played.
 	[Fact]
 	public void LostBattleIsContinuedWithTheAlliesRevived()
 	{
-		User user = ToLobby(u => u.LastDungeonID = 800004);
+		User user = ToLobby(u => { u.LastDungeonID = 800004; u.Decks[0].Slots[2] = u.AddHero(100021).Key; u.Decks[0].Slots[3] = u.AddHero(100585).Key; });
 		EnterTheStage(TapToTheStage(1, 800004));
 		Assert.True(EngineLoop.RunUntil(InBattleScene, 300));
 		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("BattleDefeat"), 30 * 60));
