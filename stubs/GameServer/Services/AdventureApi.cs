@@ -597,7 +597,8 @@ namespace GameServerStandIn
 			AreaEntries entries = Entries(u, (uint)area.Num("ID"));
 			List<string> limits = limit.List("LEVEL");
 			List<string> costs = cost.List("LEVEL");
-			if (entries.ResetCount >= int.Parse(limits[0]) || entries.ResetCount >= costs.Count)
+			// The day's resets the player's VIP level allows, as the daily dungeon's window reads them.
+			if (entries.ResetCount >= int.Parse(limits[Math.Min(VipLevel(u), limits.Count - 1)]) || entries.ResetCount >= costs.Count)
 				return Error(ERROR_GAME_DUNGEON_LIMIT_DAYS, "no resets left today");
 			int price = int.Parse(costs[entries.ResetCount]);
 			if (u.Cash < price)
