@@ -874,8 +874,8 @@ namespace GameServerStandIn
 		}
 
 		// UIMaterialCraft.OnClickCraft through EquipItem.Craft and MaterialItem.Uprade: the id of the
-		// lower step. Equipment takes one of itself (a jewel not: its group names the jewels, as the
-		// craft window shows) and its UPGRADE_MATERIAL_GROUP for
+		// lower step. Equipment takes one of itself (a jewel, TYPE 6 to 8 as EquipItem.isJewelClass, not: its
+		// group names the jewels, as the craft window shows) and its UPGRADE_MATERIAL_GROUP for
 		// prices.equipment.upgrade[level][grade]; a material takes materialUpgradeNeedCount of itself for
 		// prices.upgradeMaterial. Either gives one of its UPGRADE_ITEM_ID.
 		private Dictionary<string, object> UpgradeMaterial(Call c)
