@@ -163,9 +163,18 @@ public class AdventureJobsTests : IDisposable
 		Home();
 		Assert.Equal(800002, Root.Instance.UserInfo.LastDungeonID);
 
+		// The stage list opens on the furthest stage, marked New, with no message; the one after it
+		// is locked.
+		UISelectDungeonNew stages = OpenTheStages(1);
+		Assert.False(Box().gameObject.activeSelf);
+		Assert.Equal(800002u, stages.selelectDungeonID);
+		Assert.Equal("New", StageState(stages, 800002, "Normal"));
+		Assert.Equal("Lock", StageState(stages, 800003, "DungeonState"));
+
 		// The stage opened is cleared in turn: the furthest stage moves on to the one after it, which
 		// the battle areas' progress counts and the stage screen opens.
-		EnterTheStage(TapToTheStage(1, 800002));
+		Tap(stages, "Dungeons/List/800002");
+		EnterTheStage(stages);
 		WinTheBattle();
 		ConfirmTheCard();
 		Assert.Equal(800003, user.LastDungeonID);
@@ -297,10 +306,8 @@ public class AdventureJobsTests : IDisposable
 		Tap(area, "Region/SAINTWEST_SOUTH/BattleArea/1/BtnState/Active");
 		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
 		Assert.True(stages.gameObject.activeSelf);
-		// The stage the area's open triggers point at is offered first (the boss's, still locked:
-		// the screen says so); the player confirms and picks the first stage.
-		Assert.True(Box().gameObject.activeSelf);
-		CloseBox();
+		// The furthest stage is offered first, with no message; the player picks it.
+		Assert.False(Box().gameObject.activeSelf);
 		Tap(stages, "Dungeons/List/800001");
 		Assert.Equal(800001u, stages.selelectDungeonID);
 		Assert.Equal("1", stages.labelCostStamina.text);
@@ -326,17 +333,28 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(UIWindowManager.Instance.IsShow("SelectDungeon"));
 	}
 
-	// Opens the stage screen of the region's battle area by the taps of the test above and picks
-	// the stage.
-	internal static UISelectDungeonNew TapToTheStage(int area = 1, uint stage = 800001)
+	// Opens the stage screen of the region's battle area by the taps of the test above.
+	static UISelectDungeonNew OpenTheStages(int area)
 	{
 		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
 		Tap(UIWindowManager.Instance.GetUIWindow("SelectWorld"), "Regions/SaintWestSouth/Buttons/btnEnter");
 		Tap(UIWindowManager.Instance.GetUIWindow("SelectBattleArea"), "Region/SAINTWEST_SOUTH/BattleArea/" + area + "/BtnState/Active");
-		UISelectDungeonNew stages = UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
+		return UIWindowManager.Instance.GetUIWindowComponent<UISelectDungeonNew>("SelectDungeon");
+	}
+
+	// Opens the stage screen as above and picks the stage.
+	internal static UISelectDungeonNew TapToTheStage(int area = 1, uint stage = 800001)
+	{
+		UISelectDungeonNew stages = OpenTheStages(area);
 		CloseBox();
 		Tap(stages, "Dungeons/List/" + stage);
 		return stages;
+	}
+
+	// The mark a stage's row shows in its state (DungeonState: Lock or Normal; Normal: New, Clear or None).
+	static string StageState(UISelectDungeonNew stages, uint stage, string state)
+	{
+		return stages.transform.Find("Dungeons/List/" + stage + "/" + state).GetComponent<XSUIState>().GetActive().name;
 	}
 
 	// The stage screen's enter button; the ally screen it opens (the game's built-in helpers are

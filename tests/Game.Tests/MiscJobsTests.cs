@@ -327,8 +327,8 @@ public class MiscJobsTests : IDisposable
 		Assert.Equal("1", tutorial.currentPoint.name);
 		void Stage(int stage, params string[] ally)
 		{
-			// The stage list opens on the stage past the last one reached, locked before the fourth.
-			Taps("BottomMenu/btnSelectWorld", "SaintWestSouth/Buttons/btnEnter", "SAINTWEST_SOUTH/BattleArea/1/BtnState/Active", stage < 800004 ? "MessageBox/oneButton" : "List/" + stage, "List/" + stage, "SelectDungeon/btnEnter");
+			// The stage list opens on the last stage reached, with no lock message.
+			Taps("BottomMenu/btnSelectWorld", "SaintWestSouth/Buttons/btnEnter", "SAINTWEST_SOUTH/BattleArea/1/BtnState/Active", "List/" + stage, "List/" + stage, "SelectDungeon/btnEnter");
 			Taps(ally);
 			Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("RewardShellGame"), 30 * 60));
 			Assert.Equal(stage + 50000, (int)GameDataManager.Instance.GetBattleInfo().ID);
