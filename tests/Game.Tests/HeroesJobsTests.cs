@@ -384,6 +384,7 @@ public class HeroesJobsTests : IDisposable
 		Assert.Same(Hero(u.Characters[1]), detail.GetCharInfo());
 		detail.transform.Find("btnPrevCharacter").SendMessage("OnClick");
 		Assert.Same(hero, detail.GetCharInfo());
+		Assert.Equal(Localization.Localize("HUMAN_RACHEL01"), detail.characterFrame.labelName.text);
 	}
 
 	// The book (the lobby's book button): each main hero is listed once, at its highest grade;
@@ -641,6 +642,8 @@ public class HeroesJobsTests : IDisposable
 		craft.btnCraft.SendMessage("OnClick");
 		RunUntilIdle();
 
+		// Once its effect has ended, the craft window shows the materials left.
+		Assert.True(EngineLoop.RunUntil(() => craft.labelOwnCount[0].text == "[FF3333]0[-]/3", 100));
 		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200002));
 		Assert.Equal(0, Root.Instance.UserInfo.GetMaterialItemCountByID(2200001));
 		Assert.Equal(9900, Root.Instance.UserInfo.Gold);
