@@ -324,6 +324,7 @@ public class LobbyJobsTests : IDisposable
 		Assert.True(GameObject.Find("BottomMenu/btnMailBox/Notice").activeSelf);
 		Assert.Equal("1", GameObject.Find("BottomMenu/btnMailBox/Notice/labelCount").GetComponent<UILabel>().text);
 		Assert.False(GameObject.Find("BottomMenu/btnAlly").transform.Find("Notice").gameObject.activeSelf);
+		Assert.Equal("-", GameObject.Find("LobbyMain/Quest/labelTitle").GetComponent<UILabel>().text);
 
 		Tap("TopMenu/btnChat");
 		Assert.True(Common("Chatting").activeSelf);
