@@ -245,7 +245,8 @@ public class LobbyJobsTests : IDisposable
 		Assert.NotSame(first, second);
 		Assert.Equal("UI_LABEL_GUERRILLA_TITLE", second.GetComponentInChildren<UILabel>().text);
 		Assert.Equal("Carlos", second.GetComponentInChildren<XSUIState>().GetActive().name);
-		Back();
+		// Left alone, the notice turns itself off after its three seconds.
+		EngineLoop.RunFrames(30 * 3 + 5);
 		Assert.Null(UIGameNotice.current);
 		// The reminder's button opens the nation skills.
 		remind.transform.Find("btnShow").SendMessage("OnClick");
@@ -324,7 +325,7 @@ public class LobbyJobsTests : IDisposable
 		Assert.True(GameObject.Find("BottomMenu/btnMailBox/Notice").activeSelf);
 		Assert.Equal("1", GameObject.Find("BottomMenu/btnMailBox/Notice/labelCount").GetComponent<UILabel>().text);
 		Assert.False(GameObject.Find("BottomMenu/btnAlly").transform.Find("Notice").gameObject.activeSelf);
-		Assert.Equal("-", GameObject.Find("LobbyMain/Quest/labelTitle").GetComponent<UILabel>().text);
+		Assert.Equal(Localization.instance.Get("COMPLETION_QUEST_BOSS_E_PD_01_01"), GameObject.Find("LobbyMain/Quest/labelTitle").GetComponent<UILabel>().text);
 
 		Tap("TopMenu/btnChat");
 		Assert.True(Common("Chatting").activeSelf);

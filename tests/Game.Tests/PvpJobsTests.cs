@@ -458,6 +458,11 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal("1", window.transform.Find("Popup/Record/listHistory/" + target.userKey + "/State/MyWin/labelRankValue").GetComponent<UILabel>().text);
 		Tap(window.transform.Find("Popup/Record/Close/btnClosePopup"));
 		Assert.Null(window.popupState.GetActive());
+		// The rewards list the daily tiers the served packages give, their names and trophies.
+		Tap(window.transform.Find("btnViewReward"));
+		Assert.Equal(Localization.instance.Get("P_HEROTOURNAMENT_DAILYREWARD_1"), window.transform.Find("Popup/Reward/List/Grid/1300200/labelTitle").GetComponent<UILabel>().text);
+		Assert.Equal("1440", window.transform.Find("Popup/Reward/List/Grid/1300200/labelTrophyValue").GetComponent<UILabel>().text);
+		Tap(window.transform.Find("Popup/Reward/Close/btnClosePopup"));
 		// The ranking's my rank tab asks the places around the user's.
 		Tap(window.transform.Find("btnViewRank"));
 		Tap(window.transform.Find("Popup/Rank/Tab/btnMyRank"));
@@ -507,7 +512,7 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal(0, island.GetEnemyUserInfoByIndex(0).enemyCharacterInfo[0].hp);
 		Assert.Single(island.GetMyCharInfoInDeck());
 		Assert.Equal(me.TreasureMyCharacters.Count, island.GetUsedMyCharacterInfoList().Count);
-		// Back on the island, the chest gives its first reward row (500 gold, 1 skull ring).
+		// Back on the island, the chest gives its first reward row (500 gold, 1 skull ring, a hero potion).
 		Tap(GameObject.Find("TreasureMain/State/Victory/btnExit").transform);
 		Assert.True(host.RunToLobby(600));
 		window = UIWindowManager.Instance.GetUIWindowComponent<UITreasureIsland>("TreasureIsland");
@@ -516,6 +521,7 @@ public class PvpJobsTests : IDisposable
 		Assert.True(window.RewardPopup.activeSelf);
 		Assert.Equal("500", window.RewardPopup.transform.Find("labelGoldValue").GetComponent<UILabel>().text);
 		Assert.Equal("1", window.RewardPopup.transform.Find("labelSkullRingValue").GetComponent<UILabel>().text);
+		Assert.Equal("1", window.RewardPopup.transform.Find("Items/2200106/Item/labelBundleCount").GetComponent<UILabel>().text);
 
 		Tap(window.RewardPopup.transform.Find("btnConfirm"));
 		// The island's shop button opens the special shop as the treasure shop, its goods from the server.
@@ -591,7 +597,8 @@ public class PvpJobsTests : IDisposable
 		Assert.False(choice.btnBuyExtraReward.activeSelf);
 		int exp = me.Exp, cash = me.Cash;
 		Assert.True(EngineLoop.RunUntil(() => server.Calls.Contains("RaidService.finishRaid") && NetworkManager.Instance.IsEmptyRequest(), 30 * 8));
-		Assert.Equal(exp + 20, me.Exp);
+		Assert.Equal(exp + 5, me.Exp);
+		Assert.Equal(string.Format(Localization.instance.Get("MSG_RAID_GETEXP"), 5), choice.labelUserExp.text);
 		Assert.Equal(me.Exp, Root.Instance.UserInfo.Exp);
 		Assert.Equal(cash - 50, me.Cash);
 		Assert.Equal(me.Cash, Root.Instance.UserInfo.Cash);

@@ -911,22 +911,27 @@ namespace GameServerStandIn
 
 		// UITreasureIsland.OnNetworkCallback_GetTreasureIslandReward: the chest of the current (odd)
 		// step: its row of the extra infos' rewards.treasureIslandChest (the chests past the rows
-		// take the last), "goodsType,amount" entries ';' between them; the user moves on to the
-		// next fight.
+		// take the last), "goodsType,amount" or "itemEnumID,count" entries ';' between them (the
+		// items as the popup's itemInfo rows); the user moves on to the next fight.
 		private Dictionary<string, object> GetTreasureIslandReward(Call c)
 		{
 			User u = c.Account.User;
 			if (u.TreasureStep % 2 != 1)
 				return Error(ERROR_SYSTEM_WRONG_PACKET_PARAMETER, "no chest at step " + u.TreasureStep);
 			System.Text.Json.JsonElement rows = Extra("rewards", "treasureIslandChest");
+			List<object> items = new List<object>();
 			foreach (string entry in rows[Math.Min(u.TreasureStep / 2, rows.GetArrayLength() - 1)].GetString().Split(';'))
 			{
 				string[] goods = entry.Split(',');
-				SetGoods(u, Int(goods[0]), GetGoods(u, Int(goods[0])) + Int(goods[1]));
+				uint id = tables.IDOfEnum(goods[0]);
+				if (id != 0)
+					items.Add(u.AddItem(id, Int(goods[1])).Key + "," + id + "," + goods[1]);
+				else
+					SetGoods(u, Int(goods[0]), GetGoods(u, Int(goods[0])) + Int(goods[1]));
 			}
 			u.TreasureStep++;
 			u.TreasureBestStep = Math.Max(u.TreasureBestStep, u.TreasureStep);
-			return Reply("gold", u.Gold, "skullRing", u.SkullRing, "step", u.TreasureStep);
+			return Reply("gold", u.Gold, "skullRing", u.SkullRing, "step", u.TreasureStep, "itemInfo", items);
 		}
 
 		// UITreasureIsland.OnMessageBoxCallback_Reset: a new island, matched again, from the first
@@ -1103,7 +1108,8 @@ namespace GameServerStandIn
 
 		// UISelectRewardRaid.OnNetworkCallback_FinishRaid: isBuyRewardExtra, party "userKey,server;..",
 		// characters "key,maxed;..", play time, end time. The user gets its chest (and the extra
-		// chest when bought for prices.raidPremiumItem cash) and the dungeon's CLEAR_EXP in exp;
+		// chest when bought for prices.raidPremiumItem cash) and the dungeon's COST_STAMINA in exp
+		// (as the reward screen tells it);
 		// a level reached refills the stamina by the new level's cap. The party's chests are
 		// named for display, and the day's entries sent.
 		private Dictionary<string, object> FinishRaid(Call c)
@@ -1134,7 +1140,7 @@ namespace GameServerStandIn
 			}
 
 			int level = UserLevel(u);
-			u.Exp += (int)dungeon.Num("CLEAR_EXP");
+			u.Exp += (int)dungeon.Num("COST_STAMINA");
 			int newLevel = UserLevel(u);
 			int addStamina = 0;
 			if (newLevel > level)
