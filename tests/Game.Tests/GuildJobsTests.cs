@@ -368,6 +368,7 @@ public class GuildJobsTests : IDisposable
 		Login("member");
 		Post("thanks");
 		Assert.Equal(new[] { "thanks delete edit", "welcome", "hello from a member delete edit" }, BoardSlots());
+		Assert.Equal("Lv." + Root.Instance.UserInfo.Level + " " + Root.Instance.UserInfo.Nickname, Label(Part(ui.uiMainTabState.gameObject, "Board/List/tableBoard").transform.GetChild(0).gameObject, "Labels/labelName"));
 	}
 
 	// Attendance brings the guild GP once a day (seen at the next entry); the master spends it on
@@ -377,8 +378,8 @@ public class GuildJobsTests : IDisposable
 	{
 		Login("master");
 		uint guildKey = CreateGuild("Knights");
-		Tap("View/Main/State/Lobby/btnAttendance");
-		Tap("View/Main/State/Lobby/btnAttendance");
+		Tap("View/Main/State/Lobby/Attendance/State/Attendance/btnAttendance");
+		Tap("View/Main/State/Lobby/Attendance/State/Attendance/btnAttendance");
 		Assert.Equal(1, (int)Get(MyGuild, "attendanceCount"));
 
 		Login("master");
@@ -395,7 +396,7 @@ public class GuildJobsTests : IDisposable
 		// With the last day's attendance counted, the attendance's reward button mails its reward.
 		server.Api.Guilds.Get(guildKey).LastAttendanceCount = 1;
 		Login("master");
-		Tap("View/Main/State/Lobby/Attendance/btnReceiveReward");
+		Tap("View/Main/State/Lobby/Attendance/State/Attendance/btnReceiveReward");
 		Assert.Equal(Localization.Localize("UI_LABEL_GUILD_SUCCESS_RECEIVE_ATTENDANCE_REWARD_DESC"), Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().labelMessage.text);
 	}
 
@@ -405,15 +406,15 @@ public class GuildJobsTests : IDisposable
 	{
 		Login("a");
 		uint a = CreateGuild("A");
-		Tap("View/Main/State/Lobby/btnAttendance");
+		Tap("View/Main/State/Lobby/Attendance/State/Attendance/btnAttendance");
 		Login("b");
 		uint b = CreateGuild("B");
 		Login("c");
 		uint c = CreateGuild("C");
-		Tap("View/Main/State/Lobby/btnAttendance");
+		Tap("View/Main/State/Lobby/Attendance/State/Attendance/btnAttendance");
 		Login("c2");
 		Request(c);
-		Tap("View/Main/State/Lobby/btnAttendance");
+		Tap("View/Main/State/Lobby/Attendance/State/Attendance/btnAttendance");
 
 		Login("b");
 		Tap("View/Main/State/Lobby/btnRank");
@@ -518,14 +519,15 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(0, ranks[idle]);
 		Assert.Equal(new[] { 1, 2 }, new[] { ranks[master], ranks[fighter] }.OrderBy(r => r));
 		Assert.Equal(120u, (uint)Get(MyGuild, "currentSiegeScore"));
+		Assert.Equal("120", Label(ui.gameObject, "View/Siege/Battle/Guild/labelScore"));
 		// Under the first grade's bar (etc.guildSiegeWarfareRank) the guild has no grade yet.
 		Assert.Equal(EGrade.None, (EGrade)Get(MyGuild, "currentSiegeGrade"));
 
 		server.Api.Guilds.Get(guildKey).BeforeSiegeWarfareScore = 3500;
 		Login("master");
 		Menu("btnSiege");
-		Tap("View/Siege/btnSiegeReward");
-		Tap("View/Siege/btnSiegeReward");
+		Tap("View/Siege/Battle/Grade/btnSiegeReward");
+		Tap("View/Siege/Battle/Grade/btnSiegeReward");
 		Assert.Equal(150, Root.Instance.UserInfo.Silver);
 		// With the silver comes one draw of the grade's gachas (C: CHAR_SIEGE_D_C, ITEM_SIEGE_N_M_EQUIPMENT
 		// and ITEM_SIEGE_N_M_MATERIAL), a hero or an item, added and shown in the result popup.
