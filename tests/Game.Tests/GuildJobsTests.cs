@@ -62,6 +62,12 @@ public class GuildJobsTests : IDisposable
 			Assert.True(EngineLoop.RunUntil(() => Application.loadedLevelName == "02.Intro", 100));
 		}
 		Assert.True(host.RunToLobby(3000));
+		// The attendance is closed (its Deadline state) from ten minutes before its reset hour to ten
+		// after: a run in those minutes sets the client's server clock past them.
+		DateTime now = TimeHelper.GetServerCurrentTime();
+		DateTime open = now.Date.AddHours(NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("times", "guildAttendanceRewardResetHour")).AddMinutes(UIGuild.HalfOfAttendanceDelayMinutes);
+		if (now >= open.AddMinutes(-2 * UIGuild.HalfOfAttendanceDelayMinutes) && now < open)
+			NetworkManager.Instance.ServerProperty.ServerTime += open - now;
 
 		GameObject.Find("BottomMenu/btnGuild").SendMessage("OnClick");
 		ui = UIWindowManager.Instance.GetUIWindowComponent<UIGuild>("Guild");
@@ -322,7 +328,7 @@ public class GuildJobsTests : IDisposable
 		Assert.Equal(guilds.Skip(1).Take(2), server.Api.Guilds.AppliedBy(Root.Instance.UserInfo.Key).Select(g => g.Key));
 	}
 
-	/// <summary>Opens the board tab, writes a post as the board's input box submits it, and loads the first page again.</summary>
+	/// <summary>Opens the board tab and writes a post as the board's input box submits it.</summary>
 	void Post(string text)
 	{
 		EngineLoop.RunFrames(40);
@@ -331,7 +337,6 @@ public class GuildJobsTests : IDisposable
 		input.SendMessage("OnSelect", true);
 		input.SendMessage("OnInput", text + "\n");
 		Settle();
-		Tap("View/Main/State/Board/btnMore");
 	}
 
 	/// <summary>The board table's shown slots: post text, and whether delete and edit show.</summary>
