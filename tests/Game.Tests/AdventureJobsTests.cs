@@ -346,7 +346,6 @@ public class AdventureJobsTests : IDisposable
 	internal static UISelectDungeonNew TapToTheStage(int area = 1, uint stage = 800001)
 	{
 		UISelectDungeonNew stages = OpenTheStages(area);
-		CloseBox();
 		Tap(stages, "Dungeons/List/" + stage);
 		return stages;
 	}
