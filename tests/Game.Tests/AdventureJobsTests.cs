@@ -172,7 +172,8 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal("Lock", StageState(stages, 800003, "DungeonState"));
 
 		// The stage opened is cleared in turn: the furthest stage moves on to the one after it, which
-		// the battle areas' progress counts and the stage screen opens.
+		// the battle areas' progress counts and the stage screen opens; their quest box lists the
+		// boss quest's reward.
 		Tap(stages, "Dungeons/List/800002");
 		EnterTheStage(stages);
 		WinTheBattle();
@@ -183,6 +184,7 @@ public class AdventureJobsTests : IDisposable
 		Assert.Equal(800003u, TapToTheStage(1, 800003).selelectDungeonID);
 		Assert.False(Box().gameObject.activeSelf);
 		Assert.Equal("2 / 5", GameObject.Find("SelectBattleArea/Quest/Slider/labelSliderValue").GetComponent<UILabel>().text);
+		Assert.Equal("1000", GameObject.Find("SelectBattleArea/Quest/listReward/Gold/Gold/labelValue").GetComponent<UILabel>().text);
 	}
 
 	// Job 6, the dungeon map: the stage's entry downloads its dungeon file and loads the map; the

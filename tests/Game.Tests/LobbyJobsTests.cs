@@ -326,6 +326,14 @@ public class LobbyJobsTests : IDisposable
 		Assert.Equal("1", GameObject.Find("BottomMenu/btnMailBox/Notice/labelCount").GetComponent<UILabel>().text);
 		Assert.False(GameObject.Find("BottomMenu/btnAlly").transform.Find("Notice").gameObject.activeSelf);
 		Assert.Equal(Localization.instance.Get("COMPLETION_QUEST_BOSS_E_PD_01_01"), GameObject.Find("LobbyMain/Quest/labelTitle").GetComponent<UILabel>().text);
+		// The quest button's badge tells the open sub quest (the gold quest) at the first show and
+		// again once the quest list has been opened and closed.
+		XSUIState badge = GameObject.Find("LobbyMain/Quest/Tween/Off/State").GetComponent<XSUIState>();
+		Assert.Equal("New", badge.GetActive().name);
+		Tap("LobbyMain/Quest/btnShowServeQuest");
+		Tap("LobbyMain/Quest/btnShowServeQuest");
+		Assert.True(badge.gameObject.activeInHierarchy);
+		Assert.Equal("New", badge.GetActive().name);
 
 		Tap("TopMenu/btnChat");
 		Assert.True(Common("Chatting").activeSelf);

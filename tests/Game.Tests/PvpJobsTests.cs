@@ -621,6 +621,7 @@ public class PvpJobsTests : IDisposable
 		Transform rank = arena.transform.Find("Popup/Rank");
 		List<string> top = Rows(rank);
 		Assert.Equal(new[] { "Challenger3 1", "Challenger2 2", ally.User.Nickname + " 3", "Challenger1 4", me.Nickname + " 5" }, top.Take(5));
+		Assert.Equal("KR", rank.GetComponentInChildren<UIArenaRankItem>().transform.Find("imgNation").GetComponent<UISprite>().spriteName);
 
 		Tap(rank.Find("Tab/btnMyRank"));
 		Assert.Contains(me.Nickname + " 5", Rows(rank));
