@@ -74,9 +74,13 @@ public static class AnimationController
 				// until the other clips finish.
 				var a = o.animation.CrossFadeQueued(animName, 0.3f,
 							(isPlayNow == true? QueueMode.PlayNow : QueueMode.CompleteOthers));			
+				if( a == null )
+				{
+					Debug.Log( "Play() " + o.name + " : I don't have " + animName + "  animation" );
+					return;
+				}
 				a.speed = speed;
-				// Indexes the clip directly, so unlike the immediate branch a missing clip is not
-				// checked first here.
+				// Indexes the clip directly; a missing clip has already returned above.
 				o.animation[animName].time		= 0.0f;			
 			}	
 		}
