@@ -2151,7 +2151,7 @@ public class AnimationPlayer : MonoBehaviour
 	#region SetAnimationTime
 	public void SetAnimationTime(ECharAnimation anim, float time)
 	{
-		string aniName = GetAnimationName(currAnimation, false);
+		string aniName = GetAnimationName(anim, false);
 		AnimationController.SetAnimTime(gameObject, aniName, time);			
 	}
 	#endregion
@@ -2159,7 +2159,7 @@ public class AnimationPlayer : MonoBehaviour
 	#region GetAnimationLength
 	public float GetAnimationLength(ECharAnimation anim)
 	{
-		string aniName = GetAnimationName(currAnimation, false);
+		string aniName = GetAnimationName(anim, false);
 		
 		AnimationClip clip = animation.GetClip(aniName);
 		
