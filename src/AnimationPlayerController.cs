@@ -45,7 +45,7 @@ public class AnimationPlayerController : MonoBehaviour
 		{
 			if( index < states.Length )
 			{
-				accumulateTime += Time.deltaTime;
+				accumulateTime += ignoreTimescale ? Time.unscaledDeltaTime : Time.deltaTime;
 
 				if( accumulateTime >= states[ index ].playTimeWithRandom )
 				{

@@ -7,6 +7,7 @@ namespace UnityEngine
 
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -22,6 +23,7 @@ namespace UnityEngine
 		{
 			frameCount++;
 			realtimeSinceStartup += frameTime;
+			unscaledDeltaTime = frameTime;
 			deltaTime = frameTime * m_TimeScale;
 			time += deltaTime;
 		}
@@ -30,6 +32,7 @@ namespace UnityEngine
 		{
 			time = 0f;
 			deltaTime = 0f;
+			unscaledDeltaTime = 0f;
 			realtimeSinceStartup = 0f;
 			frameCount = 0;
 			m_TimeScale = 1f;
