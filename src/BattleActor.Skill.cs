@@ -101,7 +101,7 @@ public class SkillThorns : ActiveSkill {
 			target.Damage(owner, (int)(owner.lastAttackedDamage * rate), ERelativity.Good, EHitEvent.None, 0f, data, false);
 			var effectObj = target.SpawnEffect(data.GetRECEIVER_EFFECT(), (ESocketId)data.GetRECEIVER_EFFECT_SOCKET(), data.GetIS_EFFECT_FOLLOW_SOCKET(), false, false, false);
 			target.forceDamageEvent = false;
-			if (!target.isAlive && !target.ignoreDamageState) {
+			if (target.isAlive && !target.ignoreDamageState) {
 				target.ChangeState("Damage");
 			}
 		}
