@@ -1194,11 +1194,12 @@ public class BattleActor : MonoBehaviour
 		{
 			return this.decreaseSkillCooltime;
 		}
-		// Each change adds the new total, not the change, to the running cooldown of every skill
-		// in slots 0–3 that is not ready. Skills whose timer is already at 0 are left alone.
+		// Each change adds only the difference from the previous value to the running cooldown of
+		// every skill in slots 0–3 that is not ready. Skills whose timer is already at 0 are left alone.
 		set
 		{
 			Debug.LogError(base.name + "## decreaseSkillCooltime value 1 : " + this.decreaseSkillCooltime);
+			float delta = value - this.decreaseSkillCooltime;
 			this.decreaseSkillCooltime = value;
 			Debug.LogError(base.name + "## decreaseSkillCooltime value 2 : " + value);
 
@@ -1211,7 +1212,7 @@ public class BattleActor : MonoBehaviour
 					{
 						if (skillByIndex.CooldownTimer > 0f)
 						{
-							skillByIndex.CooldownTimer += this.decreaseSkillCooltime;
+							skillByIndex.CooldownTimer += delta;
 						}
 					}
 				}
