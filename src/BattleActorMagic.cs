@@ -156,8 +156,8 @@ public class BattleActorMagic : BattleActor
 		// 대상이 특수 상태 이상에 면역일 때 무시.
 		if(null != targetActor)
 		{
-			// Knockback immunity clears every hit event, not only Knockback.
-			if(true == targetActor.isKnockbackImmune)		// 넉백 면역
+			// Knockback immunity clears only the Knockback hit event.
+			if(true == targetActor.isKnockbackImmune && EHitEvent.Knockback == hitEvent)		// 넉백 면역
 			{
 				hitEvent	= EHitEvent.None;
 			}
