@@ -265,9 +265,9 @@ public class BattleActorMelee : BattleActor
 		if(null != targetActor)
 		{
 			// 넉백 면역
-			if(true == targetActor.isKnockbackImmune)
+			if(true == targetActor.isKnockbackImmune && EHitEvent.Knockback == hitEvent)
 			{
-				// Knockback immunity clears every hit event, not only Knockback.
+				// Knockback immunity clears only the Knockback hit event.
 				hitEvent	= EHitEvent.None;
 			}
 			

@@ -79,8 +79,8 @@ public class BattleActorRange : BattleActor
 		}
 		if (this.targetActor != null)
 		{
-			// Knockback immunity clears every hit event, not only knockback.
-			if (this.targetActor.isKnockbackImmune)
+			// Knockback immunity clears only the knockback hit event.
+			if (this.targetActor.isKnockbackImmune && hitEvent == EHitEvent.Knockback)
 			{
 				hitEvent = EHitEvent.None;
 			}
