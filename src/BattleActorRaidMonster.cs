@@ -692,7 +692,10 @@ public class BattleActorRaidMonster : BattleActor
 
 			realtimeSinceStartup = Time.realtimeSinceStartup;
 
-			BattleSystem.Instance.PlaySkillOn(ownerRaidMonster, dataSkill, false);
+			if (ownerRaidMonster.patternAnims.Length > 0)
+			{
+				BattleSystem.Instance.PlaySkillOn(ownerRaidMonster, dataSkill, false);
+			}
 			applySkill = false;
 		}
 
