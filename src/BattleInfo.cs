@@ -475,7 +475,7 @@ public partial class BattleInfo
 		List<uint> spawnMonsterList = new List<uint>();
 		foreach (BattleInfo.BattleDropInfo dropInfo in battleDropInfoList)
 		{
-			if (currentWave < wave) break;
+			if (currentWave > wave) break;
 
 			{
 				DataMonsterGroup group = DataMonsterGroup.GetByID(dropInfo.dropMonsterGroupID);
