@@ -24,7 +24,8 @@ public class CameraActivateMover : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// isEnableMessage picks which transition plays: true animates on enable, false on disable.
+	/// isEnableMessage picks which transition plays: true animates on enable; false, as Update does
+	/// not run while disabled, jumps to the destination and sends on disable.
 	/// </summary>
 	void OnEnable() {
 		if(mStarted && isEnableMessage) {
@@ -34,7 +35,10 @@ public class CameraActivateMover : MonoBehaviour {
 
 	void OnDisable() {
 		if(mStarted && !isEnableMessage) {
-			Play ();
+			// Update does not run while disabled, so the transition completes at once.
+			playing = false;
+			camera.rect = destViewport;
+			Send ();
 		}
 	}
 
