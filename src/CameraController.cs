@@ -15,6 +15,7 @@ public class CameraController : MonoBehaviour {
 	protected const float panningDeltaAmplifier = 7f;
 
 	protected bool isSwitching = false;
+	private IEnumerator switchRoutine;
 	[System.Serializable]
 	public class CameraInfo {
 		public Transform target;
@@ -300,10 +301,11 @@ public class CameraController : MonoBehaviour {
 
 	/// <summary>
 	/// Strength falls off linearly with elapsed time and reaches zero at one second whatever the
-	/// duration. Offsets are added and never undone, so the camera drifts by their sum.
+	/// duration. Each offset replaces the previous one, and the last is removed at the end.
 	/// </summary>
 	protected IEnumerator tweenShake(float duration, float strength) {
 		Vector3 shakeMagnitude = Vector3.one * strength;
+		Vector3 lastOffset = Vector3.zero;
 		float curTime = 0f;
 		while(curTime < duration) {
 			Vector3 newVector;
@@ -316,11 +318,13 @@ public class CameraController : MonoBehaviour {
 				// random amount.
 				newVector = shakeMagnitude;
 			}
-			transform.position += newVector;
+			transform.position += newVector - lastOffset;
+			lastOffset = newVector;
 			yield return 0;
 			curTime += Time.deltaTime;
-			shakeMagnitude = Vector3.one * (strength - curTime * strength);
+			shakeMagnitude = Vector3.one * Mathf.Max(0f, strength - curTime * strength);
 		}
+		transform.position -= lastOffset;
 	}
 
 	public void ShakeCameraKpro(float startingShakeDistance, float decreasePercentage, float shakeSpeed, int numberOfShakes) {
@@ -380,14 +384,14 @@ public class CameraController : MonoBehaviour {
 
 		if(cameraMode.Length > targetIndex && cameraMode[targetIndex] != null) {
 			if(isSwitching) {
-				// The coroutine was started from an IEnumerator, not by name, so stopping by name
-				// may leave the earlier switch running alongside the new one.
-				StopCoroutine("tweenSwitch");
+				// The earlier switch is stopped through its IEnumerator before the new one starts.
+				StopCoroutine(switchRoutine);
 			} else {
 				isSwitching = true;
 			}
 			targetCameraIndex = targetIndex;
-			StartCoroutine(tweenSwitch(cameraMode[targetCameraIndex], duration));
+			switchRoutine = tweenSwitch(cameraMode[targetCameraIndex], duration);
+			StartCoroutine(switchRoutine);
 		}
 	}
 
@@ -408,9 +412,8 @@ public class CameraController : MonoBehaviour {
 		
 		for(float rate = 0f; rate < duration; rate += Time.deltaTime) {
 			transform.position = Vector3.Slerp(orgCamInfo.position, target.position, rate / duration);
-			// Euler angles are lerped per component, so a wrap such as 350 to 10 turns the long
-			// way, through 180.
-			transform.rotation = Quaternion.Euler(Vector3.Lerp(orgCamInfo.rotation, (target.rotation), rate / duration));
+			// Rotations are slerped as quaternions, so the camera takes the shortest turn.
+			transform.rotation = Quaternion.Slerp(Quaternion.Euler(orgCamInfo.rotation), Quaternion.Euler(target.rotation), rate / duration);
 			camera.fov = Mathf.Lerp(orgCamInfo.fov, target.fov, rate / duration);
 			yield return 0;
 		}

@@ -162,9 +162,9 @@ public class DungeonCameraController : IgnoreTimeScale
 			yield return 0;
 			
 			curTime += Time.deltaTime;
-			// Magnitude falls linearly to zero after one second regardless of duration, then grows
-			// negative if duration is longer.
-			shakeMagnitude = Vector3.one * (strength - (curTime * strength));
+			// Magnitude falls linearly to zero after one second regardless of duration, and stays
+			// zero if duration is longer.
+			shakeMagnitude = Vector3.one * Mathf.Max(0f, strength - (curTime * strength));
 		}
 	}
 

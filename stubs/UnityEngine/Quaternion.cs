@@ -153,6 +153,28 @@ namespace UnityEngine
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 		}
 
+		// Spherical interpolation along the shorter arc; t is clamped to [0, 1].
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			float cos = Dot(a, b);
+			if (cos < 0f)
+			{
+				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+				cos = -cos;
+			}
+			float wa = 1f - t;
+			float wb = t;
+			if (cos < 0.9995f)
+			{
+				float angle = Mathf.Acos(cos);
+				float sin = Mathf.Sin(angle);
+				wa = Mathf.Sin((1f - t) * angle) / sin;
+				wb = Mathf.Sin(t * angle) / sin;
+			}
+			return Normalize(new Quaternion(wa * a.x + wb * b.x, wa * a.y + wb * b.y, wa * a.z + wb * b.z, wa * a.w + wb * b.w));
+		}
+
 		public static Quaternion Inverse(Quaternion q)
 		{
 			float n = Dot(q, q);
