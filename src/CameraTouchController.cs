@@ -113,6 +113,7 @@ public class CameraTouchController : MonoBehaviour {
 			// maxDistance a ratio of 101 with friction 0.9 gives about 0.91 a frame.
 			moveMomentum *= moveFriction * currentZoomRatio * 0.01f;
 			target.Translate(moveMomentum);
+			CheckBoundary();
 		} else {
 			moveMomentum = Vector3.zero;
 		}
