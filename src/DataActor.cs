@@ -599,9 +599,9 @@ public partial class DataActor
 				data._PROJECTILE_DESPAWN_EFFECT = Encoding.UTF8.GetString(str);}
 
 			data._ANIMATION_SOUNDCount = (uint)fileStream.ReadUInt32();
-			// A sound entry with length 0 adds nothing to the list, so the list can be shorter
-			// than the stored count; GetANIMATION_SOUND indexed up to GetANIMATION_SOUNDCount can
-			// then go out of range.
+			// A sound entry with length 0 adds a null entry to the list, so the list always
+			// matches the stored count and GetANIMATION_SOUND can be indexed up to
+			// GetANIMATION_SOUNDCount.
 			if (data._ANIMATION_SOUNDCount != 0)
 			{
 				for (int j = 0; j < data._ANIMATION_SOUNDCount; ++j)
@@ -611,6 +611,8 @@ public partial class DataActor
 					byte[] str = fileStream.ReadBytes((int)ANIMATION_SOUNDLenth - 1);
 					fileStream.ReadByte();
 					data._ANIMATION_SOUND.Add(Encoding.UTF8.GetString(str));
+				} else {
+					data._ANIMATION_SOUND.Add(null);
 				}}
 			}
 			uint FEVER_EFFECTLenth = fileStream.ReadUInt32();
