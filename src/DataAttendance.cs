@@ -181,14 +181,16 @@ public class DataAttendance
 					// e.g. size 6 holds 5 text bytes plus the terminator, which is read and
 					// discarded.
 					int size = (int)fileStream.ReadUInt32();
-					// A zero size adds nothing, so the NAME list can end up shorter than
-					// _NAMECount; index by the list, not the count.
+					// A zero size adds an empty string, so the NAME list always matches
+					// _NAMECount.
 					if (size > 0)
 					{
 						byte[] bytes = fileStream.ReadBytes(size - 1);
 						fileStream.ReadByte();
 						element._NAME.Add(Encoding.UTF8.GetString(bytes));
 					}
+					else
+						element._NAME.Add(string.Empty);
 				}
 			}
 	
@@ -204,6 +206,8 @@ public class DataAttendance
 						fileStream.ReadByte();
 						element._REWARD_VALUE.Add(Encoding.UTF8.GetString(bytes));
 					}
+					else
+						element._REWARD_VALUE.Add(string.Empty);
 				}
 			}
 	

@@ -83,7 +83,7 @@ public class DataHeroEvent
     public int GetREWARD_TYPECount() { return (int)_REWARD_TYPECount; }
     public string GetREWARD_VALUE(int index) { return _REWARD_VALUE[index]; }
     /// <summary>
-    /// Returns the stored count, which can exceed the list length when empty strings were skipped
+    /// Returns the stored count, which matches the list length since empty strings are kept
     /// on load.
     /// </summary>
     public int GetREWARD_VALUECount() { return (int)_REWARD_VALUECount; }
@@ -115,8 +115,8 @@ public class DataHeroEvent
                 for (int j=0; j<cDataHeroEvent._REWARD_VALUECount; ++j )
                 {
                     int length = (int)fileStream.ReadUInt32();
-                    // A zero-length value is not added, so later values shift down and no longer
-                    // align by index with reward types.
+                    // A zero-length value is stored as an empty string, so later values stay
+                    // aligned by index with reward types.
                     if (0 < length)
                     {
 	                    byte[] bytes = fileStream.ReadBytes(length - 1);
@@ -124,6 +124,8 @@ public class DataHeroEvent
                         string _value = UTF8Encoding.UTF8.GetString(bytes);
                         cDataHeroEvent._REWARD_VALUE.Add( _value );
                     }
+                    else
+                        cDataHeroEvent._REWARD_VALUE.Add( string.Empty );
                 }
             }
 

@@ -138,9 +138,8 @@ public class DataMaterialGroup
 	}
 
 	/// <summary>
-	/// Throws ArgumentOutOfRangeException when index is outside the ids actually stored.
-	/// Zero-length ids were skipped during Read, so that range can be smaller than
-	/// GetMATERIAL_IDCount.
+	/// Throws ArgumentOutOfRangeException when index is outside 0..GetMATERIAL_IDCount - 1.
+	/// Zero-length ids are kept as empty strings during Read.
 	/// </summary>
 	public string GetMATERIAL_ID(int index)
 	{
@@ -226,14 +225,16 @@ public class DataMaterialGroup
 					// Each material id has its own length prefix, using the same terminator rule
 					// as NAME.
 					stringLength = (int)fileStream.ReadUInt32();
-					// A zero-length id is not added. The list can then hold fewer entries than the
-					// stored count that GetMATERIAL_IDCount reports.
+					// A zero-length id is added as an empty string, so the list holds as many
+					// entries as the stored count that GetMATERIAL_IDCount reports.
 					if (stringLength > 0)
 					{
 						byte[] byteString = fileStream.ReadBytes(stringLength - 1);
 						fileStream.ReadByte();	//\0
 						data._MATERIAL_ID.Add(Encoding.UTF8.GetString(byteString));
 					}
+					else
+						data._MATERIAL_ID.Add(string.Empty);
 				}
 			}
 

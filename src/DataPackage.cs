@@ -402,9 +402,8 @@ public class DataPackage
     }
     
     /// <summary>
-    /// The index runs over stored values only. Entries with length zero are skipped in Read, so
-    /// this list can be shorter than GetREWARD_VALUECount and indexes may not line up with reward
-    /// types.
+    /// Entries with length zero are kept as empty strings in Read, so indexes line up with reward
+    /// types up to GetREWARD_VALUECount.
     /// </summary>
     public string GetREWARD_VALUE(int index = 0)
     {
@@ -455,8 +454,8 @@ public class DataPackage
             {
                 for (int j = 0; j < newData._REWARD_VALUECount; j++)
                 {
-                    // An empty reward value adds nothing, so that position is dropped rather than
-                    // kept as an empty entry.
+                    // An empty reward value is kept as an empty entry, so later values keep their
+                    // positions.
                     rawStrLength = (int)fileStream.ReadUInt32();
                     if (rawStrLength > 0)
                     {
@@ -464,6 +463,8 @@ public class DataPackage
                         fileStream.ReadByte();
                         newData._REWARD_VALUE.Add(Encoding.UTF8.GetString(rawStr));
                     }
+                    else
+                        newData._REWARD_VALUE.Add(string.Empty);
                 }
             }
 

@@ -1142,8 +1142,8 @@ public class DataSkill
       {
         for(int j = 0; j < temp._VALUE_DESCCount; j++)
         {
-          // Same length rule as the single strings. An entry with a length of 0 adds nothing to
-          // the list.
+          // Same length rule as the single strings. An entry with a length of 0 adds an empty
+          // string to the list.
           size = (int)fileStream.ReadUInt32();
           if(size > 0)
           {
@@ -1151,6 +1151,8 @@ public class DataSkill
             fileStream.ReadByte();
             temp._VALUE_DESC.Add(Encoding.UTF8.GetString(stringData));
           }
+          else
+            temp._VALUE_DESC.Add(string.Empty);
         }
       }
       // Only raw IDs are stored here. A null placeholder is added at each index so
