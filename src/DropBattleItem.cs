@@ -49,7 +49,7 @@ public class DropBattleItem : Touchable
 			TweenPosition tween = effect.GetComponent<TweenPosition>();
 			Vector3 screenPos = (battleCamera.WorldToScreenPoint (spawnPos));
 			// Screen coordinates are shifted to a centred GUI origin, with the Y raised by 140.
-			Vector3 localPos = new Vector3(screenPos.x - (Screen.width / 2), screenPos.z - (Screen.height / 2) + 140, 0);
+			Vector3 localPos = new Vector3(screenPos.x - (Screen.width / 2), screenPos.y - (Screen.height / 2) + 140, 0);
 			tween.from = new Vector3(localPos.x, localPos.y, 0);
 			
 			UIButtonActivateMessage trigger = effect.GetComponent<UIButtonActivateMessage>();
