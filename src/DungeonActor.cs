@@ -416,10 +416,9 @@ public class DungeonActor : BaseActor
 			float newZ = Mathf.Lerp(startPos.z, destPos.z, elapsedTime / distance);
 			owner.myTrans.position = Vector3.Lerp(startPos, destPos, elapsedTime / distance);
 
-			// Arrival is tested against 1.0, not against distance, so nodes farther than one unit
-			// apart are reached early and the actor snaps onto the block position; nearer ones
-			// overshoot-clamp at the destination until elapsedTime reaches 1.
-			if (elapsedTime >= 1.0f)
+			// Arrival is tested against distance, so the actor reaches the block position exactly
+			// when the lerp fraction reaches 1.
+			if (elapsedTime >= distance)
 			{
 				owner.PrevBlock = owner.CurrentBlock;
 				owner.CurrentBlock = owner.pathNodeList[owner.currentPathIndex].block;
