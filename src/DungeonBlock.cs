@@ -292,9 +292,10 @@ public class DungeonBlock : BaseObject {
 			}
 		}
 
-		// The prop pass has its own isPlayed reset, so a tile trigger and a prop trigger for the
-		// same state each add one to the shared counter. Each OnDisableTrigger callback takes one
+		// The prop pass has its own isPlayed reset, but it adds to the shared counter only when
+		// the tile pass did not. Each OnDisableTrigger callback takes one
 		// away, and OnEndBlockTrigger is broadcast only when the count falls back to zero.
+		bool isTilePlayed = isPlayed;
 		isPlayed = false;
 		if (dicPropTrigger.TryGetValue(triggerState.ToString(), out trigger) == true) {
 			if (trigger.activeSelf == false) {
@@ -316,14 +317,18 @@ public class DungeonBlock : BaseObject {
 						if (showTriggerBlockCount == 0) {
 							Messenger<string>.Broadcast("OnStartBlockTrigger", name + " - " + triggerState.ToString(), MessengerMode.DONT_REQUIRE_LISTENER);
 						}
-						showTriggerBlockCount++;
+						if (isTilePlayed == false) {
+							showTriggerBlockCount++;
+						}
 					}
 					else if (triggerState == EBlockTrigger.Hide) {
 						Debug.Log("[PlayEnableTrigger] hideTriggerBlockCount : " + hideTriggerBlockCount + ", Name : " + name);
 						if (hideTriggerBlockCount == 0) {
 							Messenger<string>.Broadcast("OnStartBlockTrigger", name + " - " + triggerState.ToString(), MessengerMode.DONT_REQUIRE_LISTENER);
 						}
-						hideTriggerBlockCount++;
+						if (isTilePlayed == false) {
+							hideTriggerBlockCount++;
+						}
 					}
 				}
 				isPlayed = true;
@@ -543,7 +548,7 @@ public class DungeonBlock : BaseObject {
 
 			case EBlockActiveTrigger.GetCoin:
 			case EBlockActiveTrigger.GetCoinHigh:
-				Messenger<DungeonBlock, DungeonSystem.EDungeonEffect, object, object>.Broadcast("OnApplyDungeonEffect", this, DungeonSystem.EDungeonEffect.GetGold, dropInfo.dropGold, MessengerMode.DONT_REQUIRE_LISTENER);
+				Messenger<DungeonBlock, DungeonSystem.EDungeonEffect, object, object>.Broadcast("OnApplyDungeonEffect", this, DungeonSystem.EDungeonEffect.GetGold, dropInfo.dropGold, null, MessengerMode.DONT_REQUIRE_LISTENER);
 				SetCollisionActive(EBlockTriggerType.Tile, true);
 				break;
 
