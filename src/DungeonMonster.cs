@@ -312,13 +312,13 @@ public class DungeonMonster : BaseActor
 		
 		public override void Update()
 		{
-			// Lerp clamps at 1, so after duration seconds the position equals destPos exactly and
-			// the distance test can hit zero.
+			// Lerp clamps at 1; once duration seconds have passed the walk ends even if rounding
+			// leaves a tiny distance.
 			owner.transform.localPosition = Vector3.Lerp(startPos, destPos, (Time.time - startTime) / duration);
 
 			float dist = Vector3.Distance(owner.transform.localPosition, destPos);
 
-			if (dist <= 0.0f)
+			if (dist <= 0.0f || (Time.time - startTime) >= duration)
 			{
 				owner.ChangeState(EDungeonMonsterState.Stand);
 			}
