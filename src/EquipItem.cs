@@ -697,7 +697,9 @@ public class EquipItem : InvenItem
         DataEquipment currentEquipData = data;
 
         // Takes one from the inventory bundle the item was equipped from.
-        Root.Instance.UserInfo.GetEquipItem(key).bundleCount -= 1;
+        EquipItem sourceItem = Root.Instance.UserInfo.GetEquipItem(this.key);
+        if (sourceItem != null)
+            sourceItem.bundleCount -= 1;
 
         Messenger<UIItemInventory.Tab, bool>.Broadcast("OnBuildInventory", inventoryTab, true, MessengerMode.DONT_REQUIRE_LISTENER);
         Messenger<CharInfo>.Broadcast("OnRefreshEquipSlot", ci, MessengerMode.DONT_REQUIRE_LISTENER);
@@ -748,9 +750,9 @@ public class EquipItem : InvenItem
 				CharInfo ci = Root.Instance.UserInfo.GetCharInfoByKey(characterKey);
 				if(ci != null)
 				{
-					// Type 3 items in slots 0-3 pair with slot+3, and higher slots pair with
+					// Type 3 items in slots 0-2 pair with slot+3, and higher slots pair with
 					// slot-3. Two paired items with the same second stat type are not allowed.
-					EquipItem ei = ci.GetEquipItemBySlotNo(slotIndex + (slotIndex <= 3 ? 3 : -3));
+					EquipItem ei = ci.GetEquipItemBySlotNo(slotIndex + (slotIndex < 3 ? 3 : -3));
 					if(ei != null && ei.StatTypes.Count > 1 && this.StatTypes.Count > 1 && ei.StatTypes[1] == this.StatTypes[1])
 					{
 						MessageBoxHelper.ShowMessageBoxKey_OneButton("ALERT", "MSG_EQUIPITEM_EQUIP_EXEPTION_0", "CONFIRM");
