@@ -70,10 +70,7 @@ public class ErrorHandler
 				MessageBoxHelper.ShowMessageBoxKey_OneButton("CONFIRM", "ERROR_GAME_ALLY_REMOVE_LIMIT", "CONFIRM");
 				return false;
 			case ErrorCode.ERROR_GAME_HEROTOURNAMENT_RETRY_COOL_TIME:
-				MessageBoxHelper.ShowNativeMessageBox_OneButton(Localization.Localize("ALERT"),
-																Localization.Localize("ERROR_GAME_HEROTOURNAMENT_RETRY_COOL_TIME"),
-																Localization.Localize("CONFIRM"),
-																OnDialogClose);
+				MessageBoxHelper.ShowMessageBoxKey_OneButton("ALERT", "ERROR_GAME_HEROTOURNAMENT_RETRY_COOL_TIME", "CONFIRM");
 				return false;
 			// 접속 허용 지역 인증 실패
 			case ErrorCode.ERROR_SYSTEM_TERMINATE_SERVICE_COUNTRY:
