@@ -69,7 +69,7 @@ public class FSMManager
 			currentState= stateList[key];
 			currentName	= key;
 
-			currentState.Enter(currentName);
+			currentState.Enter(lastName);
 
 			nextName	= string.Empty;
 			nextState	= null;
