@@ -276,6 +276,10 @@ public class DungeonSystem : MonoBehaviour
 			return;
 		}
 		GameObject go = FactoryHelper.CreateDungeonCharacter(leader, gameObject);
+		if (go == null)
+		{
+			return;
+		}
 		playerActor = go.GetComponentInChildren<DungeonActor>(true);
 		go.SetActive(true);
 		if (playerActor != null)

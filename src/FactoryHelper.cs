@@ -38,6 +38,10 @@ public class FactoryHelper
 		
 		//Batching이 깨지더라도 Resize를 해줘야한다
 		GameObject chrMesh = CreateCharacter(charInfo.ID, dungeonActor, true);
+		if (chrMesh == null) {
+			GameObject.Destroy(dungeonActor);
+			return null;
+		}
 		// The zero z scale flattens the mesh; it is applied even though this can break batching.
 		chrMesh.transform.localScale = new Vector3(0.2f, 0.2f, 0.0f);
 		
@@ -55,6 +59,10 @@ public class FactoryHelper
 		// The mesh is attached under the prefab's "Resize" child before the monster itself is
 		// parented.
 		GameObject chMesh = CreateCharacter(ID, dungeonMonster, true);
+		if (chMesh == null) {
+			GameObject.Destroy(dungeonMonster);
+			return null;
+		}
 		dungeonMonster.transform.parent = parent.transform;
 		dungeonMonster.transform.localPosition = Vector3.zero;
 		dungeonMonster.name = "[ DungeonMonster ]";		
