@@ -53,6 +53,11 @@ public class FileTransferManager {
 
 		if (www.isDone) {
 			if (CurrentState == State.LOAD_FILE) { //임시파일 loading
+				if (!string.IsNullOrEmpty(www.error)) {
+					Debug.Log("LoadFile error : "+FilePath+" , "+www.error);
+					CurrentState = State.END;
+					return CurrentState;
+				}
 				loadedFileCount++;
 				// Field names are numbered from 1: upload1, upload2 and so on.
 				postForm.AddBinaryData("upload"+loadedFileCount, www.bytes, FilePath, "text/plain");
@@ -77,8 +82,11 @@ public class FileTransferManager {
 				}
 			}
 			else if (CurrentState == State.DOWNLOADING) { //다운로드 받은 파일 디바이스에 보관
-				// Overwrites any existing file at FilePath.
-				File.WriteAllBytes(FilePath, www.bytes);
+				// Overwrites any existing file at FilePath when the download succeeded.
+				if (string.IsNullOrEmpty(www.error))
+					File.WriteAllBytes(FilePath, www.bytes);
+				else
+					Debug.Log("Download error : "+Url+" , "+www.error);
 				CurrentState = State.END;
 			}
 			else if (CurrentState == State.UPLOADING) { //업로드종료
