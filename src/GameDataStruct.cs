@@ -495,6 +495,9 @@ public class RaidInfo
     public string GetPartyUserKeysWithoutMe()
     {
         string partyKeys = string.Empty;
+        if (listRaidPartyInfo == null)
+            return partyKeys;
+
         listRaidPartyInfo.ForEach(partyInfo =>
         {
             if (partyInfo.userKey != Root.Instance.UserInfo.Key)
@@ -524,6 +527,9 @@ public class RaidInfo
     /// </summary>
     public bool IsSoloPlay()
     {
+        if (listRaidPartyInfo == null)
+            return true;
+
         int count = 0;
         listRaidPartyInfo.ForEach(info =>
         {
