@@ -185,6 +185,8 @@ public class GameDropHelper
 					string[] rand_values = dropInfo.GetRANDOM_VALUE().Split(';');
 					foreach (string rand_value in rand_values)
 					{
+						if (string.IsNullOrEmpty(rand_value))
+							continue;
 						int _int = 0;
 						// Only entries whose first character is not a digit are resolved as ids;
 						// entries starting with a digit are skipped.
