@@ -1092,7 +1092,7 @@ public class GameHelper
 			string text = string.Format(Localization.instance.Get("SKILL_COOLTIME_DESC"), coolTime.ToString("#0.##"));
 			if (Math.Abs(coolTimeLevelValue) > 0f && currentLV > 0 && showNextValue)
 			{
-				coolTime = skillData.GetOCCUR_COOLTIME() + coolTimeLevelValue * (float)currentLV;
+				coolTime = skillData.GetOCCUR_COOLTIME() + coolTimeLevelValue * (float)(currentLV + 1);
 				text += "\n";
 				text += string.Format(Localization.instance.Get("UI_LABEL_SKILL_COOLTIME_NEXT_VALUE"), coolTime.ToString("#0.##"));
 			}
@@ -2058,7 +2058,7 @@ public class GameHelper
 			", prev Refresh Time : ",
 			prevRefreshTime.ToString("yyyyMMddHHmm")
 		}));
-		return (prevRefreshTime - updateDateTime).Minutes > 0;
+		return (prevRefreshTime - updateDateTime).TotalMinutes > 0;
 	}
 
 	public static string GetNextUpdateTimeString(ESpecialShopType shopType)
