@@ -122,6 +122,7 @@ public class LobbyActor : MonoBehaviour
     {
         // Each re-enable restarts roaming from Idle; the switch timer is not reset here.
         roamingState = ERoamingState.Idle;
+        attacking = 0;
     }
 
     void OnDisable()
