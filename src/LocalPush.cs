@@ -163,12 +163,12 @@ public class LocalPush : MonoBehaviour
     public void RechargedStaminaPushOn()
     {
         // Delay until stamina is full: the time left for the current point plus one full recharge
-        // per missing point. Example: a recharge of 300 s, 120 s elapsed and 3 points missing give
-        // 180 + 3 × 300 = 1080 s.
+        // per other missing point. Example: a recharge of 300 s, 120 s elapsed and 3 points missing give
+        // 180 + 2 × 300 = 780 s.
         int rechargeTime = NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("times", "staminaRecharge");
         TimeSpan currTime = TimeHelper.GetDiffTimeFromCurrentTime(Root.Instance.UserInfo.StaminaUpdatedTime);
         int staminaTime = rechargeTime - (int)currTime.TotalSeconds;
-        int curPushTime = staminaTime + ((Root.Instance.UserInfo.MaxStamina - Root.Instance.UserInfo.Stamina) * rechargeTime);
+        int curPushTime = staminaTime + ((Root.Instance.UserInfo.MaxStamina - Root.Instance.UserInfo.Stamina - 1) * rechargeTime);
 
         string title = Localization.Localize("UI_LABEL_LOCALPUSH_TITLE09");
         string message = Localization.Localize("UI_LABEL_LOCALPUSH_MSG09");
@@ -197,7 +197,7 @@ public class LocalPush : MonoBehaviour
         int rechargeTime = NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("times", "pstaminaRecharge");       
         TimeSpan currTime = TimeHelper.GetDiffTimeFromCurrentTime(Root.Instance.UserInfo.PStaminaUpdatedTime);
         int staminaTime = rechargeTime - (int)currTime.TotalSeconds;
-        int curPushTime = staminaTime + ((Root.Instance.UserInfo.MaxPStamina - Root.Instance.UserInfo.PStamina) * rechargeTime);
+        int curPushTime = staminaTime + ((Root.Instance.UserInfo.MaxPStamina - Root.Instance.UserInfo.PStamina - 1) * rechargeTime);
 
         string title = Localization.Localize("UI_LABEL_LOCALPUSH_TITLE10");
         string message = Localization.Localize("UI_LABEL_LOCALPUSH_MSG010");
@@ -375,6 +375,11 @@ public class LocalPush : MonoBehaviour
         string message = Localization.Localize("UI_LABEL_LOCALPUSH_MSG011");
 
         ELANManager.CancelRepeatingNotification();
+
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            SetPush(DailyLoginPush, (int)ePUSHID.DAILY_LOGIN, title, message, delayHour, delayInterval);
+        }
 
         Debug.Log("DailyLoginPushOn " + delayHour);
     }
