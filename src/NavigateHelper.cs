@@ -59,7 +59,7 @@ public class NavigateHelper
 				Debug.LogError("item search fail");
 				return false;
 			}
-			// costItem is dereferenced below without a null check when haveItem is found.
+			// costItem is checked for null together with haveItem below.
 			MaterialItem costItem = Root.Instance.UserInfo.GetMaterialItemByID(data.GetID());
 
 			MaterialItem haveItem = null;
@@ -75,7 +75,7 @@ public class NavigateHelper
 			}
 
 			// 업글 재료아이템이 있다.
-			if (haveItem != null)
+			if (haveItem != null && costItem != null)
 			{				
 				// When the lower tier alone is short, only the remainder is passed down. Needing
 				// 10 and holding 4 recurses for 6.
@@ -272,9 +272,9 @@ public class NavigateHelper
 				}
 			}
 
-			// If no gear upgrades into itemID, or the player does not hold one, combining is
-			// impossible.
-			if (haveItem == null)
+			// If no gear upgrades into itemID, or the player does not hold needCount of it,
+			// combining is impossible.
+			if (haveItem == null || haveItem.bundleCount < needCount)
 			{
 				return false;
 			}
