@@ -165,7 +165,7 @@ public class NetworkHelper
 			gameDataSetting = (int)(long)dataVerion["gameDataSetting"];
 
 		// 클라이언트 버전에 의한 업데이트 - 게임으로 넘어가기전에 검증
-		if (minAppstoreClientVersion != string.Empty && minAppstoreClientVersion.CompareTo(Root.Instance.buildSettings.bundleVersion) > 0)
+		if (minAppstoreClientVersion != string.Empty && CompareVersion(minAppstoreClientVersion, Root.Instance.buildSettings.bundleVersion) > 0)
 		{
 			MessageBoxHelper.ShowNativeMessageBoxKey_OneButton("ALERT", "ERROR_SYSTEM_NEED_TO_PATCH", "CONFIRM", OnMessageBoxCallback, "clientVersion");
 			showErrorMessageBox = true;
@@ -203,6 +203,27 @@ public class NetworkHelper
 		}
 	}
 	
+	// Compares dotted versions part by part, numerically where both parts are numbers.
+	private static int CompareVersion(string a, string b)
+	{
+		string[] pa = a.Split('.');
+		string[] pb = b.Split('.');
+		int n = System.Math.Max(pa.Length, pb.Length);
+		for (int i = 0; i < n; i++)
+		{
+			string sa = i < pa.Length ? pa[i] : "0";
+			string sb = i < pb.Length ? pb[i] : "0";
+			int ia, ib;
+			int c;
+			if (int.TryParse(sa, out ia) && int.TryParse(sb, out ib))
+				c = ia.CompareTo(ib);
+			else
+				c = sa.CompareTo(sb);
+			if (c != 0) return c;
+		}
+		return 0;
+	}
+
 	public static void OnNetworkCallback_GetGameExtraInfos(Hashtable result)
 	{
 		NetworkManager.Instance.ServerProperty.SettingGameExtraInfos(result);
