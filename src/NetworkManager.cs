@@ -28,19 +28,25 @@ public partial class NetworkManager : MonoBehaviour
 									{
 										instance = FindObjectOfType(typeof(NetworkManager)) as NetworkManager;
 					
+										if (instance == null)
+										{
 										GameObject container = new GameObject("[Manager] Network");
 										DontDestroyOnLoad(container);
 										instance = container.AddComponent<NetworkManager>();
+										}
 					
 										Application.runInBackground = true;
 					
 										instance.SendKeepAliveTime = Time.realtimeSinceStartup;
+										if (instance.serverProperty == null)
+										{
 										instance.serverProperty = new ServerProperty();
 										instance.StartSendRequestTime = 0;
 					
 										instance.InitChatServer();
 					
 										instance.InitBattleServer();
+										}
 									}
 					
 									return instance;
@@ -145,7 +151,7 @@ public partial class NetworkManager : MonoBehaviour
 							InitChatServer();
 				
 							InitBattleServer();
-						} else {
+						} else if (instance != this) {
 							Destroy (this.gameObject);
 						}
 					}
@@ -830,6 +836,7 @@ public partial class NetworkManager : MonoBehaviour
 										Debug.Log("[WRONG] CallRpc sequence(prev:" + seq + ",cur:" + NetworkManager.Instance.ServerProperty.Sequence + ") ,funcName : " + funcName);
 										NetworkManager.Instance.DequeRequest();
 										NetworkManager.Instance.ChangeState(StateType.IDLE);
+										NetworkManager.Instance.SendRequest();
 										return;
 									}
 						
