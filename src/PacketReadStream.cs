@@ -322,6 +322,7 @@ public class PacketReadStream
             int length;
             rtn += this.Read(out length);
             int size = length;
+            this.CheckCount(size, 1);
 
             value = Encoding.UTF8.GetString(this.bytes.Skip(cursor).Take(size).ToArray());
             cursor += size;
