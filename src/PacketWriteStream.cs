@@ -352,14 +352,15 @@ public class PacketWriteStream
         var len = (uint)values.Count;
         if (maxlen < values.Count) len = (uint)maxlen;
 
-        var rtn = 0;
+        var rtn = sizeof(short);
 
         for (int i = 0; i < len; i++)
         {
             rtn = Write(values[i]);
         }
 
-        this.stream.Seek((maxlen - len) * rtn, SeekOrigin.Current);
+        var pad = new byte[(maxlen - len) * rtn];
+        this.stream.Write(pad, 0, pad.Length);
         return maxlen * rtn;
     }
 
@@ -375,14 +376,15 @@ public class PacketWriteStream
         var len = (uint)values.Count;
         if (maxlen < values.Count) len = (uint)maxlen;
 
-        var rtn = 0;
+        var rtn = sizeof(int);
 
         for (int i = 0; i < len; i++)
         {
             rtn = Write(values[i]);
         }
 
-        this.stream.Seek((maxlen - len) * rtn, SeekOrigin.Current);
+        var pad = new byte[(maxlen - len) * rtn];
+        this.stream.Write(pad, 0, pad.Length);
         return maxlen * rtn;
     }
 
@@ -397,14 +399,15 @@ public class PacketWriteStream
         var len = (uint)values.Count;
         if (maxlen < values.Count) len = (uint)maxlen;
 
-        var rtn = 0;
+        var rtn = sizeof(long);
 
         for (int i = 0; i < len; i++)
         {
             rtn = Write(values[i]);
         }
 
-        this.stream.Seek((maxlen - len) * rtn, SeekOrigin.Current);
+        var pad = new byte[(maxlen - len) * rtn];
+        this.stream.Write(pad, 0, pad.Length);
         return maxlen * rtn;
     }
 
@@ -419,14 +422,15 @@ public class PacketWriteStream
         var len = (uint)values.Count;
         if (maxlen < values.Count) len = (uint)maxlen;
 
-        var rtn = 0;
+        var rtn = sizeof(ushort);
 
         for (int i = 0; i < len; i++)
         {
             rtn = Write(values[i]);
         }
 
-        this.stream.Seek((maxlen - len) * rtn, SeekOrigin.Current);
+        var pad = new byte[(maxlen - len) * rtn];
+        this.stream.Write(pad, 0, pad.Length);
         return maxlen * rtn;
     }
 
@@ -441,14 +445,15 @@ public class PacketWriteStream
         var len = (uint)values.Count;
         if (maxlen < values.Count) len = (uint)maxlen;
 
-        var rtn = 0;
+        var rtn = sizeof(uint);
 
         for (int i = 0; i < len; i++)
         {
             rtn = Write(values[i]);
         }
 
-        this.stream.Seek((maxlen - len) * rtn, SeekOrigin.Current);
+        var pad = new byte[(maxlen - len) * rtn];
+        this.stream.Write(pad, 0, pad.Length);
         return maxlen * rtn;
     }
 
@@ -463,14 +468,15 @@ public class PacketWriteStream
         var len = (uint)values.Count;
         if (maxlen < values.Count) len = (uint)maxlen;
 
-        var rtn = 0;
+        var rtn = sizeof(ulong);
 
         for (int i = 0; i < len; i++)
         {
             rtn = Write(values[i]);
         }
 
-        this.stream.Seek((maxlen - len) * rtn, SeekOrigin.Current);
+        var pad = new byte[(maxlen - len) * rtn];
+        this.stream.Write(pad, 0, pad.Length);
         return maxlen * rtn;
     }
 
@@ -485,14 +491,15 @@ public class PacketWriteStream
         var len = (uint)values.Count;
         if (maxlen < values.Count) len = (uint)maxlen;
 
-        var rtn = 0;
+        var rtn = sizeof(bool);
 
         for (int i = 0; i < len; i++)
         {
             rtn = Write(values[i]);
         }
 
-        this.stream.Seek((maxlen - len) * rtn, SeekOrigin.Current);
+        var pad = new byte[(maxlen - len) * rtn];
+        this.stream.Write(pad, 0, pad.Length);
         return maxlen * rtn;
     }
 
@@ -507,7 +514,8 @@ public class PacketWriteStream
             rtn = Write(values[i]);
         }
 
-        this.stream.Seek((maxlen - len) * rtn, SeekOrigin.Current);
+        var pad = new byte[(maxlen - len) * rtn];
+        this.stream.Write(pad, 0, pad.Length);
         return maxlen * rtn;
     }
 }
