@@ -233,6 +233,8 @@ public class PlayArena : MonoBehaviour {
 			break;
 			
 		case EPlayState.Play:
+			if (playState == EPlayState.Pause)
+				battleSystem.RestoreBattleTimeScale();
 			battleSystem.IsPlayableBattle = true;
 			battleSystem.IsPauseBattle = false;
 			break;

@@ -242,6 +242,8 @@ public class PlayTournament : MonoBehaviour
 		break;
 		case EPlayState.Play:
 		{	
+			if (playState == EPlayState.Pause)
+				battleSystem.RestoreBattleTimeScale();
 			battleSystem.IsPlayableBattle = true;
 			battleSystem.IsPauseBattle = false;
 		}
