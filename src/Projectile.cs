@@ -214,9 +214,9 @@ public class Projectile : MonoBehaviour
 		}
 		else
 		{
-			if (despawnEffect != null && despawnEffect.Length > 0 && target.sockets[(int)targetSocketId] != null)
+			if (despawnEffect != null && despawnEffect.Length > 0)
 			{			
-				SpawnEffect(despawnEffect, target.sockets[(int)targetSocketId].position);
+				SpawnEffect(despawnEffect, cachedTransform.position);
 			}
 			
 			PoolManager.Pools[sender.effectPoolName].Despawn(cachedTransform);
