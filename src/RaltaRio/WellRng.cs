@@ -94,6 +94,10 @@ namespace RaltaRio
         w64vValue = BitConverter.ToUInt64(vBytes, 0);
 
       }
+      else if (IsSignedInteger())
+      {
+        w64vValue = unchecked((ulong)Convert.ToInt64(value));
+      }
       else
       {
         w64vValue = Convert.ToUInt64(value);
@@ -119,6 +123,12 @@ namespace RaltaRio
       return true;
     }
 
+    private static bool IsSignedInteger()
+    {
+      TypeCode code = Type.GetTypeCode(typeof(T));
+      return code == TypeCode.SByte || code == TypeCode.Int16 || code == TypeCode.Int32 || code == TypeCode.Int64;
+    }
+
     public T Get()
     {
       int iRegionIndex, iActiveStrgIndex;
@@ -142,6 +152,10 @@ namespace RaltaRio
         byte[] vTempBytes = BitConverter.GetBytes(w64vRawValue);
         double vi64TempValue = BitConverter.ToDouble(vTempBytes, 0);
         return (T)Convert.ChangeType(vi64TempValue, typeof(T));
+      }
+      else if (IsSignedInteger())
+      {
+        return (T)Convert.ChangeType(unchecked((long)w64vRawValue), typeof(T));
       }
       else
       {
