@@ -69,6 +69,11 @@ public partial class ScenarioRoot : MonoBehaviour
 
     void OnDisable()
     {
+        if (instance != this)
+        {
+            return;
+        }
+
         foreach (KeyValuePair<string, ScenarioActor> kv in actors)
         {
             Destroy(kv.Value.gameObject);
@@ -190,10 +195,10 @@ public partial class ScenarioRoot : MonoBehaviour
     /// </summary>
     public IEnumerator PlayActions(List<ScenarioAction> actions)
     {
-        // Starts at 1 so the first pass runs at once. After that, time gathers in delta and is
+        // Starts at 0 so no unelapsed time is applied. Time gathers in delta and is
         // only applied once it passes 0.1 seconds, so actions advance in steps of about 0.1
         // seconds instead of every frame.
-        float delta = 1;
+        float delta = 0;
         while(true)
         {
             if (delta > 0.1f)
