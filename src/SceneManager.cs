@@ -49,7 +49,7 @@ public class SceneManager : MonoBehaviour
     {
         // Only the first instance runs setup. Later copies keep the empty handler array, so their
         // Update does nothing except show the exit prompt.
-        if (instance == null) {
+        if (instance == null || instance == this) {
             instance = this;
             HasError = string.Empty;
             ShowPopup = false;
@@ -619,7 +619,8 @@ public class SceneManager : MonoBehaviour
     {
         if (Root.Instance.buildSettings.useAssetBundle)
         {
-            while (!XSAssetBundleManager.Instance.isCompletedLoadLevel(CurrentSceneName))
+            string loadingSceneName = isBattleScene ? "11.PlayUI" : CurrentSceneName;
+            while (!XSAssetBundleManager.Instance.isCompletedLoadLevel(loadingSceneName))
             {
                 yield return null;
             }
