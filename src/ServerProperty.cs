@@ -198,6 +198,8 @@ public class ServerProperty
 		}
 		else
 		{
+			if(table == null)
+				return default(T);
 			if(table.GetType() == typeof(Hashtable))
 			{
 				return GetValue<T>(((Hashtable) table)[(string)args[0]], System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Skip(args, 1)));
