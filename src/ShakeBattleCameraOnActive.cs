@@ -31,7 +31,7 @@ public class ShakeBattleCameraOnActive : IgnoreTimeScale
 
 	void Update() 
 	{
-		if (delay > 0 && !mActive) 
+		if (isActive && delay > 0 && !mActive) 
 		{
 			float deltaTime = !ignoreTimeScale ? Time.deltaTime : UpdateRealTimeDelta();			
 			mStartTime += deltaTime;
