@@ -20,6 +20,7 @@ public class Simulator : MonoBehaviour
 	public UISimulator uiSimulator;
     List<simulator.Versus> listVS  = new List<simulator.Versus>();
     int currentVS;
+    IEnumerator endBattleRoutine;
 
     string dataFileName = string.Empty;
     XSUIState skillState;
@@ -244,6 +245,7 @@ public class Simulator : MonoBehaviour
 
         yield return new WaitForSeconds(3.0f);
 
+        endBattleRoutine = null;
         OnNextSimulate();
     }
    
@@ -297,7 +299,8 @@ public class Simulator : MonoBehaviour
             simulator.Data.Save(listVS[currentVS].home.ToHashTable(), simulator.Data.simulatorLocalPath + listVS[currentVS].home.key + ".txt");
             simulator.Data.Save(listVS[currentVS].away.ToHashTable(), simulator.Data.simulatorLocalPath + listVS[currentVS].away.key + ".txt");
 
-            StartCoroutine(EndBattle());
+            endBattleRoutine = EndBattle();
+            StartCoroutine(endBattleRoutine);
         }
     }
 
@@ -455,7 +458,11 @@ public class Simulator : MonoBehaviour
 
     void OnNextSimulate()
     {
-        StopCoroutine(EndBattle());
+        if (endBattleRoutine != null)
+        {
+            StopCoroutine(endBattleRoutine);
+            endBattleRoutine = null;
+        }
 
         // Moving past the last pair turns NextBattle into a no-op and ends the current round.
         currentVS++;
