@@ -8,6 +8,7 @@ using System.Collections.Generic;
 public class SkillAreaStatus : ActiveSkill
 {
 	private int applyCount;
+	private List<BattleActor> appliedTargets = new List<BattleActor>();
 	
 	public List<BattleActor> targetList;
 	public SkillAreaStatus(BattleActor owner, BattleActor sender, DataSkill data, int skillLevel)
@@ -63,6 +64,7 @@ public class SkillAreaStatus : ActiveSkill
             }
 
 			target.forceDamageEvent = true;
+			appliedTargets.Add(target);
 
             // The reaction state is applied only to living targets that are not immune to damage
             // states.
@@ -93,15 +95,16 @@ public class SkillAreaStatus : ActiveSkill
 	{
 		base.Release();
 		
-		foreach (BattleActor target in targetList)
+		foreach (BattleActor target in appliedTargets)
         {
 			
 			for (int i = 0; i < this.data.GetAPPLY_STATCount(); ++i)
             {
 				EAppliableStat applyStat = (EAppliableStat)data.GetAPPLY_STAT(i);
-				// Reverses every application. For example, +5 applied 3 times is undone with -15.
-				target.AddCurrentStat(applyStat, -applyValue[i] * applyCount);
+				// Reverses each recorded application once. For example, +5 applied 3 times is undone with -15.
+				target.AddCurrentStat(applyStat, -applyValue[i]);
 			}
 		}
+		appliedTargets.Clear();
 	}
 }
