@@ -368,7 +368,10 @@ public class SkillController
 			if( activeList[i].sender != null )
 			{
 				activeList[i].Release();
-				skillSlotList.OnRemoveSkill( activeList[i] );
+				if( skillSlotList != null )
+				{
+					skillSlotList.OnRemoveSkill( activeList[i] );
+				}
 			}
 		}
 
