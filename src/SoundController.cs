@@ -119,6 +119,8 @@ public class SoundController : MonoBehaviour
             {
                 if (state != null)
                     state.SetActive(name);
+                else
+                    go.gameObject.SetActive(true);
                 if (!go.isPlaying)
                 {
                     go.Play();
