@@ -29,15 +29,23 @@ public class SoundManager : MonoBehaviour
 	{
 		get {return volumn;}
 		// Requires Awake to have run and all six channels to be assigned; writes the same value to
-		// every channel.
+		// every unmuted channel and to the saved level of every muted one.
 		set
 		{
-			instance.sndBgm.audio.volume = value;
-			instance.sndBgs.audio.volume = value;
-			instance.sndHero.audio.volume = value;
-			instance.sndNpc.audio.volume = value;
-			instance.sndUi.audio.volume = value;
-			instance.sndVoice.audio.volume = value;
+			if (instance.enableMusic) instance.sndBgm.audio.volume = value;
+			else instance.backupVolume[0] = value;
+			if (instance.enableSound)
+			{
+				instance.sndBgs.audio.volume = value;
+				instance.sndHero.audio.volume = value;
+				instance.sndNpc.audio.volume = value;
+				instance.sndUi.audio.volume = value;
+				instance.sndVoice.audio.volume = value;
+			}
+			else
+			{
+				for (int i = 1; i < 6; i++) instance.backupVolume[i] = value;
+			}
 			volumn = value;
 		}
 	}
