@@ -67,8 +67,8 @@ public class TestPlayBattle :MonoBehaviour
 		yield return StartCoroutine(SceneManager.Instance.LoadPlayUI());
 		if (SceneManager.HasError.Length > 0) yield break;
 
-		// raid is not included in this pre-deactivation, while the Raid branch below turns off
-		// normal and wave itself.
+		// Every assigned system is deactivated first, and the branch below activates the chosen one.
+		if (raid != null) raid.gameObject.SetActive(false);
 		if (normal != null) normal.gameObject.SetActive(false);
 		if (wave != null) wave.gameObject.SetActive(false);
 		if (arena != null) arena.gameObject.SetActive(false);
@@ -208,12 +208,12 @@ public class TestPlayBattle :MonoBehaviour
 			
 		case PlayWave.EPlayState.Win:
 			Messenger<bool>.Broadcast("OnBattleEnd", true, MessengerMode.DONT_REQUIRE_LISTENER);
-			UIWindowManager.Instance.OnShowUIWindow("RewardShellGame", true);
+			if (UIWindowManager.Instance != null) UIWindowManager.Instance.OnShowUIWindow("RewardShellGame", true);
 			break;
 			
 		case PlayWave.EPlayState.Defeat:
 			Messenger<bool>.Broadcast("OnBattleEnd", false, MessengerMode.DONT_REQUIRE_LISTENER);
-			UIWindowManager.Instance.OnShowUIWindow("BattleDefeat", true);
+			if (UIWindowManager.Instance != null) UIWindowManager.Instance.OnShowUIWindow("BattleDefeat", true);
 			break;
 		}
 	}
