@@ -330,7 +330,7 @@ public class TheatreSystem : MonoBehaviour {
 			prefab.transform.parent = transform;
 			spawnedObject = prefab.transform;
 			spawnedObject.localScale = Vector3.one;
-			spawnedObject.localPosition = tmSocket.position;
+			spawnedObject.position = tmSocket.position;
 			spawnedObject.name = spriteName;
 			
 			label = GameObjectHelper.Search(spawnedObject, "labelScript").GetComponent<UILabel>();
