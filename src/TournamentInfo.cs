@@ -501,9 +501,10 @@ public class TournamentInfo
 			// built. A leader key that is not owned throws here.
 			characterID = (int)charInfo.ID;
 			characterExp = charInfo.Exp;
+			characterEnchantCount = charInfo.LvEnchant;
 			arenaTitle = Root.Instance.UserInfo.ArenaTitle;
 		}
-		return characterID + "," + GameHelper.GetCharacterLevel((uint)characterID, characterExp) + "," + characterExp + "," + arenaTitle;
+		return characterID + "," + GameHelper.GetCharacterLevel((uint)characterID, characterExp) + "," + characterEnchantCount + "," + arenaTitle;
 	}
 	
 	public void AddEnemyInfo(Hashtable data)
