@@ -347,6 +347,7 @@ public class TreasureIslandInfo
 		// slotNo 없는 상대는 배틀파워 순으로 뒤에 배치
 		List<EnemyUserInfo> unslottedEnemies = new List<EnemyUserInfo>();
 		int maxSlotNo = 0;
+		bool hasSlottedEnemy = false;
 
 		Hashtable enemyInfos = (Hashtable)result["enemyInfos"];
 		ArrayList matchingEnemyInfos = (ArrayList)enemyInfos["matchingEnemyInfos"];
@@ -475,6 +476,7 @@ public class TreasureIslandInfo
 
 				if (maxSlotNo < slotNo)
 					maxSlotNo = slotNo;
+				hasSlottedEnemy = true;
 			}
 			else
 			{
@@ -484,9 +486,9 @@ public class TreasureIslandInfo
 
 		if (unslottedEnemies.Count > 0)
 		{
-			// Unslotted enemies go right after the highest slot; when only slot 0 is used or none
-			// is, they start at 0, which overwrites an enemy in slot 0.
-			if (maxSlotNo > 0)
+			// Unslotted enemies go right after the highest slot; when no slot is used, they start
+			// at 0.
+			if (hasSlottedEnemy)
 				maxSlotNo++;
 
 			// Sorted by ascending GetBattlePower, so weaker enemies come first.
