@@ -92,7 +92,7 @@ public class TweenColorChildren : UITweener
 	static public TweenColorChildren Begin (GameObject go, float duration, Color color)
 	{
 		TweenColorChildren comp = UITweener.Begin<TweenColorChildren>(go, duration);
-		comp.from = comp.color;
+		comp.from = (comp.mWidgets != null && comp.mWidgets.Length > 0) ? comp.mWidgets[0].color : comp.color;
 		comp.to = color;
 
 		// A zero or negative duration applies the end colour at once and disables the tween.
