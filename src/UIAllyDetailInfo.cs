@@ -29,7 +29,7 @@ public class UIAllyDetailInfo : UIManager
 
   /// <summary>
   /// Waits one frame before reading the like state; after that only the matching like image is
-  /// switched on and the other is left as it was.
+  /// switched on and the other is switched off.
   /// </summary>
   IEnumerator callLikeOnOff()
   {
@@ -40,6 +40,7 @@ public class UIAllyDetailInfo : UIManager
     bool isLikeAlly = GameDataManager.Instance.IsLike(this.AllyInfo.Key, true);
     GameObject like = GetControlGameObject("imgLike" + (isLikeAlly == false ? "Off" : "On"), info);
     like.SetActive(true);
+    GetControlGameObject("imgLike" + (isLikeAlly == false ? "On" : "Off"), info).SetActive(false);
   }
 
   void Refresh()
@@ -209,12 +210,14 @@ public class UIAllyDetailInfo : UIManager
       GameDataManager.Instance.RemoveLike(this.AllyInfo.Key, true);
       GameObject on = GetControlGameObject("imgLikeOff", info);
       on.SetActive(true);
+      GetControlGameObject("imgLikeOn", info).SetActive(false);
     }
     else
     {
       GameDataManager.Instance.AddLike(this.AllyInfo.Key, true);
       GameObject off = GetControlGameObject("imgLikeOn", info);
       off.SetActive(true);
+      GetControlGameObject("imgLikeOff", info).SetActive(false);
     }
   }
   
