@@ -75,9 +75,8 @@ public class UIAllyRequest : UIManager {
                 }
             case "labelCharacterLevel": {
                     CharInfo charInfo = this.AllyInfo.GetDeck().GetCharInfo(0);
-                    // Unlike Refresh, slot 0 is not null-checked here, so an ally whose deck has
-                    // an empty lead slot throws on this line.
-                    label.text = "Lv." + charInfo.Level;
+                    // As in Refresh, an empty lead slot in the ally's deck leaves the level blank.
+                    label.text = (charInfo != null) ? "Lv." + charInfo.Level : string.Empty;
                     break;
                 }
             case "labelLevel": {
@@ -97,7 +96,7 @@ public class UIAllyRequest : UIManager {
                     if (this.AllyInfo.State == EAllyStateType.Allied) {
                         label.text = Localization.Localize("ALLY_ALREADY_ALLIED");
                     }
-                    else if (this.AllyInfo.State == EAllyStateType.None || this.AllyInfo.State == EAllyStateType.WaittingForAccept) {
+                    else if (this.AllyInfo.State == EAllyStateType.Request || this.AllyInfo.State == EAllyStateType.WaittingForAccept) {
                         label.text = Localization.Localize("ALLY_ALREADY_REQUESTED");
                     }
                     else {
