@@ -77,8 +77,8 @@ public class UIArenaRank : FSM<UIArenaRank.State>
 
     public void ChangeRankState(State state)
     {
-        // The state changes before the request, so the callbacks clear and fill the list of the
-        // state that is current when they run, not when they were sent.
+        // The state changes before the request, so each callback drops a reply that arrives
+        // after another tab was chosen.
         ChangeState(state, false);
 
         switch (state)
@@ -276,6 +276,9 @@ public class UIArenaRank : FSM<UIArenaRank.State>
     /// </summary>
     void OnNetworkCallback_GetTopRankings(Hashtable result)
     {
+        if (CurrentState != State.Top100)
+            return;
+
         rankList[(int)CurrentState].Clear();
 
         ArrayList rankInfos = (ArrayList)result["rankUsers"];
@@ -319,6 +322,9 @@ public class UIArenaRank : FSM<UIArenaRank.State>
 
     void OnNetworkCallback_GetMyRankings(Hashtable result)
     {
+        if (CurrentState != State.MyRank)
+            return;
+
         rankList[(int)CurrentState].Clear();
 
         bool isCheckMyInfo = false;
@@ -356,6 +362,9 @@ public class UIArenaRank : FSM<UIArenaRank.State>
 
     void OnNetworkCallback_GetAlliesRanks(Hashtable result)
     {
+        if (CurrentState != State.AllyRank)
+            return;
+
         rankList[(int)CurrentState].Clear();
         
         // Ally ranks arrive first; the detailed arena info for the same allies comes in a second
