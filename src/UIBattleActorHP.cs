@@ -29,9 +29,9 @@ public class UIBattleActorHP : MonoBehaviour
 			return;
 
 		charInfo = ci;
-		// This overload stores the missing fraction (1 - hp/max), while Update aims at hp/max, so
-		// the bar animates from that value toward the real one.
-		healthFront.sliderValue = 1.0f - (float)charInfo.Hp / (float)charInfo.FinalMaxHP;
+		// This overload stores hp/max, the same value Update aims at, so the bar starts at the
+		// real value.
+		healthFront.sliderValue = (float)charInfo.Hp / (float)charInfo.FinalMaxHP;
 		healthBack.sliderValue = healthFront.sliderValue;
 
 		// A CharInfo bar stays in place; only a BattleActor bar follows a socket.
@@ -52,7 +52,7 @@ public class UIBattleActorHP : MonoBehaviour
 			imgrole.spriteName = ba.classType.ToString ();
 			imgrole.MakePixelPerfect();
 		}
-		healthFront.sliderValue = 1.0f - (float)battleActor.hp / (float)battleActor.maxHp;
+		healthFront.sliderValue = (float)battleActor.hp / (float)battleActor.maxHp;
 		healthBack.sliderValue = healthFront.sliderValue;
 
 		followTransform = ba.sockets[(int)ESocketId.High];
