@@ -250,9 +250,8 @@ public class UIBattleDefeat : FSM<UIBattleDefeat.State>
 	{
 		if (GameDataManager.Instance != null)
 		{
-			// The check uses <=, so a balance exactly equal to the price is also refused as not
-			// enough cash.
-			if (Root.Instance.UserInfo.Cash <= NetworkManager.Instance.ServerProperty.GameExtraInfos<int>(new object[]
+			// The check uses <, so a balance exactly equal to the price is enough to continue.
+			if (Root.Instance.UserInfo.Cash < NetworkManager.Instance.ServerProperty.GameExtraInfos<int>(new object[]
 			{
 				"prices",
 				"continueDungeon"

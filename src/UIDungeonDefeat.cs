@@ -86,8 +86,8 @@ public class UIDungeonDefeat : UIManager
 	{
 		if (GameDataManager.Instance != null)
 		{
-			// This uses <=, so cash exactly equal to the price is also refused.
-			if (Root.Instance.UserInfo.Cash <= NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("prices", "continueDungeon"))
+			// This uses <, so cash exactly equal to the price is enough to continue.
+			if (Root.Instance.UserInfo.Cash < NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("prices", "continueDungeon"))
 			{
 				MessageBoxHelper.ShowMessageBoxKey_OneButton("CONFIRM", "ERROR_GAME_NOTENOUGH_CASH", "CONFIRM", null, string.Empty);
 				return;
