@@ -183,7 +183,7 @@ public class UIBattleResult : FSM<UIBattleResult.State>
 		if(slider.slider.sliderValue >= 1.0f && isLevelUP)
 		{
 			// 누적 경험치에서 전 레벨의 경험치를 뺀 값 - ex)170 - 120
-			targetExp -= GameHelper.GetMaxExpByUserLevel(currentUserLevel);
+			targetExp -= GameHelper.GetMaxExpByUserLevel(finalUserLevel - 1);
 
 			sliderUserExp.Setup(0, GameHelper.GetUserLevelUpNeedExp(finalUserLevel), targetExp, labelUserExpPercent);
 			sliderUserExp.Play();
