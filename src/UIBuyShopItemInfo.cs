@@ -193,7 +193,7 @@ public class UIBuyShopItemInfo : UIManager
             
         // 가격 체크
         string error = string.Empty;
-        // Holds the player's balance in the shop's currency, not the goods price.
+        // Holds the player's balance in the currency the goods cost, not the goods price.
         int price = 0;
         switch (currentShopType)
         {
@@ -235,6 +235,13 @@ public class UIBuyShopItemInfo : UIManager
                     error = "ERROR_GAME_NOTENOUGH_GOLD";
                 }
                 break;
+        }
+
+        // Goods costing cash are checked against cash whatever the shop type.
+        if (currentGoods.costCash)
+        {
+            price = Root.Instance.UserInfo.Cash;
+            error = "ERROR_GAME_NOTENOUGH_CASH";
         }
 
         // This check runs on the client before calling the server.
