@@ -245,6 +245,7 @@ public class UICharacterFrameLow : MonoBehaviour
 		ID = 0;
 
 		info = null;
+		atlasFace = null;
 	}
 
 	void SetEnchant(int enchant)
