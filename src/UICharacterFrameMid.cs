@@ -366,8 +366,8 @@ public class UICharacterFrameMid : MonoBehaviour {
 			SetEquipSlot(charInfo);
 			
 			for (int i = 0; i < itemFrame.Length; i++) {
-					// A key of 0 or less resets every slot, though SetEquipSlot above and the
-					// skill block below still look up the CharInfo.
+					// A key of 0 or less resets every slot, though SetEquipSlot above still
+					// looks up the CharInfo.
 					if (key <= 0) {
 						itemFrame[i].Reset(UIItemFrame.EStateCurrent.Normal);
 					} else {
@@ -420,7 +420,7 @@ public class UICharacterFrameMid : MonoBehaviour {
 			}
 		}
 
-		if (skillFrame.Length > 0)
+		if (skillFrame.Length > 0 && key > 0)
 		{
 			CharInfo charInfo = Root.Instance.UserInfo.GetCharInfoByKey((uint)key);
 			
