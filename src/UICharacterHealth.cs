@@ -89,7 +89,7 @@ public class UICharacterHealth : MonoBehaviour {
 		// after damage.
 		if (targetValueBack > healthBack.sliderValue)
 		{
-			healthBack.sliderValue = Mathf.Max(targetValueBack, healthBack.sliderValue - Time.deltaTime * 0.2f);
+			healthBack.sliderValue = Mathf.Min(targetValueBack, healthBack.sliderValue + Time.deltaTime * 0.2f);
 		}
 		else if (healthFront.sliderValue < healthBack.sliderValue)
 		{
