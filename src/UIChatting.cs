@@ -438,13 +438,13 @@ public class UIChatting : UIManager
     void AddChatData(ChatData data)
     {
         // Notice types fall through to the channel list here, while RaidNotice and GuildNotice
-        // also go to the channel list despite being stored in the raid or guild data list.
+        // go to the raid or guild list that also holds their data.
         XSUIList uiList = channelChatList;
-        if (data.type == Protocol.ChatMessageType.Raid)
+        if (data.type == Protocol.ChatMessageType.Raid || data.type == Protocol.ChatMessageType.RaidNotice)
         {
             uiList = raidChatList;
         }
-        else if (data.type == Protocol.ChatMessageType.Guild)
+        else if (data.type == Protocol.ChatMessageType.Guild || data.type == Protocol.ChatMessageType.GuildNotice)
         {
             uiList = guildChatList;
         }
@@ -458,9 +458,9 @@ public class UIChatting : UIManager
         UILabel labelID = GetControlComponent<UILabel>("labelID", item);
         UILabel labelMessage = GetControlComponent<UILabel>("labelMessage", item);
 
-        if (data.type == Protocol.ChatMessageType.Normal)
+        if (data.type == Protocol.ChatMessageType.Normal || data.type == Protocol.ChatMessageType.Raid || data.type == Protocol.ChatMessageType.Guild)
         {
-            // Normal player text disables colour codes so users cannot inject markup; system types
+            // Player text disables colour codes so users cannot inject markup; system types
             // keep them.
             labelMessage.supportEncoding = false;
         }
