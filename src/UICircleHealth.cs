@@ -24,7 +24,7 @@ public class UICircleHealth : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The target is computed but never written back, so the slider keeps the value from Setup.
+	/// The target is recomputed each frame and written to the slider.
 	/// </summary>
 	private void Update()
 	{
@@ -34,6 +34,8 @@ public class UICircleHealth : MonoBehaviour {
 		{
 			targetValue			= (float)battleActor.hp / (float)battleActor.maxHp;
 		}
+		
+		sliderHealth.sliderValue	= targetValue;
 	}
 
 }
