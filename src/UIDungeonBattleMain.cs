@@ -143,7 +143,7 @@ public class UIDungeonBattleMain : UIManager
 
 	void OnReturnDungeon()
 	{
-		battleState.SetActive("04.Play");
+		battleState.SetActive("03.Play");
 		Messenger<Play.EPlayState, string, string>.Broadcast("OnPlayChangeState", Play.EPlayState.Dungeon, string.Empty, string.Empty, MessengerMode.DONT_REQUIRE_LISTENER);
 	}
 	
