@@ -99,6 +99,7 @@ public class UIEarth : UIManager
 		switch (state)
 		{
 			case STATE.Idle:
+				currentRegion = string.Empty;
 				TweenRotation360 t = globalPostition.GetComponent<TweenRotation360>();
 				t.enabled = true;
 
