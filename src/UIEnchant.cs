@@ -82,14 +82,14 @@ public class UIEnchant : FSM<UIEnchant.State>
 		Debug.Log("UIEnchant::OnSelectedInventoryCharacter()");
 		// HashSet.Add returns false when the key is already present, so picking the same unit a
 		// second time removes it from the material set.
+		if (this.targetCharacterInfo.Key == charInfo.Key)
+		{
+			return;
+		}
 		bool flag = this.keys.Add(charInfo.Key);
 		if (!flag)
 		{
 			this.keys.Remove(charInfo.Key);
-		}
-		if (this.targetCharacterInfo.Key == charInfo.Key)
-		{
-			charInfo = null;
 		}
 		// The rate is rebuilt from the whole material set on every pick, so toggling a unit off
 		// lowers the preview.
@@ -223,9 +223,10 @@ public class UIEnchant : FSM<UIEnchant.State>
 
 	private IEnumerator OnState_RESULT_ENCHANT()
 	{
-		// The preview object becomes the unit screen's selection before that screen is told to
+		// The updated unit becomes the unit screen's selection before that screen is told to
 		// show the result.
-		this.uiUnit.SelectedCharacterInfo = this.resultCharacterInfo;
+		this.resultCharacterInfo = new CharInfo(this.targetCharacterInfo);
+		this.uiUnit.SelectedCharacterInfo = this.targetCharacterInfo;
 		Messenger<UIUnit.State>.Broadcast("OnChangeState", UIUnit.State.ENCHANT_RESULT);
 		// A maxed unit stays on this state with an empty material list. Any other unit goes back
 		// to picking materials.
@@ -326,7 +327,7 @@ public class UIEnchant : FSM<UIEnchant.State>
 		NetworkManager.Instance.Call(new Action<Hashtable>(this.OnNetworkCallback_EnchantCharacter), "CharacterService.enchantCharacter", new object[]
 		{
 			this.targetCharacterInfo.Key,
-			this.resultCharacterInfo.Key
+			string.Join(",", new List<uint>(this.keys).ConvertAll<string>((uint key) => key.ToString()).ToArray())
 		});
 	}
 
@@ -353,7 +354,10 @@ public class UIEnchant : FSM<UIEnchant.State>
 		Messenger.Broadcast("OnRefreshTopMenu", MessengerMode.DONT_REQUIRE_LISTENER);
 		this.targetCharacterInfo.LvEnchant = (int)((long)data["enchantCount"]);
 		this.targetCharacterInfo.EnchantPoint = (int)((long)data["enchantBonusPoint"]);
-		Root.Instance.UserInfo.RemoveCharInfo(this.resultCharacterInfo);
+		foreach (uint current in this.keys)
+		{
+			Root.Instance.UserInfo.RemoveCharInfo(Root.Instance.UserInfo.GetCharInfoByKey(current));
+		}
 		// Once cleared, the next frame refresh resets the material frame instead of drawing the
 		// old preview.
 		this.resultCharacterInfo = null;
