@@ -881,7 +881,7 @@ public class UIFormation : UIManager
 	
 	private	void	OnRepositionDeckList()
 	{
-		UIManagerHelper.SetDragPanelIndex(panelFormation.gameObject, savedDeckIdx, false, grid) ;
+		UIManagerHelper.SetDragPanelIndex(panelFormation.gameObject, Root.Instance.UserInfo.DeckIndex, false, grid) ;
 		
 		// Set to -1 so that ChangeDeckIndex sees a different index and always reloads the keys,
 		// even when the stored deck index equals the previous value. The -1 also tells
