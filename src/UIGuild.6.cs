@@ -441,7 +441,7 @@ public partial class UIGuild : FSM<UIGuild.State>
 					if ((active != null) && (active.name == "Hp"))
 					{
 						UISlider slider = GetControlComponent<UISlider>("slider", monster);
-						if(slider != null)
+						if(slider != null && actor != null)
 						{
 							// Remaining boss health is max HP minus the guild's current raid
 							// score, floored at 0. For example, max 1,000,000 and score 250,000
