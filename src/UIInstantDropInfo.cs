@@ -162,14 +162,20 @@ public class UIInstantDropInfo : UIManager
         XSUIList listExt = GetControlGameObject("listExt", oExt).GetComponent<XSUIList>();
         listExt.ClearItems();
 
-        // Extra rewards appear only in the Total row. Unlike the per-battle rows, a null data
-        // entry is not skipped here.
+        // Extra rewards appear only in the Total row. As in the per-battle rows, a null data
+        // entry is logged and skipped here.
         for (int gi = 0; gi < listExtraInstantDropInfoItem.Count; gi++)
         {
             InstantDropInfoItem instantDropInfoItem = listExtraInstantDropInfoItem[gi];
 
             foreach (MaterialItem materialItem in instantDropInfoItem.listMaterialItems)
             {
+                if (materialItem.data == null)
+                {
+                    Debug.LogError("Not Exist MaterialItem : " + materialItem.id);
+                    continue;
+                }
+
                 GameObject oMaterial = listExt.AddItem(materialItem.data.GetID().ToString(), null);
                 oMaterial.SetActive(true);
                 UIItemFrame frame = oMaterial.GetComponent<UIItemFrame>();
