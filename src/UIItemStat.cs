@@ -72,6 +72,8 @@ public class UIItemStat : MonoBehaviour
 						// 120 × 3 × 5 / 100 = 18.
 						fEnchant = Mathf.Ceil(equip.StatValues[i] * equip.EnchantCount * NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("etc", "equipItemEnchantAbilityUp") / 100.0f);
 					}
+					if (stat[i].labelEnchant == null)
+						continue;
 					if (Mathf.Abs(fEnchant) > 0.0f)
 					{
 						stat[i].labelEnchant.gameObject.SetActive(true);
