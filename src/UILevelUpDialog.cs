@@ -56,9 +56,8 @@ public class UILevelUpDialog : UIManager
         UISlider sliderExp = GetSlider("Exp", goType);
 
         float time = 0;
-        // The loop only runs while startExp >= endExp and neither value changes inside it, so once
-        // entered it never ends by itself.
-        while(startExp >= endExp)
+        // The loop runs for a gain and ends once the 2 second animation has reached endExp.
+        while(startExp < endExp && time < 2f)
         {
             time += Time.deltaTime;
 
