@@ -264,7 +264,7 @@ public class UILobbyMain : UIManager
 									
 									// The tooltip is updated only while it is open and parented to
 									// this icon. It closes when the icon disappears.
-									if (buffToolTip.activeSelf && buffToolTip.transform.parent.name == go.name)
+									if (buffToolTip != null && buffToolTip.activeSelf && buffToolTip.transform.parent.name == go.name)
 									{
 										buffToolTip.SetActive(go.activeSelf);
 										if (buffToolTip.activeSelf)
@@ -283,7 +283,7 @@ public class UILobbyMain : UIManager
 												}
 												
 												string rewardRemainTime = TimeHelper.GetDiffTimeToCurrentTimeAnGetFullString(DateTime.Parse(mInfo.rewardExpiredTime));
-												string rebuyRemainTime = TimeHelper.GetDiffTimeToCurrentTimeAnGetFullString(DateTime.Parse(rebuyInfo.expiredTime));
+												string rebuyRemainTime = rebuyInfo.expiredTime != null ? TimeHelper.GetDiffTimeToCurrentTimeAnGetFullString(DateTime.Parse(rebuyInfo.expiredTime)) : string.Empty;
 												if (TimeSpan.Zero >= timeSpan)
 												{
 													rebuyRemainTime = Localization.instance.Get("UI_LABEL_REBUY_NOW");
@@ -325,7 +325,7 @@ public class UILobbyMain : UIManager
 									isAllDisable = previousActive;
 								}
 								
-								if (buffToolTip.activeSelf && buffToolTip.transform.parent.name == go.name)
+								if (buffToolTip != null && buffToolTip.activeSelf && buffToolTip.transform.parent.name == go.name)
 								{
 									buffToolTip.SetActive(go.activeSelf);
 									if (buffToolTip.activeSelf)
@@ -349,7 +349,7 @@ public class UILobbyMain : UIManager
 								}
 								// While the gacha ratio-up popup is open, it follows the buff's
 								// visibility and its countdown text is refreshed.
-								if (buffPopup.activeSelf && eType == ECompletionType.BuffCharacterGachaRatioUp)
+								if (buffPopup != null && buffPopup.activeSelf && eType == ECompletionType.BuffCharacterGachaRatioUp)
 								{
 									buffPopup.SetActive(go.activeSelf);
 									if (buffPopup.activeSelf)
@@ -387,7 +387,7 @@ public class UILobbyMain : UIManager
 						}
 					}
 					
-					if (buffToolTip.activeSelf && buffToolTip.transform.parent.name == btnDungeonEvent.name)
+					if (buffToolTip != null && buffToolTip.activeSelf && buffToolTip.transform.parent.name == btnDungeonEvent.name)
 					{
 						buffToolTip.SetActive(btnDungeonEvent.activeSelf);
 					}
@@ -444,9 +444,13 @@ public class UILobbyMain : UIManager
 							// The monthly tooltip text needs both the reward expiry and the rebuy
 							// expiry. A rebuy time at or before now is replaced by the "rebuy now"
 							// text.
-							TimeSpan timeSpan = DateTime.Parse(rebuyInfo.expiredTime) - TimeHelper.GetServerCurrentTime();
-							string rewardRemainTime = TimeHelper.GetDiffTimeToCurrentTimeAnGetFullString(DateTime.Parse(mInfo.rewardExpiredTime));
-							string rebuyRemainTime = TimeHelper.GetDiffTimeToCurrentTimeAnGetFullString(DateTime.Parse(rebuyInfo.expiredTime));
+							TimeSpan timeSpan = TimeSpan.Zero;
+							if (rebuyInfo.expiredTime != null)
+							{
+								timeSpan = DateTime.Parse(rebuyInfo.expiredTime) - TimeHelper.GetServerCurrentTime();
+							}
+							string rewardRemainTime = (mInfo != null && mInfo.rewardExpiredTime != null) ? TimeHelper.GetDiffTimeToCurrentTimeAnGetFullString(DateTime.Parse(mInfo.rewardExpiredTime)) : string.Empty;
+							string rebuyRemainTime = rebuyInfo.expiredTime != null ? TimeHelper.GetDiffTimeToCurrentTimeAnGetFullString(DateTime.Parse(rebuyInfo.expiredTime)) : string.Empty;
 							if (TimeSpan.Zero >= timeSpan)
 							{
 								rebuyRemainTime = Localization.instance.Get("UI_LABEL_REBUY_NOW");

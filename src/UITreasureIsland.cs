@@ -195,7 +195,7 @@ public class UITreasureIsland : UIManager
 						}
 						// The tooltip is kept in sync only while it is attached to this buff, and
 						// it closes when that buff's timer runs out.
-						if (buffToolTip.activeSelf && (buffToolTip.transform.parent).name == buff.name)
+						if (buffToolTip != null && buffToolTip.activeSelf && (buffToolTip.transform.parent).name == buff.name)
 						{
 							buffToolTip.SetActive(buff.activeSelf);
 							if (buffToolTip.activeSelf)
