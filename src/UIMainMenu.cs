@@ -14,6 +14,8 @@ public class UIMainMenu : UIManager {
 	/// save.
 	/// </summary>
 	int deckIdx = 0;
+	// Deck index of the save request whose reply is being handled.
+	int requestedDeckIdx = 0;
 
 	public override void Awake() {
 		base.Awake ();
@@ -116,7 +118,7 @@ public class UIMainMenu : UIManager {
 				// Empty slots are sent as "0", giving e.g. "12,0,0,0,0".
 				slotString += (charInfo == null)? "0" : charInfo.Key.ToString();
             }
-			NetworkManager.Instance.Call(OnNetworkCallback_UpdateDeckSlot, "DeckService.updateDeckSlot", deckInfo.Key, slotString);
+			NetworkManager.Instance.Call(delegate(Hashtable result) { requestedDeckIdx = idx; OnNetworkCallback_UpdateDeckSlot(result); }, "DeckService.updateDeckSlot", deckInfo.Key, slotString);
 		}
 	}
 
@@ -125,9 +127,8 @@ public class UIMainMenu : UIManager {
 		string resultString = (string)result["result"];
 		if (resultString.Equals("ok"))
 		{
-			// Stores the page shown at reply time, which may have changed since the request was
-			// sent.
-			Root.Instance.UserInfo.DeckIndex = this.deckIdx;
+			// Stores the page that was sent with the request.
+			Root.Instance.UserInfo.DeckIndex = this.requestedDeckIdx;
 		}
 	}
 
