@@ -343,7 +343,7 @@ public class UIManager : MonoBehaviour
         GameObject parentGO = gameObject;
         if (parent != null) parentGO = parent;
         UICheckbox[] ctrls = parentGO.transform.GetComponentsInChildren<UICheckbox>(true);
-        return ctrls;
+        return ctrls.Where(cb => cb.gameObject.name.Contains("btn" + name)).ToArray();
     }
 
     public XSUIList GetXSUIList(string name, GameObject parent = null)
