@@ -37,6 +37,7 @@ public class UIMaterialConsume : MonoBehaviour {
 	/// </summary>
 	private bool consecutively = false;
 	private bool pressed = false;
+	private IEnumerator expRoutine = null;
 
 	void OnEnable()
 	{
@@ -253,7 +254,10 @@ public class UIMaterialConsume : MonoBehaviour {
 	{
 		UIManager.Lock(btnConsume, false, UIManager.LockStyle.Alpha);
 		
-		StartCoroutine(ProcessExp());
+		if (expRoutine != null)
+			StopCoroutine(expRoutine);
+		expRoutine = ProcessExp();
+		StartCoroutine(expRoutine);
 		consecutively = true;
 	}
 
@@ -272,6 +276,8 @@ public class UIMaterialConsume : MonoBehaviour {
 				consecutively = false;
 
 				CharInfo info = uiCharDetailInfo.GetCharInfo();
+				if (info == null)
+					yield break;
 				if (info.IsMaxLevel == true)
 				{
 					MessageBoxHelper.ShowMessageBoxKey_OneButton("ALERT", "UI_LABEL_ITEM_CONSUME_MAXLEVEL_ERROR", "CONFIRM", null, string.Empty);
@@ -298,6 +304,8 @@ public class UIMaterialConsume : MonoBehaviour {
 			return;
 
 		CharInfo info = uiCharDetailInfo.GetCharInfo();
+		if (info == null)
+			return;
 		if (info.IsMaxLevel == true)
 		{
 			MessageBoxHelper.ShowMessageBoxKey_OneButton("ALERT", "UI_LABEL_ITEM_CONSUME_MAXLEVEL_ERROR", "CONFIRM", null, string.Empty);
