@@ -564,9 +564,9 @@ public class UIMaterialCraft : UIManager
 		RefreshMaterialUpgrade(currentStepID);
 		callbackFinishCraft();
 
-		if (GameHelper.GetGoodsTypeByID(targetID) == EGoodsType.Equipment)
+		if (GameHelper.GetGoodsTypeByID(currentStepID) == EGoodsType.Equipment)
 		{
-			DataEquipment afterData = DataEquipment.GetByID(targetID);
+			DataEquipment afterData = DataEquipment.GetByID(currentStepID);
 			DataEquipment beforeData = null;
 			// Finds the previous tier by scanning for the entry that upgrades into the target; if
 			// several match, the last one is kept.
@@ -588,9 +588,8 @@ public class UIMaterialCraft : UIManager
 		saveData data = new saveData();
 		data.target_ = this.targetID;
 		data.currentStep_ = this.currentStepID;
-		// Stores a reference to the live list, not a copy, so later edits to it show up in the
-		// saved data.
-		data.stepList = this.materialStepIDList;
+		// Stores a copy of the list, so later edits to it do not show up in the saved data.
+		data.stepList = new List<uint>(this.materialStepIDList);
 		
 		w.data = data;
 	}
@@ -601,7 +600,7 @@ public class UIMaterialCraft : UIManager
 		
 		this.targetID = data.target_;
 		
-		List<uint> otherList = data.stepList;
+		List<uint> otherList = new List<uint>(data.stepList);
 		// Adds the target and reverses the saved list, then keeps entries only up to the saved
 		// current step.
 		otherList.Add(data.target_);
