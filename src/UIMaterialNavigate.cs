@@ -71,11 +71,11 @@ public class UIMaterialNavigate : UIManager
 			else
 			{
 			    navigatedDungeonID = l;
-			    // Raid branch. Unlike the regular branch, this compares with a strict < against
+			    // Raid branch. Like the regular branch, this compares with <= against
 			    // LastDungeonID.
 			    if (DataBattleArea.GetEnumIDByID(ldd.GetBATTLEAREA_ID().GetID()).Contains("RAID"))
 			    {
-				    if (ldd.GetOPEN_TRIGGER_DUNGEON_ID().GetID() < Root.Instance.UserInfo.LastDungeonID)
+				    if (ldd.GetOPEN_TRIGGER_DUNGEON_ID().GetID() <= Root.Instance.UserInfo.LastDungeonID)
 				    {
 						// Multi raids open the raid screen through a static ID. Single raids first
 						// check the remaining entry count.
