@@ -434,6 +434,8 @@ public class UIPackageShop : FSM<UIPackageShop.State>
             }else 
             {
                 Debug.LogError("PayError!!!!!!!!!!!!!!!!!!!!! itemID != storeKey = " + itemID + " != " + key);
+                Root.Instance.CommonUIManager.HideServerLoading();
+                MessageBoxHelper.ShowMessageBoxKey_OneButton("ALERT", "MSG_ERROR_PAY_FAIL", "CONFIRM", null, string.Empty);
             }
         }else
         {

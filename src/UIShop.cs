@@ -623,7 +623,11 @@ public class UIShop : FSM<UIShop.Tab>
 				selectedItem.BuyCash( purchaseData );
 			}
 			else
+			{
 				Debug.LogError("PayError!!!!!!!!!!!!!!!!!!!!! itemID != storeKey = " + itemID + " != " + storeKey);
+				Root.Instance.CommonUIManager.HideServerLoading();
+				MessageBoxHelper.ShowMessageBoxKey_OneButton("ALERT", "MSG_ERROR_PAY_FAIL", "CONFIRM");
+			}
 		}
 		else
 		{
