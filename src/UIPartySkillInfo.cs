@@ -166,6 +166,12 @@ public class UIPartySkillInfo : UIManager
 						possibleCount++;
                     }
 				}
+
+				for (int k = j2; k < 4; k++)
+				{
+					UICharacterFrameLow unusedFrame = GetControlComponent<UICharacterFrameLow>("CharacterFrame" + k, line.go[j]);
+					unusedFrame.gameObject.SetActive(false);
+				}
 				
 				XSUIState state = GetControlComponent<XSUIState>("State", line.go[j]);
 				
