@@ -428,7 +428,7 @@ public class UIRaid : FSM<UIRaid.State>
         else
         {
             int idx = 0;
-            listRaidPartyInfo.ForEach(partyInfo => {
+            new List<RaidPartyInfo>(listRaidPartyInfo).ForEach(partyInfo => {
                 if (userKey == partyInfo.userKey)
                 {
                     // List index 0 is the master, so the master leaving ends the lobby through the
