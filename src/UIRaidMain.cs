@@ -100,9 +100,9 @@ public class UIRaidMain : UIManager
         // Any raid mode other than Single shows the "Multi" layout, including Guild.
         raidInfo = GameDataManager.Instance.GetRaidInfo();
 
-        if (raidInfo.mode == RaidInfo.Mode.Single)
+        if (raidInfo != null && raidInfo.mode == RaidInfo.Mode.Single)
             mode.SetActive("Single");
-        else
+        else if (raidInfo != null)
             mode.SetActive("Multi");
 
         //오토 기능
@@ -125,7 +125,7 @@ public class UIRaidMain : UIManager
                 {
                     // The automatic challenge option on the defeat panel exists only in Multi
                     // mode.
-                    automatic.SetActive(raidInfo.mode == RaidInfo.Mode.Multi);
+                    automatic.SetActive(raidInfo != null && raidInfo.mode == RaidInfo.Mode.Multi);
 
                     if (automatic.activeSelf)
                     {
