@@ -44,6 +44,11 @@ public class UIRaidReward : MonoBehaviour
                         // not be empty.
                         charInfo = partyInfo.charInfos[0];
                     }
+                    else
+                    {
+                        Debug.LogError("Not Exist RaidInfo : " + selectedUserKey);
+                        return;
+                    }
                 }
                 else
                 {
