@@ -76,8 +76,8 @@ public class UIResultDeckItem : MonoBehaviour
                 else
                 {
                     sliderExp.Setup(deltaExp, expPeriod, deltaExp, labelExp);
-                    // With no gain, the label shows Level - 1.
-                    labelLevel.text = "LV." + (charInfo.Level - 1).ToString();
+                    // With no gain, the label shows the current level.
+                    labelLevel.text = "LV." + charInfo.Level.ToString();
                 }
                 
                 sliderExp.Refresh();
