@@ -232,6 +232,10 @@ public class UIResultPopup : UIManager
 			
 			NetworkManager.Instance.Call(OnNetworkCallback_ReCombineCharacter, "CharacterService.reCombineCharacter", targetCharacterInfo.Key, targetCharacterInfo.ID);
 		}
+		else
+		{
+			btnRecombine.GetComponent<BoxCollider>().enabled = true;
+		}
 	}
 	
 	private void OnNetworkCallback_ReCombineCharacter(System.Collections.Hashtable data)
