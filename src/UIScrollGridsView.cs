@@ -104,7 +104,7 @@ void CreateGrid(int indx)
 {
     //Check for the indx of the grid. No grids below zero 
     //Check if available 
-    if (indx >= 0 && !_grids.ContainsKey(indx))
+    if (indx >= 0 && !_grids.ContainsKey(indx) && (_grids.ContainsKey(indx - 1) || _grids.ContainsKey(indx + 1)))
     {
         //Create the grid
         GridData _grid = CreateGridGameObject(indx);
