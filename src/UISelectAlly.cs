@@ -323,8 +323,11 @@ public class UISelectAlly : FSM<UISelectAlly.State>
 				if (!Root.Instance.UserInfo.isCompleteTutorial)
 				{
 					// The id is shifted by 50000 before the request. It is adjusted in place, so
-					// it stays shifted for later entries from this screen.
-					dungeonID += 50000u;
+					// an id already shifted by an earlier tap is not shifted again.
+					if (dungeonID <= 850000)
+					{
+						dungeonID += 50000u;
+					}
 				}
 				else if (dungeonID > 850000)
 				{
@@ -449,9 +452,9 @@ public class UISelectAlly : FSM<UISelectAlly.State>
 
 	private void OnCompletedDownload(string path)
 	{
-		// Resumes the entry that OnClickEnter paused for the download. Unlike that path, this call
-		// has no error callback.
-		NetworkManager.Instance.Call(OnNetworkCallback_GetCharactersSimpleInfo, "CharacterService.getCharactersSimpleInfo", Root.Instance.UserInfo.GetCurrentDeckInfo().GetDeckCharacterKeys());
+		// Resumes the entry that OnClickEnter paused for the download. Like that path, this call
+		// returns to Idle on error.
+		NetworkManager.Instance.Call(OnNetworkCallback_GetCharactersSimpleInfo, OnNetworkCallback_Error, "CharacterService.getCharactersSimpleInfo", Root.Instance.UserInfo.GetCurrentDeckInfo().GetDeckCharacterKeys());
 	}
 
 	private void OnFailedDownload(string path)
