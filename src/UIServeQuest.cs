@@ -58,7 +58,7 @@ public class UIServeQuest : UIManager
 		listServeQuset.Clear();
 		foreach (CompletionInfo iter in completeList)
 		{
-			if( iter.dataCompletion.GetUSER_EXP() > 0 )
+			if( iter.dataCompletion != null && iter.dataCompletion.GetUSER_EXP() > 0 )
 			{
 				if( iter.count < iter.dataCompletion.GetCOUNT() )
 				{
