@@ -297,7 +297,7 @@ public class UIShop : FSM<UIShop.Tab>
 		if( Root.Instance.UserInfo != null && Root.Instance.UserInfo.isCompleteTutorial == false && Root.Instance.tutorialUIManager != null ){
 			// While the tutorial runs, the tutorial manager limits which entries in the built list
 			// can be used.
-			Root.Instance.tutorialUIManager.RestrictShopList( penalList[(int)CurrentState], listShopInfo[(int)CurrentState].Count );
+			Root.Instance.tutorialUIManager.RestrictShopList( penalList[(int)CurrentState], CurrentState == Tab.Package ? listPackageShopInfo.Count : listShopInfo[(int)CurrentState].Count );
 		}
 	}
 
