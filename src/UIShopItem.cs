@@ -505,6 +505,7 @@ public class UIShopItem : MonoBehaviour
         // 60-minute period gives 0.5.
         if (rebuyRemainTime > System.TimeSpan.Zero && info.expiredTime != null)
         {
+            rebuyRemainTime = DateTime.Parse(info.expiredTime) - TimeHelper.GetServerCurrentTime();
             labelRebuy.GetComponent<UILabel>().text = TimeHelper.GetDiffTimeToCurrentTimeAnGetFullString(DateTime.Parse(info.expiredTime));
 
             DataShop data;
@@ -1231,9 +1232,10 @@ public class UIShopItem : MonoBehaviour
                 // 일반 구입 가능성 체크
                 if (data.GetCOST_TYPE() == (uint)EGoodsType.Cash)
                 {
-                    // GetShopCost may return the free label or a formatted price; int.Parse throws
-                    // on those, so this check only holds when the cost is numeric.
-                    if (int.Parse(GetShopCost(data)) > Root.Instance.UserInfo.Cash)
+                    // GetShopCost may return the free label or a formatted price; those are not
+                    // parsed, so this check only applies when the cost is numeric.
+                    int shopCost;
+                    if (int.TryParse(GetShopCost(data), out shopCost) && shopCost > Root.Instance.UserInfo.Cash)
                     {
                         MessageBoxHelper.ShowMessageBoxKey_OneButton("CONFIRM", "ERROR_GAME_NOTENOUGH_CASH", "CONFIRM");
                         return;
