@@ -95,6 +95,7 @@ public class UISimulator : UIManager
     private List<string> fileList = new List<string>();
     private File fileType = File.txt;
     private string editFileName = string.Empty;
+    private string editFilePath = string.Empty;
 
 
     public int maxPage
@@ -369,7 +370,7 @@ public class UISimulator : UIManager
                 {
                     var name = Path.GetFileNameWithoutExtension(checkbox[i].name);
                     Group g = new Group();
-                    Hashtable table = Data.Load(Data.simulatorLocalPath + name + ".txt");
+                    Hashtable table = Data.Load(Path.Combine(editFilePath, name + ".txt"));
 
                     g.LoadFromHashTable(table);
                     if (dicGroups.ContainsKey(g.key))
@@ -636,6 +637,11 @@ public class UISimulator : UIManager
         if (dicGroups.ContainsKey(editGroupKey))
         {
             var group = dicGroups[editGroupKey];
+
+            if (labelGroupNickName.text != editGroupKey && dicGroups.ContainsKey(labelGroupNickName.text))
+            {
+                return;
+            }
 
             group.key = labelGroupNickName.text;
             group.Refresh();
@@ -1415,6 +1421,7 @@ public class UISimulator : UIManager
 
         fileType = type;
         editFileName = string.Empty;
+        editFilePath = path;
 
         fileList = Data.GetFileList(type, path);
 
