@@ -431,7 +431,8 @@ public class UIHeroTournament : UIManager
                     continue;
 
                 // 선택한 캐릭터의 카드 종류가 이미 편성 되어 있는가?
-                if (charInfo.CharacterData.GetROOT_CHARACTER().GetID() == selectedCharInfo.CharacterData.GetROOT_CHARACTER().GetID())
+                if (charInfo.CharacterData.GetROOT_CHARACTER() != null && selectedCharInfo.CharacterData.GetROOT_CHARACTER() != null &&
+                    charInfo.CharacterData.GetROOT_CHARACTER().GetID() == selectedCharInfo.CharacterData.GetROOT_CHARACTER().GetID())
                     return partyInfos[n];
 
                 // 동일한 캐릭터 선택

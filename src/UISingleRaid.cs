@@ -396,7 +396,8 @@ public class UISingleRaid : UIManager
                 CharInfo tmp = partyInfos[i].GetCharInfo(j);
                 if( tmp != null )
                 {
-                    if (tmp.CharacterData.GetROOT_CHARACTER().GetID() == charInfo.CharacterData.GetROOT_CHARACTER().GetID())
+                    if (tmp.CharacterData.GetROOT_CHARACTER() != null && charInfo.CharacterData.GetROOT_CHARACTER() != null &&
+                        tmp.CharacterData.GetROOT_CHARACTER().GetID() == charInfo.CharacterData.GetROOT_CHARACTER().GetID())
                     {
                         return partyInfos[i];
                     }
