@@ -128,9 +128,8 @@ public class UISpecialShop : UIManager
 				RefreshShopGoods ();
 			}
 		}
-		// The guerrilla countdown reads data["lastUpdateTime"] even on the refresh path; when data
-		// is null this indexing throws.
-		if (currentShopType == ESpecialShopType.Guerrilla) {
+		// The guerrilla countdown reads data["lastUpdateTime"] only when cached shop data exists.
+		if (currentShopType == ESpecialShopType.Guerrilla && data != null) {
 			int guerrillaShowMinuteTime = NetworkManager.Instance.ServerProperty.GameExtraInfos<int>("times","guerrillaShopShowTime");
 			string lastUpdateTime = (string)data["lastUpdateTime"];
 			// Server time text uses the yyyyMMddHHmm form, e.g. "202401011230" with a 60-minute
