@@ -162,6 +162,11 @@ public class UITournamentMain : UIManager
 		}
 
 		// 라운드
+		if (tournamentInfo == null)
+		{
+			return;
+		}
+
 		foreach (var element in labelRound)
 		{
 			// currentRound is zero-based, so round index 0 shows as round 1.
