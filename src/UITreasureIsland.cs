@@ -463,9 +463,9 @@ public class UITreasureIsland : UIManager
 
 				UISlider sliderCooltime = GetControlComponent<UISlider>("Front", cooltime);
 				// A zero cooldown gives an empty bar instead of a division by zero.
-				if (charInfo.CooldownTimer(0) > 0)
+				if (charInfo.CharacterData.GetSKILL_IDCount() > 0 && charInfo.CharacterData.GetSKILL_ID(0).GetOCCUR_COOLTIME() > 0)
 				{
-					sliderCooltime.sliderValue = Mathf.Clamp01(myInfo.cooltime / charInfo.CooldownTimer(0));
+					sliderCooltime.sliderValue = Mathf.Clamp01((float)myInfo.cooltime / (float)charInfo.CharacterData.GetSKILL_ID(0).GetOCCUR_COOLTIME());
 				}
 				else
 				{
