@@ -653,7 +653,7 @@ public class UITutorial : UIManager
             {
                 Root.Instance.UserInfo.SkipTutorial();
                 // Waits until the skip request has changed the completion flag before leaving.
-                while (Root.Instance.UserInfo.isCompleteTutorial)
+                while (!Root.Instance.UserInfo.isCompleteTutorial)
                 {
                     yield return null;
                 }
