@@ -105,10 +105,9 @@ public class UIUltimate : FSM<UIUltimate.State>
 		}
 		
 		UILabel label = GetControlComponent<UILabel>("labelDesc2Value", gameObject);
-		if (label != null)
+		if (label != null && target != null)
 		{
-			// Unlike frame setup above, this reads target without a null check, so Initialize
-			// expects the unit screen to have a selected character.
+			// The description is only filled in when the unit screen has a selected character.
 			if (target.isMaxUltimate)
 			{
 				label.text = Localization.instance.Get("UI_LABEL_ULTIMATE_IS_MAX_DESC");
