@@ -102,7 +102,7 @@ public class UIUnit : FSM<UIUnit.State>
     {
         saveData data = new saveData();
         data.currentState = CurrentState;
-        data.selectedCharacterKey = SelectedCharacterInfo.Key;
+        data.selectedCharacterKey = (SelectedCharacterInfo != null) ? SelectedCharacterInfo.Key : 0;
         w.data = data;
     }
     void OnRestoreWindow(UIWindowManager.saveUIWindow w)
