@@ -229,10 +229,10 @@ public class UIUpgrade : FSM<UIUpgrade.State>
 	void RefreshButton(){
 
 		bool bCanMemorize = false;
-		// Unlike RefreshMaterials, this assumes a material group exists.
+		// With no material group, the memorize button is hidden.
 		DataMaterialGroup dmg = targetCharacterInfo.CharacterData.GetUPGRADE_MATERIAL_GROUP();
 
-		for(int i = 0; i < dmg.GetMATERIAL_IDCount();i++)
+		for(int i = 0; dmg != null && i < dmg.GetMATERIAL_IDCount();i++)
 		{
 			DataMaterial data = DataMaterial.GetByEnumID(dmg.GetMATERIAL_ID(i));
 			if(data.GetEVOLUTION() == 1 || data.GetEVOLUTION() == 4)
