@@ -305,7 +305,7 @@ public class XSUIDraggablePanelInventory : UIDraggablePanel {
         
         var grids = GetComponentsInChildren<UIGrid>(true);
         grid = grids.Length <= 0 ? null : grids[0];
-        var xslists = grid.GetComponentsInChildren<XSUIList>(true);
+        var xslists = grid == null ? new XSUIList[0] : grid.GetComponentsInChildren<XSUIList>(true);
         xslist = xslists.Length <= 0 ? null : xslists[0];
         // Returns before the built flag is set, so a later call tries again.
         if (grid == null || xslist == null)
