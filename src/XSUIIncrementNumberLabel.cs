@@ -35,6 +35,8 @@ public class XSUIIncrementNumberLabel : MonoBehaviour {
 		// if we have reached the target, stop incrementing
         if (timeElapsed > duration){
             uiLabel.text = finalValue.ToString(format);
+            if (uiLabel.text.Length <= 0)
+                uiLabel.text = "0";
             enable = false;
         }
         else{
