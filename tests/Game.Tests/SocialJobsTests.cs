@@ -447,6 +447,26 @@ public class SocialJobsTests : IDisposable
 		}
 	}
 
+	// Guild chat without a guild: a line typed on the guild tab sends nothing and the not-joined
+	// notice is listed on the guild tab, which keeps its data; the channel tab keeps its rows.
+	[Fact]
+	public void GuildChatWithoutAGuildTellsOnTheGuildTab()
+	{
+		GameObject.Find("TopMenu/btnChat").SendMessage("OnClick");
+		UIChatting chat = Root.Instance.CommonUIManager.GetControlGameObject("Chatting").GetComponent<UIChatting>();
+		chat.transform.Find("Tab/btnGuild").SendMessage("OnClick");
+		Answered();
+		Assert.Equal(0, Client.GuildKey);
+		int channelRows = chat.channelChatList.GetItemCount();
+		int guildRows = chat.guildChatList.GetItemCount();
+		chat.guildChatInput.SendMessage("OnSelect", true);
+		chat.guildChatInput.SendMessage("OnInput", "hello\n");
+		Assert.Equal(channelRows, chat.channelChatList.GetItemCount());
+		Assert.Equal(guildRows + 1, chat.guildChatList.GetItemCount());
+		Assert.Contains(chat.guildChatList.GetComponentsInChildren<UILabel>(), label => label.text == Localization.Localize("ERROR_MSG_GUILDCHAT_NOTJOIN_GUILD"));
+		chat.transform.Find("Tab/btnChannel").SendMessage("OnClick");
+	}
+
 	/// <summary>Runs frames, a little real time apart for the chat sockets, until done.</summary>
 	static bool RunFrames(Func<bool> done)
 	{
