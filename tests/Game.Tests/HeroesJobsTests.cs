@@ -267,6 +267,32 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(90, account.User.Cash);
 	}
 
+	// The re-combine offer answered NO leaves its button to be tapped again.
+	[Fact]
+	public void RecombineRefusedCanBeTappedAgain()
+	{
+		Character target = null, material = null;
+		LogIn(user =>
+		{
+			target = user.AddHero(100009);
+			material = user.AddHero(100009);
+			target.EnchantCount = material.EnchantCount = 5;
+		});
+		UIUnit unit = Heroes(Hero(target));
+		Press(unit, "BottomButtons/btnChangeCombine");
+		EngineLoop.RunFrames(2);
+		Tap(unit, material.Key);
+		unit.uiCombine.labelDoCombine.transform.parent.SendMessage("OnClick");
+		Yes();
+		RunUntilIdle();
+
+		Transform recombine = unit.uiResultPopup.btnRecombine.transform;
+		Assert.True(EngineLoop.RunUntil(() => recombine.gameObject.activeInHierarchy, 30 * 5));
+		recombine.SendMessage("OnClick");
+		Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().twoButton1.SendMessage("OnClick");
+		Assert.True(recombine.GetComponent<BoxCollider>().enabled);
+	}
+
 	// Memorize combine: three hero memories of one tier make the memory the upgrade asks for; the
 	// panel's back closes it.
 	[Fact]
