@@ -30,4 +30,28 @@ public class DataTableTests
 		Assert.Null(DataBalance.GetByEnumID("USER_MAX_STAMINA"));
 		Assert.Null(DataBalance.GetByEnumID("NO_SUCH_ROW"));
 	}
+
+	// A hero event's reward value left empty (written with no bytes) keeps its place, so each
+	// later value stays beside its reward type.
+	[Fact]
+	public void HeroEventEmptyRewardValueKeepsItsPlace()
+	{
+		DatabaseHelper.CheckAvailableState saved = DatabaseHelper.OnCheckAvailableState;
+		DatabaseHelper.OnCheckAvailableState = (uint state) => { return true; };
+		try
+		{
+			DataHeroEvent.Unload();
+			Assert.True(DataHeroEvent.Read(CoreRulesTests.Table("DataHeroEvent", "[record]\nID 1700001\nSTATE 3\nREWARD_TYPE 1,0,10\nREWARD_VALUE 1000,(null),100017\n")));
+
+			DataHeroEvent row = DataHeroEvent.GetByID(1700001);
+			Assert.Equal(3, row.GetREWARD_VALUECount());
+			Assert.Equal((uint)EGoodsType.Character, row.GetREWARD_TYPE(2));
+			Assert.Equal("100017", row.GetREWARD_VALUE(2));
+		}
+		finally
+		{
+			DatabaseHelper.OnCheckAvailableState = saved;
+			DataHeroEvent.Unload();
+		}
+	}
 }
