@@ -335,6 +335,17 @@ public class BattleTests : IDisposable
 		Assert.Equal(0, goldWave.dropMonsterIndex);
 	}
 
+	// The stage screen's drop list reads a dungeon's item drop rows; an empty entry (a trailing
+	// ';') is passed over, the entries before it are listed.
+	[Fact]
+	public void DungeonDropListPassesOverAnEmptyEntry()
+	{
+		LoadActors(new ActorRow { id = FOE });
+		LoadDungeons(Drop(1, EDropInfoType.BattleMonsterReward, 1, 800001, FOE + ";"));
+
+		Assert.Equal(new List<uint> { DataActor.GetByEnumID(FOE).GetID() }, GameDropHelper.GetDropItemByDungeonID(800001u));
+	}
+
 	// The clear sequence starts only when the last dungeon moves into another battle area, and
 	// Reset forgets it.
 	[Fact]
