@@ -263,6 +263,20 @@ public class AdventureJobsTests : IDisposable
 		Assert.False(Box().gameObject.activeSelf);
 	}
 
+	// The dungeon map's party slots: as the map comes up, each hero's health bar shows his health,
+	// full at the start.
+	[Fact]
+	public void DungeonMapShowsTheHeroesHealth()
+	{
+		ToLobby(u => u.LastDungeonID = 800007);
+		TapEnterOnTheMapStage();
+		Assert.True(EngineLoop.RunUntil(() => Box().gameObject.activeSelf, 300));
+		CloseBox();
+		Assert.True(EngineLoop.RunUntil(() => DungeonSystem.Instance != null && DungeonSystem.Instance.IsPlayable(), 600));
+		UIBattleActorHP hp = UIWindowManager.Instance.GetUIWindow("DungeonMain").transform.Find("Deck/1/HP").GetComponent<UIBattleActorHP>();
+		Assert.Equal(1f, hp.healthFront.sliderValue);
+	}
+
 	// The player's tap on a button below a screen.
 	internal static void Tap(Component screen, string button)
 	{
@@ -527,6 +541,22 @@ public class AdventureJobsTests : IDisposable
 		CloseBox();
 		Tap(world, "Regions/Phedas/Buttons/btnSelectRegion");
 		Assert.Equal("Phedas", world.selectedRegionInfo.GetComponentInChildren<UISprite>().spriteName);
+	}
+
+	// The world map left with a region selected on its globe and opened again: the globe starts
+	// unselected, and the same region tapped is selected there again.
+	[Fact]
+	public void GlobeSelectsTheSameRegionOnTheMapOpenedAgain()
+	{
+		ToLobby();
+		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
+		UISelectWorld world = UIWindowManager.Instance.GetUIWindowComponent<UISelectWorld>("SelectWorld");
+		Tap(world, "Earth/User/SaintWestSouth");
+		Tap(world, "btnBack");
+		Tap(UnityEngine.Object.FindObjectOfType<UIBottomMenu>(), "btnSelectWorld");
+		Assert.False(world.earth.transform.Find("Trigger/SaintWestSouth").gameObject.activeSelf);
+		Tap(world, "Earth/User/SaintWestSouth");
+		Assert.True(world.earth.transform.Find("Trigger/SaintWestSouth").gameObject.activeSelf);
 	}
 
 	// Instant clear needs the stage's three stars: below them the button holds the clear back; a
