@@ -535,6 +535,23 @@ public class PvpJobsTests : IDisposable
 		Assert.False(window.gameObject.activeSelf);
 	}
 
+	// Treasure island deck: a hero the island used before is back in its deck slot with the
+	// cooldown the server kept, and the slot's bar shows the share of the skill's cooldown left.
+	[Fact]
+	public void TreasureIslandDeckShowsTheCooldownLeft()
+	{
+		Other("pvp-cooled-rival", u => u.Decks[0].Slots[1] = 0);
+		Character hero = null;
+		LogIn("pvp-cooling", u => { u.LastDungeonID = 800021; hero = u.AddHero(100022); hero.Exp = 6450; u.TreasureMyCharacters[hero.Key.ToString()] = "1.000,6,0"; });
+		TapTown("btnTreasureIsland");
+		UITreasureIsland window = UIWindowManager.Instance.GetUIWindowComponent<UITreasureIsland>("TreasureIsland");
+		Transform popup = window.popupState.transform;
+		Tap(window.listBattleArea.GetItemByName("0").transform);
+		Tap(popup.Find("TargetDeckInfo/btnReadyBattle"));
+		float cooltime = DataActor.GetByID(100022).GetSKILL_ID(0).GetOCCUR_COOLTIME();
+		Assert.Equal(6 / cooltime, popup.Find("SelectEnterDeck/SelectedDeck/0/Frame/CooltimeSlider/Front").GetComponent<UISlider>().sliderValue, 3);
+	}
+
 	// Single raid: the lobby's raid button, single mode and the cyclops' easy level open it; the hero
 	// picker fills the first party, the challenge enters the raid (its stamina spent) against the easy
 	// boss, the parties beat it in the raid scene, the chest picked in the reward choice is the one the
