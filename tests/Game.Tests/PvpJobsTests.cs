@@ -361,6 +361,39 @@ public class PvpJobsTests : IDisposable
 		}
 	}
 
+	// Multi raid room: a joiner who leaves before the start is taken out of the master's room, and
+	// the room, still hearing the battle manager, takes the next joiner.
+	[Fact]
+	public void MultiRaidRoomTakesAJoinerAfterAnotherLeft()
+	{
+		RaidClient leaver = new RaidClient(Other("pvp-leaver"));
+		RaidClient next = new RaidClient(Other("pvp-next"));
+		LogIn("pvp-room", u => u.LastDungeonID = 800021);
+		UIRaid room = RaidLevel("Multi").uiRaid;
+		Assert.True(EngineLoop.RunUntil(() => room.CurrentState == UIRaid.State.READY, 600));
+		void Join(RaidClient joiner)
+		{
+			User user = joiner.Account.User;
+			Assert.True(joiner.Link.Connect(server.Api.Battle.IP, server.Api.Battle.ManagerPort));
+			Assert.True(joiner.RunUntil(() => joiner.Link.Socket.IsConnected()));
+			joiner.Link.Sender.EnterChannel(joiner.Account.AccountKey, user.Key, joiner.Account.SessionKey, (byte)EBattleServerType.Raid, 820004, 0,
+				user.Nickname, 1, user.Decks[0].Slots, UIRaid.ChannelID);
+			Assert.True(joiner.RunUntil(() => room.listRaidPartyInfo.Count == 2 && room.listRaidPartyInfo[1].userKey == (int)user.Key));
+		}
+		try
+		{
+			Join(leaver);
+			leaver.Link.Sender.OutUser(leaver.Account.User.Key, leaver.Account.User.Key);
+			Assert.True(leaver.RunUntil(() => room.listRaidPartyInfo.Count == 1));
+			Join(next);
+		}
+		finally
+		{
+			leaver.Link.Shutdown();
+			next.Link.Shutdown();
+		}
+	}
+
 	// Hero tournament (the town's button, the user past its level): the user's three defense parties
 	// (the first's new hero picked in the hero picker) enter it at the last place; the targets are the
 	// places above; the challenge enters against the weakest of them, the offense picked there wins the
