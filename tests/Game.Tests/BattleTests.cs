@@ -161,6 +161,26 @@ public class BattleTests : IDisposable
 		Assert.Empty(battle.monsterIDList);
 	}
 
+	// A hero that falls under its own buff of 50 max hp gives the buff up with the fall, and the
+	// battle ends in the defeat.
+	[Fact]
+	public void HeroFallingUnderItsOwnBuffLosesTheBattle()
+	{
+		LoadActors(new ActorRow { id = HERO, hp = 30, damage = 1 },
+			new ActorRow { id = FOE, hp = 100, damage = 10, defence = 10 });
+		DataSkill.Unload();
+		Assert.True(DataSkill.Read(CoreRulesTests.Table("DataSkill", "[record]\nID 300999\nDURATION_TIME 20\nSTATE 3\nSKILL_TYPE 1\nAPPLY_STAT 4\nADD_VALUE_DEFAULT 50,0,0\nNAME BUFF\nDESC BUFF\n")));
+		BattleSystem battle = AdventureScenes.BattleRig<BattleSystem>();
+		battle.InitForTest(null, Infos(HERO), Infos(FOE), null);
+		BattleActor hero = battle.allyList[0];
+		battle.OnStartBattleActors();
+		hero.skillController.AddActiveSkill(hero, DataSkill.GetByID(300999), 1);
+
+		Assert.True(EngineLoop.RunUntil(() => battleEnds.Count > 0, 30 * 20));
+		Assert.Equal(new List<bool> { false }, battleEnds);
+		Assert.Equal(30, hero.maxHp);
+	}
+
 	// The allies fight the front-most enemy first, and the battle is won only when the last
 	// enemy is down.
 	[Fact]
