@@ -498,6 +498,11 @@ public class MiscJobsTests : IDisposable
 			tap("SimulatorState/Group/btnSaveGroup");
 			reloaded.LoadFromHashTable(LitJson.JsonMapper.ToObject<Hashtable>(File.ReadAllText(Path.Combine(host.WorkDirectory, "Simulator", "Save", "Knights.txt"))));
 			Assert.Equal(2, reloaded.list.Count);
+			// Renamed to the other group's name, it is not saved and both groups stay.
+			ui.labelGroupNickName.SendMessage("OnSelect", true);
+			ui.labelGroupNickName.SendMessage("OnInput", new string('\b', "Knights".Length) + away.key + "\n");
+			tap("SimulatorState/Group/btnSaveGroup");
+			Assert.Equal(new[] { away.key, "Knights" }, ui.dicGroups.Keys.OrderBy(k => k));
 			tap("Groups/Grid/" + away.key + "/Menu/btnDeleteGroup");
 			tap("MessageBox/twoButton2");
 			Assert.Equal(new[] { "Knights" }, ui.dicGroups.Keys);
