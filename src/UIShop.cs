@@ -297,7 +297,7 @@ public class UIShop : FSM<UIShop.Tab>
 		if( Root.Instance.UserInfo != null && Root.Instance.UserInfo.isCompleteTutorial == false && Root.Instance.tutorialUIManager != null ){
 			// While the tutorial runs, the tutorial manager limits which entries in the built list
 			// can be used.
-			Root.Instance.tutorialUIManager.RestrictShopList( penalList[(int)CurrentState], listShopInfo[(int)CurrentState].Count );
+			Root.Instance.tutorialUIManager.RestrictShopList( penalList[(int)CurrentState], CurrentState == Tab.Package ? listPackageShopInfo.Count : listShopInfo[(int)CurrentState].Count );
 		}
 	}
 
@@ -623,7 +623,11 @@ public class UIShop : FSM<UIShop.Tab>
 				selectedItem.BuyCash( purchaseData );
 			}
 			else
+			{
 				Debug.LogError("PayError!!!!!!!!!!!!!!!!!!!!! itemID != storeKey = " + itemID + " != " + storeKey);
+				Root.Instance.CommonUIManager.HideServerLoading();
+				MessageBoxHelper.ShowMessageBoxKey_OneButton("ALERT", "MSG_ERROR_PAY_FAIL", "CONFIRM");
+			}
 		}
 		else
 		{
