@@ -16,7 +16,7 @@ public class SceneManager : MonoBehaviour
 
     public static string HasError { get; set; }
 
-    //issue#6785 뒤로가기 버튼 처리 시, 팝업이 두번 뜨는 현상 
+    // 뒤로가기 버튼 처리 시, 팝업이 두번 뜨는 현상 
     public static bool ShowPopup { get; set; }
 
     public static SceneManager Instance
