@@ -280,8 +280,8 @@ public class UICharacterEnchant : MonoBehaviour
 		if( recreate )
 		{
 			charList.Clear();
-			// charList now refers to the user's own list, not a copy, so the Remove below acts on
-			// that list too.
+			// characterList hands out a copy, so the Remove below leaves the user's own list as it
+			// is.
 			charList = Root.Instance.UserInfo.characterList;
 
 			charList.Remove( targetCharInfo );

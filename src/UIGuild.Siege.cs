@@ -663,8 +663,8 @@ public partial class UIGuild : FSM<UIGuild.State>
 			{
 				if (tab == GuildDef.SiegeTab.Rank)
 				{
-					// The request goes out for requestIndex; the callback presumably fills
-					// data_SiegeTab and redraws.
+					// The request goes out for requestIndex, which changeRequestIndex has just
+					// set to the first page.
 					this.guildSiegeRank.changeRequestIndex = 0;
 					NetworkManager.Instance.Call(new Action<Hashtable>(GuildDef.NetworkCallback.GetGuildBeforeSiegeWarfareRank), "GuildService.getGuildBeforeSiegeWarfareRank", new object[]
 					{

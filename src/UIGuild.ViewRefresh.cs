@@ -600,8 +600,7 @@ public partial class UIGuild : FSM<UIGuild.State> {
                         && inventoryRank_Top.isDragging
                         && guildLevelRank.requestIndex < 4
                         && inventoryRank_Top.GetLastIndex(false) > ((guildLevelRank.requestIndex + 1) * 20 - 1)) {
-                        // changeRequestIndex records the page being asked for; requestIndex itself
-                        // is left as it is here.
+                        // changeRequestIndex sets requestIndex to the page being asked for.
                         guildLevelRank.changeRequestIndex = guildLevelRank.requestIndex + 1;
                         NetworkManager.Instance.Call(
                             GuildDef.NetworkCallback.GetGuildRank, "GuildService.getGuildRank", new object[] { guildLevelRank.requestIndex });

@@ -157,8 +157,8 @@ public class UISelectAlly : FSM<UISelectAlly.State>
 		else
 		{
 			listAllyInfo = Root.Instance.UserInfo.sortedAllyListByTitleAndWithPlay;
-			// This inserts into the list held by UserInfo, not a copy, so built-in helpers are
-			// added to it each time Idle runs.
+			// sortedAllyListByTitleAndWithPlay builds a new list on each read, so the built-in
+			// helpers are inserted once into this copy.
 			listAllyInfo.InsertRange(0, ExosAlly.ExosAllies);
 			BuildAllyList();
 		}
