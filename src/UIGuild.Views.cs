@@ -805,8 +805,8 @@ public partial class UIGuild : FSM<UIGuild.State>
             int view = Guild.isExist ? (int)View.Main : (int)View.Office;
             // With no guild the list comes from the current office tab. With a guild, the rank tab
             // is used only while the "Rank" popup is open, because GetDataRef reads the rank data
-            // for View.Main in that case. Otherwise RankTab.Max is passed as the main tab index.
-            int tab = !Guild.isExist ? (int)currentOfficeTab : currentActivePopup == "Rank" ? (int)currentRankTab : (int)RankTab.Max;
+            // for View.Main in that case. Otherwise the search list's main tab is used.
+            int tab = !Guild.isExist ? (int)currentOfficeTab : currentActivePopup == "Rank" ? (int)currentRankTab : (int)MainTab.Search;
             object value = null;
             if (GetDataRef(view, tab, ref value, typeof(List<Guild>)))
             {
