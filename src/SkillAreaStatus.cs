@@ -7,7 +7,6 @@ using System.Collections.Generic;
 /// </summary>
 public class SkillAreaStatus : ActiveSkill
 {
-	private int applyCount;
 	private List<BattleActor> appliedTargets = new List<BattleActor>();
 	
 	public List<BattleActor> targetList;
@@ -84,9 +83,6 @@ public class SkillAreaStatus : ActiveSkill
 				}
 			}
         }
-
-		// 적용횟수 카운팅
-		applyCount++;
 
         return true;
     }
