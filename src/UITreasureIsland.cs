@@ -465,7 +465,7 @@ public class UITreasureIsland : UIManager
 				// A zero cooldown gives an empty bar instead of a division by zero.
 				if (charInfo.CharacterData.GetSKILL_IDCount() > 0 && charInfo.CharacterData.GetSKILL_ID(0).GetOCCUR_COOLTIME() > 0)
 				{
-					sliderCooltime.sliderValue = Mathf.Clamp01((float)myInfo.cooltime / (float)charInfo.CharacterData.GetSKILL_ID(0).GetOCCUR_COOLTIME());
+					sliderCooltime.sliderValue = Mathf.Clamp01(myInfo.cooltime / charInfo.CharacterData.GetSKILL_ID(0).GetOCCUR_COOLTIME());
 				}
 				else
 				{
