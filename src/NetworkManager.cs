@@ -30,9 +30,9 @@ public partial class NetworkManager : MonoBehaviour
 					
 										if (instance == null)
 										{
-										GameObject container = new GameObject("[Manager] Network");
-										DontDestroyOnLoad(container);
-										instance = container.AddComponent<NetworkManager>();
+											GameObject container = new GameObject("[Manager] Network");
+											DontDestroyOnLoad(container);
+											instance = container.AddComponent<NetworkManager>();
 										}
 					
 										Application.runInBackground = true;
@@ -40,12 +40,12 @@ public partial class NetworkManager : MonoBehaviour
 										instance.SendKeepAliveTime = Time.realtimeSinceStartup;
 										if (instance.serverProperty == null)
 										{
-										instance.serverProperty = new ServerProperty();
-										instance.StartSendRequestTime = 0;
+											instance.serverProperty = new ServerProperty();
+											instance.StartSendRequestTime = 0;
 					
-										instance.InitChatServer();
+											instance.InitChatServer();
 					
-										instance.InitBattleServer();
+											instance.InitBattleServer();
 										}
 									}
 					
