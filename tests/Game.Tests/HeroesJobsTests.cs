@@ -258,6 +258,10 @@ public class HeroesJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => recombine.gameObject.activeInHierarchy, 30 * 5));
 		Assert.Equal("10", recombine.Find("labelCashValue").GetComponent<UILabel>().text);
 		Assert.Equal("100", recombine.Find("labelRemainCashValue").GetComponent<UILabel>().text);
+		// Answered NO, the offer leaves its button to be tapped again.
+		recombine.SendMessage("OnClick");
+		Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().twoButton1.SendMessage("OnClick");
+		Assert.True(recombine.GetComponent<BoxCollider>().enabled);
 		recombine.SendMessage("OnClick");
 		Yes();
 		RunUntilIdle();
@@ -265,32 +269,6 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(EGrade.C, unit.SelectedCharacterInfo.GetGrade());
 		Assert.Equal(90, Root.Instance.UserInfo.Cash);
 		Assert.Equal(90, account.User.Cash);
-	}
-
-	// The re-combine offer answered NO leaves its button to be tapped again.
-	[Fact]
-	public void RecombineRefusedCanBeTappedAgain()
-	{
-		Character target = null, material = null;
-		LogIn(user =>
-		{
-			target = user.AddHero(100009);
-			material = user.AddHero(100009);
-			target.EnchantCount = material.EnchantCount = 5;
-		});
-		UIUnit unit = Heroes(Hero(target));
-		Press(unit, "BottomButtons/btnChangeCombine");
-		EngineLoop.RunFrames(2);
-		Tap(unit, material.Key);
-		unit.uiCombine.labelDoCombine.transform.parent.SendMessage("OnClick");
-		Yes();
-		RunUntilIdle();
-
-		Transform recombine = unit.uiResultPopup.btnRecombine.transform;
-		Assert.True(EngineLoop.RunUntil(() => recombine.gameObject.activeInHierarchy, 30 * 5));
-		recombine.SendMessage("OnClick");
-		Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().twoButton1.SendMessage("OnClick");
-		Assert.True(recombine.GetComponent<BoxCollider>().enabled);
 	}
 
 	// Memorize combine: three hero memories of one tier make the memory the upgrade asks for; the
