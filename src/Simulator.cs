@@ -367,12 +367,11 @@ public class Simulator : MonoBehaviour
             {
                 if (!listVS[currentVS].isEndBattle)
                 {
-                    // playTime only advances once per 0.8 s of real time, and then by a single
-                    // frame's deltaTime. At 60 fps that adds about 0.017 per step, so the 90 limit
-                    // below is in these units.
+                    // playTime advances by every frame's battle time; the label and the 90 s
+                    // limit below are checked once per 0.8 s of real time.
+                    listVS[currentVS].playTime += Time.deltaTime;
                     if(Time.realtimeSinceStartup - startupTime > 0.8f)
                     {
-                        listVS[currentVS].playTime += Time.deltaTime;
                         uiSimulator.playTime.text = System.TimeSpan.FromSeconds(listVS[currentVS].playTime).ToString();
                         if (uiSimulator.isAutoEndByLimitTime && listVS[currentVS].playTime > 90.0f)
                         {

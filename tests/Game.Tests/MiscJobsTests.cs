@@ -462,7 +462,11 @@ public class MiscJobsTests : IDisposable
 			// The versus board shows a frame a member.
 			Assert.True(EngineLoop.RunUntil(() => ui.uiBattleState.GetActive() != null && ui.uiBattleState.GetActive().name == "Versus", 30 * 10));
 			Assert.Equal(new[] { home.list[0].info.Key.ToString() }, ui.transform.Find("BattleState/Versus/Home/Grid").GetComponentsInChildren<ActiveSkillItem>().Select(f => f.name));
-			Assert.True(EngineLoop.RunUntil(() => home.battleCount > 0, 30 * 120));
+			// The play time shown keeps to the battle's seconds, not a frame's time per 0.8 s.
+			float start = Time.time;
+			string shown = null;
+			Assert.True(EngineLoop.RunUntil(() => { if (home.battleCount == 0) shown = ui.playTime.text; return home.battleCount > 0; }, 30 * 120));
+			Assert.True(TimeSpan.Parse(shown).TotalSeconds > (Time.time - start) / 2);
 
 			Assert.Equal(1u, away.battleCount);
 			Assert.Equal(1u, home.winCount + away.winCount);
