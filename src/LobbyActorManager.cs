@@ -351,8 +351,9 @@ public class LobbyActorManager : MonoBehaviour
                      }
                  }
                 Destroy(actor.go);
-                characters.Remove(key);
             }
+            // An actor destroyed elsewhere compares equal to null; its entry goes too.
+            characters.Remove(key);
         }
     }
 
