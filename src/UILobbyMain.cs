@@ -195,8 +195,9 @@ public class UILobbyMain : UIManager
 				{
 					// This flag becomes true the first time a buff that was active at the start of
 					// this pass is switched off, and stays true for the rest of the pass. At the
-					// end it hides the whole buff grid.
+					// end it hides the whole buff grid, unless a buff is still visible.
 					bool isAllDisable = false;
+					bool isAnyActive = false;
 					for (int i = 0, count = grid.transform.childCount; i < count; ++i)
 					{
 						Transform t = grid.transform.GetChild(i);
@@ -362,12 +363,14 @@ public class UILobbyMain : UIManager
 									}
 								}
 							}
+							if (go.activeSelf) isAnyActive = true;
 						}
 					}
 					
 					grid.repositionNow = true;
-					// The grid is active unless the flag above was set during this pass.
-					grid.gameObject.SetActive(!isAllDisable);
+					// The grid is active unless the flag above was set during this pass and no buff is
+					// left visible.
+					grid.gameObject.SetActive(!isAllDisable || isAnyActive);
 				}
 			}
 			

@@ -836,6 +836,14 @@ public class AdventureJobsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => buffs.Find("BuffDungeonGold").gameObject.activeSelf, 300));
 		Assert.Equal(HotTime.GetRemainTimeToString(ECompletionType.BuffDungeonGold, 0), buffs.Find("BuffDungeonGold/labelTime").GetComponent<UILabel>().text);
 		Assert.False(buffs.Find("BuffDungeonUserExp").gameObject.activeSelf);
+		// A buff that ends while the gold buff runs leaves the buff row and the gold buff shown.
+		string events = host.Server.Api.Chat.Events;
+		host.Server.Api.Chat.Events = events.Replace(earlier, later);
+		Assert.True(EngineLoop.RunUntil(() => buffs.Find("BuffDungeonUserExp").gameObject.activeSelf, 600));
+		host.Server.Api.Chat.Events = events;
+		Assert.True(EngineLoop.RunUntil(() => !buffs.Find("BuffDungeonUserExp").gameObject.activeSelf, 600));
+		Assert.True(buffs.gameObject.activeSelf);
+		Assert.True(buffs.Find("BuffDungeonGold").gameObject.activeSelf);
 		// The shop event shows the side menu's event shop button, which opens the event's shop.
 		Transform eventShop = GameObject.Find("LobbyMain/SideMenu/btnEventShop").transform;
 		eventShop.SendMessage("OnClick");
