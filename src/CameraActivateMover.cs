@@ -72,9 +72,9 @@ public class CameraActivateMover : MonoBehaviour {
 			Vector2 vs = new Vector2(camera.rect.width, camera.rect.height), ds = new Vector2(destViewport.width, destViewport.height);
 			vs = Vector2.Lerp(vs, ds, Time.deltaTime * speed);
 			camera.rect = new Rect(vp.x, vp.y, vs.x, vs.y);
-			// Lerp by a fraction only approaches the destination; this exact comparison holds only
-			// once float rounding lands on destViewport, or when Time.deltaTime * speed is at
-			// least 1.
+			// Lerp by a fraction only approaches the destination; Vector2 == holds within 1e-5,
+			// which it reaches in a couple of seconds at speed 5, or at once when
+			// Time.deltaTime * speed is at least 1.
 			if(vp - d == Vector2.zero && vs - ds == Vector2.zero) {
 				Send ();
 				playing = false;
