@@ -523,9 +523,9 @@ public class ScenarioActor : MonoBehaviour
 
     /// <summary>
     /// A transition happens only if the current state's Exit agrees; a false Exit leaves the
-    /// current state untouched and returns false. Enter runs before currentState is reassigned, so
-    /// a state that calls ChangeState from its own Enter (Move and Skill falling back to Idle) is
-    /// then overwritten by this assignment, leaving the original state current.
+    /// current state untouched and returns false. currentState is assigned before Enter runs, so a
+    /// state that calls ChangeState from its own Enter (Move and Skill falling back to Idle) leaves
+    /// the state it changed to current.
     /// </summary>
     public bool ChangeState(string next, object value = null)
     {
@@ -538,10 +538,9 @@ public class ScenarioActor : MonoBehaviour
                     return false;
                 }
             }
-            // Order matters here: Enter is called while currentState still points at the previous
-            // state.
-            states[next].Enter(value);
+            // Order matters here: a ChangeState from within Enter must find the new state current.
             currentState = states[next];
+            states[next].Enter(value);
             return true;
         }
         return false;
