@@ -576,12 +576,13 @@ public class UIFormation : UIManager
 	{
 		DeckInfo deck = Root.Instance.UserInfo.GetCurrentDeckInfo(savedDeckIdx);
 		
-		// Only slots 0 to 3 go into the comma list. For example, keys {12,0,7,3,9} send
-		// "12,0,7,3", and slot 4 is left out.
+		// All five slots go into the comma list. For example, keys {12,0,7,3,9} send
+		// "12,0,7,3,9".
 		string key = savedDeckCharKey[0].ToString() + ","
 				+ savedDeckCharKey[1].ToString() + ","
 				+ savedDeckCharKey[2].ToString() + ","
-				+ savedDeckCharKey[3].ToString();
+				+ savedDeckCharKey[3].ToString() + ","
+				+ savedDeckCharKey[4].ToString();
 		
 		NetworkManager.Instance.Call( OnNetworkCallback_UpdateDeckSlot, "DeckService.updateDeckSlot", deck.Key, key);
 	}

@@ -1056,7 +1056,7 @@ namespace GameServerStandIn
 		#region Decks
 
 		// UIFormation: deckKey, slotNo, characterKey (0 empties the slot), or deckKey and the keys of
-		// slots 0..3 joined by commas (OnSaveFormation). Answers the slot set, for the list the leader.
+		// slots 0..4 joined by commas (OnSaveFormation). Answers the slot set, for the list the leader.
 		private Dictionary<string, object> UpdateDeckSlot(Call c)
 		{
 			User u = c.Account.User;
