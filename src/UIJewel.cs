@@ -56,7 +56,7 @@ public class UIJewel : FSM<UIJewel.State>
 	private void OnSaveWindow(UIWindowManager.saveUIWindow w)
 	{
 		saveData data = new saveData();
-		data.characterKey = character.Key;
+		data.characterKey = character == null ? 0 : character.Key;
 		data.equipmentSlotIndex = equipmentSlotIndex;
 		data.jewelSocketIndex = jewelSocketIndex;
 
@@ -247,8 +247,8 @@ public class UIJewel : FSM<UIJewel.State>
 					}
 				}
 
-				// Unlike the checks above, this reads the character without a null test.
-				EGrade grade = character.GetGrade();
+				// Without a character no grade is met, so every slot stays hidden.
+				EGrade grade = character == null ? EGrade.None : character.GetGrade();
 				// Required grade per slot index; slot indices follow Basic children then Extension
 				// children.
 				EGrade[] reqGrade = {
