@@ -266,11 +266,11 @@ public class PlayTournament : MonoBehaviour
 
 		if (result.ContainsKey("error") == false)
 		{
+			// The rank before the match is kept in prevRank, won or lost, for the result's change.
+			tournamentInfo.prevRank = tournamentInfo.rank;
 			if( isWinTournament)
 			{
-				tournamentInfo.prevRank = tournamentInfo.rank;
-				// On a win the user takes targetRank and the previous rank is kept in prevRank;
-				// the opponent gets rank.
+				// On a win the user takes targetRank; the opponent gets rank.
 				tournamentInfo.rank = (int)(long)result["targetRank"];
 				tournamentInfo.GetCurrentTargetTournamentInfo().rank = (int)(long)result["rank"];
 			}

@@ -399,12 +399,21 @@ public class PvpJobsTests : IDisposable
 	// places above; the challenge enters against the weakest of them, the offense picked there wins the
 	// first two rounds in the tournament scene, and the user takes the target's place as the server
 	// swapped them. The result's tournament button goes back to the window, whose back closes it.
+	// A later challenge lost keeps the place, and its result shows no change.
 	[Fact]
 	public void HeroTournamentChallengeWinsTwoRoundsAndTakesTheTargetsPlace()
 	{
 		// The tournament takes no challenge from half an hour before to half an hour after its
 		// ranks' update (the chat server's, each midnight): this run's is half a day off.
 		server.Api.Chat.RankUpdateHours = DateTime.Now.Hour + 12;
+		// The second place is held by a user whose parties each have three heroes of a high level.
+		User champion = Other("pvp-champion", u =>
+		{
+			u.HeroTournamentRank = 2;
+			for (int i = 0; i < 9; i++)
+				u.HeroTournamentDefense[i / 3][i % 3] = u.AddHero(100022).Key;
+			u.Characters.ForEach(c => c.Exp = 1000000);
+		}).User;
 		Character veteran = null;
 		User me = LogIn("pvp-hero", u =>
 		{
@@ -503,6 +512,26 @@ public class PvpJobsTests : IDisposable
 		Assert.Equal("HeroTournamentService.getMyRankings", server.Calls.Last());
 		Tap(window.transform.Find("btnBack"));
 		Assert.False(window.gameObject.activeSelf);
+
+		// The cool time paid off, a challenge of the champion loses both rounds: the result shows
+		// the place kept, no change.
+		TapTown("btnHeroTournament");
+		RunUntilIdle();
+		Tap(window.transform.Find("btnInit"));
+		Root.Instance.CommonUIManager.GetUI("MessageBox").transform.Find("twoButton2").SendMessage("OnClick");
+		RunUntilIdle();
+		Assert.True(EngineLoop.RunUntil(() => window.labelSelectTarget.text == Localization.instance.Get("UI_LABEL_HEROTOURNAMENT_READY"), 30));
+		window.GetControlGameObject("btnSelectTarget").SendMessage("OnClick");
+		RunUntilIdle();
+		window.GetControlGameObject("listTarget").transform.Find(champion.Key + "/Challenge/btnChallengeTarget").SendMessage("OnClick");
+		RunUntilIdle();
+		window.popupState.GetActive().transform.Find("btnChallenge").SendMessage("OnClick");
+		RunUntilPlaySceneIsReady();
+		FightToTheEnd();
+		Assert.Equal(new List<bool> { false }, FightToTheEnd("OnTournamentEnd"));
+		Assert.Equal(3, me.HeroTournamentRank);
+		Assert.True(EngineLoop.RunUntil(() => UIWindowManager.Instance.IsShow("TournamentResult"), 30 * 10));
+		Assert.Equal(string.Format(Localization.instance.Get("UI_LABEL_ARENA_RANK_CHANGE"), 3, 3) + "(-)", UIWindowManager.Instance.GetUIWindowComponent<UITournamentResult>("TournamentResult").labelMyRank.text);
 	}
 
 	// Treasure island: the lobby's first look matches the island's fights, weakest deck first;
