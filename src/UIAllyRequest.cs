@@ -167,10 +167,10 @@ public class UIAllyRequest : UIManager {
         // 실제 서버에 신청을 한 경우 (& 용병)
         if (0 != resultAllyKey) {
             // 용병상태를 친구로 변경
-            if (this.AllyInfo.AllyInfoType == AllyInfo.AllyType.MERCENARY)
+            if (this.AllyInfo.AllyInfoType != AllyInfo.AllyType.NORMAL)
                 Root.Instance.UserInfo.AddAlly(this.AllyInfo);
-            // A mercenary is first added to the local ally list, then the entry is turned into a
-            // normal pending request with the server's key and current server time.
+            // A mercenary or a found user is first added to the local ally list, then the entry is
+            // turned into a normal pending request with the server's key and current server time.
             this.AllyInfo.State = EAllyStateType.Request;
             this.AllyInfo.AllyKey = resultAllyKey;
             this.AllyInfo.AllyInfoType = AllyInfo.AllyType.NORMAL;  // 일반 친구로 변경

@@ -642,7 +642,9 @@ public class UIChatting : UIManager
         uiALlyRequest.gameObject.SetActive(true);
 
         GetLabel("ID").text = string.Empty;
-        // The found player is cached, so the next tap on them skips the server lookup.
-        Root.Instance.UserInfo.AddAlly(ally);
+        // A found player in an ally relation is cached, so the next tap on them skips the server
+        // lookup; a stranger stays out of the ally list until a request is sent (UIAllyRequest).
+        if (ally.State != EAllyStateType.None)
+            Root.Instance.UserInfo.AddAlly(ally);
     }
 }

@@ -75,7 +75,11 @@ public class UIFindAlly : UIManager
 		component.AllyInfo = allyInfo;
 		component.gameObject.SetActive(true);
 		this.GetLabel("ID", null).text = string.Empty;
-		// The found user is cached, so a repeat search for the same nickname skips the server.
-		Root.Instance.UserInfo.AddAlly(allyInfo);
+		// A found user in an ally relation is cached, so a repeat search for the same nickname skips
+		// the server; a stranger stays out of the ally list until a request is sent (UIAllyRequest).
+		if (allyInfo.State != EAllyStateType.None)
+		{
+			Root.Instance.UserInfo.AddAlly(allyInfo);
+		}
 	}
 }

@@ -433,6 +433,14 @@ public class SocialJobsTests : IDisposable
 			Assert.True(card.gameObject.activeSelf);
 			Assert.Equal(friend.User.Nickname, card.GetLabel("AllyName").text);
 			card.transform.Find("btnClose").SendMessage("OnClick");
+			// He is no ally, so he stays out of the ally list until the card's request is sent.
+			Assert.Null(Client.GetAlly(friend.User.Key));
+			name.SendMessage("OnClick");
+			Answered();
+			card.transform.Find("btnAddAllyConfirm").SendMessage("OnClick");
+			Answered();
+			Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().oneButton.SendMessage("OnClick");
+			Assert.Equal(EAllyStateType.Request, Client.GetAlly(friend.User.Key).State);
 			other.Sender.SendMessage(friend.User.Key, "0|" + friend.User.Nickname, "100021", Protocol.ChatMessageType.GachaCharacter);
 			UILabel summoned = null;
 			Assert.True(RunFrames(() => { other.Update(); return (summoned = chat.channelChatList.GetComponentsInChildren<UILabel>().FirstOrDefault(label => label.text.Contains(DataActor.GetByID(100021).GetNAME()))) != null; }), "the summons' line is not shown");
