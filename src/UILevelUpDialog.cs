@@ -186,7 +186,7 @@ public class UILevelUpDialog : UIManager
             }
             if (labelExp != null)
             {
-                labelExp.text = (Root.Instance.UserInfo.Exp - prevLevelExp).ToString() + "/" + max;
+                labelExp.text = (Root.Instance.UserInfo.VipExp - prevLevelExp).ToString() + "/" + max;
             }
 
             if (labelLevel != null)

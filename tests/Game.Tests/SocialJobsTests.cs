@@ -192,6 +192,28 @@ public class SocialJobsTests : IDisposable
 		Assert.True(shop.uiState.gameObject.activeSelf);
 		shop.transform.Find("btnEvent").SendMessage("OnClick");
 		Assert.True(shop.labelEmptyEvent.gameObject.activeSelf);
+
+		// Two cash packs' VIP exp raise the VIP level: the message's OK shows the level-up, whose bar
+		// reads the VIP exp into the new level as the shop's VIP bar does.
+		int vipLevel = Client.VipLevel;
+		Fenvirio.FenvirioSDK.Pay.SetPaidForTest(true);
+		try
+		{
+			Buy(shop, UIShop.Tab.Cash, 1410021);
+			Answered();
+			Buy(shop, UIShop.Tab.Cash, 1410021);
+			Answered();
+		}
+		finally
+		{
+			Fenvirio.FenvirioSDK.Pay.SetPaidForTest(false);
+		}
+		Assert.Equal(vipLevel + 1, Client.VipLevel);
+		Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().oneButton.SendMessage("OnClick");
+		Transform vipLevelUp = Root.Instance.CommonUIManager.GetUI("LevelUpDialog").transform.Find("State/Vip");
+		Assert.Equal("VIP Lv. " + Client.VipLevel, vipLevelUp.Find("labelLevel").GetComponent<UILabel>().text);
+		Assert.Equal(shop.transform.Find("VIPInfo/labelVIPExp").GetComponent<UILabel>().text, vipLevelUp.Find("labelExp").GetComponent<UILabel>().text);
+		vipLevelUp.Find("btnCloseDialog").SendMessage("OnClick");
 	}
 
 	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
