@@ -13,6 +13,8 @@ public class UIMailBoxItem : MonoBehaviour {
 	public XSUIList listRewardItem;
 	public GameObject guideArrow;
 	private MailInfo currentMailInfo;
+	// The package of an arena reward row (SimpleSetup), which has no mail.
+	private uint simplePackageID;
 	
 
 	void Start () {
@@ -341,6 +343,7 @@ public class UIMailBoxItem : MonoBehaviour {
 		labelTime.text = string.Empty;
 		labelAllyPoint.text = string.Empty;
 		labelGet.text = string.Empty;
+		simplePackageID = info.packageID;
 		RefreshRewardItem(EGoodsType.Package, (int)info.packageID);
 	}
 
@@ -350,14 +353,14 @@ public class UIMailBoxItem : MonoBehaviour {
 
 	void OnPressShowSimpleInfo(GameObject go)
 	{
-		// package item simple info
-		if (currentMailInfo.subType == 24)
+		// package item simple info; an arena reward row (SimpleSetup) has no mail and lists a package
+		if (currentMailInfo == null || currentMailInfo.subType == 24)
 		{
 			// The pressed object's parent name is the reward index set in RefreshRewardItem (a
 			// single reward's is its type's name, so it is read for a package only).
 			int rewardIdx = int.Parse(go.transform.parent.name);
 			DataPackage package = null;
-			if (DataPackage.GetDicDataPackage().TryGetValue((uint)currentMailInfo.value, out package))
+			if (DataPackage.GetDicDataPackage().TryGetValue(currentMailInfo == null ? simplePackageID : (uint)currentMailInfo.value, out package))
 			{
 				// Only package entries of types 20 to 23 with a numeric value show info; other
 				// entries do nothing.
