@@ -126,9 +126,12 @@ public class UIMissionPopup : MonoBehaviour
         this.completionInfo = completion;
 
         labelTitle.text = DatabaseHelper.OnLocalization(Localization.instance.Get(completion.title));
+        // The description as the mission list shows it (UIMissionItem): the table's DESC, or for an
+        // event without a table row the text of its type with the reward value.
+        string desc = (completion.dataCompletion != null) ? completion.dataCompletion.GetDESC() : string.Format(Localization.instance.Get(((ECompletionType)completion.type).ToString()), completion.rewardValue);
         foreach (UILabel label in labelDesc)
         {
-            label.text = completion.title;
+            label.text = desc;
         }
 
         // The cash-back amount comes from a server table keyed by the user's VIP level.

@@ -307,6 +307,11 @@ public class SocialJobsTests : IDisposable
 		shop.transform.Find("btnBack").SendMessage("OnClick");
 		// The mission's popup closes by its back button and the quest's shows.
 		GameObject popup = UIMissionPopup.head, next = popup.GetComponent<UIMissionPopup>().next;
+		// The queue holds the mission's popup, with its description.
+		List<string> descs = new List<string>();
+		for (GameObject queued = popup; queued != null; queued = queued.GetComponent<UIMissionPopup>().next)
+			descs.Add(queued.GetComponent<UIMissionPopup>().labelDesc[0].text);
+		Assert.Contains(DataCompletion.GetByID(1130001).GetDESC(), descs);
 		popup.transform.Find("btnBack").SendMessage("OnClick");
 		Assert.False(popup.activeSelf);
 		Assert.Same(next, UIMissionPopup.head);
