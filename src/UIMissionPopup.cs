@@ -206,8 +206,9 @@ public class UIMissionPopup : MonoBehaviour
         }
         else
         {
-            // completionInfo is assigned only by Set(uint), which must run before this branch.
-            EGoodsType goodsType = completionInfo.rewardType;
+            // completionInfo is assigned only by Set(uint); a popup set by Set(title, desc) has none
+            // and always lists cash.
+            EGoodsType goodsType = (completionInfo == null) ? EGoodsType.Cash : completionInfo.rewardType;
             UIMailBox mail = null;
             if (! UIWindowManager.Instance.IsShow("MailBox"))
             {

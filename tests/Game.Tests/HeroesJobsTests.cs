@@ -707,6 +707,22 @@ public class HeroesJobsTests : IDisposable
 		Assert.Equal(1, Root.Instance.UserInfo.GetMaterialItemCountByID(2200106));
 	}
 
+	// A potion that brings the hero to his top level makes him master: the reward's popup shows,
+	// and its mailbox button opens the mailbox.
+	[Fact]
+	public void ConsumePotionToTheTopLevelShowsTheMasterReward()
+	{
+		LogIn(user => { user.AddItem(2200106, 1); user.Characters[0].Exp = 1400; });
+		UIItemInventory inventory = DetailOf(UICharacterDetailInfo.ESideInfo.Item).uiInventory;
+		PickFirst(inventory, UIItemInventory.Tab.Consume);
+		inventory.GetComponentInParent<UIItem>().uiNormal.GetComponentInChildren<UIMaterialConsume>().btnConsume.SendMessage("OnClick");
+		RunUntilIdle();
+		UIMissionPopup popup = UIMissionPopup.head.GetComponent<UIMissionPopup>();
+		Assert.True(popup.btnGoMailBox.activeInHierarchy);
+		popup.btnGoMailBox.SendMessage("OnClick");
+		Assert.True(UIWindowManager.Instance.IsShow("MailBox"));
+	}
+
 	// Navigation: the material the sword's upgrade lacks, tapped, opens its page, which lists the
 	// stages that drop it (two story stages and a raid's chest), by stage; a stage the player has
 	// not opened yet answers with the lock message.
