@@ -166,9 +166,10 @@ public class UILevelUpDialog : UIManager
         {
             DataBalance exp = DataBalance.GetByEnumID("USER_VIP_EXP");
 
-            // VIP bar uses the stored VipLevel, not the current argument, for its range.
+            // VIP bar uses the stored VipLevel, not the current argument, for its range; the top
+            // level has no next threshold, so its range is empty.
             int prevLevelExp = exp.GetLEVEL(Root.Instance.UserInfo.VipLevel - 1);
-            int currentLevelExp = exp.GetLEVEL(Root.Instance.UserInfo.VipLevel);
+            int currentLevelExp = exp.GetLEVEL(Mathf.Min(Root.Instance.UserInfo.VipLevel, exp.GetLEVELCount() - 1));
 
             int max = currentLevelExp - prevLevelExp;
 

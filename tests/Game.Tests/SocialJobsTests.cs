@@ -214,6 +214,21 @@ public class SocialJobsTests : IDisposable
 		Assert.Equal("VIP Lv. " + Client.VipLevel, vipLevelUp.Find("labelLevel").GetComponent<UILabel>().text);
 		Assert.Equal(shop.transform.Find("VIPInfo/labelVIPExp").GetComponent<UILabel>().text, vipLevelUp.Find("labelExp").GetComponent<UILabel>().text);
 		vipLevelUp.Find("btnCloseDialog").SendMessage("OnClick");
+		// A pack that reaches the top VIP level (which has no next) shows its level-up too.
+		Me.VipExp = Client.GetMaxVipLevelExp() - 100;
+		Fenvirio.FenvirioSDK.Pay.SetPaidForTest(true);
+		try
+		{
+			Buy(shop, UIShop.Tab.Cash, 1410021);
+			Answered();
+		}
+		finally
+		{
+			Fenvirio.FenvirioSDK.Pay.SetPaidForTest(false);
+		}
+		Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().oneButton.SendMessage("OnClick");
+		Assert.Equal("VIP Lv. " + Client.VipLevel, vipLevelUp.Find("labelLevel").GetComponent<UILabel>().text);
+		vipLevelUp.Find("btnCloseDialog").SendMessage("OnClick");
 	}
 
 	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
