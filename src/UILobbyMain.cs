@@ -363,7 +363,7 @@ public class UILobbyMain : UIManager
 									}
 								}
 							}
-							if (go.activeSelf) isAnyActive = true;
+							isAnyActive |= go.activeSelf;
 						}
 					}
 					

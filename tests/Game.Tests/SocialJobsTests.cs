@@ -203,32 +203,24 @@ public class SocialJobsTests : IDisposable
 			Answered();
 			Buy(shop, UIShop.Tab.Cash, 1410021);
 			Answered();
-		}
-		finally
-		{
-			Fenvirio.FenvirioSDK.Pay.SetPaidForTest(false);
-		}
-		Assert.Equal(vipLevel + 1, Client.VipLevel);
-		Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().oneButton.SendMessage("OnClick");
-		Transform vipLevelUp = Root.Instance.CommonUIManager.GetUI("LevelUpDialog").transform.Find("State/Vip");
-		Assert.Equal("VIP Lv. " + Client.VipLevel, vipLevelUp.Find("labelLevel").GetComponent<UILabel>().text);
-		Assert.Equal(shop.transform.Find("VIPInfo/labelVIPExp").GetComponent<UILabel>().text, vipLevelUp.Find("labelExp").GetComponent<UILabel>().text);
-		vipLevelUp.Find("btnCloseDialog").SendMessage("OnClick");
-		// A pack that reaches the top VIP level (which has no next) shows its level-up too.
-		Me.VipExp = Client.GetMaxVipLevelExp() - 100;
-		Fenvirio.FenvirioSDK.Pay.SetPaidForTest(true);
-		try
-		{
+			Assert.Equal(vipLevel + 1, Client.VipLevel);
+			Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().oneButton.SendMessage("OnClick");
+			Transform vipLevelUp = Root.Instance.CommonUIManager.GetUI("LevelUpDialog").transform.Find("State/Vip");
+			Assert.Equal("VIP Lv. " + Client.VipLevel, vipLevelUp.Find("labelLevel").GetComponent<UILabel>().text);
+			Assert.Equal(shop.transform.Find("VIPInfo/labelVIPExp").GetComponent<UILabel>().text, vipLevelUp.Find("labelExp").GetComponent<UILabel>().text);
+			vipLevelUp.Find("btnCloseDialog").SendMessage("OnClick");
+			// A pack that reaches the top VIP level (which has no next) shows its level-up too.
+			Me.VipExp = Client.GetMaxVipLevelExp() - 100;
 			Buy(shop, UIShop.Tab.Cash, 1410021);
 			Answered();
+			Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().oneButton.SendMessage("OnClick");
+			Assert.Equal("VIP Lv. " + Client.VipLevel, vipLevelUp.Find("labelLevel").GetComponent<UILabel>().text);
+			vipLevelUp.Find("btnCloseDialog").SendMessage("OnClick");
 		}
 		finally
 		{
 			Fenvirio.FenvirioSDK.Pay.SetPaidForTest(false);
 		}
-		Root.Instance.CommonUIManager.GetUI("MessageBox").GetComponent<MessageBox>().oneButton.SendMessage("OnClick");
-		Assert.Equal("VIP Lv. " + Client.VipLevel, vipLevelUp.Find("labelLevel").GetComponent<UILabel>().text);
-		vipLevelUp.Find("btnCloseDialog").SendMessage("OnClick");
 	}
 
 	// Mail: the mailbox lists what the server holds; receiving a present adds it to the account as
